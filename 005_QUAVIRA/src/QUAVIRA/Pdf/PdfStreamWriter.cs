@@ -1,0 +1,36 @@
+using System.IO;
+using System.Collections.Generic;
+
+namespace QUAVIRA.Pdf
+{
+	internal class PdfStreamWriter : IStreamSink
+	{
+		private readonly Stream fStream;
+		private readonly List<ObjectOffsetEntry> fEntries = new List<ObjectOffsetEntry>();
+
+
+		public PdfStreamWriter(Stream stream)
+		{
+			this.fStream = stream;
+		}
+
+
+
+		public List<ObjectOffsetEntry> Objects
+		{
+			get { return this.fEntries; }
+		}
+
+
+		public bool UseFilters
+		{
+			get { return true; }
+		}
+
+
+		public void Write(byte[] buffer, int offset, int count)
+		{
+			this.fStream.Write(buffer, offset, count);
+		}
+	}
+}

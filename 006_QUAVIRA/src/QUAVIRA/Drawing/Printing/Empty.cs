@@ -1,0 +1,7 @@
+namespace QUAVIRA.Drawing.Printing
+{
+	/// <summary>
+	/// Has no members, so an instance carries no state.
+	/// </summary>
+	public class Empty { }
+}

@@ -1,0 +1,323 @@
+#nullable disable
+using System;
+using System.Collections.Generic;
+using QUAVIRA.Math;
+
+namespace QUAVIRA.Math.Geometry;
+
+public partial class Polygon2D : List<Point2D>, IShape2D
+{
+    public static partial class BooleanOperationsObsolete
+    {
+        /// <summary>
+        /// Snaps every vertex of each polygon to the first reference vertex within tolerance, so
+        /// later exact comparisons treat them as equal. Reference polygons are scanned in order and
+        /// a later polygon can overwrite an earlier snap.
+        /// </summary>
+        private static void ReconcileVertices(Polygon2D[] referencePolygons, Polygon2D[] polygons, double tolerance)
+        {
+            for (int i = 0; i < polygons.Length; i++)
+            {
+                Polygon2D polygon = polygons[i];
+                for (int j = 0; j < referencePolygons.Length; j++)
+                {
+                    Polygon2D referencePolygon = referencePolygons[j];
+                    for (int k = 0; k < polygon.Count; k++)
+                    {
+                        Point2D vertex = polygon[k];
+                        for (int l = 0; l < referencePolygon.Count; l++)
+                        {
+                            if (Point2D.AreApproxEqual(vertex, referencePolygon[l], tolerance))
+                            {
+                                // Replaces the vertex in place, mutating the caller's polygon;
+                                // break keeps only the first match within this reference polygon.
+                                polygon[k] = referencePolygon[l];
+                                break;
+                            }
+                        }
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Shared pipeline: split both sets at their crossings, turn them into edges, mark shared
+        /// edges, then classify each side against the other's original edges. The four Classify
+        /// methods differ only in the two classify calls at the end.
+        /// </summary>
+        internal static void ClassifyForUnion(IList<Polygon2D> polygonsA, IList<Polygon2D> polygonsB, out List<Polygon2D.BooleanOperationsObsolete.Simplex> simplicesA, out List<Polygon2D.BooleanOperationsObsolete.Simplex> simplicesB, double tolerance)
+        {
+            // Original edges are taken before splitting; the later classification tests split
+            // edges against these unsplit edges of the other set.
+            List<Polygon2D.BooleanOperationsObsolete.Simplex> originalA = Polygon2D.BooleanOperationsObsolete.ExtractSimplices(polygonsA);
+            List<Polygon2D.BooleanOperationsObsolete.Simplex> originalB = Polygon2D.BooleanOperationsObsolete.ExtractSimplices(polygonsB);
+            List<Polygon2D> splitA, splitB;
+            Polygon2D.BooleanOperationsObsolete.SplitIntersectingPolygons(polygonsA, polygonsB, out splitA, out splitB, tolerance);
+            simplicesA = Polygon2D.BooleanOperationsObsolete.ExtractSimplices(splitA);
+            simplicesB = Polygon2D.BooleanOperationsObsolete.ExtractSimplices(splitB);
+            // Coincident edges are marked before the per-edge classification below, which runs
+            // against the unsplit originals.
+            Polygon2D.BooleanOperationsObsolete.MarkCoincidentSimplices(simplicesA, simplicesB);
+            foreach (Polygon2D.BooleanOperationsObsolete.Simplex simplex in simplicesA)
+            {
+                simplex.cju(originalB, tolerance);
+            }
+            foreach (Polygon2D.BooleanOperationsObsolete.Simplex simplex in simplicesB)
+            {
+                simplex.cjv(originalA, tolerance);
+            }
+        }
+
+        internal static void ClassifyForIntersection(IList<Polygon2D> polygonsA, IList<Polygon2D> polygonsB, out List<Polygon2D.BooleanOperationsObsolete.Simplex> simplicesA, out List<Polygon2D.BooleanOperationsObsolete.Simplex> simplicesB, double tolerance)
+        {
+            List<Polygon2D.BooleanOperationsObsolete.Simplex> originalA = Polygon2D.BooleanOperationsObsolete.ExtractSimplices(polygonsA);
+            List<Polygon2D.BooleanOperationsObsolete.Simplex> originalB = Polygon2D.BooleanOperationsObsolete.ExtractSimplices(polygonsB);
+            List<Polygon2D> splitA, splitB;
+            Polygon2D.BooleanOperationsObsolete.SplitIntersectingPolygons(polygonsA, polygonsB, out splitA, out splitB, tolerance);
+            simplicesA = Polygon2D.BooleanOperationsObsolete.ExtractSimplices(splitA);
+            simplicesB = Polygon2D.BooleanOperationsObsolete.ExtractSimplices(splitB);
+            Polygon2D.BooleanOperationsObsolete.MarkCoincidentSimplices(simplicesA, simplicesB);
+            foreach (Polygon2D.BooleanOperationsObsolete.Simplex simplex in simplicesA)
+            {
+                simplex.cjw(originalB, tolerance);
+            }
+            foreach (Polygon2D.BooleanOperationsObsolete.Simplex simplex in simplicesB)
+            {
+                simplex.cjx(originalA, tolerance);
+            }
+        }
+
+        internal static void ClassifyForDifference(IList<Polygon2D> polygonsA, IList<Polygon2D> polygonsB, out List<Polygon2D.BooleanOperationsObsolete.Simplex> simplicesA, out List<Polygon2D.BooleanOperationsObsolete.Simplex> simplicesB, double tolerance)
+        {
+            List<Polygon2D.BooleanOperationsObsolete.Simplex> originalA = Polygon2D.BooleanOperationsObsolete.ExtractSimplices(polygonsA);
+            List<Polygon2D.BooleanOperationsObsolete.Simplex> originalB = Polygon2D.BooleanOperationsObsolete.ExtractSimplices(polygonsB);
+            List<Polygon2D> splitA, splitB;
+            Polygon2D.BooleanOperationsObsolete.SplitIntersectingPolygons(polygonsA, polygonsB, out splitA, out splitB, tolerance);
+            simplicesA = Polygon2D.BooleanOperationsObsolete.ExtractSimplices(splitA);
+            simplicesB = Polygon2D.BooleanOperationsObsolete.ExtractSimplices(splitB);
+            Polygon2D.BooleanOperationsObsolete.MarkCoincidentSimplices(simplicesA, simplicesB);
+            foreach (Polygon2D.BooleanOperationsObsolete.Simplex simplex in simplicesA)
+            {
+                simplex.cjy(originalB, tolerance);
+            }
+            foreach (Polygon2D.BooleanOperationsObsolete.Simplex simplex in simplicesB)
+            {
+                simplex.cjz(originalA, tolerance);
+            }
+        }
+
+        internal static void ClassifyForXor(IList<Polygon2D> polygonsA, IList<Polygon2D> polygonsB, out List<Polygon2D.BooleanOperationsObsolete.Simplex> simplicesA, out List<Polygon2D.BooleanOperationsObsolete.Simplex> simplicesB, double tolerance)
+        {
+            List<Polygon2D.BooleanOperationsObsolete.Simplex> originalA = Polygon2D.BooleanOperationsObsolete.ExtractSimplices(polygonsA);
+            List<Polygon2D.BooleanOperationsObsolete.Simplex> originalB = Polygon2D.BooleanOperationsObsolete.ExtractSimplices(polygonsB);
+            List<Polygon2D> splitA, splitB;
+            Polygon2D.BooleanOperationsObsolete.SplitIntersectingPolygons(polygonsA, polygonsB, out splitA, out splitB, tolerance);
+            simplicesA = Polygon2D.BooleanOperationsObsolete.ExtractSimplices(splitA);
+            simplicesB = Polygon2D.BooleanOperationsObsolete.ExtractSimplices(splitB);
+            Polygon2D.BooleanOperationsObsolete.MarkCoincidentSimplices(simplicesA, simplicesB);
+            foreach (Polygon2D.BooleanOperationsObsolete.Simplex simplex in simplicesA)
+            {
+                simplex.cka(originalB, tolerance);
+            }
+            foreach (Polygon2D.BooleanOperationsObsolete.Simplex simplex in simplicesB)
+            {
+                simplex.ckb(originalA, tolerance);
+            }
+        }
+
+        /// <summary>
+        /// Builds one segment list per polygon, records every crossing of an A segment with a B
+        /// segment on both, then rebuilds each polygon from its segments. Output lists keep input
+        /// order, one polygon per input polygon.
+        /// </summary>
+        internal static void SplitIntersectingPolygons(IList<Polygon2D> polygonsA, IList<Polygon2D> polygonsB, out List<Polygon2D> splitA, out List<Polygon2D> splitB, double tolerance)
+        {
+            // All segments are built first so split points from every B polygon collect on the
+            // same A segment objects before rebuilding.
+            List<List<Polygon2D.BooleanOperationsObsolete.SplitSegment>> segmentsA = new List<List<Polygon2D.BooleanOperationsObsolete.SplitSegment>>(polygonsA.Count);
+            foreach (Polygon2D polygon in polygonsA)
+            {
+                List<Polygon2D.BooleanOperationsObsolete.SplitSegment> segments = new List<Polygon2D.BooleanOperationsObsolete.SplitSegment>();
+                Polygon2D.BooleanOperationsObsolete.BuildSegments(polygon, segments);
+                segmentsA.Add(segments);
+            }
+            List<List<Polygon2D.BooleanOperationsObsolete.SplitSegment>> segmentsB = new List<List<Polygon2D.BooleanOperationsObsolete.SplitSegment>>(polygonsB.Count);
+            foreach (Polygon2D polygon in polygonsB)
+            {
+                List<Polygon2D.BooleanOperationsObsolete.SplitSegment> segments = new List<Polygon2D.BooleanOperationsObsolete.SplitSegment>();
+                Polygon2D.BooleanOperationsObsolete.BuildSegments(polygon, segments);
+                segmentsB.Add(segments);
+            }
+            foreach (List<Polygon2D.BooleanOperationsObsolete.SplitSegment> segmentListA in segmentsA)
+            {
+                foreach (Polygon2D.BooleanOperationsObsolete.SplitSegment segmentA in segmentListA)
+                {
+                    Segment2D lineA = segmentA.ggl;
+                    foreach (List<Polygon2D.BooleanOperationsObsolete.SplitSegment> segmentListB in segmentsB)
+                    {
+                        foreach (Polygon2D.BooleanOperationsObsolete.SplitSegment segmentB in segmentListB)
+                        {
+                            Segment2D lineB = segmentB.ggl;
+                            double[] parametersA, parametersB;
+                            // Non-intersecting pairs are skipped; parametersA and parametersB are
+                            // read as paired arrays of equal length.
+                            if (!Segment2D.GetIntersectionParameters(lineA, lineB, out parametersA, out parametersB, tolerance)) { continue; }
+                            Vector2D deltaA = lineA.GetDelta();
+                            for (int k = 0; k < parametersA.Length; k++)
+                            {
+                                double parameterA = parametersA[k];
+                                double parameterB = parametersB[k];
+                                Point2D splitPoint = Point2D.Zero;
+                                bool hasSplitPoint = false;
+                                // Parameters within tolerance of 0 or 1 are clamped and the split
+                                // point is taken as the exact segment endpoint, so shared vertices
+                                // stay bit-identical and later == comparisons match.
+                                if (MathUtil.AreApproxEqual(parameterA, 0d, tolerance))
+                                {
+                                    parameterA = 0d;
+                                    splitPoint = lineA.Start;
+                                    hasSplitPoint = true;
+                                }
+                                else if (MathUtil.AreApproxEqual(parameterA, 1d, tolerance))
+                                {
+                                    parameterA = 1d;
+                                    splitPoint = lineA.End;
+                                    hasSplitPoint = true;
+                                }
+                                // B's endpoint snap runs after A's and overwrites splitPoint, so
+                                // when both snap the vertex of lineB wins.
+                                if (MathUtil.AreApproxEqual(parameterB, 0d, tolerance))
+                                {
+                                    parameterB = 0d;
+                                    hasSplitPoint = true;
+                                    splitPoint = lineB.Start;
+                                }
+                                else if (MathUtil.AreApproxEqual(parameterB, 1d, tolerance))
+                                {
+                                    parameterB = 1d;
+                                    splitPoint = lineB.End;
+                                    hasSplitPoint = true;
+                                }
+                                // Only when neither parameter snapped to an endpoint is the point
+                                // computed, from the unsnapped parametersA[k]. Example: Start
+                                // (0,0), delta (4,2), t 0.25 gives (1,0.5).
+                                if (!hasSplitPoint) { splitPoint = lineA.Start + (deltaA * parametersA[k]); }
+                                // The same split point goes to both segments, so A and B get
+                                // identical vertices at the crossing; each side gets its own
+                                // parameter.
+                                segmentA.cjj(parameterA, splitPoint);
+                                segmentB.cjj(parameterB, splitPoint);
+                            }
+                        }
+                    }
+                }
+            }
+            splitA = new List<Polygon2D>();
+            foreach (List<Polygon2D.BooleanOperationsObsolete.SplitSegment> segments in segmentsA)
+            {
+                Polygon2D polygon = new Polygon2D();
+                splitA.Add(polygon);
+                foreach (Polygon2D.BooleanOperationsObsolete.SplitSegment segment in segments) { segment.cjl(polygon); }
+                // Split points may repeat the closing vertex of the ring, so a duplicate last
+                // vertex equal to the first is dropped. An empty result polygon would throw here
+                // on polygon[0], since the Count check comes after the index.
+                if (polygon[0] == polygon[polygon.Count - 1] && polygon.Count > 1) { polygon.RemoveAt(polygon.Count - 1); }
+            }
+            splitB = new List<Polygon2D>();
+            foreach (List<Polygon2D.BooleanOperationsObsolete.SplitSegment> segments in segmentsB)
+            {
+                Polygon2D polygon = new Polygon2D();
+                splitB.Add(polygon);
+                foreach (Polygon2D.BooleanOperationsObsolete.SplitSegment segment in segments) { segment.cjl(polygon); }
+                if (polygon[0] == polygon[polygon.Count - 1] && polygon.Count > 1) { polygon.RemoveAt(polygon.Count - 1); }
+            }
+        }
+
+        /// <summary>
+        /// Orders points along a segment by distance only; equal distances compare as 0, so the
+        /// order among ties depends on the sort used.
+        /// </summary>
+        internal struct ParametricPoint : IComparable<Polygon2D.BooleanOperationsObsolete.ParametricPoint>
+        {
+            private double distance;
+            private Point2D point;
+
+            internal ParametricPoint(double distance, Point2D point)
+            {
+                this.distance = distance;
+                this.point = point;
+            }
+
+            internal double Distance { get { return distance; } }
+
+            internal Point2D Point2 { get { return point; } }
+
+            public int CompareTo(Polygon2D.BooleanOperationsObsolete.ParametricPoint other)
+            {
+                // NaN distances compare equal to everything here.
+                if (this.distance < other.distance) { return -1; }
+                else if (this.distance > other.distance) { return 1; }
+                return 0;
+            }
+        }
+
+        /// <summary>
+        /// Each polygon yields one edge per vertex, wrapping last to first, so a triangle gives
+        /// three edges. An empty polygon throws at polygon[count - 1].
+        /// </summary>
+        internal static List<Polygon2D.BooleanOperationsObsolete.Simplex> ExtractSimplices(IList<Polygon2D> polygons)
+        {
+            List<Polygon2D.BooleanOperationsObsolete.Simplex> simplices = new List<Polygon2D.BooleanOperationsObsolete.Simplex>();
+            foreach (Polygon2D polygon in polygons)
+            {
+                int count = polygon.Count;
+                // Starting with the last vertex makes the first edge the closing edge of the ring.
+                Point2D previous = polygon[count - 1];
+                for (int j = 0; j < count; j++)
+                {
+                    Point2D current = polygon[j];
+                    Polygon2D.BooleanOperationsObsolete.Simplex simplex = new Polygon2D.BooleanOperationsObsolete.Simplex(previous, current);
+                    simplices.Add(simplex);
+                    previous = current;
+                }
+            }
+            return simplices;
+        }
+
+        /// <summary>
+        /// Same wrapping as ExtractSimplices, but producing SplitSegment wrappers that can collect
+        /// split points; requires at least one point.
+        /// </summary>
+        internal static void BuildSegments(IList<Point2D> points, IList<Polygon2D.BooleanOperationsObsolete.SplitSegment> segments)
+        {
+            int count = points.Count;
+            Point2D previous = points[count - 1];
+            for (int k = 0; k < count; k++)
+            {
+                Point2D current = points[k];
+                Segment2D segment = new Segment2D(previous, current);
+                segments.Add(new Polygon2D.BooleanOperationsObsolete.SplitSegment(segment));
+                previous = current;
+            }
+        }
+
+        /// <summary>
+        /// Compares every A edge with every B edge, quadratic in edge count. Flags are only set,
+        /// never cleared, so repeated calls accumulate.
+        /// </summary>
+        internal static void MarkCoincidentSimplices(List<Polygon2D.BooleanOperationsObsolete.Simplex> simplicesA, List<Polygon2D.BooleanOperationsObsolete.Simplex> simplicesB)
+        {
+            foreach (Polygon2D.BooleanOperationsObsolete.Simplex simplexA in simplicesA)
+            {
+                foreach (Polygon2D.BooleanOperationsObsolete.Simplex simplexB in simplicesB)
+                {
+                    // Exact equality, not tolerance: this relies on the split step having given
+                    // both sets identical point values. Same direction sets ggp on both edges,
+                    // opposite direction sets ggq.
+                    if (simplexA.ggm.Start == simplexB.ggm.Start && simplexA.ggm.End == simplexB.ggm.End) { simplexB.ggp = true; simplexA.ggp = true; }
+                    else if (simplexA.ggm.Start == simplexB.ggm.End && simplexA.ggm.End == simplexB.ggm.Start) { simplexA.ggq = true; simplexB.ggq = true; }
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,37 @@
+#region Using directives
+
+using QUAVIRA.Math;
+
+#endregion
+
+namespace App.Cad.Drawing
+{
+	/// <summary>
+	/// Pairs a 2D direction with a ClipFrame. The pair cannot be changed after construction.
+	/// </summary>
+	internal class DirectedFrame
+	{
+		private readonly Vector2D direction;
+		private readonly ClipFrame frame;
+
+		public DirectedFrame(Vector2D direction, ClipFrame frame)
+		{
+			this.direction = direction;
+			this.frame = frame;
+		}
+
+		internal Vector2D Direction
+		{
+			get {
+				return direction;
+			}
+		}
+
+		public ClipFrame Frame
+		{
+			get {
+				return frame;
+			}
+		}
+	}
+}

@@ -1,0 +1,10 @@
+using QUAVIRA.Drawing;
+
+namespace App.Cad.Drawing.GDI;
+
+/// <summary>
+/// Adds no behaviour to SingleStroke; it is a distinct type only.
+/// </summary>
+internal class SingleStrokeCopy(ArgbColor a, IGeometryElement b, bool c, short e) : SingleStroke(a, b, c, e)
+{
+}

@@ -1,0 +1,10 @@
+using QUAVIRA.Drawing;
+
+namespace App.Cad.Drawing.GDI;
+
+/// <summary>
+/// Adds no behaviour to StrokeGroup; it is a distinct type only.
+/// </summary>
+internal class StrokeGroupCopy(ArgbColor a, IGeometryElement[] b, bool c, short e) : StrokeGroup(a, b, c, e)
+{
+}

@@ -1,0 +1,34 @@
+using QUAVIRA.Cad.Model.Objects;
+using Cad.Model.Tables;
+
+namespace App.Cad.IO.Builders
+{
+   /// <summary>
+   /// Holds a table border until its line type can be resolved by handle.
+   /// </summary>
+   internal class BorderBuilder : BuildItem
+   {
+      private DxfTableBorder border;
+      private ulong lineTypeHandle;
+
+      public ulong LineTypeHandle
+      {
+         get { return this.lineTypeHandle; }
+         set { this.lineTypeHandle = value; }
+      }
+
+      public BorderBuilder(DxfTableBorder border)
+      {
+         this.border = border;
+      }
+
+      public void Apply(DxfReaderBase context)
+      {
+         // Zero means no line type was stored, so the border keeps its current line type.
+         if (this.lineTypeHandle != 0UL)
+         {
+            this.border.gem(context.GetHandledObject<DxfLineType>(this.lineTypeHandle));
+         }
+      }
+   }
+}

@@ -1,0 +1,185 @@
+using System.Collections.Generic;
+using QUAVIRA.Cad.Model.Entities;
+using QUAVIRA.Cad.Model.Objects;
+
+namespace App.Cad.IO.Builders
+{
+   /// <summary>
+   /// Collects table entity data while reading and resolves style, cell and format references
+   /// afterwards.
+   /// </summary>
+   internal class TableEntityBuilder : BuildItem
+   {
+      private TableEntity table;
+      private ulong styleHandle;
+      private ulong secondaryHandle;
+      private int startRow;
+      private int startColumn;
+      private int endRow;
+      private int endColumn;
+      private int rowIndex;
+      private int columnIndex;
+      private TableCellProperties currentCell;
+      private CellDetailBuilder currentCellBuilder;
+      private bool hasCurrentCell;
+      private FormatBuilder dataFormat;
+      private FormatBuilder titleFormat;
+      private FormatBuilder headerFormat;
+      private int cellIndex = -1;
+      private List<BuildItem> items = new List<BuildItem>();
+      private List<BuildItem> children = new List<BuildItem>();
+
+      public TableEntityBuilder(TableEntity table)
+      {
+         this.table = table;
+         // The names do not match the override sets passed in: dataFormat wraps the title
+         // overrides and headerFormat wraps the data overrides.
+         this.dataFormat = new FormatBuilder(table.TitleCellOverrides);
+         this.titleFormat = new FormatBuilder(table.HeaderCellOverrides);
+         this.headerFormat = new FormatBuilder(table.DataCellOverrides);
+      }
+
+      public TableEntity Table
+      {
+         get { return this.table; }
+      }
+
+      public ulong StyleHandle
+      {
+         get { return this.styleHandle; }
+         set { this.styleHandle = value; }
+      }
+
+      public ulong SecondaryHandle
+      {
+         get { return this.secondaryHandle; }
+         set { this.secondaryHandle = value; }
+      }
+
+      public int StartRow
+      {
+         get { return this.startRow; }
+         set { this.startRow = value; }
+      }
+
+      public int StartColumn
+      {
+         get { return this.startColumn; }
+         set { this.startColumn = value; }
+      }
+
+      public int EndRow
+      {
+         get { return this.endRow; }
+         set { this.endRow = value; }
+      }
+
+      public int EndColumn
+      {
+         get { return this.endColumn; }
+         set { this.endColumn = value; }
+      }
+
+      /// <summary>
+      /// Rows are filled in the order the heights are read, so each call moves to the next row;
+      /// more calls than rows run past the row list.
+      /// </summary>
+      public void AddRowHeight(double height)
+      {
+         this.table.Rows[this.rowIndex].acay = height;
+         this.rowIndex++;
+      }
+
+      /// <summary>
+      /// Columns are filled in read order, one per call, just like the row heights.
+      /// </summary>
+      public void AddColumnWidth(double width)
+      {
+         this.table.Columns[this.columnIndex].acax = width;
+         this.columnIndex++;
+      }
+
+      public TableCellProperties CurrentCell
+      {
+         get { return this.currentCell; }
+      }
+
+      public CellDetailBuilder CurrentCellBuilder
+      {
+         get { return this.currentCellBuilder; }
+      }
+
+      public bool HasCurrentCell
+      {
+         get { return this.hasCurrentCell; }
+      }
+
+      public FormatBuilder DataFormat
+      {
+         get { return this.dataFormat; }
+         set { this.dataFormat = value; }
+      }
+
+      public FormatBuilder TitleFormat
+      {
+         get { return this.titleFormat; }
+         set { this.titleFormat = value; }
+      }
+
+      public FormatBuilder HeaderFormat
+      {
+         get { return this.headerFormat; }
+         set { this.headerFormat = value; }
+      }
+
+      public List<BuildItem> Children
+      {
+         get { return this.children; }
+      }
+
+      /// <summary>
+      /// Cells arrive in row-major order; cellIndex starts at -1 so the first call selects cell 0.
+      /// With 3 columns, the fifth cell (index 4) is row 1, column 1.
+      /// </summary>
+      public void BeginCell(CellKind kind)
+      {
+         this.hasCurrentCell = true;
+         this.cellIndex++;
+         // Divides by the column count, so ColumnCount must be nonzero before the first cell is
+         // read.
+         this.rowIndex = this.cellIndex / this.table.ColumnCount;
+         this.columnIndex = this.cellIndex % this.table.ColumnCount;
+         // Reuses these indexes, so after cells are read the row and column counters for heights
+         // and widths point at the last cell.
+         this.currentCell = this.table.Rows[this.rowIndex].acaz[this.columnIndex];
+         this.currentCell.Source = kind;
+         this.currentCellBuilder = new CellDetailBuilder(this.currentCell);
+         this.items.Add(this.currentCellBuilder);
+      }
+
+      public void AddItem(BuildItem item)
+      {
+         this.items.Add(item);
+      }
+
+      /// <summary>
+      /// Children are applied before the table style is set; the cell items and formats are
+      /// resolved after it.
+      /// </summary>
+      public void Apply(DxfReaderBase context)
+      {
+         foreach (BuildItem child in this.children)
+         {
+            child.Apply(context);
+         }
+         if (this.styleHandle != 0UL)
+         {
+            this.table.TableStyle = context.GetHandledObject<DxfTableStyle>(this.styleHandle);
+         }
+         context.ResolveAll(this.items);
+         this.dataFormat.ApplyTo(context);
+         this.titleFormat.ApplyTo(context);
+         this.headerFormat.ApplyTo(context);
+      }
+   }
+}

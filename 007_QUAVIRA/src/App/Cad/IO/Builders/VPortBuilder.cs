@@ -1,0 +1,53 @@
+using Cad.Model.Tables;
+
+namespace App.Cad.IO.Builders
+{
+   /// <summary>
+   /// Sets a viewport table record's UCS from its handles.
+   /// </summary>
+   internal class VPortBuilder : HandledObjectBuilder
+   {
+      private ulong ucsHandle;
+      private ulong baseUcsHandle;
+
+      public VPortBuilder(DxfVPort instance)
+         : base(instance)
+      {
+      }
+
+      public ulong UcsHandle
+      {
+         get { return this.ucsHandle; }
+         set { this.ucsHandle = value; }
+      }
+
+      public ulong BaseUcsHandle
+      {
+         get { return this.baseUcsHandle; }
+         set { this.baseUcsHandle = value; }
+      }
+
+      public override void ResolveReferences(DxfReaderBase context)
+      {
+         base.ResolveReferences(context);
+         var vport = (DxfVPort)this.HandledObject;
+         if (this.ucsHandle != 0UL)
+         {
+            DxfUcs ucs = context.GetHandledObject<DxfUcs>(this.ucsHandle);
+            if (ucs != null)
+            {
+               vport.Ucs = ucs;
+            }
+         }
+         // The base UCS is resolved second and overwrites the UCS when both resolve.
+         if (this.baseUcsHandle != 0UL)
+         {
+            DxfUcs ucs = context.GetHandledObject<DxfUcs>(this.baseUcsHandle);
+            if (ucs != null)
+            {
+               vport.Ucs = ucs;
+            }
+         }
+      }
+   }
+}

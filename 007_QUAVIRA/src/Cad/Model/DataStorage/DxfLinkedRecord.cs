@@ -1,0 +1,5 @@
+namespace Cad.Model.DataStorage;
+
+internal class DxfLinkedRecord : DxfRecord
+{
+}

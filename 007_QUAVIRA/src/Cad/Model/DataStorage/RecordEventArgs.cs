@@ -1,0 +1,15 @@
+using System;
+
+namespace Cad.Model.DataStorage;
+
+internal class RecordEventArgs : EventArgs
+{
+	private StoredObject record;
+
+	public StoredObject Record => record;
+
+	public RecordEventArgs(StoredObject record)
+	{
+		this.record = record;
+	}
+}

@@ -1,0 +1,123 @@
+using System.IO;
+using System.Text;
+using Cad.Base;
+using QUAVIRA.Cad.Model;
+using QUAVIRA.Cad.Model.Objects;
+
+namespace QUAVIRA.Cad.IO.Dwg
+{
+	/// <summary>
+	/// Writes the header data of a DWG file.
+	/// </summary>
+	internal class DwgFileHeaderWriter
+	{
+		private DxfModel model;
+		private MemoryStream memoryStream;
+		private Encoding encoding;
+		private DxfVersion acadVersion;
+
+		/// <summary>
+		/// Initializes the writer.
+		/// </summary>
+		/// <param name="memoryStream"></param>
+		/// <param name="model"></param>
+		/// <param name="encoding"></param>
+		public DwgFileHeaderWriter(MemoryStream memoryStream, DxfModel model, Encoding encoding) 
+		{
+			this.memoryStream = memoryStream;
+			this.model = model;
+			this.encoding = encoding;
+			this.acadVersion = model.Header.AcadVersion;
+		}
+
+		/// <summary>
+		/// Writes the header data to the memory stream.
+		/// </summary>
+		public void WriteHeader()
+		{
+			DwgVersion dwgVersion = DwgUtilities.ToDwgVersion(acadVersion);
+			DwgBitWriter dwgWriter = DwgWriterBase.CreateContainerWriter(acadVersion, memoryStream, encoding);
+
+			// Each char cast keeps only its low byte.
+			dwgWriter.WriteByte((byte)'ÿ');
+			dwgWriter.WriteByte((byte)'w');
+			dwgWriter.WriteByte((byte)'\x01');
+			dwgWriter.WriteRawShort((short)dwgVersion); 
+			// Version codes above 31 store the maintenance version as a long, otherwise as a
+			// short. HeaderFieldSkipper branches on the same value.
+			if ((short)dwgVersion > 31)
+				dwgWriter.WriteRawLong(model.Header.AcadMaintenanceVersion);
+			else
+				dwgWriter.WriteRawShort((short)model.Header.AcadMaintenanceVersion);
+
+			dwgWriter.WriteRawLong(model.NumberOfSaves);
+
+			dwgWriter.WriteRawLong(-1);
+
+			// The save count is split across two shorts: up to 32767 all goes into the first. For
+			// example, 40000 gives 32767 and 7233.
+			short imageLength = (short)((model.NumberOfSaves <= short.MaxValue) ? 0 : model.NumberOfSaves - short.MaxValue);
+			short wmfLength = (short)(model.NumberOfSaves - imageLength);
+			dwgWriter.WriteRawShort(wmfLength);	// WMF preview length.
+			dwgWriter.WriteRawShort(imageLength);	// Image preview length.
+
+			dwgWriter.WriteRawLong(0);
+
+			// The version block is repeated twice more. The layout must stay in step with
+			// HeaderFieldSkipper.
+			dwgWriter.WriteRawShort((short)dwgVersion);
+			if ((short)dwgVersion > 31)
+				dwgWriter.WriteRawLong(model.Header.AcadMaintenanceVersion);
+			else
+				dwgWriter.WriteRawShort((short)model.Header.AcadMaintenanceVersion);
+
+			dwgWriter.WriteRawShort((short)dwgVersion);
+			if ((short)dwgVersion > 31)
+				dwgWriter.WriteRawLong(model.Header.AcadMaintenanceVersion);
+			else
+				dwgWriter.WriteRawShort((short)model.Header.AcadMaintenanceVersion);
+
+			dwgWriter.WriteRawShort((short)5);
+			dwgWriter.WriteRawShort((short)2195);
+			dwgWriter.WriteRawShort((short)5);
+			dwgWriter.WriteRawShort((short)2195);
+
+			dwgWriter.WriteRawShort(0);
+			dwgWriter.WriteRawShort(1);
+			dwgWriter.WriteRawLong(0);
+			dwgWriter.WriteRawLong(0);
+			dwgWriter.WriteRawLong(0);
+			dwgWriter.WriteRawLong(0);
+			dwgWriter.WriteRawLong(0);
+
+			int julianDayNumber;
+			int millisecondsIntoDay;
+			DateTimeConverter.GetDateComponents(model.Header.CreateDateTime, out julianDayNumber, out millisecondsIntoDay);
+			dwgWriter.WriteRawLong(julianDayNumber);
+			dwgWriter.WriteRawLong(millisecondsIntoDay);
+			DateTimeConverter.GetDateComponents(model.Header.UpdateDateTime, out julianDayNumber, out millisecondsIntoDay);
+			dwgWriter.WriteRawLong(julianDayNumber);
+			dwgWriter.WriteRawLong(millisecondsIntoDay);
+			// Handle seeds above int.MaxValue are written as -1.
+			int handSeedValue = -1;
+			if (model.Header.HandleSeed <= int.MaxValue)
+				handSeedValue = (int)model.Header.HandleSeed; 
+			dwgWriter.WriteRawLong(handSeedValue); // Handle seed
+
+			dwgWriter.WriteRawLong(0);
+			
+			dwgWriter.WriteRawShort(0);
+			// This stores the difference of the two preview lengths computed above.
+			dwgWriter.WriteRawShort((short)(wmfLength - imageLength));
+			dwgWriter.WriteRawLong(0);
+			dwgWriter.WriteRawLong(0);
+			dwgWriter.WriteRawLong(0);
+			// The save count appears a second time in the header.
+			dwgWriter.WriteRawLong(model.NumberOfSaves);
+			dwgWriter.WriteRawLong(0);
+			dwgWriter.WriteRawLong(0);
+			dwgWriter.WriteRawLong(0);
+			dwgWriter.WriteRawLong(0);
+		}
+	}
+}

@@ -1,0 +1,27 @@
+#nullable disable
+
+namespace QUAVIRA.Cad.Model.Acis.SatEntities.Attributes.Heal;
+
+/// <summary>
+/// Adds one toggle after the inherited fields. ReadFields and WriteFields must keep it at the same
+/// stream position.
+/// </summary>
+public class SatHealVertexGeomBuildAttribute : SatHealEntityGeomBuildAttribute
+{
+  private ToggleOptions.ToggleOption01 option;
+  public const string TagName = "attrib_hh_vertex_geombuild-attrib_entity_geombuild-individual_entity_attribute-attrib_HH-attrib";
+
+  public override string GetTag(int version) => "attrib_hh_vertex_geombuild-attrib_entity_geombuild-individual_entity_attribute-attrib_HH-attrib";
+
+  internal override void ReadFields(SatReaderBase a)
+  {
+    base.ReadFields(a);
+    a.ReadToggle(this.option);
+  }
+
+  internal override void WriteFields(SatWriterBase a)
+  {
+    base.WriteFields(a);
+    a.WriteToggle(this.option);
+  }
+}

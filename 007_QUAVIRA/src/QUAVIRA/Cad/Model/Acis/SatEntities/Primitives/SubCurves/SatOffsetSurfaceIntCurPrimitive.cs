@@ -1,0 +1,53 @@
+using QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.Curves;
+
+namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubCurves;
+
+/// <summary>
+/// SAT off set surface int principal curve.
+/// </summary>
+public class SatOffsetSurfaceIntCurPrimitive : SatSubCurvePrimitive
+{
+    /// <summary>
+    /// The field order is two intervals, the base curve, its interval, then three numbers. The
+    /// writer follows the same order exactly.
+    /// </summary>
+    internal override void ReadFrom(SatReaderBase reader)
+    {
+        base.ReadFrom(reader);
+        firstInterval = new BasicSatInterval(reader);
+        secondInterval = new BasicSatInterval(reader);
+        baseCurve = SatCurvePrimitive.oyr(reader);
+        curveInterval = new BasicSatInterval(reader);
+        firstValue = reader.__n86eed88b66694e8a8a7e78c4();
+        secondValue = reader.__n86eed88b66694e8a8a7e78c4();
+        thirdValue = reader.__n86eed88b66694e8a8a7e78c4();
+    }
+
+    internal override void __nd50d2feda83fe20b09b1fd1f(SatWriter writer)
+    {
+        base.__nd50d2feda83fe20b09b1fd1f(writer);
+        firstInterval.WriteInterval(writer);
+        secondInterval.WriteInterval(writer);
+        SatCurvePrimitive.oys(writer, baseCurve);
+        curveInterval.WriteInterval(writer);
+        writer.__nb471ea6f5b4692ec0dcc1826(firstValue);
+        writer.__nb471ea6f5b4692ec0dcc1826(secondValue);
+        writer.__nb471ea6f5b4692ec0dcc1826(thirdValue);
+    }
+
+    /// <inheritdoc/>
+    public override string GetTag(int version)
+    {
+        return StringLookup.GetString(64157);
+    }
+
+    private BasicSatInterval firstInterval;
+    private BasicSatInterval secondInterval;
+    private SatCurvePrimitive baseCurve;
+    private BasicSatInterval curveInterval;
+    private double firstValue;
+    private double secondValue;
+    private double thirdValue;
+    public const string TagName = "off_surf_int_cur";
+    public const string OldTagName = "offsurfintcur";
+}

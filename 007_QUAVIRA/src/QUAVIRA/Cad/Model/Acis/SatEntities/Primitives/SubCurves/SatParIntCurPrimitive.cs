@@ -1,0 +1,62 @@
+using QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.Surfaces;
+
+namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubCurves;
+
+/// <summary>
+/// SAT par int principal curve.
+/// </summary>
+public class SatParIntCurPrimitive : SatSubCurvePrimitive
+{
+    /// <summary>
+    /// The first option exists from the 1.5 gate. The parameter-curve option exists from the 217
+    /// gate and defaults to false for older files.
+    /// </summary>
+    internal override void ReadFrom(SatReaderBase reader)
+    {
+        base.ReadFrom(reader);
+        if (reader.acko >= AcisFormat.AcisVersion1_5_Gate10)
+        {
+            firstOption = new ToggleOptions.ToggleOption10(reader);
+        }
+
+        if (reader.acko >= AcisFormat.AcisVersion217_0_Gate73)
+        {
+            parameterCurveOption = new ToggleOptions.ToggleOption01(reader);
+        }
+        else
+        {
+            parameterCurveOption = new ToggleOptions.ToggleOption01(false);
+        }
+    }
+
+    internal override void __nd50d2feda83fe20b09b1fd1f(SatWriter writer)
+    {
+        base.__nd50d2feda83fe20b09b1fd1f(writer);
+        if (writer.ackp >= AcisFormat.AcisVersion1_5_Gate10)
+        {
+            writer.__n2f2b7bc4b75684a0974ef782(firstOption);
+        }
+
+        if (writer.ackp >= AcisFormat.AcisVersion217_0_Gate73)
+        {
+            writer.__n2f2b7bc4b75684a0974ef782(parameterCurveOption);
+        }
+    }
+
+    /// <inheritdoc/>
+    public override string GetTag(int version)
+    {
+        return StringLookup.GetString(64140);
+    }
+
+    /// <inheritdoc/>
+    protected override int GetDefaultDataStreamVersion()
+    {
+        return 20900;
+    }
+
+    private ToggleOptions.ToggleOption10 firstOption;
+    private ToggleOptions.ToggleOption01 parameterCurveOption;
+    public const string TagName = "par_int_cur";
+    public const string OldTagName = "parcur";
+}

@@ -1,0 +1,60 @@
+using System;
+using System.Collections.Generic;
+using QUAVIRA.Cad.Base;
+using QUAVIRA.Cad.IO;
+using QUAVIRA.Cad.IO.Builders;
+using QUAVIRA.Cad.Model;
+
+namespace QUAVIRA.Cad.Model.Objects.Associations
+{
+	/// <summary>   A composite. </summary>
+
+	public partial class GeomConstraint
+	{
+		/// <summary>   A composite. </summary>
+		public class Composite : GeomConstraint
+		{
+			///<summary>   The acclass. </summary>
+			internal new const string AcClassName = "AcCompositeConstraint";
+
+			///<inheritdoc/>
+			public override string AcClass => Composite.AcClassName;
+
+			/// <summary>   The owned constraints. </summary>
+			private List<GeomConstraint> ownedConstraints = new List<GeomConstraint>();
+
+			/// <summary>   Gets the owned constraints. </summary>
+			public List<GeomConstraint> OwnedConstraints
+			{
+				get { return ownedConstraints; }
+			}
+
+			///<inheritdoc/>
+			internal override void __nb50c70715eb4c08cb9cacfe3(DxfReader r, DxfObjectBuilder b, Graph.NodeReader g)
+			{
+				base.__nb50c70715eb4c08cb9cacfe3(r, b, g);
+
+				// Unlike GraphNode connections, unresolved owned constraints are added as null, so
+				// the list length always matches the count.
+				int numberOwnedConstraints = r.ReadInt(90);
+				for (int i = 0; i < numberOwnedConstraints; ++i)
+				{
+					uint id = r.ReadHandleRef(90);
+					ownedConstraints.Add(g.GetRef<GeomConstraint>(r.ExternalObjects, b, id));
+				}
+			}
+
+			///<inheritdoc/>
+			internal override void __ncf35563bb82f59cca8962952(DxfWriter w)
+			{
+				base.__ncf35563bb82f59cca8962952(w);
+				w.Write(90, ownedConstraints.Count);
+				foreach (var constraint in ownedConstraints)
+				{
+					// Null entries are written as id 0 and come back as null on the next read.
+					w.Write(90, (int)(constraint?.Id ?? 0));
+				}
+			}
+		}
+	}
+}

@@ -1,0 +1,713 @@
+namespace QUAVIRA.Cad.Model.Objects.Associations
+{
+	/// <summary>
+	/// Base of all constrained geometry nodes. Each subclass's reader and writer call the base
+	/// first, so the stream always holds the group-node data, then the dependency handle and
+	/// rigid-set id, then the subclass fields.
+	/// </summary>
+	public class ConstrainedGeometry : QUAVIRA.Cad.Model.Objects.Associations.ConstraintGroupNode
+	{
+		internal new const string ClassName = "AcConstrainedGeometry";
+		public override string AcClass
+		{
+			get
+			{
+				return "AcConstrainedGeometry";
+			}
+		}
+		
+		/// <summary>
+		/// Starts as the null reference, so GeomDependency reads the value of that null reference
+		/// until a handle is read or a value is set.
+		/// </summary>
+		QUAVIRA.Cad.Model.DxfObjectReference geomDependency = QUAVIRA.Cad.Model.DxfObjectReference.Null;
+		public QUAVIRA.Cad.Model.Objects.DxfAssocGeomDependency GeomDependency
+		{
+			get
+			{
+				return (QUAVIRA.Cad.Model.Objects.DxfAssocGeomDependency)geomDependency.Value;
+			}
+			
+			set
+			{
+				geomDependency = QUAVIRA.Cad.Model.DxfObjectReference.GetReference(value);
+			}
+			
+		}
+		
+		QUAVIRA.Cad.Model.Objects.Associations.ConstrainedGeometry.RigidSet owningRigidSet;
+		public QUAVIRA.Cad.Model.Objects.Associations.ConstrainedGeometry.RigidSet OwningRigidSet
+		{
+			get
+			{
+				return owningRigidSet;
+			}
+			
+			set
+			{
+				owningRigidSet = value;
+			}
+			
+		}
+		
+		internal override void __nb50c70715eb4c08cb9cacfe3(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.aoz builder, QUAVIRA.Cad.Model.Graph.hz graph)
+		{
+			base.__nb50c70715eb4c08cb9cacfe3(reader, builder, graph);
+			// The handle is handed over through a callback instead of being assigned on the spot,
+			// which lets the reader supply the reference when it resolves it.
+			reader.qfl(330, SetGeomDependency);
+			// An id of 0 is what the writer emits when there is no owning rigid set.
+			uint rigidSetId = reader.qew(90);
+			// Ids are looked up through the graph, so a node listed before its rigid set can still
+			// be linked to it.
+			owningRigidSet = graph.hwm<QUAVIRA.Cad.Model.Objects.Associations.ConstrainedGeometry.RigidSet>(reader.acxh, builder, rigidSetId);
+		}
+		
+		internal override void __ncf35563bb82f59cca8962952(QUAVIRA.Cad.IO.DxfWriter writer)
+		{
+			base.__ncf35563bb82f59cca8962952(writer);
+			writer.rro(330, GeomDependency);
+			// A missing rigid set is written as 0. The unsigned id is cast unchecked, so ids above
+			// int.MaxValue are stored as negative ints; for example 4294967295 becomes -1, and
+			// reading it back as unsigned restores the original.
+			writer.rrs(90, unchecked((int)(owningRigidSet == null ? 0u : owningRigidSet.Id)));
+		}
+		
+		void SetGeomDependency(QUAVIRA.Cad.Model.DxfObjectReference reference)
+		{
+			geomDependency = reference;
+		}
+		
+		public class TwoPointsConstructionLine : QUAVIRA.Cad.Model.Objects.Associations.ConstrainedGeometry.ConstructionLine
+		{
+			internal new const string ClassName = "Constrained2PointsConstructionLine";
+			public override string AcClass
+			{
+				get
+				{
+					return "Constrained2PointsConstructionLine";
+				}
+			}
+		}
+		
+		/// <summary>
+		/// Extends Circle, so the circle's center, vectors and four values come first, followed by
+		/// the start point (code 10) and end point (code 11).
+		/// </summary>
+		public class Arc : QUAVIRA.Cad.Model.Objects.Associations.ConstrainedGeometry.Circle
+		{
+			internal new const string ClassName = "AcConstrainedArc";
+			public override string AcClass
+			{
+				get
+				{
+					return "AcConstrainedArc";
+				}
+			}
+			
+			QUAVIRA.Math.Point3D startPoint;
+			public QUAVIRA.Math.Point3D StartPoint
+			{
+				get
+				{
+					return startPoint;
+				}
+				
+				set
+				{
+					startPoint = value;
+				}
+				
+			}
+			
+			QUAVIRA.Math.Point3D endPoint;
+			public QUAVIRA.Math.Point3D EndPoint
+			{
+				get
+				{
+					return endPoint;
+				}
+				
+				set
+				{
+					endPoint = value;
+				}
+				
+			}
+			
+			internal override void __nb50c70715eb4c08cb9cacfe3(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.aoz builder, QUAVIRA.Cad.Model.Graph.hz graph)
+			{
+				base.__nb50c70715eb4c08cb9cacfe3(reader, builder, graph);
+				startPoint = reader.qfb(10);
+				endPoint = reader.qfb(11);
+			}
+			
+			internal override void __ncf35563bb82f59cca8962952(QUAVIRA.Cad.IO.DxfWriter writer)
+			{
+				base.__ncf35563bb82f59cca8962952(writer);
+				writer.rrz(10, startPoint);
+				writer.rrz(11, endPoint);
+			}
+		}
+		
+		public class BoundedEllipse : QUAVIRA.Cad.Model.Objects.Associations.ConstrainedGeometry.Ellipse
+		{
+			internal new const string ClassName = "AcConstrainedBoundedEllipse";
+			public override string AcClass
+			{
+				get
+				{
+					return "AcConstrainedBoundedEllipse";
+				}
+			}
+		}
+		
+		public class BoundedLine : QUAVIRA.Cad.Model.Objects.Associations.ConstrainedGeometry.Line
+		{
+			internal new const string ClassName = "AcConstrainedBoundedLine";
+			public override string AcClass
+			{
+				get
+				{
+					return "AcConstrainedBoundedLine";
+				}
+			}
+			
+			bool isRay;
+			public bool IsRay
+			{
+				get
+				{
+					return isRay;
+				}
+				
+				set
+				{
+					isRay = value;
+				}
+				
+			}
+			
+			QUAVIRA.Math.Point3D startPoint;
+			public QUAVIRA.Math.Point3D StartPoint
+			{
+				get
+				{
+					return startPoint;
+				}
+				
+				set
+				{
+					startPoint = value;
+				}
+				
+			}
+			
+			QUAVIRA.Math.Point3D endPoint;
+			public QUAVIRA.Math.Point3D EndPoint
+			{
+				get
+				{
+					return endPoint;
+				}
+				
+				set
+				{
+					endPoint = value;
+				}
+				
+			}
+			
+			/// <summary>
+			/// Both points use group code 10, so only their order tells start from end; the ray
+			/// flag is read before either point.
+			/// </summary>
+			internal override void __nb50c70715eb4c08cb9cacfe3(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.aoz builder, QUAVIRA.Cad.Model.Graph.hz graph)
+			{
+				base.__nb50c70715eb4c08cb9cacfe3(reader, builder, graph);
+				isRay = reader.qer(290);
+				startPoint = reader.qfb(10);
+				endPoint = reader.qfb(10);
+			}
+			
+			internal override void __ncf35563bb82f59cca8962952(QUAVIRA.Cad.IO.DxfWriter writer)
+			{
+				base.__ncf35563bb82f59cca8962952(writer);
+				writer.rrs(290, (object)isRay);
+				writer.rrz(10, startPoint);
+				writer.rrz(10, endPoint);
+			}
+		}
+		
+		/// <summary>
+		/// Fields appear in a fixed order: center, two vectors, then four doubles, all sharing
+		/// codes 10 or 40. Position alone identifies each one, so the reader and the writer must be
+		/// changed together.
+		/// </summary>
+		public class Circle : QUAVIRA.Cad.Model.Objects.Associations.ConstrainedGeometry.Curve
+		{
+			internal new const string ClassName = "AcConstrainedCircle";
+			public override string AcClass
+			{
+				get
+				{
+					return "AcConstrainedCircle";
+				}
+			}
+			
+			QUAVIRA.Math.Point3D center;
+			QUAVIRA.Math.Vector3D firstVector;
+			QUAVIRA.Math.Vector3D secondVector;
+			double firstValue;
+			double secondValue;
+			double thirdValue;
+			double fourthValue;
+			internal override void __nb50c70715eb4c08cb9cacfe3(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.aoz builder, QUAVIRA.Cad.Model.Graph.hz graph)
+			{
+				base.__nb50c70715eb4c08cb9cacfe3(reader, builder, graph);
+				center = reader.qfb(10);
+				firstVector = reader.qfc(10);
+				secondVector = reader.qfc(10);
+				firstValue = reader.qfa(40);
+				secondValue = reader.qfa(40);
+				thirdValue = reader.qfa(40);
+				fourthValue = reader.qfa(40);
+			}
+			
+			internal override void __ncf35563bb82f59cca8962952(QUAVIRA.Cad.IO.DxfWriter writer)
+			{
+				base.__ncf35563bb82f59cca8962952(writer);
+				writer.rrz(10, center);
+				writer.rsc(10, firstVector);
+				writer.rsc(10, secondVector);
+				writer.rrs(40, (object)firstValue);
+				writer.rrs(40, (object)secondValue);
+				writer.rrs(40, (object)thirdValue);
+				writer.rrs(40, (object)fourthValue);
+			}
+		}
+		
+		public class ConstructionLine : QUAVIRA.Cad.Model.Objects.Associations.ConstrainedGeometry.Line
+		{
+			internal new const string ClassName = "AcConstrainedConstructionLine";
+			public override string AcClass
+			{
+				get
+				{
+					return "AcConstrainedConstructionLine";
+				}
+			}
+		}
+		
+		/// <summary>
+		/// Adds nothing to the stream beyond what ConstrainedGeometry writes; the override only
+		/// forwards to the base.
+		/// </summary>
+		public class Curve : QUAVIRA.Cad.Model.Objects.Associations.ConstrainedGeometry
+		{
+			internal new const string ClassName = "AcConstrainedCurve";
+			public override string AcClass
+			{
+				get
+				{
+					return "AcConstrainedCurve";
+				}
+			}
+			
+			internal override void __nb50c70715eb4c08cb9cacfe3(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.aoz builder, QUAVIRA.Cad.Model.Graph.hz graph)
+			{
+				base.__nb50c70715eb4c08cb9cacfe3(reader, builder, graph);
+			}
+		}
+		
+		public class DatumLine : QUAVIRA.Cad.Model.Objects.Associations.ConstrainedGeometry.ConstructionLine
+		{
+			internal new const string ClassName = "AcConstrainedDatumLine";
+			public override string AcClass
+			{
+				get
+				{
+					return "AcConstrainedDatumLine";
+				}
+			}
+		}
+		
+		public class Ellipse : QUAVIRA.Cad.Model.Objects.Associations.ConstrainedGeometry.Curve
+		{
+			internal new const string ClassName = "AcConstrainedEllipse";
+			public override string AcClass
+			{
+				get
+				{
+					return "AcConstrainedEllipse";
+				}
+			}
+			
+			QUAVIRA.Math.Point3D center;
+			QUAVIRA.Math.Vector3D axis;
+			double value;
+			QUAVIRA.Math.Point3D firstPoint;
+			QUAVIRA.Math.Point3D secondPoint;
+			/// <summary>
+			/// Center and first point share code 10, and axis and second point share code 11, so
+			/// the read order alone decides which field receives which value.
+			/// </summary>
+			internal override void __nb50c70715eb4c08cb9cacfe3(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.aoz builder, QUAVIRA.Cad.Model.Graph.hz graph)
+			{
+				base.__nb50c70715eb4c08cb9cacfe3(reader, builder, graph);
+				center = reader.qfb(10);
+				axis = reader.qfc(11);
+				value = reader.qfa(40);
+				firstPoint = reader.qfb(10);
+				secondPoint = reader.qfb(11);
+			}
+			
+			internal override void __ncf35563bb82f59cca8962952(QUAVIRA.Cad.IO.DxfWriter writer)
+			{
+				base.__ncf35563bb82f59cca8962952(writer);
+				writer.rrz(10, center);
+				writer.rsc(11, axis);
+				writer.rrs(40, (object)value);
+				writer.rrz(10, firstPoint);
+				writer.rrz(11, secondPoint);
+			}
+		}
+		
+		public class ImplicitPoint : QUAVIRA.Cad.Model.Objects.Associations.ConstrainedGeometry.Point
+		{
+			internal new const string ClassName = "AcConstrainedImplicitPoint";
+			public override string AcClass
+			{
+				get
+				{
+					return "AcConstrainedImplicitPoint";
+				}
+			}
+			
+			QUAVIRA.Cad.Model.Objects.Associations.ImplicitPointType pointType;
+			public QUAVIRA.Cad.Model.Objects.Associations.ImplicitPointType PointType
+			{
+				get
+				{
+					return pointType;
+				}
+				
+				set
+				{
+					pointType = value;
+				}
+				
+			}
+			
+			int pointIndex;
+			public int PointIndex
+			{
+				get
+				{
+					return pointIndex;
+				}
+				
+				set
+				{
+					pointIndex = value;
+				}
+				
+			}
+			
+			QUAVIRA.Cad.Model.Objects.Associations.ConstrainedGeometry.Curve constrainedCurve;
+			public QUAVIRA.Cad.Model.Objects.Associations.ConstrainedGeometry.Curve ConstrainedCurve
+			{
+				get
+				{
+					return constrainedCurve;
+				}
+				
+				set
+				{
+					constrainedCurve = value;
+				}
+				
+			}
+			
+			/// <summary>
+			/// Point type is read from code 280 and written back as a byte, so a value outside the
+			/// byte range does not survive a write.
+			/// </summary>
+			internal override void __nb50c70715eb4c08cb9cacfe3(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.aoz builder, QUAVIRA.Cad.Model.Graph.hz graph)
+			{
+				base.__nb50c70715eb4c08cb9cacfe3(reader, builder, graph);
+				pointType = (QUAVIRA.Cad.Model.Objects.Associations.ImplicitPointType)reader.qes(280);
+				pointIndex = reader.qev(90);
+				// As with the rigid set, 0 stands for no curve and is resolved through the graph.
+				uint curveId = reader.qew(90);
+				constrainedCurve = graph.hwm<QUAVIRA.Cad.Model.Objects.Associations.ConstrainedGeometry.Curve>(reader.acxh, builder, curveId);
+			}
+			
+			internal override void __ncf35563bb82f59cca8962952(QUAVIRA.Cad.IO.DxfWriter writer)
+			{
+				base.__ncf35563bb82f59cca8962952(writer);
+				writer.rrs(280, (object)(byte)pointType);
+				writer.rrs(90, (object)pointIndex);
+				writer.rrs(90, unchecked((int)(constrainedCurve == null ? 0u : constrainedCurve.Id)));
+			}
+		}
+		
+		public class Line : QUAVIRA.Cad.Model.Objects.Associations.ConstrainedGeometry.Curve
+		{
+			internal new const string ClassName = "AcConstrainedLine";
+			public override string AcClass
+			{
+				get
+				{
+					return "AcConstrainedLine";
+				}
+			}
+			
+			QUAVIRA.Math.Point3D point;
+			QUAVIRA.Math.Vector3D direction;
+			internal override void __nb50c70715eb4c08cb9cacfe3(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.aoz builder, QUAVIRA.Cad.Model.Graph.hz graph)
+			{
+				base.__nb50c70715eb4c08cb9cacfe3(reader, builder, graph);
+				point = reader.qfb(10);
+				direction = reader.qfc(10);
+			}
+			
+			internal override void __ncf35563bb82f59cca8962952(QUAVIRA.Cad.IO.DxfWriter writer)
+			{
+				base.__ncf35563bb82f59cca8962952(writer);
+				writer.rrz(10, point);
+				writer.rsc(10, direction);
+			}
+		}
+		
+		/// <summary>
+		/// Stores a single position under code 10, after the base ConstrainedGeometry fields.
+		/// </summary>
+		public class Point : QUAVIRA.Cad.Model.Objects.Associations.ConstrainedGeometry
+		{
+			internal new const string ClassName = "AcConstrainedPoint";
+			public override string AcClass
+			{
+				get
+				{
+					return "AcConstrainedPoint";
+				}
+			}
+			
+			QUAVIRA.Math.Point3D position;
+			internal override void __nb50c70715eb4c08cb9cacfe3(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.aoz builder, QUAVIRA.Cad.Model.Graph.hz graph)
+			{
+				base.__nb50c70715eb4c08cb9cacfe3(reader, builder, graph);
+				position = reader.qfb(10);
+			}
+			
+			internal override void __ncf35563bb82f59cca8962952(QUAVIRA.Cad.IO.DxfWriter writer)
+			{
+				base.__ncf35563bb82f59cca8962952(writer);
+				writer.rrz(10, position);
+			}
+		}
+		
+		/// <summary>
+		/// Holds a scale flag, a 4x4 transform and the member geometries. A new set starts with the
+		/// identity transform and an empty member list.
+		/// </summary>
+		public class RigidSet : QUAVIRA.Cad.Model.Objects.Associations.ConstrainedGeometry
+		{
+			internal new const string ClassName = "AcConstrainedRigidSet";
+			public override string AcClass
+			{
+				get
+				{
+					return "AcConstrainedRigidSet";
+				}
+			}
+			
+			bool scaleable;
+			public bool Scaleable
+			{
+				get
+				{
+					return scaleable;
+				}
+				
+				set
+				{
+					scaleable = value;
+				}
+				
+			}
+			
+			QUAVIRA.Math.Matrix4D transform = QUAVIRA.Math.Matrix4D.Identity;
+			public QUAVIRA.Math.Matrix4D Transform
+			{
+				get
+				{
+					return transform;
+				}
+				
+				set
+				{
+					transform = value;
+				}
+				
+			}
+			
+			System.Collections.Generic.List<QUAVIRA.Cad.Model.Objects.Associations.ConstrainedGeometry> constrainedGeometries = new System.Collections.Generic.List<QUAVIRA.Cad.Model.Objects.Associations.ConstrainedGeometry>();
+			public System.Collections.Generic.List<QUAVIRA.Cad.Model.Objects.Associations.ConstrainedGeometry> ConstrainedGeometries
+			{
+				get
+				{
+					return constrainedGeometries;
+				}
+			}
+			
+			internal override void __nb50c70715eb4c08cb9cacfe3(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.aoz builder, QUAVIRA.Cad.Model.Graph.hz graph)
+			{
+				base.__nb50c70715eb4c08cb9cacfe3(reader, builder, graph);
+				scaleable = reader.qer(290);
+				double[] values = new double[16];
+				int count;
+				// Always exactly 16 code-40 values, read in the order that ForEachElement writes
+				// them, so the matrix comes back unchanged.
+				for (int i = 0; i < 16; i++)
+				{
+					values[i] = reader.qfa(40);
+				}
+				transform = new QUAVIRA.Math.Matrix4D(values);
+				{
+					// Member ids are stored after a count; a count of 0 leaves the list empty.
+					count = reader.qev(90);
+					int i = 0;
+					for (; i < count; i++)
+					{
+						// Each member id is resolved through the graph, so members may appear
+						// later in the file.
+						constrainedGeometries.Add(graph.hwm<QUAVIRA.Cad.Model.Objects.Associations.ConstrainedGeometry>(reader.acxh, builder, reader.qew(90)));
+					}
+				}
+			}
+			
+			internal override void __ncf35563bb82f59cca8962952(QUAVIRA.Cad.IO.DxfWriter writer)
+			{
+				base.__ncf35563bb82f59cca8962952(writer);
+				writer.rrs(290, (object)scaleable);
+				transform.ForEachElement(element => writer.rrs(40, (object)element));
+				writer.rrs(90, (object)constrainedGeometries.Count);
+				foreach (QUAVIRA.Cad.Model.Objects.Associations.ConstrainedGeometry geometry in constrainedGeometries)
+				{
+					// Writes each member's id with the same unchecked int cast used for single
+					// references.
+					writer.rrs(90, unchecked((int)geometry.Id));
+				}
+			}
+		}
+		
+		public class Spline : QUAVIRA.Cad.Model.Objects.Associations.ConstrainedGeometry.Curve
+		{
+			internal new const string ClassName = "AcConstrainedSpline";
+			public override string AcClass
+			{
+				get
+				{
+					return "AcConstrainedSpline";
+				}
+			}
+			
+			short firstFlag;
+			short secondFlag;
+			QUAVIRA.Math.Geometry.BSplineCurve4D nurbsCurve;
+			public QUAVIRA.Math.Geometry.BSplineCurve4D NurbsCurve
+			{
+				get
+				{
+					return nurbsCurve;
+				}
+				
+				set
+				{
+					nurbsCurve = value;
+				}
+				
+			}
+			
+			double value;
+			int firstKnotValue;
+			int secondKnotValue;
+			int firstValue;
+			int secondValue;
+			QUAVIRA.Cad.Model.Entities.SplineFlags splineFlags;
+			int firstControlPointValue;
+			int secondControlPointValue;
+			int lastValue;
+			/// <summary>
+			/// Reading order is two flags, degree, a double, knot count, two ints, the knots, two
+			/// ints, the spline flags, control-point count, two ints, the points, and a final int.
+			/// The writer mirrors it step for step.
+			/// </summary>
+			internal override void __nb50c70715eb4c08cb9cacfe3(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.aoz builder, QUAVIRA.Cad.Model.Graph.hz graph)
+			{
+				base.__nb50c70715eb4c08cb9cacfe3(reader, builder, graph);
+				nurbsCurve = new QUAVIRA.Math.Geometry.BSplineCurve4D();
+				firstFlag = reader.qet(70);
+				secondFlag = reader.qet(70);
+				// Each Read builds a new curve, so loading an object twice does not add knots or
+				// points onto the old ones.
+				nurbsCurve.Degree = reader.qev(90);
+				value = reader.qfa(40);
+				int knotCount = reader.qev(90);
+				firstKnotValue = reader.qev(90);
+				secondKnotValue = reader.qev(90);
+				int controlPointCount;
+				for (int i = 0; i < knotCount; i++)
+				{
+					nurbsCurve.Knots.Add(reader.qfa(40));
+				}
+				firstValue = reader.qev(90);
+				secondValue = reader.qev(90);
+				// Flags are stored as a 32-bit int but only the low 16 bits are kept; for example
+				// 0x10009 becomes 0x0009.
+				splineFlags = (QUAVIRA.Cad.Model.Entities.SplineFlags)(ushort)reader.qev(90);
+				controlPointCount = reader.qev(90);
+				firstControlPointValue = reader.qev(90);
+				secondControlPointValue = reader.qev(90);
+				for (int i = 0; i < controlPointCount; i++)
+				{
+					// Points are stored as 3D positions and converted to Vector4D; the writer
+					// converts them back to Point3D.
+					nurbsCurve.ControlPoints.Add((QUAVIRA.Math.Vector4D)reader.qfb(10));
+				}
+				lastValue = reader.qev(90);
+			}
+			
+			internal override void __ncf35563bb82f59cca8962952(QUAVIRA.Cad.IO.DxfWriter writer)
+			{
+				base.__ncf35563bb82f59cca8962952(writer);
+				writer.rrs(70, (object)firstFlag);
+				writer.rrs(70, (object)secondFlag);
+				writer.rrs(90, (object)nurbsCurve.Degree);
+				writer.rrs(40, (object)value);
+				// Counts come from the live lists rather than stored fields, so editing Knots or
+				// ControlPoints stays consistent with the written count.
+				writer.rrs(90, (object)nurbsCurve.Knots.Count);
+				writer.rrs(90, (object)firstKnotValue);
+				writer.rrs(90, (object)secondKnotValue);
+				for (int i = 0; i < nurbsCurve.Knots.Count; i++)
+				{
+					writer.rrs(40, (object)nurbsCurve.Knots[i]);
+				}
+				writer.rrs(90, (object)firstValue);
+				writer.rrs(90, (object)secondValue);
+				writer.rrs(90, (object)(int)(ushort)splineFlags);
+				writer.rrs(90, (object)nurbsCurve.ControlPoints.Count);
+				writer.rrs(90, (object)firstControlPointValue);
+				writer.rrs(90, (object)secondControlPointValue);
+				for (int i = 0; i < nurbsCurve.ControlPoints.Count; i++)
+				{
+					writer.rrz(10, (QUAVIRA.Math.Point3D)nurbsCurve.ControlPoints[i]);
+				}
+				writer.rrs(90, (object)lastValue);
+			}
+		}
+	}
+}

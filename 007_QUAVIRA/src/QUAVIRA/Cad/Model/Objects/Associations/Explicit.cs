@@ -1,0 +1,62 @@
+using QUAVIRA.Cad.Base;
+using QUAVIRA.Cad.IO;
+using QUAVIRA.Cad.IO.Builders;
+using QUAVIRA.Cad.Model;
+
+namespace QUAVIRA.Cad.Model.Objects.Associations
+{
+	/// <summary>   An explicit. </summary>
+
+	public partial class GeomConstraint
+	{
+		/// <summary>   An explicit. </summary>
+		public class Explicit : GeomConstraint
+		{
+			///<summary>   The acclass. </summary>
+			internal new const string AcClassName = "AcExplicitConstraint";
+
+			///<inheritdoc/>
+			public override string AcClass => Explicit.AcClassName;
+
+			/// <summary>   The value dependency. </summary>
+			private DxfObjectReference valueDependency = DxfObjectReference.Null;
+
+			/// <summary>   Gets or sets the value dependency. </summary>
+			public DxfAssocValueDependency ValueDependency
+			{
+				get { return (DxfAssocValueDependency)valueDependency.Value; }
+				set { valueDependency = DxfObjectReference.GetReference(value); }
+			}
+
+			/// <summary>   The dimension dependency. </summary>
+			private DxfObjectReference dimensionDependency = DxfObjectReference.Null;
+
+			/// <summary>   Gets or sets the dimension dependency. </summary>
+			public DxfAssocDependency DimensionDependency
+			{
+				get { return (DxfAssocDependency)dimensionDependency.Value; }
+				set { dimensionDependency = DxfObjectReference.GetReference(value); }
+			}
+
+			///<inheritdoc/>
+			internal override void __nb50c70715eb4c08cb9cacfe3(DxfReader r, DxfObjectBuilder b, Graph.NodeReader g)
+			{
+				base.__nb50c70715eb4c08cb9cacfe3(r, b, g);
+				// Both references use group 340, so the value dependency must always come before
+				// the dimension dependency.
+				r.ReadObject(340, (obj) => valueDependency = obj);
+				r.ReadObject(340, (obj) => dimensionDependency = obj);
+			}
+
+			///<inheritdoc/>
+			internal override void __ncf35563bb82f59cca8962952(DxfWriter w)
+			{
+				base.__ncf35563bb82f59cca8962952(w);
+				// The writer's order must match the reader's, or the two dependencies swap places
+				// on the next load.
+				w.Write(340, valueDependency.Value);
+				w.Write(340, dimensionDependency.Value);
+			}
+		}
+	}
+}

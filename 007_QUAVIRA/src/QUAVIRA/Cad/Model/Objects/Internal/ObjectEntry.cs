@@ -1,0 +1,158 @@
+using System;
+using System.Collections.Generic;
+using QUAVIRA.Cad.Base;
+using QUAVIRA.Cad.Model;
+using QUAVIRA.Cad.Model.Entities;
+using App.Cad.IO;
+using QUAVIRA.Cad.IO.Dwg;
+
+namespace QUAVIRA.Cad.Model.Objects.Internal {
+    /// <summary>
+    /// Per-object layout entry. Its fields are read in a fixed order from DWG, read as tagged
+    /// groups from DXF, and copied through a clone context.
+    /// </summary>
+    internal class ObjectEntry {
+        private int flags;
+        private double offset;
+        private double width;
+        /// <summary>
+        /// The owner starts as the null reference, so Owner can be read before any owner is set.
+        /// </summary>
+        private DxfObjectReference owner = DxfObjectReference.Null;
+        private List<CellExtensionData> segments = new List<CellExtensionData>();
+
+        public int Flags {
+            get {
+                return flags;
+            }
+            set {
+                flags = value;
+            }
+        }
+
+        public double Offset {
+            get {
+                return offset;
+            }
+            set {
+                offset = value;
+            }
+        }
+
+        public double Width {
+            get {
+                return width;
+            }
+            set {
+                width = value;
+            }
+        }
+
+        public DxfHandledObject Owner {
+            get {
+                return (DxfHandledObject)owner.Value;
+            }
+            set {
+                owner = DxfObjectReference.GetReference(value);
+            }
+        }
+
+        public IList<CellExtensionData> Segments => segments;
+
+        public ObjectEntry Clone(CloneContext context) {
+            ObjectEntry clone = new ObjectEntry();
+            clone.CopyFrom(context, this);
+            return clone;
+        }
+
+        public void CopyFrom(CloneContext context, ObjectEntry source) {
+            flags = source.flags;
+            offset = source.offset;
+            width = source.width;
+            // Inside one model the clone keeps the same owner object. Across models the owner is
+            // mapped through the context, so the copy points at the target model's object.
+            if (context.SourceModel == context.TargetModel) {
+                Owner = source.Owner;
+            } else {
+                Owner = (DxfHandledObject)context.Clone(source.Owner);
+            }
+            // Segments are appended, not replaced, so CopyFrom on an entry that already has
+            // segments keeps them.
+            foreach (CellExtensionData segment in source.segments) {
+                segments.Add(segment.hbb());
+            }
+        }
+
+        internal void ReadFromDwg(DwgEntityReader reader) {
+            DwgBitReader stream = reader.CurrentStream;
+            flags = stream.__n251ae311124a85ad3f275e5f();
+            offset = stream.__nb4d18634d8e5f16b46d01143();
+            width = stream.__nb4d18634d8e5f16b46d01143();
+            // The owner may resolve later, through the callback, so owner stays unset until the
+            // reference is delivered.
+            reader.ReadObjectReference(SetOwnerFromDwg);
+            // The count comes from the stream. Zero or a negative value reads no segments.
+            int count = stream.__n251ae311124a85ad3f275e5f();
+            for (int i = 0; i < count; i++) {
+                CellExtensionData segment = new CellExtensionData();
+                segments.Add(segment);
+                segment.hbd(reader);
+            }
+        }
+
+        private void SetOwnerFromDwg(DxfObjectReference reference) {
+            owner = reference;
+        }
+
+        internal void ReadFromDxf(DxfReader reader) {
+            // Reading stops at the marker string or after the segment group. Anything else is
+            // skipped one group at a time.
+            while (!reader.ppw(StringLookup.GetString(24128))) {
+                if (!ReadGroup(reader, out var done)) {
+                    reader.pov();
+                }
+                if (done) {
+                    break;
+                }
+            }
+        }
+
+        private bool ReadGroup(DxfReader reader, out bool done) {
+            done = false;
+            switch (reader.acok.acrg) {
+                case 93:
+                    flags = (int)reader.acok.acrh;
+                    break;
+                case 40:
+                    offset = (double)reader.acok.acrh;
+                    break;
+                case 41:
+                    width = (double)reader.acok.acrh;
+                    break;
+                case 330:
+                    reader.acog.ruf((ulong)reader.acok.acrh, SetOwnerFromDxf);
+                    break;
+                // Group 94 carries the segment count and must come last. The segments that follow
+                // are read here, and then the loop ends.
+                case 94: {
+                    int count = (int)reader.acok.acrh;
+                    reader.pov();
+                    for (int i = 0; i < count; i++) {
+                        CellExtensionData segment = new CellExtensionData();
+                        segments.Add(segment);
+                        segment.hbe(reader);
+                    }
+                    done = true;
+                    return true;
+                }
+            }
+            // Every handled or unknown group is consumed, so the loop always moves forward.
+            reader.pov();
+            return true;
+        }
+
+        private void SetOwnerFromDxf(DxfObjectReference reference) {
+            owner = reference;
+        }
+    }
+}

@@ -1,0 +1,90 @@
+using App.Cad.Drawing ;
+using QUAVIRA.Math ;
+using QUAVIRA.Math.Geometry ;
+using QUAVIRA.Text ;
+
+namespace QUAVIRA.Cad.Model.Text
+{
+	/// <summary>
+	/// One character's outline, advance and fill flag; the bounds are worked out lazily from the
+	/// path.
+	/// </summary>
+	internal class Glyph : GlyphBase, ICanonicalGlyph
+	{
+		private char _letter ;
+		private IShape2D _path ;
+		private bool _filled ;
+		private readonly Vector2D _advance ;
+		private Bounds2D _bounds ;
+
+		public Glyph(char letter, IShape2D path, Vector2D advance, bool filled)
+		{
+			_advance = advance ;
+			_letter = letter ;
+			_path = path != null ? (IShape2D)path : ShapeTool.NullShape ;
+			_filled = filled ;
+		}
+
+		/// <summary>
+		/// This constructor leaves the path null, so HasPath is false and GetBounds must not be
+		/// called.
+		/// </summary>
+		public Glyph(char letter)
+		{
+			_letter = letter ;
+		}
+
+		public char Letter
+		{
+			get { return _letter ; }
+		}
+
+		public IShape2D Path
+		{
+			get { return _path ; }
+		}
+
+		public bool Filled
+		{
+			get { return _filled ; }
+		}
+
+		public bool HasPath
+		{
+			get { return _path != null ; }
+		}
+
+		public void Draw(IPathDrawer pathDrawer, Matrix4D transform, Color color, double thicknessOffset)
+		{
+			pathDrawer.DrawPath(_path, transform, color, _filled, true, thicknessOffset) ;
+		}
+
+		public QUAVIRA.Math.Vector2D Advance
+		{
+			get { return _advance ; }
+		}
+
+		public Bounds2D GetBounds()
+		{
+			// Double-checked locking builds the bounds once; later calls read the cached value
+			// without taking the lock.
+			if (_bounds == null)
+			{
+				lock (this)
+				{
+					if (_bounds == null)
+					{
+						_bounds = new Bounds2D() ;
+						_path.AddToBounds(_bounds) ;
+					}
+				}
+			}
+			return _bounds ;
+		}
+
+		public override string ToString()
+		{
+			return _letter.ToString(System.Globalization.CultureInfo.InvariantCulture) ;
+		}
+	}
+}
