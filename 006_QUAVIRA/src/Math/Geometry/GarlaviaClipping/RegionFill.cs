@@ -1,4 +1,4 @@
-namespace Math.Geometry.GarlaviaClipping
+namespace QUAVIRA.Math.Geometry.GarlaviaClipping
 {
     internal class OutsideRegion : IRegion
     {

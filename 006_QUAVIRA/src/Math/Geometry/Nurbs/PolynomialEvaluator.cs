@@ -1,6 +1,6 @@
 using System;
 
-namespace Math.Geometry.Nurbs
+namespace QUAVIRA.Math.Geometry.Nurbs
 {
     internal class PolynomialEvaluator
     {

@@ -1,5 +1,5 @@
 using System;
-using Math.Geometry.GarlaviaClipping;
+using QUAVIRA.Math.Geometry.GarlaviaClipping;
 
 namespace QUAVIRA.Math.Geometry
 {

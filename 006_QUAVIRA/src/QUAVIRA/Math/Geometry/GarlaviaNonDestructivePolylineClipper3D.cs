@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using CryptoUtilities;
 
-using GarlaviaIntersectionType = global::Math.Geometry.GarlaviaClipping.IntersectionType;
+using GarlaviaIntersectionType = global::QUAVIRA.Math.Geometry.GarlaviaClipping.IntersectionType;
 
 namespace QUAVIRA.Math.Geometry {
 	/// <summary>

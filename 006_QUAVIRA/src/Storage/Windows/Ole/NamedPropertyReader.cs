@@ -12,7 +12,7 @@ namespace Storage.Windows.Ole {
       for (int iEntry = 0; iEntry < nEntries; iEntry++) {
         uint propID = source.ReadUInt32();
         int nb = source.ReadInt32();
-        if (encoding.__n5af0acca57065538ce20fc86()) {
+        if (encoding.IsUnicode()) {
           byte[] bytes = new byte[CheckedLength(source, 2L * nb)];
           OleBinaryReader.ReadFully(source.BaseStream, bytes);
           // Padded to a multiple of 4 inside the dictionary.

@@ -44,7 +44,7 @@ namespace Storage.Windows.Ole
       /// Indicates whether this decoder is supported.
       /// </summary>
       /// <returns>true</returns>
-      public bool IsSupported()
+      public bool IsUnicode()
       {
          return true;
       }

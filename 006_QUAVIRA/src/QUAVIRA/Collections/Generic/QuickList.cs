@@ -1,0 +1,26 @@
+using System;
+using System.Collections.Generic;
+
+namespace QUAVIRA.Collections.Generic
+{
+    /// <summary>
+    /// A growable list for value-heavy inner loops.
+    /// </summary>
+    [Serializable]
+    public class QuickList<T> : List<T>
+    {
+        public QuickList()
+        {
+        }
+
+        public QuickList(int capacity)
+            : base(capacity)
+        {
+        }
+
+        public QuickList(IEnumerable<T> collection)
+            : base(collection)
+        {
+        }
+    }
+}

@@ -1,0 +1,120 @@
+using System;
+using System.Collections.Generic;
+
+namespace QUAVIRA.Math
+{
+    /// <summary>
+    /// Axis aligned 2D bounding rectangle, empty until the first point is added.
+    /// </summary>
+    [Serializable]
+    public class Bounds2D
+    {
+        private Point2D min = Point2D.NaN;
+        private Point2D max = Point2D.NaN;
+        private bool initialized;
+
+        public Bounds2D()
+        {
+        }
+
+        public Bounds2D(Point2D corner1, Point2D corner2)
+        {
+            Update(corner1);
+            Update(corner2);
+        }
+
+        public Bounds2D(Bounds2D bounds)
+        {
+            Update(bounds);
+        }
+
+        /// <summary>
+        /// Whether any point has been added.
+        /// </summary>
+        public bool Initialized
+        {
+            get { return initialized; }
+        }
+
+        public Point2D Min
+        {
+            get { return min; }
+        }
+
+        public Point2D Max
+        {
+            get { return max; }
+        }
+
+        public Point2D Corner1
+        {
+            get { return min; }
+        }
+
+        public Point2D Corner2
+        {
+            get { return max; }
+        }
+
+        public Point2D Center
+        {
+            get { return new Point2D(0.5 * (min.X + max.X), 0.5 * (min.Y + max.Y)); }
+        }
+
+        public Vector2D Delta
+        {
+            get { return max - min; }
+        }
+
+        public void Reset()
+        {
+            min = Point2D.NaN;
+            max = Point2D.NaN;
+            initialized = false;
+        }
+
+        public void Update(double x, double y)
+        {
+            if (!initialized)
+            {
+                min = max = new Point2D(x, y);
+                initialized = true;
+                return;
+            }
+            if (x < min.X) min.X = x;
+            if (x > max.X) max.X = x;
+            if (y < min.Y) min.Y = y;
+            if (y > max.Y) max.Y = y;
+        }
+
+        public void Update(Point2D p)
+        {
+            Update(p.X, p.Y);
+        }
+
+        public void Update(IEnumerable<Point2D> points)
+        {
+            foreach (Point2D p in points)
+                Update(p.X, p.Y);
+        }
+
+        public void Update(Bounds2D bounds)
+        {
+            if (bounds.initialized)
+            {
+                Update(bounds.min);
+                Update(bounds.max);
+            }
+        }
+
+        public bool IsInside(Point2D p)
+        {
+            return initialized && p.X >= min.X && p.X <= max.X && p.Y >= min.Y && p.Y <= max.Y;
+        }
+
+        public override string ToString()
+        {
+            return initialized ? min + " - " + max : "empty";
+        }
+    }
+}
