@@ -72,6 +72,31 @@ namespace QUAVIRA.Math
             return new ComplexD(s * a.Real, s * a.Imaginary);
         }
 
+        public static ComplexD operator *(ComplexD a, double s)
+        {
+            return new ComplexD(s * a.Real, s * a.Imaginary);
+        }
+
+        public static bool operator ==(ComplexD a, ComplexD b)
+        {
+            return a.Real == b.Real && a.Imaginary == b.Imaginary;
+        }
+
+        public static bool operator !=(ComplexD a, ComplexD b)
+        {
+            return !(a == b);
+        }
+
+        public override bool Equals(object obj)
+        {
+            return obj is ComplexD && this == (ComplexD)obj;
+        }
+
+        public override int GetHashCode()
+        {
+            return Real.GetHashCode() ^ (Imaginary.GetHashCode() * 397);
+        }
+
         public static ComplexD operator /(ComplexD a, ComplexD b)
         {
             double d = b.Real * b.Real + b.Imaginary * b.Imaginary;

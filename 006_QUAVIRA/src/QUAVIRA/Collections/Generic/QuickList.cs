@@ -22,5 +22,14 @@ namespace QUAVIRA.Collections.Generic
             : base(collection)
         {
         }
+
+        /// <summary>
+        /// Make room for at least the given number of items.
+        /// </summary>
+        public void EnsureCapacity(int capacity)
+        {
+            if (Capacity < capacity)
+                Capacity = capacity;
+        }
     }
 }

@@ -3,8 +3,9 @@ using System;
 namespace QUAVIRA.Math.Geometry
 {
     /// <summary>
-    /// How a point of a clipped polyline is reached: the low bits give the drawing command, the
-    /// IsClipIntersection bit marks points made by the clipper.
+    /// How a point of a clipped polyline is reached: Move or Line give the segment that starts there,
+    /// Dot marks a lone visible point, and the IsClipIntersection bit marks points made by the
+    /// clipper.
     /// </summary>
     [Flags]
     public enum ClipPointType : byte
@@ -15,9 +16,9 @@ namespace QUAVIRA.Math.Geometry
         /// <summary>Draw a line from the previous point to here.</summary>
         Line = 2,
         /// <summary>A lone point.</summary>
-        Dot = 3,
+        Dot = 4,
         /// <summary>The point was made by the clipper where the polyline crosses the clip boundary.</summary>
-        IsClipIntersection = 0x80,
-        IsNotClipIntersectionMask = 0x7F
+        IsClipIntersection = 8,
+        IsNotClipIntersectionMask = Move | Line | Dot
     }
 }

@@ -53,6 +53,16 @@ public partial class Polygon2D : List<Point2D>, IShape2D
     }
 
     /// <summary>
+    /// The convex hull of the points.
+    /// </summary>
+    public static Polygon2D GetConvexHull(IList<Point2D> points)
+    {
+        Point2D[] copy = new Point2D[points.Count];
+        points.CopyTo(copy, 0);
+        return ConvexHull2D.FromUnorderedPoints(copy);
+    }
+
+    /// <summary>
     /// Whether the point lies inside, by the even-odd rule: a ray from the point to the right
     /// crosses the boundary an odd number of times.
     /// </summary>

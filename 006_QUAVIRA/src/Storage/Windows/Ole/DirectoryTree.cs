@@ -87,7 +87,7 @@ namespace Storage.Windows.Ole {
     internal List<DirectoryEntry> entries = new List<DirectoryEntry>();
 
     internal DirectoryTree(OleObjectReader dh) {
-      uint dirSID = dh.Header.atd;
+      uint dirSID = dh.Header.FirstDirectorySector;
       int chainLength = 0;
       while (dirSID != SectorReader.EndOfChain) {
         dh.SeekToSector(dirSID);
@@ -98,9 +98,9 @@ namespace Storage.Windows.Ole {
             break;
           entries.Add(entry);
         }
-        dirSID = dh.arr.Sectors[(int)dirSID];
+        dirSID = dh.FatTable.Sectors[(int)dirSID];
         chainLength++;
-        if (chainLength > dh.arr.Sectors.Length)
+        if (chainLength > dh.FatTable.Sectors.Length)
           throw new System.Exception(StringTable.GetString(15255));
       }
       Root2 = new TreeNode(entries[0], null);

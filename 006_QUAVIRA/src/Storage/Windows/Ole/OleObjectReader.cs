@@ -262,7 +262,7 @@ namespace Storage.Windows.Ole
 
         public SummaryInformation GetExtraBlock()
         {
-            byte[] array = GetStreamBytes(SummaryInformation.SummaryInformationStreamName);
+            byte[] array = GetStreamBytes(SummaryInformation.SummaryStreamName);
             if( array == null )
             {
                 return null;

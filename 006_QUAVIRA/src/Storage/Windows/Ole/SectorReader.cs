@@ -12,10 +12,10 @@ namespace Storage.Windows.Ole {
     internal SectorReader(OleObjectReader h, bool forContainer) {
       int entriesPerSector = h.SectorSize / 4;
       if (forContainer) {
-        uint Size = h.Header.ath * (uint)entriesPerSector;
+        uint Size = h.Header.NumMiniFatSectors * (uint)entriesPerSector;
         Sectors = new uint[Size];
         //read FAT sectors and fill FAT array
-        using (MemoryStream ms = new MemoryStream(h.ReadChain(h.Header.atg, Size * 4), false))
+        using (MemoryStream ms = new MemoryStream(h.ReadChain(h.Header.FirstMiniFatSector, Size * 4), false))
         using (var reader = new BinaryReader(ms)) {
           for (int i = 0; i < Size; i++)
             Sectors[i] = reader.ReadUInt32();

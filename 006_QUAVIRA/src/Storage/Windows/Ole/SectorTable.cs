@@ -5,16 +5,16 @@ namespace Storage.Windows.Ole {
     internal readonly uint[] Sectors;
 
     internal SectorTable(OleObjectReader h) {
-      Sectors = new uint[h.Header.atc];
+      Sectors = new uint[h.Header.NumFatSectors];
       int MasterSectorEntryIndex;
       //copy DIFAT (header) part of chain
-      if (Sectors.Length <= h.Header.atk.Length) {
-        Array.Copy(h.Header.atk, Sectors, Sectors.Length);
+      if (Sectors.Length <= h.Header.DifatSectors.Length) {
+        Array.Copy(h.Header.DifatSectors, Sectors, Sectors.Length);
         return;
       }
-      Array.Copy(h.Header.atk, Sectors, h.Header.atk.Length);
-      uint DifatSectorNumber = h.Header.ati;
-      int DifatIndex = h.Header.atk.Length;
+      Array.Copy(h.Header.DifatSectors, Sectors, h.Header.DifatSectors.Length);
+      uint DifatSectorNumber = h.Header.FirstDifatSector;
+      int DifatIndex = h.Header.DifatSectors.Length;
       //copy DIFAT (from extended sectors) part of chain
       while (DifatIndex < Sectors.Length) {
         long offset = h.SectorOffset(DifatSectorNumber);

@@ -10,6 +10,6 @@ namespace Storage.Windows.Ole {
         throw new IOException(StringTable.GetString(15207) + this.propertyValue.valueType.ToString() + StringTable.GetString(15125) + PropertyType.UInt4.ToString() + StringTable.GetString(15156));
       }
     }
-    public uint Value5 { get { return (uint)this.propertyValue.bem; } }
+    public uint Value5 { get { return (uint)this.propertyValue.value; } }
   }
 }
