@@ -1,0 +1,21 @@
+using System;
+using System.Collections.Generic;
+using QUAVIRA.Math.Geometry;
+
+namespace QUAVIRA.Math.Exact.Geometry
+{
+    /// <summary>
+    /// Polygon with exact <see cref="BigRational"/> coordinates.
+    /// </summary>
+    [Serializable]
+    public class Polygon2BR : List<Point2BR>
+    {
+        public Polygon2D ToPolygon2D()
+        {
+            Polygon2D result = new Polygon2D(Count);
+            foreach (Point2BR p in this)
+                result.Add(p.ToPoint2D());
+            return result;
+        }
+    }
+}
