@@ -153,7 +153,7 @@ namespace QUAVIRA.DebuggerVisualizers.Geometry
         bounds.Corner1, bounds.Corner2, bounds.Center, 
         new Point3D(ClientRectangle.Left + leftMargin, ClientRectangle.Bottom - bottomMargin, 0), 
         new Point3D(ClientRectangle.Right - rightMargin, ClientRectangle.Top + topMargin, 0), 
-        new Point3D(0.5*(ClientRectangle.Left + leftMargin + ClientRectangle.Right - bottomMargin), 
+        new Point3D(0.5*(ClientRectangle.Left + leftMargin + ClientRectangle.Right - rightMargin), 
           0.5*(ClientRectangle.Top + topMargin + ClientRectangle.Bottom - bottomMargin), 0), 
           out scale);
     }

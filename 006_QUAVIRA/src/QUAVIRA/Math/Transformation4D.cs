@@ -69,7 +69,7 @@ namespace QUAVIRA.Math
                 if (f[i] != 0 && t[i] != 0)
                 {
                     scale = System.Math.Min(scale, System.Math.Abs(t[i] / f[i]));
-                    sign[i] = System.Math.Sign(t[i] / f[i]);
+                    sign[i] = t[i] / f[i] < 0 ? -1 : 1;
                 }
             }
             if (scale == double.MaxValue)

@@ -1,0 +1,96 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using QUAVIRA.Math;
+using QUAVIRA.Math.Geometry;
+using Xunit;
+
+namespace QUAVIRA.Tests.Math
+{
+    public class GeometryTests
+    {
+        // An L shape: the notch at the upper right lies outside.
+        private static readonly Point2D[] LShape =
+        {
+            new Point2D(0, 0), new Point2D(40, 0), new Point2D(40, 10),
+            new Point2D(10, 10), new Point2D(10, 30), new Point2D(0, 30)
+        };
+
+        [Fact]
+        public void PolygonInsideTestFollowsTheEvenOddRule()
+        {
+            Polygon2D polygon = new Polygon2D(LShape);
+            Assert.True(polygon.IsInside(new Point2D(5, 5)));
+            Assert.True(polygon.IsInside(new Point2D(35, 5)));
+            Assert.False(polygon.IsInside(new Point2D(20, 20)));   // in the notch
+            Assert.False(polygon.IsInside(new Point2D(-1, 5)));
+            Assert.False(new Polygon2D(LShape.Take(2)).IsInside(new Point2D(5, 0)));
+        }
+
+        [Fact]
+        public void BoundsOfPointsGrowFromEmpty()
+        {
+            Bounds3D bounds = new Bounds3D();
+            Assert.False(bounds.Initialized);
+            bounds.Update(new Point3D(1, 5, -2));
+            bounds.Update(new Point3D(-3, 2, 4));
+            Assert.Equal(new Point3D(-3, 2, -2), bounds.Corner1);
+            Assert.Equal(new Point3D(1, 5, 4), bounds.Corner2);
+            Assert.Equal(new Point3D(-1, 3.5, 1), bounds.Center);
+            Assert.Equal(new Vector3D(4, 3, 6), bounds.Delta);
+
+            Bounds2D bounds2D = new Polygon2D(LShape).GetBounds();
+            Assert.Equal(new Point2D(0, 0), bounds2D.Min);
+            Assert.Equal(new Point2D(40, 30), bounds2D.Max);
+        }
+
+        [Fact]
+        public void MatrixProductTransformsRightToLeftAndInverts()
+        {
+            Matrix4D m = Transformation4D.Translation(10, 0, 0) * Transformation4D.Scaling(2);
+            Point3D p = m.Transform(new Point3D(1, 2, 3));
+            Assert.Equal(new Point3D(12, 4, 6), p);
+            Assert.Equal(new Vector3D(2, 4, 6), m.Transform(new Vector3D(1, 2, 3)));
+            Assert.True(Point3D.AreApproxEqual(new Point3D(1, 2, 3), m.GetInverse().Transform(p), 1e-12));
+            Assert.Throws<ArithmeticException>(() => Transformation4D.Scaling(1, 0, 1).GetInverse());
+        }
+
+        [Fact]
+        public void ScaleTransformFitsBoundsAndFlipsY()
+        {
+            // As the Polygon2D dialog does: fit (0,0)-(40,30) in a window, y pointing down.
+            double scale;
+            Matrix4D m = Transformation4D.GetScaleTransform(
+                new Point2D(0, 0), new Point2D(40, 30), new Point2D(20, 15),
+                new Point3D(20, 480, 0), new Point3D(775, 25, 0), new Point3D(397.5, 252.5, 0), out scale);
+            Assert.Equal(455.0 / 30, scale, 9);
+            Point2D bottomLeft = m.TransformTo2D(new Point2D(0, 0));
+            Point2D topLeft = m.TransformTo2D(new Point2D(0, 30));
+            Assert.Equal(480, bottomLeft.Y, 9);
+            Assert.Equal(25, topLeft.Y, 9);
+            Assert.Equal(397.5 - 20 * scale, bottomLeft.X, 9);
+        }
+
+        [Fact]
+        public void ConvexHullDropsInnerAndConcavePoints()
+        {
+            Polygon2D hull = ConvexHull2D.FromUnorderedPoints(LShape.Concat(new[] { new Point2D(5, 5) }).ToArray());
+            Assert.Equal(5, hull.Count);
+            Assert.DoesNotContain(new Point2D(10, 10), hull);
+            Assert.DoesNotContain(new Point2D(5, 5), hull);
+            Assert.True(hull.IsInside(new Point2D(20, 15)));
+        }
+
+        [Fact]
+        public void BSplineCurvePassesThroughClampedEndsAndBlendsInside()
+        {
+            // Quadratic, clamped: ends on the first and last control points, middle of one span
+            // at 1/4 P0 + 1/2 P1 + 1/4 P2.
+            Point3D[] points = { new Point3D(0, 0, 0), new Point3D(2, 4, 0), new Point3D(4, 0, 0) };
+            double[] knots = { 0, 0, 0, 1, 1, 1 };
+            Assert.Equal(points[0], BSplineCurve3D.Evaluate(2, points, knots, 0));
+            Assert.Equal(points[2], BSplineCurve3D.Evaluate(2, points, knots, 1));
+            Assert.True(Point3D.AreApproxEqual(new Point3D(2, 2, 0), BSplineCurve3D.Evaluate(2, points, knots, 0.5), 1e-12));
+        }
+    }
+}
