@@ -21,6 +21,12 @@ namespace QUAVIRA.Math
             Y = y;
         }
 
+        public Point2D(Point2D p)
+        {
+            X = p.X;
+            Y = p.Y;
+        }
+
         public bool IsValid
         {
             get { return !double.IsNaN(X) && !double.IsNaN(Y); }

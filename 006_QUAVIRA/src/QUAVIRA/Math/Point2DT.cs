@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Runtime.InteropServices;
 
 namespace QUAVIRA.Math
@@ -19,6 +20,39 @@ namespace QUAVIRA.Math
         {
             return new Point2DT<T>(Position + parameter * (other.Position - Position),
                 Tag.Interpolate(other.Tag, parameter));
+        }
+
+        public double X
+        {
+            get { return Position.X; }
+        }
+
+        public double Y
+        {
+            get { return Position.Y; }
+        }
+
+        /// <summary>
+        /// Equal when both position and tag are.
+        /// </summary>
+        public static bool operator ==(Point2DT<T> a, Point2DT<T> b)
+        {
+            return a.Position == b.Position && EqualityComparer<T>.Default.Equals(a.Tag, b.Tag);
+        }
+
+        public static bool operator !=(Point2DT<T> a, Point2DT<T> b)
+        {
+            return !(a == b);
+        }
+
+        public override bool Equals(object obj)
+        {
+            return obj is Point2DT<T> && this == (Point2DT<T>)obj;
+        }
+
+        public override int GetHashCode()
+        {
+            return Position.GetHashCode();
         }
 
         public override string ToString()

@@ -32,6 +32,13 @@ namespace QUAVIRA.Math
             Z = v.Z;
         }
 
+        public Point3D(Point2D p, double z)
+        {
+            X = p.X;
+            Y = p.Y;
+            Z = z;
+        }
+
         public bool IsValid
         {
             get { return !double.IsNaN(X) && !double.IsNaN(Y) && !double.IsNaN(Z); }

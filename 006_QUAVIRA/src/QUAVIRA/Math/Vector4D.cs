@@ -24,6 +24,17 @@ namespace QUAVIRA.Math
         }
 
         /// <summary>
+        /// The point with weight 1.
+        /// </summary>
+        public Vector4D(Point3D p)
+        {
+            X = p.X;
+            Y = p.Y;
+            Z = p.Z;
+            W = 1;
+        }
+
+        /// <summary>
         /// The homogeneous form of a point with weight w: (w x, w y, w z, w).
         /// </summary>
         public static Vector4D FromWeightedEuclidean(Point3D p, double w)

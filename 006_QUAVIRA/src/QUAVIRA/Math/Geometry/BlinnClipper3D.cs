@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using QUAVIRA.Cad.Drawing;
 
 namespace QUAVIRA.Math.Geometry
 {

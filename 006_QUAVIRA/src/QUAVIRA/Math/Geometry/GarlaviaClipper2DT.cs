@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using QUAVIRA.Math;
+using PolygonFillMode = QUAVIRA.Math.Exact.Geometry.VattiClipper2I.PolygonFillMode;
 
 namespace QUAVIRA.Math.Geometry {
   /// <summary>
@@ -204,6 +205,80 @@ namespace QUAVIRA.Math.Geometry {
       }
       firstEdge.previous = edge;
       edge.next = firstEdge;
+    }
+
+    /// <summary>
+    /// Adds a subject polyline as line edges. Unlike polygon edges, zero-length edges are kept (the
+    /// sweep passes over them), so every vertex reaches the output; such an edge runs in the
+    /// direction of the edge before it (or after it, at the start). A vertex where the path turns
+    /// from going down to going up is a local minimum, and so is an open end that starts a rising
+    /// edge; a single point is a minimum without edges.
+    /// </summary>
+    internal static void AddToLocalMinima(Polyline2DT<T> polyline, List<LocalMinimum> localMinima) {
+      int count = polyline.Count;
+      if (count == 0) return;
+      PathKind pathKind = new LinePathKind(polyline.Closed);
+      if (count == 1) {
+        localMinima.Add(new LineLocalMinimum(pathKind, polyline[0]));
+        return;
+      }
+      bool closed = polyline.Closed;
+      int edgeCount = closed ? count : count - 1;
+      int[] directions = new int[edgeCount];
+      int lastDirection = 0;
+      for (int i = 0; i < edgeCount; i++) {
+        Point2DT<T> from = polyline[i];
+        Point2DT<T> to = polyline[(i + 1) % count];
+        int sign = System.Math.Sign(to.Y - from.Y);
+        if (sign == 0) sign = System.Math.Sign(to.X - from.X);
+        directions[i] = sign;
+        if (sign != 0) lastDirection = sign;
+      }
+      // Zero-length edges follow the edge before them; leading ones follow the first real
+      // direction (the last one for a closed polyline, whose edge comes before them).
+      int carried = closed ? lastDirection : 0;
+      if (carried == 0) {
+        for (int i = 0; i < edgeCount && carried == 0; i++) carried = directions[i];
+        if (carried == 0) carried = 1;
+      }
+      for (int i = 0; i < edgeCount; i++) {
+        if (directions[i] == 0) directions[i] = carried;
+        else carried = directions[i];
+      }
+      Edge[] edges = new Edge[edgeCount];
+      for (int i = 0; i < edgeCount; i++) {
+        Point2DT<T> from = polyline[i];
+        Point2DT<T> to = polyline[(i + 1) % count];
+        edges[i] = directions[i] > 0
+                     ? new Edge(pathKind, false, from, to, true)
+                     : new Edge(pathKind, false, to, from, false);
+        if (i > 0) Link(edges[i - 1], directions[i - 1], edges[i], directions[i], polyline[i], pathKind, localMinima);
+      }
+      if (closed) {
+        Link(edges[edgeCount - 1], directions[edgeCount - 1], edges[0], directions[0], polyline[0], pathKind, localMinima);
+      } else {
+        if (directions[0] > 0) localMinima.Add(new LineLocalMinimum(pathKind, polyline[0], edges[0], null));
+        if (directions[edgeCount - 1] < 0) localMinima.Add(new LineLocalMinimum(pathKind, polyline[count - 1], edges[edgeCount - 1], null));
+      }
+    }
+
+    /// <summary>
+    /// Links two consecutive line edges meeting at vertex, as in the polygon case: the same
+    /// direction continues the bound upward, a turn from down to up is a local minimum.
+    /// </summary>
+    private static void Link(Edge edge, int direction, Edge nextEdge, int nextDirection, Point2DT<T> vertex,
+      PathKind pathKind, List<LocalMinimum> localMinima) {
+      if (direction == nextDirection) {
+        if (direction > 0) {
+          edge.nextInBound = nextEdge;
+        } else {
+          nextEdge.nextInBound = edge;
+        }
+      } else if (direction < 0 && nextDirection > 0) {
+        localMinima.Add(new LineLocalMinimum(pathKind, vertex, edge, nextEdge));
+      }
+      nextEdge.previous = edge;
+      edge.next = nextEdge;
     }
 
     /// <summary>

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 
 using QUAVIRA.Math.Geometry.GarlaviaClipping;
+using PolygonFillMode = QUAVIRA.Math.Exact.Geometry.VattiClipper2I.PolygonFillMode;
 
 namespace QUAVIRA.Math.Geometry
 {
@@ -834,6 +835,15 @@ namespace QUAVIRA.Math.Geometry
 			public IntersectionType GetIntersectionType( IGarlaviaClipOperation clipOperation ) {
 				return clipOperation.GetIntersectionType( Edge1.Side, Edge1.IsClipRegion, Edge2.Side, Edge2.IsClipRegion );
 			}
+
+			/// <summary>
+			/// The order of <see cref="IntersectionComparer"/> with no tolerance.
+			/// </summary>
+			public int CompareTo( Intersection other ) {
+				return ExactComparer.Compare( this, other );
+			}
+
+			private static readonly IntersectionComparer ExactComparer = new IntersectionComparer( 0 );
 
 			public override string ToString() {
 				return string.Format( "{0} {1} {2}", Point, Edge1, Edge2 );

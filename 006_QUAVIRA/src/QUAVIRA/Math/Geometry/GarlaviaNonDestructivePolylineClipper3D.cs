@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using CryptoUtilities;
 
 using GarlaviaIntersectionType = global::QUAVIRA.Math.Geometry.GarlaviaClipping.IntersectionType;
+using PolygonFillMode = QUAVIRA.Math.Exact.Geometry.VattiClipper2I.PolygonFillMode;
 
 namespace QUAVIRA.Math.Geometry {
 	/// <summary>

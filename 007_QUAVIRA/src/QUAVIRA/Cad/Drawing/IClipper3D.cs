@@ -33,21 +33,25 @@ namespace QUAVIRA.Cad.Drawing
         IList<Segment3D> Clip(Segment3D segment);
 
         /// <summary>
-        /// Clips the polygon using the 4D transformation. If the polygon is not clipped
-        /// at all, the original polygon is returned.
+        /// Clips the polygon. If the polygon is not clipped at all, the original polygon is
+        /// returned.
         /// </summary>
-        /// <param name="transform">Transformation to apply prior to the clipping.</param>
         /// <param name="polygon">Polygon to clip.</param>
         /// <param name="subjectClipped">Whether the subject (polygon) is clipped.</param>
         /// <returns>The polygon clipped.</returns>
-        IList<IList<Point3D>> ClipPolygon(Matrix4D transform, IList<Point3D> polygon, out bool subjectClipped);
+        IList<IList<Point3D>> ClipPolygon(IList<Point3D> polygon, out bool subjectClipped);
 
         /// <summary>
-        /// Clips the polyline using the 4D transformation.
+        /// Clips a 2D polygon that planeToWorld places in space; the result is in the polygon's
+        /// plane again.
         /// </summary>
-        /// <param name="transform">Transformation to apply prior to the clipping.</param>
+        IList<IList<Point2D>> ClipPolygon(IList<Point2D> polygon, Bounds2D polygonBounds, Matrix4D planeToWorld, out bool subjectClipped);
+
+        /// <summary>
+        /// Clips the polyline.
+        /// </summary>
         /// <param name="polyline">Polyline to clip.</param>
         /// <param name="clippedPolyline">The clipped polyline.</param>
-        InsideTestResult Clip(Matrix4D transform, ClippedPolyline3D polyline, out ClippedPolyline3D clippedPolyline);
+        InsideTestResult Clip(ClippedPolyline3D polyline, out ClippedPolyline3D clippedPolyline);
     }
 }

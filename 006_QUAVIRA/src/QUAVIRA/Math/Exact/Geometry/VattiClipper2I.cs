@@ -308,7 +308,7 @@ namespace QUAVIRA.Math.Exact.Geometry
 				if (Count == 0)
 					return null;
 
-				Node closestNode = grs.GetLeftMost();
+				Node closestNode = Root.GetLeftMost();
 				Remove(closestNode);
 				return closestNode.Value;
 			}
