@@ -92,6 +92,14 @@ namespace QUAVIRA.Math
             Update(p.X, p.Y);
         }
 
+        /// <summary>
+        /// Update with a point in homogeneous coordinates, divided by its weight (Z dropped).
+        /// </summary>
+        public void Update(Vector4D p)
+        {
+            Update(p.ToPoint2D());
+        }
+
         public void Update(IEnumerable<Point2D> points)
         {
             foreach (Point2D p in points)

@@ -94,6 +94,14 @@ namespace QUAVIRA.Math
             Update(p.X, p.Y, p.Z);
         }
 
+        /// <summary>
+        /// Update with a point in homogeneous coordinates, divided by its weight.
+        /// </summary>
+        public void Update(Vector4D p)
+        {
+            Update(p.ToPoint3D());
+        }
+
         public void Update(IEnumerable<Point3D> points)
         {
             foreach (Point3D p in points)

@@ -124,6 +124,14 @@ namespace QUAVIRA.Math
             return v.ToPoint3D();
         }
 
+        /// <summary>
+        /// The point with weight 1.
+        /// </summary>
+        public static explicit operator Vector4D(Point3D p)
+        {
+            return new Vector4D(p);
+        }
+
         public static explicit operator Point2D(Vector4D v)
         {
             return v.ToPoint2D();

@@ -24,6 +24,14 @@ namespace QUAVIRA.Collections.Generic
         }
 
         /// <summary>
+        /// The items as an array.
+        /// </summary>
+        public T[] GetBuffer()
+        {
+            return ToArray();
+        }
+
+        /// <summary>
         /// Make room for at least the given number of items.
         /// </summary>
         public void EnsureCapacity(int capacity)
