@@ -35,7 +35,12 @@ namespace Spire.Pdf.Annotations
         {
             var link = new PdfLinkAnnotation(m_page.Document.Sharp);
             link.Elements.SetRectangle("/Rect", m_page.ToPdf(annotation.Bounds));
-            link.Elements["/Border"] = new PdfArray(m_page.Document.Sharp, new PdfInteger(0), new PdfInteger(0), new PdfReal(annotation.Border.Width));
+            var width = new PdfReal(annotation.Border.Width);
+            link.Elements["/Border"] = new PdfArray(m_page.Document.Sharp, new PdfInteger(0), new PdfInteger(0), width);
+            // Without a /BS of its own, PDFsharp writes one of width 0, which viewers take over /Border.
+            var style = new PdfDictionary(m_page.Document.Sharp);
+            style.Elements["/W"] = width;
+            link.Elements["/BS"] = style;
             annotation.WriteTo(link, m_page);
             m_page.Sharp.Annotations.Add(link);
         }
