@@ -1,11 +1,11 @@
 using System;
 using System.Collections.Generic;
-using App.Cad.Drawing;
+using QUAVIRA.Cad.Drawing;
 using QUAVIRA;
 using QUAVIRA.Math;
 using QUAVIRA.Math.Geometry;
 
-namespace Cad.Base
+namespace QUAVIRA.Cad.Base
 {
 	internal class HatchGenerator
 	{

@@ -3,7 +3,7 @@ using QUAVIRA.Math;
 using QUAVIRA.Math.Geometry;
 using System.Collections.Generic;
 
-namespace Cad.Base
+namespace QUAVIRA.Cad.Base
 {
 	/// <summary>
 	/// Utility methods to generically trim entities (bounded entities) with each other.

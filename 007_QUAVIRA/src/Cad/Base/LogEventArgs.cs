@@ -1,6 +1,6 @@
 using System;
 
-namespace Cad.Base
+namespace QUAVIRA.Cad.Base
 {
 	/// <summary>
 	/// LogEventArgs.

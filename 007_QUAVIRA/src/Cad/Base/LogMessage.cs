@@ -1,6 +1,6 @@
 using System;
 
-namespace Cad.Base
+namespace QUAVIRA.Cad.Base
 {
 	/// <summary>
 	/// LogMessage is a message that is logged to some logging provider.

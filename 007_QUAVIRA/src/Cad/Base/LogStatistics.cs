@@ -1,4 +1,4 @@
-namespace Cad.Base
+namespace QUAVIRA.Cad.Base
 {
 	/// <summary>
 	/// LogStatistics.

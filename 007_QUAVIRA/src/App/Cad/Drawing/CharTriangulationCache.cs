@@ -2,7 +2,7 @@ using QUAVIRA.Math;
 using QUAVIRA.Math.Geometry;
 using System.Collections.Generic;
 
-namespace App.Cad.Drawing {
+namespace QUAVIRA.Cad.Drawing {
    /// <summary>Cache of character tessellation.</summary>
    public class CharTriangulationCache {
       /// <summary>

@@ -4,7 +4,7 @@ using QUAVIRA.Math;
 
 #endregion
 
-namespace App.Cad.Drawing
+namespace QUAVIRA.Cad.Drawing
 {
 	/// <summary>
 	/// Pairs a 2D direction with a ClipFrame. The pair cannot be changed after construction.

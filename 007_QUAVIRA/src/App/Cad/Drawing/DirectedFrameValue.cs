@@ -4,7 +4,7 @@ using QUAVIRA.Math;
 
 #endregion
 
-namespace App.Cad.Drawing
+namespace QUAVIRA.Cad.Drawing
 {
 	/// <summary>
 	/// Value-type pair of a 2D direction and a CharTriangulation. The struct's fields are set only

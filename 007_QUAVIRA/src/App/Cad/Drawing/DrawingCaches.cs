@@ -2,7 +2,7 @@ using QUAVIRA.Math.Geometry;
 using QUAVIRA.Math;
 using QUAVIRA.Memory;
 
-namespace App.Cad.Drawing {
+namespace QUAVIRA.Cad.Drawing {
 	internal class DrawingCaches {
 		public ObjectCache<BSplineCurve2D> Curve2DCache => curve2DCache;
 		public ObjectCache<BSplineCurve4D> Curve4DCache => curve4DCache;

@@ -1,6 +1,6 @@
 using System;
 
-namespace App.Cad.Drawing
+namespace QUAVIRA.Cad.Drawing
 {
 	internal class EntityTransform : DrawingEntity, ICloneable
 	{

@@ -1,4 +1,4 @@
-namespace App.Cad.Drawing
+namespace QUAVIRA.Cad.Drawing
 {
 	internal class GlyphBox
 	{

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-namespace App.Cad.Drawing
+namespace QUAVIRA.Cad.Drawing
 {
 	internal class GlyphBoxList
 	{

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using QUAVIRA.Math;
 using QUAVIRA.Math.Geometry;
 
-namespace App.Cad.Drawing
+namespace QUAVIRA.Cad.Drawing
 {
   /// <summary>
   /// Chooses an ILineTypeScaler from the linear part of a 3D transform, so line-type pattern

@@ -1,6 +1,6 @@
 using QUAVIRA.Math;
 
-namespace App.Cad.Drawing
+namespace QUAVIRA.Cad.Drawing
 {
 	/// <summary>
 	/// Wraps a fixed matrix; it is returned unchanged on every read.

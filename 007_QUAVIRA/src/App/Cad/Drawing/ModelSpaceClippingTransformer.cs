@@ -4,7 +4,7 @@ using QUAVIRA;
 using QUAVIRA.Math;
 using QUAVIRA.Math.Geometry;
 
-namespace App.Cad.Drawing
+namespace QUAVIRA.Cad.Drawing
 {
     /// <summary>
     /// An IClippingTransformer for clipping and transforming shapes in model space.

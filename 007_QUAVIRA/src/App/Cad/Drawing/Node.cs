@@ -1,6 +1,6 @@
 using QUAVIRA.Math;
 
-namespace App.Cad.Drawing
+namespace QUAVIRA.Cad.Drawing
 {
 	/// <summary>
 	/// A node.

@@ -7,7 +7,7 @@ using QUAVIRA.Math.Geometry;
 
 #endregion
 
-namespace App.Cad.Drawing;
+namespace QUAVIRA.Cad.Drawing;
 
 /// <summary>
 /// Provides access to canonical point representations.

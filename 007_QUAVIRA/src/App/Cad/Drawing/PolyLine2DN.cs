@@ -7,7 +7,7 @@ using QUAVIRA.Math.Geometry;
 
 #endregion
 
-namespace App.Cad.Drawing
+namespace QUAVIRA.Cad.Drawing
 {
 	/// <summary>
 	/// 2D polyline of points with normal.

@@ -3,13 +3,13 @@
 using System;
 using System.Collections.Generic;
 
-using Cad.Base;
+using QUAVIRA.Cad.Base;
 using QUAVIRA.Math;
 using QUAVIRA.Math.Geometry;
 
 #endregion
 
-namespace App.Cad.Drawing
+namespace QUAVIRA.Cad.Drawing
 {
 	/// <summary>
 	/// Clips 4D geometry against a 2D polygon in the space reached through the inverse of the

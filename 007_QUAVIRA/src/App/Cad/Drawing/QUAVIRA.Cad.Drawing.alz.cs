@@ -1,11 +1,11 @@
 using System;
-using Cad.Base;
+using QUAVIRA.Cad.Base;
 using QUAVIRA.Cad.Model;
 using QUAVIRA.Cad.Model.Entities;
 using QUAVIRA.Math;
 using QUAVIRA.Math.Geometry;
 
-namespace App.Cad.Drawing
+namespace QUAVIRA.Cad.Drawing
 {
     /// <summary>
     /// Utilities for handling entities during drawing operations.

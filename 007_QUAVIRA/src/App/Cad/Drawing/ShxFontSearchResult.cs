@@ -1,6 +1,6 @@
 using System;
 
-namespace App.Cad.Drawing
+namespace QUAVIRA.Cad.Drawing
 {
 	/// <summary>
 	///     <see cref="T:QUAVIRA.Drawing.FontSearchResult" /> for SHX fonts.

@@ -1,4 +1,4 @@
-namespace App.Cad.Drawing
+namespace QUAVIRA.Cad.Drawing
 {
 	/// <summary>
 	///     Used to associate a type with a point.

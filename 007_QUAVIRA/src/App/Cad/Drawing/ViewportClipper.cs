@@ -3,14 +3,14 @@
 using System;
 using System.Collections.Generic;
 
-using Cad.Base;
+using QUAVIRA.Cad.Base;
 using QUAVIRA.Math;
 using QUAVIRA.Math.Geometry;
 using Polyline3D = QUAVIRA.Math.Geometry.Polyline3D;
 
 #endregion
 
-namespace App.Cad.Drawing;
+namespace QUAVIRA.Cad.Drawing;
 
 /// <summary>
 /// Clips 3D models against a (2D clipping) polygon.

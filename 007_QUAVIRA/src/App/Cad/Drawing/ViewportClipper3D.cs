@@ -5,7 +5,7 @@ using QUAVIRA.Cad.Model.Entities;
 using QUAVIRA.Math;
 using QUAVIRA.Math.Geometry;
 
-namespace App.Cad.Drawing
+namespace QUAVIRA.Cad.Drawing
 {
 	/// <summary>
 	/// A clipper that clips model geometry against a viewport's clip volume.

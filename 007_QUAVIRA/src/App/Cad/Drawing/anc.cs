@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using QUAVIRA.Math;
 using QUAVIRA.Math.Geometry;
 
-namespace App.Cad.Drawing
+namespace QUAVIRA.Cad.Drawing
 {
     /// <summary>
     /// Has no state or members beyond a default constructor.

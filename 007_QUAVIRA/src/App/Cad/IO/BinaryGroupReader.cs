@@ -1,9 +1,9 @@
 using System;
 using System.IO;
 using System.Text;
-using Cad.Base;
+using QUAVIRA.Cad.Base;
 
-namespace App.Cad.IO {
+namespace QUAVIRA.Cad.IO {
 	/// <summary>
 	/// Implements a reader specialized for reading DXF in binary format.
 	/// </summary>

@@ -1,7 +1,7 @@
 using System.IO;
 using System.Text;
 
-namespace App.Cad.IO {
+namespace QUAVIRA.Cad.IO {
 	/// <summary>
 	/// Implements a writer that outputs groups to an underlying binary stream.
 	/// </summary>

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using QUAVIRA.Cad.Model;
 using QUAVIRA.Cad.Model.Entities;
 
-namespace App.Cad.IO {
+namespace QUAVIRA.Cad.IO {
   internal class ClassNumberRegistry {
     /// <summary>
     /// We'll hand this class to other converters, and if need be they can access simple

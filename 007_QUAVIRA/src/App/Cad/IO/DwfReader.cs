@@ -4,9 +4,9 @@ using System.IO;
 using System.IO.Compression;
 using System.Text;
 using System.Xml.XPath;
-using App.Cad.Drawing;
-using App.Cad.IO.Dwf;
-using Cad.Model.Tables;
+using QUAVIRA.Cad.Drawing;
+using QUAVIRA.Cad.IO.Dwf;
+using QUAVIRA.Cad.Model.Tables;
 using QUAVIRA.Cad.Model;
 using QUAVIRA.Cad.Model.Entities;
 using QUAVIRA.Cad.Model.Objects;
@@ -19,7 +19,7 @@ using BoundaryPath = QUAVIRA.Cad.Model.Entities.DxfHatch.BoundaryPath;
 using Polyline = QUAVIRA.Cad.Model.Entities.DxfHatch.BoundaryPath.Polyline;
 using Vertex = QUAVIRA.Cad.Model.Entities.DxfHatch.BoundaryPath.Polyline.Vertex;
 
-namespace App.Cad.IO
+namespace QUAVIRA.Cad.IO
 {
 	/// <summary>
 	/// Reader for Design Web Format files.

@@ -1,18 +1,18 @@
 using System;
 using System.Collections.Generic;
-using Cad.Base;
+using QUAVIRA.Cad.Base;
 using QUAVIRA.Cad.Drawing;
 using QUAVIRA.Cad.Drawing.Text;
 using QUAVIRA.Cad.IO.Builders;
 using QUAVIRA.Cad.Model;
 using QUAVIRA.Cad.Model.Entities;
 using QUAVIRA.Cad.Model.Objects;
-using Cad.Model.Tables;
+using QUAVIRA.Cad.Model.Tables;
 using QUAVIRA.Cad.Util;
 using QUAVIRA.Drawing.Text;
 using QUAVIRA.Math;
 
-namespace App.Cad.IO {
+namespace QUAVIRA.Cad.IO {
     /// <summary>
     /// Reads Autocad(r) binary drawing files.
     /// </summary>

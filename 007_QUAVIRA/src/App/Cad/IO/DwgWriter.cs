@@ -2,13 +2,15 @@ using System;
 using System.IO;
 using System.Runtime.CompilerServices;
 using System.Text;
-using Cad.Base;
+using QUAVIRA.Cad.Base;
 using QUAVIRA.Cad.IO.Dwg;
 using QUAVIRA.Cad.Model;
 using QUAVIRA.Cad.Model.Objects;
 using QUAVIRA.Cad.Model.Objects.Annotations;
+using CryptoUtilities;
+using Licensing;
 
-namespace App.Cad.IO
+namespace QUAVIRA.Cad.IO
 {
     /// <summary>
     /// This class is used to write a drawing model to the dwg file format.
@@ -123,7 +125,7 @@ namespace App.Cad.IO
         {
             // The licence is checked first, so an unlicensed call fails before validation or any
             // write.
-            LicenseChecker.Feature(LicensedFeature.WwCadProfessionalNetCore);
+            LicenseChecker.EnsureLicensed(LicensedFeature.WwCadProfessionalNetCore);
 
             if (validate)
             {

@@ -1,10 +1,10 @@
 using System;
 using System.IO;
 using System.Text;
-using Cad.Base;
+using QUAVIRA.Cad.Base;
 using QUAVIRA.Cad.Model;
 
-namespace App.Cad.IO;
+namespace QUAVIRA.Cad.IO;
 
 /// <summary>
 /// Deals with converting between group code and group values.

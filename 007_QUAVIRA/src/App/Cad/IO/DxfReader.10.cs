@@ -1,15 +1,15 @@
 using System;
 using System.Collections.Generic;
 using QUAVIRA;
-using Cad.Base;
-using App.Cad.IO.Builders;
+using QUAVIRA.Cad.Base;
+using QUAVIRA.Cad.IO.Builders;
 using QUAVIRA.Cad.Model;
 using QUAVIRA.Cad.Model.Objects;
-using Cad.Model.Tables;
+using QUAVIRA.Cad.Model.Tables;
 using QUAVIRA.Math;
 using QUAVIRA.Math.Geometry;
 
-namespace App.Cad.IO
+namespace QUAVIRA.Cad.IO
 {
     public partial class DxfReader : IDisposable
     {

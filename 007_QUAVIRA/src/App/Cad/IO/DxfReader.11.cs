@@ -3,9 +3,9 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Text;
-using Cad.Base;
-using Cad.Model.DataStorage;
-using Cad.Model.Tables;
+using QUAVIRA.Cad.Base;
+using QUAVIRA.Cad.Model.DataStorage;
+using QUAVIRA.Cad.Model.Tables;
 using QUAVIRA.Cad.IO.Builders;
 using QUAVIRA.Cad.Model;
 using QUAVIRA.Cad.Model.Entities;
@@ -13,7 +13,7 @@ using QUAVIRA.Cad.Model.Objects;
 using QUAVIRA.Math;
 using WW.Text;
 
-namespace App.Cad.IO
+namespace QUAVIRA.Cad.IO
 {
     /// <summary>
     /// Class for reading DXF files.

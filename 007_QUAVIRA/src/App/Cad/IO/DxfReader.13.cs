@@ -1,13 +1,13 @@
 using System;
 using System.Collections.Generic;
-using App.Cad.IO.Builders;
+using QUAVIRA.Cad.IO.Builders;
 using QUAVIRA.Cad.Model;
 using QUAVIRA.Cad.Model.Objects;
 using QUAVIRA.Cad.Model.Objects.DynamicBlock;
 using QUAVIRA.Cad.Model.Objects.DynamicBlock.Builders;
 using QUAVIRA.Math;
 
-namespace App.Cad.IO {
+namespace QUAVIRA.Cad.IO {
     public partial class DxfReader : IDisposable {
         private void ReadBlockScaleAction(AttachedEntitiesBuilder contextBuilder)
         {

@@ -3,12 +3,12 @@ using QUAVIRA.Cad.IO.Builders;
 using QUAVIRA.Cad.Model;
 using QUAVIRA.Cad.Model.Entities;
 using QUAVIRA.Cad.Model.Objects;
-using Cad.Model.Tables;
+using QUAVIRA.Cad.Model.Tables;
 using QUAVIRA.Cad.Model.Objects.DynamicBlock;
 using QUAVIRA.Cad.Model.Objects.DynamicBlock.Builders;
 using QUAVIRA.Math;
 
-namespace App.Cad.IO
+namespace QUAVIRA.Cad.IO
 {
    /// <summary>
    /// Reader of CAD drawings in Dxf format.

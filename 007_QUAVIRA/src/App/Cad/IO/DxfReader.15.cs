@@ -3,9 +3,9 @@ using System.Collections.Generic;
 using QUAVIRA.Cad.Model;
 using QUAVIRA.Cad.Model.Entities;
 using QUAVIRA.Cad.Model.Objects;
-using Cad.Model.Tables;
+using QUAVIRA.Cad.Model.Tables;
 
-namespace App.Cad.IO;
+namespace QUAVIRA.Cad.IO;
 
 public partial class DxfReader : IDisposable
 {

@@ -1,11 +1,11 @@
-using Cad.Base;
+using QUAVIRA.Cad.Base;
 using QUAVIRA.Cad.Model;
 using QUAVIRA.Cad.Model.Entities;
 using QUAVIRA.Cad.Model.Objects;
 using QUAVIRA.Cad.Model.Tables;
 using QUAVIRA.Cad.Util;
 
-namespace App.Cad.IO;
+namespace QUAVIRA.Cad.IO;
 /// <summary>Used to read in DXF files.</summary>
 public partial class DxfReader : IDisposable {
   /// <summary>

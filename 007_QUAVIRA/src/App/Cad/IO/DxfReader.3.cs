@@ -5,16 +5,18 @@ using System.IO;
 using System.Text;
 using System.Threading;
 
-using Cad.Base;
+using QUAVIRA.Cad.Base;
 
 using QUAVIRA.Cad.Model;
 using QUAVIRA.Math;
-using Cad.Model.Tables;
+using QUAVIRA.Cad.Model.Tables;
 using QUAVIRA.Cad.Model.Entities;
 using QUAVIRA.Cad.IO.Builders;
+using CryptoUtilities;
+using Licensing;
 
 
-namespace App.Cad.IO {
+namespace QUAVIRA.Cad.IO {
 	/// <summary>
 	/// Reader for AutoCAD DXF files.
 	/// </summary>
@@ -81,7 +83,7 @@ namespace App.Cad.IO {
 		/// <param name="dxfModel">DXF model.</param>
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		public void Read(DxfModel dxfModel) {
-			LicenseChecker.CheckLicenseRelatedFeature(LicensedFeature.WwCadBasicNetCore);
+			LicenseChecker.EnsureLicensed(LicensedFeature.WwCadBasicNetCore);
 
 			model = dxfModel;
 			// Clearing first keeps header values of a previously loaded drawing from surviving the

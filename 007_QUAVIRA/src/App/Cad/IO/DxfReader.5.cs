@@ -2,8 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
-using Cad.Base;
-using Cad.Model.Tables;
+using QUAVIRA.Cad.Base;
+using QUAVIRA.Cad.Model.Tables;
 using QUAVIRA;
 using QUAVIRA.Cad.Drawing;
 using QUAVIRA.Cad.IO.Builders;
@@ -18,7 +18,7 @@ using WW.Globalization;
 using WW.IO;
 using QUAVIRA.Math;
 
-namespace App.Cad.IO
+namespace QUAVIRA.Cad.IO
 {
 	/// <summary>
 	/// Reader for .DXF files.

@@ -3,7 +3,7 @@ using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.Text;
-using App.Cad.IO.Builders;
+using QUAVIRA.Cad.IO.Builders;
 using QUAVIRA;
 using QUAVIRA.Cad.Model;
 using QUAVIRA.Cad.Model.Entities;
@@ -14,7 +14,7 @@ using Int16 = System.Int16;
 using Int32 = System.Int32;
 using String = System.String;
 
-namespace App.Cad.IO
+namespace QUAVIRA.Cad.IO
 {
     public partial class DxfReader : IDisposable
     {

@@ -1,13 +1,13 @@
 using System;
 using QUAVIRA;
-using Cad.Base;
+using QUAVIRA.Cad.Base;
 using QUAVIRA.Cad.IO.Builders;
 using QUAVIRA.Cad.Model;
 using QUAVIRA.Cad.Model.Entities;
-using Cad.Model.Tables;
+using QUAVIRA.Cad.Model.Tables;
 using QUAVIRA.Math;
 
-namespace App.Cad.IO
+namespace QUAVIRA.Cad.IO
 {
   public partial class DxfReader : IDisposable
   {

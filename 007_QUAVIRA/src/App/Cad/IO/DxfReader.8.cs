@@ -2,10 +2,10 @@ using System;
 using QUAVIRA.Cad.IO.Builders;
 using QUAVIRA.Cad.Model;
 using QUAVIRA.Cad.Model.Entities;
-using Cad.Model.Tables;
+using QUAVIRA.Cad.Model.Tables;
 using QUAVIRA.Math;
 
-namespace App.Cad.IO;
+namespace QUAVIRA.Cad.IO;
 
 /// <summary>
 /// DXF file loader.

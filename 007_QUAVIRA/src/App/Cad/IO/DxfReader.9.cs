@@ -7,10 +7,10 @@ using QUAVIRA.Cad.Model;
 using QUAVIRA.Cad.Model.Entities;
 using QUAVIRA.Cad.Model.Objects;
 using QUAVIRA.Cad.Model.Tables;
-using App.Cad.IO.Builders;
+using QUAVIRA.Cad.IO.Builders;
 using QUAVIRA.Math;
 
-namespace App.Cad.IO
+namespace QUAVIRA.Cad.IO
 {
 	public partial class DxfReader
 		: IDisposable

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Text;
 using QUAVIRA;
-using Cad.Base;
+using QUAVIRA.Cad.Base;
 using QUAVIRA.Cad.IO.Builders;
 using QUAVIRA.Cad.Model;
 using QUAVIRA.Cad.Model.DgnReferences;
@@ -11,12 +11,12 @@ using QUAVIRA.Cad.Model.Entities;
 using QUAVIRA.Cad.Model.InventorDrawing;
 using QUAVIRA.Cad.Model.Objects;
 using QUAVIRA.Cad.Model.Sheets;
-using Cad.Model.Tables;
+using QUAVIRA.Cad.Model.Tables;
 using QUAVIRA.Cad.Resources;
 using QUAVIRA.IO;
 using QUAVIRA.Math;
 
-namespace App.Cad.IO
+namespace QUAVIRA.Cad.IO
 {
     public partial class DxfReader : IDisposable
     {

@@ -5,13 +5,13 @@ using QUAVIRA;
 using QUAVIRA.Cad;
 using QUAVIRA.Cad.Collections;
 using QUAVIRA.Cad.Model;
-using Cad.Model.Tables;
+using QUAVIRA.Cad.Model.Tables;
 using QUAVIRA.Cad.Model.Objects;
 using QUAVIRA.Cad.Model.Entities;
 using QUAVIRA.Text;
-using Cad.Base;
+using QUAVIRA.Cad.Base;
 
-namespace App.Cad.IO
+namespace QUAVIRA.Cad.IO
 {
 	/// <summary>
 	/// DxfReader reads the content of a DXF file to a <see cref="DxfModel"/>.

@@ -1,4 +1,4 @@
-namespace App.Cad.IO;
+namespace QUAVIRA.Cad.IO;
 
 public partial class DxfReader : System.IDisposable
 {
@@ -18,7 +18,7 @@ public partial class DxfReader : System.IDisposable
     /// </summary>
     private sealed class VPortBinder
     {
-        public global::Cad.Model.Tables.DxfVPort VPort;
+        public global::QUAVIRA.Cad.Model.Tables.DxfVPort VPort;
         public System.Action<QUAVIRA.Cad.Model.DxfObjectReference> VisualStyleCallback;
         public System.Action<QUAVIRA.Cad.Model.DxfObjectReference> SunCallback;
 

@@ -1,6 +1,6 @@
-using Cad.Base;
-using Cad.Model.DataStorage;
-using Cad.Model.Tables;
+using QUAVIRA.Cad.Base;
+using QUAVIRA.Cad.Model.DataStorage;
+using QUAVIRA.Cad.Model.Tables;
 using QUAVIRA.Cad.IO.Builders;
 using QUAVIRA.Cad.Model;
 using QUAVIRA.Cad.Model.Entities;
@@ -16,7 +16,7 @@ using DxfLayout = QUAVIRA.Cad.Model.Objects.DxfLayout;
 using DxfMLineStyle = QUAVIRA.Cad.Model.Objects.DxfMLineStyle;
 using DxfScale = QUAVIRA.Cad.Model.Objects.Annotations.DxfScale;
 
-namespace App.Cad.IO
+namespace QUAVIRA.Cad.IO
 {
     /// <summary>
     /// Base class for readers of the different drawing file formats.

@@ -4,7 +4,7 @@ using QUAVIRA.Cad.Model.Objects;
 using QUAVIRA.Cad.Model.Objects.Annotations;
 using QUAVIRA.Cad.Model.Objects.DynamicBlock;
 
-namespace App.Cad.IO
+namespace QUAVIRA.Cad.IO
 {
 public partial class DxfReader : IDisposable
 {

@@ -1,4 +1,4 @@
-namespace App.Cad.IO;
+namespace QUAVIRA.Cad.IO;
 
 public partial class DxfWriter {
 	/// <summary>
@@ -510,7 +510,7 @@ public partial class DxfWriter {
 		WriteValue(71, (object)(short)mtext.AttachmentPoint);
 		WriteValue(72, (object)(short)mtext.DrawingDirection);
 		WriteSatLine(mtext.Text);
-		global::Cad.Model.Tables.DxfTextStyle dxfTextStyle = mtext.GetEffectiveTextStyle(model);
+		global::QUAVIRA.Cad.Model.Tables.DxfTextStyle dxfTextStyle = mtext.GetEffectiveTextStyle(model);
 
 		if (dxfTextStyle != null) {
 			WriteValue(7, dxfTextStyle.Name);
@@ -754,7 +754,7 @@ public partial class DxfWriter {
 			frozenLayerCode = 331;
 		}
 
-		foreach (global::Cad.Model.Tables.DxfLayer frozenLayer in viewport.FrozenLayers) {
+		foreach (global::QUAVIRA.Cad.Model.Tables.DxfLayer frozenLayer in viewport.FrozenLayers) {
 			WriteObjectReference(frozenLayerCode, frozenLayer);
 		}
 

@@ -1,18 +1,18 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using Cad.Base;
+using QUAVIRA.Cad.Base;
 using QUAVIRA.Cad.Model;
-using Cad.Model.DataStorage;
+using QUAVIRA.Cad.Model.DataStorage;
 using QUAVIRA.Cad.Model.Entities;
 using QUAVIRA.Cad.Model.Objects;
 using QUAVIRA.Cad.Model.Objects.DynamicBlock;
 using QUAVIRA.Cad.Model.Objects.DynamicBlock.Utils;
-using Cad.Model.Tables;
+using QUAVIRA.Cad.Model.Tables;
 using QUAVIRA.Drawing;
 using QUAVIRA.Math;
 
-namespace App.Cad.IO
+namespace QUAVIRA.Cad.IO
 {
     public partial class DxfWriter
     {

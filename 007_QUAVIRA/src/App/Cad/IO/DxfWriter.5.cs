@@ -8,7 +8,7 @@ using QUAVIRA.Math;
 using QUAVIRA.Resources;
 using QUAVIRA.Text;
 
-namespace App.Cad.IO
+namespace QUAVIRA.Cad.IO
 {
 	public partial class DxfWriter
 	{

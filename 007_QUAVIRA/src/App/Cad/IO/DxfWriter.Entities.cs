@@ -2,14 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
-using Cad.Base;
+using QUAVIRA.Cad.Base;
 using QUAVIRA.Cad.IO.Dwg;
 using QUAVIRA.Cad.Model;
 using QUAVIRA.Cad.Model.Entities;
 using QUAVIRA.Cad.Model.Objects;
 using QUAVIRA.Math;
 
-namespace App.Cad.IO
+namespace QUAVIRA.Cad.IO
 {
    partial class DxfWriter
    {

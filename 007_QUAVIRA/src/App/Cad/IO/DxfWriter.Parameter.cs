@@ -6,7 +6,7 @@ using QUAVIRA.Cad.Model.Objects.DynamicBlock;
 using QUAVIRA.Cad.Model.Objects.DynamicBlock.Utils;
 using QUAVIRA.Math;
 
-namespace App.Cad.IO
+namespace QUAVIRA.Cad.IO
 {
 	/// <summary>
 	/// Encapsulates the writing of dxf files to streams.

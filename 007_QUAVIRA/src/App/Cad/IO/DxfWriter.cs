@@ -1,22 +1,22 @@
 using System;
 using System.Text;
-using Cad.Base;
+using QUAVIRA.Cad.Base;
 using QUAVIRA.Cad.Model;
 using QUAVIRA.Cad.Model.Entities;
 using QUAVIRA.Cad.Model.Objects;
-using Cad.Model.Tables;
+using QUAVIRA.Cad.Model.Tables;
 using QUAVIRA.Math;
-using DxfBlock = Cad.Model.Tables.DxfBlock;
-using DxfLayer = Cad.Model.Tables.DxfLayer;
+using DxfBlock = QUAVIRA.Cad.Model.Tables.DxfBlock;
+using DxfLayer = QUAVIRA.Cad.Model.Tables.DxfLayer;
 using DxfLayout = QUAVIRA.Cad.Model.Objects.DxfLayout;
-using DxfLineType = Cad.Model.Tables.DxfLineType;
-using DxfTable = Cad.Model.Tables.DxfTable;
-using DxfTextStyle = Cad.Model.Tables.DxfTextStyle;
-using DxfUcs = Cad.Model.Tables.DxfUcs;
-using DxfView = Cad.Model.Tables.DxfView;
-using DxfVPort = Cad.Model.Tables.DxfVPort;
+using DxfLineType = QUAVIRA.Cad.Model.Tables.DxfLineType;
+using DxfTable = QUAVIRA.Cad.Model.Tables.DxfTable;
+using DxfTextStyle = QUAVIRA.Cad.Model.Tables.DxfTextStyle;
+using DxfUcs = QUAVIRA.Cad.Model.Tables.DxfUcs;
+using DxfView = QUAVIRA.Cad.Model.Tables.DxfView;
+using DxfVPort = QUAVIRA.Cad.Model.Tables.DxfVPort;
 
-namespace App.Cad.IO
+namespace QUAVIRA.Cad.IO
 {
 	public partial class DxfWriter
 	{

@@ -1,7 +1,7 @@
 using System;
 using QUAVIRA.Cad.Model;
 
-namespace App.Cad.IO
+namespace QUAVIRA.Cad.IO
 {
 	/// <summary>
 	/// Holds the state shared while one model is written: the model, its target format, the

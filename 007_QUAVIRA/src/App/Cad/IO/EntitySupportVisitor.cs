@@ -1,4 +1,4 @@
-namespace App.Cad.IO;
+namespace QUAVIRA.Cad.IO;
 
 using QUAVIRA.Cad.Model;
 using QUAVIRA.Cad.Model.Acis;

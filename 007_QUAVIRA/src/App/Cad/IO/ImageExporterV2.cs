@@ -1,14 +1,14 @@
 using System.Drawing;
 using System.Drawing.Drawing2D;
-using Cad.Base;
-using App.Cad.Drawing;
+using QUAVIRA.Cad.Base;
+using QUAVIRA.Cad.Drawing;
 using QUAVIRA.Cad.Drawing.Wireframe;
 using QUAVIRA.Cad.Drawing.Wireframe.Gdi;
 using QUAVIRA.Cad.Model;
 using QUAVIRA.Cad.Model.Objects;
 using QUAVIRA.Math;
 
-namespace App.Cad.IO {
+namespace QUAVIRA.Cad.IO {
   /// <summary>
   /// Image exporter alternate that exports image by having both model space and
   /// paper space entities and respecting the viewport areas in paper space.

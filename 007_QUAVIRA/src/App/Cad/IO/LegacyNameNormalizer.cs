@@ -1,7 +1,7 @@
-using Cad.Base;
+using QUAVIRA.Cad.Base;
 using QUAVIRA.Cad.Model;
 
-namespace App.Cad.IO {
+namespace QUAVIRA.Cad.IO {
   /// <summary>
   /// Collection of DXF writer utilities.
   /// </summary>

@@ -1,6 +1,6 @@
 using System;
 
-namespace App.Cad.IO
+namespace QUAVIRA.Cad.IO
 {
     public static class PatternReader
     {

@@ -1,7 +1,7 @@
 using System;
 using QUAVIRA.Cad.Model.Entities;
 
-namespace App.Cad.IO
+namespace QUAVIRA.Cad.IO
 {
     public static class PatternWriter
     {

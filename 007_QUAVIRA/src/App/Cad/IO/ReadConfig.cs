@@ -1,4 +1,4 @@
-namespace App.Cad.IO
+namespace QUAVIRA.Cad.IO
 {
     /// <summary>
     /// Read behavior.

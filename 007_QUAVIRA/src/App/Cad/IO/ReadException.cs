@@ -1,6 +1,6 @@
 using System;
 
-namespace App.Cad.IO
+namespace QUAVIRA.Cad.IO
 {
     /// <summary>
     /// Describes a failed read. Code, detail, stream offset and inner cause are kept in its own

@@ -2,7 +2,7 @@ using System.IO;
 using System.Text;
 using QUAVIRA.Cad.Model.Entities;
 
-namespace App.Cad.IO
+namespace QUAVIRA.Cad.IO
 {
     internal class ShxFixedCodeReader : ShxFontReaderBase
     {

@@ -5,7 +5,7 @@ using QUAVIRA;
 using QUAVIRA.Cad;
 using QUAVIRA.Cad.Model.Entities;
 
-namespace App.Cad.IO
+namespace QUAVIRA.Cad.IO
 {
     internal class ShxFontReaderBase
     {

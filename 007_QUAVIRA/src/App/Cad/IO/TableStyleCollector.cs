@@ -3,7 +3,7 @@ using QUAVIRA.Cad.Model.Objects;
 using QUAVIRA.Cad.Model.Objects.Annotations;
 using QUAVIRA.Cad.Model.Objects.DynamicBlock;
 
-namespace App.Cad.IO
+namespace QUAVIRA.Cad.IO
 {
     /// <summary>
     /// A visitor to the DXF model object graph. Remembers the table styles it visits in the model.

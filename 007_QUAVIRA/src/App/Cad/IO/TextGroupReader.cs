@@ -1,8 +1,8 @@
 using System;
 using System.IO;
-using Cad.Base;
+using QUAVIRA.Cad.Base;
 
-namespace App.Cad.IO {
+namespace QUAVIRA.Cad.IO {
 	/// <summary>
 	/// Implements a reader for groups in text format.
 	/// </summary>

@@ -1,7 +1,7 @@
 using System.Globalization;
 using System.IO;
 
-namespace App.Cad.IO {
+namespace QUAVIRA.Cad.IO {
 	internal class TextGroupWriter : TagWriter {
 		private TextWriter writer_;
 

@@ -1,8 +1,8 @@
 using System.IO;
 using System.Text;
-using Cad.Base;
+using QUAVIRA.Cad.Base;
 
-namespace App.Cad.IO {
+namespace QUAVIRA.Cad.IO {
 	/// <summary>
 	/// Implements the difference between DXF binary format versions for reading:
 	/// every group code is read as a 16 bit value.

@@ -1,7 +1,7 @@
 using System.IO;
 using System.Text;
 
-namespace App.Cad.IO {
+namespace QUAVIRA.Cad.IO {
 	/// <summary>
 	/// Implements a writer that ouputs groups to a binary stream. The
 	/// implementation differs from BinaryGroupWriter in that every group

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using QUAVIRA.Cad.Model.Objects;
 
-namespace App.Cad.IO
+namespace QUAVIRA.Cad.IO
 {
 	internal class XRecordHandleReader : HandleReader
 	{

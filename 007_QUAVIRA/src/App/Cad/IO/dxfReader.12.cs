@@ -4,10 +4,10 @@ using System.Globalization;
 using System.IO.Compression;
 using System.Security.Cryptography;
 using System.Text;
-using Cad.Base;
+using QUAVIRA.Cad.Base;
 using QUAVIRA.Math;
 using QUAVIRA.Cad.Drawing;
-using App.Cad.IO.Builders;
+using QUAVIRA.Cad.IO.Builders;
 using QUAVIRA.Cad.Model;
 using QUAVIRA.Cad.Model.Entities;
 using QUAVIRA.Cad.Model.Objects;
@@ -16,7 +16,7 @@ using QUAVIRA.Cad.Model.Objects.DynamicBlock;
 using GraphNodeId = QUAVIRA.Cad.Model.Objects.DynamicBlock.DxfEvalGraph.GraphNodeId;
 using QUAVIRA.Cad.Model.Objects.DynamicBlock.Builders;
 
-namespace App.Cad.IO
+namespace QUAVIRA.Cad.IO
 {
    /// <summary>
    /// Reader for Autodesk DXF files.

@@ -6,7 +6,7 @@ using QUAVIRA.Cad.Model.Objects;
 using QUAVIRA.Cad.Model.Objects.DynamicBlock;
 using QUAVIRA.Math;
 
-namespace App.Cad.IO
+namespace QUAVIRA.Cad.IO
 {
    
    public partial class DxfWriter

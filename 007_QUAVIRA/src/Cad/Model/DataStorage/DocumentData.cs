@@ -1,12 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using App.Cad.IO;
-using Cad.Base;
+using QUAVIRA.Cad.IO;
+using QUAVIRA.Cad.Base;
 using QUAVIRA.Cad.IO.Dwg;
 using QUAVIRA.Diagnostics;
 
-namespace Cad.Model.DataStorage
+namespace QUAVIRA.Cad.Model.DataStorage
 {
    internal class DocumentData : IDumpable
    {

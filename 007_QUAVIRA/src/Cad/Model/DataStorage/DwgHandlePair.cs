@@ -1,7 +1,7 @@
 using QUAVIRA.Cad.IO.Dwg;
 using QUAVIRA.Diagnostics;
 
-namespace Cad.Model.DataStorage;
+namespace QUAVIRA.Cad.Model.DataStorage;
 
 internal class DwgHandlePair : IDumpable
 {

@@ -1,13 +1,13 @@
 using System;
 using System.Runtime.CompilerServices;
-using App.Cad.IO;
+using QUAVIRA.Cad.IO;
 using QUAVIRA.Cad.IO.Dwg;
 using QUAVIRA.Collections.Generic;
 using QUAVIRA.Diagnostics;
 using QUAVIRA.IO;
 using QUAVIRA.Text;
 
-namespace Cad.Model.DataStorage;
+namespace QUAVIRA.Cad.Model.DataStorage;
 
 /// <summary>
 /// Metadata needed to process data stored in dataStorage object as defined in DWG specification.

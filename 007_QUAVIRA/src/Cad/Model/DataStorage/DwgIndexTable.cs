@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using QUAVIRA.Cad.IO.Dwg;
 using QUAVIRA.Diagnostics;
 
-namespace Cad.Model.DataStorage;
+namespace QUAVIRA.Cad.Model.DataStorage;
 
 internal class DwgIndexTable : IDumpable
 {

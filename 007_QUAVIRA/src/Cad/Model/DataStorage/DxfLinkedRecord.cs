@@ -1,4 +1,4 @@
-namespace Cad.Model.DataStorage;
+namespace QUAVIRA.Cad.Model.DataStorage;
 
 internal class DxfLinkedRecord : DxfRecord
 {

@@ -1,10 +1,10 @@
 using System;
 using System.IO;
-using App.Cad.IO;
+using QUAVIRA.Cad.IO;
 using QUAVIRA.Cad.Model;
 using QUAVIRA.IO;
 
-namespace Cad.Model.DataStorage
+namespace QUAVIRA.Cad.Model.DataStorage
 {
     /// <summary>
     /// Holds one typed value read from or written to a DXF record, with its kind chosen by Flags.

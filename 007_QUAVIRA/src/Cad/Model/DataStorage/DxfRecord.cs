@@ -1,8 +1,8 @@
 using System;
-using App.Cad.IO;
+using QUAVIRA.Cad.IO;
 using QUAVIRA.Diagnostics;
 
-namespace Cad.Model.DataStorage;
+namespace QUAVIRA.Cad.Model.DataStorage;
 
 internal class DxfRecord : IDumpable
 {

@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Generic;
-using App.Cad.IO;
+using QUAVIRA.Cad.IO;
 using QUAVIRA.Cad.IO.Dwg;
 using QUAVIRA.Diagnostics;
 
-namespace Cad.Model.DataStorage;
+namespace QUAVIRA.Cad.Model.DataStorage;
 
 internal class DxfTable2 : IDumpable
 {

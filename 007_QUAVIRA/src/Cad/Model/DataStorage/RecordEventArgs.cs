@@ -1,6 +1,6 @@
 using System;
 
-namespace Cad.Model.DataStorage;
+namespace QUAVIRA.Cad.Model.DataStorage;
 
 internal class RecordEventArgs : EventArgs
 {

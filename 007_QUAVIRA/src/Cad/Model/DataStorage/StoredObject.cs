@@ -2,13 +2,13 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
-using Cad.Base;
+using QUAVIRA.Cad.Base;
 using QUAVIRA.Cad.IO.Dwg;
 using QUAVIRA.Diagnostics;
 using QUAVIRA.IO;
 using QUAVIRA.Text;
 
-namespace Cad.Model.DataStorage
+namespace QUAVIRA.Cad.Model.DataStorage
 {
 	internal class StoredObject : IDumpable
 	{
@@ -197,7 +197,7 @@ namespace Cad.Model.DataStorage
 				}
 			}
 
-			public global::Cad.Model.DataStorage.StreamSegment Payload
+			public global::QUAVIRA.Cad.Model.DataStorage.StreamSegment Payload
 			{
 				get
 				{
@@ -232,7 +232,7 @@ namespace Cad.Model.DataStorage
 				{
 					throw new Exception("Unexpected payload size.");
 				}
-				this.payload = new global::Cad.Model.DataStorage.StreamSegment(new PagedMemoryStream(stream.BaseStream, (long)((int)this.payloadSize)), 0, (int)this.payloadSize);
+				this.payload = new global::QUAVIRA.Cad.Model.DataStorage.StreamSegment(new PagedMemoryStream(stream.BaseStream, (long)((int)this.payloadSize)), 0, (int)this.payloadSize);
 			}
 
 			internal override void WriteBody(DocumentData.DwgModelSerializer serializer)
@@ -256,7 +256,7 @@ namespace Cad.Model.DataStorage
 
 			private ulong payloadSize;
 
-			private global::Cad.Model.DataStorage.StreamSegment payload;
+			private global::QUAVIRA.Cad.Model.DataStorage.StreamSegment payload;
 		}
 
 		public class RecordBase

@@ -4,7 +4,7 @@ using QUAVIRA.Cad.IO.Dwg;
 using QUAVIRA.Diagnostics;
 using QUAVIRA.IO;
 
-namespace Cad.Model.DataStorage
+namespace QUAVIRA.Cad.Model.DataStorage
 {
     internal class StreamDataHolder : ObjectPayload, IDumpable
     {

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.IO;
 using QUAVIRA.Collections.Generic;
 
-namespace Cad.Model.DataStorage;
+namespace QUAVIRA.Cad.Model.DataStorage;
 
 internal class StreamMap : Dictionary<ulong, List<Stream>>
 {

@@ -1,7 +1,7 @@
 using System.IO;
 using QUAVIRA.Diagnostics;
 
-namespace Cad.Model.DataStorage;
+namespace QUAVIRA.Cad.Model.DataStorage;
 
 internal class StreamSegment : IDumpable
 {

@@ -1,11 +1,11 @@
-using Cad.Base;
+using QUAVIRA.Cad.Base;
 using QUAVIRA.Cad.IO;
 using QUAVIRA.Cad.Model;
 using QUAVIRA.Cad.Model.Entities;
 using QUAVIRA.Collections;
 using QUAVIRA.Drawing;
 
-namespace Cad.Model.Tables
+namespace QUAVIRA.Cad.Model.Tables
 {
 	/// <summary>
 	/// ActiveKeyedDxfHandledObjectCollection for DxfAppId.

@@ -1,10 +1,10 @@
 using System.Collections.Generic;
-using Cad.Base;
+using QUAVIRA.Cad.Base;
 using QUAVIRA.Cad.Model.Entities;
 using QUAVIRA.Cad.Model.Objects;
 using QUAVIRA.Collections.Generic;
 
-namespace Cad.Model.Tables;
+namespace QUAVIRA.Cad.Model.Tables;
 
 /// <summary>
 /// Visitor used to collect attribute definitions in visitor pattern.

@@ -1,9 +1,9 @@
-using Cad.Base;
+using QUAVIRA.Cad.Base;
 using QUAVIRA.Cad.Model;
 using QUAVIRA.Cad.Model.Objects;
 using QUAVIRA.Collections;
 
-namespace Cad.Model.Tables {
+namespace QUAVIRA.Cad.Model.Tables {
   /// <summary>
   /// Represents a collection of <see cref="DxfView"/>s, keyed by their case insensitive name.
   /// </summary>

@@ -3,7 +3,7 @@ using QUAVIRA.Cad.Model;
 using QUAVIRA.Cad.Model.Entities;
 using QUAVIRA.Cad.Model.Objects;
 
-namespace Cad.Model.Tables {
+namespace QUAVIRA.Cad.Model.Tables {
   /// <summary>
   /// A collection of viewport entity headers that mirrors the
   /// viewports of the active layout.

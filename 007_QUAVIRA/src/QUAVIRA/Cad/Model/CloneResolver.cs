@@ -10,7 +10,7 @@ namespace QUAVIRA.Cad.Model
 		/// otherwise clones, ignores or throws according to the context's resolution type.
 		/// IgnoreMissing yields null.
 		/// </summary>
-		internal static global::Cad.Model.Tables.DxfBlock ResolveBlock(CloneContext context, global::Cad.Model.Tables.DxfBlock block, bool forceClone, System.Action<global::Cad.Model.Tables.DxfBlock, System.Collections.Generic.IList<global::Cad.Base.DxfMessage>> onNameClash = null)
+		internal static global::QUAVIRA.Cad.Model.Tables.DxfBlock ResolveBlock(CloneContext context, global::QUAVIRA.Cad.Model.Tables.DxfBlock block, bool forceClone, System.Action<global::QUAVIRA.Cad.Model.Tables.DxfBlock, System.Collections.Generic.IList<global::QUAVIRA.Cad.Base.DxfMessage>> onNameClash = null)
 		{
 			if (block == null)
 			{
@@ -20,7 +20,7 @@ namespace QUAVIRA.Cad.Model
 			{
 				return block;
 			}
-			global::Cad.Model.Tables.DxfBlock result = (global::Cad.Model.Tables.DxfBlock) context.GetExistingClone((global::Cad.Base.IGraphCloneable) block);
+			global::QUAVIRA.Cad.Model.Tables.DxfBlock result = (global::QUAVIRA.Cad.Model.Tables.DxfBlock) context.GetExistingClone((global::QUAVIRA.Cad.Base.IGraphCloneable) block);
 			string name = block.Name;
 			// The target is only searched by name for a non-forced clone of a block whose abok
 			// flag is clear; when abok is set or the clone is forced, only an earlier clone from
@@ -44,7 +44,7 @@ namespace QUAVIRA.Cad.Model
 				case ReferenceResolutionType.IgnoreMissing:
 					break;
 				case ReferenceResolutionType.CloneMissing:
-					global::Cad.Model.Tables.DxfBlock clone = (global::Cad.Model.Tables.DxfBlock) block.Clone(context);
+					global::QUAVIRA.Cad.Model.Tables.DxfBlock clone = (global::QUAVIRA.Cad.Model.Tables.DxfBlock) block.Clone(context);
 					// The clone takes the possibly renamed name, not the source name.
 					clone.Name = name;
 					// In exact-clone mode clones are returned without being added to any target
@@ -68,13 +68,13 @@ namespace QUAVIRA.Cad.Model
 								onNameClash(clone, context.Messages);
 							}
 						}
-						global::Cad.Model.Tables.DxfBlock existingBlock;
+						global::QUAVIRA.Cad.Model.Tables.DxfBlock existingBlock;
 						context.TargetModel.csq(clone, null, false, out existingBlock);
 					}
 					result = clone;
 					break;
 				case ReferenceResolutionType.FailOnMissing:
-					throw new global::Cad.Base.DxfException(string.Format(StringLookup.GetString(1943), (object) name));
+					throw new global::QUAVIRA.Cad.Base.DxfException(string.Format(StringLookup.GetString(1943), (object) name));
 				}
 			}
 			return result;
@@ -84,11 +84,11 @@ namespace QUAVIRA.Cad.Model
 		/// Builds a block name not yet used in the given collection, derived from the passed name.
 		/// The name must not be empty, since its last character is read.
 		/// </summary>
-		internal static string MakeUniqueBlockName(global::Cad.Model.Tables.DxfBlockCollection blocks, string name, bool longNames)
+		internal static string MakeUniqueBlockName(global::QUAVIRA.Cad.Model.Tables.DxfBlockCollection blocks, string name, bool longNames)
 		{
 			// The name set compares case-insensitively, so a candidate differing from an existing
 			// block only in letter case counts as taken.
-			System.Collections.Generic.SortedSet<string> existingNames = new System.Collections.Generic.SortedSet<string>((System.Collections.Generic.IComparer<string>) new global::Cad.Base.CaseInsensitiveStringComparer());
+			System.Collections.Generic.SortedSet<string> existingNames = new System.Collections.Generic.SortedSet<string>((System.Collections.Generic.IComparer<string>) new global::QUAVIRA.Cad.Base.CaseInsensitiveStringComparer());
 			foreach (string key in blocks.Keys)
 			{
 				existingNames.Add(key);
@@ -162,7 +162,7 @@ namespace QUAVIRA.Cad.Model
 		/// Unlike most resolvers here, IgnoreMissing falls back to the target's zero layer rather
 		/// than null. A null name throws before any lookup.
 		/// </summary>
-		internal static global::Cad.Model.Tables.DxfLayer ResolveLayer(CloneContext context, global::Cad.Model.Tables.DxfLayer layer)
+		internal static global::QUAVIRA.Cad.Model.Tables.DxfLayer ResolveLayer(CloneContext context, global::QUAVIRA.Cad.Model.Tables.DxfLayer layer)
 		{
 			if (layer == null)
 			{
@@ -176,13 +176,13 @@ namespace QUAVIRA.Cad.Model
 			{
 				return layer;
 			}
-			global::Cad.Model.Tables.DxfLayer result = (global::Cad.Model.Tables.DxfLayer) context.GetExistingClone((global::Cad.Base.IGraphCloneable) layer) ?? context.TargetModel.GetLayerWithName(layer.Name);
+			global::QUAVIRA.Cad.Model.Tables.DxfLayer result = (global::QUAVIRA.Cad.Model.Tables.DxfLayer) context.GetExistingClone((global::QUAVIRA.Cad.Base.IGraphCloneable) layer) ?? context.TargetModel.GetLayerWithName(layer.Name);
 			if (result == null)
 			{
 				switch (context.ReferenceResolutionType)
 				{
 				case ReferenceResolutionType.CloneMissing:
-					global::Cad.Model.Tables.DxfLayer clone = (global::Cad.Model.Tables.DxfLayer) layer.Clone(context);
+					global::QUAVIRA.Cad.Model.Tables.DxfLayer clone = (global::QUAVIRA.Cad.Model.Tables.DxfLayer) layer.Clone(context);
 					if (!context.CloneExact)
 					{
 						context.TargetModel.Layers.Add(clone);
@@ -193,7 +193,7 @@ namespace QUAVIRA.Cad.Model
 					result = context.TargetModel.ZeroLayer;
 					break;
 				case ReferenceResolutionType.FailOnMissing:
-					throw new global::Cad.Base.DxfException(string.Format(StringLookup.GetString(1819), (object) layer.Name));
+					throw new global::QUAVIRA.Cad.Base.DxfException(string.Format(StringLookup.GetString(1819), (object) layer.Name));
 				}
 			}
 			return result;
@@ -202,7 +202,7 @@ namespace QUAVIRA.Cad.Model
 		/// <summary>
 		/// Same pattern as layers; with IgnoreMissing the target's default text style is returned.
 		/// </summary>
-		internal static global::Cad.Model.Tables.DxfTextStyle ResolveTextStyle(CloneContext context, global::Cad.Model.Tables.DxfTextStyle textStyle)
+		internal static global::QUAVIRA.Cad.Model.Tables.DxfTextStyle ResolveTextStyle(CloneContext context, global::QUAVIRA.Cad.Model.Tables.DxfTextStyle textStyle)
 		{
 			if (textStyle == null)
 			{
@@ -216,7 +216,7 @@ namespace QUAVIRA.Cad.Model
 			{
 				return textStyle;
 			}
-			global::Cad.Model.Tables.DxfTextStyle result = (global::Cad.Model.Tables.DxfTextStyle) context.GetExistingClone((global::Cad.Base.IGraphCloneable) textStyle);
+			global::QUAVIRA.Cad.Model.Tables.DxfTextStyle result = (global::QUAVIRA.Cad.Model.Tables.DxfTextStyle) context.GetExistingClone((global::QUAVIRA.Cad.Base.IGraphCloneable) textStyle);
 			if (result == null)
 			{
 				context.TargetModel.TextStyles.TryGetValue(textStyle.Name, out result);
@@ -226,7 +226,7 @@ namespace QUAVIRA.Cad.Model
 				switch (context.ReferenceResolutionType)
 				{
 				case ReferenceResolutionType.CloneMissing:
-					global::Cad.Model.Tables.DxfTextStyle clone = (global::Cad.Model.Tables.DxfTextStyle) textStyle.Clone(context);
+					global::QUAVIRA.Cad.Model.Tables.DxfTextStyle clone = (global::QUAVIRA.Cad.Model.Tables.DxfTextStyle) textStyle.Clone(context);
 					if (!context.CloneExact)
 					{
 						context.TargetModel.TextStyles.Add(clone);
@@ -237,7 +237,7 @@ namespace QUAVIRA.Cad.Model
 					result = context.TargetModel.DefaultTextStyle;
 					break;
 				case ReferenceResolutionType.FailOnMissing:
-					throw new global::Cad.Base.DxfException(string.Format(StringLookup.GetString(14514), (object) textStyle.Name));
+					throw new global::QUAVIRA.Cad.Base.DxfException(string.Format(StringLookup.GetString(14514), (object) textStyle.Name));
 				}
 			}
 			return result;
@@ -246,7 +246,7 @@ namespace QUAVIRA.Cad.Model
 		/// <summary>
 		/// Same pattern; with IgnoreMissing the target's continuous line type is returned.
 		/// </summary>
-		internal static global::Cad.Model.Tables.DxfLineType ResolveLineType(CloneContext context, global::Cad.Model.Tables.DxfLineType lineType)
+		internal static global::QUAVIRA.Cad.Model.Tables.DxfLineType ResolveLineType(CloneContext context, global::QUAVIRA.Cad.Model.Tables.DxfLineType lineType)
 		{
 			if (lineType == null)
 			{
@@ -260,7 +260,7 @@ namespace QUAVIRA.Cad.Model
 			{
 				return lineType;
 			}
-			global::Cad.Model.Tables.DxfLineType result = (global::Cad.Model.Tables.DxfLineType) context.GetExistingClone((global::Cad.Base.IGraphCloneable) lineType);
+			global::QUAVIRA.Cad.Model.Tables.DxfLineType result = (global::QUAVIRA.Cad.Model.Tables.DxfLineType) context.GetExistingClone((global::QUAVIRA.Cad.Base.IGraphCloneable) lineType);
 			if (result == null)
 			{
 				result = context.TargetModel.GetLineTypeWithName(lineType.Name);
@@ -270,7 +270,7 @@ namespace QUAVIRA.Cad.Model
 				switch (context.ReferenceResolutionType)
 				{
 				case ReferenceResolutionType.CloneMissing:
-					global::Cad.Model.Tables.DxfLineType clone = (global::Cad.Model.Tables.DxfLineType) lineType.Clone(context);
+					global::QUAVIRA.Cad.Model.Tables.DxfLineType clone = (global::QUAVIRA.Cad.Model.Tables.DxfLineType) lineType.Clone(context);
 					if (!context.CloneExact)
 					{
 						context.TargetModel.LineTypes.Add(clone);
@@ -281,7 +281,7 @@ namespace QUAVIRA.Cad.Model
 					result = context.TargetModel.ContinuousLineType;
 					break;
 				case ReferenceResolutionType.FailOnMissing:
-					throw new global::Cad.Base.DxfException(string.Format(StringLookup.GetString(14395), (object) lineType.Name));
+					throw new global::QUAVIRA.Cad.Base.DxfException(string.Format(StringLookup.GetString(14395), (object) lineType.Name));
 				}
 			}
 			return result;
@@ -291,7 +291,7 @@ namespace QUAVIRA.Cad.Model
 		/// A UCS without a name is always cloned on its own and never looked up or added to a
 		/// table.
 		/// </summary>
-		internal static global::Cad.Model.Tables.DxfUcs ResolveUcs(CloneContext context, global::Cad.Model.Tables.DxfUcs ucs)
+		internal static global::QUAVIRA.Cad.Model.Tables.DxfUcs ResolveUcs(CloneContext context, global::QUAVIRA.Cad.Model.Tables.DxfUcs ucs)
 		{
 			if (ucs == null)
 			{
@@ -301,11 +301,11 @@ namespace QUAVIRA.Cad.Model
 			{
 				return ucs;
 			}
-			global::Cad.Model.Tables.DxfUcs result;
+			global::QUAVIRA.Cad.Model.Tables.DxfUcs result;
 			// Only named UCS entries take part in lookup and the resolution-type rules.
 			if (ucs.Name != null)
 			{
-				result = (global::Cad.Model.Tables.DxfUcs) context.GetExistingClone((global::Cad.Base.IGraphCloneable) ucs);
+				result = (global::QUAVIRA.Cad.Model.Tables.DxfUcs) context.GetExistingClone((global::QUAVIRA.Cad.Base.IGraphCloneable) ucs);
 				if (result == null)
 				{
 					result = context.TargetModel.GetUcsWithName(ucs.Name);
@@ -317,7 +317,7 @@ namespace QUAVIRA.Cad.Model
 					case ReferenceResolutionType.IgnoreMissing:
 						break;
 					case ReferenceResolutionType.CloneMissing:
-						global::Cad.Model.Tables.DxfUcs clone = (global::Cad.Model.Tables.DxfUcs) ucs.Clone(context);
+						global::QUAVIRA.Cad.Model.Tables.DxfUcs clone = (global::QUAVIRA.Cad.Model.Tables.DxfUcs) ucs.Clone(context);
 						if (!context.CloneExact)
 						{
 							context.TargetModel.UcsCollection.Add(clone);
@@ -325,13 +325,13 @@ namespace QUAVIRA.Cad.Model
 						result = clone;
 						break;
 					case ReferenceResolutionType.FailOnMissing:
-						throw new global::Cad.Base.DxfException(string.Format(StringLookup.GetString(14828), (object) ucs.Name));
+						throw new global::QUAVIRA.Cad.Base.DxfException(string.Format(StringLookup.GetString(14828), (object) ucs.Name));
 					}
 				}
 			}
 			else
 			{
-				result = (global::Cad.Model.Tables.DxfUcs) ucs.Clone(context);
+				result = (global::QUAVIRA.Cad.Model.Tables.DxfUcs) ucs.Clone(context);
 			}
 			return result;
 		}
@@ -339,7 +339,7 @@ namespace QUAVIRA.Cad.Model
 		/// <summary>
 		/// Resolvers from here on return null under IgnoreMissing when nothing matches.
 		/// </summary>
-		internal static global::Cad.Model.Tables.DxfAppId ResolveAppId(CloneContext context, global::Cad.Model.Tables.DxfAppId appId)
+		internal static global::QUAVIRA.Cad.Model.Tables.DxfAppId ResolveAppId(CloneContext context, global::QUAVIRA.Cad.Model.Tables.DxfAppId appId)
 		{
 			if (appId == null)
 			{
@@ -353,7 +353,7 @@ namespace QUAVIRA.Cad.Model
 			{
 				return appId;
 			}
-			global::Cad.Model.Tables.DxfAppId result = (global::Cad.Model.Tables.DxfAppId) context.GetExistingClone((global::Cad.Base.IGraphCloneable) appId);
+			global::QUAVIRA.Cad.Model.Tables.DxfAppId result = (global::QUAVIRA.Cad.Model.Tables.DxfAppId) context.GetExistingClone((global::QUAVIRA.Cad.Base.IGraphCloneable) appId);
 			if (result == null)
 			{
 				context.TargetModel.AppIds.TryGetValue(appId.Name, out result);
@@ -365,7 +365,7 @@ namespace QUAVIRA.Cad.Model
 				case ReferenceResolutionType.IgnoreMissing:
 					break;
 				case ReferenceResolutionType.CloneMissing:
-					global::Cad.Model.Tables.DxfAppId clone = (global::Cad.Model.Tables.DxfAppId) appId.Clone(context);
+					global::QUAVIRA.Cad.Model.Tables.DxfAppId clone = (global::QUAVIRA.Cad.Model.Tables.DxfAppId) appId.Clone(context);
 					if (!context.CloneExact)
 					{
 						context.TargetModel.AppIds.Add(clone);
@@ -373,7 +373,7 @@ namespace QUAVIRA.Cad.Model
 					result = clone;
 					break;
 				case ReferenceResolutionType.FailOnMissing:
-					throw new global::Cad.Base.DxfException(string.Format(StringLookup.GetString(14696), (object) appId.Name));
+					throw new global::QUAVIRA.Cad.Base.DxfException(string.Format(StringLookup.GetString(14696), (object) appId.Name));
 				}
 			}
 			return result;
@@ -393,7 +393,7 @@ namespace QUAVIRA.Cad.Model
 			{
 				return tableStyle;
 			}
-			QUAVIRA.Cad.Model.Objects.DxfTableStyle result = (QUAVIRA.Cad.Model.Objects.DxfTableStyle) context.GetExistingClone((global::Cad.Base.IGraphCloneable) tableStyle);
+			QUAVIRA.Cad.Model.Objects.DxfTableStyle result = (QUAVIRA.Cad.Model.Objects.DxfTableStyle) context.GetExistingClone((global::QUAVIRA.Cad.Base.IGraphCloneable) tableStyle);
 			if (result == null)
 			{
 				context.TargetModel.TableStyles.TryGetValue(tableStyle.Name, out result);
@@ -413,13 +413,13 @@ namespace QUAVIRA.Cad.Model
 					result = clone;
 					break;
 				case ReferenceResolutionType.FailOnMissing:
-					throw new global::Cad.Base.DxfException(string.Format(StringLookup.GetString(16140), (object) tableStyle.Name));
+					throw new global::QUAVIRA.Cad.Base.DxfException(string.Format(StringLookup.GetString(16140), (object) tableStyle.Name));
 				}
 			}
 			return result;
 		}
 
-		internal static global::Cad.Model.Tables.DxfDimensionStyle ResolveDimensionStyle(CloneContext context, global::Cad.Model.Tables.DxfDimensionStyle dimensionStyle)
+		internal static global::QUAVIRA.Cad.Model.Tables.DxfDimensionStyle ResolveDimensionStyle(CloneContext context, global::QUAVIRA.Cad.Model.Tables.DxfDimensionStyle dimensionStyle)
 		{
 			if (dimensionStyle == null)
 			{
@@ -433,7 +433,7 @@ namespace QUAVIRA.Cad.Model
 			{
 				return dimensionStyle;
 			}
-			global::Cad.Model.Tables.DxfDimensionStyle result = (global::Cad.Model.Tables.DxfDimensionStyle) context.GetExistingClone((global::Cad.Base.IGraphCloneable) dimensionStyle);
+			global::QUAVIRA.Cad.Model.Tables.DxfDimensionStyle result = (global::QUAVIRA.Cad.Model.Tables.DxfDimensionStyle) context.GetExistingClone((global::QUAVIRA.Cad.Base.IGraphCloneable) dimensionStyle);
 			if (result == null)
 			{
 				context.TargetModel.DimensionStyles.TryGetValue(dimensionStyle.Name, out result);
@@ -445,7 +445,7 @@ namespace QUAVIRA.Cad.Model
 				case ReferenceResolutionType.IgnoreMissing:
 					break;
 				case ReferenceResolutionType.CloneMissing:
-					global::Cad.Model.Tables.DxfDimensionStyle clone = (global::Cad.Model.Tables.DxfDimensionStyle) dimensionStyle.Clone(context);
+					global::QUAVIRA.Cad.Model.Tables.DxfDimensionStyle clone = (global::QUAVIRA.Cad.Model.Tables.DxfDimensionStyle) dimensionStyle.Clone(context);
 					if (!context.CloneExact)
 					{
 						context.TargetModel.DimensionStyles.Add(clone);
@@ -453,13 +453,13 @@ namespace QUAVIRA.Cad.Model
 					result = clone;
 					break;
 				case ReferenceResolutionType.FailOnMissing:
-					throw new global::Cad.Base.DxfException(string.Format(StringLookup.GetString(12403), (object) dimensionStyle.Name));
+					throw new global::QUAVIRA.Cad.Base.DxfException(string.Format(StringLookup.GetString(12403), (object) dimensionStyle.Name));
 				}
 			}
 			return result;
 		}
 
-		internal static global::Cad.Model.Tables.DxfView ResolveView(CloneContext context, global::Cad.Model.Tables.DxfView view)
+		internal static global::QUAVIRA.Cad.Model.Tables.DxfView ResolveView(CloneContext context, global::QUAVIRA.Cad.Model.Tables.DxfView view)
 		{
 			if (view == null)
 			{
@@ -473,7 +473,7 @@ namespace QUAVIRA.Cad.Model
 			{
 				return view;
 			}
-			global::Cad.Model.Tables.DxfView result = (global::Cad.Model.Tables.DxfView) context.GetExistingClone((global::Cad.Base.IGraphCloneable) view);
+			global::QUAVIRA.Cad.Model.Tables.DxfView result = (global::QUAVIRA.Cad.Model.Tables.DxfView) context.GetExistingClone((global::QUAVIRA.Cad.Base.IGraphCloneable) view);
 			if (result == null)
 			{
 				context.TargetModel.Views.TryGetValue(view.Name, out result);
@@ -485,7 +485,7 @@ namespace QUAVIRA.Cad.Model
 				case ReferenceResolutionType.IgnoreMissing:
 					break;
 				case ReferenceResolutionType.CloneMissing:
-					global::Cad.Model.Tables.DxfView clone = (global::Cad.Model.Tables.DxfView) view.Clone(context);
+					global::QUAVIRA.Cad.Model.Tables.DxfView clone = (global::QUAVIRA.Cad.Model.Tables.DxfView) view.Clone(context);
 					if (!context.CloneExact)
 					{
 						context.TargetModel.Views.Add(clone);
@@ -493,13 +493,13 @@ namespace QUAVIRA.Cad.Model
 					result = clone;
 					break;
 				case ReferenceResolutionType.FailOnMissing:
-					throw new global::Cad.Base.DxfException(string.Format(StringLookup.GetString(12293), (object) view.Name));
+					throw new global::QUAVIRA.Cad.Base.DxfException(string.Format(StringLookup.GetString(12293), (object) view.Name));
 				}
 			}
 			return result;
 		}
 
-		internal static global::Cad.Model.Tables.DxfVPort ResolveVPort(CloneContext context, global::Cad.Model.Tables.DxfVPort vport)
+		internal static global::QUAVIRA.Cad.Model.Tables.DxfVPort ResolveVPort(CloneContext context, global::QUAVIRA.Cad.Model.Tables.DxfVPort vport)
 		{
 			if (vport == null)
 			{
@@ -513,7 +513,7 @@ namespace QUAVIRA.Cad.Model
 			{
 				return vport;
 			}
-			global::Cad.Model.Tables.DxfVPort result = (global::Cad.Model.Tables.DxfVPort) context.GetExistingClone((global::Cad.Base.IGraphCloneable) vport);
+			global::QUAVIRA.Cad.Model.Tables.DxfVPort result = (global::QUAVIRA.Cad.Model.Tables.DxfVPort) context.GetExistingClone((global::QUAVIRA.Cad.Base.IGraphCloneable) vport);
 			if (result == null)
 			{
 				context.TargetModel.VPorts.TryGetValue(vport.Name, out result);
@@ -525,7 +525,7 @@ namespace QUAVIRA.Cad.Model
 				case ReferenceResolutionType.IgnoreMissing:
 					break;
 				case ReferenceResolutionType.CloneMissing:
-					global::Cad.Model.Tables.DxfVPort clone = (global::Cad.Model.Tables.DxfVPort) vport.Clone(context);
+					global::QUAVIRA.Cad.Model.Tables.DxfVPort clone = (global::QUAVIRA.Cad.Model.Tables.DxfVPort) vport.Clone(context);
 					if (!context.CloneExact)
 					{
 						context.TargetModel.VPorts.Add(clone);
@@ -533,7 +533,7 @@ namespace QUAVIRA.Cad.Model
 					result = clone;
 					break;
 				case ReferenceResolutionType.FailOnMissing:
-					throw new global::Cad.Base.DxfException(string.Format(StringLookup.GetString(12692), (object) vport.Name));
+					throw new global::QUAVIRA.Cad.Base.DxfException(string.Format(StringLookup.GetString(12692), (object) vport.Name));
 				}
 			}
 			return result;
@@ -543,7 +543,7 @@ namespace QUAVIRA.Cad.Model
 		/// This resolver has no same-model shortcut, so it looks up and may clone even when source
 		/// and target are the same model.
 		/// </summary>
-		internal static global::Cad.Model.Tables.DxfViewportEntityHeader ResolveViewportEntityHeader(CloneContext context, global::Cad.Model.Tables.DxfViewportEntityHeader header)
+		internal static global::QUAVIRA.Cad.Model.Tables.DxfViewportEntityHeader ResolveViewportEntityHeader(CloneContext context, global::QUAVIRA.Cad.Model.Tables.DxfViewportEntityHeader header)
 		{
 			if (header == null)
 			{
@@ -553,7 +553,7 @@ namespace QUAVIRA.Cad.Model
 			{
 				throw new System.Exception(StringLookup.GetString(12601));
 			}
-			global::Cad.Model.Tables.DxfViewportEntityHeader result = (global::Cad.Model.Tables.DxfViewportEntityHeader) context.GetExistingClone((global::Cad.Base.IGraphCloneable) header);
+			global::QUAVIRA.Cad.Model.Tables.DxfViewportEntityHeader result = (global::QUAVIRA.Cad.Model.Tables.DxfViewportEntityHeader) context.GetExistingClone((global::QUAVIRA.Cad.Base.IGraphCloneable) header);
 			if (result == null)
 			{
 				context.TargetModel.abfb.fgd(header.Name, out result);
@@ -565,7 +565,7 @@ namespace QUAVIRA.Cad.Model
 				case ReferenceResolutionType.IgnoreMissing:
 					break;
 				case ReferenceResolutionType.CloneMissing:
-					global::Cad.Model.Tables.DxfViewportEntityHeader clone = (global::Cad.Model.Tables.DxfViewportEntityHeader) header.Clone(context);
+					global::QUAVIRA.Cad.Model.Tables.DxfViewportEntityHeader clone = (global::QUAVIRA.Cad.Model.Tables.DxfViewportEntityHeader) header.Clone(context);
 					if (!context.CloneExact)
 					{
 						context.TargetModel.abfb.Add(clone);
@@ -573,7 +573,7 @@ namespace QUAVIRA.Cad.Model
 					result = clone;
 					break;
 				case ReferenceResolutionType.FailOnMissing:
-					throw new global::Cad.Base.DxfException(string.Format(StringLookup.GetString(13672), (object) header.Name));
+					throw new global::QUAVIRA.Cad.Base.DxfException(string.Format(StringLookup.GetString(13672), (object) header.Name));
 				}
 			}
 			return result;
@@ -598,7 +598,7 @@ namespace QUAVIRA.Cad.Model
 			{
 				return matcher.SourceClass;
 			}
-			DxfClass result = (DxfClass) context.GetExistingClone((global::Cad.Base.IGraphCloneable) matcher.SourceClass);
+			DxfClass result = (DxfClass) context.GetExistingClone((global::QUAVIRA.Cad.Base.IGraphCloneable) matcher.SourceClass);
 			if (result == null)
 			{
 				// Takes the first target class whose application and C++ class names both equal
@@ -619,7 +619,7 @@ namespace QUAVIRA.Cad.Model
 					}
 					break;
 				case ReferenceResolutionType.FailOnMissing:
-					throw new global::Cad.Base.DxfException(string.Format(StringLookup.GetString(13578), (object) matcher.SourceClass.ApplicationName, (object) matcher.SourceClass.CPlusPlusClassName));
+					throw new global::QUAVIRA.Cad.Base.DxfException(string.Format(StringLookup.GetString(13578), (object) matcher.SourceClass.ApplicationName, (object) matcher.SourceClass.CPlusPlusClassName));
 				}
 			}
 			return result;
@@ -642,7 +642,7 @@ namespace QUAVIRA.Cad.Model
 			QUAVIRA.Cad.Model.Objects.DxfColor result = null;
 			if (!string.IsNullOrEmpty(color.Color.Name))
 			{
-				result = (QUAVIRA.Cad.Model.Objects.DxfColor) context.GetExistingClone((global::Cad.Base.IGraphCloneable) color);
+				result = (QUAVIRA.Cad.Model.Objects.DxfColor) context.GetExistingClone((global::QUAVIRA.Cad.Base.IGraphCloneable) color);
 				if (result == null)
 				{
 					result = context.TargetModel.Colors.GetColor(color.Color.ColorBookName, color.Color.Name);
@@ -662,7 +662,7 @@ namespace QUAVIRA.Cad.Model
 						result = clone;
 						break;
 					case ReferenceResolutionType.FailOnMissing:
-						throw new global::Cad.Base.DxfException(string.Format(StringLookup.GetString(14007), (object) color.Color.ColorBookName, (object) color.Color.Name));
+						throw new global::QUAVIRA.Cad.Base.DxfException(string.Format(StringLookup.GetString(14007), (object) color.Color.ColorBookName, (object) color.Color.Name));
 					}
 				}
 			}
@@ -707,7 +707,7 @@ namespace QUAVIRA.Cad.Model
 			T0 clone;
 			if (!string.IsNullOrEmpty(((INamedObject) source).Name))
 			{
-				result = (T0) context.GetExistingClone((global::Cad.Base.IGraphCloneable) source);
+				result = (T0) context.GetExistingClone((global::QUAVIRA.Cad.Base.IGraphCloneable) source);
 				string entryName = null;
 				if ((object) result == null)
 				{
@@ -751,7 +751,7 @@ namespace QUAVIRA.Cad.Model
 						result = clone;
 						break;
 					case ReferenceResolutionType.FailOnMissing:
-						throw new global::Cad.Base.DxfException(StringLookup.GetString(13872) + StringLookup.GetString(13840) + StringLookup.GetString(13854) + ((INamedObject) source).Name + StringLookup.GetString(13831));
+						throw new global::QUAVIRA.Cad.Base.DxfException(StringLookup.GetString(13872) + StringLookup.GetString(13840) + StringLookup.GetString(13854) + ((INamedObject) source).Name + StringLookup.GetString(13831));
 					}
 				}
 			}
@@ -773,7 +773,7 @@ namespace QUAVIRA.Cad.Model
 				return source;
 			}
 			T0 result = default(T0);
-			result = (T0) context.GetExistingClone((global::Cad.Base.IGraphCloneable) source);
+			result = (T0) context.GetExistingClone((global::QUAVIRA.Cad.Base.IGraphCloneable) source);
 			string entryName = null;
 			if ((object) result == null)
 			{
@@ -813,7 +813,7 @@ namespace QUAVIRA.Cad.Model
 					result = clone;
 					break;
 				case ReferenceResolutionType.FailOnMissing:
-					throw new global::Cad.Base.DxfException(StringLookup.GetString(13829) + StringLookup.GetString(14309) + StringLookup.GetString(14307) + entryName + StringLookup.GetString(14316));
+					throw new global::QUAVIRA.Cad.Base.DxfException(StringLookup.GetString(13829) + StringLookup.GetString(14309) + StringLookup.GetString(14307) + entryName + StringLookup.GetString(14316));
 				}
 			}
 			return result;

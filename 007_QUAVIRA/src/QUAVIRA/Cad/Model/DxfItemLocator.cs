@@ -1,6 +1,6 @@
 using QUAVIRA;
 using QUAVIRA.Cad.Base;
-using App.Cad.IO;
+using QUAVIRA.Cad.IO;
 using QUAVIRA.Cad.IO.Dwg;
 
 namespace QUAVIRA.Cad.Model

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
-using Cad.Base;
-using App.Cad.Drawing;
+using QUAVIRA.Cad.Base;
+using QUAVIRA.Cad.Drawing;
 using QUAVIRA.Cad.Drawing.DrawContext;
 using QUAVIRA.Cad.Model.Entities;
 using QUAVIRA.Drawing;

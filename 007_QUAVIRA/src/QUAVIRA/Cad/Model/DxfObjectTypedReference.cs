@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using App.Cad.IO;
+using QUAVIRA.Cad.IO;
 using QUAVIRA.Cad.IO.Builders;
 
 namespace QUAVIRA.Cad.Model {

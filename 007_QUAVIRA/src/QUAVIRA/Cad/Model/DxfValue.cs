@@ -1,6 +1,6 @@
 using System;
 using System.ComponentModel;
-using App.Cad.IO;
+using QUAVIRA.Cad.IO;
 using QUAVIRA.Cad.Model.Objects;
 using QUAVIRA.Cad.Model.Tables;
 using QUAVIRA.Globalization;

@@ -1,5 +1,5 @@
-using Cad.Base;
-using App.Cad.IO;
+using QUAVIRA.Cad.Base;
+using QUAVIRA.Cad.IO;
 using QUAVIRA.Cad.Model.Entities;
 using QUAVIRA.Cad.Model.Tables;
 using QUAVIRA.Collections.Generic;

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
-using Cad.Base;
+using QUAVIRA.Cad.Base;
 using QUAVIRA.Cad.Drawing;
-using App.Cad.IO;
+using QUAVIRA.Cad.IO;
 using QUAVIRA.Cad.Model.Entities;
 using QUAVIRA.Cad.Model.Tables;
 using QUAVIRA.Collections.Generic;

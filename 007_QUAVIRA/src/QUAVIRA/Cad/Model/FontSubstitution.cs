@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Cad.Base;
+using QUAVIRA.Cad.Base;
 using QUAVIRA.Cad.Model.Tables;
 using QUAVIRA.Globalization;
 using QUAVIRA.Logging;

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using App.Cad.IO;
+using QUAVIRA.Cad.IO;
 namespace QUAVIRA.Cad.Model
 {
     /// <summary>

@@ -1,9 +1,9 @@
 using System;
 using QUAVIRA.Cad.Base;
 using QUAVIRA.Cad.Drawing;
-using App.Cad.IO;
+using QUAVIRA.Cad.IO;
 using QUAVIRA.Cad.IO.Dwg;
-using Cad.Model.Tables;
+using QUAVIRA.Cad.Model.Tables;
 using QUAVIRA.Drawing;
 using QUAVIRA.Math;
 

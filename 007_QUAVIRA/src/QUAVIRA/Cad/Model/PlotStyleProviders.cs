@@ -1,4 +1,4 @@
-using App.Cad.Drawing;
+using QUAVIRA.Cad.Drawing;
 using QUAVIRA.Cad.Model.Entities;
 using QUAVIRA.Drawing;
 

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Drawing;
-using Cad.Base;
-using App.Cad.Drawing;
+using QUAVIRA.Cad.Base;
+using QUAVIRA.Cad.Drawing;
 using QUAVIRA.Cad.Drawing.DrawContext;
 using QUAVIRA.Cad.Drawing.Surface;
 using QUAVIRA.Cad.Model.Entities;

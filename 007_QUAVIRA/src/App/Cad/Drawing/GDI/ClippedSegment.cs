@@ -4,7 +4,7 @@ using QUAVIRA.Drawing;
 using QUAVIRA.Math;
 using QUAVIRA.Math.Geometry;
 
-namespace App.Cad.Drawing.GDI;
+namespace QUAVIRA.Cad.Drawing.GDI;
 
 /// <summary>
 /// A line segment clipped against the render state's clipper before drawing on GDI; the raster path

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using QUAVIRA.Math;
 
-namespace App.Cad.Drawing.GDI;
+namespace QUAVIRA.Cad.Drawing.GDI;
 
 /// <summary>
 /// Renders, bounds and transforms its items in list order; later items draw over earlier ones.

@@ -6,7 +6,7 @@ using QUAVIRA.Cad.Model.Entities;
 using QUAVIRA.Drawing;
 using QUAVIRA.Drawing.GDI;
 using System.Drawing.Drawing2D;
-namespace App.Cad.Drawing.GDI
+namespace QUAVIRA.Cad.Drawing.GDI
 {
     /// <summary>
     /// Base state for drawing on a GDI+ Graphics object.

@@ -7,7 +7,7 @@ using QUAVIRA.Cad.Model;
 using QUAVIRA.Math;
 using QUAVIRA.Cad.Model.Tables;
 
-namespace App.Cad.Drawing.GDI
+namespace QUAVIRA.Cad.Drawing.GDI
 {
     /// <summary>
     /// Utilities for drawing on <see cref="Graphics"/>.

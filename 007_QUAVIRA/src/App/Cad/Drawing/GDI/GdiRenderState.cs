@@ -4,7 +4,7 @@ using QUAVIRA.Math.Geometry;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;
-namespace App.Cad.Drawing.GDI
+namespace QUAVIRA.Cad.Drawing.GDI
 {
     /// <summary>
     /// Draw context for rendering with a GDI+ Graphics object.

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
 
-namespace App.Cad.Drawing.GDI
+namespace QUAVIRA.Cad.Drawing.GDI
 {
 	/// <summary>
 	/// Utility class for GDI drawing.

@@ -3,12 +3,12 @@ using QUAVIRA.Cad.Model.Tables;
 using QUAVIRA.Math;
 using QUAVIRA.Math.Geometry;
 using QUAVIRA.Cad.Model;
-using App.Cad.Drawing;
+using QUAVIRA.Cad.Drawing;
 using QUAVIRA.Cad.Model.Entities;
 using QUAVIRA.Drawing;
 using QUAVIRA.Drawing.GDI;
 using System.Drawing.Drawing2D;
-namespace App.Cad.Drawing.GDI
+namespace QUAVIRA.Cad.Drawing.GDI
 {
     /// <summary>
     /// A draw context for drawing with a GDI+ Graphics object.

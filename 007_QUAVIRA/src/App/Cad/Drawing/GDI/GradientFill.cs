@@ -7,7 +7,7 @@ using QUAVIRA.Drawing;
 using QUAVIRA.Math;
 using QUAVIRA.Math.Geometry;
 
-namespace App.Cad.Drawing.GDI;
+namespace QUAVIRA.Cad.Drawing.GDI;
 
 /// <summary>
 /// Fills an area with a two-colour gradient chosen by the gradient's name; the raster render draws

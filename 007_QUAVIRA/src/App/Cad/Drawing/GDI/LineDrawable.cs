@@ -2,7 +2,7 @@ using QUAVIRA.Drawing;
 using QUAVIRA.Math;
 using QUAVIRA.Math.Geometry;
 
-namespace App.Cad.Drawing.GDI
+namespace QUAVIRA.Cad.Drawing.GDI
 {
 	/// <summary>
 	/// Class representing a line segment.

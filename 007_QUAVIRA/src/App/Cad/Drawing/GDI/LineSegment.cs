@@ -1,7 +1,7 @@
 using QUAVIRA.Drawing;
 using QUAVIRA.Math;
 
-namespace App.Cad.Drawing.GDI;
+namespace QUAVIRA.Cad.Drawing.GDI;
 
 /// <summary>
 /// A straight line between two homogeneous points drawn with this style's colour and weight.

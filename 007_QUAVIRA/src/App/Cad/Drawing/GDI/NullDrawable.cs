@@ -1,6 +1,6 @@
 using QUAVIRA.Math;
 
-namespace App.Cad.Drawing.GDI
+namespace QUAVIRA.Cad.Drawing.GDI
 {
 	/// <summary>
 	/// Primitive that draws nothing.

@@ -1,6 +1,6 @@
 using QUAVIRA.Math;
 
-namespace App.Cad.Drawing.GDI;
+namespace QUAVIRA.Cad.Drawing.GDI;
 
 /// <summary>
 /// Restores normal line weights after a PassStarter; if the two are not paired, later items keep

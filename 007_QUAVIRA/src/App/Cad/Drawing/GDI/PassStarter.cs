@@ -1,6 +1,6 @@
 using QUAVIRA.Math;
 
-namespace App.Cad.Drawing.GDI;
+namespace QUAVIRA.Cad.Drawing.GDI;
 
 /// <summary>
 /// Switches the render state to scaled line weights; it has no geometry, so bounds and transforms

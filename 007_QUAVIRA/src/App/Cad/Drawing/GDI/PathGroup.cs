@@ -2,7 +2,7 @@ using System.Drawing.Drawing2D;
 using QUAVIRA.Drawing;
 using QUAVIRA.Math;
 
-namespace App.Cad.Drawing.GDI;
+namespace QUAVIRA.Cad.Drawing.GDI;
 
 /// <summary>
 /// Collects every element into one GraphicsPath so the group is filled or stroked in a single call,

@@ -1,7 +1,7 @@
 using QUAVIRA.Drawing;
 using QUAVIRA.Math;
 
-namespace App.Cad.Drawing.GDI
+namespace QUAVIRA.Cad.Drawing.GDI
 {
 	/// <summary>
 	/// Primitive representing a point in the 3D drawing.

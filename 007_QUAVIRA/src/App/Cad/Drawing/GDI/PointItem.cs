@@ -2,7 +2,7 @@ using System.Drawing;
 using QUAVIRA.Drawing;
 using QUAVIRA.Math;
 
-namespace App.Cad.Drawing.GDI;
+namespace QUAVIRA.Cad.Drawing.GDI;
 
 /// <summary>
 /// Draws a single pixel; coordinates are truncated toward zero, not rounded, so a point at 2.9

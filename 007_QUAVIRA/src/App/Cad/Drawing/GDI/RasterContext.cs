@@ -4,7 +4,7 @@ using QUAVIRA.Drawing;
 using QUAVIRA.Math;
 using QUAVIRA.Math.Geometry;
 
-namespace App.Cad.Drawing.GDI;
+namespace QUAVIRA.Cad.Drawing.GDI;
 
 /// <summary>
 /// A GDI render state that also carries the software rasterizer, so each item can pick the raster

@@ -1,7 +1,7 @@
 using QUAVIRA.Math;
 using QUAVIRA.Math.Geometry;
 
-namespace App.Cad.Drawing.GDI
+namespace QUAVIRA.Cad.Drawing.GDI
 {
 	/// <summary>
 	/// Draws a bitmap that is created at the resolution needed for the current view.

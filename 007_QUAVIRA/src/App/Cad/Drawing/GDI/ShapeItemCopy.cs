@@ -1,7 +1,7 @@
 using QUAVIRA.Drawing;
 using QUAVIRA.Math.Geometry;
 
-namespace App.Cad.Drawing.GDI;
+namespace QUAVIRA.Cad.Drawing.GDI;
 
 /// <summary>
 /// Adds no behaviour to ShapeItem; it is a distinct type only.

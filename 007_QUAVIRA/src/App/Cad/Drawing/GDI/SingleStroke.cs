@@ -1,7 +1,7 @@
 using QUAVIRA.Drawing;
 using QUAVIRA.Math;
 
-namespace App.Cad.Drawing.GDI;
+namespace QUAVIRA.Cad.Drawing.GDI;
 
 /// <summary>
 /// Draws one element with this style; like StrokeGroup, only the colour is set here on the GDI

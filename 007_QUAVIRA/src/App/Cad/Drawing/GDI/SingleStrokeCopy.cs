@@ -1,6 +1,6 @@
 using QUAVIRA.Drawing;
 
-namespace App.Cad.Drawing.GDI;
+namespace QUAVIRA.Cad.Drawing.GDI;
 
 /// <summary>
 /// Adds no behaviour to SingleStroke; it is a distinct type only.

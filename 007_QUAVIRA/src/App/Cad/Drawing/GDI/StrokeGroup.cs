@@ -1,7 +1,7 @@
 using QUAVIRA.Drawing;
 using QUAVIRA.Math;
 
-namespace App.Cad.Drawing.GDI;
+namespace QUAVIRA.Cad.Drawing.GDI;
 
 /// <summary>
 /// Draws each element with this style; the pen colour is set once here and the elements take the

@@ -3,7 +3,7 @@ using QUAVIRA.Math.Geometry;
 using QUAVIRA.Cad.Model.Text;
 using QUAVIRA.Cad.Model;
 
-namespace App.Cad.Drawing.GDI
+namespace QUAVIRA.Cad.Drawing.GDI
 {
 	/// <summary>
 	/// Draws a chunk of text, either as true type text or as shape font paths.

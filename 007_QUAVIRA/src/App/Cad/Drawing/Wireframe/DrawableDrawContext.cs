@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Cad.Model.Tables;
+using QUAVIRA.Cad.Model.Tables;
 using QUAVIRA.Cad.IO;
 using QUAVIRA.Cad.Model;
 using QUAVIRA.Cad.Model.Entities;
@@ -8,7 +8,7 @@ using QUAVIRA.Collections.Generic;
 using QUAVIRA.Math;
 using QUAVIRA.Math.Geometry;
 
-namespace App.Cad.Drawing.Wireframe
+namespace QUAVIRA.Cad.Drawing.Wireframe
 {
   /// <summary>
   /// An extension of <see cref="DrawContext"/> for the drawables that extend <see cref="Drawable"/>.

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using QUAVIRA.Math;
 using QUAVIRA.Math.Geometry;
 
-namespace App.Cad.Drawing.Wireframe
+namespace QUAVIRA.Cad.Drawing.Wireframe
 {
   /// <summary>
   /// Describes the contents of a block (e.g. model space block or some user defined block) as an ordered list of

@@ -7,7 +7,7 @@ using QUAVIRA.Cad.Util;
 using QUAVIRA.Math;
 using QUAVIRA.Math.Geometry;
 
-namespace App.Cad.Drawing.Wireframe {
+namespace QUAVIRA.Cad.Drawing.Wireframe {
     /// <summary>
     /// Utility class for drawable objects.
     /// </summary>

@@ -4,7 +4,7 @@ using QUAVIRA.Drawing;
 using QUAVIRA.Math;
 using QUAVIRA.Math.Geometry;
 
-namespace App.Cad.Drawing.Wireframe {
+namespace QUAVIRA.Cad.Drawing.Wireframe {
     /// <summary>
     /// Drawable for individual entities.
     /// </summary>

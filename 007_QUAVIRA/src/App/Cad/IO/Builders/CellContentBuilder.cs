@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using QUAVIRA.Cad.Model.Entities;
 
-namespace App.Cad.IO.Builders
+namespace QUAVIRA.Cad.IO.Builders
 {
    /// <summary>
    /// Holds a cell content's value handle and attribute links until references are resolved.

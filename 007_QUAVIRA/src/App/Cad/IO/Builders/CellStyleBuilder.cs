@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Text;
 using QUAVIRA.Cad.Model.Objects;
 
-namespace App.Cad.IO.Builders
+namespace QUAVIRA.Cad.IO.Builders
 {
    /// <summary>
    /// Builds a table cell style, taking the shared value-format handling from ValueFormatBuilder.

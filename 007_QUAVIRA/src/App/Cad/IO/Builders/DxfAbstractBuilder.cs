@@ -1,12 +1,12 @@
-namespace App.Cad.IO.Builders;
+namespace QUAVIRA.Cad.IO.Builders;
 
 using System;
 using System.Collections.Generic;
-using global::Cad.Base;
+using global::QUAVIRA.Cad.Base;
 using QUAVIRA.Cad.Model;
 using QUAVIRA.Cad.Model.Entities;
 using QUAVIRA.Cad.Model.Objects;
-using global::Cad.Model.Tables;
+using global::QUAVIRA.Cad.Model.Tables;
 
 /// <summary>Resolves the references of a polyface mesh.</summary>
 internal class PolyfaceMeshLinks : EntityBuilder
@@ -462,7 +462,7 @@ internal class PolygonMeshEntity : QUAVIRA.Cad.Model.Entities.DxfPolygonMeshBase
 	}
 
 	/// <inheritdoc/>
-	public override void DrawInternal(App.Cad.Drawing.DrawContext.Wireframe context, App.Cad.Drawing.IWireframeGraphicsFactory graphics)
+	public override void DrawInternal(QUAVIRA.Cad.Drawing.DrawContext.Wireframe context, QUAVIRA.Cad.Drawing.IWireframeGraphicsFactory graphics)
 	{
 		throw new Exception("not implemented");
 	}
@@ -852,7 +852,7 @@ internal class PolylineEntity : QUAVIRA.Cad.Model.Entities.DxfPolylineBase
 	}
 
 	/// <inheritdoc/>
-	public override void DrawInternal(App.Cad.Drawing.DrawContext.Wireframe context, App.Cad.Drawing.IWireframeGraphicsFactory graphics)
+	public override void DrawInternal(QUAVIRA.Cad.Drawing.DrawContext.Wireframe context, QUAVIRA.Cad.Drawing.IWireframeGraphicsFactory graphics)
 	{
 		throw new Exception("not implemented");
 	}

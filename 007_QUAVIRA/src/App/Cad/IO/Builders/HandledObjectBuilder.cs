@@ -2,14 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 
-using Cad.Base;
+using QUAVIRA.Cad.Base;
 using QUAVIRA.Cad.Model;
 using QUAVIRA.Cad.Model.Entities;
 using QUAVIRA.Cad.Model.InventorDrawing;
 using QUAVIRA.Cad.Model.Objects;
-using Cad.Model.Tables;
+using QUAVIRA.Cad.Model.Tables;
 
-namespace App.Cad.IO.Builders
+namespace QUAVIRA.Cad.IO.Builders
 {
     /// <summary>
     /// Holds the handles read for one object until the whole file has been read. ResolveReferences

@@ -1,7 +1,7 @@
 using System;
 using QUAVIRA.Cad.Model.Entities;
 
-namespace App.Cad.IO.Builders
+namespace QUAVIRA.Cad.IO.Builders
 {
    /// <summary>
    /// Links one table attribute to its attribute definition, whose handle is read first and

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using QUAVIRA.Cad.Model.Entities;
 using QUAVIRA.Cad.Model.Objects;
 
-namespace App.Cad.IO.Builders
+namespace QUAVIRA.Cad.IO.Builders
 {
    /// <summary>
    /// Holds a table content cell's content handle and style id until the table style is known.

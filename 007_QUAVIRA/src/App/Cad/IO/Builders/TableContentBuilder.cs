@@ -1,6 +1,6 @@
 using QUAVIRA.Cad.Model.Objects;
 
-namespace App.Cad.IO.Builders
+namespace QUAVIRA.Cad.IO.Builders
 {
    /// <summary>
    /// Resolves the table style of table content, then the row, column and cell styles that depend

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using QUAVIRA.Cad.Model.Entities;
 using QUAVIRA.Cad.Model.Objects;
 
-namespace App.Cad.IO.Builders
+namespace QUAVIRA.Cad.IO.Builders
 {
    /// <summary>
    /// Collects table entity data while reading and resolves style, cell and format references

@@ -1,7 +1,7 @@
 using QUAVIRA.Cad.Model.Entities;
-using Cad.Model.Tables;
+using QUAVIRA.Cad.Model.Tables;
 
-namespace App.Cad.IO.Builders
+namespace QUAVIRA.Cad.IO.Builders
 {
    /// <summary>
    /// Sets a text entity's style from its stored handle.

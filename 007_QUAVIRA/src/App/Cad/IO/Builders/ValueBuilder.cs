@@ -1,6 +1,6 @@
 using QUAVIRA.Cad.Model;
 
-namespace App.Cad.IO.Builders
+namespace QUAVIRA.Cad.IO.Builders
 {
    /// <summary>
    /// Sets a value's object from its handle once all objects are loaded.

@@ -2,7 +2,7 @@ using System;
 using System.Text;
 using QUAVIRA.Cad.Model.Entities;
 
-namespace App.Cad.IO.Builders
+namespace QUAVIRA.Cad.IO.Builders
 {
    /// <summary>
    /// Holds the flags read for a 3D vertex.

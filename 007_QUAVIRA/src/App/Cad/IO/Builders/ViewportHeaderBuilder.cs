@@ -1,8 +1,8 @@
 using System;
 using System.Text;
-using Cad.Model.Tables;
+using QUAVIRA.Cad.Model.Tables;
 
-namespace App.Cad.IO.Builders
+namespace QUAVIRA.Cad.IO.Builders
 {
    /// <summary>
    /// Holds a viewport entity header and the handle of its view.

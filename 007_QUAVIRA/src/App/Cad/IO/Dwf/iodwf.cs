@@ -7,8 +7,8 @@ using System.Text;
 using System.Xml;
 using System.Xml.XPath;
 
-using Cad.Base;
-using Cad.Model.Tables;
+using QUAVIRA.Cad.Base;
+using QUAVIRA.Cad.Model.Tables;
 using QUAVIRA;
 using QUAVIRA.Cad.Model;
 using QUAVIRA.Cad.Model.Entities;
@@ -16,7 +16,7 @@ using QUAVIRA.Drawing;
 using QUAVIRA.Math;
 using QUAVIRA.Math.Geometry;
 
-namespace App.Cad.IO.Dwf
+namespace QUAVIRA.Cad.IO.Dwf
 {
 internal class DwfConstants
 {
@@ -1415,7 +1415,7 @@ internal class Int32BinaryReader : DwfBinaryReaderBase, DwfOpcodeReader
 }
 }
 
-namespace App.Cad.IO.Builders
+namespace QUAVIRA.Cad.IO.Builders
 {
    internal class ExtendedDataBuilder : BuilderBase
    {

@@ -1,5 +1,5 @@
 using System;
-using App.Cad.Drawing;
+using QUAVIRA.Cad.Drawing;
 using QUAVIRA.Cad.Drawing.Imaging;
 using QUAVIRA.Cad.Model;
 using QUAVIRA.Cad.Model.Entities;

@@ -5,7 +5,7 @@ using QUAVIRA.Cad.Model.Entities;
 using QUAVIRA.Drawing;
 using QUAVIRA.Math;
 using QUAVIRA.Math.Geometry;
-using App.Cad.Drawing;
+using QUAVIRA.Cad.Drawing;
 
 namespace QUAVIRA.Cad.Drawing.Wireframe
 {

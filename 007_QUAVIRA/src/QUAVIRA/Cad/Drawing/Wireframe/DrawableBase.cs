@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
-using App.Cad.Drawing;
-using Cad.Model.Tables;
+using QUAVIRA.Cad.Drawing;
+using QUAVIRA.Cad.Model.Tables;
 using QUAVIRA.Cad.Drawing.Imaging;
 using QUAVIRA.Cad.Model;
 using QUAVIRA.Math;

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
-using App.Cad.Drawing;
-using Cad.Model.Tables;
+using QUAVIRA.Cad.Drawing;
+using QUAVIRA.Cad.Model.Tables;
 
 namespace QUAVIRA.Cad.Drawing.Wireframe
 {

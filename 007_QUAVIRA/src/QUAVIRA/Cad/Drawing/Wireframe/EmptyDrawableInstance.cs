@@ -1,7 +1,7 @@
 using System;
-using App.Cad.Drawing;
+using QUAVIRA.Cad.Drawing;
 using QUAVIRA.Cad.Model.Entities;
-using Cad.Model.Tables;
+using QUAVIRA.Cad.Model.Tables;
 using QUAVIRA.Drawing;
 using QUAVIRA.Math;
 using QUAVIRA.Math.Geometry;

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-using App.Cad.Drawing;
+using QUAVIRA.Cad.Drawing;
 using QUAVIRA.Cad.Actions;
 using QUAVIRA.Cad.Model.Entities;
 using QUAVIRA.Cad.Model.Objects;

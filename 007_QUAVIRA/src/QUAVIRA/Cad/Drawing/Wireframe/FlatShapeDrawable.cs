@@ -1,5 +1,5 @@
 using QUAVIRA.Collections.Generic;
-using App.Cad.Drawing;
+using QUAVIRA.Cad.Drawing;
 using QUAVIRA.Math;
 using QUAVIRA.Math.Geometry;
 

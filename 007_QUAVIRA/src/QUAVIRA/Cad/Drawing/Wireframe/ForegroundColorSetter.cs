@@ -1,5 +1,5 @@
 using System;
-using App.Cad.Drawing;
+using QUAVIRA.Cad.Drawing;
 using QUAVIRA.Cad.Model;
 using QUAVIRA.Math.Geometry;
 using QUAVIRA.Math;

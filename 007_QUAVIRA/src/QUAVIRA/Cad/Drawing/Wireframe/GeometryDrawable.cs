@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using App.Cad.Drawing;
+using QUAVIRA.Cad.Drawing;
 using QUAVIRA.Math;
 using QUAVIRA.Math.Geometry;
 

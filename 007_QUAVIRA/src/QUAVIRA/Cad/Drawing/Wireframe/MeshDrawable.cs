@@ -1,5 +1,5 @@
-using App.Cad.Drawing;
-using Cad.Model.Tables;
+using QUAVIRA.Cad.Drawing;
+using QUAVIRA.Cad.Model.Tables;
 using QUAVIRA.Cad.Model.Entities;
 using QUAVIRA.Cad.Model.ProxyGraphics;
 using QUAVIRA.Collections.Generic;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using QUAVIRA.Math;
 using QUAVIRA.Math.Geometry;
-using App.Cad.Drawing;
+using QUAVIRA.Cad.Drawing;
 using WW.Collections.Generic;
 
 #nullable disable

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
-using App.Cad.Drawing;
-using Cad.Base;
+using QUAVIRA.Cad.Drawing;
+using QUAVIRA.Cad.Base;
 using QUAVIRA.Cad.Model.Entities;
 using QUAVIRA.Collections.Generic;
 using QUAVIRA.Math;

@@ -1,5 +1,5 @@
 using System;
-using App.Cad.Drawing;
+using QUAVIRA.Cad.Drawing;
 using QUAVIRA.Cad.Model.Entities;
 using QUAVIRA.Math;
 using QUAVIRA.Math.Geometry;

@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
 
-using App.Cad.Drawing;
-using Cad.Model.Tables;
+using QUAVIRA.Cad.Drawing;
+using QUAVIRA.Cad.Model.Tables;
 using QUAVIRA.Math;
 using QUAVIRA.Math.Geometry;
 

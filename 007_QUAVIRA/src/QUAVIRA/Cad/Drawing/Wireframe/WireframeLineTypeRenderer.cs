@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
-using App.Cad.Drawing;
-using Cad.Base;
-using Cad.Model.Tables;
+using QUAVIRA.Cad.Drawing;
+using QUAVIRA.Cad.Base;
+using QUAVIRA.Cad.Model.Tables;
 using QUAVIRA.Cad.Model;
 using QUAVIRA.Cad.Model.Entities;
 using WW.Collections.Generic;

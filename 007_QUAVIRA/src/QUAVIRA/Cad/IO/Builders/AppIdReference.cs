@@ -1,7 +1,7 @@
-using App.Cad.IO;
-using Cad.Base;
+using QUAVIRA.Cad.IO;
+using QUAVIRA.Cad.Base;
 using QUAVIRA.Cad.Model;
-using Cad.Model.Tables;
+using QUAVIRA.Cad.Model.Tables;
 
 namespace QUAVIRA.Cad.IO.Builders {
 	/// <summary>

@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
 
-using App.Cad.IO;
+using QUAVIRA.Cad.IO;
 using QUAVIRA.Cad.Model;
-using Cad.Model.Tables;
+using QUAVIRA.Cad.Model.Tables;
 
 namespace QUAVIRA.Cad.IO.Builders
 {

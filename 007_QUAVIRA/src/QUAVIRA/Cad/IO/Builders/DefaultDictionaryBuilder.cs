@@ -1,6 +1,6 @@
 using System.Linq;
 
-using App.Cad.IO;
+using QUAVIRA.Cad.IO;
 using QUAVIRA.Cad.Model.Objects;
 
 namespace QUAVIRA.Cad.IO.Builders

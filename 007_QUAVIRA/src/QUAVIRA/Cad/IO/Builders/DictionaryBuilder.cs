@@ -1,9 +1,9 @@
 using System.Collections.Generic;
 using System.Linq;
 
-using App.Cad.IO;
+using QUAVIRA.Cad.IO;
 using QUAVIRA.Cad.Model.Objects;
-using Cad.Model.Tables;
+using QUAVIRA.Cad.Model.Tables;
 
 namespace QUAVIRA.Cad.IO.Builders
 {

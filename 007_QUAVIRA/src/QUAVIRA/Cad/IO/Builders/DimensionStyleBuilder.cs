@@ -1,10 +1,10 @@
 using System;
 using System.Text;
-using App.Cad.IO;
-using Cad.Base;
+using QUAVIRA.Cad.IO;
+using QUAVIRA.Cad.Base;
 using QUAVIRA.Cad.Model;
 using QUAVIRA.Cad.Model.Entities;
-using Cad.Model.Tables;
+using QUAVIRA.Cad.Model.Tables;
 using QUAVIRA.Cad.Model.Objects;
 
 namespace QUAVIRA.Cad.IO.Builders {

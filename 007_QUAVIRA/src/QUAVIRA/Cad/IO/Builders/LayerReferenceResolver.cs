@@ -1,6 +1,6 @@
-using App.Cad.IO;
+using QUAVIRA.Cad.IO;
 using QUAVIRA.Cad.Model;
-using Cad.Model.Tables;
+using QUAVIRA.Cad.Model.Tables;
 
 namespace QUAVIRA.Cad.IO.Builders {
 	/// <summary>

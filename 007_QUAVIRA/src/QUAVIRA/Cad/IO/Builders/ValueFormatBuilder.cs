@@ -1,7 +1,7 @@
-using App.Cad.IO;
+using QUAVIRA.Cad.IO;
 using QUAVIRA.Cad.Model;
 using QUAVIRA.Cad.Model.Objects;
-using Cad.Model.Tables;
+using QUAVIRA.Cad.Model.Tables;
 
 namespace QUAVIRA.Cad.IO.Builders
 {

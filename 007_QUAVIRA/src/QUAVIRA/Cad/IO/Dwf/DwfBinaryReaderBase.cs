@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 using System.Text;
-using App.Cad.IO;
+using QUAVIRA.Cad.IO;
 using QUAVIRA.Cad.Drawing;
 using QUAVIRA.Cad.Model;
 using QUAVIRA.Cad.Model.Entities;

@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using System.Text;
 
-using Cad.Base;
+using QUAVIRA.Cad.Base;
 using QUAVIRA.Cad.Drawing;
 using QUAVIRA.Cad.Model;
 using QUAVIRA.Cad.Model.Entities;

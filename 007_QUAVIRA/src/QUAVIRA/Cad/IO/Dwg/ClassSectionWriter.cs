@@ -1,5 +1,5 @@
 using System.IO;
-using App.Cad.IO;
+using QUAVIRA.Cad.IO;
 using QUAVIRA.Cad.Model;
 
 namespace QUAVIRA.Cad.IO.Dwg

@@ -4,7 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
-using App.Cad.IO;
+using QUAVIRA.Cad.IO;
 using QUAVIRA.Cad.Model;
 using QUAVIRA.Cad.Model.Entities;
 using WW.IO;

@@ -1,6 +1,6 @@
 using System;
 using System.IO;
-using App.Cad.IO;
+using QUAVIRA.Cad.IO;
 
 namespace QUAVIRA.Cad.IO.Dwg
 {

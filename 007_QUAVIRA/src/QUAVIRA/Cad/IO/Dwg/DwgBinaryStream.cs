@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
-using App.Cad.IO;
+using QUAVIRA.Cad.IO;
 using QUAVIRA.Cad.IO.Dwg.Dwg2007;
 using QUAVIRA.Cad.Model;
 using QUAVIRA.Cad.Model.Text;

@@ -1,4 +1,4 @@
-using App.Cad.IO;
+using QUAVIRA.Cad.IO;
 using QUAVIRA.Cad.Model;
 using QUAVIRA.Cad.Model.Entities;
 using QUAVIRA.Cad.Model.Objects;

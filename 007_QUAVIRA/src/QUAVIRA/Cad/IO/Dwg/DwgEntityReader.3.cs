@@ -1,8 +1,8 @@
 using System;
 using System.Text;
-using App.Cad.IO;
-using Cad.Base;
-using Cad.Model.Tables;
+using QUAVIRA.Cad.IO;
+using QUAVIRA.Cad.Base;
+using QUAVIRA.Cad.Model.Tables;
 using QUAVIRA.Cad.IO.Builders;
 using QUAVIRA.Cad.Model;
 using QUAVIRA.Cad.Model.Entities;

@@ -3,7 +3,7 @@ using QUAVIRA.Cad.IO.Builders;
 using QUAVIRA.Cad.Model;
 using QUAVIRA.Cad.Model.Entities;
 using QUAVIRA.Cad.Model.InventorDrawing;
-using Cad.Model.Tables;
+using QUAVIRA.Cad.Model.Tables;
 using QUAVIRA.Math;
 
 namespace QUAVIRA.Cad.IO.Dwg

@@ -1,5 +1,5 @@
 using System;
-using Cad.Base;
+using QUAVIRA.Cad.Base;
 using QUAVIRA.Cad.IO.Builders;
 using QUAVIRA.Cad.Model;
 using QUAVIRA.Cad.Model.Entities;

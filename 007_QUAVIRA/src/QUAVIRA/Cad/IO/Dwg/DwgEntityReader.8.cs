@@ -10,8 +10,8 @@ using QUAVIRA.Cad.Model.Objects.Internal;
 using QUAVIRA.Math;
 using QUAVIRA.Math.Geometry;
 using QUAVIRA.Cad.IO.Builders;
-using Cad.Base;
-using App.Cad.IO;
+using QUAVIRA.Cad.Base;
+using QUAVIRA.Cad.IO;
 
 namespace QUAVIRA.Cad.IO.Dwg;
 

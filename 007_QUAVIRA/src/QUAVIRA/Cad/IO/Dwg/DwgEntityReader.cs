@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using App.Cad.IO;
-using Cad.Base;
+using QUAVIRA.Cad.IO;
+using QUAVIRA.Cad.Base;
 using QUAVIRA.Cad.IO.Builders;
 using QUAVIRA.Cad.Model;
 using QUAVIRA.IO;

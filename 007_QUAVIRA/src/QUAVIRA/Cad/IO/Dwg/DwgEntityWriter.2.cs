@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using QUAVIRA.Cad.Model;
 using QUAVIRA.Cad.Model.Entities;
 using QUAVIRA.Cad.Model.Objects;
-using Cad.Model.Tables;
+using QUAVIRA.Cad.Model.Tables;
 namespace QUAVIRA.Cad.IO.Dwg
 {
   internal partial class DwgEntityWriter : IEntityVisitor, IObjectVisitor,

@@ -5,7 +5,7 @@ using System.IO;
 using QUAVIRA.Cad.Model;
 using QUAVIRA.Cad.Model.Entities;
 using QUAVIRA.Text;
-using Cad.Model.Tables;
+using QUAVIRA.Cad.Model.Tables;
 using QUAVIRA.Cad.Model.Objects;
 
 namespace QUAVIRA.Cad.IO.Dwg

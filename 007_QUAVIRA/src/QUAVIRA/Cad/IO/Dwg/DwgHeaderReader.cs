@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
-using App.Cad.IO;
-using Cad.Base;
+using QUAVIRA.Cad.IO;
+using QUAVIRA.Cad.Base;
 
 namespace QUAVIRA.Cad.IO.Dwg
 {
@@ -367,20 +367,20 @@ namespace QUAVIRA.Cad.IO.Dwg
                 dxfHeader.DimensionStyleOverrides.ZeroHandling = (QUAVIRA.Cad.Model.ZeroHandling)currentReader.ReadRawByte();
                 dxfHeader.DimensionStyleOverrides.SuppressFirstDimensionLine = currentReader.ReadBit();
                 dxfHeader.DimensionStyleOverrides.SuppressSecondDimensionLine = currentReader.ReadBit();
-                dxfHeader.DimensionStyleOverrides.ToleranceAlignment = (global::Cad.Model.Tables.ToleranceAlignment)currentReader.ReadRawByte();
-                dxfHeader.DimensionStyleOverrides.TextHorizontalAlignment = (global::Cad.Model.Tables.DimensionTextHorizontalAlignment)currentReader.ReadRawByte();
+                dxfHeader.DimensionStyleOverrides.ToleranceAlignment = (global::QUAVIRA.Cad.Model.Tables.ToleranceAlignment)currentReader.ReadRawByte();
+                dxfHeader.DimensionStyleOverrides.TextHorizontalAlignment = (global::QUAVIRA.Cad.Model.Tables.DimensionTextHorizontalAlignment)currentReader.ReadRawByte();
                 currentReader.ReadRawByte();
                 // The 16-bit value is truncated to its low byte before the enum cast.
-                dxfHeader.DimensionStyleOverrides.CursorUpdate = (global::Cad.Model.Tables.CursorUpdate)(byte)currentReader.ReadInt16();
+                dxfHeader.DimensionStyleOverrides.CursorUpdate = (global::QUAVIRA.Cad.Model.Tables.CursorUpdate)(byte)currentReader.ReadInt16();
                 dxfHeader.DimensionStyleOverrides.ToleranceZeroHandling = (QUAVIRA.Cad.Model.ZeroHandling)currentReader.ReadRawByte();
                 dxfHeader.DimensionStyleOverrides.AlternateUnitZeroHandling = (QUAVIRA.Cad.Model.ZeroHandling)currentReader.ReadRawByte();
                 dxfHeader.DimensionStyleOverrides.AlternateUnitToleranceZeroHandling = (QUAVIRA.Cad.Model.ZeroHandling)currentReader.ReadRawByte();
-                dxfHeader.DimensionStyleOverrides.TextVerticalAlignment = (global::Cad.Model.Tables.DimensionTextVerticalAlignment)currentReader.ReadRawByte();
+                dxfHeader.DimensionStyleOverrides.TextVerticalAlignment = (global::QUAVIRA.Cad.Model.Tables.DimensionTextVerticalAlignment)currentReader.ReadRawByte();
                 currentReader.ReadShort();
                 dxfHeader.DimensionStyleOverrides.AngularDimensionDecimalPlaces = currentReader.ReadShort();
                 dxfHeader.DimensionStyleOverrides.DecimalPlaces = currentReader.ReadShort();
                 dxfHeader.DimensionStyleOverrides.ToleranceDecimalPlaces = currentReader.ReadShort();
-                dxfHeader.DimensionStyleOverrides.AlternateUnitFormat = (global::Cad.Model.Tables.AlternateUnitFormat)currentReader.ReadShort();
+                dxfHeader.DimensionStyleOverrides.AlternateUnitFormat = (global::QUAVIRA.Cad.Model.Tables.AlternateUnitFormat)currentReader.ReadShort();
                 dxfHeader.DimensionStyleOverrides.AlternateUnitToleranceDecimalPlaces = currentReader.ReadShort();
                 context.TextStyleHandle = currentReader.ReadHandleReference(false);
             }
@@ -397,7 +397,7 @@ namespace QUAVIRA.Cad.IO.Dwg
             {
                 dxfHeader.DimensionStyleOverrides.FixedExtensionLineLength = currentReader.ReadDouble();
                 dxfHeader.DimensionStyleOverrides.JoggedRadiusDimensionTransverseSegmentAngle = currentReader.ReadDouble();
-                dxfHeader.DimensionStyleOverrides.TextBackgroundFillMode = (global::Cad.Model.Tables.DimensionTextBackgroundFillMode)currentReader.ReadShort();
+                dxfHeader.DimensionStyleOverrides.TextBackgroundFillMode = (global::QUAVIRA.Cad.Model.Tables.DimensionTextBackgroundFillMode)currentReader.ReadShort();
                 dxfHeader.DimensionStyleOverrides.TextBackgroundColor = currentReader.ReadColorFrom();
             }
             if (context.IsVersion15OrLater)
@@ -408,13 +408,13 @@ namespace QUAVIRA.Cad.IO.Dwg
                 dxfHeader.DimensionStyleOverrides.TextOutsideHorizontal = currentReader.ReadBit();
                 dxfHeader.DimensionStyleOverrides.SuppressFirstExtensionLine = currentReader.ReadBit();
                 dxfHeader.DimensionStyleOverrides.SuppressSecondExtensionLine = currentReader.ReadBit();
-                dxfHeader.DimensionStyleOverrides.TextVerticalAlignment = (global::Cad.Model.Tables.DimensionTextVerticalAlignment)(byte)currentReader.ReadShort();
+                dxfHeader.DimensionStyleOverrides.TextVerticalAlignment = (global::QUAVIRA.Cad.Model.Tables.DimensionTextVerticalAlignment)(byte)currentReader.ReadShort();
                 dxfHeader.DimensionStyleOverrides.ZeroHandling = (QUAVIRA.Cad.Model.ZeroHandling)(byte)currentReader.ReadShort();
                 dxfHeader.DimensionStyleOverrides.AngularZeroHandling = (QUAVIRA.Cad.Model.ZeroHandling)(byte)currentReader.ReadShort();
             }
             if (dxfVersion >= QUAVIRA.Cad.Model.DxfVersion.AC1021)
             {
-                dxfHeader.DimensionStyleOverrides.ArcLengthSymbolPosition = (global::Cad.Model.Tables.ArcLengthSymbolPosition)currentReader.ReadShort();
+                dxfHeader.DimensionStyleOverrides.ArcLengthSymbolPosition = (global::QUAVIRA.Cad.Model.Tables.ArcLengthSymbolPosition)currentReader.ReadShort();
             }
             dxfHeader.DimensionStyleOverrides.TextHeight = currentReader.ReadDouble();
             dxfHeader.DimensionStyleOverrides.CenterMarkSize = currentReader.ReadDouble();
@@ -450,21 +450,21 @@ namespace QUAVIRA.Cad.IO.Dwg
                 dxfHeader.DimensionStyleOverrides.AngularDimensionDecimalPlaces = currentReader.ReadShort();
                 dxfHeader.DimensionStyleOverrides.DecimalPlaces = currentReader.ReadShort();
                 dxfHeader.DimensionStyleOverrides.ToleranceDecimalPlaces = currentReader.ReadShort();
-                dxfHeader.DimensionStyleOverrides.AlternateUnitFormat = (global::Cad.Model.Tables.AlternateUnitFormat)currentReader.ReadShort();
+                dxfHeader.DimensionStyleOverrides.AlternateUnitFormat = (global::QUAVIRA.Cad.Model.Tables.AlternateUnitFormat)currentReader.ReadShort();
                 dxfHeader.DimensionStyleOverrides.AlternateUnitToleranceDecimalPlaces = currentReader.ReadShort();
                 dxfHeader.DimensionStyleOverrides.AngularDimensionDecimalPlaces = currentReader.ReadShort();
                 dxfHeader.DimensionStyleOverrides.FractionFormat = (QUAVIRA.Cad.Model.FractionFormat)currentReader.ReadShort();
                 dxfHeader.DimensionStyleOverrides.LinearUnitFormat = (QUAVIRA.Cad.Model.LinearUnitFormat)currentReader.ReadShort();
                 dxfHeader.DimensionStyleOverrides.DecimalSeparator = (char)currentReader.ReadShort();
-                dxfHeader.DimensionStyleOverrides.TextMovement = (global::Cad.Model.Tables.TextMovement)currentReader.ReadShort();
-                dxfHeader.DimensionStyleOverrides.TextHorizontalAlignment = (global::Cad.Model.Tables.DimensionTextHorizontalAlignment)(byte)currentReader.ReadShort();
+                dxfHeader.DimensionStyleOverrides.TextMovement = (global::QUAVIRA.Cad.Model.Tables.TextMovement)currentReader.ReadShort();
+                dxfHeader.DimensionStyleOverrides.TextHorizontalAlignment = (global::QUAVIRA.Cad.Model.Tables.DimensionTextHorizontalAlignment)(byte)currentReader.ReadShort();
                 dxfHeader.DimensionStyleOverrides.SuppressFirstDimensionLine = currentReader.ReadBit();
                 dxfHeader.DimensionStyleOverrides.SuppressSecondDimensionLine = currentReader.ReadBit();
-                dxfHeader.DimensionStyleOverrides.ToleranceAlignment = (global::Cad.Model.Tables.ToleranceAlignment)(byte)currentReader.ReadShort();
+                dxfHeader.DimensionStyleOverrides.ToleranceAlignment = (global::QUAVIRA.Cad.Model.Tables.ToleranceAlignment)(byte)currentReader.ReadShort();
                 dxfHeader.DimensionStyleOverrides.ToleranceZeroHandling = (QUAVIRA.Cad.Model.ZeroHandling)(byte)currentReader.ReadShort();
                 dxfHeader.DimensionStyleOverrides.AlternateUnitZeroHandling = (QUAVIRA.Cad.Model.ZeroHandling)(byte)currentReader.ReadShort();
                 dxfHeader.DimensionStyleOverrides.AlternateUnitToleranceZeroHandling = (QUAVIRA.Cad.Model.ZeroHandling)(byte)currentReader.ReadShort();
-                dxfHeader.DimensionStyleOverrides.CursorUpdate = (global::Cad.Model.Tables.CursorUpdate)(byte)currentReader.ReadInt16();
+                dxfHeader.DimensionStyleOverrides.CursorUpdate = (global::QUAVIRA.Cad.Model.Tables.CursorUpdate)(byte)currentReader.ReadInt16();
                 currentReader.ReadShort();
             }
             if (dxfVersion >= QUAVIRA.Cad.Model.DxfVersion.AC1021)
@@ -473,7 +473,7 @@ namespace QUAVIRA.Cad.IO.Dwg
             }
             if (dxfVersion >= QUAVIRA.Cad.Model.DxfVersion.AC1024)
             {
-                dxfHeader.DimensionStyleOverrides.TextDirection = currentReader.ReadBit() ? global::Cad.Model.Tables.TextDirection.RightToLeft : global::Cad.Model.Tables.TextDirection.LeftToRight;
+                dxfHeader.DimensionStyleOverrides.TextDirection = currentReader.ReadBit() ? global::QUAVIRA.Cad.Model.Tables.TextDirection.RightToLeft : global::QUAVIRA.Cad.Model.Tables.TextDirection.LeftToRight;
                 dxfHeader.DimensionStyleOverrides.AltMzf = currentReader.ReadDouble();
                 dxfHeader.DimensionStyleOverrides.Mzf = currentReader.ReadDouble();
             }

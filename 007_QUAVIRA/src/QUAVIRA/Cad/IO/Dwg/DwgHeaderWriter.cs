@@ -1,7 +1,7 @@
 using System;
 using System.IO;
-using App.Cad.IO;
-using Cad.Model.Tables;
+using QUAVIRA.Cad.IO;
+using QUAVIRA.Cad.Model.Tables;
 using QUAVIRA.Cad.Model;
 using QUAVIRA.Cad.Model.Entities;
 using QUAVIRA.Cad.Model.Objects;

@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using System.Text;
 
-using App.Cad.IO;
+using QUAVIRA.Cad.IO;
 using QUAVIRA.Cad.Model;
 using QUAVIRA.Cad.Model.Entities;
 

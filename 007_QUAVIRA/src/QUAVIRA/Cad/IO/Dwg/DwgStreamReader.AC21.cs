@@ -1,6 +1,6 @@
 using System.IO;
 
-using App.Cad.IO;
+using QUAVIRA.Cad.IO;
 using QUAVIRA.Math;
 
 namespace QUAVIRA.Cad.IO.Dwg

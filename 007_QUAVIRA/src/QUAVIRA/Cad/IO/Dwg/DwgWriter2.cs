@@ -2,9 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
-using App.Cad.IO;
-using Cad.Base;
-using Cad.Model.Tables;
+using QUAVIRA.Cad.IO;
+using QUAVIRA.Cad.Base;
+using QUAVIRA.Cad.Model.Tables;
 using QUAVIRA.Cad.IO.Dwg.Dwg2004;
 using QUAVIRA.Cad.Model;
 

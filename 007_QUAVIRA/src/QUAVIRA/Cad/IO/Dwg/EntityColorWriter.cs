@@ -2,13 +2,13 @@ using System;
 using System.IO;
 using System.Text;
 
-using Cad.Base;
+using QUAVIRA.Cad.Base;
 using QUAVIRA.Cad.Drawing;
 using QUAVIRA.Cad.Model;
 using QUAVIRA.Cad.Model.Entities;
 using QUAVIRA.Cad.Model.Objects;
 using QUAVIRA.Cad.Model.Text;
-using App.Cad.IO;
+using QUAVIRA.Cad.IO;
 using QUAVIRA.Math;
 
 namespace QUAVIRA.Cad.IO.Dwg

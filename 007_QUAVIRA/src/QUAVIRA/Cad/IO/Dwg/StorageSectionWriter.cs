@@ -2,9 +2,9 @@ namespace QUAVIRA.Cad.IO.Dwg;
 
 using System;
 using System.IO;
-using App.Cad.IO;
+using QUAVIRA.Cad.IO;
 using QUAVIRA.Cad.Model;
-using global::Cad.Model.DataStorage;
+using global::QUAVIRA.Cad.Model.DataStorage;
 using QUAVIRA.Cad.Model.Entities;
 using WW.IO;
 using QUAVIRA.Math;

@@ -1,6 +1,6 @@
 using System.IO;
 using System.Text;
-using App.Cad.IO;
+using QUAVIRA.Cad.IO;
 
 namespace QUAVIRA.Cad.IO.Dwg
 {

@@ -2,8 +2,8 @@ using System;
 using System.IO;
 using System.Text;
 
-using Cad.Base;
-using App.Cad.IO;
+using QUAVIRA.Cad.Base;
+using QUAVIRA.Cad.IO;
 using QUAVIRA.Cad.Drawing;
 using QUAVIRA.Cad.Model;
 using QUAVIRA.Cad.Model.Entities;

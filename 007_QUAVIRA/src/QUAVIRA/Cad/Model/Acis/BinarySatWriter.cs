@@ -1,7 +1,7 @@
 using System.IO;
 using System.Text;
 using System.Collections.Generic;
-using App.Cad.IO;
+using QUAVIRA.Cad.IO;
 using QUAVIRA.Cad.Model.Acis.SatEntities;
 using QUAVIRA.Math;
 using QUAVIRA.Text;

@@ -1,9 +1,9 @@
 using System;
 using QUAVIRA.Actions;
-using Cad.Base;
-using App.Cad.Drawing;
-using App.Cad.IO;
-using App.Cad.IO.Builders;
+using QUAVIRA.Cad.Base;
+using QUAVIRA.Cad.Drawing;
+using QUAVIRA.Cad.IO;
+using QUAVIRA.Cad.IO.Builders;
 using QUAVIRA.Cad.IO.Dwg;
 using QUAVIRA.Math;
 

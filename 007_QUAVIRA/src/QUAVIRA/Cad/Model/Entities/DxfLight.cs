@@ -2,9 +2,9 @@ using System;
 using System.Collections.Generic;
 
 using QUAVIRA.Cad.Base;
-using App.Cad.Drawing;
+using QUAVIRA.Cad.Drawing;
 using QUAVIRA.Cad.Drawing.GDI;
-using App.Cad.IO;
+using QUAVIRA.Cad.IO;
 using QUAVIRA.Cad.IO.Builders;
 using QUAVIRA.Cad.IO.Dwg;
 using QUAVIRA.Cad.Model.Objects;

@@ -122,7 +122,7 @@ namespace QUAVIRA.Cad.Model.Entities
 				SectionSettings.ExecuteDeep(action, context);
 		}
 
-		internal override void CollectReferences(App.Cad.IO.DxfWriter2 a)
+		internal override void CollectReferences(QUAVIRA.Cad.IO.DxfWriter2 a)
 		{
 			base.CollectReferences(a);
 			if (SectionSettings != null)
@@ -132,14 +132,14 @@ namespace QUAVIRA.Cad.Model.Entities
 		/// <summary>
 		/// This entity produces no wireframe graphics.
 		/// </summary>
-		public override void DrawInternal(App.Cad.Drawing.DrawContext.Wireframe context,
-			App.Cad.Drawing.IWireframeGraphicsFactory graphicsFactory)
+		public override void DrawInternal(QUAVIRA.Cad.Drawing.DrawContext.Wireframe context,
+			QUAVIRA.Cad.Drawing.IWireframeGraphicsFactory graphicsFactory)
 		{
 		}
 
 		public override void
-			DrawInternal(App.Cad.Drawing.DrawContext.Wireframe context,
-				App.Cad.Drawing.IWireframeGraphicsFactory2 graphicsFactory)
+			DrawInternal(QUAVIRA.Cad.Drawing.DrawContext.Wireframe context,
+				QUAVIRA.Cad.Drawing.IWireframeGraphicsFactory2 graphicsFactory)
 		{
 		}
 
@@ -197,7 +197,7 @@ namespace QUAVIRA.Cad.Model.Entities
 				       ProxyFlags.EraseAllowed | ProxyFlags.DisablesProxyWarningDialog);
 		}
 
-		internal override void ReadDxf(App.Cad.IO.DxfReader a,
+		internal override void ReadDxf(QUAVIRA.Cad.IO.DxfReader a,
 			QUAVIRA.Cad.IO.Builders.HandledObjectBuilder b)
 		{
 			// Group code 0 starts the next record, so reading stops there and leaves that group
@@ -229,7 +229,7 @@ namespace QUAVIRA.Cad.Model.Entities
 			}
 		}
 
-		private void ReadSectionSubclass(App.Cad.IO.DxfReader a, QUAVIRA.Cad.IO.Builders.HandledObjectBuilder b)
+		private void ReadSectionSubclass(QUAVIRA.Cad.IO.DxfReader a, QUAVIRA.Cad.IO.Builders.HandledObjectBuilder b)
 		{
 			a.ExpectSubclass(this.AcClass);
 			a.ReadNext();
@@ -242,7 +242,7 @@ namespace QUAVIRA.Cad.Model.Entities
 			}
 		}
 
-		private bool ReadSectionGroup(App.Cad.IO.DxfReader a, QUAVIRA.Cad.IO.Builders.HandledObjectBuilder b)
+		private bool ReadSectionGroup(QUAVIRA.Cad.IO.DxfReader a, QUAVIRA.Cad.IO.Builders.HandledObjectBuilder b)
 		{
 			switch (a.CurrentGroup.Code)
 			{
@@ -360,7 +360,7 @@ namespace QUAVIRA.Cad.Model.Entities
 			this.sectionSettingsReference = a;
 		}
 
-		internal override void WriteDxf(App.Cad.IO.DxfWriter a)
+		internal override void WriteDxf(QUAVIRA.Cad.IO.DxfWriter a)
 		{
 			base.WriteDxf(a);
 			a.WriteValue(100, this.AcClass);

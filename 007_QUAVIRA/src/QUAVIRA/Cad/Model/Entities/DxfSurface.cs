@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Text;
-using App.Cad.Drawing;
-using App.Cad.IO;
+using QUAVIRA.Cad.Drawing;
+using QUAVIRA.Cad.IO;
 using QUAVIRA.Cad.IO.Builders;
 using QUAVIRA.Cad.IO.Dwg;
 using QUAVIRA.Cad.Model.Acis;

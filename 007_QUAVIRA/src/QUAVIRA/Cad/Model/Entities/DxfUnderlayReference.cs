@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
-using App.Cad.Drawing;
-using App.Cad.IO;
+using QUAVIRA.Cad.Drawing;
+using QUAVIRA.Cad.IO;
 using QUAVIRA.Cad.IO.Builders;
 using QUAVIRA.Cad.IO.Dwg;
 using QUAVIRA.Cad.Model.Objects;

@@ -1,6 +1,6 @@
 using System;
-using Cad.Base;
-using Cad.Model.Tables;
+using QUAVIRA.Cad.Base;
+using QUAVIRA.Cad.Model.Tables;
 using QUAVIRA.Cad.Model.Objects;
 
 namespace QUAVIRA.Cad.Model.Entities

@@ -1,4 +1,4 @@
-using Cad.Model.Tables;
+using QUAVIRA.Cad.Model.Tables;
 
 namespace QUAVIRA.Cad.Model.Entities
 {

@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Generic;
 
-using Cad.Base;
+using QUAVIRA.Cad.Base;
 using QUAVIRA.Cad.IO;
 using QUAVIRA.Cad.Model.Objects;
-using Cad.Model.Tables;
+using QUAVIRA.Cad.Model.Tables;
 using QUAVIRA.Collections.Generic;
 using QUAVIRA.Math;
 

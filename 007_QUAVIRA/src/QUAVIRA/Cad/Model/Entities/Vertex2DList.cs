@@ -1,7 +1,7 @@
 #region Using directives
 
 using System.Collections.Generic;
-using App.Cad.IO;
+using QUAVIRA.Cad.IO;
 
 #endregion
 

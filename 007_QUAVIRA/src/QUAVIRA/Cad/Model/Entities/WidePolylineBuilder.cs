@@ -2,8 +2,8 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
-using Cad.Base;
-using App.Cad.Drawing;
+using QUAVIRA.Cad.Base;
+using QUAVIRA.Cad.Drawing;
 using QUAVIRA.Math;
 using QUAVIRA.Math.Geometry;
 

@@ -1,5 +1,5 @@
 using System;
-using App.Cad.IO;
+using QUAVIRA.Cad.IO;
 using QUAVIRA.Math;
 
 namespace QUAVIRA.Cad.Model.Geometry {

@@ -1,7 +1,7 @@
-using App.Cad.Drawing;
-using App.Cad.Drawing.Wireframe;
-using App.Cad.IO;
-using Cad.Model.Tables;
+using QUAVIRA.Cad.Drawing;
+using QUAVIRA.Cad.Drawing.Wireframe;
+using QUAVIRA.Cad.IO;
+using QUAVIRA.Cad.Model.Tables;
 using QUAVIRA.Cad.Model.Entities;
 using QUAVIRA.Math;
 
@@ -89,7 +89,7 @@ namespace QUAVIRA.Cad.Model.InventorDrawing
         /// <param name="context"></param>
         /// <param name="graphics"></param>
         /// <param name="parentGraphicElementBlock"></param>
-        public override void DrawInternal(DrawContext.Surface context, App.Cad.Drawing.Surface.Graphics graphics, App.Cad.Drawing.Surface.IGraphicElementBlock parentGraphicElementBlock)
+        public override void DrawInternal(DrawContext.Surface context, QUAVIRA.Cad.Drawing.Surface.Graphics graphics, QUAVIRA.Cad.Drawing.Surface.IGraphicElementBlock parentGraphicElementBlock)
         {
             if (ShouldDrawNested(context))
                 base.DrawInternal(context, graphics, parentGraphicElementBlock);

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
-using Cad.Base;
-using App.Cad.IO;
+using QUAVIRA.Cad.Base;
+using QUAVIRA.Cad.IO;
 using QUAVIRA.Cad.IO.Dwg;
 using QUAVIRA.Cad.Model;
 using QUAVIRA.Cad.Model.Entities;

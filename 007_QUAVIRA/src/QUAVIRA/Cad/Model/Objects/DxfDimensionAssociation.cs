@@ -1,6 +1,6 @@
 using System;
-using Cad.Base;
-using App.Cad.IO;
+using QUAVIRA.Cad.Base;
+using QUAVIRA.Cad.IO;
 using QUAVIRA.Cad.IO.Builders;
 using QUAVIRA.Cad.IO.Dwg;
 using QUAVIRA.Cad.Model.Entities;

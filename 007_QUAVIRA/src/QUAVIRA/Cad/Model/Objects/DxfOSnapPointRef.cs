@@ -1,6 +1,6 @@
 using System;
 using QUAVIRA.Cad.Model.Entities;
-using App.Cad.IO;
+using QUAVIRA.Cad.IO;
 using QUAVIRA.Cad.IO.Builders;
 using QUAVIRA.Cad.IO.Dwg;
 using System.Xml.Serialization;

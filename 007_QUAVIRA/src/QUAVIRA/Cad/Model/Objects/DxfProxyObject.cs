@@ -5,10 +5,10 @@ using System.Text;
 
 using QUAVIRA.Cad.Base;
 using QUAVIRA.Cad.Drawing;
-using App.Cad.IO;
+using QUAVIRA.Cad.IO;
 using QUAVIRA.Cad.IO.Builders;
 using QUAVIRA.Cad.IO.Dwg;
-using Cad.IO.Dwg.Dwg2007;
+using QUAVIRA.Cad.IO.Dwg.Dwg2007;
 using QUAVIRA.Cad.Model.Entities;
 using QUAVIRA.IO;
 using QUAVIRA.Math;

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
-using App.Cad.IO;
-using Cad.Base;
+using QUAVIRA.Cad.IO;
+using QUAVIRA.Cad.Base;
 using QUAVIRA.Cad.IO.Builders;
 using QUAVIRA.Cad.IO.Dwg;
 

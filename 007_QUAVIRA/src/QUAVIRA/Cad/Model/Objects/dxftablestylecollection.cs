@@ -6,7 +6,7 @@ namespace QUAVIRA.Cad.Model.Objects {
 		/// <summary>
 		/// Constructor.
 		/// </summary>
-		public DxfTableStyleCollection() : base( new global::Cad.Base.CaseInsensitiveStringComparer() ) {
+		public DxfTableStyleCollection() : base( new global::QUAVIRA.Cad.Base.CaseInsensitiveStringComparer() ) {
 		}
 
 		/// <summary>

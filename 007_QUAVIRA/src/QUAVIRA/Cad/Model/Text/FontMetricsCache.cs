@@ -1,7 +1,7 @@
 using System.Collections.Generic ;
 using System.Drawing ;
 using System.Drawing.Drawing2D ;
-using Cad.Base ;
+using QUAVIRA.Cad.Base ;
 using QUAVIRA.Math ;
 using QUAVIRA.Math.Geometry ;
 using QUAVIRA.Text ;

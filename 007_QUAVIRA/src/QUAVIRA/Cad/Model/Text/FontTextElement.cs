@@ -4,7 +4,7 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using QUAVIRA.Math;
 using QUAVIRA.Math.Geometry;
-using App.Cad.Drawing;
+using QUAVIRA.Cad.Drawing;
 
 namespace QUAVIRA.Cad.Model.Text
 {

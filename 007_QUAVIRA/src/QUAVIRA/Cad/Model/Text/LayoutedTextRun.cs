@@ -1,4 +1,4 @@
-using Cad.Base ;
+using QUAVIRA.Cad.Base ;
 using QUAVIRA.Math ;
 using QUAVIRA.Math.Geometry ;
 

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using QUAVIRA.Cad.Model;
 using QUAVIRA.Cad.Model.Entities;
-using Cad.Model.Tables;
+using QUAVIRA.Cad.Model.Tables;
 using QUAVIRA.Math;
 
 namespace QUAVIRA.Cad.Model.Text {

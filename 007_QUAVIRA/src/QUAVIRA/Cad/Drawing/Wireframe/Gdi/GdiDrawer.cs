@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Drawing2D;
-using App.Cad.Drawing;
+using QUAVIRA.Cad.Drawing;
 using QUAVIRA.Cad.Drawing.GDI;
 using QUAVIRA.Cad.Model.Entities;
 using QUAVIRA.Drawing;

@@ -1,4 +1,4 @@
-using App.Cad.IO;
+using QUAVIRA.Cad.IO;
 using System;
 
 namespace QUAVIRA.Cad.IO.Dwg.Dwg2004

@@ -1,5 +1,5 @@
 using System;
-using App.Cad.IO;
+using QUAVIRA.Cad.IO;
 using System.IO;
 
 namespace QUAVIRA.Cad.IO.Dwg.Dwg2004

@@ -1,5 +1,5 @@
 using QUAVIRA.Cad.Base;
-using App.Cad.IO;
+using QUAVIRA.Cad.IO;
 using QUAVIRA.Cad.Model;
 using QUAVIRA.Cad.Model.Entities;
 using QUAVIRA.Math;

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using Cad.Model.Tables;
+using QUAVIRA.Cad.Model.Tables;
 
 
 namespace QUAVIRA.Cad.Model.Objects.Annotations

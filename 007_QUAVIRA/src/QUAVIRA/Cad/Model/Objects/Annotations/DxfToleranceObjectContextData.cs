@@ -1,7 +1,7 @@
-using Cad.Base;
-using App.Cad.IO;
-using App.Cad.IO.Builders;
-using App.Cad.IO.Dwg;
+using QUAVIRA.Cad.Base;
+using QUAVIRA.Cad.IO;
+using QUAVIRA.Cad.IO.Builders;
+using QUAVIRA.Cad.IO.Dwg;
 using QUAVIRA.Cad.Model.Entities;
 using QUAVIRA.Math;
 

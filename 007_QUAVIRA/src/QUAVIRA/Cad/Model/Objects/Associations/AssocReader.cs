@@ -1,4 +1,4 @@
-using App.Cad.IO;
+using QUAVIRA.Cad.IO;
 using QUAVIRA.Cad.Base;
 using QUAVIRA.Cad.Model.Objects.Associations.PersSubentNaming;
 using QUAVIRA.Cad.IO.Builders;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using QUAVIRA.Cad.Base;
 using QUAVIRA.Cad.Model;
 using QUAVIRA.Cad.Model.Entities;
-using App.Cad.IO;
+using QUAVIRA.Cad.IO;
 using QUAVIRA.Cad.IO.Dwg;
 
 namespace QUAVIRA.Cad.Model.Objects.Internal {

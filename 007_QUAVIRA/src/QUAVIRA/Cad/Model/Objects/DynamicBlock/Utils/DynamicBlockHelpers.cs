@@ -1,5 +1,5 @@
-using Cad.Base;
-using Cad.Model.Tables;
+using QUAVIRA.Cad.Base;
+using QUAVIRA.Cad.Model.Tables;
 using QUAVIRA.Cad.Model.Entities;
 
 namespace QUAVIRA.Cad.Model.Objects.DynamicBlock.Utils

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Cad.Base;
+using QUAVIRA.Cad.Base;
 using QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.Support;
 using QUAVIRA.Math;
 
