@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using QUAVIRA.Math;
 using QUAVIRA.Math.Geometry;
 
-namespace QUAVIRA.Cad.Drawing
+namespace QUAVIRA.Math.Geometry
 {
     /// <summary>
     /// 3 dimensional clipper.

@@ -4,7 +4,7 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 	/// Root of constraint graph nodes; Create maps each stored class name to the matching geometry
 	/// or constraint object.
 	/// </summary>
-	public class ConstraintGroupNode : QUAVIRA.Cad.Model.GraphNode
+	public class ConstraintGroupNode : QUAVIRA.Cad.Model.Objects.Associations.GraphNode
 	{
 		internal const string ClassName = "AcConstraintGroupNode";
 		public override string AcClass
