@@ -464,7 +464,7 @@ public partial class DxfReader : IDisposable
                 baseAttrib.VerticalAlignment = (TextVerticalAlignment)(short)tagReader.Value;
                 break;
             case 280:
-                baseAttrib.LockPosition = qau((byte)tagReader.Value);
+                baseAttrib.LockPosition = ByteToBool((byte)tagReader.Value);
                 break;
             // A 101 tag inside an attribute starts an embedded multi-line text. It gets its own
             // builder, and it takes the attribute's color and color name as they stand at this
@@ -800,10 +800,10 @@ public partial class DxfReader : IDisposable
                     mtext.ColumnsData.Gutter = (double)tagReader.Value;
                     break;
                 case 73:
-                    mtext.ColumnsData.AutoHeight = qav((short)tagReader.Value);
+                    mtext.ColumnsData.AutoHeight = ShortToBool((short)tagReader.Value);
                     break;
                 case 74:
-                    mtext.ColumnsData.FlowReversed = qav((short)tagReader.Value);
+                    mtext.ColumnsData.FlowReversed = ShortToBool((short)tagReader.Value);
                     break;
                 // Each 46 tag adds one column, so the column count equals the number of 46 tags,
                 // in file order.
