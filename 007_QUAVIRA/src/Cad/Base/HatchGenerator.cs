@@ -7,6 +7,7 @@ using QUAVIRA.Math.Geometry;
 
 namespace QUAVIRA.Cad.Base
 {
+	using Math = System.Math;
 	internal class HatchGenerator
 	{
 		internal static List<Polyline2D> HatchLinesByAngle(GraphicsConfig config, Polyline2D[] boundaries, Point2D origin, double angle, double spacing, bool excludeIslands)

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 
 namespace QUAVIRA.Cad.Base
 {
+	using Math = System.Math;
 	/// <summary>
 	/// Utility methods to generically trim entities (bounded entities) with each other.
 	/// </summary>

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 
 namespace QUAVIRA.Cad.Drawing
 {
+	using Math = System.Math;
 	internal class GlyphBoxList
 	{
 		public List<GlyphBox> Boxes

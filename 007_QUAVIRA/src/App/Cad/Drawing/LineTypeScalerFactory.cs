@@ -5,6 +5,7 @@ using QUAVIRA.Math.Geometry;
 
 namespace QUAVIRA.Cad.Drawing
 {
+  using Math = System.Math;
   /// <summary>
   /// Chooses an ILineTypeScaler from the linear part of a 3D transform, so line-type pattern
   /// lengths can be scaled to match the drawn geometry, and sums the scaled lengths of polylines.

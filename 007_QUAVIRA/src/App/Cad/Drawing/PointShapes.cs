@@ -8,6 +8,7 @@ using QUAVIRA.Math.Geometry;
 #endregion
 
 namespace QUAVIRA.Cad.Drawing;
+using Math = System.Math;
 
 /// <summary>
 /// Provides access to canonical point representations.

@@ -21,6 +21,7 @@ using Vertex = QUAVIRA.Cad.Model.Entities.DxfHatch.BoundaryPath.Polyline.Vertex;
 
 namespace QUAVIRA.Cad.IO
 {
+	using Math = System.Math;
 	/// <summary>
 	/// Reader for Design Web Format files.
 	/// </summary>

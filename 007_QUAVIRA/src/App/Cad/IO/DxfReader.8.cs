@@ -6,6 +6,7 @@ using QUAVIRA.Cad.Model.Tables;
 using QUAVIRA.Math;
 
 namespace QUAVIRA.Cad.IO;
+using Math = System.Math;
 
 /// <summary>
 /// DXF file loader.

@@ -12,6 +12,7 @@ using QUAVIRA.Math;
 
 namespace QUAVIRA.Cad.IO
 {
+	using Math = System.Math;
 	public partial class DxfReader
 		: IDisposable
 	{

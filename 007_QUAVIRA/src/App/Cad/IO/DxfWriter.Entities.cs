@@ -11,6 +11,7 @@ using QUAVIRA.Math;
 
 namespace QUAVIRA.Cad.IO
 {
+   using Math = System.Math;
    partial class DxfWriter
    {
       #region Helper methods

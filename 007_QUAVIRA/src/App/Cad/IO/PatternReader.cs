@@ -2,6 +2,7 @@ using System;
 
 namespace QUAVIRA.Cad.IO
 {
+    using Math = System.Math;
     public static class PatternReader
     {
         /// <summary>

@@ -3,6 +3,7 @@ using QUAVIRA.Cad.Model.Entities;
 
 namespace QUAVIRA.Cad.IO
 {
+    using Math = System.Math;
     public static class PatternWriter
     {
         public static void WritePatterns(string filename, DxfPattern[] patterns)

@@ -10,6 +10,7 @@ using QUAVIRA.Text;
 
 namespace QUAVIRA.Cad.Model.DataStorage
 {
+	using Math = System.Math;
 	internal class StoredObject : IDumpable
 	{
 		public StoredObject(string name)

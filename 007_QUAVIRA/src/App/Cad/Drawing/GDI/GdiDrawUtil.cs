@@ -9,6 +9,7 @@ using QUAVIRA.Cad.Model.Tables;
 
 namespace QUAVIRA.Cad.Drawing.GDI
 {
+    using Math = System.Math;
     /// <summary>
     /// Utilities for drawing on <see cref="Graphics"/>.
     /// </summary>

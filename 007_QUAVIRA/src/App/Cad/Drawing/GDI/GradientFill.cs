@@ -8,6 +8,7 @@ using QUAVIRA.Math;
 using QUAVIRA.Math.Geometry;
 
 namespace QUAVIRA.Cad.Drawing.GDI;
+using Math = System.Math;
 
 /// <summary>
 /// Fills an area with a two-colour gradient chosen by the gradient's name; the raster render draws

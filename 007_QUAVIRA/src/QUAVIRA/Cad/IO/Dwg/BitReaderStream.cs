@@ -3,6 +3,7 @@ using System.IO;
 
 namespace QUAVIRA.Cad.IO.Dwg
 {
+	using Math = System.Math;
 	/// <summary>
 	/// Read-only stream over a number of bytes read from a bit reader.
 	/// </summary>

@@ -6,6 +6,7 @@ using System.Runtime.InteropServices;
 
 namespace QUAVIRA.Cad.IO.Dwg
 {
+	using Math = System.Math;
 	public class BitmapConvertor
 	{
 		private Hashtable colorCache;

@@ -9,6 +9,7 @@ using QUAVIRA.Cad.IO.Dwg.Dwg2004;
 using QUAVIRA.Cad.Model;
 
 namespace QUAVIRA.Cad.IO.Dwg;
+using Math = System.Math;
 
 /// <summary>
 /// Handles all writing of a file.

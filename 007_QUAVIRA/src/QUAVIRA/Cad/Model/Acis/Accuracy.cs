@@ -1,6 +1,7 @@
 using System;
 
 namespace QUAVIRA.Cad.Model.Acis;
+using Math = System.Math;
 
 /// <summary>
 /// Wraps numerical accuracy to be used in a geometric operation.

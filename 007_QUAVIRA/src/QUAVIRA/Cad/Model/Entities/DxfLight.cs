@@ -12,6 +12,7 @@ using QUAVIRA.Math;
 
 namespace QUAVIRA.Cad.Model.Entities
 {
+    using Math = System.Math;
     /// <summary>
     /// Represents a DXF LIGHT entity.
     /// </summary>

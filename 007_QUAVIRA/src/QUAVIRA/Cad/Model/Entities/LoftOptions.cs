@@ -5,6 +5,7 @@ using QUAVIRA.Cad.IO.Dwg;
 
 namespace QUAVIRA.Cad.Model.Entities
 {
+    using Math = System.Math;
     /// <summary>
     /// Options defining the shape of an AcDbLoftEntity entity.
     /// </summary>
