@@ -317,7 +317,7 @@ internal class DwgWriter2
     {
       this.appInfoSection.PageSize = 128 /*0x80*/;
       MemoryStream ms = new MemoryStream();
-      ai appInfo = new ai();
+      AppInfo appInfo = new AppInfo();
       DwgUtilities.SaveModel(appInfo, ms, this.encoding);
       this.WriteSectionPages(this.appInfoSection, ms, false);
     }
@@ -325,7 +325,7 @@ internal class DwgWriter2
     /// <summary>Writes the application info fields.</summary>
     /// <param name="appInfo">The application info.</param>
     /// <param name="stream"></param>
-    public static void WriteAppInfoFields(ai appInfo, DwgBinaryStream stream)
+    public static void WriteAppInfoFields(AppInfo appInfo, DwgBinaryStream stream)
     {
       stream.WriteInt16PrefixedString(appInfo.abdo);
       stream.WriteUInt32(appInfo.abdn);
