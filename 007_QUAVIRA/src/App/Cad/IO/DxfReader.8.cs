@@ -23,7 +23,7 @@ public partial class DxfReader : IDisposable
         EntityBuilder builder = new EntityBuilder(solid);
         documentBuilder.EntityBuilders.Add(builder);
         Point3D?[] array = new Point3D?[4];
-        pov();
+        AdvanceToken();
         // Group code 0 starts the next record, so it ends this one. A 100 tag picks the subclass
         // reader, and an unknown subclass marker is skipped.
         while (tagReader.GroupCode != 0)
@@ -39,7 +39,7 @@ public partial class DxfReader : IDisposable
                     }
                     else
                     {
-                        pov();
+                        AdvanceToken();
                     }
                 }
                 else
@@ -49,7 +49,7 @@ public partial class DxfReader : IDisposable
             }
             else if (!TrySetSolidValue(builder, solid, array))
             {
-                pov();
+                AdvanceToken();
             }
         }
         // A corner with no tags is skipped rather than added as the origin, so a record with three
@@ -71,12 +71,12 @@ public partial class DxfReader : IDisposable
     private void ReadSolidSubclass(EntityBuilder builder, DxfSolid solid, Point3D?[] points)
     {
         ppv(StringLookup.GetString(75911));
-        pov();
+        AdvanceToken();
         while (!ppw(StringLookup.GetString(75911)))
         {
             if (!TrySetSolidValue(builder, solid, points))
             {
-                pov();
+                AdvanceToken();
             }
         }
     }
@@ -157,7 +157,7 @@ public partial class DxfReader : IDisposable
             default:
                 return TryReadCommonGroup(builder);
         }
-        pov();
+        AdvanceToken();
         return true;
     }
 
@@ -165,7 +165,7 @@ public partial class DxfReader : IDisposable
     {
         EntityBuilder builder = new EntityBuilder(text);
         documentBuilder.EntityBuilders.Add(builder);
-        pov();
+        AdvanceToken();
         while (tagReader.GroupCode != 0)
         {
             if (tagReader.GroupCode == 100)
@@ -179,7 +179,7 @@ public partial class DxfReader : IDisposable
                     }
                     else
                     {
-                        pov();
+                        AdvanceToken();
                     }
                 }
                 else
@@ -190,7 +190,7 @@ public partial class DxfReader : IDisposable
             }
             else if (!TrySetTextValue(builder, text, 73))
             {
-                pov();
+                AdvanceToken();
             }
         }
     }
@@ -198,12 +198,12 @@ public partial class DxfReader : IDisposable
     private void ReadTextSubclass(EntityBuilder builder, DxfText text, int verticalAlignGroupCode)
     {
         ppv(StringLookup.GetString(76245));
-        pov();
+        AdvanceToken();
         while (!ppw(StringLookup.GetString(76245)))
         {
             if (!TrySetTextValue(builder, text, verticalAlignGroupCode))
             {
-                pov();
+                AdvanceToken();
             }
         }
     }
@@ -216,7 +216,7 @@ public partial class DxfReader : IDisposable
         if (tagReader.GroupCode == verticalAlignGroupCode)
         {
             text.VerticalAlignment = (TextVerticalAlignment)tagReader.Value;
-            pov();
+            AdvanceToken();
             return true;
         }
 
@@ -323,7 +323,7 @@ public partial class DxfReader : IDisposable
                 return TryReadCommonGroup(builder);
         }
 
-        pov();
+        AdvanceToken();
         return true;
     }
 
@@ -331,7 +331,7 @@ public partial class DxfReader : IDisposable
     {
         EntityBuilder builder = new EntityBuilder(attdef);
         documentBuilder.EntityBuilders.Add(builder);
-        pov();
+        AdvanceToken();
         while (tagReader.GroupCode != 0)
         {
             if (tagReader.GroupCode == 100)
@@ -347,7 +347,7 @@ public partial class DxfReader : IDisposable
                         }
                         else
                         {
-                            pov();
+                            AdvanceToken();
                         }
                     }
                     else
@@ -364,7 +364,7 @@ public partial class DxfReader : IDisposable
             }
             else if (!TrySetAttributeDefinitionValue(builder, attdef))
             {
-                pov();
+                AdvanceToken();
             }
         }
     }
@@ -372,12 +372,12 @@ public partial class DxfReader : IDisposable
     private void ReadAttributeDefinitionSubclass(EntityBuilder builder, DxfAttributeDefinition attdef)
     {
         ppv(StringLookup.GetString(76349));
-        pov();
+        AdvanceToken();
         while (!ppw(StringLookup.GetString(76349)))
         {
             if (!TrySetAttributeDefinitionValue(builder, attdef))
             {
-                pov();
+                AdvanceToken();
             }
         }
     }
@@ -394,7 +394,7 @@ public partial class DxfReader : IDisposable
         }
 
         attrib.PromptString = (string)tagReader.Value;
-        pov();
+        AdvanceToken();
         return true;
     }
 
@@ -402,7 +402,7 @@ public partial class DxfReader : IDisposable
     {
         EntityBuilder builder = new EntityBuilder(attrib);
         documentBuilder.EntityBuilders.Add(builder);
-        pov();
+        AdvanceToken();
         while (tagReader.GroupCode != 0)
         {
             if (tagReader.GroupCode == 100)
@@ -418,7 +418,7 @@ public partial class DxfReader : IDisposable
                         }
                         else
                         {
-                            pov();
+                            AdvanceToken();
                         }
                     }
                     else
@@ -433,7 +433,7 @@ public partial class DxfReader : IDisposable
             }
             else if (!TrySetAttributeValue(builder, attrib))
             {
-                pov();
+                AdvanceToken();
             }
         }
     }
@@ -441,12 +441,12 @@ public partial class DxfReader : IDisposable
     private void ReadAttributeSubclass(EntityBuilder builder, DxfAttribute attrib)
     {
         ppv(StringLookup.GetString(76691));
-        pov();
+        AdvanceToken();
         while (!ppw(StringLookup.GetString(76691)))
         {
             if (!TrySetAttributeValue(builder, attrib))
             {
-                pov();
+                AdvanceToken();
             }
         }
     }
@@ -498,7 +498,7 @@ public partial class DxfReader : IDisposable
                 return TrySetTextValue(builder, baseAttrib, 74);
         }
 
-        pov();
+        AdvanceToken();
         return true;
     }
 
@@ -509,12 +509,12 @@ public partial class DxfReader : IDisposable
     private void ReadMTextContents(MTextBuilder builder)
     {
         DxfMText mText = (DxfMText)builder.Entity;
-        pov();
+        AdvanceToken();
         while (tagReader.GroupCode != 0 && tagReader.GroupCode != 101)
         {
             if (!TrySetMTextValue(builder, mText))
             {
-                pov();
+                AdvanceToken();
             }
         }
     }
@@ -523,7 +523,7 @@ public partial class DxfReader : IDisposable
     {
         EntityBuilder builder = new EntityBuilder(mtext);
         documentBuilder.EntityBuilders.Add(builder);
-        pov();
+        AdvanceToken();
         while (tagReader.GroupCode != 0)
         {
             if (tagReader.GroupCode == 100)
@@ -537,7 +537,7 @@ public partial class DxfReader : IDisposable
                     }
                     else
                     {
-                        pov();
+                        AdvanceToken();
                     }
                 }
                 else
@@ -547,7 +547,7 @@ public partial class DxfReader : IDisposable
             }
             else if (!TrySetMTextValue(builder, mtext))
             {
-                pov();
+                AdvanceToken();
             }
         }
     }
@@ -555,12 +555,12 @@ public partial class DxfReader : IDisposable
     private void ReadMTextSubclass(EntityBuilder builder, DxfMText mtext)
     {
         ppv(StringLookup.GetString(76614));
-        pov();
+        AdvanceToken();
         while (!ppw(StringLookup.GetString(76614)))
         {
             if (!TrySetMTextValue(builder, mtext))
             {
-                pov();
+                AdvanceToken();
             }
         }
     }
@@ -744,7 +744,7 @@ public partial class DxfReader : IDisposable
                 return TryReadCommonGroup(builder);
         }
 
-        pov();
+        AdvanceToken();
         return true;
     }
 
@@ -755,8 +755,8 @@ public partial class DxfReader : IDisposable
     /// </summary>
     private bool ReadMTextColumns(EntityBuilder builder, DxfMText mtext)
     {
-        pov();
-        for (; tagReader.GroupCode != 0 && tagReader.GroupCode != 101; pov())
+        AdvanceToken();
+        for (; tagReader.GroupCode != 0 && tagReader.GroupCode != 101; AdvanceToken())
         {
             switch (tagReader.GroupCode)
             {
@@ -828,7 +828,7 @@ public partial class DxfReader : IDisposable
         EntityBuilder builder = new EntityBuilder(face);
         documentBuilder.EntityBuilders.Add(builder);
         Point3D?[] array = new Point3D?[4];
-        pov();
+        AdvanceToken();
         while (tagReader.GroupCode != 0)
         {
             if (tagReader.GroupCode == 100)
@@ -842,7 +842,7 @@ public partial class DxfReader : IDisposable
                     }
                     else
                     {
-                        pov();
+                        AdvanceToken();
                     }
                 }
                 else
@@ -852,7 +852,7 @@ public partial class DxfReader : IDisposable
             }
             else if (!TrySet3DFaceValue(builder, face, array))
             {
-                pov();
+                AdvanceToken();
             }
         }
         for (int i = 0; i < array.Length; i++)
@@ -868,12 +868,12 @@ public partial class DxfReader : IDisposable
     private void Read3DFaceSubclass(EntityBuilder builder, Dxf3DFace face, Point3D?[] points)
     {
         ppv(StringLookup.GetString(76600));
-        pov();
+        AdvanceToken();
         while (!ppw(StringLookup.GetString(76600)))
         {
             if (!TrySet3DFaceValue(builder, face, points))
             {
-                pov();
+                AdvanceToken();
             }
         }
     }
@@ -926,7 +926,7 @@ public partial class DxfReader : IDisposable
             default:
                 return TryReadCommonGroup(builder);
         }
-        pov();
+        AdvanceToken();
         return true;
     }
 
@@ -941,7 +941,7 @@ public partial class DxfReader : IDisposable
         Point3D? value = null;
         bool flag = true;
         DxfGradientColor gradientInfo = null;
-        pov();
+        AdvanceToken();
         while (tagReader.GroupCode != 0)
         {
             if (tagReader.GroupCode == 100)
@@ -955,7 +955,7 @@ public partial class DxfReader : IDisposable
                     }
                     else
                     {
-                        pov();
+                        AdvanceToken();
                     }
                 }
                 else
@@ -965,7 +965,7 @@ public partial class DxfReader : IDisposable
             }
             else if (!ParseHatchTag(builder, hatch, ref value, ref flag, ref gradientInfo))
             {
-                pov();
+                AdvanceToken();
             }
         }
     }
@@ -973,12 +973,12 @@ public partial class DxfReader : IDisposable
     private void ReadHatchSubclass(HatchBuilder builder, DxfHatch hatch, ref Point3D? elevationPoint, ref bool isFirstEdge, ref DxfGradientColor gradientInfo)
     {
         ppv(StringLookup.GetString(76997));
-        pov();
+        AdvanceToken();
         while (!ppw(StringLookup.GetString(76997)))
         {
             if (!ParseHatchTag(builder, hatch, ref elevationPoint, ref isFirstEdge, ref gradientInfo))
             {
-                pov();
+                AdvanceToken();
             }
         }
     }

@@ -360,7 +360,7 @@ namespace QUAVIRA.Cad.Model.Entities
                 if (code != 100)
                 {
                     if (!bxs(reader, context))
-                        reader.pov();
+                        reader.AdvanceToken();
                 }
                 else
                 {
@@ -368,7 +368,7 @@ namespace QUAVIRA.Cad.Model.Entities
                     if (!(str == StringLookup.GetString(37827)))
                     {
                         if (!(str == StringLookup.GetString(37833)))
-                            reader.pov();
+                            reader.AdvanceToken();
                         else
                             reader.ReadSubEntity((EntityBuilder)context);
                     }
@@ -383,11 +383,11 @@ namespace QUAVIRA.Cad.Model.Entities
             // Consumes the subclass marker, then reads groups until the next subclass marker or
             // the end of the entity.
             reader.ppv(AcClass);
-            reader.pov();
+            reader.AdvanceToken();
             while (!reader.ppw(AcClass))
             {
                 if (!ReadLightProperty(reader, context))
-                    reader.pov();
+                    reader.AdvanceToken();
             }
         }
 
@@ -492,7 +492,7 @@ namespace QUAVIRA.Cad.Model.Entities
             // flag is never set, so every handled code advances the reader here. The caller's skip
             // is then not reached for these codes.
             if (!flag)
-                reader.pov();
+                reader.AdvanceToken();
             return true;
         }
 

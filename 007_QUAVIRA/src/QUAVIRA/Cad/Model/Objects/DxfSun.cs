@@ -224,7 +224,7 @@ public class DxfSun : DxfObject
 				}
 				else
 				{
-					reader.pov();
+					reader.AdvanceToken();
 				}
 				continue;
 			}
@@ -235,7 +235,7 @@ public class DxfSun : DxfObject
 	private void ReadSunData(DxfReader reader, HandledObjectBuilder builder)
 	{
 		reader.ppv(AcClass);
-		reader.pov();
+		reader.AdvanceToken();
 		// Resets the date to a base value so that code 91 (day) and code 92 (milliseconds) can
 		// arrive in either order and still combine into one moment.
 		dateTime = new DateTime(1, 1, 1);
@@ -243,7 +243,7 @@ public class DxfSun : DxfObject
 		{
 			if (!ReadSunGroup(reader, builder))
 			{
-				reader.pov();
+				reader.AdvanceToken();
 			}
 		}
 	}
@@ -301,7 +301,7 @@ public class DxfSun : DxfObject
 		}
 		if (!flag)
 		{
-			reader.pov();
+			reader.AdvanceToken();
 		}
 		return true;
 	}

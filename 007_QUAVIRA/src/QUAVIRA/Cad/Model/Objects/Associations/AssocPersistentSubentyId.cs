@@ -32,7 +32,7 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 		/// </summary>
 		internal virtual void Read(QUAVIRA.Cad.IO.DxfReader reader)
 		{
-			baseValue = reader.qev(90);
+			baseValue = reader.ReadInt(90);
 		}
 		
 		/// <summary>
@@ -58,9 +58,9 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 			internal override void Read(QUAVIRA.Cad.IO.DxfReader reader)
 			{
 				base.Read(reader);
-				firstValue = reader.qev(90);
-				secondValue = reader.qev(90);
-				flag = reader.qer(290);
+				firstValue = reader.ReadInt(90);
+				secondValue = reader.ReadInt(90);
+				flag = reader.ReadBool(290);
 			}
 			
 			internal override void Write(QUAVIRA.Cad.IO.DxfWriter writer)

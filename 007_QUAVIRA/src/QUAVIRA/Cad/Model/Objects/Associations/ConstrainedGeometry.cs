@@ -55,12 +55,12 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 			base.__nb50c70715eb4c08cb9cacfe3(reader, builder, graph);
 			// The handle is handed over through a callback instead of being assigned on the spot,
 			// which lets the reader supply the reference when it resolves it.
-			reader.qfl(330, SetGeomDependency);
+			reader.ReadHandleWithAction(330, SetGeomDependency);
 			// An id of 0 is what the writer emits when there is no owning rigid set.
-			uint rigidSetId = reader.qew(90);
+			uint rigidSetId = reader.ReadUInt(90);
 			// Ids are looked up through the graph, so a node listed before its rigid set can still
 			// be linked to it.
-			owningRigidSet = graph.hwm<QUAVIRA.Cad.Model.Objects.Associations.ConstrainedGeometry.RigidSet>(reader.acxh, builder, rigidSetId);
+			owningRigidSet = graph.GetRef<QUAVIRA.Cad.Model.Objects.Associations.ConstrainedGeometry.RigidSet>(reader.acxh, builder, rigidSetId);
 		}
 		
 		internal override void __ncf35563bb82f59cca8962952(QUAVIRA.Cad.IO.DxfWriter writer)
@@ -138,8 +138,8 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 			internal override void __nb50c70715eb4c08cb9cacfe3(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.DxfObjectBuilder builder, Graph.NodeReader graph)
 			{
 				base.__nb50c70715eb4c08cb9cacfe3(reader, builder, graph);
-				startPoint = reader.qfb(10);
-				endPoint = reader.qfb(11);
+				startPoint = reader.ReadPoint3D(10);
+				endPoint = reader.ReadPoint3D(11);
 			}
 			
 			internal override void __ncf35563bb82f59cca8962952(QUAVIRA.Cad.IO.DxfWriter writer)
@@ -225,9 +225,9 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 			internal override void __nb50c70715eb4c08cb9cacfe3(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.DxfObjectBuilder builder, Graph.NodeReader graph)
 			{
 				base.__nb50c70715eb4c08cb9cacfe3(reader, builder, graph);
-				isRay = reader.qer(290);
-				startPoint = reader.qfb(10);
-				endPoint = reader.qfb(10);
+				isRay = reader.ReadBool(290);
+				startPoint = reader.ReadPoint3D(10);
+				endPoint = reader.ReadPoint3D(10);
 			}
 			
 			internal override void __ncf35563bb82f59cca8962952(QUAVIRA.Cad.IO.DxfWriter writer)
@@ -265,13 +265,13 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 			internal override void __nb50c70715eb4c08cb9cacfe3(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.DxfObjectBuilder builder, Graph.NodeReader graph)
 			{
 				base.__nb50c70715eb4c08cb9cacfe3(reader, builder, graph);
-				center = reader.qfb(10);
-				firstVector = reader.qfc(10);
-				secondVector = reader.qfc(10);
-				firstValue = reader.qfa(40);
-				secondValue = reader.qfa(40);
-				thirdValue = reader.qfa(40);
-				fourthValue = reader.qfa(40);
+				center = reader.ReadPoint3D(10);
+				firstVector = reader.ReadVector3D(10);
+				secondVector = reader.ReadVector3D(10);
+				firstValue = reader.ReadDouble(40);
+				secondValue = reader.ReadDouble(40);
+				thirdValue = reader.ReadDouble(40);
+				fourthValue = reader.ReadDouble(40);
 			}
 			
 			internal override void __ncf35563bb82f59cca8962952(QUAVIRA.Cad.IO.DxfWriter writer)
@@ -355,11 +355,11 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 			internal override void __nb50c70715eb4c08cb9cacfe3(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.DxfObjectBuilder builder, Graph.NodeReader graph)
 			{
 				base.__nb50c70715eb4c08cb9cacfe3(reader, builder, graph);
-				center = reader.qfb(10);
-				axis = reader.qfc(11);
-				value = reader.qfa(40);
-				firstPoint = reader.qfb(10);
-				secondPoint = reader.qfb(11);
+				center = reader.ReadPoint3D(10);
+				axis = reader.ReadVector3D(11);
+				value = reader.ReadDouble(40);
+				firstPoint = reader.ReadPoint3D(10);
+				secondPoint = reader.ReadPoint3D(11);
 			}
 			
 			internal override void __ncf35563bb82f59cca8962952(QUAVIRA.Cad.IO.DxfWriter writer)
@@ -436,11 +436,11 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 			internal override void __nb50c70715eb4c08cb9cacfe3(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.DxfObjectBuilder builder, Graph.NodeReader graph)
 			{
 				base.__nb50c70715eb4c08cb9cacfe3(reader, builder, graph);
-				pointType = (QUAVIRA.Cad.Model.Objects.Associations.ImplicitPointType)reader.qes(280);
-				pointIndex = reader.qev(90);
+				pointType = (QUAVIRA.Cad.Model.Objects.Associations.ImplicitPointType)reader.ReadByte(280);
+				pointIndex = reader.ReadInt(90);
 				// As with the rigid set, 0 stands for no curve and is resolved through the graph.
-				uint curveId = reader.qew(90);
-				constrainedCurve = graph.hwm<QUAVIRA.Cad.Model.Objects.Associations.ConstrainedGeometry.Curve>(reader.acxh, builder, curveId);
+				uint curveId = reader.ReadUInt(90);
+				constrainedCurve = graph.GetRef<QUAVIRA.Cad.Model.Objects.Associations.ConstrainedGeometry.Curve>(reader.acxh, builder, curveId);
 			}
 			
 			internal override void __ncf35563bb82f59cca8962952(QUAVIRA.Cad.IO.DxfWriter writer)
@@ -468,8 +468,8 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 			internal override void __nb50c70715eb4c08cb9cacfe3(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.DxfObjectBuilder builder, Graph.NodeReader graph)
 			{
 				base.__nb50c70715eb4c08cb9cacfe3(reader, builder, graph);
-				point = reader.qfb(10);
-				direction = reader.qfc(10);
+				point = reader.ReadPoint3D(10);
+				direction = reader.ReadVector3D(10);
 			}
 			
 			internal override void __ncf35563bb82f59cca8962952(QUAVIRA.Cad.IO.DxfWriter writer)
@@ -498,7 +498,7 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 			internal override void __nb50c70715eb4c08cb9cacfe3(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.DxfObjectBuilder builder, Graph.NodeReader graph)
 			{
 				base.__nb50c70715eb4c08cb9cacfe3(reader, builder, graph);
-				position = reader.qfb(10);
+				position = reader.ReadPoint3D(10);
 			}
 			
 			internal override void __ncf35563bb82f59cca8962952(QUAVIRA.Cad.IO.DxfWriter writer)
@@ -565,25 +565,25 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 			internal override void __nb50c70715eb4c08cb9cacfe3(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.DxfObjectBuilder builder, Graph.NodeReader graph)
 			{
 				base.__nb50c70715eb4c08cb9cacfe3(reader, builder, graph);
-				scaleable = reader.qer(290);
+				scaleable = reader.ReadBool(290);
 				double[] values = new double[16];
 				int count;
 				// Always exactly 16 code-40 values, read in the order that ForEachElement writes
 				// them, so the matrix comes back unchanged.
 				for (int i = 0; i < 16; i++)
 				{
-					values[i] = reader.qfa(40);
+					values[i] = reader.ReadDouble(40);
 				}
 				transform = new QUAVIRA.Math.Matrix4D(values);
 				{
 					// Member ids are stored after a count; a count of 0 leaves the list empty.
-					count = reader.qev(90);
+					count = reader.ReadInt(90);
 					int i = 0;
 					for (; i < count; i++)
 					{
 						// Each member id is resolved through the graph, so members may appear
 						// later in the file.
-						constrainedGeometries.Add(graph.hwm<QUAVIRA.Cad.Model.Objects.Associations.ConstrainedGeometry>(reader.acxh, builder, reader.qew(90)));
+						constrainedGeometries.Add(graph.GetRef<QUAVIRA.Cad.Model.Objects.Associations.ConstrainedGeometry>(reader.acxh, builder, reader.ReadUInt(90)));
 					}
 				}
 			}
@@ -649,35 +649,35 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 			{
 				base.__nb50c70715eb4c08cb9cacfe3(reader, builder, graph);
 				nurbsCurve = new QUAVIRA.Math.Geometry.BSplineCurve4D();
-				firstFlag = reader.qet(70);
-				secondFlag = reader.qet(70);
+				firstFlag = reader.ReadShort(70);
+				secondFlag = reader.ReadShort(70);
 				// Each Read builds a new curve, so loading an object twice does not add knots or
 				// points onto the old ones.
-				nurbsCurve.Degree = reader.qev(90);
-				value = reader.qfa(40);
-				int knotCount = reader.qev(90);
-				firstKnotValue = reader.qev(90);
-				secondKnotValue = reader.qev(90);
+				nurbsCurve.Degree = reader.ReadInt(90);
+				value = reader.ReadDouble(40);
+				int knotCount = reader.ReadInt(90);
+				firstKnotValue = reader.ReadInt(90);
+				secondKnotValue = reader.ReadInt(90);
 				int controlPointCount;
 				for (int i = 0; i < knotCount; i++)
 				{
-					nurbsCurve.Knots.Add(reader.qfa(40));
+					nurbsCurve.Knots.Add(reader.ReadDouble(40));
 				}
-				firstValue = reader.qev(90);
-				secondValue = reader.qev(90);
+				firstValue = reader.ReadInt(90);
+				secondValue = reader.ReadInt(90);
 				// Flags are stored as a 32-bit int but only the low 16 bits are kept; for example
 				// 0x10009 becomes 0x0009.
-				splineFlags = (QUAVIRA.Cad.Model.Entities.SplineFlags)(ushort)reader.qev(90);
-				controlPointCount = reader.qev(90);
-				firstControlPointValue = reader.qev(90);
-				secondControlPointValue = reader.qev(90);
+				splineFlags = (QUAVIRA.Cad.Model.Entities.SplineFlags)(ushort)reader.ReadInt(90);
+				controlPointCount = reader.ReadInt(90);
+				firstControlPointValue = reader.ReadInt(90);
+				secondControlPointValue = reader.ReadInt(90);
 				for (int i = 0; i < controlPointCount; i++)
 				{
 					// Points are stored as 3D positions and converted to Vector4D; the writer
 					// converts them back to Point3D.
-					nurbsCurve.ControlPoints.Add((QUAVIRA.Math.Vector4D)reader.qfb(10));
+					nurbsCurve.ControlPoints.Add((QUAVIRA.Math.Vector4D)reader.ReadPoint3D(10));
 				}
-				lastValue = reader.qev(90);
+				lastValue = reader.ReadInt(90);
 			}
 			
 			internal override void __ncf35563bb82f59cca8962952(QUAVIRA.Cad.IO.DxfWriter writer)

@@ -109,7 +109,7 @@ namespace QUAVIRA.Cad.Model.Objects.Internal {
             // skipped one group at a time.
             while (!reader.ppw(StringLookup.GetString(24128))) {
                 if (!ReadGroup(reader, out var done)) {
-                    reader.pov();
+                    reader.AdvanceToken();
                 }
                 if (done) {
                     break;
@@ -136,7 +136,7 @@ namespace QUAVIRA.Cad.Model.Objects.Internal {
                 // are read here, and then the loop ends.
                 case 94: {
                     int count = (int)reader.acok.acrh;
-                    reader.pov();
+                    reader.AdvanceToken();
                     for (int i = 0; i < count; i++) {
                         CellExtensionData segment = new CellExtensionData();
                         segments.Add(segment);
@@ -147,7 +147,7 @@ namespace QUAVIRA.Cad.Model.Objects.Internal {
                 }
             }
             // Every handled or unknown group is consumed, so the loop always moves forward.
-            reader.pov();
+            reader.AdvanceToken();
             return true;
         }
 

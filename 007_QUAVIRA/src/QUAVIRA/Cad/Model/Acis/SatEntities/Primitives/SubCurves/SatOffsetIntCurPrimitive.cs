@@ -12,7 +12,7 @@ public class SatOffsetIntCurPrimitive : SatSubCurvePrimitive
     internal override void ReadFrom(SatReaderBase reader)
     {
         base.ReadFrom(reader);
-        baseCurve = SatCurvePrimitive.oyr(reader);
+        baseCurve = SatCurvePrimitive.ReadCurve(reader);
         firstValue = reader.__n86eed88b66694e8a8a7e78c4();
         secondValue = reader.__n86eed88b66694e8a8a7e78c4();
         direction = reader.__nb3be234474ce52b7146ddfbe();
@@ -33,7 +33,7 @@ public class SatOffsetIntCurPrimitive : SatSubCurvePrimitive
     internal override void __nd50d2feda83fe20b09b1fd1f(SatWriter writer)
     {
         base.__nd50d2feda83fe20b09b1fd1f(writer);
-        SatCurvePrimitive.oys(writer, baseCurve);
+        SatCurvePrimitive.WriteCurve(writer, baseCurve);
         writer.__nb471ea6f5b4692ec0dcc1826(firstValue);
         writer.__nb471ea6f5b4692ec0dcc1826(secondValue);
         // The reader reads no separators, so these writer calls emit layout only and are not read

@@ -16,7 +16,7 @@ public class SatOffsetSurfaceIntCurPrimitive : SatSubCurvePrimitive
         base.ReadFrom(reader);
         firstInterval = new BasicSatInterval(reader);
         secondInterval = new BasicSatInterval(reader);
-        baseCurve = SatCurvePrimitive.oyr(reader);
+        baseCurve = SatCurvePrimitive.ReadCurve(reader);
         curveInterval = new BasicSatInterval(reader);
         firstValue = reader.__n86eed88b66694e8a8a7e78c4();
         secondValue = reader.__n86eed88b66694e8a8a7e78c4();
@@ -28,7 +28,7 @@ public class SatOffsetSurfaceIntCurPrimitive : SatSubCurvePrimitive
         base.__nd50d2feda83fe20b09b1fd1f(writer);
         firstInterval.WriteInterval(writer);
         secondInterval.WriteInterval(writer);
-        SatCurvePrimitive.oys(writer, baseCurve);
+        SatCurvePrimitive.WriteCurve(writer, baseCurve);
         curveInterval.WriteInterval(writer);
         writer.__nb471ea6f5b4692ec0dcc1826(firstValue);
         writer.__nb471ea6f5b4692ec0dcc1826(secondValue);

@@ -13,7 +13,7 @@ public class SatProjectionIntCurPrimitive : SatSubCurvePrimitive
     internal override void ReadFrom(SatReaderBase reader)
     {
         base.ReadFrom(reader);
-        projectedCurve = SatCurvePrimitive.oyr(reader);
+        projectedCurve = SatCurvePrimitive.ReadCurve(reader);
         if (AcisFormat.nop > reader.acko)
         {
             interval = new BasicSatInterval(reader);
@@ -25,7 +25,7 @@ public class SatProjectionIntCurPrimitive : SatSubCurvePrimitive
     internal override void __nd50d2feda83fe20b09b1fd1f(SatWriter writer)
     {
         base.__nd50d2feda83fe20b09b1fd1f(writer);
-        SatCurvePrimitive.oys(writer, projectedCurve);
+        SatCurvePrimitive.WriteCurve(writer, projectedCurve);
         if (AcisFormat.nop > writer.ackp)
         {
             // Null here if the object was read at nop or later and is written below nop.
