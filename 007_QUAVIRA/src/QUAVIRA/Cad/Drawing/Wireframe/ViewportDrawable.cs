@@ -33,11 +33,11 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 		protected override void DrawAfterVisibilityTest(DrawableDrawContext context,
 			IDrawer2D drawer)
 		{
-			var previousViewport = context.adpv;
+			var previousViewport = context.Viewport;
 			context.SetViewport((DxfViewport)Entity);
 			ITransform4D previousTransform = PushViewportTransform(context, dropZ: false);
 			base.DrawAfterVisibilityTest(context, drawer);
-			context.yap(previousTransform);
+			context.RestoreTransformFrom(previousTransform);
 			context.SetViewport(previousViewport);
 		}
 
@@ -48,11 +48,11 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 		private void RunInViewport(DrawableDrawContext context, Action action)
 		{
 			var previousEntity = context.SetCurrentEntity(Entity);
-			var previousViewport = context.adpv;
+			var previousViewport = context.Viewport;
 			context.SetViewport((DxfViewport)Entity);
 			ITransform4D previousTransform = PushViewportTransform(context, dropZ: false);
 			action();
-			context.yap(previousTransform);
+			context.RestoreTransformFrom(previousTransform);
 			context.SetViewport(previousViewport);
 			context.CurrentEntity = previousEntity;
 		}
@@ -60,7 +60,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 		private ITransform4D PushViewportTransform(DrawableDrawContext context, bool dropZ)
 		{
 			Matrix4D viewportTransform = GetViewportTransform(dropZ);
-			return context.yan(viewportTransform);
+			return context.ReplaceTransform(viewportTransform);
 		}
 
 		/// <summary>
@@ -88,12 +88,12 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 		public override InsideTestResult Clip(DrawableDrawContext context, out IDrawable result)
 		{
 			var viewport = (DxfViewport)Entity;
-			var previousTransform = context.yan(viewport.GetTransform());
-			var previousViewport = context.adpv;
+			var previousTransform = context.ReplaceTransform(viewport.GetTransform());
+			var previousViewport = context.Viewport;
 			context.SetViewport((DxfViewport)Entity);
 			InsideTestResult testResult = base.Clip(context, out result);
 			context.SetViewport(previousViewport);
-			context.yap(previousTransform);
+			context.RestoreTransformFrom(previousTransform);
 			return testResult;
 		}
 
@@ -135,7 +135,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 		IDrawableInstance IInstanceSource.CreateInstance2(DrawableDrawContext context)
 		{
 			// The viewport must be current while child instances are built, then it is put back.
-			DxfViewport previousViewport = context.adpv;
+			DxfViewport previousViewport = context.Viewport;
 			context.SetViewport((DxfViewport)Entity);
 			var instance =
 				new EmptyDrawableInstance.ViewportInstance(this, ((IInstanceSource)Drawable).CreateInstance2(context));

@@ -418,9 +418,9 @@ namespace QUAVIRA.Cad.Model.Entities
 							break;
 						case TableCellContentType.Block:
 							tableDataCell.Source = CellKind.BlockData;
-							tableDataCell.Value.cza(DxfValueFormat.GeneralInstance);
-							tableDataCell.Value.czb(null);
-							tableDataCell.Value.czc(null);
+							tableDataCell.Value.SetFormat(DxfValueFormat.GeneralInstance);
+							tableDataCell.Value.SetValueObject(null);
+							tableDataCell.Value.SetCachedString(null);
 							tableDataCell.IsEnabled = table.GetAutoScale(i, j, -1);
 							tableDataCell.Scale = table.GetBlockScale(i, j, -1);
 							tableDataCell.Margin = table.GetRotation(i, j, -1);
@@ -850,7 +850,7 @@ namespace QUAVIRA.Cad.Model.Entities
 			int hash5;
 			GetBorderFlags(version, data, rowIndex, columnIndex, out requiredEdgeFlags, out optionalEdgeFlags, out flags, out hash2, out hash3, out hash4, out hash5);
 			borderHash = data.OverrideFlags;
-			data.Value.czf(recordObject);
+			data.Value.WriteXRecord(recordObject);
 		}
 
 		/// <summary>

@@ -66,11 +66,11 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 		internal override void __ncf35563bb82f59cca8962952(QUAVIRA.Cad.IO.DxfWriter writer)
 		{
 			base.__ncf35563bb82f59cca8962952(writer);
-			writer.rro(330, GeomDependency);
+			writer.WriteObjectReference(330, GeomDependency);
 			// A missing rigid set is written as 0. The unsigned id is cast unchecked, so ids above
 			// int.MaxValue are stored as negative ints; for example 4294967295 becomes -1, and
 			// reading it back as unsigned restores the original.
-			writer.rrs(90, unchecked((int)(owningRigidSet == null ? 0u : owningRigidSet.Id)));
+			writer.WriteValue(90, unchecked((int)(owningRigidSet == null ? 0u : owningRigidSet.Id)));
 		}
 		
 		void SetGeomDependency(QUAVIRA.Cad.Model.DxfObjectReference reference)
@@ -145,8 +145,8 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 			internal override void __ncf35563bb82f59cca8962952(QUAVIRA.Cad.IO.DxfWriter writer)
 			{
 				base.__ncf35563bb82f59cca8962952(writer);
-				writer.rrz(10, startPoint);
-				writer.rrz(11, endPoint);
+				writer.WritePoint3D(10, startPoint);
+				writer.WritePoint3D(11, endPoint);
 			}
 		}
 		
@@ -233,9 +233,9 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 			internal override void __ncf35563bb82f59cca8962952(QUAVIRA.Cad.IO.DxfWriter writer)
 			{
 				base.__ncf35563bb82f59cca8962952(writer);
-				writer.rrs(290, (object)isRay);
-				writer.rrz(10, startPoint);
-				writer.rrz(10, endPoint);
+				writer.WriteValue(290, (object)isRay);
+				writer.WritePoint3D(10, startPoint);
+				writer.WritePoint3D(10, endPoint);
 			}
 		}
 		
@@ -277,13 +277,13 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 			internal override void __ncf35563bb82f59cca8962952(QUAVIRA.Cad.IO.DxfWriter writer)
 			{
 				base.__ncf35563bb82f59cca8962952(writer);
-				writer.rrz(10, center);
-				writer.rsc(10, firstVector);
-				writer.rsc(10, secondVector);
-				writer.rrs(40, (object)firstValue);
-				writer.rrs(40, (object)secondValue);
-				writer.rrs(40, (object)thirdValue);
-				writer.rrs(40, (object)fourthValue);
+				writer.WritePoint3D(10, center);
+				writer.WriteVector3D(10, firstVector);
+				writer.WriteVector3D(10, secondVector);
+				writer.WriteValue(40, (object)firstValue);
+				writer.WriteValue(40, (object)secondValue);
+				writer.WriteValue(40, (object)thirdValue);
+				writer.WriteValue(40, (object)fourthValue);
 			}
 		}
 		
@@ -365,11 +365,11 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 			internal override void __ncf35563bb82f59cca8962952(QUAVIRA.Cad.IO.DxfWriter writer)
 			{
 				base.__ncf35563bb82f59cca8962952(writer);
-				writer.rrz(10, center);
-				writer.rsc(11, axis);
-				writer.rrs(40, (object)value);
-				writer.rrz(10, firstPoint);
-				writer.rrz(11, secondPoint);
+				writer.WritePoint3D(10, center);
+				writer.WriteVector3D(11, axis);
+				writer.WriteValue(40, (object)value);
+				writer.WritePoint3D(10, firstPoint);
+				writer.WritePoint3D(11, secondPoint);
 			}
 		}
 		
@@ -446,9 +446,9 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 			internal override void __ncf35563bb82f59cca8962952(QUAVIRA.Cad.IO.DxfWriter writer)
 			{
 				base.__ncf35563bb82f59cca8962952(writer);
-				writer.rrs(280, (object)(byte)pointType);
-				writer.rrs(90, (object)pointIndex);
-				writer.rrs(90, unchecked((int)(constrainedCurve == null ? 0u : constrainedCurve.Id)));
+				writer.WriteValue(280, (object)(byte)pointType);
+				writer.WriteValue(90, (object)pointIndex);
+				writer.WriteValue(90, unchecked((int)(constrainedCurve == null ? 0u : constrainedCurve.Id)));
 			}
 		}
 		
@@ -475,8 +475,8 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 			internal override void __ncf35563bb82f59cca8962952(QUAVIRA.Cad.IO.DxfWriter writer)
 			{
 				base.__ncf35563bb82f59cca8962952(writer);
-				writer.rrz(10, point);
-				writer.rsc(10, direction);
+				writer.WritePoint3D(10, point);
+				writer.WriteVector3D(10, direction);
 			}
 		}
 		
@@ -504,7 +504,7 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 			internal override void __ncf35563bb82f59cca8962952(QUAVIRA.Cad.IO.DxfWriter writer)
 			{
 				base.__ncf35563bb82f59cca8962952(writer);
-				writer.rrz(10, position);
+				writer.WritePoint3D(10, position);
 			}
 		}
 		
@@ -591,14 +591,14 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 			internal override void __ncf35563bb82f59cca8962952(QUAVIRA.Cad.IO.DxfWriter writer)
 			{
 				base.__ncf35563bb82f59cca8962952(writer);
-				writer.rrs(290, (object)scaleable);
-				transform.ForEachElement(element => writer.rrs(40, (object)element));
-				writer.rrs(90, (object)constrainedGeometries.Count);
+				writer.WriteValue(290, (object)scaleable);
+				transform.ForEachElement(element => writer.WriteValue(40, (object)element));
+				writer.WriteValue(90, (object)constrainedGeometries.Count);
 				foreach (QUAVIRA.Cad.Model.Objects.Associations.ConstrainedGeometry geometry in constrainedGeometries)
 				{
 					// Writes each member's id with the same unchecked int cast used for single
 					// references.
-					writer.rrs(90, unchecked((int)geometry.Id));
+					writer.WriteValue(90, unchecked((int)geometry.Id));
 				}
 			}
 		}
@@ -683,30 +683,30 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 			internal override void __ncf35563bb82f59cca8962952(QUAVIRA.Cad.IO.DxfWriter writer)
 			{
 				base.__ncf35563bb82f59cca8962952(writer);
-				writer.rrs(70, (object)firstFlag);
-				writer.rrs(70, (object)secondFlag);
-				writer.rrs(90, (object)nurbsCurve.Degree);
-				writer.rrs(40, (object)value);
+				writer.WriteValue(70, (object)firstFlag);
+				writer.WriteValue(70, (object)secondFlag);
+				writer.WriteValue(90, (object)nurbsCurve.Degree);
+				writer.WriteValue(40, (object)value);
 				// Counts come from the live lists rather than stored fields, so editing Knots or
 				// ControlPoints stays consistent with the written count.
-				writer.rrs(90, (object)nurbsCurve.Knots.Count);
-				writer.rrs(90, (object)firstKnotValue);
-				writer.rrs(90, (object)secondKnotValue);
+				writer.WriteValue(90, (object)nurbsCurve.Knots.Count);
+				writer.WriteValue(90, (object)firstKnotValue);
+				writer.WriteValue(90, (object)secondKnotValue);
 				for (int i = 0; i < nurbsCurve.Knots.Count; i++)
 				{
-					writer.rrs(40, (object)nurbsCurve.Knots[i]);
+					writer.WriteValue(40, (object)nurbsCurve.Knots[i]);
 				}
-				writer.rrs(90, (object)firstValue);
-				writer.rrs(90, (object)secondValue);
-				writer.rrs(90, (object)(int)(ushort)splineFlags);
-				writer.rrs(90, (object)nurbsCurve.ControlPoints.Count);
-				writer.rrs(90, (object)firstControlPointValue);
-				writer.rrs(90, (object)secondControlPointValue);
+				writer.WriteValue(90, (object)firstValue);
+				writer.WriteValue(90, (object)secondValue);
+				writer.WriteValue(90, (object)(int)(ushort)splineFlags);
+				writer.WriteValue(90, (object)nurbsCurve.ControlPoints.Count);
+				writer.WriteValue(90, (object)firstControlPointValue);
+				writer.WriteValue(90, (object)secondControlPointValue);
 				for (int i = 0; i < nurbsCurve.ControlPoints.Count; i++)
 				{
-					writer.rrz(10, (QUAVIRA.Math.Point3D)nurbsCurve.ControlPoints[i]);
+					writer.WritePoint3D(10, (QUAVIRA.Math.Point3D)nurbsCurve.ControlPoints[i]);
 				}
-				writer.rrs(90, (object)lastValue);
+				writer.WriteValue(90, (object)lastValue);
 			}
 		}
 	}

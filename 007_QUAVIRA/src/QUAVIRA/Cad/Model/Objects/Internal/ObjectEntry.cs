@@ -79,7 +79,7 @@ namespace QUAVIRA.Cad.Model.Objects.Internal {
             // Segments are appended, not replaced, so CopyFrom on an entry that already has
             // segments keeps them.
             foreach (CellExtensionData segment in source.segments) {
-                segments.Add(segment.hbb());
+                segments.Add(segment.Clone());
             }
         }
 
@@ -96,7 +96,7 @@ namespace QUAVIRA.Cad.Model.Objects.Internal {
             for (int i = 0; i < count; i++) {
                 CellExtensionData segment = new CellExtensionData();
                 segments.Add(segment);
-                segment.hbd(reader);
+                segment.ReadDwg(reader);
             }
         }
 
@@ -140,7 +140,7 @@ namespace QUAVIRA.Cad.Model.Objects.Internal {
                     for (int i = 0; i < count; i++) {
                         CellExtensionData segment = new CellExtensionData();
                         segments.Add(segment);
-                        segment.hbe(reader);
+                        segment.ReadDxf(reader);
                     }
                     done = true;
                     return true;
