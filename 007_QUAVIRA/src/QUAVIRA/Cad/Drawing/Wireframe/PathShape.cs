@@ -867,7 +867,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
             clipBuffer.clipState = state;
             clipBuffer.points = (IList<Point3D>) null;
             // yat takes the context depth offset. Its result is what adum.ygw uses in this buffer.
-            clipBuffer.coordSystem = clipBuffer.clipState.drawContext.yat(clipBuffer.clipState.drawContext.adug.ContextCsDepthOffset);
+            clipBuffer.coordSystem = clipBuffer.clipState.drawContext.GetRelativeCoordSystem(clipBuffer.clipState.drawContext.adug.ContextCsDepthOffset);
             this.path.Render(clipBuffer.clipState.ocsToContext, this.ResolveFlattenEpsilon(clipBuffer.clipState.drawContext.Config.RelativeShapeFlattenEpsilon, this.shapeBounds), false, new Action(clipBuffer.FlushPoints), new Action(clipBuffer.FlushClosedPoints), new Action(clipBuffer.FlushPointsSecondary), new Action<Vector4D>(clipBuffer.AddPoint), 0);
           }
           InsideTestResult testResult;
@@ -1030,7 +1030,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
             if (drawPlain)
               this.state.owner.DrawExtrudedPolyline(this.state.drawContext, this.state.drawer, this.state.ocsToDcs, this.state.extrusionMatrix, this.currentPoints, false);
           }
-          this.currentPoints = this.state.drawContext.yar();
+          this.currentPoints = this.state.drawContext.GetPoints3DBuffer();
         }
 
         /// <summary>
@@ -1106,7 +1106,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
         {
           if (this.points != null && this.points.Count > 0)
             this.polylineCallback(this.points, false);
-          this.points = this.drawContext.yar();
+          this.points = this.drawContext.GetPoints3DBuffer();
         }
 
         /// <summary>
@@ -1380,7 +1380,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
             if (addPlain)
               PathShape.ExtrudedPathShape.ClipPolylineInto(new Polyline3D(false, this.points), this.clipState.clipper, this.clipState.depthOffset, this.clipState.outputList, ref this.clipState.allInside, ref this.clipState.anyClipped);
           }
-          this.points = this.clipState.drawContext.yar();
+          this.points = this.clipState.drawContext.GetPoints3DBuffer();
         }
 
         /// <summary>
@@ -1481,7 +1481,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
       {
         if (this.points != null && this.points.Count > 0)
           this.state.drawer.DrawLines(this.points, false);
-        this.points = this.state.drawContext.yaq();
+        this.points = this.state.drawContext.GetPoints2DBuffer();
       }
 
       /// <summary>
@@ -1510,7 +1510,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
       {
         if (this.points != null && this.points.Count > 0)
           this.state.drawer.DrawLines(this.points, false);
-        this.points = this.state.drawContext.yaq();
+        this.points = this.state.drawContext.GetPoints2DBuffer();
       }
 
       internal void FlushClosedPathSecondary()
@@ -1706,7 +1706,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
       {
         if (this.points != null && this.points.Count > 0)
           this.state.drawContext.adum.ygu(this.state.drawContext, this.state.drawer, this.points, false, this.state.drawContext.LineType);
-        this.points = this.state.drawContext.yar();
+        this.points = this.state.drawContext.GetPoints3DBuffer();
       }
 
       internal void FlushClosedPath()

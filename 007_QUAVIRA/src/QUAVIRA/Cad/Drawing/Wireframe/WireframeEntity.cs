@@ -273,7 +273,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 		{
 			// The offset points are gathered in a list taken from the context, so the top face can
 			// be filled after the loop.
-			var offsetPoints = context.yaq();
+			var offsetPoints = context.GetPoints2DBuffer();
 			for (int i = 0, count = points.Count; i < count; i++)
 			{
 				// The input list is overwritten with the projected bottom points, which are then
@@ -580,7 +580,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 				var ocsToDcs = context.CurrentCoordSystem.OcsToDcs;
 				// This list is filled with DCS points and then overwritten by
 				// UpdateBoundsWithCoords when the polyline has thickness.
-				var points = context.yar();
+				var points = context.GetPoints3DBuffer();
 				if (Radius == 0)
 				{
 					points.Add(ocsToDcs.TransformTo3D(Center));
@@ -931,7 +931,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 			{
 				var ocsToDcs = context.CurrentCoordSystem.OcsToDcs;
 				var direction = endPoint - startPoint;
-				var points = context.yar();
+				var points = context.GetPoints3DBuffer();
 				if (direction != QUAVIRA.Math.Vector2D.Zero)
 				{
 					var unit = direction.GetUnit();

@@ -121,7 +121,7 @@ namespace QUAVIRA.Cad.IO.Dwg
 			// Each class declared in the file gets a reader picked by its C++ class name and is
 			// registered under its own ClassNumber. ClassNumber is assigned per file, so this
 			// table must be rebuilt for every file that is read.
-			foreach (DxfClass dxfClass in this.context.acrv.Classes)
+			foreach (DxfClass dxfClass in this.context.Model.Classes)
 			{
 				// reader stays null when no name below matches. The fallback after the chain then
 				// decides whether the class is read as a proxy or skipped.
