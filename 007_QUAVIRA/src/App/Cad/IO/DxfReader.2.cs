@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using QUAVIRA.Cad.Base;
 using QUAVIRA.Cad.Model;
 using QUAVIRA.Cad.Model.Entities;
