@@ -1,8 +1,9 @@
 using System;
 using System.Collections.Generic;
 
-namespace App.Cad.Drawing
+namespace QUAVIRA.Cad.Drawing
 {
+	using Math = System.Math;
 	internal class GlyphBoxList
 	{
 		public List<GlyphBox> Boxes

@@ -7,7 +7,8 @@ using QUAVIRA.Math.Geometry;
 
 #endregion
 
-namespace App.Cad.Drawing;
+namespace QUAVIRA.Cad.Drawing;
+using Math = System.Math;
 
 /// <summary>
 /// Provides access to canonical point representations.

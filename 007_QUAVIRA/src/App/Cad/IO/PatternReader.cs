@@ -1,7 +1,8 @@
 using System;
 
-namespace App.Cad.IO
+namespace QUAVIRA.Cad.IO
 {
+    using Math = System.Math;
     public static class PatternReader
     {
         /// <summary>

@@ -7,7 +7,8 @@ using QUAVIRA.Drawing;
 using QUAVIRA.Math;
 using QUAVIRA.Math.Geometry;
 
-namespace App.Cad.Drawing.GDI;
+namespace QUAVIRA.Cad.Drawing.GDI;
+using Math = System.Math;
 
 /// <summary>
 /// Fills an area with a two-colour gradient chosen by the gradient's name; the raster render draws

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using QUAVIRA.Cad.Base;
 using QUAVIRA.Cad.Model;
 using QUAVIRA.Cad.Model.Entities;
-using App.Cad.IO;
+using QUAVIRA.Cad.IO;
 using QUAVIRA.Cad.IO.Dwg;
 
 namespace QUAVIRA.Cad.Model.Objects.Internal {
@@ -79,7 +79,7 @@ namespace QUAVIRA.Cad.Model.Objects.Internal {
             // Segments are appended, not replaced, so CopyFrom on an entry that already has
             // segments keeps them.
             foreach (CellExtensionData segment in source.segments) {
-                segments.Add(segment.hbb());
+                segments.Add(segment.Clone());
             }
         }
 
@@ -96,7 +96,7 @@ namespace QUAVIRA.Cad.Model.Objects.Internal {
             for (int i = 0; i < count; i++) {
                 CellExtensionData segment = new CellExtensionData();
                 segments.Add(segment);
-                segment.hbd(reader);
+                segment.ReadDwg(reader);
             }
         }
 
@@ -109,7 +109,7 @@ namespace QUAVIRA.Cad.Model.Objects.Internal {
             // skipped one group at a time.
             while (!reader.ppw(StringLookup.GetString(24128))) {
                 if (!ReadGroup(reader, out var done)) {
-                    reader.pov();
+                    reader.AdvanceToken();
                 }
                 if (done) {
                     break;
@@ -136,18 +136,18 @@ namespace QUAVIRA.Cad.Model.Objects.Internal {
                 // are read here, and then the loop ends.
                 case 94: {
                     int count = (int)reader.acok.acrh;
-                    reader.pov();
+                    reader.AdvanceToken();
                     for (int i = 0; i < count; i++) {
                         CellExtensionData segment = new CellExtensionData();
                         segments.Add(segment);
-                        segment.hbe(reader);
+                        segment.ReadDxf(reader);
                     }
                     done = true;
                     return true;
                 }
             }
             // Every handled or unknown group is consumed, so the loop always moves forward.
-            reader.pov();
+            reader.AdvanceToken();
             return true;
         }
 
