@@ -1,12 +1,13 @@
 using System;
 using System.Collections.Generic;
-using App.Cad.Drawing;
+using QUAVIRA.Cad.Drawing;
 using QUAVIRA;
 using QUAVIRA.Math;
 using QUAVIRA.Math.Geometry;
 
-namespace Cad.Base
+namespace QUAVIRA.Cad.Base
 {
+	using Math = System.Math;
 	internal class HatchGenerator
 	{
 		internal static List<Polyline2D> HatchLinesByAngle(GraphicsConfig config, Polyline2D[] boundaries, Point2D origin, double angle, double spacing, bool excludeIslands)

@@ -3,8 +3,9 @@ using QUAVIRA.Math;
 using QUAVIRA.Math.Geometry;
 using System.Collections.Generic;
 
-namespace Cad.Base
+namespace QUAVIRA.Cad.Base
 {
+	using Math = System.Math;
 	/// <summary>
 	/// Utility methods to generically trim entities (bounded entities) with each other.
 	/// </summary>

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using QUAVIRA.Cad.Drawing;
 
 namespace QUAVIRA.Math.Geometry
 {

@@ -3,8 +3,9 @@ using System.Collections.Generic;
 using QUAVIRA.Math;
 using QUAVIRA.Math.Geometry;
 
-namespace App.Cad.Drawing
+namespace QUAVIRA.Cad.Drawing
 {
+  using Math = System.Math;
   /// <summary>
   /// Chooses an ILineTypeScaler from the linear part of a 3D transform, so line-type pattern
   /// lengths can be scaled to match the drawn geometry, and sums the scaled lengths of polylines.

@@ -2,10 +2,11 @@ using System;
 using QUAVIRA.Cad.IO.Builders;
 using QUAVIRA.Cad.Model;
 using QUAVIRA.Cad.Model.Entities;
-using Cad.Model.Tables;
+using QUAVIRA.Cad.Model.Tables;
 using QUAVIRA.Math;
 
-namespace App.Cad.IO;
+namespace QUAVIRA.Cad.IO;
+using Math = System.Math;
 
 /// <summary>
 /// DXF file loader.
@@ -22,7 +23,7 @@ public partial class DxfReader : IDisposable
         EntityBuilder builder = new EntityBuilder(solid);
         documentBuilder.EntityBuilders.Add(builder);
         Point3D?[] array = new Point3D?[4];
-        pov();
+        AdvanceToken();
         // Group code 0 starts the next record, so it ends this one. A 100 tag picks the subclass
         // reader, and an unknown subclass marker is skipped.
         while (tagReader.GroupCode != 0)
@@ -38,7 +39,7 @@ public partial class DxfReader : IDisposable
                     }
                     else
                     {
-                        pov();
+                        AdvanceToken();
                     }
                 }
                 else
@@ -48,7 +49,7 @@ public partial class DxfReader : IDisposable
             }
             else if (!TrySetSolidValue(builder, solid, array))
             {
-                pov();
+                AdvanceToken();
             }
         }
         // A corner with no tags is skipped rather than added as the origin, so a record with three
@@ -70,12 +71,12 @@ public partial class DxfReader : IDisposable
     private void ReadSolidSubclass(EntityBuilder builder, DxfSolid solid, Point3D?[] points)
     {
         ppv(StringLookup.GetString(75911));
-        pov();
+        AdvanceToken();
         while (!ppw(StringLookup.GetString(75911)))
         {
             if (!TrySetSolidValue(builder, solid, points))
             {
-                pov();
+                AdvanceToken();
             }
         }
     }
@@ -156,7 +157,7 @@ public partial class DxfReader : IDisposable
             default:
                 return TryReadCommonGroup(builder);
         }
-        pov();
+        AdvanceToken();
         return true;
     }
 
@@ -164,7 +165,7 @@ public partial class DxfReader : IDisposable
     {
         EntityBuilder builder = new EntityBuilder(text);
         documentBuilder.EntityBuilders.Add(builder);
-        pov();
+        AdvanceToken();
         while (tagReader.GroupCode != 0)
         {
             if (tagReader.GroupCode == 100)
@@ -178,7 +179,7 @@ public partial class DxfReader : IDisposable
                     }
                     else
                     {
-                        pov();
+                        AdvanceToken();
                     }
                 }
                 else
@@ -189,7 +190,7 @@ public partial class DxfReader : IDisposable
             }
             else if (!TrySetTextValue(builder, text, 73))
             {
-                pov();
+                AdvanceToken();
             }
         }
     }
@@ -197,12 +198,12 @@ public partial class DxfReader : IDisposable
     private void ReadTextSubclass(EntityBuilder builder, DxfText text, int verticalAlignGroupCode)
     {
         ppv(StringLookup.GetString(76245));
-        pov();
+        AdvanceToken();
         while (!ppw(StringLookup.GetString(76245)))
         {
             if (!TrySetTextValue(builder, text, verticalAlignGroupCode))
             {
-                pov();
+                AdvanceToken();
             }
         }
     }
@@ -215,7 +216,7 @@ public partial class DxfReader : IDisposable
         if (tagReader.GroupCode == verticalAlignGroupCode)
         {
             text.VerticalAlignment = (TextVerticalAlignment)tagReader.Value;
-            pov();
+            AdvanceToken();
             return true;
         }
 
@@ -322,7 +323,7 @@ public partial class DxfReader : IDisposable
                 return TryReadCommonGroup(builder);
         }
 
-        pov();
+        AdvanceToken();
         return true;
     }
 
@@ -330,7 +331,7 @@ public partial class DxfReader : IDisposable
     {
         EntityBuilder builder = new EntityBuilder(attdef);
         documentBuilder.EntityBuilders.Add(builder);
-        pov();
+        AdvanceToken();
         while (tagReader.GroupCode != 0)
         {
             if (tagReader.GroupCode == 100)
@@ -346,7 +347,7 @@ public partial class DxfReader : IDisposable
                         }
                         else
                         {
-                            pov();
+                            AdvanceToken();
                         }
                     }
                     else
@@ -363,7 +364,7 @@ public partial class DxfReader : IDisposable
             }
             else if (!TrySetAttributeDefinitionValue(builder, attdef))
             {
-                pov();
+                AdvanceToken();
             }
         }
     }
@@ -371,12 +372,12 @@ public partial class DxfReader : IDisposable
     private void ReadAttributeDefinitionSubclass(EntityBuilder builder, DxfAttributeDefinition attdef)
     {
         ppv(StringLookup.GetString(76349));
-        pov();
+        AdvanceToken();
         while (!ppw(StringLookup.GetString(76349)))
         {
             if (!TrySetAttributeDefinitionValue(builder, attdef))
             {
-                pov();
+                AdvanceToken();
             }
         }
     }
@@ -393,7 +394,7 @@ public partial class DxfReader : IDisposable
         }
 
         attrib.PromptString = (string)tagReader.Value;
-        pov();
+        AdvanceToken();
         return true;
     }
 
@@ -401,7 +402,7 @@ public partial class DxfReader : IDisposable
     {
         EntityBuilder builder = new EntityBuilder(attrib);
         documentBuilder.EntityBuilders.Add(builder);
-        pov();
+        AdvanceToken();
         while (tagReader.GroupCode != 0)
         {
             if (tagReader.GroupCode == 100)
@@ -417,7 +418,7 @@ public partial class DxfReader : IDisposable
                         }
                         else
                         {
-                            pov();
+                            AdvanceToken();
                         }
                     }
                     else
@@ -432,7 +433,7 @@ public partial class DxfReader : IDisposable
             }
             else if (!TrySetAttributeValue(builder, attrib))
             {
-                pov();
+                AdvanceToken();
             }
         }
     }
@@ -440,12 +441,12 @@ public partial class DxfReader : IDisposable
     private void ReadAttributeSubclass(EntityBuilder builder, DxfAttribute attrib)
     {
         ppv(StringLookup.GetString(76691));
-        pov();
+        AdvanceToken();
         while (!ppw(StringLookup.GetString(76691)))
         {
             if (!TrySetAttributeValue(builder, attrib))
             {
-                pov();
+                AdvanceToken();
             }
         }
     }
@@ -464,7 +465,7 @@ public partial class DxfReader : IDisposable
                 baseAttrib.VerticalAlignment = (TextVerticalAlignment)(short)tagReader.Value;
                 break;
             case 280:
-                baseAttrib.LockPosition = qau((byte)tagReader.Value);
+                baseAttrib.LockPosition = ByteToBool((byte)tagReader.Value);
                 break;
             // A 101 tag inside an attribute starts an embedded multi-line text. It gets its own
             // builder, and it takes the attribute's color and color name as they stand at this
@@ -497,7 +498,7 @@ public partial class DxfReader : IDisposable
                 return TrySetTextValue(builder, baseAttrib, 74);
         }
 
-        pov();
+        AdvanceToken();
         return true;
     }
 
@@ -508,12 +509,12 @@ public partial class DxfReader : IDisposable
     private void ReadMTextContents(MTextBuilder builder)
     {
         DxfMText mText = (DxfMText)builder.Entity;
-        pov();
+        AdvanceToken();
         while (tagReader.GroupCode != 0 && tagReader.GroupCode != 101)
         {
             if (!TrySetMTextValue(builder, mText))
             {
-                pov();
+                AdvanceToken();
             }
         }
     }
@@ -522,7 +523,7 @@ public partial class DxfReader : IDisposable
     {
         EntityBuilder builder = new EntityBuilder(mtext);
         documentBuilder.EntityBuilders.Add(builder);
-        pov();
+        AdvanceToken();
         while (tagReader.GroupCode != 0)
         {
             if (tagReader.GroupCode == 100)
@@ -536,7 +537,7 @@ public partial class DxfReader : IDisposable
                     }
                     else
                     {
-                        pov();
+                        AdvanceToken();
                     }
                 }
                 else
@@ -546,7 +547,7 @@ public partial class DxfReader : IDisposable
             }
             else if (!TrySetMTextValue(builder, mtext))
             {
-                pov();
+                AdvanceToken();
             }
         }
     }
@@ -554,12 +555,12 @@ public partial class DxfReader : IDisposable
     private void ReadMTextSubclass(EntityBuilder builder, DxfMText mtext)
     {
         ppv(StringLookup.GetString(76614));
-        pov();
+        AdvanceToken();
         while (!ppw(StringLookup.GetString(76614)))
         {
             if (!TrySetMTextValue(builder, mtext))
             {
-                pov();
+                AdvanceToken();
             }
         }
     }
@@ -743,7 +744,7 @@ public partial class DxfReader : IDisposable
                 return TryReadCommonGroup(builder);
         }
 
-        pov();
+        AdvanceToken();
         return true;
     }
 
@@ -754,8 +755,8 @@ public partial class DxfReader : IDisposable
     /// </summary>
     private bool ReadMTextColumns(EntityBuilder builder, DxfMText mtext)
     {
-        pov();
-        for (; tagReader.GroupCode != 0 && tagReader.GroupCode != 101; pov())
+        AdvanceToken();
+        for (; tagReader.GroupCode != 0 && tagReader.GroupCode != 101; AdvanceToken())
         {
             switch (tagReader.GroupCode)
             {
@@ -800,10 +801,10 @@ public partial class DxfReader : IDisposable
                     mtext.ColumnsData.Gutter = (double)tagReader.Value;
                     break;
                 case 73:
-                    mtext.ColumnsData.AutoHeight = qav((short)tagReader.Value);
+                    mtext.ColumnsData.AutoHeight = ShortToBool((short)tagReader.Value);
                     break;
                 case 74:
-                    mtext.ColumnsData.FlowReversed = qav((short)tagReader.Value);
+                    mtext.ColumnsData.FlowReversed = ShortToBool((short)tagReader.Value);
                     break;
                 // Each 46 tag adds one column, so the column count equals the number of 46 tags,
                 // in file order.
@@ -827,7 +828,7 @@ public partial class DxfReader : IDisposable
         EntityBuilder builder = new EntityBuilder(face);
         documentBuilder.EntityBuilders.Add(builder);
         Point3D?[] array = new Point3D?[4];
-        pov();
+        AdvanceToken();
         while (tagReader.GroupCode != 0)
         {
             if (tagReader.GroupCode == 100)
@@ -841,7 +842,7 @@ public partial class DxfReader : IDisposable
                     }
                     else
                     {
-                        pov();
+                        AdvanceToken();
                     }
                 }
                 else
@@ -851,7 +852,7 @@ public partial class DxfReader : IDisposable
             }
             else if (!TrySet3DFaceValue(builder, face, array))
             {
-                pov();
+                AdvanceToken();
             }
         }
         for (int i = 0; i < array.Length; i++)
@@ -867,12 +868,12 @@ public partial class DxfReader : IDisposable
     private void Read3DFaceSubclass(EntityBuilder builder, Dxf3DFace face, Point3D?[] points)
     {
         ppv(StringLookup.GetString(76600));
-        pov();
+        AdvanceToken();
         while (!ppw(StringLookup.GetString(76600)))
         {
             if (!TrySet3DFaceValue(builder, face, points))
             {
-                pov();
+                AdvanceToken();
             }
         }
     }
@@ -925,7 +926,7 @@ public partial class DxfReader : IDisposable
             default:
                 return TryReadCommonGroup(builder);
         }
-        pov();
+        AdvanceToken();
         return true;
     }
 
@@ -940,7 +941,7 @@ public partial class DxfReader : IDisposable
         Point3D? value = null;
         bool flag = true;
         DxfGradientColor gradientInfo = null;
-        pov();
+        AdvanceToken();
         while (tagReader.GroupCode != 0)
         {
             if (tagReader.GroupCode == 100)
@@ -954,7 +955,7 @@ public partial class DxfReader : IDisposable
                     }
                     else
                     {
-                        pov();
+                        AdvanceToken();
                     }
                 }
                 else
@@ -964,7 +965,7 @@ public partial class DxfReader : IDisposable
             }
             else if (!ParseHatchTag(builder, hatch, ref value, ref flag, ref gradientInfo))
             {
-                pov();
+                AdvanceToken();
             }
         }
     }
@@ -972,12 +973,12 @@ public partial class DxfReader : IDisposable
     private void ReadHatchSubclass(HatchBuilder builder, DxfHatch hatch, ref Point3D? elevationPoint, ref bool isFirstEdge, ref DxfGradientColor gradientInfo)
     {
         ppv(StringLookup.GetString(76997));
-        pov();
+        AdvanceToken();
         while (!ppw(StringLookup.GetString(76997)))
         {
             if (!ParseHatchTag(builder, hatch, ref elevationPoint, ref isFirstEdge, ref gradientInfo))
             {
-                pov();
+                AdvanceToken();
             }
         }
     }

@@ -1,8 +1,9 @@
 using System;
 using QUAVIRA.Cad.Model.Entities;
 
-namespace App.Cad.IO
+namespace QUAVIRA.Cad.IO
 {
+    using Math = System.Math;
     public static class PatternWriter
     {
         public static void WritePatterns(string filename, DxfPattern[] patterns)

@@ -7,8 +7,9 @@ using QUAVIRA.Cad.Model;
 using QUAVIRA.Math;
 using QUAVIRA.Cad.Model.Tables;
 
-namespace App.Cad.Drawing.GDI
+namespace QUAVIRA.Cad.Drawing.GDI
 {
+    using Math = System.Math;
     /// <summary>
     /// Utilities for drawing on <see cref="Graphics"/>.
     /// </summary>

@@ -2,13 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
-using App.Cad.IO;
-using Cad.Base;
-using Cad.Model.Tables;
+using QUAVIRA.Cad.IO;
+using QUAVIRA.Cad.Base;
+using QUAVIRA.Cad.Model.Tables;
 using QUAVIRA.Cad.IO.Dwg.Dwg2004;
 using QUAVIRA.Cad.Model;
 
 namespace QUAVIRA.Cad.IO.Dwg;
+using Math = System.Math;
 
 /// <summary>
 /// Handles all writing of a file.
@@ -316,7 +317,7 @@ internal class DwgWriter2
     {
       this.appInfoSection.PageSize = 128 /*0x80*/;
       MemoryStream ms = new MemoryStream();
-      ai appInfo = new ai();
+      AppInfo appInfo = new AppInfo();
       DwgUtilities.SaveModel(appInfo, ms, this.encoding);
       this.WriteSectionPages(this.appInfoSection, ms, false);
     }
@@ -324,7 +325,7 @@ internal class DwgWriter2
     /// <summary>Writes the application info fields.</summary>
     /// <param name="appInfo">The application info.</param>
     /// <param name="stream"></param>
-    public static void WriteAppInfoFields(ai appInfo, DwgBinaryStream stream)
+    public static void WriteAppInfoFields(AppInfo appInfo, DwgBinaryStream stream)
     {
       stream.WriteInt16PrefixedString(appInfo.abdo);
       stream.WriteUInt32(appInfo.abdn);

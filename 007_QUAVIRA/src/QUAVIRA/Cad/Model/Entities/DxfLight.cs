@@ -2,9 +2,9 @@ using System;
 using System.Collections.Generic;
 
 using QUAVIRA.Cad.Base;
-using App.Cad.Drawing;
+using QUAVIRA.Cad.Drawing;
 using QUAVIRA.Cad.Drawing.GDI;
-using App.Cad.IO;
+using QUAVIRA.Cad.IO;
 using QUAVIRA.Cad.IO.Builders;
 using QUAVIRA.Cad.IO.Dwg;
 using QUAVIRA.Cad.Model.Objects;
@@ -12,6 +12,7 @@ using QUAVIRA.Math;
 
 namespace QUAVIRA.Cad.Model.Entities
 {
+    using Math = System.Math;
     /// <summary>
     /// Represents a DXF LIGHT entity.
     /// </summary>
@@ -359,7 +360,7 @@ namespace QUAVIRA.Cad.Model.Entities
                 if (code != 100)
                 {
                     if (!bxs(reader, context))
-                        reader.pov();
+                        reader.AdvanceToken();
                 }
                 else
                 {
@@ -367,7 +368,7 @@ namespace QUAVIRA.Cad.Model.Entities
                     if (!(str == StringLookup.GetString(37827)))
                     {
                         if (!(str == StringLookup.GetString(37833)))
-                            reader.pov();
+                            reader.AdvanceToken();
                         else
                             reader.ReadSubEntity((EntityBuilder)context);
                     }
@@ -382,11 +383,11 @@ namespace QUAVIRA.Cad.Model.Entities
             // Consumes the subclass marker, then reads groups until the next subclass marker or
             // the end of the entity.
             reader.ppv(AcClass);
-            reader.pov();
+            reader.AdvanceToken();
             while (!reader.ppw(AcClass))
             {
                 if (!ReadLightProperty(reader, context))
-                    reader.pov();
+                    reader.AdvanceToken();
             }
         }
 
@@ -491,7 +492,7 @@ namespace QUAVIRA.Cad.Model.Entities
             // flag is never set, so every handled code advances the reader here. The caller's skip
             // is then not reached for these codes.
             if (!flag)
-                reader.pov();
+                reader.AdvanceToken();
             return true;
         }
 

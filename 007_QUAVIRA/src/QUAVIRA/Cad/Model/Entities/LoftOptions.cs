@@ -1,10 +1,11 @@
 using System;
-using App.Cad.IO;
+using QUAVIRA.Cad.IO;
 using QUAVIRA.Cad.IO.Builders;
 using QUAVIRA.Cad.IO.Dwg;
 
 namespace QUAVIRA.Cad.Model.Entities
 {
+    using Math = System.Math;
     /// <summary>
     /// Options defining the shape of an AcDbLoftEntity entity.
     /// </summary>

@@ -32,7 +32,7 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 		/// </summary>
 		internal virtual void Read(QUAVIRA.Cad.IO.DxfReader reader)
 		{
-			baseValue = reader.qev(90);
+			baseValue = reader.ReadInt(90);
 		}
 		
 		/// <summary>
@@ -41,7 +41,7 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 		/// </summary>
 		internal virtual void Write(QUAVIRA.Cad.IO.DxfWriter writer)
 		{
-			writer.rrs(90, (object)baseValue);
+			writer.WriteValue(90, (object)baseValue);
 		}
 		
 		public class Edge : QUAVIRA.Cad.Model.Objects.Associations.AssocPersistentSubentyId
@@ -58,17 +58,17 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 			internal override void Read(QUAVIRA.Cad.IO.DxfReader reader)
 			{
 				base.Read(reader);
-				firstValue = reader.qev(90);
-				secondValue = reader.qev(90);
-				flag = reader.qer(290);
+				firstValue = reader.ReadInt(90);
+				secondValue = reader.ReadInt(90);
+				flag = reader.ReadBool(290);
 			}
 			
 			internal override void Write(QUAVIRA.Cad.IO.DxfWriter writer)
 			{
 				base.Write(writer);
-				writer.rrs(90, (object)firstValue);
-				writer.rrs(90, (object)secondValue);
-				writer.rrs(290, (object)flag);
+				writer.WriteValue(90, (object)firstValue);
+				writer.WriteValue(90, (object)secondValue);
+				writer.WriteValue(290, (object)flag);
 			}
 		}
 		

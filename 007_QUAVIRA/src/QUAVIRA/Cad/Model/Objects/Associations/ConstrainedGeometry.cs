@@ -50,27 +50,27 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 			
 		}
 		
-		internal override void __nb50c70715eb4c08cb9cacfe3(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.aoz builder, QUAVIRA.Cad.Model.Graph.hz graph)
+		internal override void __nb50c70715eb4c08cb9cacfe3(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.DxfObjectBuilder builder, Graph.NodeReader graph)
 		{
 			base.__nb50c70715eb4c08cb9cacfe3(reader, builder, graph);
 			// The handle is handed over through a callback instead of being assigned on the spot,
 			// which lets the reader supply the reference when it resolves it.
-			reader.qfl(330, SetGeomDependency);
+			reader.ReadHandleWithAction(330, SetGeomDependency);
 			// An id of 0 is what the writer emits when there is no owning rigid set.
-			uint rigidSetId = reader.qew(90);
+			uint rigidSetId = reader.ReadUInt(90);
 			// Ids are looked up through the graph, so a node listed before its rigid set can still
 			// be linked to it.
-			owningRigidSet = graph.hwm<QUAVIRA.Cad.Model.Objects.Associations.ConstrainedGeometry.RigidSet>(reader.acxh, builder, rigidSetId);
+			owningRigidSet = graph.GetRef<QUAVIRA.Cad.Model.Objects.Associations.ConstrainedGeometry.RigidSet>(reader.acxh, builder, rigidSetId);
 		}
 		
 		internal override void __ncf35563bb82f59cca8962952(QUAVIRA.Cad.IO.DxfWriter writer)
 		{
 			base.__ncf35563bb82f59cca8962952(writer);
-			writer.rro(330, GeomDependency);
+			writer.WriteObjectReference(330, GeomDependency);
 			// A missing rigid set is written as 0. The unsigned id is cast unchecked, so ids above
 			// int.MaxValue are stored as negative ints; for example 4294967295 becomes -1, and
 			// reading it back as unsigned restores the original.
-			writer.rrs(90, unchecked((int)(owningRigidSet == null ? 0u : owningRigidSet.Id)));
+			writer.WriteValue(90, unchecked((int)(owningRigidSet == null ? 0u : owningRigidSet.Id)));
 		}
 		
 		void SetGeomDependency(QUAVIRA.Cad.Model.DxfObjectReference reference)
@@ -135,18 +135,18 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 				
 			}
 			
-			internal override void __nb50c70715eb4c08cb9cacfe3(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.aoz builder, QUAVIRA.Cad.Model.Graph.hz graph)
+			internal override void __nb50c70715eb4c08cb9cacfe3(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.DxfObjectBuilder builder, Graph.NodeReader graph)
 			{
 				base.__nb50c70715eb4c08cb9cacfe3(reader, builder, graph);
-				startPoint = reader.qfb(10);
-				endPoint = reader.qfb(11);
+				startPoint = reader.ReadPoint3D(10);
+				endPoint = reader.ReadPoint3D(11);
 			}
 			
 			internal override void __ncf35563bb82f59cca8962952(QUAVIRA.Cad.IO.DxfWriter writer)
 			{
 				base.__ncf35563bb82f59cca8962952(writer);
-				writer.rrz(10, startPoint);
-				writer.rrz(11, endPoint);
+				writer.WritePoint3D(10, startPoint);
+				writer.WritePoint3D(11, endPoint);
 			}
 		}
 		
@@ -222,20 +222,20 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 			/// Both points use group code 10, so only their order tells start from end; the ray
 			/// flag is read before either point.
 			/// </summary>
-			internal override void __nb50c70715eb4c08cb9cacfe3(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.aoz builder, QUAVIRA.Cad.Model.Graph.hz graph)
+			internal override void __nb50c70715eb4c08cb9cacfe3(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.DxfObjectBuilder builder, Graph.NodeReader graph)
 			{
 				base.__nb50c70715eb4c08cb9cacfe3(reader, builder, graph);
-				isRay = reader.qer(290);
-				startPoint = reader.qfb(10);
-				endPoint = reader.qfb(10);
+				isRay = reader.ReadBool(290);
+				startPoint = reader.ReadPoint3D(10);
+				endPoint = reader.ReadPoint3D(10);
 			}
 			
 			internal override void __ncf35563bb82f59cca8962952(QUAVIRA.Cad.IO.DxfWriter writer)
 			{
 				base.__ncf35563bb82f59cca8962952(writer);
-				writer.rrs(290, (object)isRay);
-				writer.rrz(10, startPoint);
-				writer.rrz(10, endPoint);
+				writer.WriteValue(290, (object)isRay);
+				writer.WritePoint3D(10, startPoint);
+				writer.WritePoint3D(10, endPoint);
 			}
 		}
 		
@@ -262,28 +262,28 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 			double secondValue;
 			double thirdValue;
 			double fourthValue;
-			internal override void __nb50c70715eb4c08cb9cacfe3(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.aoz builder, QUAVIRA.Cad.Model.Graph.hz graph)
+			internal override void __nb50c70715eb4c08cb9cacfe3(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.DxfObjectBuilder builder, Graph.NodeReader graph)
 			{
 				base.__nb50c70715eb4c08cb9cacfe3(reader, builder, graph);
-				center = reader.qfb(10);
-				firstVector = reader.qfc(10);
-				secondVector = reader.qfc(10);
-				firstValue = reader.qfa(40);
-				secondValue = reader.qfa(40);
-				thirdValue = reader.qfa(40);
-				fourthValue = reader.qfa(40);
+				center = reader.ReadPoint3D(10);
+				firstVector = reader.ReadVector3D(10);
+				secondVector = reader.ReadVector3D(10);
+				firstValue = reader.ReadDouble(40);
+				secondValue = reader.ReadDouble(40);
+				thirdValue = reader.ReadDouble(40);
+				fourthValue = reader.ReadDouble(40);
 			}
 			
 			internal override void __ncf35563bb82f59cca8962952(QUAVIRA.Cad.IO.DxfWriter writer)
 			{
 				base.__ncf35563bb82f59cca8962952(writer);
-				writer.rrz(10, center);
-				writer.rsc(10, firstVector);
-				writer.rsc(10, secondVector);
-				writer.rrs(40, (object)firstValue);
-				writer.rrs(40, (object)secondValue);
-				writer.rrs(40, (object)thirdValue);
-				writer.rrs(40, (object)fourthValue);
+				writer.WritePoint3D(10, center);
+				writer.WriteVector3D(10, firstVector);
+				writer.WriteVector3D(10, secondVector);
+				writer.WriteValue(40, (object)firstValue);
+				writer.WriteValue(40, (object)secondValue);
+				writer.WriteValue(40, (object)thirdValue);
+				writer.WriteValue(40, (object)fourthValue);
 			}
 		}
 		
@@ -314,7 +314,7 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 				}
 			}
 			
-			internal override void __nb50c70715eb4c08cb9cacfe3(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.aoz builder, QUAVIRA.Cad.Model.Graph.hz graph)
+			internal override void __nb50c70715eb4c08cb9cacfe3(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.DxfObjectBuilder builder, Graph.NodeReader graph)
 			{
 				base.__nb50c70715eb4c08cb9cacfe3(reader, builder, graph);
 			}
@@ -352,24 +352,24 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 			/// Center and first point share code 10, and axis and second point share code 11, so
 			/// the read order alone decides which field receives which value.
 			/// </summary>
-			internal override void __nb50c70715eb4c08cb9cacfe3(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.aoz builder, QUAVIRA.Cad.Model.Graph.hz graph)
+			internal override void __nb50c70715eb4c08cb9cacfe3(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.DxfObjectBuilder builder, Graph.NodeReader graph)
 			{
 				base.__nb50c70715eb4c08cb9cacfe3(reader, builder, graph);
-				center = reader.qfb(10);
-				axis = reader.qfc(11);
-				value = reader.qfa(40);
-				firstPoint = reader.qfb(10);
-				secondPoint = reader.qfb(11);
+				center = reader.ReadPoint3D(10);
+				axis = reader.ReadVector3D(11);
+				value = reader.ReadDouble(40);
+				firstPoint = reader.ReadPoint3D(10);
+				secondPoint = reader.ReadPoint3D(11);
 			}
 			
 			internal override void __ncf35563bb82f59cca8962952(QUAVIRA.Cad.IO.DxfWriter writer)
 			{
 				base.__ncf35563bb82f59cca8962952(writer);
-				writer.rrz(10, center);
-				writer.rsc(11, axis);
-				writer.rrs(40, (object)value);
-				writer.rrz(10, firstPoint);
-				writer.rrz(11, secondPoint);
+				writer.WritePoint3D(10, center);
+				writer.WriteVector3D(11, axis);
+				writer.WriteValue(40, (object)value);
+				writer.WritePoint3D(10, firstPoint);
+				writer.WritePoint3D(11, secondPoint);
 			}
 		}
 		
@@ -433,22 +433,22 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 			/// Point type is read from code 280 and written back as a byte, so a value outside the
 			/// byte range does not survive a write.
 			/// </summary>
-			internal override void __nb50c70715eb4c08cb9cacfe3(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.aoz builder, QUAVIRA.Cad.Model.Graph.hz graph)
+			internal override void __nb50c70715eb4c08cb9cacfe3(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.DxfObjectBuilder builder, Graph.NodeReader graph)
 			{
 				base.__nb50c70715eb4c08cb9cacfe3(reader, builder, graph);
-				pointType = (QUAVIRA.Cad.Model.Objects.Associations.ImplicitPointType)reader.qes(280);
-				pointIndex = reader.qev(90);
+				pointType = (QUAVIRA.Cad.Model.Objects.Associations.ImplicitPointType)reader.ReadByte(280);
+				pointIndex = reader.ReadInt(90);
 				// As with the rigid set, 0 stands for no curve and is resolved through the graph.
-				uint curveId = reader.qew(90);
-				constrainedCurve = graph.hwm<QUAVIRA.Cad.Model.Objects.Associations.ConstrainedGeometry.Curve>(reader.acxh, builder, curveId);
+				uint curveId = reader.ReadUInt(90);
+				constrainedCurve = graph.GetRef<QUAVIRA.Cad.Model.Objects.Associations.ConstrainedGeometry.Curve>(reader.acxh, builder, curveId);
 			}
 			
 			internal override void __ncf35563bb82f59cca8962952(QUAVIRA.Cad.IO.DxfWriter writer)
 			{
 				base.__ncf35563bb82f59cca8962952(writer);
-				writer.rrs(280, (object)(byte)pointType);
-				writer.rrs(90, (object)pointIndex);
-				writer.rrs(90, unchecked((int)(constrainedCurve == null ? 0u : constrainedCurve.Id)));
+				writer.WriteValue(280, (object)(byte)pointType);
+				writer.WriteValue(90, (object)pointIndex);
+				writer.WriteValue(90, unchecked((int)(constrainedCurve == null ? 0u : constrainedCurve.Id)));
 			}
 		}
 		
@@ -465,18 +465,18 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 			
 			QUAVIRA.Math.Point3D point;
 			QUAVIRA.Math.Vector3D direction;
-			internal override void __nb50c70715eb4c08cb9cacfe3(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.aoz builder, QUAVIRA.Cad.Model.Graph.hz graph)
+			internal override void __nb50c70715eb4c08cb9cacfe3(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.DxfObjectBuilder builder, Graph.NodeReader graph)
 			{
 				base.__nb50c70715eb4c08cb9cacfe3(reader, builder, graph);
-				point = reader.qfb(10);
-				direction = reader.qfc(10);
+				point = reader.ReadPoint3D(10);
+				direction = reader.ReadVector3D(10);
 			}
 			
 			internal override void __ncf35563bb82f59cca8962952(QUAVIRA.Cad.IO.DxfWriter writer)
 			{
 				base.__ncf35563bb82f59cca8962952(writer);
-				writer.rrz(10, point);
-				writer.rsc(10, direction);
+				writer.WritePoint3D(10, point);
+				writer.WriteVector3D(10, direction);
 			}
 		}
 		
@@ -495,16 +495,16 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 			}
 			
 			QUAVIRA.Math.Point3D position;
-			internal override void __nb50c70715eb4c08cb9cacfe3(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.aoz builder, QUAVIRA.Cad.Model.Graph.hz graph)
+			internal override void __nb50c70715eb4c08cb9cacfe3(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.DxfObjectBuilder builder, Graph.NodeReader graph)
 			{
 				base.__nb50c70715eb4c08cb9cacfe3(reader, builder, graph);
-				position = reader.qfb(10);
+				position = reader.ReadPoint3D(10);
 			}
 			
 			internal override void __ncf35563bb82f59cca8962952(QUAVIRA.Cad.IO.DxfWriter writer)
 			{
 				base.__ncf35563bb82f59cca8962952(writer);
-				writer.rrz(10, position);
+				writer.WritePoint3D(10, position);
 			}
 		}
 		
@@ -562,28 +562,28 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 				}
 			}
 			
-			internal override void __nb50c70715eb4c08cb9cacfe3(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.aoz builder, QUAVIRA.Cad.Model.Graph.hz graph)
+			internal override void __nb50c70715eb4c08cb9cacfe3(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.DxfObjectBuilder builder, Graph.NodeReader graph)
 			{
 				base.__nb50c70715eb4c08cb9cacfe3(reader, builder, graph);
-				scaleable = reader.qer(290);
+				scaleable = reader.ReadBool(290);
 				double[] values = new double[16];
 				int count;
 				// Always exactly 16 code-40 values, read in the order that ForEachElement writes
 				// them, so the matrix comes back unchanged.
 				for (int i = 0; i < 16; i++)
 				{
-					values[i] = reader.qfa(40);
+					values[i] = reader.ReadDouble(40);
 				}
 				transform = new QUAVIRA.Math.Matrix4D(values);
 				{
 					// Member ids are stored after a count; a count of 0 leaves the list empty.
-					count = reader.qev(90);
+					count = reader.ReadInt(90);
 					int i = 0;
 					for (; i < count; i++)
 					{
 						// Each member id is resolved through the graph, so members may appear
 						// later in the file.
-						constrainedGeometries.Add(graph.hwm<QUAVIRA.Cad.Model.Objects.Associations.ConstrainedGeometry>(reader.acxh, builder, reader.qew(90)));
+						constrainedGeometries.Add(graph.GetRef<QUAVIRA.Cad.Model.Objects.Associations.ConstrainedGeometry>(reader.acxh, builder, reader.ReadUInt(90)));
 					}
 				}
 			}
@@ -591,14 +591,14 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 			internal override void __ncf35563bb82f59cca8962952(QUAVIRA.Cad.IO.DxfWriter writer)
 			{
 				base.__ncf35563bb82f59cca8962952(writer);
-				writer.rrs(290, (object)scaleable);
-				transform.ForEachElement(element => writer.rrs(40, (object)element));
-				writer.rrs(90, (object)constrainedGeometries.Count);
+				writer.WriteValue(290, (object)scaleable);
+				transform.ForEachElement(element => writer.WriteValue(40, (object)element));
+				writer.WriteValue(90, (object)constrainedGeometries.Count);
 				foreach (QUAVIRA.Cad.Model.Objects.Associations.ConstrainedGeometry geometry in constrainedGeometries)
 				{
 					// Writes each member's id with the same unchecked int cast used for single
 					// references.
-					writer.rrs(90, unchecked((int)geometry.Id));
+					writer.WriteValue(90, unchecked((int)geometry.Id));
 				}
 			}
 		}
@@ -645,68 +645,68 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 			/// ints, the spline flags, control-point count, two ints, the points, and a final int.
 			/// The writer mirrors it step for step.
 			/// </summary>
-			internal override void __nb50c70715eb4c08cb9cacfe3(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.aoz builder, QUAVIRA.Cad.Model.Graph.hz graph)
+			internal override void __nb50c70715eb4c08cb9cacfe3(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.DxfObjectBuilder builder, Graph.NodeReader graph)
 			{
 				base.__nb50c70715eb4c08cb9cacfe3(reader, builder, graph);
 				nurbsCurve = new QUAVIRA.Math.Geometry.BSplineCurve4D();
-				firstFlag = reader.qet(70);
-				secondFlag = reader.qet(70);
+				firstFlag = reader.ReadShort(70);
+				secondFlag = reader.ReadShort(70);
 				// Each Read builds a new curve, so loading an object twice does not add knots or
 				// points onto the old ones.
-				nurbsCurve.Degree = reader.qev(90);
-				value = reader.qfa(40);
-				int knotCount = reader.qev(90);
-				firstKnotValue = reader.qev(90);
-				secondKnotValue = reader.qev(90);
+				nurbsCurve.Degree = reader.ReadInt(90);
+				value = reader.ReadDouble(40);
+				int knotCount = reader.ReadInt(90);
+				firstKnotValue = reader.ReadInt(90);
+				secondKnotValue = reader.ReadInt(90);
 				int controlPointCount;
 				for (int i = 0; i < knotCount; i++)
 				{
-					nurbsCurve.Knots.Add(reader.qfa(40));
+					nurbsCurve.Knots.Add(reader.ReadDouble(40));
 				}
-				firstValue = reader.qev(90);
-				secondValue = reader.qev(90);
+				firstValue = reader.ReadInt(90);
+				secondValue = reader.ReadInt(90);
 				// Flags are stored as a 32-bit int but only the low 16 bits are kept; for example
 				// 0x10009 becomes 0x0009.
-				splineFlags = (QUAVIRA.Cad.Model.Entities.SplineFlags)(ushort)reader.qev(90);
-				controlPointCount = reader.qev(90);
-				firstControlPointValue = reader.qev(90);
-				secondControlPointValue = reader.qev(90);
+				splineFlags = (QUAVIRA.Cad.Model.Entities.SplineFlags)(ushort)reader.ReadInt(90);
+				controlPointCount = reader.ReadInt(90);
+				firstControlPointValue = reader.ReadInt(90);
+				secondControlPointValue = reader.ReadInt(90);
 				for (int i = 0; i < controlPointCount; i++)
 				{
 					// Points are stored as 3D positions and converted to Vector4D; the writer
 					// converts them back to Point3D.
-					nurbsCurve.ControlPoints.Add((QUAVIRA.Math.Vector4D)reader.qfb(10));
+					nurbsCurve.ControlPoints.Add((QUAVIRA.Math.Vector4D)reader.ReadPoint3D(10));
 				}
-				lastValue = reader.qev(90);
+				lastValue = reader.ReadInt(90);
 			}
 			
 			internal override void __ncf35563bb82f59cca8962952(QUAVIRA.Cad.IO.DxfWriter writer)
 			{
 				base.__ncf35563bb82f59cca8962952(writer);
-				writer.rrs(70, (object)firstFlag);
-				writer.rrs(70, (object)secondFlag);
-				writer.rrs(90, (object)nurbsCurve.Degree);
-				writer.rrs(40, (object)value);
+				writer.WriteValue(70, (object)firstFlag);
+				writer.WriteValue(70, (object)secondFlag);
+				writer.WriteValue(90, (object)nurbsCurve.Degree);
+				writer.WriteValue(40, (object)value);
 				// Counts come from the live lists rather than stored fields, so editing Knots or
 				// ControlPoints stays consistent with the written count.
-				writer.rrs(90, (object)nurbsCurve.Knots.Count);
-				writer.rrs(90, (object)firstKnotValue);
-				writer.rrs(90, (object)secondKnotValue);
+				writer.WriteValue(90, (object)nurbsCurve.Knots.Count);
+				writer.WriteValue(90, (object)firstKnotValue);
+				writer.WriteValue(90, (object)secondKnotValue);
 				for (int i = 0; i < nurbsCurve.Knots.Count; i++)
 				{
-					writer.rrs(40, (object)nurbsCurve.Knots[i]);
+					writer.WriteValue(40, (object)nurbsCurve.Knots[i]);
 				}
-				writer.rrs(90, (object)firstValue);
-				writer.rrs(90, (object)secondValue);
-				writer.rrs(90, (object)(int)(ushort)splineFlags);
-				writer.rrs(90, (object)nurbsCurve.ControlPoints.Count);
-				writer.rrs(90, (object)firstControlPointValue);
-				writer.rrs(90, (object)secondControlPointValue);
+				writer.WriteValue(90, (object)firstValue);
+				writer.WriteValue(90, (object)secondValue);
+				writer.WriteValue(90, (object)(int)(ushort)splineFlags);
+				writer.WriteValue(90, (object)nurbsCurve.ControlPoints.Count);
+				writer.WriteValue(90, (object)firstControlPointValue);
+				writer.WriteValue(90, (object)secondControlPointValue);
 				for (int i = 0; i < nurbsCurve.ControlPoints.Count; i++)
 				{
-					writer.rrz(10, (QUAVIRA.Math.Point3D)nurbsCurve.ControlPoints[i]);
+					writer.WritePoint3D(10, (QUAVIRA.Math.Point3D)nurbsCurve.ControlPoints[i]);
 				}
-				writer.rrs(90, (object)lastValue);
+				writer.WriteValue(90, (object)lastValue);
 			}
 		}
 	}
