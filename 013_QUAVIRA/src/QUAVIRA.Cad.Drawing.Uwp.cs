@@ -539,7 +539,7 @@ internal static class LicenseCodec
         Tracer.Write(StringResources.LookupString(7181));
     }
 
-    static ushort UnpackLengthLE(byte[] decrypted, ref int pos)
+    internal static ushort UnpackLengthLE(byte[] decrypted, ref int pos)
     {
         return (ushort)(decrypted[pos++] | (decrypted[pos++] << 8));
     }
@@ -564,6 +564,17 @@ internal static class LicenseCodec
             pos += RsaBlockSize;
         }
         return list.ToArray();
+    }
+
+    /// <summary>
+    /// Decrypts a license blob or server reply with the given public key: the 4-byte header is
+    /// skipped and the rest is decoded block by block as in <see cref="RsaDecryptBlocks"/>.
+    /// </summary>
+    public static byte[] Decrypt(RSA rsaPublicKey, byte[] encrypted)
+    {
+        OaepEncoding oaep = new OaepEncoding(new RsaEngine());
+        oaep.Init(false, DotNetUtilities.GetRsaPublicKey(rsaPublicKey.ExportParameters(false)));
+        return RsaDecryptBlocks(oaep, encrypted, 4);
     }
 
     private static class Tracer
@@ -741,6 +752,10 @@ internal class LicenseInfo
             _isMain = value;
         }
     }
+
+    public PhaseKind Phase { get; set; }
+
+    public ChannelKind Channel { get; set; }
 
     public bool HasFeature(LicensedFeature feature)
     {

@@ -14,6 +14,7 @@ using System.Runtime.Versioning;
 using System.Security.Cryptography;
 using System.Net;
 using System.Net.Http;
+using Licensing;
 
 namespace CryptoUtilities
 {
@@ -70,22 +71,22 @@ namespace CryptoUtilities
             Int32 tempInt = 0;
             // A license blob starts with a UInt16 format version, which must be 1, followed by a
             // UInt16 that selects the RSA key used to decrypt the rest.
-            if (LicenseCodec.ReadUInt16(licenseBytes, ref tempInt) != 1)
+            if (LicenseCodec.UnpackLengthLE(licenseBytes, ref tempInt) != 1)
                 throw new Exception(StringTable.GetString(11232));
-            UInt16 licenseAlgorithm = LicenseCodec.ReadUInt16(licenseBytes, ref tempInt);
+            UInt16 licenseAlgorithm = LicenseCodec.UnpackLengthLE(licenseBytes, ref tempInt);
 
             // The selected key is stored in a static field, so it stays set for later calls. A key
             // version other than RsaKeyVersion throws.
             rsaPublicKey = Protection_GetRSAPublicKey(licenseAlgorithm);
 
             // Decrypt license
-            LicenseCodec.Deserialize(LicenseCodec.Decrypt(rsaPublicKey, licenseBytes), licenseStruct);
+            LicenseCodec.DecodeLicense(LicenseCodec.Decrypt(rsaPublicKey, licenseBytes), licenseStruct);
 
             Boolean found = false;
             Assembly executingAssembly = Assembly.GetExecutingAssembly();
 
             // Check the license mode
-            if (licenseStruct.IsOnlineLicense || (licenseStruct.PublicKey2 != null && licenseStruct.PublicKeyToken2 != null))
+            if (licenseStruct.RequiresActivation || (licenseStruct.PublicKey != null && licenseStruct.PublicKeyToken != null))
             {
                 Byte[] ownPublicKey = executingAssembly.GetName().GetPublicKey();
                 // Walk the caller's frames from the innermost outward. Frames from the runtime
@@ -104,7 +105,7 @@ namespace CryptoUtilities
                     Byte[] publicKey = assemblyName.GetPublicKey();
                     // An online license is satisfied by a matching public key token alone. Other
                     // licenses must also match the full public key.
-                    if (Protection_AreEqual(publicKeyToken, licenseStruct.PublicKeyToken2) && (licenseStruct.IsOnlineLicense || Protection_AreEqual(publicKey, licenseStruct.PublicKey2)))
+                    if (Protection_AreEqual(publicKeyToken, licenseStruct.PublicKeyToken) && (licenseStruct.RequiresActivation || Protection_AreEqual(publicKey, licenseStruct.PublicKey)))
                     {
                         externalPublicKey = publicKey;
                         found = true;
@@ -119,39 +120,39 @@ namespace CryptoUtilities
 
             // An online license is unusable without a token to match callers against, so its
             // absence fails before any network call.
-            if (licenseStruct.IsOnlineLicense)
-                if (licenseStruct.PublicKeyToken2 == null)
+            if (licenseStruct.RequiresActivation)
+                if (licenseStruct.PublicKeyToken == null)
                     throw new Exception(StringTable.GetString(11153) + Protection_GetFrames(licenseStruct, stackTrace));
 
             // A license that names a token or a full key requires that a matching caller was
             // found. When nothing matched, externalPublicKey is still null, so the first message
             // branch is the one reached.
-            if (licenseStruct.PublicKeyToken2 != null)
+            if (licenseStruct.PublicKeyToken != null)
                 if (found == false)
                 {
                     if (externalPublicKey == null)
-                        throw new Exception(StringTable.GetString(11183) + Protection_FormatBytes(licenseStruct.PublicKeyToken2, false) + StringTable.GetString(11046));
+                        throw new Exception(StringTable.GetString(11183) + Protection_FormatBytes(licenseStruct.PublicKeyToken, false) + StringTable.GetString(11046));
                     else
-                        throw new Exception(StringTable.GetString(10432) + Protection_FormatBytes(licenseStruct.PublicKeyToken2, false) + StringTable.GetString(10378) + Protection_GetFrames(licenseStruct, stackTrace));
+                        throw new Exception(StringTable.GetString(10432) + Protection_FormatBytes(licenseStruct.PublicKeyToken, false) + StringTable.GetString(10378) + Protection_GetFrames(licenseStruct, stackTrace));
                 }
 
-            if (licenseStruct.PublicKey2 != null)
+            if (licenseStruct.PublicKey != null)
                 if (found == false)
                 {
                     if (externalPublicKey == null)
-                        throw new Exception(StringTable.GetString(11183) + Protection_FormatBytes(licenseStruct.PublicKeyToken2, false) + StringTable.GetString(11046));
+                        throw new Exception(StringTable.GetString(11183) + Protection_FormatBytes(licenseStruct.PublicKeyToken, false) + StringTable.GetString(11046));
                     else
-                        throw new Exception(StringTable.GetString(10304) + Protection_FormatBytes(licenseStruct.PublicKey2, false) + StringTable.GetString(10378) + Protection_GetFrames(licenseStruct, stackTrace));
+                        throw new Exception(StringTable.GetString(10304) + Protection_FormatBytes(licenseStruct.PublicKey, false) + StringTable.GetString(10378) + Protection_GetFrames(licenseStruct, stackTrace));
                 }
 
-            if (licenseStruct.IsOnlineLicense)
+            if (licenseStruct.RequiresActivation)
             {
                 // The challenge is 32 bytes: the first 16 are the license's KeyToken and the last
                 // 16 are fresh random bytes. The server must echo all 32 back inside its signed
                 // response, so a response recorded for an earlier request cannot be replayed.
                 Byte[] challenge = new Byte[32];
-                Array.Copy(licenseStruct.KeyToken, challenge, 16);
-                RandomNumberGenerator.Fill(new Span<Byte>(challenge, 16, 16));
+                Array.Copy(licenseStruct.LicenseId, challenge, 16);
+                RandomNumberGenerator.Create().GetBytes(challenge, 16, 16);
                 String challengeString = Uri.EscapeDataString(Convert.ToBase64String(challenge));
                 String response = Protection_GetNextSession(StringTable.GetString(10347) + challengeString);
                 // An empty reply and one specific sentinel reply are both treated as the server
@@ -166,8 +167,8 @@ namespace CryptoUtilities
                 // The first UInt16 of the response is read only to advance the offset. The second
                 // selects the RSA key. When it matches the license's algorithm, the already loaded
                 // key is reused. Otherwise a separate key is created and disposed after use.
-                LicenseCodec.ReadUInt16(responseBytes, ref offset);
-                UInt16 responseAlgorithm = LicenseCodec.ReadUInt16(responseBytes, ref offset);
+                LicenseCodec.UnpackLengthLE(responseBytes, ref offset);
+                UInt16 responseAlgorithm = LicenseCodec.UnpackLengthLE(responseBytes, ref offset);
                 if (responseAlgorithm == licenseAlgorithm)
                 {
                     Protection_ApplyServerResponse(licenseStruct, challenge, responseBytes, rsaPublicKey);
@@ -183,7 +184,7 @@ namespace CryptoUtilities
                 // An offline license whose expiry date falls before this build's release date
                 // cannot be used with this build.
                 if (licenseStruct.ExpiryDate < WWConstants.ReleaseDate)
-                    throw new Exception(StringTable.GetString(10650) + licenseStruct.ReleaseDate + StringTable.GetString(10664));
+                    throw new Exception(StringTable.GetString(10650) + licenseStruct.ExpiryDate + StringTable.GetString(10664));
 
                 if (licenseStruct.Phase == PhaseKind.Trial)
                 {
@@ -202,11 +203,11 @@ namespace CryptoUtilities
         private static void Protection_Check(StackTrace stackTrace, LicensedFeature feature, out Boolean isOnlineLicense)
         {
             LicenseInfo licenseData = LoadLicense(stackTrace);
-            isOnlineLicense = licenseData.IsOnlineLicense;
+            isOnlineLicense = licenseData.RequiresActivation;
             // Feature coverage is checked only for offline licenses. Online licenses are settled
             // by the server's channel byte instead.
             if (isOnlineLicense == false)
-                if (!licenseData.IsLicensed(feature))
+                if (!licenseData.HasFeature(feature))
                 {
                     String textToShow = StringTable.GetString(12020) + Protection_GetFeatureName(feature) + StringTable.GetString(6938);
                     Console.WriteLine(textToShow);
@@ -289,7 +290,7 @@ namespace CryptoUtilities
                     // license's KeyToken, formatted as a Guid, so KeyToken must be 16 bytes. The
                     // check throws either way.
                     if (System.Windows.Forms.MessageBox.Show(StringTable.GetString(6456), StringTable.GetString(7850), System.Windows.Forms.MessageBoxButtons.OKCancel) == System.Windows.Forms.DialogResult.OK)
-                        Protection_OpenProcess(StringTable.GetString(7752) + new Guid(licenseStruct.KeyToken).ToString());
+                        Protection_OpenProcess(StringTable.GetString(7752) + new Guid(licenseStruct.LicenseId).ToString());
                     String trialText = StringTable.GetString(7739);
                     Logger.Log(trialText);
                     throw new Exception(trialText);
@@ -302,7 +303,7 @@ namespace CryptoUtilities
                 case ChannelKind.Invalid:
                     // The accessible features are cleared before throwing, so a LicenseInfo that
                     // is kept anyway grants nothing.
-                    licenseStruct.AccessibleFeatures = new LicensedFeature[0];
+                    licenseStruct.Features = new LicensedFeature[0];
                     throw new Exception(StringTable.GetString(6494));
 
                 default:
@@ -318,8 +319,8 @@ namespace CryptoUtilities
         private static String Protection_GetFrames(LicenseInfo licenseData, StackTrace stackTrace)
         {
             StringBuilder sb = new StringBuilder();
-            String privateKeyToken = (licenseData.PublicKeyToken2 == null ? StringTable.GetString(7420) : Protection_FormatBytes(licenseData.PublicKeyToken2, false));
-            String privatePublicKey = (licenseData.PublicKey2 == null ? StringTable.GetString(7420) : Protection_FormatBytes(licenseData.PublicKey2, false));
+            String privateKeyToken = (licenseData.PublicKeyToken == null ? StringTable.GetString(7420) : Protection_FormatBytes(licenseData.PublicKeyToken, false));
+            String privatePublicKey = (licenseData.PublicKey == null ? StringTable.GetString(7420) : Protection_FormatBytes(licenseData.PublicKey, false));
             sb.AppendLine(StringTable.GetString(7393) + privateKeyToken + StringTable.GetString(7325) + StringTable.GetString(7296) + privatePublicKey);
 
             if (stackTrace != null)
@@ -332,7 +333,7 @@ namespace CryptoUtilities
                     byte[] publicKeyToken2 = assemblyName2.GetPublicKeyToken();
                     byte[] publicKey2 = assemblyName2.GetPublicKey();
                     sb.AppendLine(k + StringTable.GetString(7309) + frame.ToString() + StringTable.GetString(7344) + assemblyName2 + StringTable.GetString(7325) + StringTable.GetString(7357) + Protection_FormatBytes(publicKeyToken2, false) + StringTable.GetString(7248) + Protection_FormatBytes(publicKey2, false));
-                    if (Protection_AreEqual(publicKeyToken2, licenseData.PublicKeyToken2) && (licenseData.IsOnlineLicense || Protection_AreEqual(publicKey2, licenseData.PublicKey2)))
+                    if (Protection_AreEqual(publicKeyToken2, licenseData.PublicKeyToken) && (licenseData.RequiresActivation || Protection_AreEqual(publicKey2, licenseData.PublicKey)))
                     {
                         sb.AppendLine(StringTable.GetString(7263));
                         break;

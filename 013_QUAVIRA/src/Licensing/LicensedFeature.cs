@@ -17,6 +17,7 @@ namespace Licensing {
         WwCadStandardNetCore = 8,
         WwCadProfessionalNetCore = 9,
         WwStandardNetCore = 10,
-        WwProfessionalNetCore = 11
+        WwProfessionalNetCore = 11,
+        WwCadAvalonia = 12
     }
 }

@@ -123,7 +123,7 @@ namespace App.Cad.IO
         {
             // The licence is checked first, so an unlicensed call fails before validation or any
             // write.
-            LicenseChecker.Feature(LicensedFeature.WwCadProfessionalNetCore);
+            CryptoUtilities.LicenseChecker.EnsureLicensed(Licensing.LicensedFeature.WwCadProfessionalNetCore);
 
             if (validate)
             {

@@ -1,0 +1,16 @@
+using System;
+using CryptoUtilities;
+using Licensing;
+using Xunit;
+
+namespace QUAVIRA.Tests.Licensing
+{
+    public class LicenseCheckerTests
+    {
+        [Fact]
+        public void EnsureLicensed_WithNoLicenseInstalled_Refuses()
+        {
+            Assert.ThrowsAny<Exception>(() => LicenseChecker.EnsureLicensed(LicensedFeature.WwCadBasicNetCore));
+        }
+    }
+}
