@@ -1,4 +1,4 @@
-namespace QUAVIRA.Pdf.Font.TrueType.Entries;
+namespace Document.Pdf.Font.TrueType.Entries;
 
 internal struct CompositeGlyphFlags
 {
