@@ -1,5 +1,5 @@
 using System.Runtime.InteropServices;
-using akl7yUG7fcBGKgOwvtK;
+using QUAVIRA.Pdf.Font.Gdi.Structures;
 using FontEnumTypes;
 
 namespace FontEnumeration {

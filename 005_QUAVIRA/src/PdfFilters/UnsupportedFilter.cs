@@ -49,8 +49,8 @@ namespace PdfFilters {
         /// </summary>
         /// <param name="c">Data to encode.</param>
         /// <returns>The data, unchanged.</returns>
-        public byte[] Encode(byte[] c) {
-            // No transformation is applied; the input array itself is returned.
+        public ByteBuffer Encode(ByteBuffer c) {
+            // No transformation is applied; the input buffer itself is returned.
             return c;
         }
     }
