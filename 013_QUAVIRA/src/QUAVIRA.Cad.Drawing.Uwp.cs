@@ -14,6 +14,7 @@ using Org.BouncyCastle.Security;
 using Org.BouncyCastle.Math;
 using System.Net.Http;
 using Licensing;
+using CryptoUtilities;
 using Licensing.Text;
 
 internal sealed class LicenseValidator

@@ -1,6 +1,5 @@
 using System;
 using CryptoUtilities;
-using Licensing;
 using Xunit;
 
 namespace QUAVIRA.Tests.Licensing

@@ -14,7 +14,6 @@ using System.Runtime.Versioning;
 using System.Security.Cryptography;
 using System.Net;
 using System.Net.Http;
-using Licensing;
 
 namespace CryptoUtilities
 {

@@ -1,7 +1,7 @@
 using System.Security.Cryptography;
 using Licensing;
 
-namespace Licensing {
+namespace CryptoUtilities {
     /// <summary>
     /// Stored as a byte. None is 0, and the others are fixed numbers that must not be renumbered.
     /// </summary>

@@ -123,7 +123,7 @@ namespace App.Cad.IO
         {
             // The licence is checked first, so an unlicensed call fails before validation or any
             // write.
-            CryptoUtilities.LicenseChecker.EnsureLicensed(Licensing.LicensedFeature.WwCadProfessionalNetCore);
+            CryptoUtilities.LicenseChecker.EnsureLicensed(CryptoUtilities.LicensedFeature.WwCadProfessionalNetCore);
 
             if (validate)
             {

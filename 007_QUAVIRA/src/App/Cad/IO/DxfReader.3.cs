@@ -81,7 +81,7 @@ namespace App.Cad.IO {
 		/// <param name="dxfModel">DXF model.</param>
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		public void Read(DxfModel dxfModel) {
-			CryptoUtilities.LicenseChecker.EnsureLicensed(Licensing.LicensedFeature.WwCadBasicNetCore);
+			CryptoUtilities.LicenseChecker.EnsureLicensed(CryptoUtilities.LicensedFeature.WwCadBasicNetCore);
 
 			model = dxfModel;
 			// Clearing first keeps header values of a previously loaded drawing from surviving the
