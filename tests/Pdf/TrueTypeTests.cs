@@ -6,7 +6,7 @@ namespace QUAVIRA.Tests.Pdf
 {
     // DejaVu Sans 2.37 from Debian's fonts-dejavu-core (.ci/run installs it). Expected values read
     // apart from this code, with Python's struct module, from the font's head, hhea, maxp, hmtx,
-    // loca, glyf and cmap (format 4) tables.
+    // loca, glyf, cmap (format 4) and kern tables.
     public class TrueTypeTests
     {
         const string FontPath = "/usr/share/fonts/truetype/dejavu/DejaVuSans.ttf";
@@ -57,6 +57,20 @@ namespace QUAVIRA.Tests.Pdf
                 Assert.Equal(36, cmap.MapCharacter('A'));
                 Assert.Equal(58, cmap.MapCharacter('W'));
                 Assert.Equal(2948, cmap.MapCharacter('\u20ac'));
+            }
+        }
+
+        [Fact]
+        public void Kern_ReadsHorizontalPairs()
+        {
+            using (Stream file = File.OpenRead(FontPath))
+            {
+                var context = new FontReadContext(file);
+                var kern = Read(context, new KerningEntry(context.GetTableRecord("kern")));
+                Assert.True(kern.HasKerningPairs);
+                Assert.Equal(2727, kern.KerningPairs.Count);
+                Assert.Equal(-131, kern.KerningPairs[(36u << 16) | 57]); // A V
+                Assert.Equal(-348, kern.KerningPairs[(55u << 16) | 82]); // T o
             }
         }
     }
