@@ -1,7 +1,7 @@
 using System.Security.Cryptography;
 using Licensing;
 
-namespace Licensing {
+namespace CryptoUtilities {
     /// <summary>
     /// Stored as a byte. None is 0, and the others are fixed numbers that must not be renumbered.
     /// </summary>
@@ -17,6 +17,7 @@ namespace Licensing {
         WwCadStandardNetCore = 8,
         WwCadProfessionalNetCore = 9,
         WwStandardNetCore = 10,
-        WwProfessionalNetCore = 11
+        WwProfessionalNetCore = 11,
+        WwCadAvalonia = 12
     }
 }
