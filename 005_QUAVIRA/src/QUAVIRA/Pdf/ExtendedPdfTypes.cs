@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Text;
 namespace QUAVIRA.Pdf
 {
+	using Math = System.Math;
 /// <summary>
 	/// Simple byte buffer wrapper.
 	/// </summary>

@@ -1,0 +1,68 @@
+using System.Collections.Generic;
+using System.Linq;
+using QUAVIRA.Math;
+using QUAVIRA.Math.Geometry;
+using Xunit;
+using PolygonFillMode = QUAVIRA.Math.Exact.Geometry.VattiClipper2I.PolygonFillMode;
+
+namespace QUAVIRA.Tests.Math
+{
+    public class ClipTests
+    {
+        // An L shape: the notch at the upper right lies outside.
+        private static readonly IList<Polygon2D> LShape = new[]
+        {
+            new Polygon2D(new[]
+            {
+                new Point2D(0, 0), new Point2D(40, 0), new Point2D(40, 10),
+                new Point2D(10, 10), new Point2D(10, 30), new Point2D(0, 30)
+            })
+        };
+
+        // The tag is the x where the point was made, so interpolated tags show in the result.
+        private static Polyline2DT<DoubleValue> Line(bool closed, params double[] xy)
+        {
+            Polyline2DT<DoubleValue> line = new Polyline2DT<DoubleValue>(closed);
+            for (int i = 0; i < xy.Length; i += 2)
+                line.Add(new Point2DT<DoubleValue>(new Point2D(xy[i], xy[i + 1]), new DoubleValue(xy[i])));
+            return line;
+        }
+
+        private static string[] Clip(Polyline2DT<DoubleValue> line)
+        {
+            return GarlaviaClipper2DT<DoubleValue>.Clip(LShape, new[] { line }, PolygonFillMode.NonZero)
+                .Select(piece => string.Join(" ", piece.Select(p => p.X + "," + p.Y + "/" + p.Tag))).ToArray();
+        }
+
+        [Fact]
+        public void PolylinesKeepThePartsInsideThePolygon()
+        {
+            Assert.Equal(new[] { "0,5/0 40,5/40" }, Clip(Line(false, -10, 5, 50, 5)));
+            Assert.Equal(new[] { "0,20/0 10,20/10" }, Clip(Line(false, -10, 20, 50, 20)));
+            Assert.Equal(new[] { "2,2/2 30,5/30" }, Clip(Line(false, 2, 2, 30, 5)));
+            Assert.Empty(Clip(Line(false, 20, 20, 30, 25)));
+            // Down into the notch and up again: two pieces, cut on the notch's edges.
+            Assert.Equal(new[] { "5,0/5 5,25/5 10,20/10", "20,10/20 25,5/25 25,10/25" },
+                Clip(Line(false, 5, -5, 5, 25, 25, 5, 25, 25)));
+        }
+
+        [Fact]
+        public void ClosedPolylineIsCutWhereItLeavesAndJoinedAcrossItsStart()
+        {
+            Assert.Equal(new[] { "10,20/10 5,20/5 5,5/5 20,5/20 20,10/20" },
+                Clip(Line(true, 5, 5, 20, 5, 20, 20, 5, 20)));
+        }
+
+        [Fact]
+        public void SegmentsAreClippedToTheViewBox()
+        {
+            BlinnClipper3D clipper = new BlinnClipper3D(-1, 1, -1, 1, -1, 1, true, true);
+            Segment3D clipped = Assert.Single(clipper.Clip(new Segment3D(new Point3D(-2, 0, 0), new Point3D(2, 1, 0))));
+            Assert.True(Point3D.AreApproxEqual(new Point3D(-1, 0.25, 0), clipped.Start, 1e-12));
+            Assert.True(Point3D.AreApproxEqual(new Point3D(1, 0.75, 0), clipped.End, 1e-12));
+            Assert.Empty(clipper.Clip(new Segment3D(new Point3D(2, 2, 0), new Point3D(3, 0, 0))));
+            Assert.True(clipper.IsInside(new Point3D(0.5, -1, 1)));
+            Assert.False(clipper.IsInside(new Point3D(0, 0, 1.5)));
+        }
+    }
+}
