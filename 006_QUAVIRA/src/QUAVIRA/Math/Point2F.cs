@@ -1,0 +1,16 @@
+using System;
+using System.Runtime.InteropServices;
+
+namespace QUAVIRA.Math
+{
+    /// <summary>
+    /// 2D point with single precision components, laid out as 2 consecutive floats (as OpenGL reads
+    /// them).
+    /// </summary>
+    [Serializable]
+    [StructLayout(LayoutKind.Sequential)]
+    public struct Point2F
+    {
+        public float X, Y;
+    }
+}
