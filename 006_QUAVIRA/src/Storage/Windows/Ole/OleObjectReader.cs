@@ -324,12 +324,14 @@ namespace Storage.Windows.Ole
             ByteOrder = reader.ReadUInt16();
             SectorShift = reader.ReadUInt16();
             MiniSectorShift = reader.ReadUInt16();
+            // 6 reserved bytes.
             reader.ReadUInt16();
-            reader.ReadUInt32();
             reader.ReadUInt32();
             NumDirectorySectors = reader.ReadUInt32();
             NumFatSectors = reader.ReadUInt32();
             FirstDirectorySector = reader.ReadUInt32();
+            // Transaction signature.
+            reader.ReadUInt32();
             MiniStreamCutoff = reader.ReadUInt32();
             FirstMiniFatSector = reader.ReadUInt32();
             NumMiniFatSectors = reader.ReadUInt32();
