@@ -101,6 +101,24 @@ namespace QUAVIRA.Tests.Math
         }
 
         [Fact]
+        public void CircleCurveIsFlattenedWithinEpsilon()
+        {
+            // The rational spline of a unit circle, refined until its control polygon lies within
+            // epsilon of the curve: vertices and chord middles stay near radius 1.
+            const double epsilon = 1e-3;
+            List<Point3D> points = new List<Point3D>();
+            Curve4D.CreateCircle(Matrix4D.Identity).Render(epsilon, false, () => { }, () => { },
+                p => points.Add(p.ToPoint3D()));
+            Assert.True(points.Count > 16);
+            for (int i = 1; i < points.Count; i++)
+            {
+                Point3D a = points[i - 1], b = points[i];
+                Assert.InRange(((Vector3D)a).GetLength(), 1 - epsilon, 1 + epsilon);
+                Assert.InRange(((Vector3D)Point3D.GetWeighted(a, b, 0.5)).GetLength(), 1 - epsilon, 1 + epsilon);
+            }
+        }
+
+        [Fact]
         public void BSplineCurvePassesThroughClampedEndsAndBlendsInside()
         {
             // Quadratic, clamped: ends on the first and last control points, middle of one span

@@ -41,7 +41,7 @@ namespace Storage.Windows.Ole
       }
 
       /// <summary>
-      /// Indicates whether this decoder is supported.
+      /// Two bytes make one character here, so lengths in characters count double.
       /// </summary>
       /// <returns>true</returns>
       public bool IsUnicode()
