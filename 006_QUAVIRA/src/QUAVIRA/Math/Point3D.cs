@@ -64,6 +64,15 @@ namespace QUAVIRA.Math
             return AreApproxEqual(a, b, 1e-8);
         }
 
+        /// <summary>
+        /// The cube around the point reaching delta to every side.
+        /// </summary>
+        public IBounds3D GetExpandedBounds(double delta)
+        {
+            return new QUAVIRA.Math.Geometry.OrientedBox3D(this - new Vector3D(delta, delta, delta),
+                new Vector3D(2 * delta, 0, 0), new Vector3D(0, 2 * delta, 0), new Vector3D(0, 0, 2 * delta));
+        }
+
         public static Point3D operator +(Point3D p, Vector3D v)
         {
             return new Point3D(p.X + v.X, p.Y + v.Y, p.Z + v.Z);
