@@ -14,7 +14,7 @@ namespace QUAVIRA.Math.Geometry
 		static GarlaviaClipper3DT() {
 			// The static constructor runs this check once, before the first instance or static
 			// member of each closed generic type is used.
-			LicenseCheck.Verify( LicensedModule.Geometry );
+			CryptoUtilities.LicenseChecker.EnsureLicensed( CryptoUtilities.LicensedFeature.WwStandardNetCore );
 		}
 
 		/// <summary>
@@ -198,6 +198,89 @@ namespace QUAVIRA.Math.Geometry
 			}
 			else if ( originalOrientation > 0 && orientation < 0 ) {
 				boundStarts.Add( new LocalMinimum( owner, previousPoint, edge, nextEdge ) );
+			}
+			nextEdge.PreviousInPolygon = edge;
+			edge.NextInPolygon = nextEdge;
+		}
+
+		/// <summary>
+		/// Splits a subject polyline into monotone edges as for a polygon, but zero-length edges
+		/// are kept (the sweep passes over them) so every vertex reaches the output; such an edge
+		/// runs in the direction of the edge before it (or after it, at the start). A vertex where
+		/// the path turns from going down to going up starts two bounds, an open end that starts a
+		/// rising edge one, and a single point none.
+		/// </summary>
+		internal static void AddPolylineAsEdges( Polyline3DT<T> polyline, List<BoundStart> boundStarts ) {
+			int count = polyline.Count;
+			if ( count == 0 )
+				return;
+			EdgeOwner owner = new PolylineOwner( polyline.Closed );
+			if ( count == 1 ) {
+				boundStarts.Add( new PolylineStart( owner, polyline[ 0 ] ) );
+				return;
+			}
+			bool closed = polyline.Closed;
+			int edgeCount = closed ? count : count - 1;
+			int[] orientations = new int[ edgeCount ];
+			int lastOrientation = 0;
+			for ( int i = 0; i < edgeCount; i++ ) {
+				Point3DT<T> from = polyline[ i ];
+				Point3DT<T> to = polyline[ ( i + 1 ) % count ];
+				int orientation = System.Math.Sign( to.Y - from.Y );
+				if ( orientation == 0 )
+					orientation = System.Math.Sign( to.X - from.X );
+				orientations[ i ] = orientation;
+				if ( orientation != 0 )
+					lastOrientation = orientation;
+			}
+			// Zero-length edges follow the edge before them; leading ones follow the first real
+			// direction (the last one for a closed polyline, whose edge comes before them).
+			int carried = closed ? lastOrientation : 0;
+			for ( int i = 0; i < edgeCount && carried == 0; i++ )
+				carried = orientations[ i ];
+			if ( carried == 0 )
+				carried = 1;
+			for ( int i = 0; i < edgeCount; i++ ) {
+				if ( orientations[ i ] == 0 )
+					orientations[ i ] = carried;
+				else
+					carried = orientations[ i ];
+			}
+			MonotoneEdge[] edges = new MonotoneEdge[ edgeCount ];
+			for ( int i = 0; i < edgeCount; i++ ) {
+				Point3DT<T> from = polyline[ i ];
+				Point3DT<T> to = polyline[ ( i + 1 ) % count ];
+				edges[ i ] = orientations[ i ] > 0
+					? new MonotoneEdge( owner, false, from, to, true )
+					: new MonotoneEdge( owner, false, to, from, false );
+				if ( i > 0 )
+					LinkPolylineEdges( owner, edges[ i - 1 ], orientations[ i - 1 ], edges[ i ], orientations[ i ], polyline[ i ], boundStarts );
+			}
+			if ( closed ) {
+				LinkPolylineEdges( owner, edges[ edgeCount - 1 ], orientations[ edgeCount - 1 ], edges[ 0 ], orientations[ 0 ], polyline[ 0 ], boundStarts );
+			}
+			else {
+				if ( orientations[ 0 ] > 0 )
+					boundStarts.Add( new PolylineStart( owner, polyline[ 0 ], edges[ 0 ], null ) );
+				if ( orientations[ edgeCount - 1 ] < 0 )
+					boundStarts.Add( new PolylineStart( owner, polyline[ count - 1 ], edges[ edgeCount - 1 ], null ) );
+			}
+		}
+
+		/// <summary>
+		/// Links two consecutive polyline edges meeting at vertex with the rules of the polygon
+		/// case: the same direction continues the bound, a turn from down to up starts two bounds.
+		/// </summary>
+		private static void LinkPolylineEdges( EdgeOwner owner, MonotoneEdge edge, int orientation,
+			MonotoneEdge nextEdge, int nextOrientation, Point3DT<T> vertex, List<BoundStart> boundStarts ) {
+			if ( orientation == nextOrientation ) {
+				if ( orientation > 0 )
+					edge.NextInBound = nextEdge;
+				else
+					nextEdge.NextInBound = edge;
+			}
+			else if ( orientation < 0 && nextOrientation > 0 ) {
+				boundStarts.Add( new PolylineStart( owner, vertex, edge, nextEdge ) );
 			}
 			nextEdge.PreviousInPolygon = edge;
 			edge.NextInPolygon = nextEdge;
