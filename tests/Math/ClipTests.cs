@@ -64,5 +64,22 @@ namespace QUAVIRA.Tests.Math
             Assert.True(clipper.IsInside(new Point3D(0.5, -1, 1)));
             Assert.False(clipper.IsInside(new Point3D(0, 0, 1.5)));
         }
+
+        [Fact]
+        public void PolygonInAPlaneIsClippedAndMappedBackToThePlane()
+        {
+            // The square (0,0)-(4,4) of a plane lifted to z = 0.5 and shifted by (-2, -2): the
+            // unit box keeps its middle, (1,1)-(3,3) in plane coordinates.
+            BlinnClipper3D clipper = new BlinnClipper3D(-1, 1, -1, 1, -1, 1, true, true);
+            Polygon2D square = new Polygon2D(new[] { new Point2D(0, 0), new Point2D(4, 0), new Point2D(4, 4), new Point2D(0, 4) });
+            bool clipped;
+            IList<IList<Point2D>> result = clipper.ClipPolygon(square, square.GetBounds(),
+                Transformation4D.Translation(-2, -2, 0.5), out clipped);
+            Assert.True(clipped);
+            Bounds2D bounds = new Bounds2D();
+            bounds.Update(Assert.Single(result));
+            Assert.True(Point2D.AreApproxEqual(new Point2D(1, 1), bounds.Min, 1e-12));
+            Assert.True(Point2D.AreApproxEqual(new Point2D(3, 3), bounds.Max, 1e-12));
+        }
     }
 }
