@@ -17,17 +17,6 @@ namespace QUAVIRA.Math
         {
         }
 
-        public Bounds2D(Point2D corner1, Point2D corner2)
-        {
-            Update(corner1);
-            Update(corner2);
-        }
-
-        public Bounds2D(Bounds2D bounds)
-        {
-            Update(bounds);
-        }
-
         /// <summary>
         /// Whether any point has been added.
         /// </summary>
@@ -113,11 +102,6 @@ namespace QUAVIRA.Math
                 Update(bounds.min);
                 Update(bounds.max);
             }
-        }
-
-        public bool IsInside(Point2D p)
-        {
-            return initialized && p.X >= min.X && p.X <= max.X && p.Y >= min.Y && p.Y <= max.Y;
         }
 
         public override string ToString()

@@ -17,17 +17,6 @@ namespace QUAVIRA.Math
         {
         }
 
-        public Bounds3D(Point3D corner1, Point3D corner2)
-        {
-            Update(corner1);
-            Update(corner2);
-        }
-
-        public Bounds3D(Bounds3D bounds)
-        {
-            Update(bounds);
-        }
-
         /// <summary>
         /// Whether any point has been added.
         /// </summary>
@@ -115,26 +104,6 @@ namespace QUAVIRA.Math
                 Update(bounds.min);
                 Update(bounds.max);
             }
-        }
-
-        public bool IsInside(Point3D p)
-        {
-            return initialized && p.X >= min.X && p.X <= max.X && p.Y >= min.Y && p.Y <= max.Y &&
-                p.Z >= min.Z && p.Z <= max.Z;
-        }
-
-        /// <summary>
-        /// The eight corners of the box.
-        /// </summary>
-        public Point3D[] GetCorners()
-        {
-            return new Point3D[]
-            {
-                new Point3D(min.X, min.Y, min.Z), new Point3D(max.X, min.Y, min.Z),
-                new Point3D(max.X, max.Y, min.Z), new Point3D(min.X, max.Y, min.Z),
-                new Point3D(min.X, min.Y, max.Z), new Point3D(max.X, min.Y, max.Z),
-                new Point3D(max.X, max.Y, max.Z), new Point3D(min.X, max.Y, max.Z)
-            };
         }
 
         public override string ToString()

@@ -27,11 +27,6 @@ namespace QUAVIRA.Math
             Y = p.Y;
         }
 
-        public bool IsValid
-        {
-            get { return !double.IsNaN(X) && !double.IsNaN(Y); }
-        }
-
         /// <summary>
         /// w * p1 + (1 - w) * p2: w = 1 gives p1, w = 0 gives p2.
         /// </summary>

@@ -39,11 +39,6 @@ namespace QUAVIRA.Math
             Z = z;
         }
 
-        public bool IsValid
-        {
-            get { return !double.IsNaN(X) && !double.IsNaN(Y) && !double.IsNaN(Z); }
-        }
-
         /// <summary>
         /// w * p1 + (1 - w) * p2: w = 1 gives p1, w = 0 gives p2.
         /// </summary>

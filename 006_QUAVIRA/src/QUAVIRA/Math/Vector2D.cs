@@ -52,14 +52,6 @@ namespace QUAVIRA.Math
         }
 
         /// <summary>
-        /// The vector rotated a quarter turn counter clockwise.
-        /// </summary>
-        public Vector2D GetPerpendicular()
-        {
-            return new Vector2D(-Y, X);
-        }
-
-        /// <summary>
         /// Angle from the X axis in radians, in (-pi, pi].
         /// </summary>
         public double GetAngle()
