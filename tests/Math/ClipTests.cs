@@ -54,6 +54,19 @@ namespace QUAVIRA.Tests.Math
         }
 
         [Fact]
+        public void ClipperKeepsItsRegionForSeveralSubjectsAndTellsWhetherItCut()
+        {
+            GarlaviaClipper2DT<DoubleValue> clipper = new GarlaviaClipper2DT<DoubleValue>(
+                new[] { (IList<Point2DT<DoubleValue>>)Line(true, 0, 0, 10, 0, 10, 10, 0, 10) }, PolygonFillMode.NonZero);
+            bool clipped;
+            Polyline2DT<DoubleValue> cut = Assert.Single(clipper.Clip(new[] { Line(false, -5, 5, 15, 5) }, out clipped));
+            Assert.True(clipped);
+            Assert.Equal(new[] { 0.0, 10.0 }, cut.Select(p => p.X));
+            Assert.Equal(2, Assert.Single(clipper.Clip(new[] { Line(false, 2, 2, 8, 3) }, out clipped)).Count);
+            Assert.False(clipped);
+        }
+
+        [Fact]
         public void SegmentsAreClippedToTheViewBox()
         {
             BlinnClipper3D clipper = new BlinnClipper3D(-1, 1, -1, 1, -1, 1, true, true);

@@ -49,7 +49,7 @@ namespace QUAVIRA.Math.Geometry {
     /// Determines the polygon fill mode that is applied to the clip polygon.
     /// </param>
     public GarlaviaClipper2DT(IEnumerable<IList<Point2DT<T>>> clip, bool reverseClipRegion, PolygonFillMode polygonFillMode) {
-      foreach (Polygon2D polygon in clip) AddToLocalMinima(polygon, true, ourLocalMinima);
+      foreach (IList<Point2DT<T>> polygon in clip) AddToLocalMinima(new Polygon2D(System.Linq.Enumerable.Select(polygon, p => p.Position)), true, ourLocalMinima);
       ourLocalMinima.Sort();
       var garlaviaClipOperation = GarlaviaClipOperation.Intersection;
       clipperState = new LineClipperState(garlaviaClipOperation, polygonFillMode, reverseClipRegion);
