@@ -1,16 +1,29 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 
 namespace QUAVIRA.Collections.Generic
 {
     /// <summary>
     /// Sorted collection kept in a red-black tree: adding and removing take O(log n). Equal
-    /// values are allowed; a new value goes after those equal to it.
+    /// values are allowed; a new value goes after those equal to it. Values are ordered by the
+    /// comparer given, or by their own CompareTo. A node keeps its value until it is removed.
     /// </summary>
-    public class RedBlackTree<T> where T : IComparable<T>
+    public class RedBlackTree<T> : IEnumerable<T>
     {
+        private readonly IComparer<T> comparer;
         private Node root;
         private int count;
+
+        public RedBlackTree()
+            : this(Comparer<T>.Default)
+        {
+        }
+
+        public RedBlackTree(IComparer<T> comparer)
+        {
+            this.comparer = comparer;
+        }
 
         /// <summary>
         /// The top of the tree, or null when it is empty.
@@ -33,7 +46,7 @@ namespace QUAVIRA.Collections.Generic
             while (current != null)
             {
                 parent = current;
-                left = value.CompareTo(current.Value) < 0;
+                left = comparer.Compare(value, current.Value) < 0;
                 current = left ? current.Left : current.Right;
             }
             Node node = new Node(value) { Parent = parent, IsRed = true };
@@ -48,15 +61,28 @@ namespace QUAVIRA.Collections.Generic
             return node;
         }
 
+        /// <summary>
+        /// The node holding a value equal to the one given, or a new node holding it.
+        /// </summary>
+        public Node TryAdd(T value)
+        {
+            Node current = root;
+            while (current != null)
+            {
+                int c = comparer.Compare(value, current.Value);
+                if (c == 0)
+                    return current;
+                current = c < 0 ? current.Left : current.Right;
+            }
+            return Add(value);
+        }
+
         public void Remove(Node node)
         {
-            // A node with two children swaps its value with its successor, which has at most one.
+            // A node with two children trades places with its successor, which has at most one,
+            // so that callers holding nodes keep them.
             if (node.Left != null && node.Right != null)
-            {
-                Node successor = node.Right.GetLeftMost();
-                node.Value = successor.Value;
-                node = successor;
-            }
+                SwapWithSuccessor(node);
             Node child = node.Left ?? node.Right;
             if (child != null)
             {
@@ -75,6 +101,44 @@ namespace QUAVIRA.Collections.Generic
                 Replace(node, null);
             }
             count--;
+        }
+
+        private void SwapWithSuccessor(Node node)
+        {
+            Node successor = node.Right.GetLeftMost();
+            Node successorParent = successor.Parent;
+            Node successorRight = successor.Right;
+            bool isRed = node.IsRed;
+            node.IsRed = successor.IsRed;
+            successor.IsRed = isRed;
+            Replace(node, successor);
+            successor.Left = node.Left;
+            successor.Left.Parent = successor;
+            if (successorParent == node)
+            {
+                successor.Right = node;
+            }
+            else
+            {
+                successor.Right = node.Right;
+                successor.Right.Parent = successor;
+                successorParent.Left = node;
+            }
+            node.Parent = successorParent == node ? successor : successorParent;
+            node.Left = null;
+            node.Right = successorRight;
+            if (successorRight != null)
+                successorRight.Parent = node;
+        }
+
+        public IEnumerator<T> GetEnumerator()
+        {
+            return new ForwardEnumerator(this);
+        }
+
+        IEnumerator IEnumerable.GetEnumerator()
+        {
+            return GetEnumerator();
         }
 
         private void Replace(Node node, Node replacement)
@@ -218,7 +282,7 @@ namespace QUAVIRA.Collections.Generic
                 Value = value;
             }
 
-            public T Value { get; internal set; }
+            public T Value { get; }
 
             internal Node Left;
             internal Node Right;
@@ -234,6 +298,103 @@ namespace QUAVIRA.Collections.Generic
                 while (node.Left != null)
                     node = node.Left;
                 return node;
+            }
+
+            private Node GetRightMost()
+            {
+                Node node = this;
+                while (node.Right != null)
+                    node = node.Right;
+                return node;
+            }
+
+            /// <summary>
+            /// The node that follows this one in order, or null.
+            /// </summary>
+            internal Node GetNext()
+            {
+                if (Right != null)
+                    return Right.GetLeftMost();
+                Node node = this;
+                while (node.Parent != null && node == node.Parent.Right)
+                    node = node.Parent;
+                return node.Parent;
+            }
+
+            internal Node GetPrevious()
+            {
+                if (Left != null)
+                    return Left.GetRightMost();
+                Node node = this;
+                while (node.Parent != null && node == node.Parent.Left)
+                    node = node.Parent;
+                return node.Parent;
+            }
+        }
+
+        /// <summary>
+        /// Walks the tree in order from the first node, or both ways from the node it is set on.
+        /// Values added while it walks are met where they sort.
+        /// </summary>
+        public class ForwardEnumerator : IEnumerator<T>
+        {
+            private readonly RedBlackTree<T> tree;
+            private Node current;
+            private bool started;
+
+            public ForwardEnumerator(RedBlackTree<T> tree)
+            {
+                this.tree = tree;
+            }
+
+            public Node CurrentNode
+            {
+                get { return current; }
+                set
+                {
+                    current = value;
+                    started = true;
+                }
+            }
+
+            public T Current
+            {
+                get { return current.Value; }
+            }
+
+            object IEnumerator.Current
+            {
+                get { return Current; }
+            }
+
+            public bool MoveNext()
+            {
+                Node next = started ? current?.GetNext() : tree.root?.GetLeftMost();
+                return MoveTo(next);
+            }
+
+            public bool MovePrevious()
+            {
+                return MoveTo(current?.GetPrevious());
+            }
+
+            private bool MoveTo(Node node)
+            {
+                if (node == null)
+                    return false;
+                current = node;
+                started = true;
+                return true;
+            }
+
+            public void Reset()
+            {
+                current = null;
+                started = false;
+            }
+
+            public void Dispose()
+            {
             }
         }
     }

@@ -319,5 +319,172 @@ public partial class Polygon2D : List<Point2D>, IShape2D
                 }
             }
         }
+
+        /// <summary>
+        /// An edge of one operand, classified against the other operand's edges: whether it
+        /// stays on the boundary of the result, and whether it runs backwards there.
+        /// </summary>
+        internal class Simplex
+        {
+            internal Segment2D ggm;
+
+            /// <summary>
+            /// An edge of the other operand runs over this one the same way.
+            /// </summary>
+            internal bool ggp;
+
+            /// <summary>
+            /// An edge of the other operand runs over this one the other way.
+            /// </summary>
+            internal bool ggq;
+
+            internal bool Kept;
+
+            internal bool Reversed;
+
+            internal Simplex(Point2D start, Point2D end)
+            {
+                ggm = new Segment2D(start, end);
+            }
+
+            /// <summary>Union, an edge of A against B: kept outside B and once where both run the same way.</summary>
+            internal void cju(List<Simplex> others, double tolerance)
+            {
+                bool inside = Classify(others, tolerance);
+                Kept = ggp || (!ggq && !inside);
+            }
+
+            /// <summary>Union, an edge of B against A: kept outside A.</summary>
+            internal void cjv(List<Simplex> others, double tolerance)
+            {
+                bool inside = Classify(others, tolerance);
+                Kept = !ggp && !ggq && !inside;
+            }
+
+            /// <summary>Intersection, an edge of A against B: kept inside B and once where both run the same way.</summary>
+            internal void cjw(List<Simplex> others, double tolerance)
+            {
+                bool inside = Classify(others, tolerance);
+                Kept = ggp || (!ggq && inside);
+            }
+
+            /// <summary>Intersection, an edge of B against A: kept inside A.</summary>
+            internal void cjx(List<Simplex> others, double tolerance)
+            {
+                bool inside = Classify(others, tolerance);
+                Kept = !ggp && !ggq && inside;
+            }
+
+            /// <summary>Difference A - B, an edge of A: kept outside B and where B lies across it.</summary>
+            internal void cjy(List<Simplex> others, double tolerance)
+            {
+                bool inside = Classify(others, tolerance);
+                Kept = ggq || (!ggp && !inside);
+            }
+
+            /// <summary>Difference A - B, an edge of B: kept inside A, backwards.</summary>
+            internal void cjz(List<Simplex> others, double tolerance)
+            {
+                bool inside = Classify(others, tolerance);
+                Kept = !ggp && !ggq && inside;
+                Reversed = true;
+            }
+
+            /// <summary>Exclusive or, an edge of A against B: kept unless shared, backwards inside B.</summary>
+            internal void cka(List<Simplex> others, double tolerance)
+            {
+                bool inside = Classify(others, tolerance);
+                Kept = !ggp && !ggq;
+                Reversed = inside;
+            }
+
+            /// <summary>Exclusive or, an edge of B against A: kept unless shared, backwards inside A.</summary>
+            internal void ckb(List<Simplex> others, double tolerance)
+            {
+                cka(others, tolerance);
+            }
+
+            /// <summary>
+            /// Whether the edge's middle lies inside the other operand (even-odd rule over its
+            /// edges). A middle within tolerance of an edge of the other operand marks the edges
+            /// as shared, the same way or the other way, as their directions tell.
+            /// </summary>
+            private bool Classify(List<Simplex> others, double tolerance)
+            {
+                Point2D middle = ggm.Start + 0.5 * ggm.GetDelta();
+                bool inside = false;
+                foreach (Simplex other in others)
+                {
+                    Point2D a = other.ggm.Start;
+                    Point2D b = other.ggm.End;
+                    Vector2D delta = b - a;
+                    double lengthSquared = Vector2D.DotProduct(delta, delta);
+                    if (!ggp && !ggq && lengthSquared > 0)
+                    {
+                        double t = System.Math.Max(0, System.Math.Min(1, Vector2D.DotProduct(middle - a, delta) / lengthSquared));
+                        if (Point2D.AreApproxEqual(middle, a + t * delta, tolerance))
+                        {
+                            if (Vector2D.DotProduct(ggm.GetDelta(), delta) > 0)
+                                ggp = true;
+                            else
+                                ggq = true;
+                        }
+                    }
+                    if ((a.Y > middle.Y) != (b.Y > middle.Y) &&
+                        middle.X < a.X + (middle.Y - a.Y) * (b.X - a.X) / (b.Y - a.Y))
+                    {
+                        inside = !inside;
+                    }
+                }
+                return inside;
+            }
+        }
+
+        /// <summary>
+        /// An edge of a polygon that collects the points where edges of the other operand cross
+        /// it, to be split there.
+        /// </summary>
+        internal class SplitSegment
+        {
+            internal Segment2D ggl;
+
+            private List<Polygon2D.BooleanOperationsObsolete.ParametricPoint> splitPoints;
+
+            internal SplitSegment(Segment2D segment)
+            {
+                ggl = segment;
+            }
+
+            /// <summary>
+            /// Adds a split point at the parameter along the edge (0 at its start, 1 at its end).
+            /// </summary>
+            internal void cjj(double parameter, Point2D point)
+            {
+                if (splitPoints == null)
+                    splitPoints = new List<Polygon2D.BooleanOperationsObsolete.ParametricPoint>();
+                splitPoints.Add(new Polygon2D.BooleanOperationsObsolete.ParametricPoint(parameter, point));
+            }
+
+            /// <summary>
+            /// Appends the edge's start and its split points in order along it to the polygon,
+            /// leaving out a point equal to the one before it.
+            /// </summary>
+            internal void cjl(Polygon2D polygon)
+            {
+                AddPoint(polygon, ggl.Start);
+                if (splitPoints != null)
+                {
+                    splitPoints.Sort();
+                    foreach (Polygon2D.BooleanOperationsObsolete.ParametricPoint splitPoint in splitPoints)
+                        AddPoint(polygon, splitPoint.Point2);
+                }
+            }
+
+            private static void AddPoint(Polygon2D polygon, Point2D point)
+            {
+                if (polygon.Count == 0 || polygon[polygon.Count - 1] != point)
+                    polygon.Add(point);
+            }
+        }
     }
 }

@@ -48,6 +48,24 @@ public partial class Polygon2D : List<Point2D>, IShape2D
 
 			#endregion
 
+			#region Fields
+
+			private Point2D point;
+			private List<SweepEdge> coincidentEdges;
+			private List<SweepEdge> overlapEdges;
+			private List<SweepEdge> boundaryEdges;
+
+			#endregion
+
+			#region Constructors
+
+			public SweepPoint(Point2D point)
+			{
+				this.point = point;
+			}
+
+			#endregion
+
 			#region Properties
 
 			/// <summary>
@@ -103,6 +121,31 @@ public partial class Polygon2D : List<Point2D>, IShape2D
 			}
 
 			#endregion
+		}
+
+		/// <summary>
+		/// The sweep points in ascending X. The sweep adds the crossings it finds ahead of it while
+		/// it walks them.
+		/// </summary>
+		internal class SweepPointSet : RedBlackTree<SweepPoint>
+		{
+			/// <summary>
+			/// A point that compares equal to the key, or null.
+			/// </summary>
+			public SweepPoint Find(IComparable<SweepPoint> key)
+			{
+				Node node = Root;
+				while (node != null)
+				{
+					int c = key.CompareTo(node.Value);
+					if (c == 0)
+					{
+						return node.Value;
+					}
+					node = c < 0 ? node.Left : node.Right;
+				}
+				return null;
+			}
 		}
 
 		internal class SweepLine : IComparer<SweepEdge>

@@ -335,6 +335,40 @@ public partial class Polygon2D : List<Point2D>, IShape2D
             private Segment outSegment;
             #endregion Fields
         }
+        /// <summary>
+        /// A closed ring of segments of a region, each ending where the next starts.
+        /// </summary>
+        [Serializable]
+        public class Polygon : List<Segment>
+        {
+            public Polygon(Region region)
+            {
+                this.region = region;
+            }
+
+            public Region Region
+            {
+                get { return region; }
+            }
+
+            /// <summary>
+            /// Adds the edges of the source polygon in its order, the last one closing the ring,
+            /// between the points that the context holds for its vertices.
+            /// </summary>
+            public void Add(Context context, Polygon2D source)
+            {
+                Point pointStart = context.AddPoint(source[0]);
+                for (int i = 1; i <= source.Count; i++)
+                {
+                    Point pointEnd = context.AddPoint(source[i % source.Count]);
+                    Add(new Segment(this, pointStart, pointEnd));
+                    pointStart = pointEnd;
+                }
+            }
+
+            private Region region;
+        }
+
         #region Utilities
         static void RemoveMarkedSegments(Region region)
         {

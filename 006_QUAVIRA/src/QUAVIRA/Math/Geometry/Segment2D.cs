@@ -36,22 +36,33 @@ namespace QUAVIRA.Math.Geometry
         public static bool GetIntersectionParameters(Segment2D a, Segment2D b,
             out double[] parameters, out double[] otherParameters)
         {
+            return GetIntersectionParameters(a, b, out parameters, out otherParameters, 0);
+        }
+
+        /// <summary>
+        /// As above, with a tolerance: parameters up to it beyond 0 or 1 count, and segments whose
+        /// directions differ by up to it (as a sine), with b's start up to it away from a's line,
+        /// count as collinear.
+        /// </summary>
+        public static bool GetIntersectionParameters(Segment2D a, Segment2D b,
+            out double[] parameters, out double[] otherParameters, double tolerance)
+        {
             Vector2D da = a.GetDelta();
             Vector2D db = b.GetDelta();
             Vector2D ab = b.Start - a.Start;
             double denominator = Vector2D.CrossProduct(da, db);
-            if (denominator != 0)
+            if (System.Math.Abs(denominator) > tolerance * da.GetLength() * db.GetLength())
             {
                 double t = Vector2D.CrossProduct(ab, db) / denominator;
                 double s = Vector2D.CrossProduct(ab, da) / denominator;
-                if (t >= 0 && t <= 1 && s >= 0 && s <= 1)
+                if (t >= -tolerance && t <= 1 + tolerance && s >= -tolerance && s <= 1 + tolerance)
                 {
                     parameters = new[] { t };
                     otherParameters = new[] { s };
                     return true;
                 }
             }
-            else if (Vector2D.CrossProduct(ab, da) == 0)
+            else if (System.Math.Abs(Vector2D.CrossProduct(ab, da)) <= tolerance * da.GetLength())
             {
                 double daa = Vector2D.DotProduct(da, da);
                 double dbb = Vector2D.DotProduct(db, db);
@@ -75,6 +86,25 @@ namespace QUAVIRA.Math.Geometry
             parameters = null;
             otherParameters = null;
             return false;
+        }
+
+        /// <summary>
+        /// Whether the segments meet; touching tells that every point where they meet is an end
+        /// of one of them (collinear segments that overlap always touch).
+        /// </summary>
+        public static bool Intersects(Segment2D a, Segment2D b, out bool touching)
+        {
+            double[] parameters, otherParameters;
+            touching = false;
+            if (!GetIntersectionParameters(a, b, out parameters, out otherParameters))
+                return false;
+            touching = true;
+            for (int i = 0; i < parameters.Length; i++)
+            {
+                if (parameters[i] != 0 && parameters[i] != 1 && otherParameters[i] != 0 && otherParameters[i] != 1)
+                    touching = false;
+            }
+            return true;
         }
 
         public override string ToString()
