@@ -8,18 +8,16 @@ using System.Reflection;
 /// </summary>
 internal static class StringTable
 {
-	private sealed class ResourceStringTable
+	/// <summary>
+	/// One resource of strings; StringResources and StringDecoder read theirs through it too.
+	/// </summary>
+	internal sealed class ResourceStringTable
 	{
-		/// <summary>
-		/// Loaded once, on the first GetString call.
-		/// </summary>
-		public static readonly ResourceStringTable Instance = new ResourceStringTable();
-
 		private Dictionary<int, string> strings;
 
-		private ResourceStringTable()
+		public ResourceStringTable(string resourceName)
 		{
-			Stream stream = Assembly.GetExecutingAssembly().GetManifestResourceStream(typeof(StringTable).Name);
+			Stream stream = Assembly.GetExecutingAssembly().GetManifestResourceStream(resourceName);
 			long length = stream.Length;
 			BinaryReader reader = new BinaryReader(stream);
 			strings = new Dictionary<int, string>();
@@ -36,8 +34,13 @@ internal static class StringTable
 		}
 	}
 
+	/// <summary>
+	/// Loaded once, on the first GetString call.
+	/// </summary>
+	private static readonly ResourceStringTable table = new ResourceStringTable(typeof(StringTable).Name);
+
 	public static string GetString(int id)
 	{
-		return ResourceStringTable.Instance.Find(id);
+		return table.Find(id);
 	}
 }

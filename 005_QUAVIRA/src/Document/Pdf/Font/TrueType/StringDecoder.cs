@@ -1,7 +1,3 @@
-using System.Collections.Generic;
-using System.IO;
-using System.Reflection;
-
 namespace Document.Pdf.Font.TrueType;
 
 /// <summary>
@@ -10,36 +6,13 @@ namespace Document.Pdf.Font.TrueType;
 /// </summary>
 internal static class StringDecoder
 {
-    private sealed class ResourceStringTable
-    {
-        /// <summary>
-        /// Loaded once, on the first DecodeString call.
-        /// </summary>
-        public static readonly ResourceStringTable Instance = new ResourceStringTable();
-
-        private Dictionary<int, string> strings;
-
-        private ResourceStringTable()
-        {
-            Stream stream = Assembly.GetExecutingAssembly().GetManifestResourceStream(typeof(StringDecoder).FullName);
-            long length = stream.Length;
-            BinaryReader reader = new BinaryReader(stream);
-            strings = new Dictionary<int, string>();
-            while (stream.Position < length)
-            {
-                // Each string is keyed by its start offset in the resource.
-                strings.Add((int)stream.Position, reader.ReadString());
-            }
-        }
-
-        public string Find(int id)
-        {
-            return strings[id];
-        }
-    }
+    /// <summary>
+    /// Loaded once, on the first DecodeString call.
+    /// </summary>
+    private static readonly StringTable.ResourceStringTable table = new StringTable.ResourceStringTable(typeof(StringDecoder).FullName);
 
     public static string DecodeString(int id)
     {
-        return ResourceStringTable.Instance.Find(id);
+        return table.Find(id);
     }
 }
