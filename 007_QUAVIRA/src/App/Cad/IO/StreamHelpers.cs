@@ -89,14 +89,14 @@ internal static class StreamHelpers
         // these two bytes.
         if (tracer != null)
         {
-            tracer.AddField(DwgTraceKind.UInt16, value);
+            tracer.BeginEntry(DwgTraceKind.UInt16, value);
         }
 
         byte[] bytes = LittleEndianBitConverter.GetBytes(value);
         stream.Write(bytes, 0, 2);
         if (tracer != null)
         {
-            tracer.AddEndOfField();
+            tracer.EndEntry();
         }
     }
 

@@ -863,8 +863,8 @@ namespace QUAVIRA.Cad.Model.Objects
             // This skips the subclass marker that started the embedded data.
             dxfReader.AdvanceToken();
             Encoding encoding = Encodings.GetEncoding((int)dxfReader.Model.Header.DrawingCodePage);
-            DwgStreamBase binaryWriter = new LegacyDwgWriter(binaryDataStream, encoding, originalFileVersion, null);
-            DwgStreamBase stringWriter;
+            DwgFilerBase binaryWriter = new LegacyDwgWriter(binaryDataStream, encoding, originalFileVersion, null);
+            DwgFilerBase stringWriter;
             if ((short)version <= (short)DwgVersion.AC1018)
                 stringWriter = binaryWriter;
             else
