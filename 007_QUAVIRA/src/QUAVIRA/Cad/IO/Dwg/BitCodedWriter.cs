@@ -31,7 +31,7 @@ namespace QUAVIRA.Cad.IO.Dwg
         {
             if (tracer != null)
             {
-                tracer.StartField(DwgTraceKind.SectionNumber, value);
+                tracer.BeginEntry(DwgTraceKind.SectionNumber, value);
             }
             if (value == 0)
             {
@@ -55,7 +55,7 @@ namespace QUAVIRA.Cad.IO.Dwg
             }
             if (tracer != null)
             {
-                tracer.EndField();
+                tracer.EndEntry();
             }
         }
 
@@ -67,7 +67,7 @@ namespace QUAVIRA.Cad.IO.Dwg
         {
             if (tracer != null)
             {
-                tracer.StartField(DwgTraceKind.SectionSize, value);
+                tracer.BeginEntry(DwgTraceKind.SectionSize, value);
             }
             // Find out the number of bytes needed to write this number.
             byte byteCount = 0;
@@ -92,7 +92,7 @@ namespace QUAVIRA.Cad.IO.Dwg
             }
             if (tracer != null)
             {
-                tracer.EndField();
+                tracer.EndEntry();
             }
         }
 
@@ -104,7 +104,7 @@ namespace QUAVIRA.Cad.IO.Dwg
         {
             if (tracer != null)
             {
-                tracer.StartField(DwgTraceKind.MergeValue, value);
+                tracer.BeginEntry(DwgTraceKind.MergeValue, value);
             }
             // The most significant of the three bits is written first.
             WriteBit((value & 0x04) != 0);
@@ -112,7 +112,7 @@ namespace QUAVIRA.Cad.IO.Dwg
             WriteBit((value & 0x01) != 0);
             if (tracer != null)
             {
-                tracer.EndField();
+                tracer.EndEntry();
             }
         }
 
@@ -124,7 +124,7 @@ namespace QUAVIRA.Cad.IO.Dwg
         {
             if (tracer != null)
             {
-                tracer.StartField(DwgTraceKind.ReferenceHandle, handle);
+                tracer.BeginEntry(DwgTraceKind.ReferenceHandle, handle);
             }
             // One to three 16-bit words are written, most significant part first. Every word after
             // the first has bit 15 set. Handles must be below 2^45.
@@ -163,7 +163,7 @@ namespace QUAVIRA.Cad.IO.Dwg
             WriteBit(handle > 0);
             if (tracer != null)
             {
-                tracer.EndField();
+                tracer.EndEntry();
             }
         }
     }

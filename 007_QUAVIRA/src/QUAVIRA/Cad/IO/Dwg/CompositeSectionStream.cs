@@ -7,7 +7,7 @@ using System.Text;
 using QUAVIRA.Cad.IO;
 using QUAVIRA.Cad.Model;
 using QUAVIRA.Cad.Model.Entities;
-using WW.IO;
+using QUAVIRA.IO;
 using QUAVIRA.Math;
 
 /// <summary>
@@ -233,4 +233,36 @@ internal class CompositeSectionStream : DwgBitReader {
       out ReferenceType referenceType) {
         return this.tertiary.ReadHandleReference(ownerHandle, flag, out referenceType);
     }
+
+    public Stream BaseStream => this.primary.BaseStream;
+
+    public long Position {
+        get {
+            return this.primary.Position;
+        }
+        set {
+            this.primary.Position = value;
+        }
+    }
+
+    public uint DataEnd {
+        set {
+            this.primary.DataEnd = value;
+        }
+    }
+
+    public int BitIndex => this.primary.BitIndex;
+
+    public void SetPosition(long bitPosition) => this.primary.SetPosition(bitPosition);
+
+    public long AdvancePosition(long endBitPosition) => this.primary.AdvancePosition(endBitPosition);
+
+    public byte ReadBitPair() => this.primary.ReadBitPair();
+
+    public double ReadThickness() => this.primary.ReadThickness();
+
+    /// <summary>
+    /// Texts with a raw length come from the string stream too.
+    /// </summary>
+    public string ReadCodePageString() => this.secondary.ReadCodePageString();
 }

@@ -26,10 +26,10 @@ namespace QUAVIRA.Cad.IO.Dwg
 				result = (short)(496 + ReadRawByte());
 				break;
 			case 2:
-				result = ReadShort();
+				result = ReadRawShort();
 				break;
 			case 3:
-				result = ReadShort();
+				result = ReadRawShort();
 				break;
 			}
 			return result;
@@ -80,25 +80,25 @@ namespace QUAVIRA.Cad.IO.Dwg
 		protected override void ReadExtendedOffset(long endPosition, out long position, out long offset)
 		{
 			position = endPosition - 16;
-			SeekBit(position);
+			SetPosition(position);
 			offset = ReadRawShort();
 			if ((offset & 32768) != 0)
 			{
 				position -= 16;
-				SeekBit(position);
+				SetPosition(position);
 				offset &= 32767;
 				int word1 = ReadRawShort();
 				offset += (word1 & 32767) << 15;
 				if ((word1 & 32768) != 0)
 				{
 					position -= 16;
-					SeekBit(position);
+					SetPosition(position);
 					int word2 = ReadRawShort();
 					offset += (word2 & 32767L) << 30;
 					if ((word2 & 32768) != 0)
 					{
 						position -= 16;
-						SeekBit(position);
+						SetPosition(position);
 						int word3 = ReadRawShort();
 						offset += (word3 & 32767L) << 45;
 						// At most four words, or 60 bits, are accepted.

@@ -24,7 +24,7 @@ namespace QUAVIRA.Cad.IO.Dwg
 		/// <summary>
 		/// A set bit alone stands for 0.0. Otherwise a clear bit comes first, then the full double.
 		/// </summary>
-		public override void WriteDoubleDefault(double value)
+		public override void WriteBitThickness(double value)
 		{
 			if (value == 0.0)
 			{

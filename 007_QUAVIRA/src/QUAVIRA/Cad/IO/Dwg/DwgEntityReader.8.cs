@@ -413,7 +413,7 @@ internal partial class DwgEntityReader
 			// its index stays lined up with the value list.
 			if (handle != 0L)
 			{
-				dwgReader.PendingHandles.Enqueue(handle);
+				dwgReader.HandleQueue.Enqueue(handle);
 			}
 			builder.SetHandle(xrecord.Values.Count, handle);
 			break;

@@ -183,9 +183,9 @@ namespace QUAVIRA.Cad.IO.Dwg
             int processed = 0;
             int countdown = 50;
             progressHandler.Invoke(this, new ProgressEventArgs(0.0f));
-            while (dwgReader.acnu.Count > 0)
+            while (dwgReader.HandleQueue.Count > 0)
             {
-                ulong handle = dwgReader.acnu.Dequeue();
+                ulong handle = dwgReader.HandleQueue.Dequeue();
                 // Handles that are missing from the map, or that already have a builder, are
                 // skipped. This way a handle queued more than once is read only once.
                 if(objectMap.TryGetValue(handle, out HandleEntry entry) && entry.Builder == null)
@@ -195,7 +195,7 @@ namespace QUAVIRA.Cad.IO.Dwg
                     // The main stream is moved to the record's offset before its header is read.
                     // ClearStreams drops the previous record's readers so that none of them carry
                     // over.
-                    mainReader.aczk = offset;
+                    mainReader.Position = offset;
                     ClearStreams();
                     short objectType = ReadObjectType();
                     ObjectReader reader;
@@ -309,7 +309,7 @@ namespace QUAVIRA.Cad.IO.Dwg
         /// <returns> The DWG object type. </returns>
         internal short ReadObjectType()
         {
-            CompressedWriter memoryStreamReader = new CompressedWriter(mainReader.aczj, 49345);
+            CompressedWriter memoryStreamReader = new CompressedWriter(mainReader.BaseStream, 49345);
             objectSize = (uint)DwgPrimitiveCodec.ReadModularInt(memoryStreamReader);
             short objectType = -1;
             // Sizes above uint.MaxValue / 8 are rejected so the bit count objectSize * 8 cannot
@@ -349,7 +349,7 @@ namespace QUAVIRA.Cad.IO.Dwg
                     // returns marks where string data starts and is also used as the data stream's
                     // limit.
                     DataSize = (uint)stringReader.AdvancePosition(dataSize - 1U);
-                    bitReader.aczl = DataSize;
+                    bitReader.DataEnd = DataSize;
                     // The string data runs from that start point to the end of the data area; for
                     // example 256 - 200 = 56 bits.
                     stringLength = dataSize - DataSize;
@@ -374,13 +374,13 @@ namespace QUAVIRA.Cad.IO.Dwg
             }
             else
                 throw new Exception(StringLookup.GetString(78956));
-            _ = memoryStreamReader.adah;
+            _ = memoryStreamReader.Crc;
             // This skips past the record body to read the two bytes that follow it, then puts the
             // main position back so the caller's offset is not changed.
-            long position = mainReader.aczk;
-            mainReader.aczk += objectSize;
-            StreamHelpers.ReadUInt16(mainReader.aczj);
-            mainReader.aczk = position;
+            long position = mainReader.Position;
+            mainReader.Position += objectSize;
+            StreamHelpers.ReadUInt16(mainReader.BaseStream);
+            mainReader.Position = position;
             // The type is stored in classNumber so later handlers for this record can use it.
             classNumber = objectType;
             return objectType;
@@ -388,8 +388,8 @@ namespace QUAVIRA.Cad.IO.Dwg
 
         private DwgBitReader CreateSection(Stream stream, bool flag)
         {
-            DwgBitReader reader = DwgStreamFactory.sot(context.Version, dwgReader, stream, flag);
-            reader.aczi = mainReader.aczi;
+            DwgBitReader reader = DwgPrimitiveReader.Create(context.Version, dwgReader, stream, flag);
+            reader.TextEncoding = mainReader.TextEncoding;
             return reader;
         }
     }

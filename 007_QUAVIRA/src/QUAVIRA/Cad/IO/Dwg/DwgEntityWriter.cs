@@ -12,7 +12,7 @@ namespace QUAVIRA.Cad.IO.Dwg
 {
     internal partial class DwgEntityWriter : IEntityVisitor, IObjectVisitor, DxfHatch.BoundaryPath.IEdgeVisitor
     {
-        private DwgFileContext context;
+        private DxfWriter2 context;
         private Stream stream;
         private Encoding encoding;
         private DxfModel model;
@@ -30,7 +30,7 @@ namespace QUAVIRA.Cad.IO.Dwg
         private DxfEntity previousEntity;
         private DxfEntity nextEntity;
         private SabVersionVisitor entityFilter;
-        private DwgObjectTable objectTable;
+        private ClassNumberRegistry objectTable;
         private Dictionary<DxfBlock, List<DxfInsert>> insertsByBlock;
         private DwgTracer recordState;
         private Dictionary<ulong, DxfHandledObject> handleMap = new Dictionary<ulong, DxfHandledObject>();
@@ -39,7 +39,7 @@ namespace QUAVIRA.Cad.IO.Dwg
         private List<HandleOffset> objectLocations = new List<HandleOffset>();
         private Dictionary<DxfBlock, List<DxfEntity>> blockEntities = new Dictionary<DxfBlock, List<DxfEntity>>();
 
-        public DwgEntityWriter(DwgFileContext filer, Stream stream)
+        public DwgEntityWriter(DxfWriter2 filer, Stream stream)
         {
             this.context = filer;
             this.stream = stream;
@@ -65,7 +65,7 @@ namespace QUAVIRA.Cad.IO.Dwg
                 this.paperSpaceHandle = 31ul;
             }
         }
-        public DwgFileContext Document
+        public DxfWriter2 Document
         {
             get { return this.context; }
         }
@@ -91,7 +91,7 @@ namespace QUAVIRA.Cad.IO.Dwg
             get { return this.writer; }
             set { this.writer = value; }
         }
-        public DwgObjectTable ObjectTable
+        public ClassNumberRegistry ObjectTable
         {
             get { return this.objectTable; }
         }

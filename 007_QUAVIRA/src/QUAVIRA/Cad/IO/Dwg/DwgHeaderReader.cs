@@ -25,7 +25,7 @@ namespace QUAVIRA.Cad.IO.Dwg
         /// The DWG document reader context.
         /// </param>
         /// 
-        public DwgHeaderReader(DwgReader fileReader, DwgBitReader streamReader, DwgReaderContext readerContext)
+        public DwgHeaderReader(DwgReader fileReader, DwgBitReader streamReader, DxfReaderBase readerContext)
         {
             dwgReader = fileReader;
             // All readers begin as the same stream. Before AC1021 strings and handles sit inline
@@ -577,7 +577,7 @@ namespace QUAVIRA.Cad.IO.Dwg
 
                         // The local function captures dxfHeader and plotStyleHandle, so it stays
                         // valid after Read returns.
-                        void ResolveEntityPlotStyle(DwgReaderContext readerContext)
+                        void ResolveEntityPlotStyle(DxfReaderBase readerContext)
                         {
                             dxfHeader.CurrentEntityPlotStyle = readerContext.GetHandledObject<QUAVIRA.Cad.Model.Objects.DxfPlaceHolder>(plotStyleHandle);
                         }
@@ -718,7 +718,7 @@ namespace QUAVIRA.Cad.IO.Dwg
                     ulong plotStyleHandle = currentReader.ReadHandleReference(true);
                     context.PostProcessActions.Add(new QUAVIRA.Cad.IO.Builders.PostProcessAction(ResolveModelPlotStyle));
 
-                    void ResolveModelPlotStyle(DwgReaderContext readerContext)
+                    void ResolveModelPlotStyle(DxfReaderBase readerContext)
                     {
                         dxfHeader.CurrentEntityPlotStyle = readerContext.GetHandledObject<QUAVIRA.Cad.Model.Objects.DxfPlaceHolder>(plotStyleHandle);
                     }
@@ -834,7 +834,7 @@ namespace QUAVIRA.Cad.IO.Dwg
         /// object collection, current layout...
         /// </summary>
         /// 
-        private DwgReaderContext context;
+        private DxfReaderBase context;
 
         /// <summary>
         /// This holds the paged streams created for AC1021 and later. It is empty for earlier

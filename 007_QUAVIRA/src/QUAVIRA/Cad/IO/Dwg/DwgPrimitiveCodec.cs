@@ -47,7 +47,7 @@ internal static class DwgPrimitiveCodec
 	{
 		if (tracer != null)
 		{
-			tracer.BeginTrace(DwgTraceKind.DS_BINARY_DATA, value);
+			tracer.BeginEntry(DwgTraceKind.DS_BINARY_DATA, value);
 		}
 		// Values of 32768 and up take two 16-bit words, the first with its high bit set as a
 		// continuation flag.
@@ -65,7 +65,7 @@ internal static class DwgPrimitiveCodec
 		}
 		if (tracer != null)
 		{
-			tracer.EndTrace();
+			tracer.EndEntry();
 		}
 	}
 
@@ -73,7 +73,7 @@ internal static class DwgPrimitiveCodec
 	{
 		if (tracer != null)
 		{
-			tracer.BeginTrace(DwgTraceKind.DS_DATA, value);
+			tracer.BeginEntry(DwgTraceKind.DS_DATA, value);
 		}
 		if (value == 0)
 		{
@@ -94,7 +94,7 @@ internal static class DwgPrimitiveCodec
 		}
 		if (tracer != null)
 		{
-			tracer.EndTrace();
+			tracer.EndEntry();
 		}
 	}
 

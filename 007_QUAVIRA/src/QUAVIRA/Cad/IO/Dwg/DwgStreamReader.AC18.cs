@@ -28,19 +28,19 @@ namespace QUAVIRA.Cad.IO.Dwg
 		/// <summary>
 		/// Read a 3D point.
 		/// </summary>
-		public override QUAVIRA.Math.Vector3D ReadPoint3D()
+		public override QUAVIRA.Math.Vector3D ReadVector3D()
 		{
 			// Each coordinate is a bit-coded double, so the point takes a variable number of bits
 			// rather than a fixed 24 bytes.
-			return ReadBitDoubleVector();
+			return new QUAVIRA.Math.Vector3D( ReadBitDouble(), ReadBitDouble(), ReadBitDouble() );
 		}
 
 		/// <summary>
 		/// Read a 3D normal.
 		/// </summary>
-		public override QUAVIRA.Math.Vector3D ReadNormal3D()
+		public override QUAVIRA.Math.Vector3D ReadNormal()
 		{
-			return ReadBitDoubleVector();
+			return ReadVector3D();
 		}
 
 		/// <summary>
@@ -48,7 +48,7 @@ namespace QUAVIRA.Cad.IO.Dwg
 		/// </summary>
 		public override double ReadThickness()
 		{
-			return ReadBitDoubleValue();
+			return ReadBitDouble();
 		}
 
 		/// <summary>
@@ -71,7 +71,7 @@ namespace QUAVIRA.Cad.IO.Dwg
 			// The leading bit short is read only to advance the stream; its value is not used.
 			ReadBitShort();
 			Color color;
-			int rgb = ReadBitLongAsInt();
+			int rgb = ReadBitLong();
 			byte flags = ReadByte();
 			string colorName = string.Empty;
 			// Bit 1 means a colour name follows and bit 2 a book name; both come from the string
@@ -132,12 +132,12 @@ namespace QUAVIRA.Cad.IO.Dwg
 			string text;
 			if (length > 0)
 			{
-				byte[] bytes = ReadBytesLazy(length);
+				byte[] bytes = ReadBytes(length);
 				// The text might be 0-terminated at length.
 				if (bytes[length-1] == 0)
-					text = TextConverter.GetString(bytes, 0, length-1 );
+					text = TextEncoding.GetString(bytes, 0, length-1 );
 				else
-					text = TextConverter.GetString(bytes, 0, length);
+					text = TextEncoding.GetString(bytes, 0, length);
 			}
 			else
 				text = string.Empty;
@@ -158,7 +158,7 @@ namespace QUAVIRA.Cad.IO.Dwg
 				text = string.Empty;
 			else
 			{
-				byte[] bytes = ReadBytesLazy(length);
+				byte[] bytes = ReadBytes(length);
 				Encoding myEncoding = CodePageTable.GetEncoding(codePage);
 				text = myEncoding.GetString(bytes, 0, bytes.Length);
 			}

@@ -39,7 +39,7 @@ namespace QUAVIRA.Cad.IO.Dwg
 		/// Read normal where the first bit specifies
 		/// whether the default is to be applied.
 		/// </summary>
-		public override Vector3D ReadNormal3D()
+		public override Vector3D ReadNormal()
 		{
 			// A set bit means no vector follows in the stream and the Z axis is used, otherwise
 			// the base reader reads three doubles.
@@ -48,7 +48,7 @@ namespace QUAVIRA.Cad.IO.Dwg
 				// Default result.
 				return Vector3D.ZAxis;
 			}
-			return base.ReadNormal3D();
+			return base.ReadNormal();
 		} 
 
 		#endregion

@@ -9,7 +9,7 @@ namespace QUAVIRA.Cad.IO.Dwg
 {
    internal class DwgWriterPng
    {
-      private DwgFileContext context;
+      private DxfWriter2 context;
       private DxfModel model;
       private DxfVersion version;
       private System.IO.Stream output;
@@ -33,7 +33,7 @@ namespace QUAVIRA.Cad.IO.Dwg
       private List<ObjectRecord> slices = new List<ObjectRecord>();
       private int sliceCount = 5;
 
-      public DwgWriterPng(DwgFileContext writer, System.IO.Stream stream)
+      public DwgWriterPng(DxfWriter2 writer, System.IO.Stream stream)
       {
          // Seeking is required, so a forward-only or read-only stream is rejected before any work
          // is done.
@@ -47,7 +47,7 @@ namespace QUAVIRA.Cad.IO.Dwg
          encoding = Encodings.GetEncoding((int)model.Header.DrawingCodePage);
       }
 
-      public static void Save(DwgFileContext writer, System.IO.Stream stream)
+      public static void Save(DxfWriter2 writer, System.IO.Stream stream)
       {
          DwgWriterPng pngWriter = new DwgWriterPng(writer, stream);
          pngWriter.WriteFile();
@@ -264,7 +264,7 @@ namespace QUAVIRA.Cad.IO.Dwg
 
    internal class DwgWriterBmp
    {
-      private DwgFileContext context;
+      private DxfWriter2 context;
       private DxfModel model;
       private DxfVersion version;
       private System.IO.Stream output;
@@ -289,7 +289,7 @@ namespace QUAVIRA.Cad.IO.Dwg
       private List<ObjectRecord> slices = new List<ObjectRecord>();
       private int sliceCount = 5;
 
-      public DwgWriterBmp(DwgFileContext writer, System.IO.Stream stream)
+      public DwgWriterBmp(DxfWriter2 writer, System.IO.Stream stream)
       {
          if (!stream.CanSeek || !stream.CanWrite)
             throw new ArgumentException(StringLookup.GetString(90728));
@@ -300,7 +300,7 @@ namespace QUAVIRA.Cad.IO.Dwg
          this.encoding = Encodings.GetEncoding((int)this.model.Header.DrawingCodePage);
       }
 
-      public static void Save(DwgFileContext writer, System.IO.Stream stream)
+      public static void Save(DxfWriter2 writer, System.IO.Stream stream)
       {
          DwgWriterBmp bmpWriter = new DwgWriterBmp(writer, stream);
          bmpWriter.WriteFile();
@@ -516,7 +516,7 @@ namespace QUAVIRA.Cad.IO.Dwg
 
    internal class DwgWriterBmpExtended
    {
-      private DwgFileContext context;
+      private DxfWriter2 context;
       private DxfModel model;
       private DxfVersion version;
       private System.IO.Stream output;
@@ -549,7 +549,7 @@ namespace QUAVIRA.Cad.IO.Dwg
       /// </summary>
       private int sliceCount = 6;
 
-      public DwgWriterBmpExtended(DwgFileContext writer, System.IO.Stream stream)
+      public DwgWriterBmpExtended(DxfWriter2 writer, System.IO.Stream stream)
       {
          if (!stream.CanSeek || !stream.CanWrite)
             throw new ArgumentException(StringLookup.GetString(90673));
@@ -560,7 +560,7 @@ namespace QUAVIRA.Cad.IO.Dwg
          encoding = Encodings.GetEncoding((int)model.Header.DrawingCodePage);
       }
 
-      public static void Save(DwgFileContext writer, System.IO.Stream stream)
+      public static void Save(DxfWriter2 writer, System.IO.Stream stream)
       {
          DwgWriterBmpExtended extendedWriter = new DwgWriterBmpExtended(writer, stream);
          extendedWriter.WriteFile();

@@ -18,7 +18,7 @@ namespace QUAVIRA.Cad.IO.Dwg
    /// </summary>
    partial class DwgWriter3
    {
-      private DwgFileContext context;
+      private DxfWriter2 context;
       private DxfModel model;
       private DxfVersion version;
       private Stream stream;
@@ -69,7 +69,7 @@ namespace QUAVIRA.Cad.IO.Dwg
       /// </summary>
       /// <param name="context"></param>
       /// <param name="output"></param>
-      public DwgWriter3(DwgFileContext context, Stream output)
+      public DwgWriter3(DxfWriter2 context, Stream output)
       {
          // The header is written last by seeking back to the start, so a forward-only stream
          // cannot work.
@@ -103,7 +103,7 @@ namespace QUAVIRA.Cad.IO.Dwg
       /// </summary>
       /// <param name="context"></param>
       /// <param name="output"></param>
-      public static void Write(DwgFileContext context, Stream output)
+      public static void Write(DxfWriter2 context, Stream output)
       {
          DwgWriter3 writer = new DwgWriter3(context, output);
          writer.Save();

@@ -259,6 +259,34 @@ internal abstract class DwgWriterBase : DwgFilerBase, DwgBitWriter
 		}
 	}
 
+	/// <summary>
+	/// A colour whose names, where the version stores any, go to <paramref name="writer"/>.
+	/// Versions before 2004 store the colour index alone.
+	/// </summary>
+	public virtual void WriteColor(DwgBitWriter writer, Color color)
+	{
+		WriteColor(color);
+	}
+
+	/// <summary>
+	/// The number of bytes in three bits, then the bytes, lowest first.
+	/// </summary>
+	public virtual void WriteBitLongLong(long value)
+	{
+		byte count = 0;
+		for (ulong rest = (ulong)value; rest != 0; rest >>= 8)
+		{
+			count++;
+		}
+		WriteBit((count & 4) != 0);
+		WriteBit((count & 2) != 0);
+		WriteBit((count & 1) != 0);
+		for (int i = 0; i < count; i++)
+		{
+			WriteByte((byte)((ulong)value >> (8 * i)));
+		}
+	}
+
 	public abstract void WriteEntityColor(global::QUAVIRA.Cad.Model.Entities.EntityColor p0, Transparency p1, bool p2);
 
 	/// <summary>
@@ -645,6 +673,13 @@ internal abstract class DwgWriterBase : DwgFilerBase, DwgBitWriter
 		WriteRawDouble(vector.Y);
 	}
 
+	public void WriteRawVector3D(Vector3D vector)
+	{
+		WriteRawDouble(vector.X);
+		WriteRawDouble(vector.Y);
+		WriteRawDouble(vector.Z);
+	}
+
 	public void WriteBitVector3D(Vector3D vector)
 	{
 		WriteBitDouble(vector.X);
@@ -937,7 +972,7 @@ internal abstract class DwgWriterBase : DwgFilerBase, DwgBitWriter
 		{
 			tracer.BeginEntry(DwgTraceKind.DateTime, value);
 		}
-		DateTimeConverter.SplitJulianDate(value, out var julianDay, out var milliseconds);
+		DateTimeConverter.GetDateComponents(value, out var julianDay, out var milliseconds);
 		WriteBitLong(julianDay);
 		WriteBitLong(milliseconds);
 		if (tracer != null)
@@ -1091,7 +1126,7 @@ internal abstract class DwgWriterBase : DwgFilerBase, DwgBitWriter
 	/// The padding bits are zero. After this the tracer records the end position as an int bit
 	/// count.
 	/// </summary>
-	public void PadToByteBoundary()
+	public void Flush()
 	{
 		if (bitIndex > 0)
 		{

@@ -30,7 +30,7 @@ namespace QUAVIRA.Cad.IO.Dwg
 		{
 			if (tracer != null)
 			{
-				tracer.StartField(DwgTraceKind.TextString, text);
+				tracer.BeginEntry(DwgTraceKind.TextString, text);
 			}
 			if (string.IsNullOrEmpty(text))
 			{
@@ -45,7 +45,7 @@ namespace QUAVIRA.Cad.IO.Dwg
 			}
 			if (tracer != null)
 			{
-				tracer.EndField();
+				tracer.EndEntry();
 			}
 		}
 
@@ -68,7 +68,7 @@ namespace QUAVIRA.Cad.IO.Dwg
 		{
 			if (tracer != null)
 			{
-				tracer.StartField(DwgTraceKind.Entity, new EntityColorInfo(color, transparency, writeFlags));
+				tracer.BeginEntry(DwgTraceKind.Entity, new EntityColorInfo(color, transparency, writeFlags));
 			}
 
 			// Transparency counts as present whenever it is not by layer.
@@ -122,7 +122,7 @@ namespace QUAVIRA.Cad.IO.Dwg
 			}
 			if (tracer != null)
 			{
-				tracer.EndField();
+				tracer.EndEntry();
 			}
 		}
 	}

@@ -117,7 +117,7 @@ namespace QUAVIRA.Cad.IO.Dwg
       this.decompressed_buffer.Position = current_pos;
       // Now protect
       byte[] buffer = this.decompressed_buffer.GetBuffer();
-      ushort crc = CompressedWriter.CalculateCrc(0xc0c1, buffer, start_of_section_pos, this.decompressed_buffer.Length - start_of_section_pos);
+      ushort crc = CompressedWriter.ComputeCrc(0xc0c1, buffer, start_of_section_pos, this.decompressed_buffer.Length - start_of_section_pos);
       this.decompressed_buffer.WriteByte((byte)(crc >> 8));
       this.decompressed_buffer.WriteByte((byte)(crc & 0xff));
     }

@@ -35,7 +35,7 @@ namespace QUAVIRA.Cad.IO.Dwg
 			WriteBitVector3D(vector);
 		}
 
-		public override void WriteDoubleDefault(double value)
+		public override void WriteBitThickness(double value)
 		{
 			WriteBitDouble(value);
 		}
@@ -48,7 +48,7 @@ namespace QUAVIRA.Cad.IO.Dwg
 		{
 			if (tracer != null)
 			{
-				tracer.StartField(DwgTraceKind.TextString, text);
+				tracer.BeginEntry(DwgTraceKind.TextString, text);
 			}
 			// Null and empty text both write a zero length with no bytes, so a reader cannot tell
 			// them apart.
@@ -67,7 +67,7 @@ namespace QUAVIRA.Cad.IO.Dwg
 			}
 			if (tracer != null)
 			{
-				tracer.EndField();
+				tracer.EndEntry();
 			}
 		}
 		
@@ -75,7 +75,7 @@ namespace QUAVIRA.Cad.IO.Dwg
 		{
 			if (tracer != null)
 			{
-				tracer.StartField(DwgTraceKind.VariableTextString, text);
+				tracer.BeginEntry(DwgTraceKind.VariableTextString, text);
 			}
 			// Empty text still writes the code page byte after the zero length.
 			if (string.IsNullOrEmpty(text))
@@ -98,7 +98,7 @@ namespace QUAVIRA.Cad.IO.Dwg
 			}
 			if (tracer != null)
 			{
-				tracer.EndField();
+				tracer.EndEntry();
 			}
 		}
 
@@ -106,7 +106,7 @@ namespace QUAVIRA.Cad.IO.Dwg
 		{
 			if (tracer != null)
 			{
-				tracer.StartField(DwgTraceKind.ColorWideBySwitchOff, color);
+				tracer.BeginEntry(DwgTraceKind.ColorWideBySwitchOff, color);
 			}
 			switch (color.ColorType)
 			{
@@ -128,7 +128,7 @@ namespace QUAVIRA.Cad.IO.Dwg
 			}
 			if (tracer != null)
 			{
-				tracer.EndField();
+				tracer.EndEntry();
 			}
 		}
 

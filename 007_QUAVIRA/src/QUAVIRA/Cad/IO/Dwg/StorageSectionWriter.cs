@@ -15,7 +15,7 @@ using QUAVIRA.Math;
 internal class StorageSectionWriter : DwgWriter2 {
     private Dwg2004.Dwg2004SectionInfo dataStorageSection = new Dwg2004.Dwg2004SectionInfo(StringLookup.GetString(91145));
 
-    public StorageSectionWriter(DwgFileContext context, Stream stream)
+    public StorageSectionWriter(DxfWriter2 context, Stream stream)
         : base(context, stream) {
     }
 

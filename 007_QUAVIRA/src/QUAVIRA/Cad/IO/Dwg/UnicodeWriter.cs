@@ -37,7 +37,7 @@ namespace QUAVIRA.Cad.IO.Dwg
 		{
 			if (tracer != null)
 			{
-				tracer.StartField(DwgTraceKind.TextString, text);
+				tracer.BeginEntry(DwgTraceKind.TextString, text);
 			}
 			if (string.IsNullOrEmpty(text))
 			{
@@ -52,7 +52,7 @@ namespace QUAVIRA.Cad.IO.Dwg
 			}
 			if (tracer != null)
 			{
-				tracer.EndField();
+				tracer.EndEntry();
 			}
 		}
 
@@ -60,7 +60,7 @@ namespace QUAVIRA.Cad.IO.Dwg
 		{
 			if (tracer != null)
 			{
-				tracer.StartField(DwgTraceKind.VariableTextString, text);
+				tracer.BeginEntry(DwgTraceKind.VariableTextString, text);
 			}
 			if (string.IsNullOrEmpty(text))
 			{
@@ -78,7 +78,7 @@ namespace QUAVIRA.Cad.IO.Dwg
 			}
 			if (tracer != null)
 			{
-				tracer.EndField();
+				tracer.EndEntry();
 			}
 		}
 
@@ -90,7 +90,7 @@ namespace QUAVIRA.Cad.IO.Dwg
 		{
 			if (tracer != null)
 			{
-				tracer.StartField(DwgTraceKind.ReferenceHandle, referenceHandle);
+				tracer.BeginEntry(DwgTraceKind.ReferenceHandle, referenceHandle);
 			}
 			// A zero or negative handle writes no words, only a clear bit.
 			if (referenceHandle > 0)
@@ -117,7 +117,7 @@ namespace QUAVIRA.Cad.IO.Dwg
 			WriteBit(referenceHandle > 0);
 			if (tracer != null)
 			{
-				tracer.EndField();
+				tracer.EndEntry();
 			}
 		}
 	}

@@ -7,13 +7,13 @@ namespace QUAVIRA.Cad.IO.Dwg.Dwg2007
 	/// Text stream that reads and writes UTF-16 text with a length prefix counted in characters and
 	/// including a terminating zero character.
 	/// </summary>
-	internal class Dwg2007UnicodeTextStream : DwgStreamWriterBase
+	internal class Dwg2007UnicodeTextStream : DwgBinaryStream
 	{
 		public Dwg2007UnicodeTextStream(Stream stream, Encoding encoding) : base(stream, Encoding.Unicode)
 		{
 		}
 
-		public override string ReadText()
+		public override string ReadInt16PrefixedText()
 		{
 			// The prefix counts characters including the terminator, so it is doubled to get
 			// bytes; a prefix of 3 reads 6 bytes and decodes 4 of them.
@@ -32,9 +32,9 @@ namespace QUAVIRA.Cad.IO.Dwg.Dwg2007
 		}
 
 		/// <summary>
-		/// Here the 32-bit prefix is a byte count with no terminator, matching WriteTextWithLength.
+		/// Here the 32-bit prefix is a byte count with no terminator, matching WriteInt32PrefixedString.
 		/// </summary>
-		public override string ReadTextWithLength()
+		public override string ReadInt32PrefixedString()
 		{
 			int num = this.ReadInt32();
 			string result;
@@ -50,7 +50,7 @@ namespace QUAVIRA.Cad.IO.Dwg.Dwg2007
 			return result;
 		}
 
-		public override string ReadText(int byteCount)
+		public override string ReadFixedText(int byteCount)
 		{
 			string result;
 			if (byteCount == 0)
@@ -66,7 +66,7 @@ namespace QUAVIRA.Cad.IO.Dwg.Dwg2007
 			return result;
 		}
 
-		public override void WriteText(string s)
+		public override void WriteInt16PrefixedString(string s)
 		{
 			// The 16-bit prefix holds the length plus one, so 32766 characters is the largest
 			// length that fits in a signed short.
@@ -91,7 +91,7 @@ namespace QUAVIRA.Cad.IO.Dwg.Dwg2007
 			base.BaseStream.WriteByte(0);
 		}
 
-		public override void WriteTextWithLength(string s)
+		public override void WriteInt32PrefixedString(string s)
 		{
 			// Byte count, two per UTF-16 code unit; no terminator is written.
 			this.WriteInt32(s.Length << 1);

@@ -104,17 +104,17 @@ namespace QUAVIRA.Cad.IO.Dwg.Dwg2007
       /// Sets the start of a new entity.
       /// </summary>
       /// <returns>Bit stream position at which the entity start size is supposed to be put.</returns>
-      public long BeginLength()
+      public long WriteLongPlaceholder()
       {
          writeHandles = true;
-         return bitStreamPositionAtStartOfObjectData = mainWriter.BeginLength();
+         return bitStreamPositionAtStartOfObjectData = mainWriter.WriteLongPlaceholder();
       }
 
       public void FlushAll()
       {
-         mainWriter.FlushAll();
-         dataWriter.FlushAll();
-         handleWriter.FlushAll();
+         mainWriter.Flush();
+         dataWriter.Flush();
+         handleWriter.Flush();
       }
 
       /// <summary>
@@ -135,7 +135,7 @@ namespace QUAVIRA.Cad.IO.Dwg.Dwg2007
       {
          get
          {
-            return dataWriter.UnicodeEncoding;
+            return dataWriter.ActiveEncoding;
          }
       }
 
@@ -175,7 +175,7 @@ namespace QUAVIRA.Cad.IO.Dwg.Dwg2007
 
             mainWriter.SetPositionInBits(bitStreamPositionAtStartOfObjectData);
             mainWriter.WriteBitLong(headerVariableSectionSize);
-            mainWriter.EndLength();
+            mainWriter.FlushPendingBits();
          }
 
          mainWriter.SetPositionInBits(totalMainStreamSize);
@@ -187,11 +187,11 @@ namespace QUAVIRA.Cad.IO.Dwg.Dwg2007
             mainWriter.Flush();
 
             mainWriter.SetPositionInBits(totalMainStreamSize + dataSizeInBits);
-            mainWriter.WriteStringStreamSize(dataSizeInBits);
+            mainWriter.ReserveBits(dataSizeInBits);
          }
          else
          {
-            mainWriter.WriteStringStreamSize(0);
+            mainWriter.ReserveBits(0);
          }
 
          handleWriter.Flush();
@@ -220,9 +220,9 @@ namespace QUAVIRA.Cad.IO.Dwg.Dwg2007
          dataWriter.WriteString(val);
       }
 
-      public void WriteTextString(string val)
+      public void WriteUnicodeString(string val)
       {
-         mainWriter.WriteTextString(val);
+         mainWriter.WriteUnicodeString(val);
       }
 
       public void WriteCmColor(Color val)
@@ -241,9 +241,9 @@ namespace QUAVIRA.Cad.IO.Dwg.Dwg2007
          mainWriter.WriteEntityColor(entityColor, transparency, attachedToRegion);
       }
 
-      public void WriteRawByte(byte val)
+      public void WriteByte(byte val)
       {
-         mainWriter.WriteRawByte(val);
+         mainWriter.WriteByte(val);
       }
 
       /// <summary>
@@ -282,7 +282,7 @@ namespace QUAVIRA.Cad.IO.Dwg.Dwg2007
       /// <param name="val">The 8-bit integer to write.</param>
       public void WriteByteValue(byte val)
       {
-         mainWriter.WriteByteValue(val);
+         mainWriter.WriteByte(val);
       }
 
       /// <summary>
@@ -301,7 +301,8 @@ namespace QUAVIRA.Cad.IO.Dwg.Dwg2007
       /// <param name="y">The second value to write.</param>
       public void WriteRawDouble2D(double x, double y)
       {
-         mainWriter.WriteRawDouble2D(x, y);
+         mainWriter.WriteRawDouble(x);
+         mainWriter.WriteRawDouble(y);
       }
 
       /// <summary>
@@ -335,18 +336,18 @@ namespace QUAVIRA.Cad.IO.Dwg.Dwg2007
       /// Writes an unsigned 32-bit integer.
       /// </summary>
       /// <param name="val">The value to write.</param>
-      public void WriteUInt(uint val)
+      public void WriteRawUInt32(uint val)
       {
-         mainWriter.WriteUInt(val);
+         mainWriter.WriteRawUInt32(val);
       }
 
       /// <summary>
       /// Writes an unsigned 64-bit integer.
       /// </summary>
       /// <param name="val">The value to write.</param>
-      public void WriteULong(ulong val)
+      public void WriteRawUInt64(ulong val)
       {
-         mainWriter.WriteULong(val);
+         mainWriter.WriteRawUInt64(val);
       }
 
       /// <summary>
@@ -419,7 +420,8 @@ namespace QUAVIRA.Cad.IO.Dwg.Dwg2007
       /// <param name="point2">The second value to write.</param>
       public void WriteRawPoint2DPair(Point2D point1, Point2D point2)
       {
-         mainWriter.WriteRawPoint2DPair(point1, point2);
+         mainWriter.WriteRawPoint2D(point1);
+         mainWriter.WriteRawPoint2D(point2);
       }
 
       /// <summary>
@@ -429,7 +431,8 @@ namespace QUAVIRA.Cad.IO.Dwg.Dwg2007
       /// <param name="point2">The second value to write.</param>
       public void WriteRawPoint3DPair(Point3D point1, Point3D point2)
       {
-         mainWriter.WriteRawPoint3DPair(point1, point2);
+         mainWriter.WriteRawPoint3D(point1);
+         mainWriter.WriteRawPoint3D(point2);
       }
 
       /// <summary>
@@ -445,18 +448,18 @@ namespace QUAVIRA.Cad.IO.Dwg.Dwg2007
       /// Writes a raw 32-bit integer.
       /// </summary>
       /// <param name="val">The value to write</param>
-      public void WriteRawInt(int val)
+      public void WriteRawInt32(int val)
       {
-         mainWriter.WriteRawInt(val);
+         mainWriter.WriteRawInt32(val);
       }
 
       /// <summary>
       /// Writes a 64-bit integer.
       /// </summary>
       /// <param name="val">The value to write</param>
-      public void WriteLong(long val)
+      public void WriteBitLongLong(long val)
       {
-         mainWriter.WriteLong(val);
+         mainWriter.WriteBitLongLong(val);
       }
 
       ///<summary>
@@ -472,9 +475,9 @@ namespace QUAVIRA.Cad.IO.Dwg.Dwg2007
       /// </summary>
       /// <param name="codes">Codes for the DWG handle type and reference type.</param>
       /// <param name="idxHandledObject">The handled object for which we'd like to have the handle/reference.</param>
-      public void WriteHandleRef(byte codes, IDxfHandledObject idxHandledObject)
+      public void WriteHandleReference(byte codes, IDxfHandledObject idxHandledObject)
       {
-         handleWriter.WriteHandleRef(codes, idxHandledObject);
+         handleWriter.WriteHandleReference(codes, idxHandledObject);
       }
 
       /// <summary>
@@ -482,61 +485,61 @@ namespace QUAVIRA.Cad.IO.Dwg.Dwg2007
       /// </summary>
       /// <param name="codes">Codes for the DWG handle type and reference type.</param>
       /// <param name="handle">Handle for which we'd like to write /reference.</param>
-      public void WriteHandleRef(byte codes, ulong handle)
+      public void WriteHandleReference(byte codes, ulong handle)
       {
-         handleWriter.WriteHandleRef(codes, handle);
+         handleWriter.WriteHandleReference(codes, handle);
       }
 
       /// <summary>
       /// Writes the handle of an object to the handle stream.
       /// </summary>
       /// <param name="idxHandledObject">The handled object.</param>
-      public void WriteObjectHandle(IDxfHandledObject idxHandledObject)
+      public void WriteSoftOwnershipReference(IDxfHandledObject idxHandledObject)
       {
-         handleWriter.WriteObjectHandle(idxHandledObject);
+         handleWriter.WriteSoftOwnershipReference(idxHandledObject);
       }
 
       /// <summary>
       /// Writes an owner handle to the handle stream.
       /// </summary>
       /// <param name="idxHandledObject">The handled object.</param>
-      public void WriteOwnerHandle(IDxfHandledObject idxHandledObject)
+      public void WriteHardOwnershipReference(IDxfHandledObject idxHandledObject)
       {
-         handleWriter.WriteOwnerHandle(idxHandledObject);
+         handleWriter.WriteHardOwnershipReference(idxHandledObject);
       }
 
       /// <summary>
       /// Writes an entity handle to the handle stream.
       /// </summary>
       /// <param name="idxHandledObject">The handled object.</param>
-      public void WriteEntityHandle(IDxfHandledObject idxHandledObject)
+      public void WriteHardPointerReference(IDxfHandledObject idxHandledObject)
       {
-         handleWriter.WriteEntityHandle(idxHandledObject);
+         handleWriter.WriteHardPointerReference(idxHandledObject);
       }
 
       /// <summary>
       /// Writes an xref handle to the handle stream.
       /// </summary>
       /// <param name="idxHandledObject">The handled object.</param>
-      public void WriteXRefHandle(IDxfHandledObject idxHandledObject)
+      public void WriteSoftPointerReference(IDxfHandledObject idxHandledObject)
       {
-         handleWriter.WriteXRefHandle(idxHandledObject);
+         handleWriter.WriteSoftPointerReference(idxHandledObject);
       }
 
       ///<summary>
       /// Writes a handle reference.
       ///</summary>
-      public void WriteHandleRef(ReferenceType refType, IDxfHandledObject handleObject)
+      public void WriteHandleReference(ReferenceType refType, IDxfHandledObject handleObject)
       {
-         handleWriter.WriteHandleRef(refType, handleObject);
+         handleWriter.WriteHandleReference(refType, handleObject);
       }
 
       ///<summary>
       /// Writes a handle reference.
       ///</summary>
-      public void WriteHandleRef(ReferenceType? refType, ulong handle)
+      public void WriteHandle(ReferenceType? refType, ulong handle)
       {
-         handleWriter.WriteHandleRef(refType, handle);
+         handleWriter.WriteHandle(refType, handle);
       }
 
       public void WriteDateTime(DateTime dateTime)
@@ -560,9 +563,9 @@ namespace QUAVIRA.Cad.IO.Dwg.Dwg2007
          throw new NotSupportedException();
       }
 
-      public void WriteShort(short val)
+      public void WriteBitShortChecked(short val)
       {
-         mainWriter.WriteShort(val);
+         mainWriter.WriteBitShortChecked(val);
       }
    }
 }

@@ -10,9 +10,9 @@ namespace QUAVIRA.Cad.IO.Dwg.DwgR13
 	/// Writer that routes data writes to the primary writer and handle writes to the secondary
 	/// writer, then appends the handle bytes after the data in Finish.
 	/// </summary>
-	internal class DwgR13DualStreamWriter : DwgWriterBase
+	internal class DwgR13DualStreamWriter : DwgBitWriter
 	{
-		public DwgR13DualStreamWriter(Stream stream, DwgFileWriter objectStreamWriter, DwgFileWriter handleStreamWriter)
+		public DwgR13DualStreamWriter(Stream stream, DwgFilerBase objectStreamWriter, DwgFilerBase handleStreamWriter)
 		{
 			this.stream = stream;
 			this.primaryWriter = objectStreamWriter;
@@ -35,7 +35,7 @@ namespace QUAVIRA.Cad.IO.Dwg.DwgR13
 			}
 		}
 
-		public DwgFileWriter PrimaryWriter
+		public DwgFilerBase PrimaryWriter
 		{
 			get
 			{
@@ -47,7 +47,7 @@ namespace QUAVIRA.Cad.IO.Dwg.DwgR13
 		/// Always the primary writer; handle calls on this class go to the secondary writer
 		/// directly instead of through this property.
 		/// </summary>
-		public DwgFileWriter ActiveWriter
+		public DwgFilerBase ActiveWriter
 		{
 			get
 			{
@@ -55,7 +55,7 @@ namespace QUAVIRA.Cad.IO.Dwg.DwgR13
 			}
 		}
 
-		public DwgFileWriter SecondaryWriter
+		public DwgFilerBase SecondaryWriter
 		{
 			get
 			{
@@ -67,10 +67,10 @@ namespace QUAVIRA.Cad.IO.Dwg.DwgR13
 		/// Records where the primary writer reserved room for a size, so Finish can patch in the
 		/// data length once it is known.
 		/// </summary>
-		public long SetMarker()
+		public long WriteLongPlaceholder()
 		{
 			this.markerSet = true;
-			return this.markerPosition = this.primaryWriter.SetMarker();
+			return this.markerPosition = this.primaryWriter.WriteLongPlaceholder();
 		}
 
 		/// <summary>
@@ -82,11 +82,11 @@ namespace QUAVIRA.Cad.IO.Dwg.DwgR13
 			this.secondaryWriter.Flush();
 		}
 
-		public Encoding TextEncoding
+		public Encoding Encoding
 		{
 			get
 			{
-				return this.primaryWriter.TextEncoding;
+				return this.primaryWriter.Encoding;
 			}
 		}
 
@@ -94,7 +94,7 @@ namespace QUAVIRA.Cad.IO.Dwg.DwgR13
 		{
 			get
 			{
-				return this.primaryWriter.TextEncodingFallback;
+				return this.primaryWriter.ActiveEncoding;
 			}
 		}
 
@@ -106,31 +106,31 @@ namespace QUAVIRA.Cad.IO.Dwg.DwgR13
 		{
 			// Data end position before the handle stream is joined; the cast to int assumes the
 			// data part stays under 2 GB.
-			int position = (int)this.primaryWriter.GetPosition();
-			this.primaryWriter.Finish();
+			int position = (int)this.primaryWriter.GetPositionInBits();
+			this.primaryWriter.Flush();
 			// Without a marker no size is patched and the handle bytes follow the data directly.
 			if (this.markerSet)
 			{
-				this.primaryWriter.SetPosition(this.markerPosition);
+				this.primaryWriter.SetPositionInBits(this.markerPosition);
 				// Overwrites the reserved slot at the marker with the data end position as a raw
 				// 32-bit value.
-				this.primaryWriter.WriteRawInt(position);
-				this.primaryWriter.FlushPartialByte();
+				this.primaryWriter.WriteRawInt32(position);
+				this.primaryWriter.FlushPendingBits();
 				// Returns to the data end so the handle bytes are appended after the data and not
 				// over the patched slot.
-				this.primaryWriter.SetPosition(position);
+				this.primaryWriter.SetPositionInBits(position);
 			}
 			// The secondary base stream must be a MemoryStream; GetBuffer may be longer than the
 			// data, so only Length bytes are copied.
-			this.secondaryWriter.Finish();
+			this.secondaryWriter.Flush();
 			((DwgWriterBase)this.primaryWriter).WriteBytes(((MemoryStream)this.secondaryWriter.BaseStream).GetBuffer(), 0, (int)this.secondaryWriter.BaseStream.Length);
 			// Second Finish on the primary writer covers the handle bytes just appended.
-			this.primaryWriter.Finish();
+			this.primaryWriter.Flush();
 		}
 
-		public void WriteThickness(double d)
+		public void WriteBitThickness(double d)
 		{
-			this.primaryWriter.WriteThickness(d);
+			this.primaryWriter.WriteBitThickness(d);
 		}
 
 		public void WriteVector3D(Vector3D vector3D)
@@ -143,14 +143,14 @@ namespace QUAVIRA.Cad.IO.Dwg.DwgR13
 			this.primaryWriter.WriteBitVector3D(vector3D);
 		}
 
-		public void WriteVariableText(string s)
+		public void WriteString(string s)
 		{
-			this.primaryWriter.WriteVariableText(s);
+			this.primaryWriter.WriteString(s);
 		}
 
-		public void WriteTextUnicode(string s)
+		public void WriteUnicodeString(string s)
 		{
-			this.primaryWriter.WriteTextUnicode(s);
+			this.primaryWriter.WriteUnicodeString(s);
 		}
 
 		public void WriteByte(byte b)
@@ -175,7 +175,7 @@ namespace QUAVIRA.Cad.IO.Dwg.DwgR13
 
 		public void WriteRawChar(byte b)
 		{
-			this.primaryWriter.WriteRawChar(b);
+			this.primaryWriter.WriteByte(b);
 		}
 
 		public void WriteRawDouble(double d)
@@ -185,7 +185,8 @@ namespace QUAVIRA.Cad.IO.Dwg.DwgR13
 
 		public void WriteTwoRawDoubles(double d1, double d2)
 		{
-			this.primaryWriter.WriteTwoRawDoubles(d1, d2);
+			this.primaryWriter.WriteRawDouble(d1);
+			this.primaryWriter.WriteRawDouble(d2);
 		}
 
 		public void WriteRawShort(short number)
@@ -193,24 +194,24 @@ namespace QUAVIRA.Cad.IO.Dwg.DwgR13
 			this.primaryWriter.WriteRawShort(number);
 		}
 
-		public void WriteRawInt(int number)
+		public void WriteRawInt32(int number)
 		{
-			this.primaryWriter.WriteRawInt(number);
+			this.primaryWriter.WriteRawInt32(number);
 		}
 
-		public void WriteDouble(double d)
+		public void WriteBitDouble(double d)
 		{
-			this.primaryWriter.WriteDouble(d);
+			this.primaryWriter.WriteBitDouble(d);
 		}
 
-		public void WriteRawUInt(uint number)
+		public void WriteRawUInt32(uint number)
 		{
-			this.primaryWriter.WriteRawUInt(number);
+			this.primaryWriter.WriteRawUInt32(number);
 		}
 
-		public void WriteRawULong(ulong number)
+		public void WriteRawUInt64(ulong number)
 		{
-			this.primaryWriter.WriteRawULong(number);
+			this.primaryWriter.WriteRawUInt64(number);
 		}
 
 		public void WriteRawPoint2D(Point2D p)
@@ -250,12 +251,14 @@ namespace QUAVIRA.Cad.IO.Dwg.DwgR13
 
 		public void WritePoint2DPair(Point2D p1, Point2D p2)
 		{
-			this.primaryWriter.WritePoint2DPair(p1, p2);
+			this.primaryWriter.WriteBitPoint2D(p1);
+			this.primaryWriter.WriteBitPoint2D(p2);
 		}
 
 		public void WritePoint3DPair(Point3D p1, Point3D p2)
 		{
-			this.primaryWriter.WritePoint3DPair(p1, p2);
+			this.primaryWriter.WriteBitPoint3D(p1);
+			this.primaryWriter.WriteBitPoint3D(p2);
 		}
 
 		public void WriteBitShort(short number)
@@ -273,48 +276,48 @@ namespace QUAVIRA.Cad.IO.Dwg.DwgR13
 			this.primaryWriter.WriteBitLongLong(number);
 		}
 
-		public void WriteHandleOffset(ReferenceType? referenceType, ulong offset)
+		public void WriteHandleReference(ReferenceType? referenceType, ulong offset)
 		{
-			this.primaryWriter.WriteHandleOffset(referenceType, offset);
+			this.primaryWriter.WriteHandleReference(referenceType, offset);
 		}
 
 		/// <summary>
 		/// All handle overloads write to the secondary writer so references end up after the object
 		/// data.
 		/// </summary>
-		public void WriteHandle(byte referenceCode, IDxfHandledObject handledObject)
+		public void WriteHandleReference(byte referenceCode, IDxfHandledObject handledObject)
 		{
-			((DwgWriterBase)this.secondaryWriter).WriteHandle(referenceCode, handledObject);
+			((DwgWriterBase)this.secondaryWriter).WriteHandleReference(referenceCode, handledObject);
 		}
 
-		public void WriteHandle(byte referenceCode, ulong handle)
+		public void WriteHandleReference(byte referenceCode, ulong handle)
 		{
-			((DwgWriterBase)this.secondaryWriter).WriteHandle(referenceCode, handle);
+			((DwgWriterBase)this.secondaryWriter).WriteHandleReference(referenceCode, handle);
 		}
 
-		public void WriteObjectHandle(IDxfHandledObject handledObject)
+		public void WriteSoftOwnershipReference(IDxfHandledObject handledObject)
 		{
-			this.secondaryWriter.WriteObjectHandle(handledObject);
+			this.secondaryWriter.WriteSoftOwnershipReference(handledObject);
 		}
 
-		public void WriteOwnerHandle(IDxfHandledObject handledObject)
+		public void WriteHardOwnershipReference(IDxfHandledObject handledObject)
 		{
-			this.secondaryWriter.WriteOwnerHandle(handledObject);
+			this.secondaryWriter.WriteHardOwnershipReference(handledObject);
 		}
 
-		public void WriteReactorHandle(IDxfHandledObject handledObject)
+		public void WriteHardPointerReference(IDxfHandledObject handledObject)
 		{
-			this.secondaryWriter.WriteReactorHandle(handledObject);
+			this.secondaryWriter.WriteHardPointerReference(handledObject);
 		}
 
-		public void WriteXDictionaryHandle(IDxfHandledObject handledObject)
+		public void WriteSoftPointerReference(IDxfHandledObject handledObject)
 		{
-			this.secondaryWriter.WriteXDictionaryHandle(handledObject);
+			this.secondaryWriter.WriteSoftPointerReference(handledObject);
 		}
 
-		public void WriteHandle(ReferenceType referenceType, IDxfHandledObject handledObject)
+		public void WriteHandleReference(ReferenceType referenceType, IDxfHandledObject handledObject)
 		{
-			((DwgWriterBase)this.secondaryWriter).WriteHandle(referenceType, handledObject);
+			((DwgWriterBase)this.secondaryWriter).WriteHandleReference(referenceType, handledObject);
 		}
 
 		public void WriteHandle(ReferenceType? referenceType, ulong handle)
@@ -340,7 +343,7 @@ namespace QUAVIRA.Cad.IO.Dwg.DwgR13
 		/// <summary>
 		/// Overloads that take an explicit writer are not supported here and always throw.
 		/// </summary>
-		public void WriteColor(DwgWriterBase writerBase, Color color)
+		public void WriteColor(DwgBitWriter writerBase, Color color)
 		{
 			throw new NotSupportedException();
 		}
@@ -350,26 +353,26 @@ namespace QUAVIRA.Cad.IO.Dwg.DwgR13
 			this.primaryWriter.WriteEntityColor(entityColor, transparency, allowLayerByBlock);
 		}
 
-		public void WriteColorIndex(Color color)
+		public void WriteCmColor(Color color)
 		{
-			((DwgWriterBase)this.primaryWriter).WriteColorIndex(color);
+			((DwgWriterBase)this.primaryWriter).WriteCmColor(color);
 		}
 
-		public void WriteColorIndex(DwgWriterBase writerBase, Color color)
+		public void WriteCmColor(DwgBitWriter writerBase, Color color)
 		{
 			throw new NotSupportedException();
 		}
 
-		public void WriteShort(short number)
+		public void WriteBitShortChecked(short number)
 		{
-			this.primaryWriter.WriteShort(number);
+			this.primaryWriter.WriteBitShortChecked(number);
 		}
 
 		private Stream stream;
 
-		private DwgFileWriter primaryWriter;
+		private DwgFilerBase primaryWriter;
 
-		private DwgFileWriter secondaryWriter;
+		private DwgFilerBase secondaryWriter;
 
 		private bool markerSet;
 
