@@ -132,7 +132,11 @@ namespace QUAVIRA.Cad.IO.Dwg
 		public long Position
 		{
 			get { return bytePosition_; }
-			set { SetPosition( value * 8 ); }
+			set
+			{
+				SetPosition( value * 8 );
+				stream_.Position = value;
+			}
 		}
 
 		public uint DataEnd
