@@ -3,7 +3,6 @@ using System.Linq;
 using QUAVIRA.Math;
 using QUAVIRA.Math.Geometry;
 using Xunit;
-using PolygonFillMode = QUAVIRA.Math.Exact.Geometry.VattiClipper2I.PolygonFillMode;
 
 namespace QUAVIRA.Tests.Math
 {

@@ -173,6 +173,110 @@ namespace QUAVIRA.Math
             return Transform(new Vector4D(p.X, p.Y, p.Z, 1));
         }
 
+        public Vector4D TransformTo4D(Point2D p)
+        {
+            return Transform(new Vector4D(p.X, p.Y, 0, 1));
+        }
+
+        /// <summary>
+        /// Transform a point in homogeneous coordinates, divide by the resulting weight and drop Z.
+        /// </summary>
+        public Point2D TransformToPoint2D(Vector4D v)
+        {
+            return Transform(v).ToPoint2D();
+        }
+
+        public Point2D TransformTo2D(Vector4D v)
+        {
+            return TransformToPoint2D(v);
+        }
+
+        /// <summary>
+        /// Transform a point in homogeneous coordinates and divide by the resulting weight.
+        /// </summary>
+        public Point3D TransformToPoint3D(Vector4D v)
+        {
+            return Transform(v).ToPoint3D();
+        }
+
+        /// <summary>
+        /// Transform a point in homogeneous coordinates to a GDI+ point (X and Y divided by the
+        /// resulting weight).
+        /// </summary>
+        public System.Drawing.PointF TransformToPointF(Vector4D v)
+        {
+            Point2D p = TransformToPoint2D(v);
+            return new System.Drawing.PointF((float)p.X, (float)p.Y);
+        }
+
+        public System.Drawing.PointF TransformToPointF(Point2D p)
+        {
+            return TransformToPointF(new Vector4D(p.X, p.Y, 0, 1));
+        }
+
+        public System.Drawing.PointF TransformToPointF(Point3D p)
+        {
+            return TransformToPointF(new Vector4D(p));
+        }
+
+        /// <summary>
+        /// The translation part: where the origin goes.
+        /// </summary>
+        public Vector3D GetTranslation()
+        {
+            return new Vector3D(M03, M13, M23);
+        }
+
+        /// <summary>
+        /// The upper left 3x3 part, the linear map of directions.
+        /// </summary>
+        public Matrix3D ToMatrix3D()
+        {
+            return new Matrix3D(M00, M01, M02, M10, M11, M12, M20, M21, M22);
+        }
+
+        /// <summary>
+        /// Call action with each element, column after column (the order of the fields).
+        /// </summary>
+        public void ForEachElement(Action<double> action)
+        {
+            for (int c = 0; c < 4; c++)
+            {
+                for (int r = 0; r < 4; r++)
+                    action(this[r, c]);
+            }
+        }
+
+        /// <summary>
+        /// The determinant, by Laplace expansion along the 2x2 minors of the first two rows.
+        /// </summary>
+        public double GetDeterminant()
+        {
+            double s0 = M00 * M11 - M10 * M01, s1 = M00 * M12 - M10 * M02, s2 = M00 * M13 - M10 * M03;
+            double s3 = M01 * M12 - M11 * M02, s4 = M01 * M13 - M11 * M03, s5 = M02 * M13 - M12 * M03;
+            double c5 = M22 * M33 - M32 * M23, c4 = M21 * M33 - M31 * M23, c3 = M21 * M32 - M31 * M22;
+            double c2 = M20 * M33 - M30 * M23, c1 = M20 * M32 - M30 * M22, c0 = M20 * M31 - M30 * M21;
+            return s0 * c5 - s1 * c4 + s2 * c3 + s3 * c2 - s4 * c1 + s5 * c0;
+        }
+
+        /// <summary>
+        /// The inverse matrix; invertible tells whether there is one (else the result is the
+        /// zero matrix).
+        /// </summary>
+        public Matrix4D GetInverse(out bool invertible)
+        {
+            try
+            {
+                invertible = true;
+                return GetInverse();
+            }
+            catch (ArithmeticException)
+            {
+                invertible = false;
+                return new Matrix4D();
+            }
+        }
+
         /// <summary>
         /// The inverse matrix, by Gauss-Jordan elimination with partial pivoting.
         /// </summary>

@@ -12,5 +12,11 @@ namespace QUAVIRA.Math
     public struct Point2F
     {
         public float X, Y;
+
+        public Point2F(float x, float y)
+        {
+            X = x;
+            Y = y;
+        }
     }
 }

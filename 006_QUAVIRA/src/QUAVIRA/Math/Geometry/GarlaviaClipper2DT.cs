@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using QUAVIRA.Math;
-using PolygonFillMode = QUAVIRA.Math.Exact.Geometry.VattiClipper2I.PolygonFillMode;
 
 namespace QUAVIRA.Math.Geometry {
   /// <summary>

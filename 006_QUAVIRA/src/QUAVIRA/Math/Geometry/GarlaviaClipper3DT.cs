@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 
 using QUAVIRA.Math.Geometry.GarlaviaClipping;
-using PolygonFillMode = QUAVIRA.Math.Exact.Geometry.VattiClipper2I.PolygonFillMode;
 
 namespace QUAVIRA.Math.Geometry
 {

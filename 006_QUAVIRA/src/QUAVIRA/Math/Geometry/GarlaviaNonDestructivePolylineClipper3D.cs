@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using CryptoUtilities;
 
 using GarlaviaIntersectionType = global::QUAVIRA.Math.Geometry.GarlaviaClipping.IntersectionType;
-using PolygonFillMode = QUAVIRA.Math.Exact.Geometry.VattiClipper2I.PolygonFillMode;
 
 namespace QUAVIRA.Math.Geometry {
 	/// <summary>

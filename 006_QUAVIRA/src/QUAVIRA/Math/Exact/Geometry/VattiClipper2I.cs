@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using QUAVIRA.Collections.Generic;
+using QUAVIRA.Math.Geometry;
 
 namespace QUAVIRA.Math.Exact.Geometry
 {
@@ -11,12 +12,6 @@ namespace QUAVIRA.Math.Exact.Geometry
 	/// </summary>
 	public class VattiClipper2I
 	{
-		public enum PolygonFillMode
-		{
-			EvenOdd,
-			NonZero
-		}
-
 		public static void Clip(
 			IList<Polygon2I> clip,
 			IList<Polygon2I> subject,

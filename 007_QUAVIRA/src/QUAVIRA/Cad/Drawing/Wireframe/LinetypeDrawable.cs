@@ -154,12 +154,12 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 					if (elevation == 0)
 					{
 						outlineDrawable = new PathShape(outlinePath, false, true,
-							true, FillMode.EvenOdd){AbsoluteFlatten = true};
+							true, FillMode.Alternate){AbsoluteFlatten = true};
 					}
 					else
 					{
 						outlineDrawable = new PathShape.ExtrudedPathShape(outlinePath, false, true,
-							true, FillMode.EvenOdd){ExtrusionVector = elevation * Vector3D.ZAxis, AbsoluteFlatten = true};
+							true, FillMode.Alternate){ExtrusionVector = elevation * Vector3D.ZAxis, AbsoluteFlatten = true};
 					}
 				}
 			}

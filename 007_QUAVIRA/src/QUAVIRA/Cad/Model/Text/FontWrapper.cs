@@ -72,7 +72,7 @@ namespace QUAVIRA.Cad.Model.Text
 
 			// Nonzero winding keeps regions filled where glyph contours overlap, which even-odd
 			// filling would leave as holes.
-			genericShape.FillMode = QUAVIRA.Math.Geometry.FillMode.Nonzero;
+			genericShape.FillMode = QUAVIRA.Math.Geometry.FillMode.Winding;
 
 			// Ensure fast bounds calculation.
 			IShape2D slowBoundsShape = genericShape.HasSegments ? (IShape2D)new CachedBoundsShape2D(genericShape) : NullShape2D.Instance;
