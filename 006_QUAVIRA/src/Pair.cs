@@ -24,3 +24,25 @@ public struct Pair<T>
         return "(" + First + ", " + Second + ")";
     }
 }
+
+/// <summary>
+/// Two values of two types, such as the parts of a text before and after a break. It is a class,
+/// so that a lookup that finds nothing can return null.
+/// </summary>
+[Serializable]
+public class Pair<T1, T2>
+{
+    public T1 First;
+    public T2 Second;
+
+    public Pair(T1 first, T2 second)
+    {
+        First = first;
+        Second = second;
+    }
+
+    public override string ToString()
+    {
+        return "(" + First + ", " + Second + ")";
+    }
+}

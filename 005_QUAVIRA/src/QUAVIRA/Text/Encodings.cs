@@ -38,9 +38,22 @@ namespace QUAVIRA.Text
 		/// </summary>
 		public static Encoding Johab => GetEncoding(1361);
 
+		/// <summary>
+		/// The system's default ANSI code page.
+		/// </summary>
+		public static Encoding Default => Encoding.Default;
+
 		public static Encoding GetEncoding(int codePage)
 		{
 			return Encoding.GetEncoding(codePage);
+		}
+
+		/// <summary>
+		/// The code page number of an encoding.
+		/// </summary>
+		public static int GetCodePage(Encoding encoding)
+		{
+			return encoding.CodePage;
 		}
 	}
 }

@@ -5,5 +5,9 @@ namespace QUAVIRA.Drawing
     /// </summary>
     public interface IFontFileLoader
     {
+        /// <summary>
+        /// The size and time of the font file named, or null when this loader does not find it.
+        /// </summary>
+        FileInfo GetFileInfo(string filename);
     }
 }

@@ -2,14 +2,11 @@ using System;
 using System.Collections.Generic;
 using QUAVIRA.Cad.Base;
 using QUAVIRA.Cad.Drawing;
-using QUAVIRA.Cad.Drawing.Text;
 using QUAVIRA.Cad.IO.Builders;
 using QUAVIRA.Cad.Model;
 using QUAVIRA.Cad.Model.Entities;
 using QUAVIRA.Cad.Model.Objects;
 using QUAVIRA.Cad.Model.Tables;
-using QUAVIRA.Cad.Util;
-using QUAVIRA.Drawing.Text;
 using QUAVIRA.Math;
 
 namespace QUAVIRA.Cad.IO {

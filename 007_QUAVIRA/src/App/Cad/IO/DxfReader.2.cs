@@ -5,7 +5,6 @@ using QUAVIRA.Cad.Model;
 using QUAVIRA.Cad.Model.Entities;
 using QUAVIRA.Cad.Model.Objects;
 using QUAVIRA.Cad.Model.Tables;
-using QUAVIRA.Cad.Util;
 
 namespace QUAVIRA.Cad.IO;
 /// <summary>Used to read in DXF files.</summary>

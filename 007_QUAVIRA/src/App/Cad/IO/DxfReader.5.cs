@@ -13,9 +13,8 @@ using QUAVIRA.Cad.Model.Entities;
 using QUAVIRA.Cad.Model.InventorDrawing;
 using QUAVIRA.Cad.Model.Objects;
 using QUAVIRA.Cad.Model.RasterImages;
-using WW.Collections;
-using WW.Globalization;
-using WW.IO;
+using QUAVIRA.Collections;
+using QUAVIRA.IO;
 using QUAVIRA.Math;
 
 namespace QUAVIRA.Cad.IO

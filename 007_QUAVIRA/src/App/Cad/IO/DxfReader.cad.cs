@@ -12,7 +12,6 @@ using QUAVIRA.Cad.Model.InventorDrawing;
 using QUAVIRA.Cad.Model.Objects;
 using QUAVIRA.Cad.Model.Sheets;
 using QUAVIRA.Cad.Model.Tables;
-using QUAVIRA.Cad.Resources;
 using QUAVIRA.IO;
 using QUAVIRA.Math;
 

@@ -3,7 +3,6 @@ using System.IO;
 using System.Collections.Generic;
 using QUAVIRA;
 using QUAVIRA.Cad;
-using QUAVIRA.Cad.Collections;
 using QUAVIRA.Cad.Model;
 using QUAVIRA.Cad.Model.Tables;
 using QUAVIRA.Cad.Model.Objects;

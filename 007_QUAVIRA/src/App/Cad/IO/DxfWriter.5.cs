@@ -5,7 +5,6 @@ using QUAVIRA.Cad.Model.Entities;
 using QUAVIRA.Cad.Model.Objects;
 using QUAVIRA.Diagnostics;
 using QUAVIRA.Math;
-using QUAVIRA.Resources;
 using QUAVIRA.Text;
 
 namespace QUAVIRA.Cad.IO

@@ -7,7 +7,7 @@ using System.Text;
 using QUAVIRA.Cad.Model;
 using QUAVIRA.Cad.Model.Entities;
 using QUAVIRA.Cad.Model.Text;
-using WW.IO;
+using QUAVIRA.IO;
 
 internal class ShxIndexedShapeReader : ShxFontReaderBase
 {

@@ -7,8 +7,8 @@ using QUAVIRA.Cad.IO.Dwg;
 using QUAVIRA.Cad.Model;
 using QUAVIRA.Cad.Model.Entities;
 using QUAVIRA.Cad.Model.Text;
-using WW.IO;
-using WW.Text;
+using QUAVIRA.IO;
+using QUAVIRA.Text;
 
 internal static class StreamHelpers
 {

@@ -3,7 +3,6 @@ using System.ComponentModel;
 using QUAVIRA.Cad.IO;
 using QUAVIRA.Cad.Model.Objects;
 using QUAVIRA.Cad.Model.Tables;
-using QUAVIRA.Globalization;
 using QUAVIRA.Math;
 
 namespace QUAVIRA.Cad.Model {

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using QUAVIRA.Cad.Base;
 using QUAVIRA.Cad.Model.Tables;
-using QUAVIRA.Globalization;
-using QUAVIRA.Logging;
 using QUAVIRA.Text;
 namespace QUAVIRA.Cad.Model
 {

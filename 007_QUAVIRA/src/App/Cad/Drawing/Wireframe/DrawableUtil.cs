@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using QUAVIRA.Cad.Model;
 using QUAVIRA.Cad.Model.Entities;
 using QUAVIRA.Cad.Model.Objects;
-using QUAVIRA.Cad.Util;
 using QUAVIRA.Math;
 using QUAVIRA.Math.Geometry;
 

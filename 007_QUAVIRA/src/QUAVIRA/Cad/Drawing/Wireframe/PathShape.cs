@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using QUAVIRA.Math;
 using QUAVIRA.Math.Geometry;
 using QUAVIRA.Cad.Drawing;
-using WW.Collections.Generic;
+using QUAVIRA.Collections.Generic;
 
 #nullable disable
 namespace QUAVIRA.Cad.Drawing.Wireframe

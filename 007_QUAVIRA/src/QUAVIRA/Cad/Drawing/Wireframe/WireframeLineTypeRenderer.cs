@@ -5,7 +5,7 @@ using QUAVIRA.Cad.Base;
 using QUAVIRA.Cad.Model.Tables;
 using QUAVIRA.Cad.Model;
 using QUAVIRA.Cad.Model.Entities;
-using WW.Collections.Generic;
+using QUAVIRA.Collections.Generic;
 using QUAVIRA.Math;
 using QUAVIRA.Math.Geometry;
 

@@ -7,7 +7,7 @@ using System.Text;
 using QUAVIRA.Cad.IO;
 using QUAVIRA.Cad.Model;
 using QUAVIRA.Cad.Model.Entities;
-using WW.IO;
+using QUAVIRA.IO;
 using QUAVIRA.Math;
 
 /// <summary>

@@ -10,12 +10,9 @@ using QUAVIRA.Cad.Model;
 using QUAVIRA.Cad.Model.Entities;
 using QUAVIRA.Cad.Model.Objects;
 using QUAVIRA.Cad.Model.Tables;
-using QUAVIRA.Cad.Util.Diff;
 using QUAVIRA.Drawing;
-using QUAVIRA.IO.Binary;
 using QUAVIRA.Math;
 using QUAVIRA.Text;
-using QUAVIRA.Xml;
 
 namespace QUAVIRA.Cad.IO.Dwg
 {

@@ -5,7 +5,7 @@ using QUAVIRA.Cad.Model;
 using QUAVIRA.Cad.Model.Entities;
 using QUAVIRA.Cad.Model.Objects;
 using QUAVIRA.Math;
-using WW.Text;
+using QUAVIRA.Text;
 
 namespace QUAVIRA.Cad.IO.Dwg;
 

@@ -4,7 +4,7 @@ using System.Text;
 using QUAVIRA.Cad.IO;
 using QUAVIRA.Cad.Model;
 using QUAVIRA.Cad.Model.Objects;
-using WW.Text;
+using QUAVIRA.Text;
 
 namespace QUAVIRA.Cad.IO.Dwg;
 

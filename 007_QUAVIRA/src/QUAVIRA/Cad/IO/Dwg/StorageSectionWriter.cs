@@ -6,7 +6,7 @@ using QUAVIRA.Cad.IO;
 using QUAVIRA.Cad.Model;
 using global::QUAVIRA.Cad.Model.DataStorage;
 using QUAVIRA.Cad.Model.Entities;
-using WW.IO;
+using QUAVIRA.IO;
 using QUAVIRA.Math;
 
 /// <summary>

@@ -5,7 +5,7 @@ using System.Text;
 using QUAVIRA.Cad.IO;
 using QUAVIRA.Cad.Model.Acis.SatEntities;
 using QUAVIRA.Math;
-using WW.Text;
+using QUAVIRA.Text;
 
 namespace QUAVIRA.Cad.Model.Acis {
   /// <summary>

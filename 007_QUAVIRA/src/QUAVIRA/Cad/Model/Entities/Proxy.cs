@@ -3,7 +3,6 @@ using QUAVIRA.Cad.Model.Entities.Objects;
 using QUAVIRA.Collections;
 using QUAVIRA.Collections.Generic;
 using QUAVIRA.Drawing;
-using QUAVIRA.Drawing.Text;
 namespace QUAVIRA.Cad.Model.Entities
 {
     /// <summary>

@@ -1,4 +1,4 @@
-using WW.Collections.Generic;
+using QUAVIRA.Collections.Generic;
 
 namespace QUAVIRA.Cad.Model.Entities
 {

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using QUAVIRA.Cad.IO;
-using QUAVIRA.Cad.IO.Reflection;
 
 namespace QUAVIRA.Cad.Model.Objects {
 	/// <summary>

@@ -2,8 +2,6 @@ using QUAVIRA.Cad.Drawing;
 using System.Drawing;
 using QUAVIRA.Math;
 using QUAVIRA.Math.Geometry;
-using QUAVIRA.Graphics;
-using QUAVIRA.Graphics.OpenGL;
 using QUAVIRA.Text;
 
 namespace QUAVIRA.Cad.Model.Text

@@ -1,5 +1,4 @@
 using QUAVIRA.Math;
-using QUAVIRA.Math.Collections;
 
 namespace QUAVIRA.Cad.Model.Text {
 #region FallbackLookup

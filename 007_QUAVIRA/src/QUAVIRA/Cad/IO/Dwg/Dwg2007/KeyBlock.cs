@@ -1,5 +1,4 @@
 using System.IO;
-using QUAVIRA.IO.Filters;
 
 namespace QUAVIRA.Cad.IO.Dwg.Dwg2007;
 

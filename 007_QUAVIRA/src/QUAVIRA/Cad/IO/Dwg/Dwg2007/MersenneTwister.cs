@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using QUAVIRA.IO.Filters;
 
 namespace QUAVIRA.Cad.IO.Dwg.Dwg2007;
 

@@ -2,7 +2,6 @@ using System;
 using QUAVIRA.Math;
 using QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.Curves;
 using QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.Surfaces;
-using QUAVIRA.CodeProperties;
 using QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces.VarRadius;
 using QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces.BlendSupport;
 

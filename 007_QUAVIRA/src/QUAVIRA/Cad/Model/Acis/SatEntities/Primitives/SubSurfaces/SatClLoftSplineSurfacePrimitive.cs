@@ -1,7 +1,6 @@
 using QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.Curves;
 using QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.Surfaces;
 using QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces.SkinSupport;
-using QUAVIRA.CodeProperties;
 using QUAVIRA.Math;
 
 namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces

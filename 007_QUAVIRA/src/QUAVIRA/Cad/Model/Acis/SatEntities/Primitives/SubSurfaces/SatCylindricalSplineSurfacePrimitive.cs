@@ -1,4 +1,3 @@
-using QUAVIRA.CodeProperties;
 using QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.Surfaces;
 using QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.Curves;
 

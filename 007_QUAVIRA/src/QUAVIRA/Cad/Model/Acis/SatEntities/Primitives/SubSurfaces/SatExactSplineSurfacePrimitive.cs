@@ -1,7 +1,6 @@
 using System;
 using QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.Curves;
 using QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.Surfaces;
-using QUAVIRA.CodeProperties;
 
 namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces
 {

@@ -1,5 +1,4 @@
 using QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.Law;
-using QUAVIRA.CodeProperties;
 
 namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces
 {
