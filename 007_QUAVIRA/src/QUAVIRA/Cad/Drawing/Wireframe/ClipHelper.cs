@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using QUAVIRA.Cad.Drawing;
-using QUAVIRA.Cad.Drawing.Imaging;
 using QUAVIRA.Cad.Model;
 using QUAVIRA.Cad.Model.Entities;
 using QUAVIRA.Math;

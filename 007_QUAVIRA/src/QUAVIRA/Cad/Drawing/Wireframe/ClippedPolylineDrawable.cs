@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using QUAVIRA.Cad.Drawing;
-using QUAVIRA.Cad.Drawing.Imaging;
 using QUAVIRA.Cad.Model;
 using QUAVIRA.Collections.Generic;
 using QUAVIRA.Math;

@@ -1,5 +1,4 @@
 using QUAVIRA.Cad.Drawing;
-using QUAVIRA.Cad.Drawing.Imaging;
 using QUAVIRA.Math;
 
 namespace QUAVIRA.Cad.Drawing.Wireframe

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using QUAVIRA.Cad.Drawing;
-using QUAVIRA.Cad.Drawing.Imaging;
 using QUAVIRA.Math;
 
 namespace QUAVIRA.Cad.Drawing.Wireframe

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using QUAVIRA.Cad.Drawing;
 using QUAVIRA.Cad.Model.Tables;
-using QUAVIRA.Cad.Drawing.Imaging;
 using QUAVIRA.Cad.Model;
 using QUAVIRA.Math;
 using QUAVIRA.Math.Geometry;

@@ -1,0 +1,367 @@
+using System;
+using QUAVIRA.Cad.Model;
+using QUAVIRA.Cad.Model.Entities;
+using QUAVIRA.Cad.Model.Objects;
+using QUAVIRA.Cad.Model.Tables;
+using QUAVIRA.Drawing;
+using QUAVIRA.Math;
+
+namespace QUAVIRA.Cad.Drawing
+{
+	/// <summary>
+	/// The state a model is drawn with: the model, the layout, the graphics configuration, the
+	/// block reference being drawn (for colours and line types by block) and the transform from the
+	/// drawn entities to the output. Wireframe and Surface are the two kinds of output.
+	/// </summary>
+	public abstract class DrawContext : IDisposable
+	{
+		/// <summary>
+		/// Creates a context drawing <paramref name="model"/> in <paramref name="layout"/>.
+		/// </summary>
+		protected DrawContext( DxfModel model, DxfLayout layout, GraphicsConfig config )
+			: this( model, layout, config, Matrix4D.Identity )
+		{
+		}
+
+		/// <summary>
+		/// Creates a context drawing <paramref name="model"/> in <paramref name="layout"/> with
+		/// <paramref name="transform"/> from the model to the output.
+		/// </summary>
+		protected DrawContext( DxfModel model, DxfLayout layout, GraphicsConfig config, Matrix4D transform )
+		{
+			if ( config == null )
+				throw new ArgumentNullException( "config" );
+			model_ = model;
+			layout_ = layout;
+			config_ = config;
+			transform_ = transform;
+		}
+
+		/// <summary>
+		/// The model that is drawn.
+		/// </summary>
+		public DxfModel Model
+		{
+			get { return model_; }
+		}
+
+		/// <summary>
+		/// The layout that is drawn (null for plain model space drawing).
+		/// </summary>
+		public DxfLayout Layout
+		{
+			get { return layout_; }
+		}
+
+		/// <summary>
+		/// The graphics configuration.
+		/// </summary>
+		public GraphicsConfig Config
+		{
+			get { return config_; }
+		}
+
+		/// <summary>
+		/// The viewport through which the entities are drawn, or null.
+		/// </summary>
+		internal virtual DxfViewport Viewport
+		{
+			get { return null; }
+		}
+
+		/// <summary>
+		/// The transform from the coordinates of the entities being drawn to the output.
+		/// </summary>
+		public Matrix4D Transform
+		{
+			get { return transform_; }
+		}
+
+		/// <summary>
+		/// The context this one was derived from for a block reference, or this context itself at
+		/// the top level.
+		/// </summary>
+		public DrawContext RootContext
+		{
+			get { return parent_ == null ? this : parent_.RootContext; }
+		}
+
+		/// <summary>
+		/// The block reference whose block is being drawn, or null at the top level.
+		/// </summary>
+		public DxfInsert BlockContext
+		{
+			get { return blockContext_; }
+		}
+
+		/// <summary>
+		/// The outermost block reference being drawn, or null at the top level.
+		/// </summary>
+		public DxfInsert RootBlockContext
+		{
+			get { return parent_ == null ? blockContext_ : ( parent_.RootBlockContext ?? blockContext_ ); }
+		}
+
+		/// <summary>
+		/// True while the entities being drawn are parts of a text (pens for text may differ).
+		/// </summary>
+		public bool InTextContext
+		{
+			get { return inTextContext_; }
+			set { inTextContext_ = value; }
+		}
+
+		/// <summary>
+		/// Returns a context like this one that draws the block of <paramref name="insert"/>, with
+		/// <paramref name="blockTransform"/> (from block to insert coordinates) applied first.
+		/// </summary>
+		public DrawContext CreateBlockContext( DxfInsert insert, Matrix4D blockTransform )
+		{
+			DrawContext child = (DrawContext)MemberwiseClone();
+			child.parent_ = this;
+			child.blockContext_ = insert;
+			child.transform_ = transform_ * blockTransform;
+			child.ResetCachedState();
+			return child;
+		}
+
+		/// <summary>
+		/// Whether <paramref name="entity"/> is drawn in this context.
+		/// </summary>
+		public virtual bool IsVisible( DxfEntity entity )
+		{
+			return entity.IsVisible( this, entity.Layer );
+		}
+
+		/// <summary>
+		/// The colour <paramref name="entity"/> is drawn with, after its plot style; an indexed
+		/// colour equal to the background is swapped for a contrasting one.
+		/// </summary>
+		public ArgbColor GetPlotColor( DxfEntity entity )
+		{
+			return GetPlotColor( entity, entity, true );
+		}
+
+		/// <summary>
+		/// The colour a part of <paramref name="entity"/> drawn in <paramref name="color"/> gets.
+		/// With <paramref name="correctForBackgroundColor"/> false, an indexed colour equal to the
+		/// background is kept as it is.
+		/// </summary>
+		public ArgbColor GetPlotColor( DxfEntity entity, Color color, bool correctForBackgroundColor )
+		{
+			return GetPlotColor( entity, new FixedColorPropertyOwner( entity, color ), correctForBackgroundColor );
+		}
+
+		private ArgbColor GetPlotColor( DxfEntity entity, IPlotPropertyOwner owner, bool correctForBackgroundColor )
+		{
+			IPlotStyle plotStyle = correctForBackgroundColor
+				? new CorrectIndexedBackgroundPlotStyleProvider( config_.BackColor ).GetPlotStyle( owner, this )
+				: new DefaultPlotStyle( owner, this );
+			ArgbColor argbColor = plotStyle.Color.ToArgbColor( config_.IndexedColors );
+			return ArgbColor.FromArgb( entity.GetAlpha( this ), argbColor.R, argbColor.G, argbColor.B );
+		}
+
+		/// <summary>
+		/// The line weight <paramref name="entity"/> is drawn with, after its plot style.
+		/// </summary>
+		public short GetLineWeight( DxfEntity entity )
+		{
+			return new DefaultPlotStyle( entity, this ).LineWeight;
+		}
+
+		/// <summary>
+		/// Saves the settings an entity may change while it is drawn (the current visual style
+		/// state), so that <see cref="RestoreEntitySettings"/> can put them back.
+		/// </summary>
+		public SavedEntityState SaveEntitySettings()
+		{
+			return new SavedEntityState( transform_, inTextContext_ );
+		}
+
+		/// <summary>
+		/// Restores the settings saved in <paramref name="state"/>.
+		/// </summary>
+		public void RestoreEntitySettings( SavedEntityState state )
+		{
+			transform_ = state.Transform;
+			inTextContext_ = state.InTextContext;
+			ResetCachedState();
+		}
+
+		/// <summary>
+		/// Applies <paramref name="preTransform"/> before the current transform (an entity's own
+		/// coordinate system); the returned state undoes it through <see cref="RestoreEntitySettings"/>.
+		/// </summary>
+		public SavedEntityState ApplyPreTransform( Matrix4D preTransform )
+		{
+			SavedEntityState state = SaveEntitySettings();
+			transform_ = transform_ * preTransform;
+			ResetCachedState();
+			return state;
+		}
+
+		/// <summary>
+		/// Drops what was derived from the transform.
+		/// </summary>
+		internal virtual void ResetCachedState()
+		{
+		}
+
+		/// <summary>
+		/// Nothing to free at this level.
+		/// </summary>
+		public virtual void Dispose()
+		{
+		}
+
+		/// <summary>
+		/// The settings saved by <see cref="SaveEntitySettings"/>.
+		/// </summary>
+		public class SavedEntityState
+		{
+			internal SavedEntityState( Matrix4D transform, bool inTextContext )
+			{
+				Transform = transform;
+				InTextContext = inTextContext;
+			}
+
+			internal Matrix4D Transform { get; }
+
+			internal bool InTextContext { get; }
+		}
+
+		/// <summary>
+		/// A context drawing lines and shapes (to a bitmap, to drawables, to PDF...).
+		/// </summary>
+		public abstract class Wireframe : DrawContext
+		{
+			protected Wireframe( DxfModel model, DxfLayout layout, GraphicsConfig config, Matrix4D transform )
+				: base( model, layout, config, transform )
+			{
+			}
+
+			/// <summary>
+			/// A transformer from the coordinates of the entities being drawn to the output,
+			/// clipping what lies outside the drawn area. Callers that change it clone it first.
+			/// </summary>
+			public IClippingTransformer GetTransformer()
+			{
+				if ( transformer_ == null )
+					transformer_ = CreateTransformer();
+				return transformer_;
+			}
+
+			/// <summary>
+			/// Creates the transformer for the current transform.
+			/// </summary>
+			protected abstract IClippingTransformer CreateTransformer();
+
+			internal override void ResetCachedState()
+			{
+				transformer_ = null;
+			}
+
+			private IClippingTransformer transformer_;
+
+			/// <summary>
+			/// Draws model space in model coordinates.
+			/// </summary>
+			public class ModelSpace : Wireframe
+			{
+				public ModelSpace( DxfModel model, GraphicsConfig config, Matrix4D transform )
+					: base( model, model.ModelLayout, config, transform )
+				{
+				}
+
+				protected override IClippingTransformer CreateTransformer()
+				{
+					return new ModelSpaceClippingTransformer( Transform, new UnboundedClipShape(), Config.ShapeFlattenEpsilon, Config.ClippingCoplanarityTolerance );
+				}
+			}
+
+			/// <summary>
+			/// Draws the entities of a paper space layout in paper coordinates.
+			/// </summary>
+			public class PaperToPaperSpace : Wireframe
+			{
+				public PaperToPaperSpace( DxfModel model, DxfLayout layout, GraphicsConfig config, Matrix4D transform )
+					: base( model, layout, config, transform )
+				{
+				}
+
+				protected override IClippingTransformer CreateTransformer()
+				{
+					return new ModelSpaceClippingTransformer( Transform, new UnboundedClipShape(), Config.ShapeFlattenEpsilon, Config.ClippingCoplanarityTolerance );
+				}
+			}
+
+			/// <summary>
+			/// Draws model space through a viewport of a paper space layout.
+			/// </summary>
+			public class ModelToPaperSpace : Wireframe
+			{
+				public ModelToPaperSpace( DxfModel model, DxfLayout layout, GraphicsConfig config, DxfViewport viewport, Matrix4D transform )
+					: base( model, layout, config, transform )
+				{
+					viewport_ = viewport;
+				}
+
+				/// <summary>
+				/// The viewport model space is drawn through.
+				/// </summary>
+				internal override DxfViewport Viewport
+				{
+					get { return viewport_; }
+				}
+
+				protected override IClippingTransformer CreateTransformer()
+				{
+					Matrix4D m = Transform;
+					Matrix3D normal = new Matrix3D( m.M00, m.M01, m.M02, m.M10, m.M11, m.M12, m.M20, m.M21, m.M22 );
+					return new ViewportClipTransformer( viewport_, Matrix4D.Identity, normal, Config.ShapeFlattenEpsilon, Config.AngularTolerance );
+				}
+
+				private readonly DxfViewport viewport_;
+			}
+		}
+
+		/// <summary>
+		/// A context drawing surfaces (triangles, quads) for 3D output.
+		/// </summary>
+		public abstract class Surface : DrawContext
+		{
+			protected Surface( DxfModel model, DxfLayout layout, GraphicsConfig config, Matrix4D transform )
+				: base( model, layout, config, transform )
+			{
+			}
+
+			/// <summary>
+			/// The transform from the coordinates of the entities being drawn to the output, with
+			/// its line type scaler.
+			/// </summary>
+			internal EntityTransform GetSurfaceTransformer()
+			{
+				return new EntityTransform( Transform );
+			}
+
+			/// <summary>
+			/// Draws model space in model coordinates.
+			/// </summary>
+			public class ModelSpace : Surface
+			{
+				public ModelSpace( DxfModel model, GraphicsConfig config, Matrix4D transform )
+					: base( model, model.ModelLayout, config, transform )
+				{
+				}
+			}
+		}
+
+		private DrawContext parent_;
+		private DxfInsert blockContext_;
+		private readonly DxfModel model_;
+		private readonly DxfLayout layout_;
+		private readonly GraphicsConfig config_;
+		private Matrix4D transform_;
+		private bool inTextContext_;
+	}
+}
