@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using QUAVIRA.Cad.Base;
 using QUAVIRA.Cad.Drawing;
-using QUAVIRA.Cad.Drawing.DrawContext;
+using static QUAVIRA.Cad.Drawing.DrawContext;
 using QUAVIRA.Cad.Model.Entities;
 using QUAVIRA.Drawing;
 using QUAVIRA.Math;
