@@ -10,7 +10,7 @@ namespace QUAVIRA.Cad.Model
 		/// otherwise clones, ignores or throws according to the context's resolution type.
 		/// IgnoreMissing yields null.
 		/// </summary>
-		internal static global::QUAVIRA.Cad.Model.Tables.DxfBlock ResolveBlock(CloneContext context, global::QUAVIRA.Cad.Model.Tables.DxfBlock block, bool forceClone, System.Action<global::QUAVIRA.Cad.Model.Tables.DxfBlock, System.Collections.Generic.IList<global::QUAVIRA.Cad.Base.DxfMessage>> onNameClash = null)
+		internal static global::QUAVIRA.Cad.Model.Tables.DxfBlock ResolveBlock(CloneContext context, global::QUAVIRA.Cad.Model.Tables.DxfBlock block, bool forceClone, System.Action<global::QUAVIRA.Cad.Model.Tables.DxfBlock, System.Collections.Generic.IList<DxfMessage>> onNameClash = null)
 		{
 			if (block == null)
 			{
@@ -20,7 +20,7 @@ namespace QUAVIRA.Cad.Model
 			{
 				return block;
 			}
-			global::QUAVIRA.Cad.Model.Tables.DxfBlock result = (global::QUAVIRA.Cad.Model.Tables.DxfBlock) context.GetExistingClone((global::QUAVIRA.Cad.Base.IGraphCloneable) block);
+			global::QUAVIRA.Cad.Model.Tables.DxfBlock result = (global::QUAVIRA.Cad.Model.Tables.DxfBlock) context.GetExistingClone((IGraphCloneable) block);
 			string name = block.Name;
 			// The target is only searched by name for a non-forced clone of a block whose abok
 			// flag is clear; when abok is set or the clone is forced, only an earlier clone from
@@ -176,7 +176,7 @@ namespace QUAVIRA.Cad.Model
 			{
 				return layer;
 			}
-			global::QUAVIRA.Cad.Model.Tables.DxfLayer result = (global::QUAVIRA.Cad.Model.Tables.DxfLayer) context.GetExistingClone((global::QUAVIRA.Cad.Base.IGraphCloneable) layer) ?? context.TargetModel.GetLayerWithName(layer.Name);
+			global::QUAVIRA.Cad.Model.Tables.DxfLayer result = (global::QUAVIRA.Cad.Model.Tables.DxfLayer) context.GetExistingClone((IGraphCloneable) layer) ?? context.TargetModel.GetLayerWithName(layer.Name);
 			if (result == null)
 			{
 				switch (context.ReferenceResolutionType)
@@ -216,7 +216,7 @@ namespace QUAVIRA.Cad.Model
 			{
 				return textStyle;
 			}
-			global::QUAVIRA.Cad.Model.Tables.DxfTextStyle result = (global::QUAVIRA.Cad.Model.Tables.DxfTextStyle) context.GetExistingClone((global::QUAVIRA.Cad.Base.IGraphCloneable) textStyle);
+			global::QUAVIRA.Cad.Model.Tables.DxfTextStyle result = (global::QUAVIRA.Cad.Model.Tables.DxfTextStyle) context.GetExistingClone((IGraphCloneable) textStyle);
 			if (result == null)
 			{
 				context.TargetModel.TextStyles.TryGetValue(textStyle.Name, out result);
@@ -260,7 +260,7 @@ namespace QUAVIRA.Cad.Model
 			{
 				return lineType;
 			}
-			global::QUAVIRA.Cad.Model.Tables.DxfLineType result = (global::QUAVIRA.Cad.Model.Tables.DxfLineType) context.GetExistingClone((global::QUAVIRA.Cad.Base.IGraphCloneable) lineType);
+			global::QUAVIRA.Cad.Model.Tables.DxfLineType result = (global::QUAVIRA.Cad.Model.Tables.DxfLineType) context.GetExistingClone((IGraphCloneable) lineType);
 			if (result == null)
 			{
 				result = context.TargetModel.GetLineTypeWithName(lineType.Name);
@@ -305,7 +305,7 @@ namespace QUAVIRA.Cad.Model
 			// Only named UCS entries take part in lookup and the resolution-type rules.
 			if (ucs.Name != null)
 			{
-				result = (global::QUAVIRA.Cad.Model.Tables.DxfUcs) context.GetExistingClone((global::QUAVIRA.Cad.Base.IGraphCloneable) ucs);
+				result = (global::QUAVIRA.Cad.Model.Tables.DxfUcs) context.GetExistingClone((IGraphCloneable) ucs);
 				if (result == null)
 				{
 					result = context.TargetModel.GetUcsWithName(ucs.Name);
@@ -353,7 +353,7 @@ namespace QUAVIRA.Cad.Model
 			{
 				return appId;
 			}
-			global::QUAVIRA.Cad.Model.Tables.DxfAppId result = (global::QUAVIRA.Cad.Model.Tables.DxfAppId) context.GetExistingClone((global::QUAVIRA.Cad.Base.IGraphCloneable) appId);
+			global::QUAVIRA.Cad.Model.Tables.DxfAppId result = (global::QUAVIRA.Cad.Model.Tables.DxfAppId) context.GetExistingClone((IGraphCloneable) appId);
 			if (result == null)
 			{
 				context.TargetModel.AppIds.TryGetValue(appId.Name, out result);
@@ -393,7 +393,7 @@ namespace QUAVIRA.Cad.Model
 			{
 				return tableStyle;
 			}
-			QUAVIRA.Cad.Model.Objects.DxfTableStyle result = (QUAVIRA.Cad.Model.Objects.DxfTableStyle) context.GetExistingClone((global::QUAVIRA.Cad.Base.IGraphCloneable) tableStyle);
+			QUAVIRA.Cad.Model.Objects.DxfTableStyle result = (QUAVIRA.Cad.Model.Objects.DxfTableStyle) context.GetExistingClone((IGraphCloneable) tableStyle);
 			if (result == null)
 			{
 				context.TargetModel.TableStyles.TryGetValue(tableStyle.Name, out result);
@@ -433,7 +433,7 @@ namespace QUAVIRA.Cad.Model
 			{
 				return dimensionStyle;
 			}
-			global::QUAVIRA.Cad.Model.Tables.DxfDimensionStyle result = (global::QUAVIRA.Cad.Model.Tables.DxfDimensionStyle) context.GetExistingClone((global::QUAVIRA.Cad.Base.IGraphCloneable) dimensionStyle);
+			global::QUAVIRA.Cad.Model.Tables.DxfDimensionStyle result = (global::QUAVIRA.Cad.Model.Tables.DxfDimensionStyle) context.GetExistingClone((IGraphCloneable) dimensionStyle);
 			if (result == null)
 			{
 				context.TargetModel.DimensionStyles.TryGetValue(dimensionStyle.Name, out result);
@@ -473,7 +473,7 @@ namespace QUAVIRA.Cad.Model
 			{
 				return view;
 			}
-			global::QUAVIRA.Cad.Model.Tables.DxfView result = (global::QUAVIRA.Cad.Model.Tables.DxfView) context.GetExistingClone((global::QUAVIRA.Cad.Base.IGraphCloneable) view);
+			global::QUAVIRA.Cad.Model.Tables.DxfView result = (global::QUAVIRA.Cad.Model.Tables.DxfView) context.GetExistingClone((IGraphCloneable) view);
 			if (result == null)
 			{
 				context.TargetModel.Views.TryGetValue(view.Name, out result);
@@ -513,7 +513,7 @@ namespace QUAVIRA.Cad.Model
 			{
 				return vport;
 			}
-			global::QUAVIRA.Cad.Model.Tables.DxfVPort result = (global::QUAVIRA.Cad.Model.Tables.DxfVPort) context.GetExistingClone((global::QUAVIRA.Cad.Base.IGraphCloneable) vport);
+			global::QUAVIRA.Cad.Model.Tables.DxfVPort result = (global::QUAVIRA.Cad.Model.Tables.DxfVPort) context.GetExistingClone((IGraphCloneable) vport);
 			if (result == null)
 			{
 				context.TargetModel.VPorts.TryGetValue(vport.Name, out result);
@@ -553,7 +553,7 @@ namespace QUAVIRA.Cad.Model
 			{
 				throw new System.Exception(StringLookup.GetString(12601));
 			}
-			global::QUAVIRA.Cad.Model.Tables.DxfViewportEntityHeader result = (global::QUAVIRA.Cad.Model.Tables.DxfViewportEntityHeader) context.GetExistingClone((global::QUAVIRA.Cad.Base.IGraphCloneable) header);
+			global::QUAVIRA.Cad.Model.Tables.DxfViewportEntityHeader result = (global::QUAVIRA.Cad.Model.Tables.DxfViewportEntityHeader) context.GetExistingClone((IGraphCloneable) header);
 			if (result == null)
 			{
 				context.TargetModel.abfb.fgd(header.Name, out result);
@@ -598,7 +598,7 @@ namespace QUAVIRA.Cad.Model
 			{
 				return matcher.SourceClass;
 			}
-			DxfClass result = (DxfClass) context.GetExistingClone((global::QUAVIRA.Cad.Base.IGraphCloneable) matcher.SourceClass);
+			DxfClass result = (DxfClass) context.GetExistingClone((IGraphCloneable) matcher.SourceClass);
 			if (result == null)
 			{
 				// Takes the first target class whose application and C++ class names both equal
@@ -642,7 +642,7 @@ namespace QUAVIRA.Cad.Model
 			QUAVIRA.Cad.Model.Objects.DxfColor result = null;
 			if (!string.IsNullOrEmpty(color.Color.Name))
 			{
-				result = (QUAVIRA.Cad.Model.Objects.DxfColor) context.GetExistingClone((global::QUAVIRA.Cad.Base.IGraphCloneable) color);
+				result = (QUAVIRA.Cad.Model.Objects.DxfColor) context.GetExistingClone((IGraphCloneable) color);
 				if (result == null)
 				{
 					result = context.TargetModel.Colors.GetColor(color.Color.ColorBookName, color.Color.Name);
@@ -707,7 +707,7 @@ namespace QUAVIRA.Cad.Model
 			T0 clone;
 			if (!string.IsNullOrEmpty(((INamedObject) source).Name))
 			{
-				result = (T0) context.GetExistingClone((global::QUAVIRA.Cad.Base.IGraphCloneable) source);
+				result = (T0) context.GetExistingClone((IGraphCloneable) source);
 				string entryName = null;
 				if ((object) result == null)
 				{
@@ -773,7 +773,7 @@ namespace QUAVIRA.Cad.Model
 				return source;
 			}
 			T0 result = default(T0);
-			result = (T0) context.GetExistingClone((global::QUAVIRA.Cad.Base.IGraphCloneable) source);
+			result = (T0) context.GetExistingClone((IGraphCloneable) source);
 			string entryName = null;
 			if ((object) result == null)
 			{

@@ -11,4 +11,13 @@ public enum ReferenceType : byte
   HardPointerReference,
   SoftOwnershipReference,
   HardOwnershipReference,
+  // Shorter names of the same four kinds, as the DWG writers name them.
+  SoftPointer = SoftPointerReference,
+  HardPointer = HardPointerReference,
+  SoftOwnership = SoftOwnershipReference,
+  HardOwnership = HardOwnershipReference,
+  HardOwner = HardOwnershipReference,
+  // The kind a reference has when none is stored: the first, a soft pointer.
+  None = SoftPointerReference,
+  Unknown = SoftPointerReference,
 }

@@ -1,0 +1,153 @@
+using System;
+using QUAVIRA.Cad.IO;
+using QUAVIRA.Cad.IO.Builders;
+using QUAVIRA.Cad.IO.Dwg;
+
+namespace QUAVIRA.Cad.Model
+{
+	/// <summary>
+	/// The members through which a handled object reads and writes itself. The readers and
+	/// writers call ReadDxf, WriteDxf, ReadDwg, WriteDwg, GetDxfClass and IsEnabledInHeader; the
+	/// objects override them, some under other names (ReadDxfData, GetOrAddClass, ...). Each
+	/// called member hands on to those other names, so that an override under any of them runs.
+	/// </summary>
+	public abstract partial class DxfHandledObject : IGraphNode
+	{
+		/// <summary>
+		/// Creates the builder that resolves the references read for this object.
+		/// </summary>
+		internal virtual HandledObjectBuilder CreateBuilder( FileFormat fileFormat )
+		{
+			return new HandledObjectBuilder( this );
+		}
+
+		/// <summary>
+		/// Reads the object's own DXF groups, up to the next group 0.
+		/// </summary>
+		internal virtual void ReadDxf( DxfReader reader, HandledObjectBuilder builder ) => ReadDxfData( reader, builder );
+		internal virtual void ReadDxfData( DxfReader reader, HandledObjectBuilder builder ) => ReadDxfFields( reader, builder );
+		internal virtual void ReadDxfFields( DxfReader reader, HandledObjectBuilder builder ) => ReadDxfSection( reader, builder );
+		internal virtual void ReadDxfSection( DxfReader reader, HandledObjectBuilder builder ) => ReadDxfSettings( reader, builder );
+		internal virtual void ReadDxfSettings( DxfReader reader, HandledObjectBuilder builder )
+		{
+		}
+
+		/// <summary>
+		/// Writes the object's own DXF groups.
+		/// </summary>
+		internal virtual void WriteDxf( DxfWriter writer ) => WriteDxfData( writer );
+		internal virtual void WriteDxfData( DxfWriter writer ) => WriteDxfFields( writer );
+		internal virtual void WriteDxfFields( DxfWriter writer ) => WriteDxfSection( writer );
+		internal virtual void WriteDxfSection( DxfWriter writer ) => WriteDxfSettings( writer );
+		internal virtual void WriteDxfSettings( DxfWriter writer )
+		{
+		}
+
+		/// <summary>
+		/// Reads the object's own DWG data.
+		/// </summary>
+		internal virtual void ReadDwg( DwgEntityReader reader, HandledObjectBuilder builder ) => ReadDwgData( reader, builder );
+		internal virtual void ReadDwgData( DwgEntityReader reader, HandledObjectBuilder builder ) => ReadDwgFields( reader, builder );
+		internal virtual void ReadDwgFields( DwgEntityReader reader, HandledObjectBuilder builder ) => ReadDwgSection( reader, builder );
+		internal virtual void ReadDwgSection( DwgEntityReader reader, HandledObjectBuilder builder ) => ReadDwgSettings( reader, builder );
+		internal virtual void ReadDwgSettings( DwgEntityReader reader, HandledObjectBuilder builder )
+		{
+		}
+
+		/// <summary>
+		/// Writes the object's own DWG data.
+		/// </summary>
+		internal virtual void WriteDwg( DwgEntityWriter writer, bool flag ) => WriteDwgData( writer, flag );
+		internal virtual void WriteDwgData( DwgEntityWriter writer, bool flag )
+		{
+		}
+
+		/// <summary>
+		/// Writes the handles this object refers to, after its data.
+		/// </summary>
+		internal virtual void WriteReferences( DwgEntityWriter writer, bool handled )
+		{
+		}
+
+		/// <summary>
+		/// The class of this object type in the model's class list, added when missing; null for
+		/// the types every version knows.
+		/// </summary>
+		internal virtual DxfClass GetDxfClass( DxfModel model ) => GetOrAddClass( model );
+		internal virtual DxfClass GetOrAddClass( DxfModel model ) => GetOrCreateClass( model );
+		internal virtual DxfClass GetOrCreateClass( DxfModel model ) => GetOrCreateDxfClass( model );
+		internal virtual DxfClass GetOrCreateDxfClass( DxfModel model ) => GetOrAddDxfClass( model );
+		internal virtual DxfClass GetOrAddDxfClass( DxfModel model ) => EnsureDxfClass( model );
+		internal virtual DxfClass EnsureDxfClass( DxfModel model ) => GetOrCreateSectionClass( model );
+		internal virtual DxfClass GetOrCreateSectionClass( DxfModel model ) => GetOrCreateSettingsClass( model );
+		internal virtual DxfClass GetOrCreateSettingsClass( DxfModel model ) => null;
+
+		/// <summary>
+		/// Tells whether the object can be written for the model's header (its version and
+		/// settings).
+		/// </summary>
+		internal virtual bool IsEnabledInHeader( DxfModel model ) => IsAvailableInAcad2007( model );
+		internal virtual bool IsAvailableInAcad2007( DxfModel model ) => IsAvailableFor( model );
+		internal virtual bool IsAvailableFor( DxfModel model ) => IsAvailableIn( model );
+		internal virtual bool IsAvailableIn( DxfModel model ) => SupportsModelVersion( model );
+		internal virtual bool SupportsModelVersion( DxfModel model ) => true;
+
+		/// <summary>
+		/// The type code of the object in a DWG file.
+		/// </summary>
+		internal virtual short GetObjectTypeCode( DxfWriter2 writer ) => GetTypeCode( writer );
+		internal virtual short GetTypeCode( DxfWriter2 writer ) => GetClassTypeCode( writer );
+		internal virtual short GetClassTypeCode( DxfWriter2 writer ) => 0;
+
+		/// <summary>
+		/// Registers the objects this object refers to with the writer, so that they are written
+		/// too.
+		/// </summary>
+		internal virtual void ResolveReferences( DxfWriter2 writer ) => CollectReferences( writer );
+		internal virtual void CollectReferences( DxfWriter2 writer )
+		{
+		}
+
+		/// <summary>
+		/// Reads the data that this object keeps in its extension dictionary.
+		/// </summary>
+		internal virtual void ReadExtensionData( DxfModel model, DxfReaderBase reader )
+		{
+		}
+
+		/// <summary>
+		/// Writes the data that this object keeps in its extension dictionary.
+		/// </summary>
+		internal virtual void WriteExtensionData( DxfWriter2 writer )
+		{
+		}
+
+		/// <summary>
+		/// Runs the action on this object and on every object it holds, each once.
+		/// </summary>
+		public void ExecuteDeep( Action<IGraphNode> action, ExecutionContext context )
+		{
+			ExecuteDeepInternal( action, context );
+		}
+
+		internal void ExecuteDeepInternal( Action<IGraphNode> action, ExecutionContext context )
+		{
+			if ( context.HandledObjects.Add( this ) )
+			{
+				action( this );
+				ExecuteDeepHelper( action, context );
+			}
+		}
+
+		/// <summary>
+		/// Runs the action on the objects this object holds; the extension dictionary by default.
+		/// </summary>
+		protected internal virtual void ExecuteDeepHelper( Action<IGraphNode> action, ExecutionContext context )
+		{
+			if ( extensionDictionary_ != null )
+			{
+				extensionDictionary_.ExecuteDeepInternal( action, context );
+			}
+		}
+	}
+}
