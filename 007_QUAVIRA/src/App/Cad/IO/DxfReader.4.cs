@@ -200,7 +200,7 @@ namespace QUAVIRA.Cad.IO
 						vport.TwistAngle = (double) tagReader.Value*0.017453292519943295;
 						break;
 					case 70:
-						vport.Flags = (StandardFlags) (short) tagReader.Value;
+						vport.StandardFlags = (StandardFlags) (short) tagReader.Value;
 						break;
 					case 71:
 						vport.ViewMode = (ViewMode) (short) tagReader.Value;
@@ -432,7 +432,7 @@ namespace QUAVIRA.Cad.IO
 					switch (n70Count)
 					{
 						case 0:
-							dimensionStyle.Flags = (StandardFlags) tagReader.ShortValue;
+							dimensionStyle.StandardFlags = (StandardFlags) tagReader.ShortValue;
 							break;
 						case 1:
 							dimensionStyle.TextBackgroundColor = Color.CreateFromColorIndex(tagReader.ShortValue);
@@ -806,7 +806,7 @@ namespace QUAVIRA.Cad.IO
 						appId.Name = (string) tagReader.Value;
 						break;
 					case 70:
-						appId.Flags = (StandardFlags) (short) tagReader.Value;
+						appId.StandardFlags = (StandardFlags) (short) tagReader.Value;
 						break;
 					default:
 						if (appId.TryReadGroup(this, builder))
@@ -1165,7 +1165,7 @@ namespace QUAVIRA.Cad.IO
 			DxfBlockBegin dxfBlockBegin = handledObject as DxfBlockBegin;
 			if (dxfBlockBegin != null)
 			{
-				return dxfBlockBegin.BlockDefinition;
+				return dxfBlockBegin.Block;
 			}
 			DxfBlock dxfBlock = handledObject as DxfBlock;
 			if (dxfBlock != null)

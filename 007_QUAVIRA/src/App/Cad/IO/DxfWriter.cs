@@ -589,7 +589,7 @@ namespace QUAVIRA.Cad.IO
 			WriteSubclassMarker(StringLookup.GetString(103125));
 			WriteSubclassMarker(StringLookup.GetString(103119));
 			WriteValue(2, dimStyle.Name);
-			WriteValue(70, (short) dimStyle.Flags);
+			WriteValue(70, (short) dimStyle.StandardFlags);
 			WriteValue(3, dimStyle.PostFix);
 			WriteValue(4, dimStyle.AlternateDimensioningSuffix);
 			// Before Acad 2000, arrow blocks are written by resolved name in groups 5, 6 and 7,

@@ -32,7 +32,7 @@ namespace QUAVIRA.Cad.Model.Tables {
       DxfViewportEntityHeader modelViewportHeader = this[0];
       modelViewportHeader.Viewport = null;
       modelViewportHeader.Name = string.Empty;
-      modelViewportHeader.abpp = StandardFlags.IsReferenced;
+      modelViewportHeader.StandardFlags = StandardFlags.IsReferenced;
 
       // Three viewports and five headers give headers 1..3 reused, and the loop at the end removes
       // header 4. Three viewports and one header give three new headers added.
@@ -49,9 +49,9 @@ namespace QUAVIRA.Cad.Model.Tables {
         }
 
         header.Viewport = vp;
-        header.abpp = StandardFlags.IsReferenced;
+        header.StandardFlags = StandardFlags.IsReferenced;
         // A header is marked on only while its viewport is not disabled.
-        header.abpo = !vp.Disabled;
+        header.IsEnabled = !vp.Disabled;
         vp.lud( header );
         // Only the header of the layout's first viewport gets a name; all later ones are left
         // empty.

@@ -552,7 +552,7 @@ namespace QUAVIRA.Cad.IO.Builders {
 			DxfDimensionStyle dxfDimensionStyle = (DxfDimensionStyle)base.HandledObject;
 			// Runs before the links below are set, so those assignments are not replaced by
 			// whatever this call sets.
-			dxfDimensionStyle.evb(reader.Model);
+			dxfDimensionStyle.InitializeReferences(reader.Model);
 			if (TextStyleHandle != 0) {
 				DxfTextStyle dxfTextStyle = reader.GetHandledObject<DxfTextStyle>(TextStyleHandle);
 				if (dxfTextStyle != null) {

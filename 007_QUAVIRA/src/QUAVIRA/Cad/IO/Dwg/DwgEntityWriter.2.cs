@@ -457,7 +457,7 @@ namespace QUAVIRA.Cad.IO.Dwg
         writer.WriteVariableText(h.Name);
       }
       WriteTableRecordHeader(h);
-      writer.WriteBit(h.Hidden);
+      writer.WriteBit(h.IsEnabled);
       if (version >= DxfVersion.AC1021)
       {
         writer.WriteVariableText(h.Name);

@@ -742,7 +742,7 @@ namespace QUAVIRA.Cad.IO.Dwg
             // The UCS pointer goes in the second slot when the orthographic type is None and in
             // the first slot otherwise. The other slot is null.
             if ((int)this.version >= 15 && a.Ucs != null) {
-                if (a.UcsOrthographicType == DxfUcsOrthographicType.None) {
+                if (a.UcsOrthographicType == OrthographicType.None) {
                     this.writer.WriteSoftPointerReference(null);
                     this.writer.WriteSoftPointerReference(a.Ucs);
                 } else {
