@@ -32,8 +32,8 @@ namespace QUAVIRA.Math.Geometry
 		{
 			// Clip polygons are turned into edges once, here, and reused by every call to the
 			// instance Clip method.
-			foreach ( Polygon2D clipPolygon in clip )
-				AddPolygon2DAsEdges( clipPolygon, true, clipBoundStarts );
+			foreach ( IList<Point3DT<T>> clipPolygon in clip )
+				AddPolygon2DAsEdges( new Polygon2D( System.Linq.Enumerable.Select( clipPolygon, p => (Point2D)p.Position ) ), true, clipBoundStarts );
 			// Sorted once up front; Run sorts the combined list again, after the subject edges
 			// have been added.
 			clipBoundStarts.Sort();

@@ -11,6 +11,15 @@ namespace QUAVIRA.Math.Geometry
     {
         private bool closed;
 
+        public Polyline()
+        {
+        }
+
+        public Polyline(params T[] points)
+            : base(points)
+        {
+        }
+
         public Polyline(bool closed)
         {
             this.closed = closed;
