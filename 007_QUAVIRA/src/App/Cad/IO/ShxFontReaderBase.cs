@@ -130,14 +130,14 @@ namespace QUAVIRA.Cad.IO
             {
                 num4 = 1;
                 string value = ReadString();
-                shxFile.meo(value);
+                shxFile.Name = value;
                 byte[] numArray = reader.ReadBytes(4);
                 byte mode = numArray[0];
-                shxFile.mep(mode);
+                shxFile.FontAbove = mode;
                 byte num5 = numArray[1];
-                shxFile.meq(num5);
+                shxFile.FontBelow = num5;
                 byte defaultElement = numArray[2];
-                shxFile.mer((ShapeMode)defaultElement);
+                shxFile.Modes = (ShapeMode)defaultElement;
             }
             ResolveSpecialCodes(array, out int num6, out int num7, out int num8);
             List<ShxShape> list1 = new List<ShxShape>();
@@ -190,7 +190,7 @@ namespace QUAVIRA.Cad.IO
                 // first.
                 if (!flag)
                 {
-                    shxFile.mem(shape);
+                    shxFile.AddEntity(shape);
                 }
                 else
                 {
@@ -206,15 +206,15 @@ namespace QUAVIRA.Cad.IO
             {
                 // A special shape whose character is already taken is still added, but with no
                 // character.
-                if (shxFile.mew(shape.UnicodeCharIndex))
+                if (shxFile.HasCharacter(shape.UnicodeCharIndex))
                 {
                     shape.UnicodeCharIndex = '\0';
                 }
-                shxFile.mem(shape);
+                shxFile.AddEntity(shape);
             }
             foreach (var pair in list2)
             {
-                shxFile.men(pair.First, pair.Second);
+                shxFile.AddCharacter(pair.First, pair.Second);
             }
         }
 

@@ -7,7 +7,6 @@ using QUAVIRA.Cad.Model.Entities.Objects;
 using QUAVIRA.Cad.Model.Tables;
 using QUAVIRA.Collections;
 using QUAVIRA.Collections.Generic;
-using QUAVIRA.Diagnostics;
 using QUAVIRA.Drawing;
 namespace QUAVIRA.Cad.Model.Entities
 {

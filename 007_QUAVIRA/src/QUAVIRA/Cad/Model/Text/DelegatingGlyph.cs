@@ -72,6 +72,17 @@ namespace QUAVIRA.Cad.Model.Text
       }
 
       /// <summary>
+      /// Whether the wrapped glyph has an outline.
+      /// </summary>
+      public bool HasPath
+      {
+         get
+         {
+            return _glyph.HasPath;
+         }
+      }
+
+      /// <summary>
       /// Returns the corresponding flag of the wrapped glyph.
       /// </summary>
       public bool IsCombining

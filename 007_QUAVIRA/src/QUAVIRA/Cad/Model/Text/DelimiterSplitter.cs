@@ -35,7 +35,7 @@ namespace QUAVIRA.Cad.Model.Text
 		/// so we can safely produce all output.
 		/// </para> 
 		/// </remarks>
-		public Pair<string, string> __n5af0acca57065538ce20fc86(string s, ref int at)
+		public Pair<string, string> ReadOpenTag(string s, ref int at)
 		{
 			// The scan goes backward from before at and never tests index 0, so a leading
 			// delimiter is never a split point.

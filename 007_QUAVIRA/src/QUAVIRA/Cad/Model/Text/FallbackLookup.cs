@@ -12,18 +12,18 @@ namespace QUAVIRA.Cad.Model.Text {
             this.second = second;
         }
 
-        public Pair<string, string> GetPair(string text,
+        public Pair<string, string> ReadOpenTag(string text,
             ref int position
         ) {
             int oldPosition = position;
             Pair<string, string> result
-                = first.GetPair(text, ref position);
+                = first.ReadOpenTag(text, ref position);
             // The cast to object forces a reference null test, bypassing any overloaded equality
             // on Pair.
             if ((object)result == null) {
                 // The position is reset because a failed first parser may have advanced it.
                 position = oldPosition;
-                result = second.GetPair(text, ref position);
+                result = second.ReadOpenTag(text, ref position);
             }
             return result;
         }

@@ -5,6 +5,7 @@ using System.Drawing.Drawing2D;
 using QUAVIRA.Math;
 using QUAVIRA.Math.Geometry;
 using QUAVIRA.Cad.Drawing;
+using Region = System.Drawing.Region;
 
 namespace QUAVIRA.Cad.Model.Text
 {
@@ -26,7 +27,7 @@ namespace QUAVIRA.Cad.Model.Text
       {
          // The big font or the normal font of the style is chosen here once; the element never
          // switches fonts afterwards.
-         _info = GetInfoFromCachedOrNew(useBigFont ? textStyle.BigFont : textStyle.Font, textStyle.IsBold, textStyle.IsItalic);
+         _info = GetInfoFromCachedOrNew(useBigFont ? textStyle.BigFontFilename : textStyle.FontName, textStyle.IsBold, textStyle.IsItalic);
       }
 
       /// <summary>

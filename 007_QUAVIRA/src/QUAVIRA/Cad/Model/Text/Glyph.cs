@@ -54,6 +54,20 @@ namespace QUAVIRA.Cad.Model.Text
 			get { return _path != null ; }
 		}
 
+		/// <summary>
+		/// Whether the letter is a combining mark (an accent drawn over the letter before it).
+		/// </summary>
+		public bool IsCombining
+		{
+			get
+			{
+				System.Globalization.UnicodeCategory category = char.GetUnicodeCategory( _letter ) ;
+				return category == System.Globalization.UnicodeCategory.NonSpacingMark ||
+					category == System.Globalization.UnicodeCategory.SpacingCombiningMark ||
+					category == System.Globalization.UnicodeCategory.EnclosingMark ;
+			}
+		}
+
 		public void Draw(IPathDrawer pathDrawer, Matrix4D transform, Color color, double thicknessOffset)
 		{
 			pathDrawer.DrawPath(_path, transform, color, _filled, true, thicknessOffset) ;

@@ -1,16 +1,18 @@
 namespace QUAVIRA.Cad.Model.Text
 {
 	/// <summary>
-	/// Stored as a byte, so it can hold at most 256 members.
+	/// The line-break class of a character: whether a line may break before or after it. Stored as
+	/// a byte, so it can hold at most 256 members; a character that the line-break table does not
+	/// list is XX.
 	/// </summary>
 	internal enum GlyphKind : byte
 	{
-		Kind00,
-		Kind01,
-		Kind02,
-		Kind03,
-		Kind04,
-		Kind05,
+		XX,
+		BA,
+		WS,
+		ControlCharX,
+		ParameterWS,
+		NonIndentedNewLine,
 		Kind06,
 		Kind07,
 		Kind08,

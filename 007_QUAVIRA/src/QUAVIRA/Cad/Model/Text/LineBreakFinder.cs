@@ -1,5 +1,4 @@
 using System;
-using QUAVIRA.Diagnostics;
 using QUAVIRA;
 
 namespace QUAVIRA.Cad.Model.Text
@@ -24,7 +23,7 @@ namespace QUAVIRA.Cad.Model.Text
       /// <param name="startIndex">Index into the string to start looking for the split at. Will be positioned at
       /// the second string char, or at -1 for no word break found.</param>
       /// <returns>The two string parts or null.</returns>
-      public Pair<string, string> GetSplit(string s, ref int startIndex)
+      public Pair<string, string> ReadOpenTag(string s, ref int startIndex)
       {
          // The search walks backwards and never tests index 0, so a split never leaves an empty
          // first part.

@@ -2,15 +2,17 @@ using QUAVIRA.Cad.IO;
 
 namespace QUAVIRA.Cad.Model.Text
 {
+	/// <summary>
+	/// How the lines of a paragraph are aligned; the values are those of the paragraph alignment
+	/// of a multiline text.
+	/// </summary>
 	internal enum LineBreakKind : short
 	{
 		None,
-		Soft,
-		Hard,
-		/// <summary>
-		/// Forced is set to 4, so Final is 5 and no member has the value 3.
-		/// </summary>
-		Forced = 4,
-		Final,
+		Left,
+		Right,
+		Centre,
+		Justified,
+		Distributed,
 	}
 }

@@ -94,16 +94,15 @@ namespace QUAVIRA.Cad.Model.Text
 						mtext = mtext.Insert(i, ",");
 				}
 
-				// The trailing ';' means the last code also runs up to a delimiter, so the
+				// The trailing ',' means the last code also runs up to a delimiter, so the
 				// Substring calls below never read past the end.
-				mtext = mtext + ";";
+				mtext = mtext + ",";
 				bool tabFormatsCopied = false;
 				bool rindentSeen = false;
 				while (mtext.Length > 0)
 				{
-					// Codes are assumed to end with a comma; when only the ';' terminator remains,
-					// index is -1 and the last Substring(index + 1) returns an empty string,
-					// ending the loop.
+					// Every code ends with a comma, so the last Substring(index + 1) returns an
+					// empty string, ending the loop.
 					int index = mtext.IndexOf(',');
 					switch (mtext[0])
 					{
@@ -137,7 +136,7 @@ namespace QUAVIRA.Cad.Model.Text
 							break;
 						case 't':
 							string s = mtext.Substring(1, index-1);
-							if (s != cg.easg)
+							if (s != string.Empty)
 							{
 								// The first tab code in a string drops the inherited stops, and
 								// later tab codes in the same string add to the new set.
@@ -297,8 +296,8 @@ namespace QUAVIRA.Cad.Model.Text
 		{
 			// Each stop's position is scaled here, so callers pass values that are not yet scaled.
 			TabStop f = new TabStop(kind);
-			f.abmi = scale * p;
-			f.abmj = p2;
+			f.Position = scale * p;
+			f.Delimiter = p2;
 			int i;
 			TabStop[] tfsn = new TabStop[tabStops.Length+1];
 			// The new stop goes in front of the first larger stop, which keeps the array sorted,

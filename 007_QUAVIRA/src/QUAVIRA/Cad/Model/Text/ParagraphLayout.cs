@@ -42,7 +42,7 @@ namespace QUAVIRA.Cad.Model.Text
 			segment = new ParagraphSegment(format, ft);
 			// While a segment is open, later items are added to that segment and not directly to
 			// the line.
-			l.eiv(segment);
+			l.Add(segment);
 		}
 
 		/// <summary>Add text.</summary>
@@ -59,10 +59,10 @@ namespace QUAVIRA.Cad.Model.Text
 		{
 			if (segment != null)
 			{
-				segment.eiv(f);
+				segment.Add(f);
 				return;
 			}
-			GetCurrentLine(ft).eiv(f);
+			GetCurrentLine(ft).Add(f);
 		}
 
 		/// <summary>Get style</summary>
@@ -96,7 +96,7 @@ namespace QUAVIRA.Cad.Model.Text
 				Vector2D delta = value - position;
 				position = value;
 				foreach (SpacedTextLine l in lines)
-					l.abmq += delta;
+					l.Origin += delta;
 			}
 		}
 
@@ -109,11 +109,45 @@ namespace QUAVIRA.Cad.Model.Text
 			}
 		}
 
+		/// <summary>The paragraph's position.</summary>
+		public Vector2D Offset
+		{
+			get
+			{
+				return Position;
+			}
+			set
+			{
+				Position = value;
+			}
+		}
+
+		/// <summary>The style the paragraph was started in.</summary>
+		public TextStyle Parent
+		{
+			get
+			{
+				return style;
+			}
+		}
+
+		/// <summary>Whether any line holds ink.</summary>
+		public bool IsVisible
+		{
+			get
+			{
+				foreach (SpacedTextLine l in lines)
+					if (l.IsVisible)
+						return true;
+				return false;
+			}
+		}
+
 		/// <summary>
 		/// Bounding box; grows as more characters are contained and can be considered
 		/// depending on <paramref name="bh"/>.
 		/// </summary>
-		public Bounds2D __n54f6c2c8befae0d0c8ac7725(LayoutContext bh, TextLayoutState ctxt)
+		public Bounds2D GetBounds(LayoutContext bh, TextLayoutState ctxt)
 		{
 			Bounds2D res = new Bounds2D();
 			if (lines.Count == 0)
@@ -121,7 +155,7 @@ namespace QUAVIRA.Cad.Model.Text
 			bool firstElem = true;
 			foreach (SpacedTextLine l in lines)
 			{
-				Bounds2D boundsElem = l.__n54f6c2c8befae0d0c8ac7725(bh, ctxt);
+				Bounds2D boundsElem = l.GetBounds(bh, ctxt);
 				if ((bh.WhiteSpaceFlags & WhiteSpaceHandlingFlags.IncludeStart) != 0)
 				{
 					// With a width limit, whitespace at the start extends to the paragraph's left
@@ -211,13 +245,13 @@ namespace QUAVIRA.Cad.Model.Text
 					newLine.LayoutLine(bh, ref p2, indentSpace1, textHeightMultiplier);
 
 					// Figure out what is at the end of the line now that we've formatted it.
-					Bounds2D bounds = newLine.__n54f6c2c8befae0d0c8ac7725(bh, null);
+					Bounds2D bounds = newLine.GetBounds(bh, null);
 					// A line wider than the space from its indent to the right edge is split, and
 					// its remainder loops again as a new line.
 					if (maxXisUsed && bounds.Delta.X > jw - indent)
 					{
 						// We need to break the line.
-						ITextElement[] newLines = newLine.__nbc07fdc0d074166add6118ab(bh, origIndent, jw);
+						ITextElement[] newLines = newLine.Split(bh, origIndent, jw);
 						switch (newLines.Length)
 						{
 							case 0:
@@ -275,7 +309,7 @@ namespace QUAVIRA.Cad.Model.Text
 					firstElem = false;
 					indent += format.FirstLineIndent;
 				}
-				Bounds2D b = l.__n54f6c2c8befae0d0c8ac7725(bh, null);
+				Bounds2D b = l.GetBounds(bh, null);
 				switch (format.Justification)
 				{
 					case LineBreakKind.Left:
@@ -305,7 +339,7 @@ namespace QUAVIRA.Cad.Model.Text
                 if (bh.ColumnIndex < columnCount - 1) {
                     if (isFlowing) {
                         bh.AdvanceColumn();
-                        Vector2D delta = new Vector2D(bh.AvailableWidth + bh.ColumnsData.Gutter, -lines[0].abmq.Y);
+                        Vector2D delta = new Vector2D(bh.AvailableWidth + bh.ColumnsData.Gutter, -lines[0].Origin.Y);
                         p = ShiftLines(p, 0, delta);
                         bh.SavedWidth = Double.NaN;
                     }
@@ -314,7 +348,7 @@ namespace QUAVIRA.Cad.Model.Text
                         TextLayoutState ctxt = new TextLayoutState { Phase = BoundsMode.Bounds };
                         double z;
                         if (Double.IsNaN(bh.SavedWidth)) {
-                            Bounds2D bounds = lines[0].__n54f6c2c8befae0d0c8ac7725(bh, ctxt);
+                            Bounds2D bounds = lines[0].GetBounds(bh, ctxt);
                             // SavedWidth is used here as a height: the top of the first line above
                             // zero, used as the column's top margin.
                             bh.SavedWidth = bounds.Max.Y > 0 ? bounds.Max.Y : 0;
@@ -324,12 +358,12 @@ namespace QUAVIRA.Cad.Model.Text
                         z = -bh.AvailableHeight + bh.SavedWidth;
                         for (int i = 0; i < lines.Count; i++) {
                             SpacedTextLine l = lines[i];
-                            Bounds2D bounds = l.__n54f6c2c8befae0d0c8ac7725(bh, ctxt);
+                            Bounds2D bounds = l.GetBounds(bh, ctxt);
                             if (bounds.Min.Y <= z) {
                                 // The line and all lines after it move one column width to the
                                 // right and up by the line's y, so the line starts at the top of
                                 // the column.
-                                Vector2D delta = new Vector2D(columnWidth, -l.abmq.Y);
+                                Vector2D delta = new Vector2D(columnWidth, -l.Origin.Y);
                                 p = ShiftLines(p, i, delta);
 
                                 bh.AdvanceColumn();
@@ -390,10 +424,10 @@ namespace QUAVIRA.Cad.Model.Text
             }
         }
 
-		public ITextElement[] __nbc07fdc0d074166add6118ab(LayoutContext bh, double startX, double maxX)
+		public ITextElement[] Split(LayoutContext bh, double startX, double maxX)
 		{
 			// A paragraph is never split by an enclosing line.
-			return ElementGroup.eih;
+			return ElementGroup.Empty;
 		}
 
 		public Vector2D? FindCharPosition(LayoutContext bh, char ch)
@@ -404,7 +438,7 @@ namespace QUAVIRA.Cad.Model.Text
 		public void CollectChunks(LayoutContext bh, ICollection<TextChunk> ch, Matrix4D m)
 		{
 			foreach (SpacedTextLine l in lines)
-				l.__n3750e03a0135a49769112a84(bh, ch, m);
+				l.CollectChunks(bh, ch, m);
 		}
 
 		/// <summary>
@@ -415,7 +449,7 @@ namespace QUAVIRA.Cad.Model.Text
 			bool res = false;
 			if (lines.Count == 0)
 				res = true;
-			else if (lines.Count == 1 && lines[0].abmp.Count == 0)
+			else if (lines.Count == 1 && lines[0].Spans.Count == 0)
 				res = true;
 			return res;
 		}

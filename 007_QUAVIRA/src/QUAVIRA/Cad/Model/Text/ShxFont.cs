@@ -65,7 +65,7 @@ namespace QUAVIRA.Cad.Model.Text
 				GlyphBase l = glyphCache.GetGlyph(c1, vert, '?');
 				// Glyphs whose abkl is false are skipped, so the array can be shorter than the
 				// string.
-				if (l.abkl)
+				if (l.HasPath)
 					layouts[i++] = l;
 			}
 

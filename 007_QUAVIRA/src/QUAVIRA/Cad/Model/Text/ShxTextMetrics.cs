@@ -22,7 +22,7 @@ namespace QUAVIRA.Cad.Model.Text
 			descent = sf.Below * scale;
 			// When abnl is set, the font's horizontal linefeed advance replaces the base line
 			// feed, scaled by the ascent.
-			lineFeedAdvance = fs.abnl ? new Vector2D(sf.HorizontalLinefeedAdvance * scale * Ascent, 0) : base.LineFeedAdvance;
+			lineFeedAdvance = fs.IsVertical ? new Vector2D(sf.HorizontalLinefeedAdvance * scale * Ascent, 0) : base.LineFeedAdvance;
 			// This shares its cache with ShxFont instances built for the same file.
 			glyphCache = ShxFont.GetCache(sf, scale);
 		}
@@ -78,9 +78,9 @@ namespace QUAVIRA.Cad.Model.Text
 			for (int i = 0; i < ch.Length; i++)
 			{
 				GlyphBase shxLayout = glyphCache.GetGlyph(ch[i], IsVertical, '?');
-				if (shxLayout.abkl)
+				if (shxLayout.HasPath)
 				{
-					Bounds2D x = shxLayout.__n8b9794607bbcacfe485db95b();
+					Bounds2D x = shxLayout.GetBounds();
 					if (x.Initialized)
 					{
 						// With bd set, the box's y extent uses the font descent instead of the
@@ -120,7 +120,7 @@ namespace QUAVIRA.Cad.Model.Text
 			for (int i = 0; i < a.Length; i++)
 			{
 				GlyphBase shxLayout = glyphCache.GetGlyph(a[i], IsVertical, '?');
-				if (shxLayout.abkl)
+				if (shxLayout.HasPath)
 				{
 					Vector2D adv = shxLayout.Advance;
 					v.X += adv.X;

@@ -10,7 +10,7 @@ namespace QUAVIRA.Cad.Model.Text
 		{
 		}
 
-		public Pair<string, string> NextNonTransformedPart(string text, ref int index)
+		public Pair<string, string> ReadOpenTag(string text, ref int index)
 		{
 			// The index is decremented before splitting, so the head ends one character before the
 			// given index.
