@@ -24,6 +24,33 @@ namespace QUAVIRA.Math
             Z = z;
         }
 
+        /// <summary>
+        /// X, Y or Z for 0, 1 or 2.
+        /// </summary>
+        public double this[int index]
+        {
+            get
+            {
+                switch (index)
+                {
+                    case 0: return X;
+                    case 1: return Y;
+                    case 2: return Z;
+                    default: throw new IndexOutOfRangeException();
+                }
+            }
+            set
+            {
+                switch (index)
+                {
+                    case 0: X = value; break;
+                    case 1: Y = value; break;
+                    case 2: Z = value; break;
+                    default: throw new IndexOutOfRangeException();
+                }
+            }
+        }
+
         public double GetLengthSquared()
         {
             return X * X + Y * Y + Z * Z;
