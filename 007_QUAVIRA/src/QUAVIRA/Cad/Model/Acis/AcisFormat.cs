@@ -271,5 +271,32 @@ namespace QUAVIRA.Cad.Model.Acis
       public static readonly int AcisVersion4_0_Gate81 = AcisVersionUtil.ToVersionNumber( 4, 0 );
 
       public static readonly int AcisVersion5_0_Gate82 = AcisVersionUtil.ToVersionNumber( 5, 0 );
+
+      public static readonly int AcisVersion7_0 = AcisVersionUtil.ToVersionNumber( 7, 0 );
+
+      public static readonly int AcisVersion14_0 = AcisVersionUtil.ToVersionNumber( 14, 0 );
+
+      /// <summary>
+      /// The newest SAT versions that a DXF of the version in the name holds: the versions
+      /// GetDigitsForVersion gives 26 and 32 digits.
+      /// </summary>
+      public static readonly int AcisVersionDxf21 = AcisVersionUtil.ToVersionNumber( 212, 0 );
+
+      public static readonly int AcisVersionDxf32 = AcisVersionUtil.ToVersionNumber( 223, 0 );
+
+      /// <summary>
+      /// From this version a sub-surface stores its type index after its tag.
+      /// </summary>
+      public static readonly int TypeIndexVersion = AcisVersionUtil.ToVersionNumber( 208, 0 );
+
+      /// <summary>
+      /// From this version a tolerant coedge stores its pcurve.
+      /// </summary>
+      public static readonly int PcurveVersion = AcisVersionUtil.ToVersionNumber( 7, 0 );
+
+      /// <summary>
+      /// From this version a sub-curve ends with its own version number.
+      /// </summary>
+      public static readonly int AcisVersionSubCurveVersioned = AcisVersionUtil.ToVersionNumber( 227, 0 );
    }
 }

@@ -112,7 +112,7 @@ public class AcisSubEntity
 		{
 			byte[] array = new byte[binaryData.Count + 1];
 			binaryData.CopyTo(array);
-			array[^1] = 204;
+			array[array.Length - 1] = 204;
 			writer.WriteValue(310, array);
 		}
 	}

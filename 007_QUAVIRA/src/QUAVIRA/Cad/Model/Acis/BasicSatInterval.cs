@@ -27,8 +27,8 @@ namespace QUAVIRA.Cad.Model.Acis {
 	/// matching the stream order.
 	/// </summary>
 	internal BasicSatInterval(SatReaderBase input)
-	 : this(input.Version < AcisFormat.AcisVersion1_6_Gate15?input.ReadDouble():(new ToggleOptions.ToggleOption02(input)).IsSet?input.ReadDouble():double.NegativeInfinity,
-	  input.Version < AcisFormat.AcisVersion1_6_Gate15?input.ReadDouble():(new ToggleOptions.ToggleOption02(input)).IsSet?input.ReadDouble():double.PositiveInfinity) {
+	 : this(input.Version < AcisFormat.AcisVersion1_6_Gate15?input.ReadDouble():(new ToggleOptions.ToggleOption02(input)).IsEnabled?input.ReadDouble():double.NegativeInfinity,
+	  input.Version < AcisFormat.AcisVersion1_6_Gate15?input.ReadDouble():(new ToggleOptions.ToggleOption02(input)).IsEnabled?input.ReadDouble():double.PositiveInfinity) {
 	}
 	#endregion
 

@@ -5,7 +5,7 @@ using System.Text;
 using QUAVIRA.Cad.IO;
 using QUAVIRA.Cad.Model.Acis.SatEntities;
 using QUAVIRA.Math;
-using WW.Text;
+using QUAVIRA.Text;
 
 namespace QUAVIRA.Cad.Model.Acis {
   /// <summary>
@@ -220,7 +220,7 @@ namespace QUAVIRA.Cad.Model.Acis {
     /// Reads a long value.
     /// </summary>
     /// <returns>The long value.</returns>
-    public virtual int ReadLong() {
+    public virtual int ReadInt() {
       try {
         if (!HasInner()) {
           DataType dataType = (DataType)(byte)csytd.ReadByte();
@@ -237,7 +237,7 @@ namespace QUAVIRA.Cad.Model.Acis {
             SwitchToLiteral();
         }
         if (HasInner()) {
-          int val = adapter.ReadLong();
+          int val = adapter.ReadInt();
           if (missingHandlerMethod != null) missingHandlerMethod(TraceKind.Long, val);
           return val;
         }
@@ -441,19 +441,19 @@ namespace QUAVIRA.Cad.Model.Acis {
           // A Long flag must be exactly 0 or 1.
           if (val != 0 && val != 1)
             throw new SatFormatException("Invalid binary flag");
-          flag.Value = val != 0;
+          flag.IsEnabled = val != 0;
         }
         else if (DataType.True == dataType)
-          flag.Value = true;
+          flag.IsEnabled = true;
         else if (DataType.False == dataType)
-          flag.Value = false;
+          flag.IsEnabled = false;
         else
           throw new SatFormatException("Invalid binary flag");
       }
       if (HasInner())
         adapter.ReadFlag(flag);
       if (missingHandlerMethod != null)
-        missingHandlerMethod(TraceKind.Flag, flag.Value);
+        missingHandlerMethod(TraceKind.Flag, flag.IsEnabled);
     }
 
     /// <summary>
@@ -578,7 +578,7 @@ namespace QUAVIRA.Cad.Model.Acis {
             if (missingHandlerMethod != null) missingHandlerMethod(TraceKind.UnknownData, unknownData[unknownData.Count - 1]);
             break;
           case DataType.Long:
-            unknownData.Add(new UnknownDataElement<long>(dataType, ReadLong()));
+            unknownData.Add(new UnknownDataElement<long>(dataType, ReadInt()));
             if (missingHandlerMethod != null) missingHandlerMethod(TraceKind.UnknownData, unknownData[unknownData.Count - 1]);
             break;
           case DataType.Double:
@@ -671,7 +671,7 @@ namespace QUAVIRA.Cad.Model.Acis {
     /// Create a reader of the same type on the same stream.
     /// </summary>
     /// <returns></returns>
-    public virtual SatReaderBase CloneReader() {
+    public virtual SatReaderBase Fork() {
       // The clone shares the same stream and position, but starts with no inner reader.
       return CreateSibling(baseHandler, adapterContainer, version, csytd);
     }
@@ -692,7 +692,7 @@ namespace QUAVIRA.Cad.Model.Acis {
     /// </summary>
     /// <param name="index"></param>
     /// <param name="callback"></param>
-    public void RegisterEntity(int index, EntityCallback callback) {
+    public void RegisterEntity(int index, SatEntityHandler callback) {
       baseHandler.RegisterEntity(index, callback);
     }
 

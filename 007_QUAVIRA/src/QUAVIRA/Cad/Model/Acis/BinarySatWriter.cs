@@ -147,7 +147,7 @@ namespace QUAVIRA.Cad.Model.Acis {
 	  /// A flag is a bare True or False tag with no payload.
 	  /// </summary>
 	  public virtual void WriteSymbol( IFlagHolder att ) {
-		 if ( att.IsSet ) {
+		 if ( att.IsEnabled ) {
 			stream.WriteByte( (byte)DataType.True );
 		 }
 		 else {
@@ -306,8 +306,8 @@ namespace QUAVIRA.Cad.Model.Acis {
 		 }
 	  }
 
-	  public void VisitEntity( int index, SatEntityHandler handler ) {
-		 sat.VisitEntity( index, handler );
+	  public void RegisterEntity( int index, SatEntityHandler handler ) {
+		 sat.RegisterEntity( index, handler );
 	  }
 
 	  /// <summary>

@@ -89,7 +89,7 @@ namespace QUAVIRA.Cad.Model.Acis {
 	  /// sign and then negated, so "-5" yields 5. Otherwise encoding is returned and nothing is
 	  /// consumed.
 	  /// </summary>
-	  public virtual int ReadSignedInt( int encoding ) {
+	  public virtual int TranslateIndex( int encoding ) {
 		 if ( tokenizer.PeekChar() == NegativeSign ) {
 			return -ParseNextInt( StringLookup.GetString( 42246 ) );
 		 }
@@ -122,14 +122,14 @@ namespace QUAVIRA.Cad.Model.Acis {
 		 throw new SatFormatException( StringLookup.GetString( 42698 ) + token );
 	  }
 
-	  public virtual void ExpectMarkerA() {
+	  public virtual void ReadSubtypeStart() {
 		 string token = ReadChars( 1 );
 		 if ( token != StringLookup.GetString( 42659 ) ) {
 			throw new SatFormatException( StringLookup.GetString( 42657 ) + token );
 		 }
 	  }
 
-	  public virtual void ExpectMarkerB() {
+	  public virtual void ReadSubtypeEnd() {
 		 string token = ReadChars( 1 );
 		 if ( token != StringLookup.GetString( 42628 ) ) {
 			throw new SatFormatException( StringLookup.GetString( 42626 ) + token );
@@ -152,7 +152,7 @@ namespace QUAVIRA.Cad.Model.Acis {
 	  /// values and is returned as read. Without values, it must be a valid index into meanings.
 	  /// Anything else throws.
 	  /// </summary>
-	  public virtual int ReadIdentifier( string[] meanings, int[] values ) {
+	  public virtual int ReadEnum( string[] meanings, int[] values ) {
 		 string token = ReadToken();
 
 		 if ( version >= AcisFormat.AcisVersion1_6_Gate26 ) {
@@ -181,22 +181,22 @@ namespace QUAVIRA.Cad.Model.Acis {
 		 throw new SatFormatException( StringLookup.GetString( 42587 ) + token );
 	  }
 
-	  public virtual int ReadIdentifier( string[] meanings ) {
-		 return ReadIdentifier( meanings, null );
+	  public virtual int ReadEnum( string[] meanings ) {
+		 return ReadEnum( meanings, null );
 	  }
 
 	  /// <summary>
 	  /// The raw token is stored; the flag holder interprets it.
 	  /// </summary>
-	  public virtual void ReadSymbol( IFlagHolder symbol ) {
+	  public virtual void ReadFlag( IFlagHolder symbol ) {
 		 string token = ReadToken();
-		 symbol.Symbol = token;
+		 symbol.SelectedText = token;
 	  }
 
 	  /// <summary>
 	  /// Unlike ReadToken, this returns null at the end of input.
 	  /// </summary>
-	  public virtual string ReadWord() {
+	  public virtual string ReadIdentifier() {
 		 return tokenizer.NextToken();
 	  }
 
@@ -311,7 +311,7 @@ namespace QUAVIRA.Cad.Model.Acis {
 		 }
 	  }
 
-	  public virtual Point3D ReadPosition() {
+	  public virtual Point3D ReadPoint() {
 		 Point3D point = new Point3D();
 		 point.X = ReadDouble();
 		 point.Y = ReadDouble();

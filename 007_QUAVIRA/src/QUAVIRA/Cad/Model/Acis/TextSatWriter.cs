@@ -124,7 +124,7 @@ namespace QUAVIRA.Cad.Model.Acis {
 	/// <param name="att"></param>
 	public virtual void WriteSymbol( IFlagHolder att ) {
 	 // The symbol text is written verbatim.
-	 AppendToken( att.Symbol );
+	 AppendToken( att.SelectedText );
 	}
 
 	/// <summary>
@@ -330,8 +330,8 @@ namespace QUAVIRA.Cad.Model.Acis {
 	 }
 	}
 
-	public void VisitEntity( int index, SatEntityHandler handler ) {
-	 sat.VisitEntity( index, handler );
+	public void RegisterEntity( int index, SatEntityHandler handler ) {
+	 sat.RegisterEntity( index, handler );
 	}
 
 	public SatSubEntity SubEntity( int index ) {

@@ -22,13 +22,13 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities
         /// The base fields come first, then the extended version string. WriteFields must keep the
         /// same order.
         /// </summary>
-        internal override void ReadFields(SatReader satReader)
+        internal override void ReadFields(SatReaderBase satReader)
         {
             base.ReadFields(satReader);
             extendedVersion = satReader.ReadString();
         }
 
-        internal override void WriteFields(SatWriter satWriter)
+        internal override void WriteFields(SatWriterBase satWriter)
         {
             base.WriteFields(satWriter);
             satWriter.WriteString(extendedVersion);

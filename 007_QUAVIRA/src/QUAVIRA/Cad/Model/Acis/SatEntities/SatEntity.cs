@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using QUAVIRA.Cad.Base;
-using QUAVIRA.Cad.Model.Acis.BaseAcis;
+using QUAVIRA.Cad.Model.Acis;
 using QUAVIRA.Cad.Model.Acis.SatEntities.Attributes;
 
 namespace QUAVIRA.Cad.Model.Acis.SatEntities
@@ -37,19 +37,19 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities
         internal virtual void ReadFrom(SatReaderBase reader)
         {
             ReadFields(reader);
-            reader.Pop(false);
+            reader.ReadTerminator(false);
         }
 
         internal virtual void WriteTo(SatWriterBase writer)
         {
             WriteFields(writer);
-            writer.Pop();
+            writer.WriteEndMarker();
         }
 
         internal virtual void ReadFields(SatReaderBase reader)
         {
             // A negative index means the entity has no attribute.
-            int index = reader.GetNextIndex();
+            int index = reader.ReadPointer();
             if (index < 0)
             {
                 _attribute = null;
@@ -62,7 +62,7 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities
                 // later.
                 if (_attribute == null)
                 {
-                    reader.AppendOutputNode(index, DeferWriteAttribute);
+                    reader.RegisterEntity(index, DeferWriteAttribute);
                 }
             }
 
@@ -74,7 +74,7 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities
 
         internal virtual void WriteFields(SatWriterBase writer)
         {
-            writer.WriteReference(_attribute);
+            writer.WritePointer(_attribute);
 
             if (writer.Version >= AcisFormat.AcisVersion7_0_Gate66)
             {

@@ -1,5 +1,5 @@
 using QUAVIRA.Cad.Base;
-using QUAVIRA.Cad.Model.Acis.BaseAcis;
+using QUAVIRA.Cad.Model.Acis;
 using QUAVIRA.Cad.Model.Acis.SatEntities.Primitives;
 
 namespace QUAVIRA.Cad.Model.Acis.SatEntities
@@ -14,7 +14,7 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities
             // and nothing is written.
             if (reader.Version >= AcisFormat.AcisVersion7_0_Gate61)
             {
-                int index = reader.GetNextIndex();
+                int index = reader.ReadPointer();
                 if (index < 0)
                 {
                     _pattern = null;
@@ -23,7 +23,7 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities
                 {
                     // The pattern is always filled in through the deferred callback, never looked
                     // up on the spot.
-                    reader.AppendOutputNode(index, DeferredWritePattern);
+                    reader.RegisterEntity(index, DeferredWritePattern);
                 }
             }
             else
@@ -37,7 +37,7 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities
             base.WriteFields(writer);
             if (writer.Version >= AcisFormat.AcisVersion7_0_Gate61)
             {
-                writer.WriteReference(_pattern);
+                writer.WritePointer(_pattern);
             }
         }
 

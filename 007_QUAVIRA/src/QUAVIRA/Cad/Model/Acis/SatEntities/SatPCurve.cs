@@ -1,5 +1,5 @@
 using QUAVIRA.Cad.Base;
-using QUAVIRA.Cad.Model.Acis.BaseAcis;
+using QUAVIRA.Cad.Model.Acis;
 using QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.ParameterSpaceCurves;
 
 namespace QUAVIRA.Cad.Model.Acis.SatEntities
@@ -35,7 +35,7 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities
             else
             {
                 // The referenced entity must be a SatCurve, because DefferedWriteFitTol casts it.
-                reader.AppendOutputNode(reader.GetNextIndex(), DefferedWriteFitTol);
+                reader.RegisterEntity(reader.ReadPointer(), DefferedWriteFitTol);
                 if (reader.Version >= AcisFormat.AcisVersion1_5_Gate11)
                 {
                     // Start is read before end. WriteFields writes them in the same order.
@@ -57,7 +57,7 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities
             }
             else
             {
-                writer.WriteReference(_fitTol);
+                writer.WritePointer(_fitTol);
                 if (writer.Version >= AcisFormat.AcisVersion1_5_Gate11)
                 {
                     writer.WriteDouble(_fitData.Start);

@@ -1,5 +1,5 @@
 using QUAVIRA.Cad.Base;
-using QUAVIRA.Cad.Model.Acis.BaseAcis;
+using QUAVIRA.Cad.Model.Acis;
 using QUAVIRA.Math;
 using Point3D = QUAVIRA.Math.Point3D;
 
@@ -23,13 +23,13 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities
         {
             base.ReadFields(reader);
             // The location follows the base and pattern fields, matching the order in WriteFields.
-            _location = reader.ReadPoint3D();
+            _location = reader.ReadPoint();
         }
 
         internal override void WriteFields(SatWriterBase writer)
         {
             base.WriteFields(writer);
-            writer.WriteMathItem(_location);
+            writer.WritePosition(_location);
         }
 
         /// <summary>

@@ -60,17 +60,17 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities
                     }
                     if (fieldName == StringLookup.GetString(49629) || fieldName == StringLookup.GetString(49603))
                     {
-                        m_FarOccupiedHandleBitmask = r.ReadLong();
+                        m_FarOccupiedHandleBitmask = r.ReadInt();
                         continue;
                     }
                     if (fieldName == StringLookup.GetString(49624) || fieldName == StringLookup.GetString(49599))
                     {
-                        m_FarRandomVariation = r.ReadLong();
+                        m_FarRandomVariation = r.ReadInt();
                         continue;
                     }
                     if (fieldName == StringLookup.GetString(49543) || fieldName == StringLookup.GetString(49538))
                     {
-                        m_SmallAngularRandomVariation = r.ReadLong();
+                        m_SmallAngularRandomVariation = r.ReadInt();
                         continue;
                     }
                     if (fieldName == StringLookup.GetString(49549) || fieldName == StringLookup.GetString(49523))
@@ -95,27 +95,27 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities
                     }
                     if (fieldName == StringLookup.GetString(57902) || fieldName == StringLookup.GetString(57876))
                     {
-                        m_SmallOccupiedHandleBitmask = r.ReadLong();
+                        m_SmallOccupiedHandleBitmask = r.ReadInt();
                         continue;
                     }
                     if (fieldName == StringLookup.GetString(57862) || fieldName == StringLookup.GetString(57868))
                     {
-                        m_MidAngularRandomVariation = r.ReadLong();
+                        m_MidAngularRandomVariation = r.ReadInt();
                         continue;
                     }
                     if (fieldName == StringLookup.GetString(58352) || fieldName == StringLookup.GetString(58364))
                     {
-                        m_MidStart = r.ReadLong();
+                        m_MidStart = r.ReadInt();
                         continue;
                     }
                     if (fieldName == StringLookup.GetString(58360) || fieldName == StringLookup.GetString(58340))
                     {
-                        m_MidMaxLength = r.ReadLong();
+                        m_MidMaxLength = r.ReadInt();
                         continue;
                     }
                     if (fieldName == StringLookup.GetString(58336) || fieldName == StringLookup.GetString(58326))
                     {
-                        m_SmallMaxLength = r.ReadLong();
+                        m_SmallMaxLength = r.ReadInt();
                         continue;
                     }
                     if (fieldName == StringLookup.GetString(58332) || fieldName == StringLookup.GetString(58308))
@@ -125,17 +125,17 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities
                     }
                     if (fieldName == StringLookup.GetString(58316) || fieldName == StringLookup.GetString(58294))
                     {
-                        m_NearRandomVariation = r.ReadLong();
+                        m_NearRandomVariation = r.ReadInt();
                         continue;
                     }
                     if (fieldName == StringLookup.GetString(58288) || fieldName == StringLookup.GetString(58298))
                     {
-                        m_SmallStart = r.ReadLong();
+                        m_SmallStart = r.ReadInt();
                         continue;
                     }
                     if (fieldName == StringLookup.GetString(58265) || fieldName == StringLookup.GetString(58228))
                     {
-                        m_SmallAngularDeviation = r.ReadLong();
+                        m_SmallAngularDeviation = r.ReadInt();
                         continue;
                     }
                     if (fieldName == StringLookup.GetString(58198) || fieldName == StringLookup.GetString(58189))
@@ -157,15 +157,15 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities
             {
                 // Older layout: two ints, six doubles, one int, with no names. This order must
                 // stay identical to the else branch of WriteFields.
-                m_MidUnits = r.ReadLong();
-                m_FarUnits = r.ReadLong();
+                m_MidUnits = r.ReadInt();
+                m_FarUnits = r.ReadInt();
                 m_FarEnableWithFerVariation = r.ReadDouble();
                 m_FarEnableWithGradientVariation = r.ReadDouble();
                 m_MidEnableWithRandomVariation = r.ReadDouble();
                 m_FarEnableWithRandomVariation = r.ReadDouble();
                 m_MidEnableWithGradientVariation = r.ReadDouble();
                 m_NearEnableWithRandomVariation = r.ReadDouble();
-                m_NearStart = r.ReadLong();
+                m_NearStart = r.ReadInt();
             }
         }
 

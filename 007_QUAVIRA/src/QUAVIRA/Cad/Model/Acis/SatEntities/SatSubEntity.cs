@@ -17,12 +17,12 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities
         /// The interface members forward to the internal virtual methods, so subclasses override
         /// ReadContent and WriteContent instead of the interface members.
         /// </summary>
-        void ISatSerializable.ReadContent(SatReader satReader)
+        void ISatSerializable.ReadContent(SatReaderBase satReader)
         {
             ReadContent(satReader);
         }
 
-        void ISatSerializable.WriteContent(SatWriter satWriter)
+        void ISatSerializable.WriteContent(SatWriterBase satWriter)
         {
             WriteContent(satWriter);
         }
@@ -43,11 +43,11 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities
         /// <summary>
         /// By default a sub-entity reads and writes no content.
         /// </summary>
-        internal virtual void ReadContent(SatReader satReader)
+        internal virtual void ReadContent(SatReaderBase satReader)
         {
         }
 
-        internal virtual void WriteContent(SatWriter satWriter)
+        internal virtual void WriteContent(SatWriterBase satWriter)
         {
         }
     }

@@ -33,7 +33,7 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities
             base.WriteFields(w);
             if (!IsVisited)
             {
-                m_SurfacePrimitive.WriteTo(w);
+                m_SurfacePrimitive.WriteParameters(w);
             }
         }
 

@@ -67,7 +67,7 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities
             m_TolCurvePresence = 0;
             if (r.Version >= AcisFormat.AcisVersion218_0_Gate74)
             {
-                m_TolCurvePresence = r.ReadLong();
+                m_TolCurvePresence = r.ReadInt();
                 // Text files store the curve only when the flag is non-zero. Binary files always
                 // store it.
                 if (m_TolCurvePresence != 0 || r is BinarySatReader)

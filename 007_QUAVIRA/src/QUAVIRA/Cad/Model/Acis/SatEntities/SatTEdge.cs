@@ -33,7 +33,7 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities
             if (r.Version >= AcisFormat.AcisVersion215_0_Gate71)
             {
                 // The value is read and discarded.
-                r.ReadLong();
+                r.ReadInt();
             }
         }
 

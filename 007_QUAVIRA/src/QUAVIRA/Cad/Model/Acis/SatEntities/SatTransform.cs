@@ -107,7 +107,7 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities
                 m_Translate = m.GetTranslation();
                 // Only the reflection flag is derived from the new matrix, from the sign of its
                 // determinant. m_HasRotation and m_HasShear keep their values.
-                m_HasReflection.Value = m.GetDeterminant() < 0.0;
+                m_HasReflection.IsEnabled = m.GetDeterminant() < 0.0;
             }
         }
 

@@ -50,7 +50,7 @@ public class SatVertex : SatGraphicalEntity
 		// The vertex type is stored only from this version on; older files leave it Uninitialized.
 		// The order edge, type, point must match WriteFields.
 		if (input.Version >= AcisFormat.AcisVersion212_0_Gate67)
-			vertexType = (VertexTypeEnum) input.ReadLong();
+			vertexType = (VertexTypeEnum) input.ReadInt();
 		else
 			vertexType = VertexTypeEnum.Uninitialized;
 		int
@@ -86,7 +86,7 @@ public class SatVertex : SatGraphicalEntity
 		// The type is written only for versions that read it, so a file written at a given version
 		// reads back at that version.
 		if (output.Version >= AcisFormat.AcisVersion212_0_Gate67)
-			output.WriteLong((int) vertexType);
+			output.WriteInt((int) vertexType);
 		output.WritePointer(point);
 	}
 

@@ -32,7 +32,7 @@ public class SatVertexTemplate : SatEntity
 	{
 		base.ReadFields(input);
 		int
-			numItems = input.ReadLong();
+			numItems = input.ReadInt();
 		// A negative count is rejected before any item is read. A count of zero gives an empty
 		// array, which WriteFields writes back as just the count 0.
 		if (numItems < 0)
@@ -45,7 +45,7 @@ public class SatVertexTemplate : SatEntity
 			itemNr < numItems;
 			itemNr++
 		)
-			items.Add(input.ReadLong());
+			items.Add(input.ReadInt());
 		// Layout is a count followed by that many integers. WriteFields emits exactly this layout
 		// from the array.
 		templateItems = items.ToArray();
@@ -66,14 +66,14 @@ public class SatVertexTemplate : SatEntity
 		base.WriteFields(output);
 		int
 			numItems = templateItems.Length;
-		output.WriteLong(numItems);
+		output.WriteInt(numItems);
 		for (
 			int
 				itemNr = 0;
 			itemNr < numItems;
 			itemNr++
 		)
-			output.WriteLong(templateItems[itemNr]);
+			output.WriteInt(templateItems[itemNr]);
 	}
 
 	#endregion

@@ -1,5 +1,8 @@
+using System;
+using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using System.Windows.Forms;
+using QUAVIRA.Cad.Model.Acis.SatEntities;
 using QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.Curves;
 using QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.Surfaces;
 using QUAVIRA.Math;
@@ -30,7 +33,7 @@ namespace QUAVIRA.Cad.Model.Acis.SatShader
         /// Entries are matched by key, so they may come in any order. A key that appears twice
         /// keeps its last value, and a key that never appears leaves its field at the default.
         /// </summary>
-        internal override void ReadContent(SatReader reader)
+        internal override void ReadContent(SatReaderBase reader)
         {
             // The count of 5 must equal the number of entries WriteContent emits, or reading runs
             // into the next record.
@@ -64,7 +67,7 @@ namespace QUAVIRA.Cad.Model.Acis.SatShader
         /// The fixed order here is the order the file gets. The reader does not need this order
         /// because it matches entries by key.
         /// </summary>
-        internal override void WriteContent(SatWriter writer)
+        internal override void WriteContent(SatWriterBase writer)
         {
             writer.WriteString("differentiation");
             // The reader discards these integers, so a changed value here is not caught by reading
@@ -106,7 +109,7 @@ namespace QUAVIRA.Cad.Model.Acis.SatShader
         /// The single key is read but never compared, so this assumes the entry is always
         /// body_color.
         /// </summary>
-        internal override void ReadContent(SatReader reader)
+        internal override void ReadContent(SatReaderBase reader)
         {
             reader.ReadString();
             reader.ReadInt();
@@ -115,7 +118,7 @@ namespace QUAVIRA.Cad.Model.Acis.SatShader
             this.bodyColor.Z = reader.ReadDouble();
         }
 
-        internal override void WriteContent(SatWriter writer)
+        internal override void WriteContent(SatWriterBase writer)
         {
             writer.WriteString("body_color");
             writer.WriteInt(-4);
@@ -144,7 +147,7 @@ namespace QUAVIRA.Cad.Model.Acis.SatShader
             return "simple wood";
         }
 
-        internal override void ReadContent(SatReader reader)
+        internal override void ReadContent(SatReaderBase reader)
         {
             // Six reads match the six entries written below. Any key read in here can overwrite a
             // field set by an earlier pass.
@@ -186,7 +189,7 @@ namespace QUAVIRA.Cad.Model.Acis.SatShader
             }
         }
 
-        internal override void WriteContent(SatWriter writer)
+        internal override void WriteContent(SatWriterBase writer)
         {
             writer.WriteString("frequency");
             writer.WriteInt(-2);
@@ -235,7 +238,7 @@ namespace QUAVIRA.Cad.Model.Acis.SatShader
             return "wrapped checker";
         }
 
-        internal override void ReadContent(SatReader reader)
+        internal override void ReadContent(SatReaderBase reader)
         {
             // Three reads match the three entries written by WriteContent.
             for (int index1 = 0; index1 < 3; ++index1)
@@ -259,7 +262,7 @@ namespace QUAVIRA.Cad.Model.Acis.SatShader
             }
         }
 
-        internal override void WriteContent(SatWriter writer)
+        internal override void WriteContent(SatWriterBase writer)
         {
             writer.WriteString("frequency");
             writer.WriteInt(-2);
@@ -274,6 +277,46 @@ namespace QUAVIRA.Cad.Model.Acis.SatShader
             writer.WriteDouble(this.color2.X);
             writer.WriteDouble(this.color2.Y);
             writer.WriteDouble(this.color2.Z);
+        }
+    }
+}
+
+namespace QUAVIRA.Cad.Model.Acis.SatShader
+{
+    /// <summary>
+    /// A shader of a rendering material, stored as its name followed by its keyed entries.
+    /// </summary>
+    public abstract class SatShader : SatSubEntity
+    {
+        private static readonly Dictionary<string, Func<SatShader>> creators =
+            new Dictionary<string, Func<SatShader>>
+            {
+                { SatPhongShader.TagName, () => new SatPhongShader() },
+                { SatPlainShader.TagName, () => new SatPlainShader() },
+                { SatSimpleWoodShader.TagName, () => new SatSimpleWoodShader() },
+                { SatWrappedCheckerShader.TagName, () => new SatWrappedCheckerShader() },
+            };
+
+        /// <summary>
+        /// Reads the name and then the entries of the shader it names; an unknown name throws.
+        /// </summary>
+        internal static SatShader ReadShader(SatReaderBase reader)
+        {
+            string name = reader.ReadString();
+            Func<SatShader> create;
+            if (!creators.TryGetValue(name, out create))
+            {
+                throw new SatFormatException("Unknown shader: " + name);
+            }
+            SatShader shader = create();
+            shader.ReadContent(reader);
+            return shader;
+        }
+
+        internal static void WriteShaderTo(SatWriterBase writer, SatShader shader)
+        {
+            writer.WriteString(shader.GetTag(writer.Version));
+            shader.WriteContent(writer);
         }
     }
 }

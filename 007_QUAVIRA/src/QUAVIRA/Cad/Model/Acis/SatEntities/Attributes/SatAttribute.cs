@@ -47,11 +47,11 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Attributes
         {
             base.ReadFields(reader);
             int nextIndex = reader.ReadPointer();
-            reader.RegisterPointerReference(nextIndex, (SatEntity entity) => nextAttribute = entity as SatAttribute);
+            reader.RegisterEntity(nextIndex, (SatEntity entity) => nextAttribute = entity as SatAttribute);
             int prevIndex = reader.ReadPointer();
-            reader.RegisterPointerReference(prevIndex, (SatEntity entity) => prevAttribute = entity as SatAttribute);
+            reader.RegisterEntity(prevIndex, (SatEntity entity) => prevAttribute = entity as SatAttribute);
             int ownerIndex = reader.ReadPointer();
-            reader.RegisterPointerReference(ownerIndex, (SatEntity entity) => ownerEntity = entity);
+            reader.RegisterEntity(ownerIndex, (SatEntity entity) => ownerEntity = entity);
         }
 
         internal override void WriteFields(SatWriterBase writer)
@@ -69,7 +69,7 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Attributes
         internal override void ReadFrom(SatReaderBase reader)
         {
             this.ReadFields(reader);
-            for (bool done = false; !done; done = reader.ReadEndOfAttributes(true))
+            for (bool done = false; !done; done = reader.ReadTerminator(true))
             { }
         }
     }

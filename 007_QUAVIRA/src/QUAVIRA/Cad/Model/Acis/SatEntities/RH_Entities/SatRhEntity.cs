@@ -34,7 +34,7 @@ public class SatRhEntity : SatEntity
 		base.ReadFields(input);
 		// This integer is not interpreted. It is kept as read so it can be written back unchanged,
 		// and it must stay after the base fields to match WriteFields.
-		unknownValue = input.ReadLong();
+		unknownValue = input.ReadInt();
 	}
 
 	#endregion
@@ -53,7 +53,7 @@ public class SatRhEntity : SatEntity
 	{
 		base.WriteFields(output);
 		// Written back in the same position it was read from.
-		output.WriteLong(unknownValue);
+		output.WriteInt(unknownValue);
 	}
 
 	#endregion

@@ -16,13 +16,13 @@ public class SatAdeskColorAttribute : SatAdeskAttribute {
 	}
 	public new const string TagName = "color-adesk-attrib";
 	private int index;
-	internal override void ReadData( SatReaderBase sat ) {
-		base.ReadData( sat );
-		index = sat.ReadInt32();
+	internal override void ReadFields( SatReaderBase sat ) {
+		base.ReadFields( sat );
+		index = sat.ReadInt();
 	}
-	internal override void WriteData( SatWriter sat ) {
-		base.WriteData( sat );
-		sat.WriteInt32( index );
+	internal override void WriteFields( SatWriterBase sat ) {
+		base.WriteFields( sat );
+		sat.WriteInt( index );
 	}
 }
 public class SatAdeskMaterialAttribute : SatAdeskAttribute {
@@ -34,22 +34,22 @@ public class SatAdeskMaterialAttribute : SatAdeskAttribute {
 	/// A 64-bit value stored in the stream as two 32-bit integers, low half first.
 	/// </summary>
 	private UInt64 materialEntity;
-	internal override void ReadData( SatReaderBase sat ) {
-		base.ReadData( sat );
+	internal override void ReadFields( SatReaderBase sat ) {
+		base.ReadFields( sat );
 		// Casting a negative Int32 to UInt64 sign-extends, so for example a low word of -1 becomes
 		// all ones and spills into the high half when added; the high half is shifted by 32 and
 		// only its low 32 bits survive the shift's overflow.
-		UInt64 low = ( UInt64 )sat.ReadInt32();
-		UInt64 high = ( UInt64 )sat.ReadInt32();
+		UInt64 low = ( UInt64 )sat.ReadInt();
+		UInt64 high = ( UInt64 )sat.ReadInt();
 		materialEntity =
 			( high << 32 ) + low;
 	}
-	internal override void WriteData( SatWriter sat ) {
-		base.WriteData( sat );
+	internal override void WriteFields( SatWriterBase sat ) {
+		base.WriteFields( sat );
 		// Truncating the cast keeps the low 32 bits; the high half follows, matching the read
 		// order.
-		sat.WriteInt32( ( Int32 )materialEntity );
-		sat.WriteInt32( ( Int32 )( materialEntity >> 32 ) );
+		sat.WriteInt( ( Int32 )materialEntity );
+		sat.WriteInt( ( Int32 )( materialEntity >> 32 ) );
 	}
 }
 public class SatAdeskMaterialMapperAttribute : SatAdeskAttribute {
@@ -82,13 +82,13 @@ public class SatAdeskMaterialMapperAttribute : SatAdeskAttribute {
 	private MapperWrap wrap;
 	private MapperFilter filter;
 
-	internal override void ReadData( SatReaderBase sat ) {
-		base.ReadData( sat );
+	internal override void ReadFields( SatReaderBase sat ) {
+		base.ReadFields( sat );
 		// Integers are cast without range checks, so a value outside the enum is kept as is and
 		// written back unchanged.
-		projection = ( MapperProjection )sat.ReadInt32();
-		wrap = ( MapperWrap )sat.ReadInt32();
-		filter = ( MapperFilter )sat.ReadInt32();
+		projection = ( MapperProjection )sat.ReadInt();
+		wrap = ( MapperWrap )sat.ReadInt();
+		filter = ( MapperFilter )sat.ReadInt();
 		// The 4x4 matrix is stored row by row, M00 through M33, and WriteData uses the same order.
 		mapping.M00 = sat.ReadDouble();
 		mapping.M01 = sat.ReadDouble();
@@ -107,11 +107,11 @@ public class SatAdeskMaterialMapperAttribute : SatAdeskAttribute {
 		mapping.M32 = sat.ReadDouble();
 		mapping.M33 = sat.ReadDouble();
 	}
-	internal override void WriteData( SatWriter sat ) {
-		base.WriteData( sat );
-		sat.WriteInt32( ( int )projection );
-		sat.WriteInt32( ( int )wrap );
-		sat.WriteInt32( ( int )filter );
+	internal override void WriteFields( SatWriterBase sat ) {
+		base.WriteFields( sat );
+		sat.WriteInt( ( int )projection );
+		sat.WriteInt( ( int )wrap );
+		sat.WriteInt( ( int )filter );
 		sat.WriteDouble( mapping.M00 );
 		sat.WriteDouble( mapping.M01 );
 		sat.WriteDouble( mapping.M02 );
@@ -139,9 +139,9 @@ public class SatAdeskSplineDataAttribute : SatAdeskAttribute {
 	private double tolerance;
 	private Vector3D startTangent;
 	private Vector3D endTangent;
-	internal override void ReadData( SatReaderBase sat ) {
-		base.ReadData( sat );
-		int fitPointCount = sat.ReadInt32();
+	internal override void ReadFields( SatReaderBase sat ) {
+		base.ReadFields( sat );
+		int fitPointCount = sat.ReadInt();
 		// A negative count is rejected; zero gives an empty fit point array, which WriteData
 		// writes back as a count of zero.
 		if ( fitPointCount < 0 ) {
@@ -149,7 +149,7 @@ public class SatAdeskSplineDataAttribute : SatAdeskAttribute {
 		}
 		List<Point3D> readFitPoints = new List<Point3D>();
 		for ( int fitPointIndex = 0; fitPointIndex < fitPointCount; fitPointIndex++ ) {
-			readFitPoints.Add( sat.ReadPosition() );
+			readFitPoints.Add( sat.ReadPoint() );
 		}
 		fitPoints = readFitPoints.ToArray();
 		// Start tangent, end tangent and tolerance follow the points in this order on both read
@@ -158,9 +158,9 @@ public class SatAdeskSplineDataAttribute : SatAdeskAttribute {
 		endTangent = sat.ReadVector();
 		tolerance = sat.ReadDouble();
 	}
-	internal override void WriteData( SatWriter sat ) {
-		base.WriteData( sat );
-		sat.WriteInt32( fitPoints.Length );
+	internal override void WriteFields( SatWriterBase sat ) {
+		base.WriteFields( sat );
+		sat.WriteInt( fitPoints.Length );
 		foreach ( Point3D fitPoint in fitPoints ) {
 			sat.WritePosition( fitPoint );
 		}
@@ -175,15 +175,15 @@ public class SatAdeskTrueColorAttribute : SatAdeskAttribute {
 	}
 	public new const string TagName = "truecolor-adesk-attrib";
 	private UInt32 argb;
-	internal override void ReadData( SatReaderBase sat ) {
-		base.ReadData( sat );
+	internal override void ReadFields( SatReaderBase sat ) {
+		base.ReadFields( sat );
 		// The colour is stored as a signed 32-bit integer; the casts reinterpret the same bits, so
 		// values above Int32.MaxValue round-trip.
-		argb = ( UInt32 )sat.ReadInt32();
+		argb = ( UInt32 )sat.ReadInt();
 	}
-	internal override void WriteData( SatWriter sat ) {
-		base.WriteData( sat );
-		sat.WriteInt32( ( Int32 )argb );
+	internal override void WriteFields( SatWriterBase sat ) {
+		base.WriteFields( sat );
+		sat.WriteInt( ( Int32 )argb );
 	}
 }
 }

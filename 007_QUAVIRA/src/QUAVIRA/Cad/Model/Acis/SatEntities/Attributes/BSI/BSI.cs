@@ -16,15 +16,15 @@ public class SatBSIEntityIDAttribute : SatBSIAttribute {
 	/// <summary>
 	/// The two integers are read and written in the same order, u before id.
 	/// </summary>
-	internal override void ReadData( SatReaderBase sat ) {
-		base.ReadData( sat );
-		u = sat.ReadInt32();
-		id = sat.ReadInt32();
+	internal override void ReadFields( SatReaderBase sat ) {
+		base.ReadFields( sat );
+		u = sat.ReadInt();
+		id = sat.ReadInt();
 	}
-	internal override void WriteData( SatWriter sat ) {
-		base.WriteData( sat );
-		sat.WriteInt32( u );
-		sat.WriteInt32( id );
+	internal override void WriteFields( SatWriterBase sat ) {
+		base.WriteFields( sat );
+		sat.WriteInt( u );
+		sat.WriteInt( id );
 	}
 }
 }

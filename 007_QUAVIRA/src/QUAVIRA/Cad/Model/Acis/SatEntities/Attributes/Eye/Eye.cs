@@ -44,17 +44,17 @@ public class SatEyeRefinementVertexTemplateAttribute : SatEyeAttribute {
 	public new const string TagNameOld = "ref_vt-lwd-attrib";
 	private SatEntity entity1;
 	private SatEntity entity2;
-	internal override void ReadData( SatReaderBase sat ) {
-		base.ReadData( sat );
+	internal override void ReadFields( SatReaderBase sat ) {
+		base.ReadFields( sat );
 		// The two references are resolved in stream order; swapping these calls would swap entity1
 		// and entity2.
-		sat.AddEntityRef( sat.ReadEntityRef(), new EntityCallback( DoSetEntity1 ) );
-		sat.AddEntityRef( sat.ReadEntityRef(), new EntityCallback( DoSetEntity2 ) );
+		sat.RegisterEntity( sat.ReadPointer(), new SatEntityHandler( DoSetEntity1 ) );
+		sat.RegisterEntity( sat.ReadPointer(), new SatEntityHandler( DoSetEntity2 ) );
 	}
-	internal override void WriteData( SatWriter sat ) {
-		base.WriteData( sat );
-		sat.WriteEntityRef( entity1 );
-		sat.WriteEntityRef( entity2 );
+	internal override void WriteFields( SatWriterBase sat ) {
+		base.WriteFields( sat );
+		sat.WritePointer( entity1 );
+		sat.WritePointer( entity2 );
 	}
 	private void DoSetEntity1( SatEntity entity1 ) {
 		this.entity1 = entity1;

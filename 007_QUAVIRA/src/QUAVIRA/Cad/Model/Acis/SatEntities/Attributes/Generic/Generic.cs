@@ -20,8 +20,8 @@ public class SatGenericNameAttribute : SatGenericAttribute {
 	/// Field order must match WriteData exactly, since the stream carries no field names;
 	/// subclasses read their payload only after this base part.
 	/// </summary>
-	internal override void ReadData( SatReaderBase sat ) {
-		base.ReadData( sat );
+	internal override void ReadFields( SatReaderBase sat ) {
+		base.ReadFields( sat );
 		actionSplit = sat.ReadEnum( EnumSplitAction );
 		actionMerge = sat.ReadEnum( EnumMergeAction );
 		actionTransformation = sat.ReadEnum( EnumTransAction );
@@ -32,17 +32,17 @@ public class SatGenericNameAttribute : SatGenericAttribute {
 		}
 		name = sat.ReadString();
 	}
-	internal override void WriteData( SatWriter sat ) {
-		base.WriteData( sat );
-		sat.WriteEnum( EnumSplitAction, actionSplit );
-		sat.WriteEnum( EnumMergeAction, actionMerge );
-		sat.WriteEnum( EnumTransAction, actionTransformation );
+	internal override void WriteFields( SatWriterBase sat ) {
+		base.WriteFields( sat );
+		sat.WriteIdentifier( EnumSplitAction, actionSplit );
+		sat.WriteIdentifier( EnumMergeAction, actionMerge );
+		sat.WriteIdentifier( EnumTransAction, actionTransformation );
 		// Mirrors the read condition so a file written at an older version stays readable by older
 		// readers.
 		if ( sat.Version >= AcisFormat.AcisVersion6_0_Gate59 ) {
-			sat.WriteEnum( EnumCopyAction, actionCopy );
+			sat.WriteIdentifier( EnumCopyAction, actionCopy );
 		}
-		sat.WriteSatString( name );
+		sat.WriteString( name );
 	}
 	/// <summary>
 	/// Each enum is stored by its index into this array, so reordering or inserting entries changes
@@ -68,15 +68,15 @@ public class SatGenericNameEntityAttribute : SatGenericNameAttribute {
 	}
 	public new const string TagName = "entity_attrib-name_attrib-gen-attrib";
 	private SatEntity entity;
-	internal override void ReadData( SatReaderBase sat ) {
-		base.ReadData( sat );
+	internal override void ReadFields( SatReaderBase sat ) {
+		base.ReadFields( sat );
 		// The referenced entity may not be read yet, so the reference is resolved later through
 		// the callback rather than assigned here.
-		sat.AddEntityRef( sat.ReadEntityRef(), new EntityCallback( DoSetEntity ) );
+		sat.RegisterEntity( sat.ReadPointer(), new SatEntityHandler( DoSetEntity ) );
 	}
-	internal override void WriteData( SatWriter sat ) {
-		base.WriteData( sat );
-		sat.WriteEntityRef( entity );
+	internal override void WriteFields( SatWriterBase sat ) {
+		base.WriteFields( sat );
+		sat.WritePointer( entity );
 	}
 	private void DoSetEntity( SatEntity referenced ) {
 		entity = referenced;
@@ -88,13 +88,13 @@ public class SatGenericNamePointerAttribute : SatGenericNameAttribute {
 	}
 	public new const string TagName = "pointer_attrib-name_attrib-gen-attrib";
 	private SatEntity pointer;
-	internal override void ReadData( SatReaderBase sat ) {
-		base.ReadData( sat );
-		sat.AddEntityRef( sat.ReadEntityRef(), new EntityCallback( DoSetPointer ) );
+	internal override void ReadFields( SatReaderBase sat ) {
+		base.ReadFields( sat );
+		sat.RegisterEntity( sat.ReadPointer(), new SatEntityHandler( DoSetPointer ) );
 	}
-	internal override void WriteData( SatWriter sat ) {
-		base.WriteData( sat );
-		sat.WriteEntityRef( pointer );
+	internal override void WriteFields( SatWriterBase sat ) {
+		base.WriteFields( sat );
+		sat.WritePointer( pointer );
 	}
 	private void DoSetPointer( SatEntity pointer ) {
 		this.pointer = pointer;
@@ -106,14 +106,14 @@ public class SatGenericNameIntegerAttribute : SatGenericNameAttribute {
 	}
 	public new const string TagName = "integer_attrib-name_attrib-gen-attrib";
 	private int val;
-	internal override void ReadData( SatReaderBase sat ) {
-		base.ReadData( sat );
+	internal override void ReadFields( SatReaderBase sat ) {
+		base.ReadFields( sat );
 		// The value follows the name field written by the base class.
-		val = sat.ReadInt32();
+		val = sat.ReadInt();
 	}
-	internal override void WriteData( SatWriter sat ) {
-		base.WriteData( sat );
-		sat.WriteInt32( val );
+	internal override void WriteFields( SatWriterBase sat ) {
+		base.WriteFields( sat );
+		sat.WriteInt( val );
 	}
 }
 public class SatGenericNamePositionAttribute : SatGenericNameAttribute {
@@ -122,12 +122,12 @@ public class SatGenericNamePositionAttribute : SatGenericNameAttribute {
 	}
 	public new const string TagName = "position_attrib-name_attrib-gen-attrib";
 	private Point3D position;
-	internal override void ReadData( SatReaderBase sat ) {
-		base.ReadData( sat );
-		position = sat.ReadPosition();
+	internal override void ReadFields( SatReaderBase sat ) {
+		base.ReadFields( sat );
+		position = sat.ReadPoint();
 	}
-	internal override void WriteData( SatWriter sat ) {
-		base.WriteData( sat );
+	internal override void WriteFields( SatWriterBase sat ) {
+		base.WriteFields( sat );
 		sat.WritePosition( position );
 	}
 }
@@ -137,12 +137,12 @@ public class SatGenericNameRealAttribute : SatGenericNameAttribute {
 	}
 	public new const string TagName = "real_attrib-name_attrib-gen-attrib";
 	private double val;
-	internal override void ReadData( SatReaderBase sat ) {
-		base.ReadData( sat );
+	internal override void ReadFields( SatReaderBase sat ) {
+		base.ReadFields( sat );
 		val = sat.ReadDouble();
 	}
-	internal override void WriteData( SatWriter sat ) {
-		base.WriteData( sat );
+	internal override void WriteFields( SatWriterBase sat ) {
+		base.WriteFields( sat );
 		sat.WriteDouble( val );
 	}
 }
@@ -152,13 +152,13 @@ public class SatGenericNameStringAttribute : SatGenericNameAttribute {
 	}
 	public new const string TagName = "string_attrib-name_attrib-gen-attrib";
 	private string val;
-	internal override void ReadData( SatReaderBase sat ) {
-		base.ReadData( sat );
+	internal override void ReadFields( SatReaderBase sat ) {
+		base.ReadFields( sat );
 		val = sat.ReadString();
 	}
-	internal override void WriteData( SatWriter sat ) {
-		base.WriteData( sat );
-		sat.WriteSatString( val );
+	internal override void WriteFields( SatWriterBase sat ) {
+		base.WriteFields( sat );
+		sat.WriteString( val );
 	}
 }
 public class SatGenericNameVectorAttribute : SatGenericNameAttribute {
@@ -167,12 +167,12 @@ public class SatGenericNameVectorAttribute : SatGenericNameAttribute {
 	}
 	public new const string TagName = "vector_attrib-name_attrib-gen-attrib";
 	private Vector3D vector;
-	internal override void ReadData( SatReaderBase sat ) {
-		base.ReadData( sat );
+	internal override void ReadFields( SatReaderBase sat ) {
+		base.ReadFields( sat );
 		vector = sat.ReadVector();
 	}
-	internal override void WriteData( SatWriter sat ) {
-		base.WriteData( sat );
+	internal override void WriteFields( SatWriterBase sat ) {
+		base.WriteFields( sat );
 		sat.WriteVector( vector );
 	}
 }

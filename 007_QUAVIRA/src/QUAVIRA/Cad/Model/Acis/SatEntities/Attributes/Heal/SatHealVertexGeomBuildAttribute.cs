@@ -16,12 +16,12 @@ public class SatHealVertexGeomBuildAttribute : SatHealEntityGeomBuildAttribute
   internal override void ReadFields(SatReaderBase a)
   {
     base.ReadFields(a);
-    a.ReadToggle(this.option);
+    a.ReadFlag(this.option);
   }
 
   internal override void WriteFields(SatWriterBase a)
   {
     base.WriteFields(a);
-    a.WriteToggle(this.option);
+    a.WriteSymbol(this.option);
   }
 }

@@ -22,9 +22,9 @@ public class SatRBaseRenderAttribute : SatRBaseAttribute
     // Both pointers are resolved later through fixups. The material handler throws if the entity
     // is not a SatRhMaterialEntity.
     int materialPointer = a.ReadPointer();
-    a.AddPointerFixup(materialPointer, new SatEntityHandler(this.SetMaterial));
+    a.RegisterEntity(materialPointer, new SatEntityHandler(this.SetMaterial));
     int entityPointer = a.ReadPointer();
-    a.AddPointerFixup(entityPointer, new SatEntityHandler(this.SetEntity));
+    a.RegisterEntity(entityPointer, new SatEntityHandler(this.SetEntity));
     this.renderValue = a.ReadInt();
     this.transformCount = a.ReadInt();
     // The transform follows only when the count is positive. WriteFields expects transform to be

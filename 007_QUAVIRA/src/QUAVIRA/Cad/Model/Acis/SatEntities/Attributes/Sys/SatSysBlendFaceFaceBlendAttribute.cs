@@ -42,8 +42,8 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Attributes.Sys
             this.convexityStatus = reader.ReadEnum(EnumConvexityStatus);
             // Faces are assigned later through the pointer callbacks; the explicit cast throws if
             // the referenced entity is not a SatFace.
-            reader.RegisterPointerReference(reader.ReadPointer(), delegate(SatEntity entity) { supportFace1 = (SatFace)entity; });
-            reader.RegisterPointerReference(reader.ReadPointer(), delegate(SatEntity entity) { supportFace2 = (SatFace)entity; });
+            reader.RegisterEntity(reader.ReadPointer(), delegate(SatEntity entity) { supportFace1 = (SatFace)entity; });
+            reader.RegisterEntity(reader.ReadPointer(), delegate(SatEntity entity) { supportFace2 = (SatFace)entity; });
             this.radius1 = reader.ReadDouble();
             this.radius2 = reader.ReadDouble();
             // Fields added in later versions are read only when present; older files get zero
@@ -83,12 +83,12 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Attributes.Sys
             }
             // The surface subtype sits between the version-gated fields and must stay in this
             // place in both directions.
-            this.surfacePrimitive = SatSurfacePrimitive.ReadSubtype(reader);
+            this.surfacePrimitive = SatSurfacePrimitive.ReadSurface(reader);
             // Before 5.0 these two values are not read and keep their defaults.
             if (reader.Version >= AcisFormat.AcisVersion5_0_Gate82)
             {
-                this.userDefinedBlendSurfaceSideOfDefiningCurve1 = reader.ReadInt32();
-                this.userDefinedBlendSurfaceSideOfDefiningCurve2 = reader.ReadInt32();
+                this.userDefinedBlendSurfaceSideOfDefiningCurve1 = reader.ReadInt();
+                this.userDefinedBlendSurfaceSideOfDefiningCurve2 = reader.ReadInt();
             }
         }
 
@@ -99,7 +99,7 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Attributes.Sys
         internal override void WriteFields(SatWriterBase writer)
         {
             base.WriteFields(writer);
-            writer.WriteEnum(EnumConvexityStatus, convexityStatus);
+            writer.WriteIdentifier(EnumConvexityStatus, convexityStatus);
             writer.WritePointer(supportFace1);
             writer.WritePointer(supportFace2);
             writer.WriteDouble(radius1);
@@ -108,8 +108,8 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Attributes.Sys
             {
                 writer.WriteDouble(this.radius1Dv);
                 writer.WriteDouble(this.radius2Dv);
-                writer.WriteToggle(this.side1);
-                writer.WriteToggle(this.side2);
+                writer.WriteSymbol(this.side1);
+                writer.WriteSymbol(this.side2);
             }
             if (writer.Version >= AcisFormat.AcisVersion5_0_Gate82)
             {
@@ -118,13 +118,13 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Attributes.Sys
             }
             if (writer.Version >= AcisFormat.AcisVersion1_8_Gate25)
             {
-                writer.WriteEnum(EnumBlendHow, this.blendHow);
+                writer.WriteIdentifier(EnumBlendHow, this.blendHow);
             }
-            SatSurfacePrimitive.WriteSubtype(writer, surfacePrimitive);
+            SatSurfacePrimitive.WriteSurface(writer, surfacePrimitive);
             if (writer.Version >= AcisFormat.AcisVersion5_0_Gate82)
             {
-                writer.WriteInt32(this.userDefinedBlendSurfaceSideOfDefiningCurve1);
-                writer.WriteInt32(this.userDefinedBlendSurfaceSideOfDefiningCurve2);
+                writer.WriteInt(this.userDefinedBlendSurfaceSideOfDefiningCurve1);
+                writer.WriteInt(this.userDefinedBlendSurfaceSideOfDefiningCurve2);
             }
         }
     }

@@ -47,10 +47,10 @@ public class SatSysBlendVblendAttribute : SatSysBlendAttribute
   {
     base.WriteFields(a);
     a.WriteDouble(this.blendValue);
-    a.WriteEnum(SatSysBlendVblendAttribute.EnumContinuityStatus, this.continuity);
+    a.WriteIdentifier(SatSysBlendVblendAttribute.EnumContinuityStatus, this.continuity);
     // Mirrors the read gate, so output for older versions carries no status field.
     if (a.Version < AcisFormat.AcisVersion4_0_Gate44)
       return;
-    a.WriteEnum(SatSysBlendVblendAttribute.EnumVblendStatus, this.vblendStatus);
+    a.WriteIdentifier(SatSysBlendVblendAttribute.EnumVblendStatus, this.vblendStatus);
   }
 }

@@ -18,23 +18,23 @@ public class SatSysTagAttribute : SatSysAttribute
     this.tagOption = new ToggleOptions.ToggleOption29(a);
     // The toggle chooses the payload. On means a plain integer index, and off means a pointer to
     // another entity.
-    if (this.tagOption.IsOn)
+    if (this.tagOption.IsEnabled)
     {
       this.tagIndex = a.ReadInt();
     }
     else
     {
       int pointer = a.ReadPointer();
-      a.AddPointerFixup(pointer, new SatEntityHandler(this.SetTaggedEntity));
+      a.RegisterEntity(pointer, new SatEntityHandler(this.SetTaggedEntity));
     }
   }
 
   internal override void WriteFields(SatWriterBase a)
   {
     base.WriteFields(a);
-    a.WriteToggle(this.tagOption);
+    a.WriteSymbol(this.tagOption);
     // Must branch on the same toggle as ReadFields, or the field order no longer matches.
-    if (this.tagOption.IsOn)
+    if (this.tagOption.IsEnabled)
       a.WriteInt(this.tagIndex);
     else
       a.WritePointer(this.taggedEntity);

@@ -40,7 +40,7 @@ public class SatSysVertexEdgeAttribute : SatSysAttribute
       this.records[index].VertexType = types[index];
       // A pointer of -1 registers no fixup, so that record's Edge stays null.
       if (this.edgeIndices[index] != -1)
-        a.AddPointerFixup(this.edgeIndices[index], new SatEntityHandler(this.ResolveEdge));
+        a.RegisterEntity(this.edgeIndices[index], new SatEntityHandler(this.ResolveEdge));
     }
   }
 

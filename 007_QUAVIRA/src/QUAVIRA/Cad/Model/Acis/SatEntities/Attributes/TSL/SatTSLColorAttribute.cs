@@ -18,13 +18,13 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Attributes.TSL
         internal override void ReadFields(SatReaderBase reader)
         {
             base.ReadFields(reader);
-            this.colorIndex = reader.ReadInt32();
+            this.colorIndex = reader.ReadInt();
         }
 
         internal override void WriteFields(SatWriterBase writer)
         {
             base.WriteFields(writer);
-            writer.WriteInt32(this.colorIndex);
+            writer.WriteInt(this.colorIndex);
         }
     }
 }

@@ -49,7 +49,7 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.Curves
         /// </summary>
         internal static SatCurvePrimitive ReadCurve(SatReaderBase reader)
         {
-            string tag = reader.ReadSubtypeTag();
+            string tag = reader.ReadIdentifier();
             CurvePrimitiveCreator constructor;
             if (!constructors.TryGetValue(tag, out constructor))
             {
@@ -64,7 +64,7 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.Curves
         {
             // The tag may depend on the target version, so it is taken from the writer.
             string tag = curve.GetTag(writer.Version);
-            writer.WriteSubtypeTag(tag);
+            writer.WriteIdentifier(tag);
             curve.WriteData(writer);
         }
 

@@ -32,7 +32,7 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.Curves
 
         internal override void WriteFields(SatWriterBase writer)
         {
-            writer.WritePoint(location);
+            writer.WritePosition(location);
             base.WriteFields(writer);
         }
 

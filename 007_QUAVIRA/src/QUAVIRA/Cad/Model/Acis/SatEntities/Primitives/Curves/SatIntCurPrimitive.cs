@@ -35,7 +35,7 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.Curves
             {
                 throw new SatFormatException("Acis int_cur prior to version 3.0 not supported");
             }
-            subCurveType = SatSubCurvePrimitive.ReadSubEntity(reader.ReadSubtype());
+            subCurveType = SatSubCurvePrimitive.ReadSubEntity(reader.Fork());
             base.ReadData(reader);
         }
 
@@ -44,7 +44,7 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.Curves
         /// </summary>
         internal override void WriteData(SatWriterBase writer)
         {
-            writer.WriteToggle(reversed);
+            writer.WriteSymbol(reversed);
             if (writer.Version < AcisFormat.AcisVersion1_3_Gate05)
             {
                 throw new SatFormatException("Acis int_cur prior to version 3.0 not supported");
@@ -66,6 +66,6 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.Curves
             }
         }
 
-        public bool IsReversed { get { return reversed.IsReversed; } }
+        public bool IsReversed { get { return reversed.IsEnabled; } }
     }
 }

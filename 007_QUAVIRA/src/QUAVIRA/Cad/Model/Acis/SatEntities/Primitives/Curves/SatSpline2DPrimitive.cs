@@ -36,9 +36,9 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.Curves
             {
                 return;
             }
-            degree = reader.ReadInt32();
+            degree = reader.ReadInt();
             close = BSplineCloseType.ReadCloseType(reader);
-            knotCount = reader.ReadInt32();
+            knotCount = reader.ReadInt();
             if (degree < 0 || knotCount < 0)
             {
                 throw new SatFormatException("Invalid spline degree or knot count");
@@ -53,7 +53,7 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.Curves
             for (int i = 0; i < knotCount; i++)
             {
                 coefList.Add(reader.ReadDouble());
-                int mult = reader.ReadInt32();
+                int mult = reader.ReadInt();
                 if (mult < 0)
                 {
                     throw new SatFormatException("Invalid spline knot multiplicity");
@@ -103,24 +103,24 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.Curves
             {
                 return;
             }
-            writer.WriteInt32(degree);
+            writer.WriteInt(degree);
             BSplineCloseType.WriteCloseType(writer, close);
-            writer.WriteInt32(knotCount);
-            writer.WriteEnd();
+            writer.WriteInt(knotCount);
+            writer.WriteNewLine();
             // Knot value and multiplicity pairs go five per line; 7 knots give lines of 5 and 2,
             // and a multiple of 5 gets no extra empty line.
             for (int i = 0; i < knotCount; i++)
             {
                 writer.WriteDouble(coefs[i]);
-                writer.WriteInt32(mults[i]);
+                writer.WriteInt(mults[i]);
                 if ((i + 1) % 5 == 0)
                 {
-                    writer.WriteEnd();
+                    writer.WriteNewLine();
                 }
             }
             if (knotCount % 5 != 0)
             {
-                writer.WriteEnd();
+                writer.WriteNewLine();
             }
             for (int i = 0; i < controlPoints.Length; i++)
             {
@@ -130,7 +130,7 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.Curves
                 {
                     writer.WriteDouble(weights[i]);
                 }
-                writer.WriteEnd();
+                writer.WriteNewLine();
             }
         }
     }

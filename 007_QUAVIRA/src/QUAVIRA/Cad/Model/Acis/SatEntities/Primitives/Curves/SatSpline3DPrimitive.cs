@@ -31,9 +31,9 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.Curves
             {
                 return;
             }
-            int degree = reader.ReadInt32();
+            int degree = reader.ReadInt();
             close = BSplineCloseType.ReadCloseType(reader);
-            int knotCount = reader.ReadInt32();
+            int knotCount = reader.ReadInt();
             if (degree < 0 || knotCount < 0)
             {
                 throw new SatFormatException("Invalid spline degree or knot count");
@@ -49,7 +49,7 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.Curves
             {
                 double coef = reader.ReadDouble();
                 coefList.Add(coef);
-                int mult = reader.ReadInt32();
+                int mult = reader.ReadInt();
                 if (mult < 0)
                 {
                     throw new SatFormatException("Invalid spline knot multiplicity");
@@ -134,25 +134,25 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.Curves
                 BSplineType.WriteBSplineType(writer, BSplineType.BSplineTypeEnum.RationalBSpline);
             }
             int degree = splineCurve.KnotInfo.Degree;
-            writer.WriteInt32(degree);
+            writer.WriteInt(degree);
             BSplineCloseType.WriteCloseType(writer, close);
             // The knot count comes from the stored values, so mults needs at least as many
             // entries.
             int knotCount = coefs.Length;
-            writer.WriteInt32(knotCount);
-            writer.WriteEnd();
+            writer.WriteInt(knotCount);
+            writer.WriteNewLine();
             for (int i = 0; i < knotCount; i++)
             {
                 writer.WriteDouble(coefs[i]);
-                writer.WriteInt32(mults[i]);
+                writer.WriteInt(mults[i]);
                 if ((i + 1) % 5 == 0)
                 {
-                    writer.WriteEnd();
+                    writer.WriteNewLine();
                 }
             }
             if (knotCount % 5 != 0)
             {
-                writer.WriteEnd();
+                writer.WriteNewLine();
             }
             for (int i = 0; i < splineCurve.ControlPoints.Length; i++)
             {
@@ -163,7 +163,7 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.Curves
                 {
                     writer.WriteDouble(splineCurve.Weights[i]);
                 }
-                writer.WriteEnd();
+                writer.WriteNewLine();
             }
         }
 

@@ -35,7 +35,7 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.Curves
 
         internal override void WriteFields(SatWriterBase writer)
         {
-            writer.WritePoint(position);
+            writer.WritePosition(position);
             writer.WriteVector(direction);
             base.WriteFields(writer);
         }

@@ -20,22 +20,22 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.Law
         /// <summary>
         /// Reads curve, scale and offset in order; writing splits them over separate records.
         /// </summary>
-        internal override void ReadFrom(SatReader reader)
+        internal override void ReadFrom(SatReaderBase reader)
         {
             base.ReadFrom(reader);
-            curve = SatCurvePrimitive.Create(reader);
+            curve = SatCurvePrimitive.ReadCurve(reader);
             scale = reader.ReadDouble();
             offset = reader.ReadDouble();
         }
 
-        internal override void WriteTo(SatWriter writer)
+        internal override void WriteTo(SatWriterBase writer)
         {
             base.WriteTo(writer);
-            writer.EndRecord();
-            SatCurvePrimitive._Save(writer, curve);
-            writer.EndRecord();
+            writer.WriteNewLine();
+            SatCurvePrimitive.WriteCurve(writer, curve);
+            writer.WriteNewLine();
             writer.WriteDouble(scale);
-            writer.EndRecord();
+            writer.WriteNewLine();
             writer.WriteDouble(offset);
         }
     }

@@ -20,10 +20,10 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.Law
 
         public abstract string GetTag(int version);
 
-        internal static SatLawData ReadLawData(SatReader reader)
+        internal static SatLawData ReadLawData(SatReaderBase reader)
         {
             // Law data tags are length prefixed, unlike the plain tags used for curves.
-            string tag = reader.ReadLengthPrefixedString();
+            string tag = reader.ReadString();
             LawDataFactory createLawData;
             if (!primitives.TryGetValue(tag, out createLawData))
             {
@@ -37,28 +37,28 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.Law
         /// <summary>
         /// Writes the tag with its length prefix, then the body, matching ReadLawData.
         /// </summary>
-        internal static void WriteLawData(SatWriter writer, SatLawData data)
+        internal static void WriteLawData(SatWriterBase writer, SatLawData data)
         {
-            string tag = data.GetTag(writer.ObjectModelVersion);
-            writer.WriteLengthPrefixedString(tag);
+            string tag = data.GetTag(writer.Version);
+            writer.WriteString(tag);
             data.WriteTo(writer);
         }
 
-        void ISatEntity.ReadFrom(SatReader reader)
+        void ISatEntity.ReadFrom(SatReaderBase reader)
         {
             ReadFrom(reader);
         }
 
-        void ISatEntity.WriteTo(SatWriter writer)
+        void ISatEntity.WriteTo(SatWriterBase writer)
         {
             WriteTo(writer);
         }
 
-        internal virtual void ReadFrom(SatReader reader)
+        internal virtual void ReadFrom(SatReaderBase reader)
         {
         }
 
-        internal virtual void WriteTo(SatWriter writer)
+        internal virtual void WriteTo(SatWriterBase writer)
         {
         }
 

@@ -8,19 +8,19 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.Law
         private string name;
         private SatLawData[] lawDataArray;
 
-        void ISatEntity.ReadFrom(SatReader reader)
+        void ISatEntity.ReadFrom(SatReaderBase reader)
         {
             ReadFrom(reader);
         }
 
-        void ISatEntity.WriteTo(SatWriter writer)
+        void ISatEntity.WriteTo(SatWriterBase writer)
         {
             WriteTo(writer);
         }
 
-        internal virtual void ReadFrom(SatReader reader)
+        internal virtual void ReadFrom(SatReaderBase reader)
         {
-            name = reader.ReadLengthPrefixedString();
+            name = reader.ReadString();
             // A name equal to this lookup string marks a law with no data entries, and the count
             // and list are then absent.
             if (name == StringLookup.GetString(64963))
@@ -28,7 +28,7 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.Law
                 // Do not read anything else.
                 return;
             }
-            int count = reader.ReadInteger();
+            int count = reader.ReadInt();
             // A negative count means the stream is out of step with this layout.
             if (count < 0)
             {
@@ -42,18 +42,18 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.Law
             lawDataArray = lawDataList.ToArray();
         }
 
-        internal virtual void WriteTo(SatWriter writer)
+        internal virtual void WriteTo(SatWriterBase writer)
         {
-            writer.WriteLengthPrefixedString(name);
+            writer.WriteString(name);
             // Returning here must match ReadFrom, which reads nothing after such a name.
             if (name == StringLookup.GetString(64955))
             {
                 return;
             }
-            writer.EndRecord();
+            writer.WriteNewLine();
             int count = lawDataArray.Length;
-            writer.WriteInteger(count);
-            writer.EndRecord();
+            writer.WriteInt(count);
+            writer.WriteNewLine();
             for (int i = 0; i < count; i++)
             {
                 SatLawData.WriteLawData(writer, lawDataArray[i]);

@@ -21,22 +21,22 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.Law
         /// Read order: surface, u interval, v interval; WriteTo keeps this order and puts each on
         /// its own record.
         /// </summary>
-        internal override void ReadFrom(SatReader reader)
+        internal override void ReadFrom(SatReaderBase reader)
         {
             base.ReadFrom(reader);
-            surface = SatSurfacePrimitive.Create(reader);
+            surface = SatSurfacePrimitive.ReadSurface(reader);
             uInterval = new BasicSatInterval(reader);
             vInterval = new BasicSatInterval(reader);
         }
 
-        internal override void WriteTo(SatWriter writer)
+        internal override void WriteTo(SatWriterBase writer)
         {
             base.WriteTo(writer);
-            writer.EndRecord();
-            SatSurfacePrimitive._Save(writer, surface);
-            writer.EndRecord();
+            writer.WriteNewLine();
+            SatSurfacePrimitive.WriteSurface(writer, surface);
+            writer.WriteNewLine();
             uInterval.WriteInterval(writer);
-            writer.EndRecord();
+            writer.WriteNewLine();
             vInterval.WriteInterval(writer);
         }
     }

@@ -19,15 +19,15 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.Law
         /// Unlike the other law data types, the base is not called, so nothing from SatLawData is
         /// read or written here.
         /// </summary>
-        internal override void ReadFrom(SatReader reader)
+        internal override void ReadFrom(SatReaderBase reader)
         {
-            transform._Init(reader);
+            transform.ReadFields(reader);
         }
 
-        internal override void WriteTo(SatWriter writer)
+        internal override void WriteTo(SatWriterBase writer)
         {
-            writer.EndRecord();
-            transform._Save(writer);
+            writer.WriteNewLine();
+            transform.WriteFields(writer);
         }
     }
 }

@@ -14,22 +14,22 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.ParameterSpaceCurves
 			return SatNullPCurvePrimitive.TagName;
 		}
 
-		void ISatEntity.ReadFrom(SatReader reader)
+		void ISatEntity.ReadFrom(SatReaderBase reader)
 		{
 			ReadFrom(reader);
 		}
 
-		void ISatEntity.WriteTo(SatWriter writer)
+		void ISatEntity.WriteTo(SatWriterBase writer)
 		{
 			WriteTo(writer);
 		}
 
-		internal virtual void ReadFrom(SatReader reader)
+		internal virtual void ReadFrom(SatReaderBase reader)
 		{
 			// No other stuff omitted for nullpcurve.
 		}
 
-		internal virtual void WriteTo(SatWriter writer)
+		internal virtual void WriteTo(SatWriterBase writer)
 		{
 			// No other stuff omitted for nullpcurve.
 		}

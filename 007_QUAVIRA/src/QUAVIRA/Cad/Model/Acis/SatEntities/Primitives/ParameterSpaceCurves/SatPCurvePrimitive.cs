@@ -32,27 +32,27 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.ParameterSpaceCurves
 			return SatPCurvePrimitive.TagName;
 		}
 
-		void ISatEntity.ReadFrom(SatReader reader)
+		void ISatEntity.ReadFrom(SatReaderBase reader)
 		{
 			ReadFrom(reader);
 		}
 
-		void ISatEntity.WriteTo(SatWriter writer)
+		void ISatEntity.WriteTo(SatWriterBase writer)
 		{
 			WriteTo(writer);
 		}
 
-		internal virtual void ReadFrom(SatReader reader)
+		internal virtual void ReadFrom(SatReaderBase reader)
 		{
             toggleOption = new ToggleOptions.ToggleOption03(reader);
-			subCurve = SatSubPCurvePrimitive.ReadPrimitive(reader.ReadSubTypeStart());
+			subCurve = SatSubPCurvePrimitive.ReadPrimitive(reader.Fork());
 			stretch = reader.ReadDouble();
 			offset = reader.ReadDouble();
 		}
 
-		internal virtual void WriteTo(SatWriter writer)
+		internal virtual void WriteTo(SatWriterBase writer)
 		{
-            writer.WriteToggleOption(toggleOption);
+            writer.WriteSymbol(toggleOption);
 			SatSubPCurvePrimitive.WritePrimitive(writer, subCurve);
 			writer.WriteDouble(stretch);
 			writer.WriteDouble(offset);
@@ -64,7 +64,7 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.ParameterSpaceCurves
         /// The tag comes first, then the body of the type it names; an unknown tag stops reading
         /// because the length of the body is unknown.
         /// </summary>
-        internal static ISatEntity ReadParameterCurve(SatReader reader)
+        internal static ISatEntity ReadParameterCurve(SatReaderBase reader)
         {
             string tag = reader.ReadString();
             PCurveFactory createPCurve;
@@ -81,9 +81,9 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.ParameterSpaceCurves
         /// The tag is taken from pcurve and the body from primitive; callers pass the same object
         /// for both.
         /// </summary>
-        internal static void WriteParameterCurve(SatWriter writer, ISatEntity primitive, ITagged pcurve)
+        internal static void WriteParameterCurve(SatWriterBase writer, ISatEntity primitive, ITagged pcurve)
         {
-            writer.WriteString(pcurve.GetTag(writer.ObjectModelVersion));
+            writer.WriteString(pcurve.GetTag(writer.Version));
             primitive.WriteTo(writer);
         }
 

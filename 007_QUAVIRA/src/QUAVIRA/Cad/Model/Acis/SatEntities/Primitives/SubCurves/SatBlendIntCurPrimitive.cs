@@ -15,18 +15,18 @@ public class SatBlendIntCurPrimitive : SatSubCurvePrimitive
     internal override void ReadFrom(SatReaderBase reader)
     {
         base.ReadFrom(reader);
-        if (reader.acko >= AcisFormat.AcisVersion1_5_Gate10)
+        if (reader.Version >= AcisFormat.AcisVersion1_5_Gate10)
         {
             blendOption = new ToggleOptions.ToggleOption10(reader);
         }
     }
 
-    internal override void __nd50d2feda83fe20b09b1fd1f(SatWriter writer)
+    internal override void WriteTo(SatWriterBase writer)
     {
-        base.__nd50d2feda83fe20b09b1fd1f(writer);
-        if (writer.ackp >= AcisFormat.AcisVersion1_5_Gate10)
+        base.WriteTo(writer);
+        if (writer.Version >= AcisFormat.AcisVersion1_5_Gate10)
         {
-            writer.__n2f2b7bc4b75684a0974ef782(blendOption);
+            writer.WriteSymbol(blendOption);
         }
     }
 

@@ -15,15 +15,15 @@ public class SatExactIntCurPrimitive : SatSubCurvePrimitive
     internal override void ReadFrom(SatReaderBase reader)
     {
         base.ReadFrom(reader);
-        if (reader.acko >= AcisFormat.AcisVersion2_1_Gate30)
+        if (reader.Version >= AcisFormat.AcisVersion2_1_Gate30)
         {
             interval = new BasicSatInterval(reader);
         }
 
-        if (reader.acko >= AcisFormat.AcisVersion215_0_Gate71)
+        if (reader.Version >= AcisFormat.AcisVersion215_0_Gate71)
         {
-            startExtendType = reader.__na02b4be98f14218bba2d5d25(EnumExtendType);
-            endExtendType = reader.__na02b4be98f14218bba2d5d25(EnumExtendType);
+            startExtendType = reader.ReadEnum(EnumExtendType);
+            endExtendType = reader.ReadEnum(EnumExtendType);
             return;
         }
 
@@ -32,20 +32,20 @@ public class SatExactIntCurPrimitive : SatSubCurvePrimitive
         endExtendType = 4;
     }
 
-    internal override void __nd50d2feda83fe20b09b1fd1f(SatWriter writer)
+    internal override void WriteTo(SatWriterBase writer)
     {
-        base.__nd50d2feda83fe20b09b1fd1f(writer);
-        if (writer.ackp >= AcisFormat.AcisVersion2_1_Gate30)
+        base.WriteTo(writer);
+        if (writer.Version >= AcisFormat.AcisVersion2_1_Gate30)
         {
             // If the object was read from a file older than the 2.1 gate and is written at 2.1 or
             // later, the interval is null here.
             interval.WriteInterval(writer);
         }
 
-        if (writer.ackp >= AcisFormat.AcisVersion215_0_Gate71)
+        if (writer.Version >= AcisFormat.AcisVersion215_0_Gate71)
         {
-            writer.__n0c20219ffcc6d3c93d219727(EnumExtendType, startExtendType);
-            writer.__n0c20219ffcc6d3c93d219727(EnumExtendType, endExtendType);
+            writer.WriteIdentifier(EnumExtendType, startExtendType);
+            writer.WriteIdentifier(EnumExtendType, endExtendType);
         }
     }
 

@@ -17,18 +17,18 @@ public class SatHelixIntCurPrimitive : SatSubCurvePrimitive
     {
         ReadDataStreamVersion(reader);
         interval = new BasicSatInterval(reader);
-        rootPoint = reader.__nc0f93ea0286af9e208fdd0c8();
-        majorAxis = reader.__nb3be234474ce52b7146ddfbe();
-        minorAxis = reader.__nb3be234474ce52b7146ddfbe();
-        pitch = reader.__nb3be234474ce52b7146ddfbe();
-        scale = reader.__n86eed88b66694e8a8a7e78c4();
-        if (reader.acko >= AcisFormat.nop)
+        rootPoint = reader.ReadPoint();
+        majorAxis = reader.ReadVector();
+        minorAxis = reader.ReadVector();
+        pitch = reader.ReadVector();
+        scale = reader.ReadDouble();
+        if (reader.Version >= AcisFormat.AcisVersion214_0_Gate70)
         {
-            axisDirection = reader.__nb3be234474ce52b7146ddfbe();
-            firstSurface = SatSurfacePrimitive.ofw(reader);
-            secondSurface = SatSurfacePrimitive.ofw(reader);
-            firstParamCurve2d.__n48b2fb1ebbb88bdb96385282(reader);
-            secondParamCurve2d.__n48b2fb1ebbb88bdb96385282(reader);
+            axisDirection = reader.ReadVector();
+            firstSurface = SatSurfacePrimitive.ReadSurface(reader);
+            secondSurface = SatSurfacePrimitive.ReadSurface(reader);
+            firstParamCurve2d.ReadData(reader);
+            secondParamCurve2d.ReadData(reader);
         }
         else
         {
@@ -43,28 +43,28 @@ public class SatHelixIntCurPrimitive : SatSubCurvePrimitive
         }
     }
 
-    internal override void __nd50d2feda83fe20b09b1fd1f(SatWriter writer)
+    internal override void WriteTo(SatWriterBase writer)
     {
         // Writing is refused for any target version below the 208 gate.
-        if (writer.ackp < AcisFormat.AcisVersion208_0_Gate76)
+        if (writer.Version < AcisFormat.AcisVersion208_0_Gate76)
         {
             throw new SatFormatException(StringLookup.GetString(64244));
         }
 
         WriteDataStreamVersion(writer);
         interval.WriteInterval(writer);
-        writer.__n88988e9f4408220ef1306823(rootPoint);
-        writer.__n8881a555b0ec7ff63507524b(majorAxis);
-        writer.__n8881a555b0ec7ff63507524b(minorAxis);
-        writer.__n8881a555b0ec7ff63507524b(pitch);
-        writer.__nb471ea6f5b4692ec0dcc1826(scale);
-        if (writer.ackp >= AcisFormat.nop)
+        writer.WritePosition(rootPoint);
+        writer.WriteVector(majorAxis);
+        writer.WriteVector(minorAxis);
+        writer.WriteVector(pitch);
+        writer.WriteDouble(scale);
+        if (writer.Version >= AcisFormat.AcisVersion214_0_Gate70)
         {
-            writer.__n8881a555b0ec7ff63507524b(axisDirection);
-            SatSurfacePrimitive.ofx(writer, firstSurface);
-            SatSurfacePrimitive.ofx(writer, secondSurface);
-            firstParamCurve2d.__n29b110474c4f76e1776d09dc(writer);
-            secondParamCurve2d.__n29b110474c4f76e1776d09dc(writer);
+            writer.WriteVector(axisDirection);
+            SatSurfacePrimitive.WriteSurface(writer, firstSurface);
+            SatSurfacePrimitive.WriteSurface(writer, secondSurface);
+            firstParamCurve2d.WriteData(writer);
+            secondParamCurve2d.WriteData(writer);
         }
     }
 
@@ -73,7 +73,7 @@ public class SatHelixIntCurPrimitive : SatSubCurvePrimitive
     {
         // The tag depends on the target version, so the version passed in must be the one the data
         // is written at.
-        if (version >= AcisFormat.nop)
+        if (version >= AcisFormat.AcisVersion214_0_Gate70)
         {
             return StringLookup.GetString(63774);
         }

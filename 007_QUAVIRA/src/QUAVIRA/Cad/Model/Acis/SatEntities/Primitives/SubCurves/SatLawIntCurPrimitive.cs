@@ -14,16 +14,16 @@ public class SatLawIntCurPrimitive : SatSubCurvePrimitive
     internal override void ReadFrom(SatReaderBase reader)
     {
         base.ReadFrom(reader);
-        if (reader.acko < AcisFormat.AcisVersion5_0_Gate48)
+        if (reader.Version < AcisFormat.AcisVersion5_0_Gate48)
         {
-            start = reader.__n86eed88b66694e8a8a7e78c4();
-            end = reader.__n86eed88b66694e8a8a7e78c4();
+            start = reader.ReadDouble();
+            end = reader.ReadDouble();
         }
 
         law = new SatLawDefinition();
         law.ReadFrom(reader);
         // A count of zero yields an empty array of sub-laws, not null.
-        int count = reader.__n17afd8cc08103d25e6cbd156();
+        int count = reader.ReadInt();
         subLaws = new SatLawDefinition[count];
         for (int i = 0; i < count; i++)
         {
@@ -32,28 +32,28 @@ public class SatLawIntCurPrimitive : SatSubCurvePrimitive
         }
     }
 
-    internal override void __nd50d2feda83fe20b09b1fd1f(SatWriter writer)
+    internal override void WriteTo(SatWriterBase writer)
     {
-        base.__nd50d2feda83fe20b09b1fd1f(writer);
-        if (writer.ackp < AcisFormat.AcisVersion5_0_Gate48)
+        base.WriteTo(writer);
+        if (writer.Version < AcisFormat.AcisVersion5_0_Gate48)
         {
-            writer.__nb471ea6f5b4692ec0dcc1826(start);
-            writer.__nb471ea6f5b4692ec0dcc1826(end);
+            writer.WriteDouble(start);
+            writer.WriteDouble(end);
             // Only at exactly the 4.0 gate does an extra separator follow the start and end
             // values.
-            if (writer.ackp == AcisFormat.AcisVersion4_0_Gate81)
+            if (writer.Version == AcisFormat.AcisVersion4_0_Gate81)
             {
-                writer.__n14cc67280c53330c5bb5bddf();
+                writer.WriteNewLine();
             }
         }
 
-        law.__nd50d2feda83fe20b09b1fd1f(writer);
-        writer.__n14cc67280c53330c5bb5bddf();
+        law.WriteTo(writer);
+        writer.WriteNewLine();
         int count = subLaws.Length;
-        writer.__nc70931da4054637ae72f46ae(count);
+        writer.WriteInt(count);
         for (int i = 0; i < count; i++)
         {
-            subLaws[i].__nd50d2feda83fe20b09b1fd1f(writer);
+            subLaws[i].WriteTo(writer);
         }
     }
 

@@ -11,15 +11,15 @@ public class SatOffIntCurPrimitive : SatSubCurvePrimitive
     internal override void ReadFrom(SatReaderBase reader)
     {
         base.ReadFrom(reader);
-        firstValue = reader.__n86eed88b66694e8a8a7e78c4();
-        secondValue = reader.__n86eed88b66694e8a8a7e78c4();
+        firstValue = reader.ReadDouble();
+        secondValue = reader.ReadDouble();
     }
 
-    internal override void __nd50d2feda83fe20b09b1fd1f(SatWriter writer)
+    internal override void WriteTo(SatWriterBase writer)
     {
-        base.__nd50d2feda83fe20b09b1fd1f(writer);
-        writer.__nb471ea6f5b4692ec0dcc1826(firstValue);
-        writer.__nb471ea6f5b4692ec0dcc1826(secondValue);
+        base.WriteTo(writer);
+        writer.WriteDouble(firstValue);
+        writer.WriteDouble(secondValue);
     }
 
     /// <inheritdoc/>

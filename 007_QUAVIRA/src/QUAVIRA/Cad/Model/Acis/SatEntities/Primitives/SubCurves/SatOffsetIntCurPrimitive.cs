@@ -13,16 +13,16 @@ public class SatOffsetIntCurPrimitive : SatSubCurvePrimitive
     {
         base.ReadFrom(reader);
         baseCurve = SatCurvePrimitive.ReadCurve(reader);
-        firstValue = reader.__n86eed88b66694e8a8a7e78c4();
-        secondValue = reader.__n86eed88b66694e8a8a7e78c4();
-        direction = reader.__nb3be234474ce52b7146ddfbe();
+        firstValue = reader.ReadDouble();
+        secondValue = reader.ReadDouble();
+        direction = reader.ReadVector();
         // Before the 2.2 gate the offsets are two constants. From then on they are two law
         // definitions. An object read one way and written the other way emits whatever the unread
         // form holds.
-        if (AcisFormat.AcisVersion2_2_Gate34 > reader.acko)
+        if (AcisFormat.AcisVersion2_2_Gate34 > reader.Version)
         {
-            firstOffset = reader.__n86eed88b66694e8a8a7e78c4();
-            secondOffset = reader.__n86eed88b66694e8a8a7e78c4();
+            firstOffset = reader.ReadDouble();
+            secondOffset = reader.ReadDouble();
             return;
         }
 
@@ -30,28 +30,28 @@ public class SatOffsetIntCurPrimitive : SatSubCurvePrimitive
         secondOffsetLaw.ReadFrom(reader);
     }
 
-    internal override void __nd50d2feda83fe20b09b1fd1f(SatWriter writer)
+    internal override void WriteTo(SatWriterBase writer)
     {
-        base.__nd50d2feda83fe20b09b1fd1f(writer);
+        base.WriteTo(writer);
         SatCurvePrimitive.WriteCurve(writer, baseCurve);
-        writer.__nb471ea6f5b4692ec0dcc1826(firstValue);
-        writer.__nb471ea6f5b4692ec0dcc1826(secondValue);
+        writer.WriteDouble(firstValue);
+        writer.WriteDouble(secondValue);
         // The reader reads no separators, so these writer calls emit layout only and are not read
         // back as values.
-        writer.__n14cc67280c53330c5bb5bddf();
-        writer.__n8881a555b0ec7ff63507524b(direction);
-        writer.__n14cc67280c53330c5bb5bddf();
-        if (AcisFormat.AcisVersion2_2_Gate34 > writer.ackp)
+        writer.WriteNewLine();
+        writer.WriteVector(direction);
+        writer.WriteNewLine();
+        if (AcisFormat.AcisVersion2_2_Gate34 > writer.Version)
         {
-            writer.__nb471ea6f5b4692ec0dcc1826(firstOffset);
-            writer.__nb471ea6f5b4692ec0dcc1826(secondOffset);
+            writer.WriteDouble(firstOffset);
+            writer.WriteDouble(secondOffset);
             return;
         }
 
-        firstOffsetLaw.__nd50d2feda83fe20b09b1fd1f(writer);
-        writer.__n14cc67280c53330c5bb5bddf();
-        secondOffsetLaw.__nd50d2feda83fe20b09b1fd1f(writer);
-        writer.__n14cc67280c53330c5bb5bddf();
+        firstOffsetLaw.WriteTo(writer);
+        writer.WriteNewLine();
+        secondOffsetLaw.WriteTo(writer);
+        writer.WriteNewLine();
     }
 
     /// <inheritdoc/>

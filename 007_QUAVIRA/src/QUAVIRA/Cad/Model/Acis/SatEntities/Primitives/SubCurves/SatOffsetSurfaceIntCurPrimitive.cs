@@ -18,21 +18,21 @@ public class SatOffsetSurfaceIntCurPrimitive : SatSubCurvePrimitive
         secondInterval = new BasicSatInterval(reader);
         baseCurve = SatCurvePrimitive.ReadCurve(reader);
         curveInterval = new BasicSatInterval(reader);
-        firstValue = reader.__n86eed88b66694e8a8a7e78c4();
-        secondValue = reader.__n86eed88b66694e8a8a7e78c4();
-        thirdValue = reader.__n86eed88b66694e8a8a7e78c4();
+        firstValue = reader.ReadDouble();
+        secondValue = reader.ReadDouble();
+        thirdValue = reader.ReadDouble();
     }
 
-    internal override void __nd50d2feda83fe20b09b1fd1f(SatWriter writer)
+    internal override void WriteTo(SatWriterBase writer)
     {
-        base.__nd50d2feda83fe20b09b1fd1f(writer);
+        base.WriteTo(writer);
         firstInterval.WriteInterval(writer);
         secondInterval.WriteInterval(writer);
         SatCurvePrimitive.WriteCurve(writer, baseCurve);
         curveInterval.WriteInterval(writer);
-        writer.__nb471ea6f5b4692ec0dcc1826(firstValue);
-        writer.__nb471ea6f5b4692ec0dcc1826(secondValue);
-        writer.__nb471ea6f5b4692ec0dcc1826(thirdValue);
+        writer.WriteDouble(firstValue);
+        writer.WriteDouble(secondValue);
+        writer.WriteDouble(thirdValue);
     }
 
     /// <inheritdoc/>

@@ -14,12 +14,12 @@ public class SatParIntCurPrimitive : SatSubCurvePrimitive
     internal override void ReadFrom(SatReaderBase reader)
     {
         base.ReadFrom(reader);
-        if (reader.acko >= AcisFormat.AcisVersion1_5_Gate10)
+        if (reader.Version >= AcisFormat.AcisVersion1_5_Gate10)
         {
             firstOption = new ToggleOptions.ToggleOption10(reader);
         }
 
-        if (reader.acko >= AcisFormat.AcisVersion217_0_Gate73)
+        if (reader.Version >= AcisFormat.AcisVersion217_0_Gate73)
         {
             parameterCurveOption = new ToggleOptions.ToggleOption01(reader);
         }
@@ -29,17 +29,17 @@ public class SatParIntCurPrimitive : SatSubCurvePrimitive
         }
     }
 
-    internal override void __nd50d2feda83fe20b09b1fd1f(SatWriter writer)
+    internal override void WriteTo(SatWriterBase writer)
     {
-        base.__nd50d2feda83fe20b09b1fd1f(writer);
-        if (writer.ackp >= AcisFormat.AcisVersion1_5_Gate10)
+        base.WriteTo(writer);
+        if (writer.Version >= AcisFormat.AcisVersion1_5_Gate10)
         {
-            writer.__n2f2b7bc4b75684a0974ef782(firstOption);
+            writer.WriteSymbol(firstOption);
         }
 
-        if (writer.ackp >= AcisFormat.AcisVersion217_0_Gate73)
+        if (writer.Version >= AcisFormat.AcisVersion217_0_Gate73)
         {
-            writer.__n2f2b7bc4b75684a0974ef782(parameterCurveOption);
+            writer.WriteSymbol(parameterCurveOption);
         }
     }
 

@@ -14,7 +14,7 @@ public class SatProjectionIntCurPrimitive : SatSubCurvePrimitive
     {
         base.ReadFrom(reader);
         projectedCurve = SatCurvePrimitive.ReadCurve(reader);
-        if (AcisFormat.nop > reader.acko)
+        if (AcisFormat.AcisVersion214_0_Gate70 > reader.Version)
         {
             interval = new BasicSatInterval(reader);
         }
@@ -22,18 +22,18 @@ public class SatProjectionIntCurPrimitive : SatSubCurvePrimitive
         projectionOption = new ToggleOptions.ToggleOption10(reader);
     }
 
-    internal override void __nd50d2feda83fe20b09b1fd1f(SatWriter writer)
+    internal override void WriteTo(SatWriterBase writer)
     {
-        base.__nd50d2feda83fe20b09b1fd1f(writer);
+        base.WriteTo(writer);
         SatCurvePrimitive.WriteCurve(writer, projectedCurve);
-        if (AcisFormat.nop > writer.ackp)
+        if (AcisFormat.AcisVersion214_0_Gate70 > writer.Version)
         {
             // Null here if the object was read at nop or later and is written below nop.
             interval.WriteInterval(writer);
         }
 
-        writer.__n2f2b7bc4b75684a0974ef782(projectionOption);
-        writer.__n14cc67280c53330c5bb5bddf();
+        writer.WriteSymbol(projectionOption);
+        writer.WriteNewLine();
     }
 
     /// <inheritdoc/>

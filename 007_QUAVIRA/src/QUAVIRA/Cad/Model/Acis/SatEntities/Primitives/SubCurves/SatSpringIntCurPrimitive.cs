@@ -22,28 +22,28 @@ public class SatSpringIntCurPrimitive : SatSubCurvePrimitive
     internal override void ReadFrom(SatReaderBase reader)
     {
         base.ReadFrom(reader);
-        if (reader.acko < AcisFormat.nop)
+        if (reader.Version < AcisFormat.AcisVersion214_0_Gate70)
         {
             ToggleOptions.ToggleOption11 option = new ToggleOptions.ToggleOption11(reader);
             edgeType = (option.IsEnabled ? EdgeType.Left : EdgeType.Right);
             return;
         }
 
-        edgeType = (EdgeType)reader.__na02b4be98f14218bba2d5d25(EdgeTypeEnumValues);
+        edgeType = (EdgeType)reader.ReadEnum(EdgeTypeEnumValues);
     }
 
-    internal override void __nd50d2feda83fe20b09b1fd1f(SatWriter writer)
+    internal override void WriteTo(SatWriterBase writer)
     {
-        base.__nd50d2feda83fe20b09b1fd1f(writer);
-        if (writer.ackp < AcisFormat.nop)
+        base.WriteTo(writer);
+        if (writer.Version < AcisFormat.AcisVersion214_0_Gate70)
         {
             // Middle is written as the disabled toggle and reads back as Right.
             ToggleOptions.ToggleOption11 option = new ToggleOptions.ToggleOption11(edgeType == EdgeType.Left);
-            writer.__n2f2b7bc4b75684a0974ef782(option);
+            writer.WriteSymbol(option);
         }
         else
         {
-            writer.__n0c20219ffcc6d3c93d219727(EdgeTypeEnumValues, (int)edgeType);
+            writer.WriteIdentifier(EdgeTypeEnumValues, (int)edgeType);
         }
     }
 

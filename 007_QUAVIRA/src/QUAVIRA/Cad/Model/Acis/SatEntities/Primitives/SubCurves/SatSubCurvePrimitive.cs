@@ -101,12 +101,12 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubCurves
             primitives.Add(SatSurfIntCurPrimitive.OldTagName, delegate () { return new SatSurfIntCurPrimitive(); });
         }
 
-        internal override void ReadFrom(SatReader reader)
+        internal virtual void ReadFrom(SatReaderBase reader)
         {
             ReadDataStreamVersion(reader);
             // Files older than this gate hold no approximation level, and the data that follows is
             // read as a Full approximation.
-            if (reader.ObjectModelVersion >= AcisFormat.AcisVersion5_0_Gate48)
+            if (reader.Version >= AcisFormat.AcisVersion5_0_Gate48)
             {
                 approximationLevel = (ApproximationLevel)reader.ReadEnum(ApproximationLevelEnumValues);
             }
@@ -117,7 +117,7 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubCurves
             if (approximationLevel == ApproximationLevel.Full)
             {
                 approximation = new SatSpline3DPrimitive();
-                approximation._Init(reader);
+                approximation.ReadData(reader);
                 tolerance = reader.ReadDouble();
             }
             else if (approximationLevel == ApproximationLevel.None)
@@ -129,7 +129,7 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubCurves
             {
                 // The knot list is written as a count followed by that many doubles; a negative
                 // count means the stream is out of step.
-                int count = reader.ReadInteger();
+                int count = reader.ReadInt();
                 if (count < 0)
                 {
                     throw new SatFormatException($"Invalid knot count: {count}");
@@ -145,90 +145,90 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubCurves
             }
             // Fields shared by every sub curve, in file order; each subclass reads its own fields
             // only after these.
-            firstSurface = SatSurfacePrimitive.Create(reader);
-            secondSurface = SatSurfacePrimitive.Create(reader);
-            firstParamCurve2d._Init(reader);
-            secondParamCurve2d._Init(reader);
-            if (reader.ObjectModelVersion >= AcisFormat.AcisVersion1_7_Gate23)
+            firstSurface = SatSurfacePrimitive.ReadSurface(reader);
+            secondSurface = SatSurfacePrimitive.ReadSurface(reader);
+            firstParamCurve2d.ReadData(reader);
+            secondParamCurve2d.ReadData(reader);
+            if (reader.Version >= AcisFormat.AcisVersion1_7_Gate23)
             {
                 interval = new BasicSatInterval(reader);
             }
-            if (reader.ObjectModelVersion >= AcisFormat.AcisVersion3_0_Gate36)
+            if (reader.Version >= AcisFormat.AcisVersion3_0_Gate36)
             {
                 discontinuity = new SatDiscontinuity(reader);
             }
             // Reset so a stream without a version field leaves 0 rather than a value from an
             // earlier read.
             version = 0;
-            if (reader.ObjectModelVersion >= AcisFormat.AcisVersionSubCurveVersioned)
+            if (reader.Version >= AcisFormat.AcisVersionSubCurveVersioned)
             {
-                version = reader.ReadInteger();
+                version = reader.ReadInt();
             }
         }
 
-        internal override void WriteTo(SatWriter writer)
+        internal virtual void WriteTo(SatWriterBase writer)
         {
             WriteDataStreamVersion(writer);
             // Older targets get no level written; the block that follows still uses the level held
             // by this object.
-            if (writer.ObjectModelVersion >= AcisFormat.AcisVersion5_0_Gate48)
+            if (writer.Version >= AcisFormat.AcisVersion5_0_Gate48)
             {
-                writer.WriteEnum(ApproximationLevelEnumValues, (int)approximationLevel);
+                writer.WriteIdentifier(ApproximationLevelEnumValues, (int)approximationLevel);
             }
             if (approximationLevel == ApproximationLevel.Full)
             {
-                approximation._Save(writer);
+                approximation.WriteData(writer);
                 writer.WriteDouble(tolerance);
-                writer.EndRecord();
+                writer.WriteNewLine();
             }
             else if (approximationLevel == ApproximationLevel.None)
             {
                 approximationInterval.WriteInterval(writer);
-                writer.WriteEnum(CurveOpenStateEnumValues, curveOpenState);
-                writer.EndRecord();
+                writer.WriteIdentifier(CurveOpenStateEnumValues, curveOpenState);
+                writer.WriteNewLine();
             }
             else
             {
                 // The count goes on its own record, then all knots on one record, then tolerance
                 // and open state on a third.
                 int count = knots.Length;
-                writer.WriteInteger(count);
-                writer.EndRecord();
+                writer.WriteInt(count);
+                writer.WriteNewLine();
                 for (int i = 0; i < count; i++)
                 {
                     writer.WriteDouble(knots[i]);
                 }
-                writer.EndRecord();
+                writer.WriteNewLine();
                 writer.WriteDouble(tolerance);
-                writer.WriteEnum(CurveOpenStateEnumValues, curveOpenState);
-                writer.EndRecord();
+                writer.WriteIdentifier(CurveOpenStateEnumValues, curveOpenState);
+                writer.WriteNewLine();
             }
-            SatSurfacePrimitive._Save(writer, firstSurface);
-            writer.EndRecord();
-            SatSurfacePrimitive._Save(writer, secondSurface);
-            writer.EndRecord();
-            firstParamCurve2d._Save(writer);
-            writer.EndRecord();
-            secondParamCurve2d._Save(writer);
-            writer.EndRecord();
-            if (writer.ObjectModelVersion >= AcisFormat.AcisVersion1_7_Gate23)
+            SatSurfacePrimitive.WriteSurface(writer, firstSurface);
+            writer.WriteNewLine();
+            SatSurfacePrimitive.WriteSurface(writer, secondSurface);
+            writer.WriteNewLine();
+            firstParamCurve2d.WriteData(writer);
+            writer.WriteNewLine();
+            secondParamCurve2d.WriteData(writer);
+            writer.WriteNewLine();
+            if (writer.Version >= AcisFormat.AcisVersion1_7_Gate23)
             {
                 interval.WriteInterval(writer);
-                writer.EndRecord();
+                writer.WriteNewLine();
             }
-            if (writer.ObjectModelVersion >= AcisFormat.AcisVersion3_0_Gate36)
+            if (writer.Version >= AcisFormat.AcisVersion3_0_Gate36)
             {
-                discontinuity._Save(writer);
+                discontinuity.WriteValues(writer);
                 // From the versioned gate onward, the discontinuity ends its record so that the
                 // version integer starts a new one.
-                if (writer.ObjectModelVersion >= AcisFormat.AcisVersionSubCurveVersioned)
+                if (writer.Version >= AcisFormat.AcisVersionSubCurveVersioned)
                 {
-                    writer.EndRecord();
+                    writer.WriteNewLine();
                 }
             }
-            if (writer.ObjectModelVersion >= AcisFormat.AcisVersionSubCurveVersioned)
+            if (writer.Version >= AcisFormat.AcisVersionSubCurveVersioned)
             {
-                writer.WriteInteger(version);
+                writer.WriteInt(version);
             }
         }
 
@@ -241,11 +241,11 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubCurves
             return 21500;
         }
 
-        internal void ReadDataStreamVersion(SatReader reader)
+        internal void ReadDataStreamVersion(SatReaderBase reader)
         {
-            if (reader.ObjectModelVersion >= AcisFormat.AcisVersion215_0_Gate71)
+            if (reader.Version >= AcisFormat.AcisVersion215_0_Gate71)
             {
-                dataStreamVersion = reader.ReadInteger();
+                dataStreamVersion = reader.ReadInt();
             }
             else
             {
@@ -253,11 +253,11 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubCurves
             }
         }
 
-        internal void WriteDataStreamVersion(SatWriter writer)
+        internal void WriteDataStreamVersion(SatWriterBase writer)
         {
-            if (writer.ObjectModelVersion >= AcisFormat.AcisVersion215_0_Gate71)
+            if (writer.Version >= AcisFormat.AcisVersion215_0_Gate71)
             {
-                writer.WriteInteger(dataStreamVersion);
+                writer.WriteInt(dataStreamVersion);
             }
         }
 
@@ -287,16 +287,16 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubCurves
 
         #region Internals
 
-        internal static SatSubCurvePrimitive ReadSubEntity(SatReader reader)
+        internal static SatSubCurvePrimitive ReadSubEntity(SatReaderBase reader)
         {
-            reader.ReadSubEntityPointerStart();
+            reader.ReadSubtypeStart();
             SatSubCurvePrimitive subCurve;
             string tag = reader.ReadString();
             // "nobs" refers back to a sub curve already read, by its registration index, so shared
             // sub curves are read only once.
             if ("nobs" == tag)
             {
-                int index = reader.ReadInteger();
+                int index = reader.ReadInt();
                 subCurve = (SatSubCurvePrimitive)reader.SubEntity(index);
                 if (subCurve == null)
                 {
@@ -316,13 +316,13 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubCurves
                 reader.RegisterNextSubEntity(subCurve);
                 subCurve.ReadFrom(reader);
             }
-            reader.ReadSubEntityPointerEnd();
+            reader.ReadSubtypeEnd();
             return subCurve;
         }
 
-        internal static void WriteSubEntity(SatWriter writer, SatSubCurvePrimitive subCurve)
+        internal static void WriteSubEntity(SatWriterBase writer, SatSubCurvePrimitive subCurve)
         {
-            writer.WriteSubEntityPointerStart();
+            writer.WriteTrue();
             int index = writer.SubEntityIndex(subCurve);
             // -1 means not yet written: write it in full and register it, otherwise emit a "nobs"
             // back reference with its index.
@@ -330,16 +330,16 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubCurves
             {
                 // Registered before WriteTo, in the same order the reader assigns indices.
                 writer.RegisterNextSubEntity(subCurve);
-                string tag = subCurve.GetTag(writer.ObjectModelVersion);
+                string tag = subCurve.GetTag(writer.Version);
                 writer.WriteString(tag);
                 subCurve.WriteTo(writer);
             }
             else
             {
                 writer.WriteString("nobs");
-                writer.WriteInteger(index);
+                writer.WriteInt(index);
             }
-            writer.WriteSubEntityPointerEnd();
+            writer.WriteFalse();
         }
 
         #endregion

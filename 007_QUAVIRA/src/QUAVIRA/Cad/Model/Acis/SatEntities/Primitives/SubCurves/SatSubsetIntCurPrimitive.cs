@@ -37,21 +37,21 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubCurves
             return SatSubsetIntCurPrimitive.TagName;
         }
 
-        internal override void ReadFrom(SatReader reader)
+        internal override void ReadFrom(SatReaderBase reader)
         {
             base.ReadFrom(reader);
             // Written by its index in ExtensionTypeEnumValues, so the order of that array must
             // match ExtensionType.
             extensionType = reader.ReadEnum(ExtensionTypeEnumValues);
-            orientedApproximation = SatCurvePrimitive.Create(reader);
+            orientedApproximation = SatCurvePrimitive.ReadCurve(reader);
         }
 
-        internal override void WriteTo(SatWriter writer)
+        internal override void WriteTo(SatWriterBase writer)
         {
             base.WriteTo(writer);
-            writer.WriteEnum(ExtensionTypeEnumValues, extensionType);
-            SatCurvePrimitive._Save(writer, orientedApproximation);
-            writer.EndRecord();
+            writer.WriteIdentifier(ExtensionTypeEnumValues, extensionType);
+            SatCurvePrimitive.WriteCurve(writer, orientedApproximation);
+            writer.WriteNewLine();
         }
     }
 }

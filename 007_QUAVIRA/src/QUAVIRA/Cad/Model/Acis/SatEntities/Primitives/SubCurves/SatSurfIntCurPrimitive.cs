@@ -28,21 +28,21 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubCurves
             return SatSurfIntCurPrimitive.TagName;
         }
 
-        internal override void ReadFrom(SatReader reader)
+        internal override void ReadFrom(SatReaderBase reader)
         {
             base.ReadFrom(reader);
-            if (reader.ObjectModelVersion >= AcisFormat.AcisVersion1_5_Gate10)
+            if (reader.Version >= AcisFormat.AcisVersion1_5_Gate10)
             {
                 perpendicularOffset = new ToggleOptions.ToggleOption10(reader);
             }
         }
 
-        internal override void WriteTo(SatWriter writer)
+        internal override void WriteTo(SatWriterBase writer)
         {
             base.WriteTo(writer);
-            if (writer.ObjectModelVersion >= AcisFormat.AcisVersion1_5_Gate10)
+            if (writer.Version >= AcisFormat.AcisVersion1_5_Gate10)
             {
-                writer.WriteToggleOption(perpendicularOffset);
+                writer.WriteSymbol(perpendicularOffset);
             }
         }
     }

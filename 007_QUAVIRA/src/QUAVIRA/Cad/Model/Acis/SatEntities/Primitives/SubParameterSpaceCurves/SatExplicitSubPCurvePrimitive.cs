@@ -24,18 +24,18 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubParameterSpaceCurves 
 
 		#region SAT restoring and saving
 
-		internal override void ReadData(SatReader aContext) {
-			spline2d.RestoreSubSection(aContext);
+		internal override void ReadData(SatReaderBase aContext) {
+			spline2d.ReadData(aContext);
 			cput = aContext.ReadDouble();
-			surface = SatSurfacePrimitive.restore(aContext);
+			surface = SatSurfacePrimitive.ReadSurface(aContext);
 			return;
 		}
 
-		internal override void WriteData(SatWriter aContext) {
-			spline2d.SaveSubSection(aContext);
+		internal override void WriteData(SatWriterBase aContext) {
+			spline2d.WriteData(aContext);
 			aContext.WriteDouble(cput);
 			aContext.WriteNewLine();
-			SatSurfacePrimitive.write(aContext, surface);
+			SatSurfacePrimitive.WriteSurface(aContext, surface);
 			return;
 		}
 

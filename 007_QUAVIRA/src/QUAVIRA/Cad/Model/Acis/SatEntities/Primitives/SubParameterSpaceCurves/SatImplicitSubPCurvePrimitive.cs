@@ -22,15 +22,15 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubParameterSpaceCurves 
 
 		#region SAT restoring and saving
 
-		internal override void ReadData(SatReader aContext) {
-			intcurve.Read(aContext);
+		internal override void ReadData(SatReaderBase aContext) {
+			intcurve.ReadData(aContext);
 			this.cost = new ToggleOptions.ToggleOption10(aContext);
 			return;
 		}
 
-		internal override void WriteData(SatWriter aContext) {
-			intcurve.Write(aContext);
-			aContext.WriteSubStructure(cost);
+		internal override void WriteData(SatWriterBase aContext) {
+			intcurve.WriteData(aContext);
+			aContext.WriteSymbol(cost);
 			return;
 		}
 

@@ -15,20 +15,20 @@ public class SatLawSubPCurvePrimitive : SatExplicitSubPCurvePrimitive
     {
         base.ReadData(reader);
         lawDefinition.ReadFrom(reader);
-        double start = reader.__n86eed88b66694e8a8a7e78c4();
-        double end = reader.__n86eed88b66694e8a8a7e78c4();
+        double start = reader.ReadDouble();
+        double end = reader.ReadDouble();
         interval = new BasicSatInterval(start, end);
     }
 
     /// <summary>
     /// Mirrors ReadData field for field: base fields, the law, then interval start and end.
     /// </summary>
-    internal override void __nd50d2feda83fe20b09b1fd1f(SatWriter writer)
+    internal override void WriteData(SatWriterBase writer)
     {
-        base.__nd50d2feda83fe20b09b1fd1f(writer);
-        lawDefinition.__nd50d2feda83fe20b09b1fd1f(writer);
-        writer.__nb471ea6f5b4692ec0dcc1826(interval.Start);
-        writer.__nb471ea6f5b4692ec0dcc1826(interval.End);
+        base.WriteData(writer);
+        lawDefinition.WriteTo(writer);
+        writer.WriteDouble(interval.Start);
+        writer.WriteDouble(interval.End);
     }
 
     /// <inheritdoc/>

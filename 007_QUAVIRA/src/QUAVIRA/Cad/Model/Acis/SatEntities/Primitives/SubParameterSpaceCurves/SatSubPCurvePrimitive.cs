@@ -14,12 +14,12 @@ public abstract class SatSubPCurvePrimitive : SatSubEntity
     /// </summary>
     internal static SatSubPCurvePrimitive ReadPrimitive(SatReaderBase reader)
     {
-        reader.__n8c4b8134cff52a37287f4ec0();
+        reader.ReadSubtypeStart();
         string tag;
         SatSubPCurvePrimitive satSubPCurvePrimitive;
-        if ((tag = reader.__n1648c5983ee07357a7411327()) == StringLookup.GetString(63908))
+        if ((tag = reader.ReadString()) == StringLookup.GetString(63908))
         {
-            int index = reader.__n17afd8cc08103d25e6cbd156();
+            int index = reader.ReadInt();
             satSubPCurvePrimitive = (SatSubPCurvePrimitive)reader.SubEntity(index);
             // A reference must point at a sub-entity that was read earlier, so forward references
             // fail here.
@@ -43,7 +43,7 @@ public abstract class SatSubPCurvePrimitive : SatSubEntity
             satSubPCurvePrimitive.ReadData(reader);
         }
 
-        reader.__ne7245f46996b207d1aaf27ef();
+        reader.ReadSubtypeEnd();
         return satSubPCurvePrimitive;
     }
 
@@ -51,34 +51,34 @@ public abstract class SatSubPCurvePrimitive : SatSubEntity
     /// Writes the primitive in full the first time it is seen. Later occurrences are written as a
     /// reference to the index it was first registered under.
     /// </summary>
-    internal static void WritePrimitive(SatWriter writer, SatSubPCurvePrimitive subPC)
+    internal static void WritePrimitive(SatWriterBase writer, SatSubPCurvePrimitive subPC)
     {
-        writer.__n08a71eea3db5431062a04b09();
+        writer.WriteTrue();
         int index = writer.SubEntityIndex(subPC);
         if (index == -1)
         {
             // Registers the primitive before writing its data, matching the order the reader uses,
             // so that indices line up on read-back.
             writer.RegisterNextSubEntity(subPC);
-            string value = subPC.GetTag(writer.ackp);
-            writer.__n0fadc3f98005e994954db744(value);
-            subPC.__nd50d2feda83fe20b09b1fd1f(writer);
-            writer.__n14cc67280c53330c5bb5bddf();
+            string value = subPC.GetTag(writer.Version);
+            writer.WriteString(value);
+            subPC.WriteData(writer);
+            writer.WriteNewLine();
         }
         else
         {
-            writer.__n0fadc3f98005e994954db744(StringLookup.GetString(63866));
-            writer.__nc70931da4054637ae72f46ae(index);
+            writer.WriteString(StringLookup.GetString(63866));
+            writer.WriteInt(index);
         }
 
-        writer.__nc9438e1adc54fa320145363e();
+        writer.WriteFalse();
     }
 
-    internal override void ReadData(SatReaderBase reader)
+    internal virtual void ReadData(SatReaderBase reader)
     {
     }
 
-    internal override void __nd50d2feda83fe20b09b1fd1f(SatWriter writer)
+    internal virtual void WriteData(SatWriterBase writer)
     {
     }
 

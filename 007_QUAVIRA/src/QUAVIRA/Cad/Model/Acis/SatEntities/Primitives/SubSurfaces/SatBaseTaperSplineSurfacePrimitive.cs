@@ -30,13 +30,13 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces
 		/// </summary>
 		internal override void ReadContent(SatReaderBase reader)
 		{
-			surface = SatSurfacePrimitive.ReadFrom(reader);
+			surface = SatSurfacePrimitive.ReadSurface(reader);
 			baseCurve = SatCurvePrimitive.ReadCurve(reader);
 			// The comparison is strict: version 3.0 gate 38 itself has no direction, sine or
 			// cosine.
 			if (reader.Version < AcisFormat.AcisVersion3_0_Gate38)
 			{
-				direction = reader.ReadVector3D();
+				direction = reader.ReadVector();
 				sinValue = reader.ReadDouble();
 				cosValue = reader.ReadDouble();
 			}
@@ -66,13 +66,13 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces
 		/// Mirrors ReadContent field for field and gate for gate. Any change to one side must be
 		/// made to the other, or records at that version will not read back.
 		/// </summary>
-		internal override void WriteTo(SatWriterBase writer)
+		internal override void WriteContent(SatWriterBase writer)
 		{
-			SatSurfacePrimitive.WriteTo(writer, surface);
+			SatSurfacePrimitive.WriteSurface(writer, surface);
 			SatCurvePrimitive.WriteCurve(writer, baseCurve);
 			if (writer.Version < AcisFormat.AcisVersion3_0_Gate38)
 			{
-				writer.WriteVector3D(direction);
+				writer.WriteVector(direction);
 				writer.WriteDouble(sinValue);
 				writer.WriteDouble(cosValue);
 			}
@@ -91,7 +91,7 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces
 			{
 				pcurve.WriteFields(writer);
 				writer.WriteDouble(angle);
-				base.WriteTo(writer);
+				base.WriteContent(writer);
 			}
 		}
 

@@ -70,14 +70,14 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces
 		{
 			blendSupport1 = SatBlendSupport.ReadBlendSupport( a );
 			blendSupport2 = SatBlendSupport.ReadBlendSupport( a );
-			spineCurve = SatCurvePrimitive.Read( a );
+			spineCurve = SatCurvePrimitive.ReadCurve( a );
 
-			tolerance1 = a.ReadLogicalNumber();
-			tolerance2 = a.ReadLogicalNumber();
+			tolerance1 = a.ReadDouble();
+			tolerance2 = a.ReadDouble();
 			// Both "two_radii" and "two_blend_surf" map to index 1, so either symbol is read as
 			// TwoRadii, and writing it back produces the symbol that WriteSymbolIndex chooses for
 			// index 1.
-			radiusCount = (RadiusCount)a.RestoreSymbolIndex( RadiusCountEnumValues,
+			radiusCount = (RadiusCount)a.ReadEnum( RadiusCountEnumValues,
 				RadiusCountEnumIndexes );
 			// With no radius, the file holds neither radius nor cross section, so those fields
 			// stay null.
@@ -101,32 +101,32 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces
 				intervalInUDirection = new BasicSatInterval( a );
 				urange = new BasicSatInterval( a );
 				intervalInVDirection = new BasicSatInterval( a );
-				unatural_a = a.ReadInt32();
-				unatural_b = a.ReadInt32();
+				unatural_a = a.ReadInt();
+				unatural_b = a.ReadInt();
 			}
 			if (a.Version >= AcisFormat.AcisVersion2_1_Gate79)
 			{
 				vrange = new BasicSatInterval( a );
-				vnatural_a = a.ReadInt32();
+				vnatural_a = a.ReadInt();
 				// In the file the v fraction comes before the u fraction, the reverse of the field
 				// declaration order.
-				vfrac = a.ReadLogicalNumber();
-				ufrac = a.ReadLogicalNumber();
-				uoff_type = a.ReadInt32();
+				vfrac = a.ReadDouble();
+				ufrac = a.ReadDouble();
+				uoff_type = a.ReadInt();
 			}
 			if ( a.Version >= AcisFormat.AcisVersion5_0_Gate48 )
 				ReadApproximation( a );
 			// The base exactness step is called explicitly because this class overrides it to do
 			// nothing, so the generic base sequence does not read it a second time.
-			base.RestoreSatSubSurfaceExactness( a );
+			base.ReadContentBinaryFormat( a );
 			// Reset first so that files older than 7.0, which lack these three values, leave them
 			// zero rather than holding values from an earlier read.
 			voff_type = fixed_dir_type = fixed_dir = 0;
 			if (a.Version >= AcisFormat.AcisVersion7_0)
 			{
-				voff_type = a.ReadInt32();
-				fixed_dir_type = a.ReadInt32();
-				fixed_dir = a.ReadInt32();
+				voff_type = a.ReadInt();
+				fixed_dir_type = a.ReadInt();
+				fixed_dir = a.ReadInt();
 			}
 		}
 
@@ -134,17 +134,17 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces
 		/// Mirrors ReadContent field for field; the WriteTextLine calls only break lines and carry
 		/// no data.
 		/// </summary>
-		internal override void Write( SatWriter a )
+		internal override void WriteContent( SatWriterBase a )
 		{
 			SatBlendSupport.WriteBlendSupport( a, blendSupport1 );
-			a.WriteTextLine();
+			a.WriteNewLine();
 			SatBlendSupport.WriteBlendSupport( a, blendSupport2 );
-			a.WriteTextLine();
-			SatCurvePrimitive.Write( a, spineCurve );
-			a.WriteTabSeparated( tolerance1 );
-			a.WriteTabSeparated( tolerance2 );
-			a.WriteTextLine();
-			a.WriteSymbolIndex( RadiusCountEnumValues, RadiusCountEnumIndexes, (int)radiusCount );
+			a.WriteNewLine();
+			SatCurvePrimitive.WriteCurve( a, spineCurve );
+			a.WriteDouble( tolerance1 );
+			a.WriteDouble( tolerance2 );
+			a.WriteNewLine();
+			a.WriteIdentifier( RadiusCountEnumValues, RadiusCountEnumIndexes, (int)radiusCount );
 			if (radiusCount != RadiusCount.NoRadius)
 			{
 				SatVariableRadius.WriteVariableRadius( a, variableRadius1 );
@@ -152,39 +152,39 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces
 					SatVariableRadius.WriteVariableRadius( a, variableRadius2 );
 				varCrossSection.Write( a );
 			}
-			a.WriteTextLine();
+			a.WriteNewLine();
 			// This must use the same version gates as ReadContent, or the file will not read back.
 			if ( a.Version < AcisFormat.AcisVersion5_0_Gate48 )
 			{
 				intervalInUDirection.WriteInterval( a );
 				urange.WriteInterval( a );
 				intervalInVDirection.WriteInterval( a );
-				a.WriteTabSeparated( unatural_a );
-				a.WriteTabSeparated( unatural_b );
+				a.WriteInt( unatural_a );
+				a.WriteInt( unatural_b );
 			}
 			else
 				urange.WriteInterval( a );
-			a.WriteTextLine();
+			a.WriteNewLine();
 			if ( a.Version >= AcisFormat.AcisVersion2_1_Gate79 )
 			{
 				vrange.WriteInterval( a );
-				a.WriteTextLine();
-				a.WriteTabSeparated( vnatural_a );
-				a.WriteTabSeparated( vfrac );
-				a.WriteTabSeparated( ufrac );
-				a.WriteTextLine();
-				a.WriteTabSeparated( uoff_type );
-				a.WriteTextLine();
+				a.WriteNewLine();
+				a.WriteInt( vnatural_a );
+				a.WriteDouble( vfrac );
+				a.WriteDouble( ufrac );
+				a.WriteNewLine();
+				a.WriteInt( uoff_type );
+				a.WriteNewLine();
 			}
 			if ( a.Version >= AcisFormat.AcisVersion5_0_Gate48 )
 				WriteApproximation( a );
-			base.WriteSatSubSurfaceExactness( a );
+			base.WriteFlag( a );
 			if ( a.Version >= AcisFormat.AcisVersion7_0 )
 			{
-				a.WriteTextLine();
-				a.WriteTabSeparated( voff_type );
-				a.WriteTabSeparated( fixed_dir_type );
-				a.WriteTabSeparated( fixed_dir );
+				a.WriteNewLine();
+				a.WriteInt( voff_type );
+				a.WriteInt( fixed_dir_type );
+				a.WriteInt( fixed_dir );
 			}
 		}
 
@@ -192,12 +192,12 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces
 		/// Left empty so the base read sequence skips exactness; ReadContent restores it at its own
 		/// point in the stream.
 		/// </summary>
-		internal override void RestoreSatSubSurfaceExactness( SatReaderBase a )
+		internal override void ReadContentBinaryFormat( SatReaderBase a )
 		{
 			// Left emnpty on purpose.
 		}
 
-		internal override void WriteSatSubSurfaceExactness( SatWriter a )
+		internal override void WriteFlag( SatWriterBase a )
 		{
 			// Left empty on purpose.
 		}

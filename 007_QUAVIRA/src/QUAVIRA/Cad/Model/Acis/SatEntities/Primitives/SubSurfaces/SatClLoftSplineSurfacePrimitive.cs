@@ -67,7 +67,7 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces
 
             this.loftSkinBaseCurve = new SatSkinBaseCurve();
             this.loftSkinBaseCurve.ReadBody( a );
-            this.loftedSurfaceCount = a.ReadInt32();
+            this.loftedSurfaceCount = a.ReadInt();
             // Both arrays use the count that was read, so a count of zero gives empty arrays and
             // no loop passes.
             this.loftedSurfaceSkinBaseCurves = new SatSkinBaseCurve[ this.loftedSurfaceCount ];
@@ -77,7 +77,7 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces
             {
                 this.loftedSurfaceSkinBaseCurves[index] = new SatSkinBaseCurve();
                 this.loftedSurfaceSkinBaseCurves[index].ReadBody( a );
-                this.loftedSurfaceParameters[index] = a.ReadLogicalNumber();
+                this.loftedSurfaceParameters[index] = a.ReadDouble();
             }
 
             this.twistPosition = new ToggleOptions.ToggleOption01( a );
@@ -87,7 +87,7 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces
             // 215.0 gate 71; otherwise they default to 0 and false.
             if ( a.Version >= AcisFormat.AcisVersion215_0_Gate71 )
             {
-                this.bFlag = a.ReadInt32();
+                this.bFlag = a.ReadInt();
                 this.extraOption1 = new ToggleOptions.ToggleOption01( a );
                 this.extraOption2 = new ToggleOptions.ToggleOption01( a );
             }
@@ -98,7 +98,7 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces
                 this.extraOption2 = new ToggleOptions.ToggleOption01( false );
             }
 
-            this.cFlag = a.ReadInt32();
+            this.cFlag = a.ReadInt();
             // Only one of spine and direction is read; the other keeps this default.
             this.spine = null;
             this.direction = Vector3D.Zero;
@@ -107,11 +107,11 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces
             if ( this.cFlag == 1 )
             {
                 this.spine = new SatSpline3DPrimitive();
-                this.spine.Restore( a );
+                this.spine.ReadData( a );
             }
             else if ( this.cFlag == 0 )
             {
-                this.direction = a.ReadDirection();
+                this.direction = a.ReadVector();
             }
             else
             {
@@ -121,58 +121,58 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces
             intervalInDirectionAlongTheSpine = new BasicSatInterval( a );
         }
 
-        internal override void Write( SatWriter a )
+        internal override void WriteContent( SatWriterBase a )
         {
             // Writing below 7.0 is refused, even though reading accepts older versions.
             if ( a.Version < AcisFormat.AcisVersion7_0 )
                 throw new SatFormatException( "Unsupported version for writing a cl_loft_spl_sur: " );
 
-            base.Write( a );
+            base.WriteContent( a );
 
             if ( a.Version >= AcisFormat.AcisVersion215_0_Gate71 )
             {
-                a.Write( this.tolerantOption );
+                a.WriteSymbol( this.tolerantOption );
             }
 
             loftSkinBaseCurve.Write( a );
-            a.WriteTabSeparated( loftedSurfaceCount );
+            a.WriteInt( loftedSurfaceCount );
 
             for ( int index = 0; index < loftedSurfaceCount; index++ )
             {
                 loftedSurfaceSkinBaseCurves[index].Write( a );
-                a.WriteTabSeparated( loftedSurfaceParameters[index] );
+                a.WriteDouble( loftedSurfaceParameters[index] );
             }
-            a.Write( twistPosition );
-            a.Write( twistDirection );
+            a.WriteSymbol( twistPosition );
+            a.WriteSymbol( twistDirection );
 
             if ( a.Version >= AcisFormat.AcisVersion215_0_Gate71 )
             {
-                a.WriteTabSeparated( this.bFlag );
-                a.Write( this.extraOption1 );
-                a.Write( this.extraOption2 );
+                a.WriteInt( this.bFlag );
+                a.WriteSymbol( this.extraOption1 );
+                a.WriteSymbol( this.extraOption2 );
             }
 
-            a.WriteTabSeparated( this.cFlag );
+            a.WriteInt( this.cFlag );
             // Any cFlag other than 0 or 1 writes neither a spine nor a direction, and that file
             // cannot be read back.
             if ( this.cFlag == 1 )
             {
-                this.spine.Write( a );
+                this.spine.WriteData( a );
             }
             else if ( this.cFlag == 0 )
             {
-                a.WriteDirection( this.direction );
+                a.WriteVector( this.direction );
             }
 
             this.intervalInDirectionAlongTheSpine.WriteInterval( a );
         }
 
-        internal override void RestoreSatSubSurfaceExactness( SatReaderBase a )
+        internal override void ReadContentBinaryFormat( SatReaderBase a )
         {
             // Left empty on purpose.
         }
 
-        internal override void WriteSatSubSurfaceExactness( SatWriter a )
+        internal override void WriteFlag( SatWriterBase a )
         {
             // Left empty on purpose.
         }

@@ -42,30 +42,30 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces
 
 		internal override void ReadContent( SatReaderBase a )
 		{
-			curveInUDirection = SatCurvePrimitive.Read( a );
+			curveInUDirection = SatCurvePrimitive.ReadCurve( a );
 
 			// The v direction curve is always a straight line built from the stored direction and
 			// point, which is why Write can cast it back to a straight.
 			SatStraightPrimitive straight = new SatStraightPrimitive();
 			curveInVDirection = straight;
-			straight.Direction = a.ReadDirection();
+			straight.Direction = a.ReadVector();
 			// The point is shared by the straight's position and the summary point field.
 			point = straight.Position = a.ReadPoint();
 
 			ReadApproximation( a );
 		}
 
-		internal override void Write( SatWriter a )
+		internal override void WriteContent( SatWriterBase a )
 		{
 			// Unlike the other writers, this one starts a new line before the u curve.
-			a.WriteTextLine();
-			SatCurvePrimitive.Write( a, curveInUDirection );
-			a.WriteTextLine();
+			a.WriteNewLine();
+			SatCurvePrimitive.WriteCurve( a, curveInUDirection );
+			a.WriteNewLine();
 			SatStraightPrimitive straight = (SatStraightPrimitive)curveInVDirection;
-			a.WriteDirection( straight.Direction );
-			a.WriteTextLine();
-			a.WritePoint( point );
-			a.WriteTextLine();
+			a.WriteVector( straight.Direction );
+			a.WriteNewLine();
+			a.WritePosition( point );
+			a.WriteNewLine();
 			WriteApproximation( a );
 		}
 	}

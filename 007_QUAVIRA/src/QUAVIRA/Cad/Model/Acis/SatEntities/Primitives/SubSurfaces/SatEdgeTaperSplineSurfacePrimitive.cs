@@ -11,30 +11,30 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces
 		/// The exactness is read between the base data and the direction; the overrides below are
 		/// empty so the base does not read it again.
 		/// </summary>
-		internal override void ReadData( SatReaderBase a )
+		internal override void ReadContent( SatReaderBase a )
 		{
-			base.ReadData( a );
-			base.RestoreSatSubSurfaceExactness( a );
+			base.ReadContent( a );
+			base.ReadContentBinaryFormat( a );
 			// The direction is stored only from version 3.0 gate 38; older files leave it at its
 			// previous value.
 			if ( a.Version >= AcisFormat.AcisVersion3_0_Gate38 )
-				direction = a.ReadDirection();
+				direction = a.ReadVector();
 		}
 
-		internal override void Write( SatWriter a )
+		internal override void WriteContent( SatWriterBase a )
 		{
-			base.Write( a );
-			base.WriteSatSubSurfaceExactness( a );
+			base.WriteContent( a );
+			base.WriteFlag( a );
 			if ( a.Version >= AcisFormat.AcisVersion3_0_Gate38 )
-				a.WriteDirection( direction );
+				a.WriteVector( direction );
 		}
 
-		internal override void RestoreSatSubSurfaceExactness( SatReaderBase a )
+		internal override void ReadContentBinaryFormat( SatReaderBase a )
 		{
 			// Left empty on purpose.
 		}
 
-		internal override void WriteSatSubSurfaceExactness( SatWriter a )
+		internal override void WriteFlag( SatWriterBase a )
 		{
 			// Left empty on purpose.
 		}

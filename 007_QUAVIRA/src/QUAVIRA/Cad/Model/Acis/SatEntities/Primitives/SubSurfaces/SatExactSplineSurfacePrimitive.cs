@@ -68,7 +68,7 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces
 			// The approximation comes before the exactness and the intervals, which differs from
 			// the blend order.
 			ReadApproximation( a );
-			base.RestoreSatSubSurfaceExactness( a );
+			base.ReadContentBinaryFormat( a );
 
 			// The parameter intervals exist only from version 2.1 gate 30.
 			if ( a.Version >= AcisFormat.AcisVersion2_1_Gate30 )
@@ -79,15 +79,15 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces
 
 			// Files older than 7.0 carry no flag and are treated as unextended.
 			if ( a.Version >= AcisFormat.AcisVersion7_0 )
-				extendedFlag = (ExtendedFlag)a.RestoreSymbolIndex( ExtendedFlagEnumValues );
+				extendedFlag = (ExtendedFlag)a.ReadEnum( ExtendedFlagEnumValues );
 			else
 				extendedFlag = ExtendedFlag.Unextended;
 		}
 
-		internal override void Write( SatWriter a )
+		internal override void WriteContent( SatWriterBase a )
 		{
 			WriteApproximation( a );
-			base.WriteSatSubSurfaceExactness( a );
+			base.WriteFlag( a );
 
 			if ( a.Version >= AcisFormat.AcisVersion2_1_Gate30 )
 			{
@@ -96,18 +96,18 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces
 			}
 
 			if (a.Version >= AcisFormat.AcisVersion7_0)
-				a.WriteSymbolIndex( ExtendedFlagEnumValues, (int)extendedFlag );
+				a.WriteIdentifier( ExtendedFlagEnumValues, (int)extendedFlag );
 		}
 
 		/// <summary>
 		/// Empty because ReadContent restores exactness directly after the approximation.
 		/// </summary>
-		internal override void RestoreSatSubSurfaceExactness( SatReaderBase a )
+		internal override void ReadContentBinaryFormat( SatReaderBase a )
 		{
 			// Left empty on purpose.
 		}
 
-		internal override void WriteSatSubSurfaceExactness( SatWriter a )
+		internal override void WriteFlag( SatWriterBase a )
 		{
 			// Left empty on purpose.
 		}

@@ -74,24 +74,24 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces
 			intervalInVDirection = new BasicSatInterval( a );
 			urange = new BasicSatInterval( a );
 			startPoint = a.ReadPoint();
-			axis = a.ReadDirection();
-			magicVector = a.ReadDirection();
-			unknownAxisRelated = a.ReadDirection();
-			magicDouble = a.ReadLogicalNumber();
-			universalVector = a.ReadDirection();
+			axis = a.ReadVector();
+			magicVector = a.ReadVector();
+			unknownAxisRelated = a.ReadVector();
+			magicDouble = a.ReadDouble();
+			universalVector = a.ReadVector();
 
 			// The two support surfaces come before their two parameter curves; Write keeps the
 			// same order.
-			firstSurface = SatSurfacePrimitive.RestoreSurface( a );
-			secondSurface = SatSurfacePrimitive.RestoreSurface( a );
+			firstSurface = SatSurfacePrimitive.ReadSurface( a );
+			secondSurface = SatSurfacePrimitive.ReadSurface( a );
 			// The parameter curves are created at field initialisation, so Restore fills existing
 			// objects rather than new ones.
-			firstParamCurve2d.Restore( a );
-			secondParamCurve2d.Restore( a );
-			finalDirection = a.ReadDirection();
+			firstParamCurve2d.ReadData( a );
+			secondParamCurve2d.ReadData( a );
+			finalDirection = a.ReadVector();
 		}
 
-		internal override void Write( SatWriter a )
+		internal override void WriteContent( SatWriterBase a )
 		{
 			// Writing below 7.0 is refused, even though ReadContent accepts any version.
 			if ( a.Version < AcisFormat.AcisVersion7_0 )
@@ -100,26 +100,26 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces
 			intervalInUDirection.WriteInterval( a );
 			intervalInVDirection.WriteInterval( a );
 			urange.WriteInterval( a );
-			a.WritePoint( startPoint );
-			a.WriteDirection( axis );
-			a.WriteDirection( magicVector );
-			a.WriteDirection( unknownAxisRelated );
-			a.WriteTabSeparated( magicDouble );
-			a.WriteDirection( universalVector );
+			a.WritePosition( startPoint );
+			a.WriteVector( axis );
+			a.WriteVector( magicVector );
+			a.WriteVector( unknownAxisRelated );
+			a.WriteDouble( magicDouble );
+			a.WriteVector( universalVector );
 
 			SatSurfacePrimitive.WriteSurface( a, firstSurface );
 			SatSurfacePrimitive.WriteSurface( a, secondSurface );
-			firstParamCurve2d.Write( a );
-			secondParamCurve2d.Write( a );
-			a.WriteDirection( finalDirection );
+			firstParamCurve2d.WriteData( a );
+			secondParamCurve2d.WriteData( a );
+			a.WriteVector( finalDirection );
 		}
 
-		internal override void RestoreSatSubSurfaceExactness( SatReaderBase a )
+		internal override void ReadContentBinaryFormat( SatReaderBase a )
 		{
 			// Left empty on purpose.
 		}
 
-		internal override void WriteSatSubSurfaceExactness( SatWriter a )
+		internal override void WriteFlag( SatWriterBase a )
 		{
 			// Left empty on purpose.
 		}

@@ -41,17 +41,17 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces
         {
             if ( a.Version < AcisFormat.AcisVersion5_0_Gate48 )
             {
-                double v1 = a.ReadLogicalNumber();
-                double v2 = a.ReadLogicalNumber();
+                double v1 = a.ReadDouble();
+                double v2 = a.ReadDouble();
                 intervalInUDirection = new BasicSatInterval( v1, v2 );
-                v1 = a.ReadLogicalNumber();
-                v2 = a.ReadLogicalNumber();
+                v1 = a.ReadDouble();
+                v2 = a.ReadDouble();
                 intervalInVDirection = new BasicSatInterval( v1, v2 );
             }
             // One main law is followed by a counted list of further laws; a count of zero gives an
             // empty array.
             law.ReadFrom( a );
-            int numLaws = a.ReadInt32();
+            int numLaws = a.ReadInt();
             laws = new SatLawDefinition[ numLaws ];
             for ( int index = 0; index < numLaws; index++ )
             {
@@ -61,23 +61,23 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces
             ReadApproximation( a );
         }
 
-        internal override void Write( SatWriter a )
+        internal override void WriteContent( SatWriterBase a )
         {
             // Write uses the same version gate and the same four numbers as ReadContent.
             if ( a.Version < AcisFormat.AcisVersion5_0_Gate48 )
             {
-                a.WriteTabSeparated( intervalInUDirection.Start );
-                a.WriteTabSeparated( intervalInUDirection.End );
-                a.WriteTabSeparated( intervalInVDirection.Start );
-                a.WriteTabSeparated( intervalInVDirection.End );
-                a.WriteTextLine();
+                a.WriteDouble( intervalInUDirection.Start );
+                a.WriteDouble( intervalInUDirection.End );
+                a.WriteDouble( intervalInVDirection.Start );
+                a.WriteDouble( intervalInVDirection.End );
+                a.WriteNewLine();
             }
-            law.Write( a );
+            law.WriteTo( a );
             int numLaws = laws.Length;
-            a.WriteTabSeparated( numLaws );
+            a.WriteInt( numLaws );
             for ( int index = 0; index < numLaws; index++ )
             {
-                laws[ index ].Write( a );
+                laws[ index ].WriteTo( a );
             }
             WriteApproximation( a );
         }

@@ -56,23 +56,23 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces
         /// </summary>
         internal override void ReadContent( SatReaderBase a )
         {
-            int nUCurves = a.ReadInt32();
+            int nUCurves = a.ReadInt();
             uCurves = new SatSkinBaseCurve[ nUCurves ];
             uparams = new double[ nUCurves ];
             for ( int iUCurve = 0; iUCurve < nUCurves; iUCurve++ )
             {
-                uparams[ iUCurve ] = a.ReadLogicalNumber();
+                uparams[ iUCurve ] = a.ReadDouble();
                 uCurves[ iUCurve ] = new SatSkinBaseCurve();
                 uCurves[ iUCurve ].ReadBody( a );
             }
 
-            int nVCurves = a.ReadInt32();
+            int nVCurves = a.ReadInt();
             vCurves = new SatSkinBaseCurve[ nVCurves ];
             vparams = new double[ nVCurves ];
 
             for ( int iVCurve = 0; iVCurve < nVCurves; iVCurve++ )
             {
-                vparams[ iVCurve ] = a.ReadLogicalNumber();
+                vparams[ iVCurve ] = a.ReadDouble();
                 vCurves[ iVCurve ] = new SatSkinBaseCurve();
                 vCurves[ iVCurve ].ReadBody( a );
             }
@@ -88,11 +88,11 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces
             twCv = new ToggleOptions.ToggleOption01( a );
             twVec = new ToggleOptions.ToggleOption01( a );
             twDir = new ToggleOptions.ToggleOption01( a );
-            bFlag = a.ReadInt32();
+            bFlag = a.ReadInt();
 
             // cFlag is stored only from version 216.0 gate 72; older files default it to 0.
             if ( a.Version >= AcisFormat.AcisVersion216_0_Gate72 )
-                cFlag = a.ReadInt32();
+                cFlag = a.ReadInt();
             else
             {
                 cFlag = 0;
@@ -103,23 +103,23 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces
             base.ReadContent( a );
         }
 
-        internal override void Write( SatWriter a )
+        internal override void WriteContent( SatWriterBase a )
         {
             if ( a.Version < AcisFormat.AcisVersion7_0 )
                 throw new SatFormatException( "Unsupported version for writing a loft_spl_sur: " );
 
             // The count written comes from the parameter array length, so uCurves must be at least
             // as long as uparams.
-            a.WriteTabSeparated( this.uparams.Length ); 
+            a.WriteInt( this.uparams.Length ); 
             for (int i = 0; i < this.uparams.Length; i++)
 			{
-                a.WriteTabSeparated( this.uparams[i] );
+                a.WriteDouble( this.uparams[i] );
                 this.uCurves[i].Write( a );
 			}
-            a.WriteTabSeparated( this.vparams.Length ); 
+            a.WriteInt( this.vparams.Length ); 
             for (int i = 0; i < this.vparams.Length; i++)
 			{
-                a.WriteTabSeparated( this.vparams[i] );
+                a.WriteDouble( this.vparams[i] );
                 this.vCurves[i].Write( a );
 			}
 
@@ -130,17 +130,17 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces
                 vrange.WriteInterval( a );
             }
 
-            a.Write( tw ); 
-            a.Write( twCv ); 
-            a.Write( twVec ); 
-            a.Write( twDir ); 
+            a.WriteSymbol( tw ); 
+            a.WriteSymbol( twCv ); 
+            a.WriteSymbol( twVec ); 
+            a.WriteSymbol( twDir ); 
 
-            a.WriteTabSeparated( bFlag );
+            a.WriteInt( bFlag );
 
             if ( a.Version >= AcisFormat.AcisVersion216_0_Gate72 )
-                a.WriteTabSeparated( cFlag );
+                a.WriteInt( cFlag );
 
-            base.Write( a );
+            base.WriteContent( a );
         }
     }
 }

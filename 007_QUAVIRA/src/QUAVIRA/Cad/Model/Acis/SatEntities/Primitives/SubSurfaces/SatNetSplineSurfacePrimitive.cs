@@ -76,7 +76,7 @@ public class SatNetSplineSurfacePrimitive : SatSubSurfacePrimitive
 		}
 		firstCrossParameters = firstList.ToArray();
 		secondCrossParameters = secondList.ToArray();
-		if (reader.Version >= AcisFormat.AcisVersionGate69)
+		if (reader.Version >= AcisFormat.AcisVersion212_0_Gate69)
 		{
 			// Twice the smaller curve count, so 3 and 5 curves give 6 values.
 			int num3 = ((num < num2) ? num : num2) * 2;
@@ -109,22 +109,22 @@ public class SatNetSplineSurfacePrimitive : SatSubSurfacePrimitive
 		ReadApproximation(reader);
 	}
 
-	internal override void WriteContent(SatWriter writer)
+	internal override void WriteContent(SatWriterBase writer)
 	{
 		int num = vCurves.Length;
 		int num2 = uCurves.Length;
 		writer.WriteInt(num);
-		writer.WriteLineBreak();
+		writer.WriteNewLine();
 		for (int i = 0; i < num; i++)
 		{
-			vCurves[i].WriteBody(writer);
+			vCurves[i].Write(writer);
 		}
 		writer.WriteInt(num2);
-		writer.WriteLineBreak();
+		writer.WriteNewLine();
 		for (int i = 0; i < num2; i++)
 		{
-			uCurves[i].WriteBody(writer);
-			writer.WriteLineBreak();
+			uCurves[i].Write(writer);
+			writer.WriteNewLine();
 		}
 		// Index j + i * num walks V fastest within each U curve; this must match the order the
 		// reader appended values in.
@@ -134,10 +134,10 @@ public class SatNetSplineSurfacePrimitive : SatSubSurfacePrimitive
 			{
 				writer.WriteDouble(firstCrossParameters[j + i * num]);
 				writer.WriteDouble(secondCrossParameters[j + i * num]);
-				writer.WriteLineBreak();
+				writer.WriteNewLine();
 			}
 		}
-		if (writer.Version >= AcisFormat.AcisVersionGate69)
+		if (writer.Version >= AcisFormat.AcisVersion212_0_Gate69)
 		{
 			int i = ((num < num2) ? num : num2) * 2;
 			for (int j = 0; j < i; j++)
@@ -146,15 +146,15 @@ public class SatNetSplineSurfacePrimitive : SatSubSurfacePrimitive
 				// Puts a line break after every second value, so each pair sits on its own line.
 				if ((j + 1) % 2 == 0)
 				{
-					writer.WriteLineBreak();
+					writer.WriteNewLine();
 				}
 			}
 			writer.WriteInt(netFlag);
-			writer.WriteLineBreak();
+			writer.WriteNewLine();
 			for (int j = 0; j < num2 * num; j++)
 			{
 				writer.WriteVector(intersectionVectors[j]);
-				writer.WriteLineBreak();
+				writer.WriteNewLine();
 			}
 		}
 		if (writer.Version >= AcisFormat.AcisVersion7_0_Gate64)

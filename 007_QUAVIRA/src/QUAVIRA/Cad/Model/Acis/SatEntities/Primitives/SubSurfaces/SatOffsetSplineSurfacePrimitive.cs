@@ -83,13 +83,13 @@ public class SatOffsetSplineSurfacePrimitive : SatSubSurfacePrimitive
 		}
 	}
 
-	internal override void WriteContent(SatWriter writer)
+	internal override void WriteContent(SatWriterBase writer)
 	{
-		writer.WriteLineBreak();
+		writer.WriteNewLine();
 		QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.Surfaces.SatSurfacePrimitive.WriteSurface(writer, baseSurface);
-		writer.WriteLineBreak();
+		writer.WriteNewLine();
 		writer.WriteDouble(offsetDistance);
-		writer.WriteLineBreak();
+		writer.WriteNewLine();
 		// Stays in step with the reader: four interval bounds appear only below version 5.0, and
 		// the approximation appears only from it on.
 		if (writer.Version < AcisFormat.AcisVersion5_0_Gate48)
@@ -99,18 +99,18 @@ public class SatOffsetSplineSurfacePrimitive : SatSubSurfacePrimitive
 			writer.WriteDouble(vInterval.Start);
 			writer.WriteDouble(vInterval.End);
 		}
-		writer.WriteFlag(firstOption);
+		writer.WriteSymbol(firstOption);
 		if (writer.Version >= AcisFormat.AcisVersion2_2_Gate35)
 		{
-			writer.WriteFlag(secondOption);
+			writer.WriteSymbol(secondOption);
 		}
 		if (writer.Version >= AcisFormat.AcisVersion215_0_Gate71)
 		{
-			writer.WriteFlag(thirdOption);
+			writer.WriteSymbol(thirdOption);
 		}
 		if (writer.Version >= AcisFormat.AcisVersion216_0_Gate72)
 		{
-			writer.WriteFlag(fourthOption);
+			writer.WriteSymbol(fourthOption);
 		}
 		if (writer.Version >= AcisFormat.AcisVersion5_0_Gate48)
 		{

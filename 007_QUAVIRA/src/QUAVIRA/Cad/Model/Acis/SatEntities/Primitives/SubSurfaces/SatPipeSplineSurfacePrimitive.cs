@@ -49,21 +49,21 @@ public class SatPipeSplineSurfacePrimitive : SatTubeSplineSurfacePrimitive
 		}
 	}
 
-	internal override void WriteContent(SatWriter writer)
+	internal override void WriteContent(SatWriterBase writer)
 	{
 		writer.WriteDouble(radius);
-		writer.WriteLineBreak();
+		writer.WriteNewLine();
 		SatCurvePrimitive.WriteCurve(writer, curve);
-		writer.WriteLineBreak();
+		writer.WriteNewLine();
 		SatCurvePrimitive.WriteCurve(writer, secondCurve);
-		writer.WriteLineBreak();
+		writer.WriteNewLine();
 		parameterInterval.WriteInterval(writer);
 		if (AcisFormat.AcisVersion5_0_Gate48 > writer.Version)
 		{
 			if (AcisFormat.AcisVersion3_0_Gate36 <= writer.Version)
 			{
-				discontinuityInfoU.WriteTo(writer);
-				discontinuityInfoV.WriteTo(writer);
+				discontinuityInfoU.WriteValues(writer);
+				discontinuityInfoV.WriteValues(writer);
 			}
 		}
 		else

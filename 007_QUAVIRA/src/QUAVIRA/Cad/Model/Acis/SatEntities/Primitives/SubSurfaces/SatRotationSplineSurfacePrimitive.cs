@@ -49,22 +49,22 @@ public class SatRotationSplineSurfacePrimitive : SatSubSurfacePrimitive
 	/// <summary>
 	/// Mirrors the field order of ReadContent so a written file reads back the same way.
 	/// </summary>
-	internal override void WriteContent(SatWriter writer)
+	internal override void WriteContent(SatWriterBase writer)
 	{
-		writer.WriteLineBreak();
+		writer.WriteNewLine();
 		SatCurvePrimitive.WriteCurve(writer, profileCurve);
-		writer.WriteLineBreak();
-		writer.WritePoint(axisOrigin);
+		writer.WriteNewLine();
+		writer.WritePosition(axisOrigin);
 		writer.WriteVector(axisDirection);
-		writer.WriteLineBreak();
+		writer.WriteNewLine();
 		if (writer.Version < AcisFormat.AcisVersion5_0_Gate48)
 		{
 			intervalInUDirection.WriteInterval(writer);
 			intervalInVDirection.WriteInterval(writer);
 			if (writer.Version >= AcisFormat.AcisVersion3_0_Gate36)
 			{
-				discontinuityInfoU.WriteTo(writer);
-				discontinuityInfoV.WriteTo(writer);
+				discontinuityInfoU.WriteValues(writer);
+				discontinuityInfoV.WriteValues(writer);
 			}
 		}
 		else

@@ -17,9 +17,9 @@ public class SatRuledTaperSplineSurfacePrimitive : SatEdgeTaperSplineSurfacePrim
 	/// Adds extra fields after the base taper data, each gated by a version, so older versions stop
 	/// earlier.
 	/// </summary>
-	internal override void ReadData(SatReaderBase reader)
+	internal override void ReadContent(SatReaderBase reader)
 	{
-		base.ReadData(reader);
+		base.ReadContent(reader);
 		if (reader.Version >= AcisFormat.AcisVersion3_0_Gate38)
 		{
 			sinValue = reader.ReadDouble();
@@ -31,9 +31,9 @@ public class SatRuledTaperSplineSurfacePrimitive : SatEdgeTaperSplineSurfacePrim
 		}
 	}
 
-	internal override void WriteData(SatWriter writer)
+	internal override void WriteContent(SatWriterBase writer)
 	{
-		base.WriteData(writer);
+		base.WriteContent(writer);
 		// The sine and cosine pair and the ruled type must be written in the same order they are
 		// read.
 		if (writer.Version >= AcisFormat.AcisVersion3_0_Gate38)

@@ -64,27 +64,27 @@ public class SatSkinSplineSurfacePrimitive : SatSubSurfacePrimitive
 		base.ReadContent(reader);
 	}
 
-	internal override void WriteContent(SatWriter writer)
+	internal override void WriteContent(SatWriterBase writer)
 	{
 		if (AcisFormat.AcisVersion2_2_Gate32 <= writer.Version)
 		{
-			writer.WriteFlag(firstOption);
-			writer.WriteFlag(secondOption);
-			writer.WriteFlag(thirdOption);
+			writer.WriteSymbol(firstOption);
+			writer.WriteSymbol(secondOption);
+			writer.WriteSymbol(thirdOption);
 		}
 		int num = netCurves.Length;
 		writer.WriteInt(num);
-		writer.WriteLineBreak();
+		writer.WriteNewLine();
 		for (int i = 0; i < num; i++)
 		{
-			netCurves[i].WriteBody(writer);
-			writer.WriteLineBreak();
+			netCurves[i].Write(writer);
+			writer.WriteNewLine();
 		}
 		if (AcisFormat.AcisVersion4_0_Gate42 <= writer.Version)
 		{
 			num = extraCurves.Length;
 			writer.WriteInt(num);
-			writer.WriteLineBreak();
+			writer.WriteNewLine();
 			for (int i = 0; i < num; i++)
 			{
 				SatCurvePrimitive.WriteCurve(writer, extraCurves[i]);

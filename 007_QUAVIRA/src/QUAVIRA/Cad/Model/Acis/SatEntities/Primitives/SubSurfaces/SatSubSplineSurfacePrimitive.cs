@@ -25,7 +25,7 @@ public class SatSubSplineSurfacePrimitive : SatSubSurfacePrimitive
 	{
 		// The tag name switches at the same version gate that the net surface uses for its extra
 		// data.
-		if (version >= AcisFormat.AcisVersionGate69)
+		if (version >= AcisFormat.AcisVersion212_0_Gate69)
 		{
 			return "sub_spl_sur";
 		}
@@ -39,7 +39,7 @@ public class SatSubSplineSurfacePrimitive : SatSubSurfacePrimitive
 		subSurface = QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.Surfaces.SatSurfacePrimitive.ReadSurface(reader);
 	}
 
-	internal override void WriteContent(SatWriter writer)
+	internal override void WriteContent(SatWriterBase writer)
 	{
 		uRange.WriteInterval(writer);
 		vRange.WriteInterval(writer);
@@ -50,11 +50,11 @@ public class SatSubSplineSurfacePrimitive : SatSubSurfacePrimitive
 	/// Left empty on purpose, so this type neither reads nor writes any trailing data that the base
 	/// class would handle.
 	/// </summary>
-	internal override void ReadTrailingData(SatReaderBase reader)
+	internal override void ReadContentBinaryFormat(SatReaderBase reader)
 	{
 	}
 
-	internal override void WriteTrailingData(SatWriter writer)
+	internal override void WriteFlag(SatWriterBase writer)
 	{
 	}
 }

@@ -43,11 +43,11 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces
 		/// <returns>The sub surface.</returns>
 		internal static SatSubSurfacePrimitive ReadSubEntity(SatReaderBase reader)
 		{
-			reader.BeginEntity();
+			reader.ReadSubtypeStart();
 
 			SatSubSurfacePrimitive subSurface;
 
-			string type = reader.ReadToken();
+			string type = reader.ReadIdentifier();
 			if (type == SatTokenConstants.Pointer)
 			{
 				int index = reader.ReadInt();
@@ -73,7 +73,7 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces
 				subSurface.ReadContentBinaryFormat(reader);
 			}
 
-			reader.EndEntity();
+			reader.ReadSubtypeEnd();
 			return subSurface;
 		}
 		/// <summary>
@@ -81,34 +81,34 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces
 		/// </summary>
 		/// <param name="writer">Writer to write to.</param>
 		/// <param name="subSurface">Sub surfacet o write.</param>
-		internal static void WriteSubEntity(SatWriter writer, SatSubSurfacePrimitive subSurface)
+		internal static void WriteSubEntity(SatWriterBase writer, SatSubSurfacePrimitive subSurface)
 		{
-			writer.BeginEntity();
+			writer.WriteTrue();
 
 			int index = writer.SubEntityIndex(subSurface);
 			if (index == -1)
 			{
 				writer.RegisterNextSubEntity(subSurface);
-				string tag = subSurface.GetTag(writer.FormatVersion);
-				writer.WriteToken(tag);
+				string tag = subSurface.GetTag(writer.Version);
+				writer.WriteIdentifier(tag);
 				subSurface.WriteIndex(writer);
 				subSurface.WriteContent(writer);
 				subSurface.WriteFlag(writer);
 			}
 			else
 			{
-				writer.WriteToken(SatTokenConstants.Pointer);
+				writer.WriteIdentifier(SatTokenConstants.Pointer);
 				writer.WriteInt(index);
 			}
 
-			writer.EndEntity();
+			writer.WriteFalse();
 		}
 
 		internal override void ReadContent(SatReaderBase reader)
 		{
 			ReadApproximation(reader);
 		}
-		internal override void WriteContent(SatWriter writer)
+		internal override void WriteContent(SatWriterBase writer)
 		{
 			WriteApproximation(writer);
 		}
@@ -118,7 +118,7 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces
 		}
 		internal void ReadApproximation(SatReaderBase reader)
 		{
-            if (reader.CurrentFormatVersion >= AcisFormat.AcisVersion5_0_Gate48)
+            if (reader.Version >= AcisFormat.AcisVersion5_0_Gate48)
 			{
 				approximationLevel = (ApproximationLevel)reader.ReadEnum(ApproximationLevelEnumValues);
 			}
@@ -130,8 +130,8 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces
 			if (approximationLevel == ApproximationLevel.Full)
 			{
 				nestedSpline = new SatSplineSurface3DPrimitive();
-				nestedSpline.ReadContentTextFormat(reader);
-				if (reader.CurrentFormatVersion >= AcisFormat.AcisVersion1_3_Gate06)
+				nestedSpline.ReadData(reader);
+				if (reader.Version >= AcisFormat.AcisVersion1_3_Gate06)
 				{
 					fitTolerance = reader.ReadDouble();
 				}
@@ -160,7 +160,7 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces
                 singularityInVDirection = reader.ReadEnum(SingularityStateEnumValues);
             }
 
-			if (reader.CurrentFormatVersion >= AcisFormat.AcisVersion3_0_Gate36)
+			if (reader.Version >= AcisFormat.AcisVersion3_0_Gate36)
 			{
 				discontinuityInfoU = new SatDiscontinuity(reader);
 				discontinuityInfoV = new SatDiscontinuity(reader);
@@ -180,21 +180,21 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces
 			}
 			return values.ToArray();
 		}
-		internal void WriteApproximation(SatWriter writer)
+		internal void WriteApproximation(SatWriterBase writer)
 		{
-            if (writer.FormatVersion >= AcisFormat.AcisVersion5_0_Gate48)
+            if (writer.Version >= AcisFormat.AcisVersion5_0_Gate48)
 			{
-				writer.WriteEnum(ApproximationLevelEnumValues, (int)approximationLevel);
+				writer.WriteIdentifier(ApproximationLevelEnumValues, (int)approximationLevel);
 			}
 
 			if (approximationLevel == ApproximationLevel.Full)
 			{
-				nestedSpline.WriteContentTextFormat(writer);
-				if (writer.FormatVersion >= AcisFormat.AcisVersion1_3_Gate06)
+				nestedSpline.WriteData(writer);
+				if (writer.Version >= AcisFormat.AcisVersion1_3_Gate06)
 				{
 					writer.WriteDouble(fitTolerance);
 				}
-				writer.WriteEntryTerminator();
+				writer.WriteNewLine();
 			}
             else if (approximationLevel == ApproximationLevel.Summary)
             {
@@ -211,32 +211,32 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces
                     writer.WriteDouble(summaryVValues[i]);
                 }
                 writer.WriteDouble(fitTolerance);
-                writer.WriteEnum(CurveOpenStateEnumValues, surfaceOpenStateInUDirection);
-                writer.WriteEnum(CurveOpenStateEnumValues, surfaceOpenStateInVDirection);
-                writer.WriteEnum(SingularityStateEnumValues, singularityInUDirection);
-                writer.WriteEnum(SingularityStateEnumValues, singularityInVDirection);
-                writer.WriteEntryTerminator();
+                writer.WriteIdentifier(CurveOpenStateEnumValues, surfaceOpenStateInUDirection);
+                writer.WriteIdentifier(CurveOpenStateEnumValues, surfaceOpenStateInVDirection);
+                writer.WriteIdentifier(SingularityStateEnumValues, singularityInUDirection);
+                writer.WriteIdentifier(SingularityStateEnumValues, singularityInVDirection);
+                writer.WriteNewLine();
             }
             else if (approximationLevel == ApproximationLevel.None)
             {
                 intervalInUDirection.WriteInterval(writer);
                 intervalInVDirection.WriteInterval(writer);
-                writer.WriteEnum(CurveOpenStateEnumValues, surfaceOpenStateInUDirection);
-                writer.WriteEnum(CurveOpenStateEnumValues, surfaceOpenStateInVDirection);
-                writer.WriteEnum(SingularityStateEnumValues, singularityInUDirection);
-                writer.WriteEnum(SingularityStateEnumValues, singularityInVDirection);
-                writer.WriteEntryTerminator();
+                writer.WriteIdentifier(CurveOpenStateEnumValues, surfaceOpenStateInUDirection);
+                writer.WriteIdentifier(CurveOpenStateEnumValues, surfaceOpenStateInVDirection);
+                writer.WriteIdentifier(SingularityStateEnumValues, singularityInUDirection);
+                writer.WriteIdentifier(SingularityStateEnumValues, singularityInVDirection);
+                writer.WriteNewLine();
             }
 
-			if (writer.FormatVersion >= AcisFormat.AcisVersion3_0_Gate36)
+			if (writer.Version >= AcisFormat.AcisVersion3_0_Gate36)
 			{
-				discontinuityInfoU.WriteContentTextFormatCore(writer);
-				discontinuityInfoV.WriteContentTextFormatCore(writer);
+				discontinuityInfoU.WriteValues(writer);
+				discontinuityInfoV.WriteValues(writer);
 			}
 		}
 		internal void ReadIndex(SatReaderBase reader)
 		{
-            if (reader.CurrentFormatVersion >= AcisFormat.TypeIndexVersion)
+            if (reader.Version >= AcisFormat.TypeIndexVersion)
 			{
 				typeIndex = reader.ReadInt();
 				return;
@@ -246,23 +246,23 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces
 		}
 		internal virtual void ReadContentBinaryFormat(SatReaderBase reader)
 		{
-            if (reader.CurrentFormatVersion >= AcisFormat.AcisVersion215_0_Gate71)
+            if (reader.Version >= AcisFormat.AcisVersion215_0_Gate71)
 			{
 				flags = new ToggleOptions.ToggleOption01(reader);
 			}
 		}
-		internal virtual void WriteIndex(SatWriter writer)
+		internal virtual void WriteIndex(SatWriterBase writer)
 		{
-			if (writer.FormatVersion >= AcisFormat.TypeIndexVersion)
+			if (writer.Version >= AcisFormat.TypeIndexVersion)
 			{
                 writer.WriteInt(typeIndex);
 			}
 		}
-		internal virtual void WriteFlag(SatWriter writer)
+		internal virtual void WriteFlag(SatWriterBase writer)
 		{
-			if (writer.FormatVersion >= AcisFormat.AcisVersion215_0_Gate71)
+			if (writer.Version >= AcisFormat.AcisVersion215_0_Gate71)
 			{
-				writer.WriteFlag(flags);
+				writer.WriteSymbol(flags);
 			}
 		}
 
@@ -331,17 +331,17 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces
 				{ SatHelixSplineSurfacePrimitive.TagName, () => { return new SatHelixSplineSurfacePrimitive(); } },
 				{ SatSubSplineSurfacePrimitive.TagName, () => { return new SatSubSplineSurfacePrimitive(); } },
 				{ SatSubSplineSurfacePrimitive.OldTagName, () => { return new SatSubSplineSurfacePrimitive(); } },
-				{ SatTubeSplineSurfacePrimitive.TagName, () => { return new SatTubeSplineSurfacePrimitive(); } },
+				{ SatTubeSplineSurfacePrimitive.OldTagName, () => { return new SatTubeSplineSurfacePrimitive(); } },
 				{ SatPipeSplineSurfacePrimitive.TagName, () => { return new SatPipeSplineSurfacePrimitive(); } },
 				{ SatPipeSplineSurfacePrimitive.OldTagName, () => { return new SatPipeSplineSurfacePrimitive(); } },
 				{ SatVertexBlendSplineSurfacePrimitive.TagName, () => { return new SatVertexBlendSplineSurfacePrimitive(); } },
 				{ SatVertexBlendSplineSurfacePrimitive.OldTagName, () => { return new SatVertexBlendSplineSurfacePrimitive(); } },
-				{ SatVarBlendSplineSurfacePrimitive.TagName, () => { return new SatVarBlendSplineSurfacePrimitive(); } },
+				{ SatVarBlendSplineSurfacePrimitive.OldTagName, () => { return new SatVarBlendSplineSurfacePrimitive(); } },
 				{ SatSurfaceSurfaceVarBlendSplineSurfacePrimitive.TagName, () => { return new SatSurfaceSurfaceVarBlendSplineSurfacePrimitive(); } },
 				{ SatSurfaceSurfaceVarBlendSplineSurfacePrimitive.OldTagName, () => { return new SatSurfaceSurfaceVarBlendSplineSurfacePrimitive(); } },
-				{ SatTaperSplineSurfacePrimitive.TagName, () => { return new SatTaperSplineSurfacePrimitive(); } },
+				{ SatTaperSplineSurfacePrimitive.OrthoTagName, () => { return new SatTaperSplineSurfacePrimitive(); } },
 				{ SatTaperSplineSurfacePrimitive.OldTagName, () => { return new SatTaperSplineSurfacePrimitive(); } },
-				{ SatTaperSplineSurfacePrimitive.OldTagName2, () => { return new SatTaperSplineSurfacePrimitive(); } },
+				{ SatTaperSplineSurfacePrimitive.OldOrthoTagName, () => { return new SatTaperSplineSurfacePrimitive(); } },
 				{ SatRuledTaperSplineSurfacePrimitive.TagName, () => { return new SatRuledTaperSplineSurfacePrimitive(); } },
 				{ SatSweptTaperSplineSurfacePrimitive.TagName, () => { return new SatSweptTaperSplineSurfacePrimitive(); } },
 				{ SatRuledTaperSplineSurfacePrimitive.OldTagName, () => { return new SatRuledTaperSplineSurfacePrimitive(); } },

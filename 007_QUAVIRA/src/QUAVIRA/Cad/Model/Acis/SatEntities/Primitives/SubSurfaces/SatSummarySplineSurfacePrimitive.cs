@@ -44,14 +44,14 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces
 
 		internal override void ReadContent(SatReaderBase reader)
 		{
-			curveInUDirection = SatCurvePrimitive.Create(reader);
-			curveInVDirection = SatCurvePrimitive.Create(reader);
-			point = reader.ReadPoint3DWithoutSpaceZip();
-			if (reader.CurrentFormatVersion < AcisFormat.AcisVersion5_0_Gate48)
+			curveInUDirection = SatCurvePrimitive.ReadCurve(reader);
+			curveInVDirection = SatCurvePrimitive.ReadCurve(reader);
+			point = reader.ReadPoint();
+			if (reader.Version < AcisFormat.AcisVersion5_0_Gate48)
 			{
 				intervalInUDirection = new BasicSatInterval(reader);
 				intervalInVDirection = new BasicSatInterval(reader);
-				if (reader.CurrentFormatVersion >= AcisFormat.AcisVersion3_0_Gate36)
+				if (reader.Version >= AcisFormat.AcisVersion3_0_Gate36)
 				{
 					discontinuityInfoU = new SatDiscontinuity(reader);
 					discontinuityInfoV = new SatDiscontinuity(reader);
@@ -62,23 +62,23 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces
 				ReadApproximation(reader);
 			}
 		}
-		internal override void WriteContent(SatWriter writer)
+		internal override void WriteContent(SatWriterBase writer)
 		{
-			writer.WriteEntryTerminator();
-			SatCurvePrimitive.Write(writer, curveInUDirection);
-			writer.WriteEntryTerminator();
-			SatCurvePrimitive.Write(writer, curveInVDirection);
-			writer.WriteEntryTerminator();
-			writer.WritePoint3DWithoutSpaceZip(point);
-			writer.WriteEntryTerminator();
-			if (writer.FormatVersion < AcisFormat.AcisVersion5_0_Gate48)
+			writer.WriteNewLine();
+			SatCurvePrimitive.WriteCurve(writer, curveInUDirection);
+			writer.WriteNewLine();
+			SatCurvePrimitive.WriteCurve(writer, curveInVDirection);
+			writer.WriteNewLine();
+			writer.WritePosition(point);
+			writer.WriteNewLine();
+			if (writer.Version < AcisFormat.AcisVersion5_0_Gate48)
 			{
 				intervalInUDirection.WriteInterval(writer);
 				intervalInVDirection.WriteInterval(writer);
-				if (writer.FormatVersion >= AcisFormat.AcisVersion3_0_Gate36)
+				if (writer.Version >= AcisFormat.AcisVersion3_0_Gate36)
 				{
-					discontinuityInfoU.WriteContentTextFormatCore(writer);
-					discontinuityInfoV.WriteContentTextFormatCore(writer);
+					discontinuityInfoU.WriteValues(writer);
+					discontinuityInfoV.WriteValues(writer);
 				}
 			}
 			else

@@ -32,19 +32,19 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces
 		internal override void ReadContent(SatReaderBase reader)
 		{
 			firstOption = new ToggleOptions.ToggleOption21(reader);
-			profileCurve = SatCurvePrimitive.Create(reader);
-			pathCurve = SatCurvePrimitive.Create(reader);
+			profileCurve = SatCurvePrimitive.ReadCurve(reader);
+			pathCurve = SatCurvePrimitive.ReadCurve(reader);
 			secondOption = new ToggleOptions.ToggleOption21(reader);
-			normal = reader.ReadVector3DWithoutSpaceZip();
-			if (reader.CurrentFormatVersion >= AcisFormat.TypeIndexVersion)
+			normal = reader.ReadVector();
+			if (reader.Version >= AcisFormat.TypeIndexVersion)
 			{
-				skewDirection = reader.ReadVector3DWithoutSpaceZip();
+				skewDirection = reader.ReadVector();
 			}
-			point = reader.ReadPoint3DWithoutSpaceZip();
-			referencePoint = reader.ReadVector3DWithoutSpaceZip();
-			normalEvaluation = reader.ReadVector3DWithoutSpaceZip();
-			skewVector = reader.ReadVector3DWithoutSpaceZip();
-			if (reader.CurrentFormatVersion < AcisFormat.AcisVersion5_0_Gate48)
+			point = reader.ReadPoint();
+			referencePoint = reader.ReadVector();
+			normalEvaluation = reader.ReadVector();
+			skewVector = reader.ReadVector();
+			if (reader.Version < AcisFormat.AcisVersion5_0_Gate48)
 			{
 				scaling = reader.ReadDouble();
 				skewness = reader.ReadDouble();
@@ -53,7 +53,7 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces
 			maxEdgeBlend = reader.ReadDouble();
 			firstParameter = reader.ReadDouble();
 			secondParameter = reader.ReadDouble();
-			if (reader.CurrentFormatVersion >= AcisFormat.AcisVersion2_2_Gate34)
+			if (reader.Version >= AcisFormat.AcisVersion2_2_Gate34)
 			{
 				law1.ReadFrom(reader);
 				law2.ReadFrom(reader);
@@ -62,46 +62,46 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces
 
 			base.ReadContent(reader);
 		}
-		internal override void WriteContent(SatWriter writer)
+		internal override void WriteContent(SatWriterBase writer)
 		{
-			writer.WriteFlag(firstOption);
-			writer.WriteEntryTerminator();
-			SatCurvePrimitive.Write(writer, profileCurve);
-			writer.WriteEntryTerminator();
-			SatCurvePrimitive.Write(writer, pathCurve);
-			writer.WriteEntryTerminator();
-			writer.WriteFlag(secondOption);
-			writer.WriteEntryTerminator();
-			writer.WriteVector3DWithoutSpaceZip(normal);
-			writer.WriteEntryTerminator();
-			if (writer.FormatVersion >= AcisFormat.TypeIndexVersion)
+			writer.WriteSymbol(firstOption);
+			writer.WriteNewLine();
+			SatCurvePrimitive.WriteCurve(writer, profileCurve);
+			writer.WriteNewLine();
+			SatCurvePrimitive.WriteCurve(writer, pathCurve);
+			writer.WriteNewLine();
+			writer.WriteSymbol(secondOption);
+			writer.WriteNewLine();
+			writer.WriteVector(normal);
+			writer.WriteNewLine();
+			if (writer.Version >= AcisFormat.TypeIndexVersion)
 			{
-				writer.WriteVector3DWithoutSpaceZip(skewDirection);
-				writer.WriteEntryTerminator();
+				writer.WriteVector(skewDirection);
+				writer.WriteNewLine();
 			}
-			writer.WritePoint3DWithoutSpaceZip(point);
-			writer.WriteEntryTerminator();
-			writer.WriteVector3DWithoutSpaceZip(referencePoint);
-			writer.WriteEntryTerminator();
-			writer.WriteVector3DWithoutSpaceZip(normalEvaluation);
-			writer.WriteEntryTerminator();
-			writer.WriteVector3DWithoutSpaceZip(skewVector);
-			writer.WriteEntryTerminator();
-			if (writer.FormatVersion < AcisFormat.AcisVersion5_0_Gate48)
+			writer.WritePosition(point);
+			writer.WriteNewLine();
+			writer.WriteVector(referencePoint);
+			writer.WriteNewLine();
+			writer.WriteVector(normalEvaluation);
+			writer.WriteNewLine();
+			writer.WriteVector(skewVector);
+			writer.WriteNewLine();
+			if (writer.Version < AcisFormat.AcisVersion5_0_Gate48)
 			{
 				writer.WriteDouble(scaling);
 				writer.WriteDouble(skewness);
 			}
 			writer.WriteDouble(minEdgeBlend);
 			writer.WriteDouble(maxEdgeBlend);
-			writer.WriteEntryTerminator();
+			writer.WriteNewLine();
 			writer.WriteDouble(firstParameter);
 			writer.WriteDouble(secondParameter);
-			if (writer.FormatVersion >= AcisFormat.AcisVersion2_2_Gate34)
+			if (writer.Version >= AcisFormat.AcisVersion2_2_Gate34)
 			{
-				law1.WriteContentTextFormatCore(writer);
-				law2.WriteContentTextFormatCore(writer);
-				law3.WriteContentTextFormatCore(writer);
+				law1.WriteTo(writer);
+				law2.WriteTo(writer);
+				law3.WriteTo(writer);
 			}
 
 			base.WriteContent(writer);

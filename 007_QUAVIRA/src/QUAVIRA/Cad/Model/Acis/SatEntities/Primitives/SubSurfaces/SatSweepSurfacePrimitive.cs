@@ -23,7 +23,7 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces
         /// Subclass fields come before the base content here, so the base fields are read last;
         /// reordering would misalign every later value.
         /// </summary>
-        internal override void ReadContent(SatReader reader)
+        internal override void ReadContent(SatReaderBase reader)
         {
             m_SweepType = new ToggleOptions.ToggleOption13(reader);
             m_SweepDirection = reader.ReadInt();
@@ -34,17 +34,17 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces
             // tests the same toggle, so the two stay in step.
             if (m_SweepOption.IsEnabled)
             {
-                m_SweepPoint = reader.ReadPoint3D();
-                m_SweepAxis = reader.ReadVector3D();
+                m_SweepPoint = reader.ReadPoint();
+                m_SweepAxis = reader.ReadVector();
             }
             // Reference frame fields exist only from this format version on; older files carry
             // nothing here, and the fields keep their defaults.
             if (reader.Version >= AcisFormat.AcisVersion215_0_Gate71)
             {
-                m_SweepRefCentre = reader.ReadPoint3D();
-                m_SweepRefX = reader.ReadVector3D();
-                m_SweepRefY = reader.ReadVector3D();
-                m_SweepRefZ = reader.ReadVector3D();
+                m_SweepRefCentre = reader.ReadPoint();
+                m_SweepRefX = reader.ReadVector();
+                m_SweepRefY = reader.ReadVector();
+                m_SweepRefZ = reader.ReadVector();
             }
             m_SweepProfileAlignment = reader.ReadInt();
             m_SweepProfile = new ToggleOptions.ToggleOption15(reader);
@@ -80,32 +80,32 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces
         /// Mirrors ReadContent in exactly the same order and under the same version and toggle
         /// conditions, with the base content written last.
         /// </summary>
-        internal override void Write(SatWriter writer)
+        internal override void WriteContent(SatWriterBase writer)
         {
-            writer.WriteToggle(m_SweepType);
+            writer.WriteSymbol(m_SweepType);
             writer.WriteInt(m_SweepDirection);
             SatCurvePrimitive.WriteCurve(writer, m_SweepPath);
             m_PathRange.WriteInterval(writer);
-            writer.WriteToggle(m_SweepOption);
+            writer.WriteSymbol(m_SweepOption);
             if (m_SweepOption.IsEnabled)
             {
-                writer.WritePoint3D(m_SweepPoint);
-                writer.WriteVector3D(m_SweepAxis);
+                writer.WritePosition(m_SweepPoint);
+                writer.WriteVector(m_SweepAxis);
             }
             if (writer.Version >= AcisFormat.AcisVersion215_0_Gate71)
             {
-                writer.WritePoint3D(m_SweepRefCentre);
-                writer.WriteVector3D(m_SweepRefX);
-                writer.WriteVector3D(m_SweepRefY);
-                writer.WriteVector3D(m_SweepRefZ);
+                writer.WritePosition(m_SweepRefCentre);
+                writer.WriteVector(m_SweepRefX);
+                writer.WriteVector(m_SweepRefY);
+                writer.WriteVector(m_SweepRefZ);
             }
             writer.WriteInt(m_SweepProfileAlignment);
-            writer.WriteToggle(m_SweepProfile);
+            writer.WriteSymbol(m_SweepProfile);
             SatCurvePrimitive.WriteCurve(writer, m_ChamRadiusCurve);
             m_ChamRadiusEdge.WriteInterval(writer);
             writer.WriteDouble(m_ChamSurfaceRelativity);
-            writer.WriteToggle(m_ChamLaw);
-            writer.WriteToggle(m_ProjectCurveView);
+            writer.WriteSymbol(m_ChamLaw);
+            writer.WriteSymbol(m_ProjectCurveView);
             SatCurvePrimitive.WriteCurve(writer, m_SecondProfileCurve);
             m_SecondProfileEdge.WriteInterval(writer);
             writer.WriteInt(m_SecondProfileStart);
@@ -118,18 +118,18 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces
             writer.WriteDouble(m_SecondProfileFinishAngle);
             if (writer.Version >= AcisFormat.AcisVersion215_0_Gate71)
             {
-                writer.WriteToggle(m_FirstInterPosition);
+                writer.WriteSymbol(m_FirstInterPosition);
             }
-            writer.WriteToggle(m_FirstInterGeometry);
-            writer.WriteToggle(m_SecondInterGeometry);
-            base.Write(writer);
+            writer.WriteSymbol(m_FirstInterGeometry);
+            writer.WriteSymbol(m_SecondInterGeometry);
+            base.WriteContent(writer);
         }
 
 
         /// <summary>
         /// Returns a fixed index whatever the reader's state.
         /// </summary>
-        internal override int ReadSpecialIndex(SatReader reader)
+        internal override int ReadSpecialIndex(SatReaderBase reader)
         {
             return 21201;
         }

@@ -16,9 +16,9 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces
         }
 
 
-        internal override void ReadData(SatReader reader)
+        internal override void ReadContent(SatReaderBase reader)
         {
-            base.ReadData(reader);
+            base.ReadContent(reader);
             // Files older than this version carry no sine and cosine values, so both stay at zero
             // when read from such files.
             if (reader.Version >= AcisFormat.AcisVersion3_0_Gate38)
@@ -29,9 +29,9 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces
         }
 
 
-        internal override void Write(SatWriter writer)
+        internal override void WriteContent(SatWriterBase writer)
         {
-            base.Write(writer);
+            base.WriteContent(writer);
             if (writer.Version >= AcisFormat.AcisVersion3_0_Gate38)
             {
                 writer.WriteDouble(sinValue);

@@ -31,30 +31,30 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces
         }
 
 
-        internal override void ReadBody(SatReader reader)
+        internal override void ReadContent(SatReaderBase reader)
         {
-            base.ReadBody(reader);
+            base.ReadContent(reader);
             // Resets the flag first, so that files older than the gate, which store no toggle,
             // read as not orthogonal.
             isOrtho.IsEnabled = false;
             if (reader.Version >= AcisFormat.AcisVersion3_0_Gate38)
             {
-                reader.ReadToggle(isOrtho);
+                reader.ReadFlag(isOrtho);
             }
         }
 
 
-        internal override void Write(SatWriter writer)
+        internal override void WriteContent(SatWriterBase writer)
         {
-            base.Write(writer);
+            base.WriteContent(writer);
             if (writer.Version >= AcisFormat.AcisVersion3_0_Gate38)
             {
-                writer.WriteToggle(isOrtho);
+                writer.WriteSymbol(isOrtho);
             }
         }
 
 
-        internal override int GetVersionRequirement(SatReader reader)
+        internal override int ReadSpecialIndex(SatReaderBase reader)
         {
             return 20900;
         }

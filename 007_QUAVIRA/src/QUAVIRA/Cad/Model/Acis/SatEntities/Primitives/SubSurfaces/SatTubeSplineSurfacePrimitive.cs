@@ -17,7 +17,7 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces
         }
 
 
-        internal override void ReadContent(SatReader reader)
+        internal override void ReadContent(SatReaderBase reader)
         {
             base.ReadContent(reader);
             // In pipe mode the record ends after the base content. Writing checks the same flag,
@@ -31,9 +31,9 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces
         }
 
 
-        internal override void Write(SatWriter writer)
+        internal override void WriteContent(SatWriterBase writer)
         {
-            base.Write(writer);
+            base.WriteContent(writer);
             if (isPipeMode)
             {
                 return;

@@ -20,7 +20,7 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces
         /// Base content comes first, then the center curve and cross-section toggle, then fields
         /// gated by version in ascending order.
         /// </summary>
-        internal override void ReadContent(SatReader reader)
+        internal override void ReadContent(SatReaderBase reader)
         {
             base.ReadContent(reader);
             centerCurve = SatCurvePrimitive.ReadCurve(reader);
@@ -37,8 +37,8 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces
                 lawRange = new BasicSatInterval(reader);
                 height = new Curves.SatSpline2DPrimitive();
                 angle = new Curves.SatSpline2DPrimitive();
-                height.Read(reader);
-                angle.Read(reader);
+                height.ReadData(reader);
+                angle.ReadData(reader);
             }
         }
 
@@ -46,24 +46,24 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces
         /// <summary>
         /// Line breaks only lay out the text. The fields and their gating must match ReadContent.
         /// </summary>
-        internal override void Write(SatWriter writer)
+        internal override void WriteContent(SatWriterBase writer)
         {
-            base.Write(writer);
+            base.WriteContent(writer);
             SatCurvePrimitive.WriteCurve(writer, centerCurve);
-            writer.WriteLineBreak();
-            writer.WriteToggle(varCrossSection);
-            writer.WriteLineBreak();
+            writer.WriteNewLine();
+            writer.WriteSymbol(varCrossSection);
+            writer.WriteNewLine();
             if (AcisFormat.AcisVersion4_0_Gate45 <= writer.Version)
             {
-                writer.WriteToggle(orientedCenter);
-                writer.WriteLineBreak();
+                writer.WriteSymbol(orientedCenter);
+                writer.WriteNewLine();
             }
             if (AcisFormat.AcisVersion14_0 <= writer.Version)
             {
                 lawRange.WriteInterval(writer);
-                height.Write(writer);
-                angle.Write(writer);
-                writer.WriteLineBreak();
+                height.WriteData(writer);
+                angle.WriteData(writer);
+                writer.WriteNewLine();
             }
         }
 

@@ -30,24 +30,24 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces
             };
 
 
-        void ISatEntity.Read(SatReader reader)
+        void ISatEntity.ReadFrom(SatReaderBase reader)
         {
             ReadBody(reader);
         }
 
 
-        void ISatEntity.Write(SatWriter writer)
+        void ISatEntity.WriteTo(SatWriterBase writer)
         {
             Write(writer);
         }
 
 
-        internal virtual void ReadBody(SatReader reader)
+        internal virtual void ReadBody(SatReaderBase reader)
         {
             // Shifts indices at or above G2Continuous down by one. For example, file index 5
             // ("const_radius_xsec") becomes 4 (G2Continuous), and file index 4 ("chamfer_xsec")
             // becomes 3 (RoundChamfer).
-            int crossSelIndex = reader.ReadEnumIndex(CrossSectionTypeEnumValues);
+            int crossSelIndex = reader.ReadEnum(CrossSectionTypeEnumValues);
             if (crossSelIndex >= (int)CrossSectionType.G2Continuous)
             {
                 crossSelIndex--;
@@ -78,7 +78,7 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces
         }
 
 
-        internal virtual void Write(SatWriter writer)
+        internal virtual void Write(SatWriterBase writer)
         {
             // Applies the reverse of the read shift. G2Continuous (4) is written as file index 5.
             int crossSelIndex = (int)crossSelectionType;
@@ -86,7 +86,7 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces
             {
                 crossSelIndex++;
             }
-            writer.WriteEnumIndex(CrossSectionTypeEnumValues, crossSelIndex);
+            writer.WriteIdentifier(CrossSectionTypeEnumValues, crossSelIndex);
             switch (crossSelectionType)
             {
             case CrossSectionType.Circular:
@@ -96,7 +96,7 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces
                 writer.WriteDouble(weight2);
                 break;
             case CrossSectionType.RoundChamfer:
-                writer.WriteToggle(varRadOrRoundChamfer);
+                writer.WriteSymbol(varRadOrRoundChamfer);
                 if (varRadOrRoundChamfer.IsEnabled)
                 {
                     QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces.VarRadius.SatVariableRadius.WriteVariableRadius(writer, varRadFunc);

@@ -13,7 +13,7 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces
         public const string TagName = "VBL_SURF";
 
 
-        internal override int ReadSpecialIndex(SatReader reader)
+        internal override int ReadSpecialIndex(SatReaderBase reader)
         {
             return 20900;
         }
@@ -30,7 +30,7 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces
         }
 
 
-        internal override void ReadContent(SatReader reader)
+        internal override void ReadContent(SatReaderBase reader)
         {
             int profileCount = reader.ReadInt();
             // A negative count throws. A count of zero gives an empty profile array.
@@ -49,7 +49,7 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces
         }
 
 
-        internal override void Write(SatWriter writer)
+        internal override void WriteContent(SatWriterBase writer)
         {
             // Writes the count first so that ReadContent knows how many geometry records to read
             // back.
@@ -64,13 +64,13 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces
         }
 
 
-        internal override void InternalNameWrite(SatReader reader)
+        internal override void ReadContentBinaryFormat(SatReaderBase reader)
         {
             // Not implemented.
         }
 
 
-        internal override void InternalNameWrite(SatWriter writer)
+        internal override void WriteFlag(SatWriterBase writer)
         {
             // Not implemented.
         }

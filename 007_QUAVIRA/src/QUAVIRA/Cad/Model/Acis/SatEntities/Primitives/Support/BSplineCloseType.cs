@@ -41,7 +41,7 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.Support
 		{
 			if (reader.Version <= AcisFormat.AcisVersion1_7_Gate27)
 			{
-				string closeType = reader.ReadAsciiString();
+				string closeType = reader.ReadString();
 				if (closeType == BSplineCloseTypeEnumValues[0])
 					return BSplineCloseTypeEnum.Open;
 				else if (closeType == BSplineCloseTypeEnumValues[1])
@@ -72,10 +72,10 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.Support
 					closeType = BSplineCloseTypeEnumValues[(int)BSplineCloseTypeEnum.Periodic];
 				else
 					throw new SatFormatException("Unknown BSpline close type: ");
-				writer.WriteAsciiString(closeType);
+				writer.WriteString(closeType);
 			}
 			else
-				writer.WriteEnum(BSplineCloseTypeEnumValues, (int)type);
+				writer.WriteIdentifier(BSplineCloseTypeEnumValues, (int)type);
 		}
 	}
 }

@@ -38,7 +38,7 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.Support
 		/// </summary>
 		internal static BSplineRationalityTypeEnum ReadRationalityType(SatReaderBase reader)
 		{
-			string rationalityType = reader.ReadAsciiString();
+			string rationalityType = reader.ReadString();
 			if (rationalityType == BSplineRationalityTypeEnumValues[0])
 				return BSplineRationalityTypeEnum.RationalInUV;
 			else if (rationalityType == BSplineRationalityTypeEnumValues[1])
@@ -64,7 +64,7 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.Support
 				closeType = BSplineRationalityTypeEnumValues[(int)BSplineRationalityTypeEnum.RationalInV];
 			else
 				throw new SatFormatException("Unknown BSpline rationality type: ");
-			writer.WriteAsciiString(closeType);
+			writer.WriteString(closeType);
 		}
 	}
 }

@@ -40,7 +40,7 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.Support
 			// table entries must stay in enum order.
 			if (reader.Version <= AcisFormat.AcisVersion1_7_Gate27)
 			{
-				string singularityType = reader.ReadAsciiString();
+				string singularityType = reader.ReadString();
 				// Matching uses string equality, so it is exact and case-sensitive. Any string
 				// outside the four table entries throws.
 				if (singularityType == BSplineSingularityTypeEnumValues[0])
@@ -78,10 +78,10 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.Support
 					closeType = BSplineSingularityTypeEnumValues[(int)BSplineSingularityTypeEnum.Both];
 				else
 					throw new SatFormatException("Unknown BSpline singularity type: ");
-				writer.WriteAsciiString(closeType);
+				writer.WriteString(closeType);
 			}
 			else
-				writer.WriteEnum(BSplineSingularityTypeEnumValues, (int)type);
+				writer.WriteIdentifier(BSplineSingularityTypeEnumValues, (int)type);
 		}
 	}
 }

@@ -39,7 +39,7 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.Support
 		/// </summary>
 		internal static BSplineTypeEnum ReadBSplineType(SatReaderBase reader)
 		{
-			string type = reader.ReadAsciiString();
+			string type = reader.ReadString();
 			if (type == BSplineTypeEnumValues[0])
 				return BSplineTypeEnum.NonRationalBSpline;
 			else if (type == BSplineTypeEnumValues[1])
@@ -65,7 +65,7 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.Support
 				splineType = BSplineTypeEnumValues[(int)BSplineTypeEnum.NullBSpline];
 			else
 				throw new SatFormatException("Unknown BSpline type: ");
-			writer.WriteAsciiString(splineType);
+			writer.WriteString(splineType);
 		}
 	}
 }

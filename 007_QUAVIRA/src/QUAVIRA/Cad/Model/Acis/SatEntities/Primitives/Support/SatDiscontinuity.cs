@@ -85,7 +85,7 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.Support
 				writer.WriteInt(count);
 				for (int j = 0; j < count; j++)
 					writer.WriteDouble(discontinuities[i][j]);
-				writer.WriteCharacterTerminator();
+				writer.WriteNewLine();
 			}
 		}
 	}

@@ -67,7 +67,7 @@ public class SatSpherePrimitive : SatSurfacePrimitive
 		SatWriterBase output
 	)
 	{
-		output.WritePoint(center);
+		output.WritePosition(center);
 		output.WriteDouble(radius);
 		// Same version gate as ReadParameters, so the vectors and toggles are written only where
 		// they are read.
@@ -75,7 +75,7 @@ public class SatSpherePrimitive : SatSurfacePrimitive
 		{
 			output.WriteVector(eastPoleDirection);
 			output.WriteVector(northPoleDirection);
-			output.WriteToggle(toggleOptions);
+			output.WriteSymbol(toggleOptions);
 		}
 		else
 		{

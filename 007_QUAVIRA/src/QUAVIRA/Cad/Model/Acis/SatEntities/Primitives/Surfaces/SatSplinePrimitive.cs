@@ -59,7 +59,7 @@ public class SatSplinePrimitive : SatSurfacePrimitive
 		// Same version gate as ReadParameters, so toggle data is written only for versions that
 		// read it.
 		if (output.Version >= AcisFormat.AcisVersion1_3_Gate06)
-			output.WriteToggle(toggleOptions);
+			output.WriteSymbol(toggleOptions);
 
 		SatSubSurfacePrimitive.WriteSubEntity(output, subSurface);
 		base.WriteParameters(output);

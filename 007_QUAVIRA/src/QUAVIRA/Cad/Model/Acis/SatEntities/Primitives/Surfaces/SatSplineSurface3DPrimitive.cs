@@ -25,12 +25,12 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.Surfaces
 		private int degU;
 		private int degV;
 
-		void ISatEntity.ReadData(SatReaderBase reader)
+		void ISatEntity.ReadFrom(SatReaderBase reader)
 		{
 			ReadData(reader);
 		}
 
-		void ISatEntity.WriteData(SatWriterBase writer)
+		void ISatEntity.WriteTo(SatWriterBase writer)
 		{
 			WriteData(writer);
 		}
@@ -136,14 +136,14 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.Surfaces
 				return;
 			writer.WriteInt(degU);
 			writer.WriteInt(degV);
-			writer.WriteCharacterTerminator();
+			writer.WriteNewLine();
 			if (splineType == BSplineType.BSplineTypeEnum.RationalBSpline)
 				BSplineRationalityType.WriteRationalityType(writer, splineRationalityType);
 
-			writer.WriteEnum(BSplineCloseType.BSplineCloseTypeEnumValues, (int)closeTypeU);
-			writer.WriteEnum(BSplineCloseType.BSplineCloseTypeEnumValues, (int)closeTypeV);
-			writer.WriteEnum(BSplineSingularityType.BSplineSingularityTypeEnumValues, (int)singularityTypeU);
-			writer.WriteEnum(BSplineSingularityType.BSplineSingularityTypeEnumValues, (int)singularityTypeV);
+			writer.WriteIdentifier(BSplineCloseType.BSplineCloseTypeEnumValues, (int)closeTypeU);
+			writer.WriteIdentifier(BSplineCloseType.BSplineCloseTypeEnumValues, (int)closeTypeV);
+			writer.WriteIdentifier(BSplineSingularityType.BSplineSingularityTypeEnumValues, (int)singularityTypeU);
+			writer.WriteIdentifier(BSplineSingularityType.BSplineSingularityTypeEnumValues, (int)singularityTypeV);
 			writer.WriteInt(knotValuesU.Length);
 			writer.WriteInt(knotValuesV.Length);
 			// Knot pairs go five to a line. The check after the loop closes a partial last line,
@@ -154,19 +154,19 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.Surfaces
 				writer.WriteDouble(knotValuesU[i]);
 				writer.WriteInt(knotMultiplicitiesU[i]);
 				if ((i + 1) % 5 == 0)
-					writer.WriteCharacterTerminator();
+					writer.WriteNewLine();
 			}
 			if (knotValuesU.Length % 5 != 0)
-				writer.WriteCharacterTerminator();
+				writer.WriteNewLine();
 			for (int i = 0; i < knotValuesV.Length; i++)
 			{
 				writer.WriteDouble(knotValuesV[i]);
 				writer.WriteInt(knotMultiplicitiesV[i]);
 				if ((i + 1) % 5 == 0)
-					writer.WriteCharacterTerminator();
+					writer.WriteNewLine();
 			}
 			if (knotValuesV.Length % 5 != 0)
-				writer.WriteCharacterTerminator();
+				writer.WriteNewLine();
 
 			// For rational splines controlPointWeights must have at least as many entries as
 			// controlPoints, because it is indexed in step.
@@ -177,7 +177,7 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.Surfaces
 					writer.WriteDouble(controlPoints[i].Y);
 					writer.WriteDouble(controlPoints[i].Z);
 					writer.WriteDouble(controlPointWeights[i]);
-					writer.WriteCharacterTerminator();
+					writer.WriteNewLine();
 				}
 			else
 				for (int i = 0; i < controlPoints.Length; i++)
@@ -185,7 +185,7 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.Surfaces
 					writer.WriteDouble(controlPoints[i].X);
 					writer.WriteDouble(controlPoints[i].Y);
 					writer.WriteDouble(controlPoints[i].Z);
-					writer.WriteCharacterTerminator();
+					writer.WriteNewLine();
 				}
 		}
 	}

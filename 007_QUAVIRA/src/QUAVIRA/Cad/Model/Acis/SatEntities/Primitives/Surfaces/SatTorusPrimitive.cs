@@ -29,40 +29,40 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.Surfaces
 		/// version 1.3 gate 04 on; older files leave them at their defaults. Base surface data
 		/// follows last.
 		/// </summary>
-		internal override void Read(SatReaderBase reader)
+		internal override void ReadParameters(SatReaderBase reader)
 		{
-			centre = reader.ReadPoint3D();
-			axis = reader.ReadVector3D();
+			centre = reader.ReadPoint();
+			axis = reader.ReadVector();
 			majorRadius = reader.ReadDouble();
 			minorRadius = reader.ReadDouble();
 			if (reader.Version >= AcisFormat.AcisVersion1_3_Gate04)
 			{
-				xAxis = reader.ReadVector3D();
+				xAxis = reader.ReadVector();
 				sense = new ToggleOptions.ToggleOption08(reader);
 				// An x-axis shorter than 1e-10 gives no usable direction, so the record is
 				// rejected.
 				if (xAxis.GetLength() < 1e-10)
 					throw new SatFormatException("Zero length xAxis: " + xAxis.GetLength());
 			}
-			base.Read(reader);
+			base.ReadParameters(reader);
 		}
 
-		internal override void WriteTo(SatWriterBase writer)
+		internal override void WriteParameters(SatWriterBase writer)
 		{
-			writer.WritePoint3D(centre);
-			writer.WriteVector3D(axis);
+			writer.WritePosition(centre);
+			writer.WriteVector(axis);
 			writer.WriteDouble(majorRadius);
 			writer.WriteDouble(minorRadius);
 			// Uses the same version gate as Read so the field layout matches.
 			if (writer.Version >= AcisFormat.AcisVersion1_3_Gate04)
 			{
-				writer.WriteVector3D(xAxis);
-				writer.WriteToggleOption(sense);
+				writer.WriteVector(xAxis);
+				writer.WriteSymbol(sense);
 				if (xAxis.GetLength() < 1e-10)
 					throw new SatFormatException("Zero length xAxis: " + xAxis.GetLength());
 			}			
 
-			base.WriteTo(writer);
+			base.WriteParameters(writer);
 		}
 	}
 }

@@ -47,7 +47,7 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces.BlendSupport
 		/// <param name="version">The SAT version.</param>
 		public abstract string GetTag(int version);
 
-		internal static SatBlendSupport ReadBlendSupport(SatReader aContext) {
+		internal static SatBlendSupport ReadBlendSupport(SatReaderBase aContext) {
 			var tag = aContext.ReadIdentifier();
 			BlendSupportCreator creator;
 			if (!creators.TryGetValue(tag, out creator)) {
@@ -58,45 +58,45 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces.BlendSupport
 			return instance;
 		}
 
-		internal static void WriteBlendSupport(SatWriter aContext, SatBlendSupport aBlendSupport) {
+		internal static void WriteBlendSupport(SatWriterBase aContext, SatBlendSupport aBlendSupport) {
 			var tag = aBlendSupport.GetTag(aContext.Version);
 			aContext.WriteIdentifier(tag);
 			aBlendSupport.Write(aContext);
 		}
 
-		void ISatEntity.Read(SatReader aContext) {
+		void ISatEntity.ReadFrom(SatReaderBase aContext) {
 			Read(aContext);
 		}
 
-		void ISatEntity.Write(SatWriter aContext) {
+		void ISatEntity.WriteTo(SatWriterBase aContext) {
 			Write(aContext);
 		}
 
-		internal virtual void Read(SatReader aContext) {
-			this.acis_surface = SatSurfacePrimitive.restore(aContext);
-			curve = SatCurvePrimitive.read(aContext);
-			spline2d1.RestoreSubSection(aContext);
+		internal virtual void Read(SatReaderBase aContext) {
+			this.acis_surface = SatSurfacePrimitive.ReadSurface(aContext);
+			curve = SatCurvePrimitive.ReadCurve(aContext);
+			spline2d1.ReadData(aContext);
 			point = aContext.ReadPoint();
 			// The value is reset so that files older than Gate69 leave it at zero instead of
 			// keeping an earlier value.
 			notused = 0;
 			// The second and third splines and the integer appear only from Gate69 on.
-			if (aContext.Version >= AcisFormat.AcisVersionGate69) {
-				spline2d2.RestoreSubSection(aContext);
+			if (aContext.Version >= AcisFormat.AcisVersion212_0_Gate69) {
+				spline2d2.ReadData(aContext);
 				notused = aContext.ReadInt();
-				spline2d3.RestoreSubSection(aContext);
+				spline2d3.ReadData(aContext);
 			}
 		}
 
-		internal virtual void Write(SatWriter aContext) {
-			SatSurfacePrimitive.write(aContext, acis_surface);
-			SatCurvePrimitive.write(aContext, curve);
-			spline2d1.SaveSubSection(aContext);
-			aContext.WritePoint(point);
-			if (aContext.Version >= AcisFormat.AcisVersionGate69) {
-				spline2d2.SaveSubSection(aContext);
+		internal virtual void Write(SatWriterBase aContext) {
+			SatSurfacePrimitive.WriteSurface(aContext, acis_surface);
+			SatCurvePrimitive.WriteCurve(aContext, curve);
+			spline2d1.WriteData(aContext);
+			aContext.WritePosition(point);
+			if (aContext.Version >= AcisFormat.AcisVersion212_0_Gate69) {
+				spline2d2.WriteData(aContext);
 				aContext.WriteInt(notused);
-				spline2d3.SaveSubSection(aContext);
+				spline2d3.WriteData(aContext);
 			}
 		}
 

@@ -40,7 +40,7 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces.BodyGeometry
 			creators.Add(SatBodyGeometryPlanar.TagName, () => new SatBodyGeometryPlanar());
 		}
 
-		internal static SatBodyGeometry ReadBodyGeometry(SatReader aContext) {
+		internal static SatBodyGeometry ReadBodyGeometry(SatReaderBase aContext) {
 			var tag = aContext.ReadString();
 			BodyGeometryCreator creator;
 			// A tag that has no registered creator stops the read with a format error.
@@ -52,7 +52,7 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces.BodyGeometry
 			return instance;
 		}
 
-		internal static void WriteBodyGeometry(SatWriter aContext, SatBodyGeometry aBodyGeometry) {
+		internal static void WriteBodyGeometry(SatWriterBase aContext, SatBodyGeometry aBodyGeometry) {
 			// The tag is written for the target version, so older versions receive the numeric
 			// tag.
 			aContext.WriteString(aBodyGeometry.GetTag(aContext.Version));
@@ -67,15 +67,15 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces.BodyGeometry
 			throw new SatFormatException("Developer error, should be overridden.");
 		}
 
-		void ISatEntity.Read(SatReader aContext) {
+		void ISatEntity.ReadFrom(SatReaderBase aContext) {
 			Read(aContext);
 		}
 
-		void ISatEntity.Write(SatWriter aContext) {
+		void ISatEntity.WriteTo(SatWriterBase aContext) {
 			Write(aContext);
 		}
 
-		internal virtual void Read(SatReader aContext) {
+		internal virtual void Read(SatReaderBase aContext) {
 			tt = 0;
 			// Version 1.5 files store only a single double here. The toggles and the vector are
 			// never read for that version, and Write mirrors this.
@@ -90,15 +90,15 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces.BodyGeometry
 			tt = aContext.ReadDouble();
 		}
 
-		internal virtual void Write(SatWriter aContext) {
+		internal virtual void Write(SatWriterBase aContext) {
 			if (aContext.Version == AcisFormat.AcisVersion1_5_Gate09) {
 				aContext.WriteDouble(tt);
 				return;
 			}
-			aContext.WriteSubStructure(curve_trans);
+			aContext.WriteSymbol(curve_trans);
 			aContext.WriteVector(nn);
-			aContext.WriteSubStructure(surface_trans);
-			aContext.WriteSubStructure(cc);
+			aContext.WriteSymbol(surface_trans);
+			aContext.WriteSymbol(cc);
 			aContext.WriteDouble(tt);
 		}
 

@@ -65,9 +65,9 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces.BodyGeometry
 
 		#region Restoring
 
-		internal override void Read(SatReader aContext) {
+		internal override void Read(SatReaderBase aContext) {
 			base.Read(aContext);
-			center = SatCurvePrimitive.read(aContext);
+			center = SatCurvePrimitive.ReadCurve(aContext);
 			// Version 1.6 has its own layout. The point is present only when flag1 is non-zero,
 			// and the method returns before the common trailing fields.
 			if (aContext.Version == AcisFormat.AcisVersion1_6_Gate78) {
@@ -97,7 +97,7 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces.BodyGeometry
 						point1 = aContext.ReadPoint();
 						break;
 					case SurfaceType.Pipe:
-						spline2d.RestoreSubSection(aContext);
+						spline2d.ReadData(aContext);
 						curve_index = new ToggleOptions.ToggleOption03(aContext);
 						u_offset = aContext.ReadDouble();
 						break;
@@ -116,13 +116,13 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces.BodyGeometry
 		#endregion//Restoring
 
 		#region Writing
-		internal override void Write(SatWriter aContext) {
+		internal override void Write(SatWriterBase aContext) {
 			base.Write(aContext);
-			SatCurvePrimitive.write(aContext, center);
+			SatCurvePrimitive.WriteCurve(aContext, center);
 			if (aContext.Version == AcisFormat.AcisVersion1_6_Gate78) {
 				aContext.WriteInt(flag1);
 				if (flag1 != 0) {
-					aContext.WritePoint(point1);
+					aContext.WritePosition(point1);
 				}
 				aContext.WriteDouble(param_range);
 				aContext.WriteDouble(param_scale);
@@ -132,16 +132,16 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces.BodyGeometry
 			if (AcisFormat.AcisVersion2_0_Gate80 > aContext.Version) {
 				aContext.WriteInt(sign);
 			} else {
-				aContext.WriteEnum(SurfaceTypeEnumValues, (int)surface_type);
+				aContext.WriteIdentifier(SurfaceTypeEnumValues, (int)surface_type);
 				switch (surface_type) {
 					case SurfaceType.Cylinder:
 						break;
 					case SurfaceType.Torus:
-						aContext.WritePoint(point1);
+						aContext.WritePosition(point1);
 						break;
 					case SurfaceType.Pipe:
-						spline2d.SaveSubSection(aContext);
-						aContext.WriteSubStructure(curve_index);
+						spline2d.WriteData(aContext);
+						aContext.WriteSymbol(curve_index);
 						aContext.WriteDouble(u_offset);
 						break;
 					case SurfaceType.GivenTwist:
@@ -154,7 +154,7 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces.BodyGeometry
 			}
 			aContext.WriteDouble(param_range);
 			aContext.WriteDouble(param_scale);
-			aContext.WriteSubStructure(surface_index);
+			aContext.WriteSymbol(surface_index);
 		}
 		#endregion//Writing
 	}

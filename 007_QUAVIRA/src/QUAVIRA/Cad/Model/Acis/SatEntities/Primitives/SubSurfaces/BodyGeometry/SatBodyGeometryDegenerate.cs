@@ -38,7 +38,7 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces.BodyGeometry
 
 		#region Restoring
 
-		internal override void Read(SatReader aContext) {
+		internal override void Read(SatReaderBase aContext) {
 			base.Read(aContext);
 			vector3 = aContext.ReadVector();
 			vector1 = aContext.ReadVector();
@@ -47,7 +47,7 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces.BodyGeometry
 		#endregion//Restoring
 
 		#region Writing
-		internal override void Write(SatWriter aContext) {
+		internal override void Write(SatWriterBase aContext) {
 			base.Write(aContext);
 			aContext.WriteVector(vector3);
 			aContext.WriteVector(vector1);

@@ -40,21 +40,21 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces.BodyGeometry
 
 		#region Restoring
 
-		internal override void Read(SatReader aContext) {
+		internal override void Read(SatReaderBase aContext) {
 			base.Read(aContext);
-			surface = SatSurfacePrimitive.restore(aContext);
-			this.spline2d.RestoreSubSection(aContext);
+			surface = SatSurfacePrimitive.ReadSurface(aContext);
+			this.spline2d.ReadData(aContext);
 			spline_index = new ToggleOptions.ToggleOption03(aContext);
 			param_scale = aContext.ReadDouble();
 		}
 		#endregion//Restoring
 
 		#region Writing
-		internal override void Write(SatWriter aContext) {
+		internal override void Write(SatWriterBase aContext) {
 			base.Write(aContext);
-			SatSurfacePrimitive.write(aContext, surface);
-			this.spline2d.SaveSubSection(aContext);
-			aContext.WriteSubStructure(spline_index);
+			SatSurfacePrimitive.WriteSurface(aContext, surface);
+			this.spline2d.WriteData(aContext);
+			aContext.WriteSymbol(spline_index);
 			aContext.WriteDouble(param_scale);
 		}
 		#endregion//Writing

@@ -39,22 +39,22 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces.BodyGeometry
 
 		#region Restoring
 
-		internal override void Read(SatReader aContext) {
+		internal override void Read(SatReaderBase aContext) {
 			base.Read(aContext);
 			vector1 = aContext.ReadVector();
 			param_range = aContext.ReadDouble();
 			param_scale = aContext.ReadDouble();
-			curve = SatCurvePrimitive.read(aContext);
+			curve = SatCurvePrimitive.ReadCurve(aContext);
 		}
 		#endregion//Restoring
 
 		#region Writing
-		internal override void Write(SatWriter aContext) {
+		internal override void Write(SatWriterBase aContext) {
 			base.Write(aContext);
 			aContext.WriteVector(vector1);
 			aContext.WriteDouble(param_range);
 			aContext.WriteDouble(param_scale);
-			SatCurvePrimitive.write(aContext, curve);
+			SatCurvePrimitive.WriteCurve(aContext, curve);
 		}
 		#endregion//Writing
 	}

@@ -6,17 +6,17 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces.SkinSupport
         /// The normalized parameter comes before the base curve data, both when reading and when
         /// writing.
         /// </summary>
-        internal override void ReadBody(SatReader reader)
+        internal override void ReadBody(SatReaderBase reader)
         {
             normalizedParameter = reader.ReadDouble();
             base.ReadBody(reader);
         }
 
 
-        internal override void Write(SatWriter writer)
+        internal override void Write(SatWriterBase writer)
         {
             writer.WriteDouble(normalizedParameter);
-            writer.WriteLineBreak();
+            writer.WriteNewLine();
             base.Write(writer);
         }
 

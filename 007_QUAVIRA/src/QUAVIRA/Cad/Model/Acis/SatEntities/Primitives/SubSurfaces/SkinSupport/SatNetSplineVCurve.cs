@@ -5,7 +5,7 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces.SkinSupport
 {
     public class SatNetSplineVCurve : SatNetSplineUCurve
     {
-        internal override void ReadBody(SatReader reader)
+        internal override void ReadBody(SatReaderBase reader)
         {
             base.ReadBody(reader);
             // An underlying surface is stored only for versions from 208.0 up to, but not
@@ -22,11 +22,11 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces.SkinSupport
         }
 
 
-        internal override void Write(SatWriter writer)
+        internal override void Write(SatWriterBase writer)
         {
             base.Write(writer);
             // The line break is written in every version, before the range check.
-            writer.WriteLineBreak();
+            writer.WriteNewLine();
             if (writer.Version >= AcisFormat.AcisVersion14_0)
             {
                 return;

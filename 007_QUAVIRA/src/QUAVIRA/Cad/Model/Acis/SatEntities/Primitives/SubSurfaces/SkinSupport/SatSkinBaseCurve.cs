@@ -8,13 +8,13 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces.SkinSupport
 {
     public class SatSkinBaseCurve : ISatEntity
     {
-        void ISatEntity.Read(SatReader reader)
+        void ISatEntity.ReadFrom(SatReaderBase reader)
         {
             ReadBody(reader);
         }
 
 
-        void ISatEntity.Write(SatWriter writer)
+        void ISatEntity.WriteTo(SatWriterBase writer)
         {
             Write(writer);
         }
@@ -23,7 +23,7 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces.SkinSupport
         /// <summary>
         /// Files before 210.0 carry no count and always hold exactly one subsection.
         /// </summary>
-        internal virtual void ReadBody(SatReader reader)
+        internal virtual void ReadBody(SatReaderBase reader)
         {
             int subSectionCount = 1;
             if (reader.Version >= AcisFormat.AcisVersion210_0_Gate68)
@@ -41,7 +41,7 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces.SkinSupport
             for (int i = 0; i < interpSubSectionCount; i++)
             {
                 Curves.SatSpline3DPrimitive curve3D = new SatSpline3DPrimitive();
-                curve3D.Read(reader);
+                curve3D.ReadData(reader);
                 curves3D.Add(curve3D);
             }
             // The sense value exists only from 215.0 on. Before that it stays zero.
@@ -52,7 +52,7 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces.SkinSupport
         }
 
 
-        internal virtual void Write(SatWriter writer)
+        internal virtual void Write(SatWriterBase writer)
         {
             // Writing an older version omits the count, so exactly one subsection is required and
             // any other count throws.
@@ -72,7 +72,7 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces.SkinSupport
             writer.WriteInt(curves3D.Count);
             foreach (Curves.SatSpline3DPrimitive curve3D in curves3D)
             {
-                curve3D.Write(writer);
+                curve3D.WriteData(writer);
             }
             if (writer.Version >= AcisFormat.AcisVersion215_0_Gate71)
             {

@@ -34,15 +34,15 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces.SkinSupport 
 
 		#region Restoring
 
-		internal void Read(SatReader aContext) {
+		internal void Read(SatReaderBase aContext) {
 			if (aContext.Version >= AcisFormat.AcisVersion215_0_Gate71) {
 				surface_index = aContext.ReadInt();
 			}
-			underlyingCurve = SatCurvePrimitive.read(aContext);
-			if (aContext.Version >= AcisFormat.AcisVersionGate69) {
+			underlyingCurve = SatCurvePrimitive.ReadCurve(aContext);
+			if (aContext.Version >= AcisFormat.AcisVersion212_0_Gate69) {
 				if (aContext.Version >= AcisFormat.AcisVersion215_0_Gate71) {
-					surface = SatSurfacePrimitive.restore(aContext);
-					spline2d.RestoreSubSection(aContext);
+					surface = SatSurfacePrimitive.ReadSurface(aContext);
+					spline2d.ReadData(aContext);
 					skin_edge = new ToggleOptions.ToggleOption01(aContext);
 				}
 				grad_type = aContext.ReadInt();
@@ -63,7 +63,7 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces.SkinSupport 
 					var referenceLength = (long)nRefSurfaces * (4 + (2L * nRefordergrad));
 					// Oversized counts are rejected here, before the array is allocated, so they
 					// raise a format error rather than an out-of-memory failure.
-					if (referenceLength > Array.MaxLength) {
+					if (referenceLength > 0x7FFFFFC7) {
 						throw new SatFormatException("Unexpected skin reference count");
 					}
 					reference = new double[referenceLength];
@@ -97,16 +97,16 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces.SkinSupport 
 
 		#region Saving
 
-		internal void Write(SatWriter aContext) {
+		internal void Write(SatWriterBase aContext) {
 			if (aContext.Version >= AcisFormat.AcisVersion215_0_Gate71) {
 				aContext.WriteInt(surface_index);
 			}
-			SatCurvePrimitive.write(aContext, underlyingCurve);
-			if (aContext.Version >= AcisFormat.AcisVersionGate69) {
+			SatCurvePrimitive.WriteCurve(aContext, underlyingCurve);
+			if (aContext.Version >= AcisFormat.AcisVersion212_0_Gate69) {
 				if (aContext.Version >= AcisFormat.AcisVersion215_0_Gate71) {
-					SatSurfacePrimitive.write(aContext, surface);
-					spline2d.SaveSubSection(aContext);
-					aContext.WriteSubStructure(skin_edge);
+					SatSurfacePrimitive.WriteSurface(aContext, surface);
+					spline2d.WriteData(aContext);
+					aContext.WriteSymbol(skin_edge);
 				} else {
 					aContext.WriteNewLine();
 				}
@@ -135,7 +135,7 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces.SkinSupport 
 						aContext.WriteDouble(param_param_scale);
 					}
 				}
-				aContext.WriteSubStructure(has_vector1);
+				aContext.WriteSymbol(has_vector1);
 				if (has_vector1.IsEnabled) {
 					aContext.WriteVector(vector1);
 				}

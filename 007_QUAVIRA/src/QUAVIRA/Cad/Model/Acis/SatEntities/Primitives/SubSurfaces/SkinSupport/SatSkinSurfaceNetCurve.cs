@@ -27,7 +27,7 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces.SkinSupport 
 		#endregion
 
 		#region Restoring
-		internal override void ReadBody(SatReader aContext) {
+		internal override void ReadBody(SatReaderBase aContext) {
 			param1 = aContext.ReadDouble();
 			param2 = aContext.ReadDouble();
 			param3 = aContext.ReadDouble();
@@ -37,8 +37,8 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces.SkinSupport 
 			this.vector = aContext.ReadVector();
 			// Files older than Gate69 store the underlying surface inline at this point. Newer
 			// files leave it out here.
-			if (aContext.Version < AcisFormat.AcisVersionGate69) {
-				underlyingSurface = SatSurfacePrimitive.restore(aContext);
+			if (aContext.Version < AcisFormat.AcisVersion212_0_Gate69) {
+				underlyingSurface = SatSurfacePrimitive.ReadSurface(aContext);
 			}
 			cur_param = aContext.ReadDouble();
 			// The law appears only from Gate42 on, and the parameter sub-curve only from Gate57
@@ -53,18 +53,18 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces.SkinSupport 
 		#endregion
 
 		#region Saving
-		internal override void WriteBody(SatWriter aContext) {
+		internal override void Write(SatWriterBase aContext) {
 			aContext.WriteDouble(param1);
 			aContext.WriteDouble(param2);
 			aContext.WriteDouble(param3);
 			aContext.WriteDouble(param4);
 			aContext.WriteDouble(cos);
 			aContext.WriteNewLine();
-			base.WriteBody(aContext);
+			base.Write(aContext);
 			aContext.WriteNewLine();
 			aContext.WriteVector(vector);
-			if (aContext.Version < AcisFormat.AcisVersionGate69) {
-				SatSurfacePrimitive.write(aContext, underlyingSurface);
+			if (aContext.Version < AcisFormat.AcisVersion212_0_Gate69) {
+				SatSurfacePrimitive.WriteSurface(aContext, underlyingSurface);
 			}
 			aContext.WriteDouble(cur_param);
 			if (aContext.Version >= AcisFormat.AcisVersion4_0_Gate42) {

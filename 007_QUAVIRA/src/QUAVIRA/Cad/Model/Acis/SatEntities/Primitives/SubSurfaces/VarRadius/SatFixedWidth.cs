@@ -14,13 +14,13 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces.VarRadius
         /// <summary>
         /// Base fields come first, then the width, and Write keeps the same order.
         /// </summary>
-        internal override void ReadBody(SatReader reader)
+        internal override void ReadBody(SatReaderBase reader)
         {
             base.ReadBody(reader);
             width = reader.ReadDouble();
         }
 
-        internal override void Write(SatWriter writer)
+        internal override void Write(SatWriterBase writer)
         {
             base.Write(writer);
             writer.WriteDouble(width);

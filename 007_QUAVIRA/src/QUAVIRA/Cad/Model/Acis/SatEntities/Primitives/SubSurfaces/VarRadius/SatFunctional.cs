@@ -11,16 +11,16 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces.VarRadius
             return TagName;
         }
 
-        internal override void ReadBody(SatReader reader)
+        internal override void ReadBody(SatReaderBase reader)
         {
             base.ReadBody(reader);
-            spline.Read(reader);
+            spline.ReadData(reader);
         }
 
-        internal override void Write(SatWriter writer)
+        internal override void Write(SatWriterBase writer)
         {
             base.Write(writer);
-            spline.Write(writer);
+            spline.WriteData(writer);
         }
         
 

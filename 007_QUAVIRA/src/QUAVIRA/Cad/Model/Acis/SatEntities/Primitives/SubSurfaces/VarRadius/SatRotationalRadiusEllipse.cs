@@ -17,7 +17,7 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces.VarRadius
         /// The six parameters and the toggle have a fixed position, and Write must emit them in the
         /// same order.
         /// </summary>
-        internal override void ReadBody(SatReader reader)
+        internal override void ReadBody(SatReaderBase reader)
         {
             base.ReadBody(reader);
             param1 = reader.ReadDouble();
@@ -30,7 +30,7 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces.VarRadius
         }
 
 
-        internal override void Write(SatWriter writer)
+        internal override void Write(SatWriterBase writer)
         {
             base.Write(writer);
             writer.WriteDouble(param1);
@@ -39,7 +39,7 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces.VarRadius
             writer.WriteDouble(param4);
             writer.WriteDouble(param5);
             writer.WriteDouble(param6);
-            writer.WriteToggle(spline);
+            writer.WriteSymbol(spline);
         }
 
         private double param1;

@@ -14,14 +14,14 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces.VarRadius
         /// <summary>
         /// The common fields come first, then radius1 and radius2 in that order.
         /// </summary>
-        internal override void ReadBody(SatReader reader)
+        internal override void ReadBody(SatReaderBase reader)
         {
             base.ReadBody(reader);
             radius1 = reader.ReadDouble();
             radius2 = reader.ReadDouble();
         }
 
-        internal override void Write(SatWriter writer)
+        internal override void Write(SatWriterBase writer)
         {
             base.Write(writer);
             writer.WriteDouble(radius1);

@@ -31,7 +31,7 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces.VarRadius
 
 
 
-        internal static SatVariableRadius ReadVariableRadius(SatReader reader)
+        internal static SatVariableRadius ReadVariableRadius(SatReaderBase reader)
         {
             SatVariableRadius variableRadius;
             string tag = reader.ReadString();
@@ -49,7 +49,7 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces.VarRadius
         }
 
 
-        internal static void WriteVariableRadius(SatWriter writer, SatVariableRadius varRadius)
+        internal static void WriteVariableRadius(SatWriterBase writer, SatVariableRadius varRadius)
         {
             // The tag is written before the body, so ReadVariableRadius can pick the subtype.
             string tag = varRadius.GetTag(writer.Version);
@@ -58,13 +58,13 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces.VarRadius
         }
 
 
-        void ISatEntity.Read(SatReader reader)
+        void ISatEntity.ReadFrom(SatReaderBase reader)
         {
             ReadBody(reader);
         }
 
 
-        void ISatEntity.Write(SatWriter writer)
+        void ISatEntity.WriteTo(SatWriterBase writer)
         {
             Write(writer);
         }
@@ -73,7 +73,7 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces.VarRadius
         /// <summary>
         /// The extents toggle and the start and end parameters lead every subtype's body.
         /// </summary>
-        internal virtual void ReadBody(SatReader reader)
+        internal virtual void ReadBody(SatReaderBase reader)
         {
             extents = new ToggleOptions.ToggleOption22(reader);
             startParam = reader.ReadDouble();
@@ -81,9 +81,9 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces.VarRadius
         }
 
 
-        internal virtual void Write(SatWriter writer)
+        internal virtual void Write(SatWriterBase writer)
         {
-            writer.WriteToggle(extents);
+            writer.WriteSymbol(extents);
             writer.WriteDouble(startParam);
             writer.WriteDouble(endParam);
         }
