@@ -1,0 +1,40 @@
+namespace QUAVIRA.Cad.Model.Entities
+{
+	/// <summary>
+	/// Base class of the polylines that hold their vertices as sub-entities.
+	/// </summary>
+	public abstract partial class DxfPolylineBase : DxfEntity
+	{
+		/// <summary>
+		/// Gets or sets the flags.
+		/// </summary>
+		public PolylineFlags Flags
+		{
+			get => flags_;
+			set => flags_ = value;
+		}
+
+		/// <summary>
+		/// Gets or sets the sequence end.
+		/// </summary>
+		public DxfSequenceEnd SequenceEnd
+		{
+			get => sequenceEnd_;
+			set => sequenceEnd_ = value;
+		}
+
+		/// <summary>
+		/// Copies the data of <paramref name="from"/> to this one.
+		/// </summary>
+		public override void CopyFrom( DxfHandledObject from, CloneContext cloneContext )
+		{
+			base.CopyFrom( from, cloneContext );
+			DxfPolylineBase other = (DxfPolylineBase)from;
+			flags_ = other.flags_;
+			sequenceEnd_ = other.sequenceEnd_;
+		}
+
+		PolylineFlags flags_;
+		DxfSequenceEnd sequenceEnd_;
+	}
+}

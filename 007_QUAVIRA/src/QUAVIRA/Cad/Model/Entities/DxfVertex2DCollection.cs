@@ -1,0 +1,34 @@
+using System.Collections.Generic;
+
+namespace QUAVIRA.Cad.Model.Entities
+{
+	/// <summary>
+	/// The vertices of a 2D polyline.
+	/// </summary>
+	public class DxfVertex2DCollection : DxfHandledObjectCollection<DxfVertex2D>, IVertex2DCollection
+	{
+		/// <summary>
+		/// Constructor.
+		/// </summary>
+		public DxfVertex2DCollection()
+			: base( (DxfObjectReference)null )
+		{
+		}
+
+		/// <summary>
+		/// Constructor taking the vertices.
+		/// </summary>
+		public DxfVertex2DCollection( IEnumerable<DxfVertex2D> vertices )
+			: base( vertices, (DxfObjectReference)null )
+		{
+		}
+
+		/// <summary>
+		/// Gets the vertex at <paramref name="index"/>.
+		/// </summary>
+		public IVertex2D GetIVertex2D( int index )
+		{
+			return this[index];
+		}
+	}
+}

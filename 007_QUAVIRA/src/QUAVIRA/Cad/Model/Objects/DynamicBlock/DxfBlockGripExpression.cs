@@ -1,0 +1,52 @@
+namespace QUAVIRA.Cad.Model.Objects.DynamicBlock
+{
+	/// <summary>
+	/// Grip expression of a dynamic block.
+	/// </summary>
+	public partial class DxfBlockGripExpression : DxfEvalGraphExpression
+	{
+		/// <summary>
+		/// Gets or sets the action connection.
+		/// </summary>
+		public DxfConnectionPoint ActionConnection
+		{
+			get => actionConnection_;
+			set => actionConnection_ = value;
+		}
+
+		/// <summary>
+		/// Lets <paramref name="visitor"/> visit this object.
+		/// </summary>
+		public override void Accept( IObjectVisitor visitor )
+		{
+			visitor.Visit( this );
+		}
+
+		/// <summary>
+		/// Creates a deep copy of this object.
+		/// </summary>
+		public override IGraphCloneable Clone( CloneContext cloneContext )
+		{
+			DxfBlockGripExpression clone = (DxfBlockGripExpression)cloneContext.GetExistingClone( this );
+			if ( clone == null )
+			{
+				clone = new DxfBlockGripExpression();
+				cloneContext.RegisterClone( this, clone );
+				clone.CopyFrom( this, cloneContext );
+			}
+			return clone;
+		}
+
+		/// <summary>
+		/// Copies the data of <paramref name="from"/> to this one.
+		/// </summary>
+		public override void CopyFrom( DxfHandledObject from, CloneContext cloneContext )
+		{
+			base.CopyFrom( from, cloneContext );
+			DxfBlockGripExpression other = (DxfBlockGripExpression)from;
+			actionConnection_ = other.actionConnection_;
+		}
+
+		DxfConnectionPoint actionConnection_;
+	}
+}

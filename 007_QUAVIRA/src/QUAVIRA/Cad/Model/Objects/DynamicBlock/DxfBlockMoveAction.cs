@@ -1,0 +1,52 @@
+namespace QUAVIRA.Cad.Model.Objects.DynamicBlock
+{
+	/// <summary>
+	/// Move action of a dynamic block.
+	/// </summary>
+	public partial class DxfBlockMoveAction : DxfBlockAngleOffsetAction
+	{
+		/// <summary>
+		/// Gets or sets the action connections.
+		/// </summary>
+		public DxfConnectionPoint[] ActionConnections
+		{
+			get => actionConnections_;
+			set => actionConnections_ = value;
+		}
+
+		/// <summary>
+		/// Lets <paramref name="visitor"/> visit this object.
+		/// </summary>
+		public override void Accept( IObjectVisitor visitor )
+		{
+			visitor.Visit( this );
+		}
+
+		/// <summary>
+		/// Creates a deep copy of this object.
+		/// </summary>
+		public override IGraphCloneable Clone( CloneContext cloneContext )
+		{
+			DxfBlockMoveAction clone = (DxfBlockMoveAction)cloneContext.GetExistingClone( this );
+			if ( clone == null )
+			{
+				clone = new DxfBlockMoveAction();
+				cloneContext.RegisterClone( this, clone );
+				clone.CopyFrom( this, cloneContext );
+			}
+			return clone;
+		}
+
+		/// <summary>
+		/// Copies the data of <paramref name="from"/> to this one.
+		/// </summary>
+		public override void CopyFrom( DxfHandledObject from, CloneContext cloneContext )
+		{
+			base.CopyFrom( from, cloneContext );
+			DxfBlockMoveAction other = (DxfBlockMoveAction)from;
+			actionConnections_ = other.actionConnections_;
+		}
+
+		DxfConnectionPoint[] actionConnections_;
+	}
+}

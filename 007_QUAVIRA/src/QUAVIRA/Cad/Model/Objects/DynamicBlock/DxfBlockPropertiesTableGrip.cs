@@ -1,0 +1,31 @@
+namespace QUAVIRA.Cad.Model.Objects.DynamicBlock
+{
+	/// <summary>
+	/// PropertiesTable grip of a dynamic block.
+	/// </summary>
+	public partial class DxfBlockPropertiesTableGrip : DxfBlockGrip
+	{
+		/// <summary>
+		/// Lets <paramref name="visitor"/> visit this object.
+		/// </summary>
+		public override void Accept( IObjectVisitor visitor )
+		{
+			visitor.Visit( this );
+		}
+
+		/// <summary>
+		/// Creates a deep copy of this object.
+		/// </summary>
+		public override IGraphCloneable Clone( CloneContext cloneContext )
+		{
+			DxfBlockPropertiesTableGrip clone = (DxfBlockPropertiesTableGrip)cloneContext.GetExistingClone( this );
+			if ( clone == null )
+			{
+				clone = new DxfBlockPropertiesTableGrip();
+				cloneContext.RegisterClone( this, clone );
+				clone.CopyFrom( this, cloneContext );
+			}
+			return clone;
+		}
+	}
+}

@@ -1,0 +1,39 @@
+using System.Collections.Generic;
+
+namespace QUAVIRA.Cad.Model.Objects.DynamicBlock
+{
+	/// <summary>
+	/// A named visibility state of a visibility parameter.
+	/// </summary>
+	public partial class DxfVisibilityState
+	{
+		/// <summary>
+		/// Gets or sets the name.
+		/// </summary>
+		public string Name
+		{
+			get => name_;
+			set => name_ = value;
+		}
+
+		/// <summary>
+		/// Gets the selection set1.
+		/// </summary>
+		public List<DxfHandledObject> SelectionSet1
+		{
+			get => selectionSet1_;
+		}
+
+		/// <summary>
+		/// Gets the selection set2.
+		/// </summary>
+		public List<DxfHandledObject> SelectionSet2
+		{
+			get => selectionSet2_;
+		}
+
+		string name_;
+		readonly List<DxfHandledObject> selectionSet1_ = new List<DxfHandledObject>();
+		readonly List<DxfHandledObject> selectionSet2_ = new List<DxfHandledObject>();
+	}
+}
