@@ -111,7 +111,7 @@ namespace QUAVIRA.Cad.Model.Entities
 
 		Point3D center_;
 		double endParameter_;
-		Vector3D majorAxisEndPoint_ = Vector3D.ZAxis;
+		Vector3D majorAxisEndPoint_ = Vector3D.XAxis;
 		double minorToMajorRatio_;
 		double startParameter_;
 		Vector3D zAxis_ = Vector3D.ZAxis;

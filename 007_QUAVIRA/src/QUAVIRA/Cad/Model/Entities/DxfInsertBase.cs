@@ -9,6 +9,14 @@ namespace QUAVIRA.Cad.Model.Entities
 	public abstract partial class DxfInsertBase : DxfEntity
 	{
 		/// <summary>
+		/// Gets the attributes of this block reference.
+		/// </summary>
+		public DxfHandledObjectCollection<DxfAttribute> Attributes
+		{
+			get => attributes_;
+		}
+
+		/// <summary>
 		/// Gets or sets the block.
 		/// </summary>
 		public DxfBlock Block
@@ -68,9 +76,10 @@ namespace QUAVIRA.Cad.Model.Entities
 		}
 
 		DxfBlock block_;
+		readonly DxfHandledObjectCollection<DxfAttribute> attributes_ = new DxfHandledObjectCollection<DxfAttribute>( (DxfObjectReference)null );
 		Point3D insertionPoint_;
 		double rotation_;
-		Vector3D scaleFactor_ = Vector3D.ZAxis;
+		Vector3D scaleFactor_ = new Vector3D( 1, 1, 1 );
 		Vector3D zAxis_ = Vector3D.ZAxis;
 	}
 }

@@ -229,9 +229,9 @@ namespace QUAVIRA.Cad.Model.Entities
 		DxfDimensionStyleOverrides dimensionStyleOverrides_;
 		bool hasHookLine_;
 		HookLineDirection hookLineDirection_;
-		Vector3D horizontalDirection_ = Vector3D.ZAxis;
-		Vector3D lastVertexOffsetFromAnnotation_ = Vector3D.ZAxis;
-		Vector3D lastVertexOffsetFromBlock_ = Vector3D.ZAxis;
+		Vector3D horizontalDirection_ = Vector3D.XAxis;
+		Vector3D lastVertexOffsetFromAnnotation_;
+		Vector3D lastVertexOffsetFromBlock_;
 		Point3D origin_;
 		LeaderPathType pathType_;
 		double textAnnotationHeight_;

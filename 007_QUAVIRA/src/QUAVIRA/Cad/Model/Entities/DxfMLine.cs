@@ -56,9 +56,9 @@ namespace QUAVIRA.Cad.Model.Entities
 				set => position_ = value;
 			}
 
-			Vector3D direction_ = Vector3D.ZAxis;
+			Vector3D direction_;
 			readonly List<DxfMLine.Segment.Element> elements_ = new List<DxfMLine.Segment.Element>();
-			Vector3D miterDirection_ = Vector3D.ZAxis;
+			Vector3D miterDirection_;
 			Point3D position_;
 		}
 

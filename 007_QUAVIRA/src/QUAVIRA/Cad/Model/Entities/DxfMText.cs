@@ -290,7 +290,7 @@ namespace QUAVIRA.Cad.Model.Entities
 		string text_;
 		Matrix4D transform_;
 		short version_;
-		Vector3D xAxis_ = Vector3D.ZAxis;
+		Vector3D xAxis_ = Vector3D.XAxis;
 		Vector3D zAxis_ = Vector3D.ZAxis;
 	}
 }

@@ -181,7 +181,7 @@ namespace QUAVIRA.Cad.Model.Entities
 		ImageDisplayFlags imageDisplayFlags_;
 		Point3D insertionPoint_;
 		Size2D size_;
-		Vector3D xAxis_ = Vector3D.ZAxis;
-		Vector3D yAxis_ = Vector3D.ZAxis;
+		Vector3D xAxis_ = Vector3D.XAxis;
+		Vector3D yAxis_ = Vector3D.YAxis;
 	}
 }

@@ -163,12 +163,12 @@ namespace QUAVIRA.Cad.Model.Entities
 		bool closed_;
 		readonly List<Point3D> controlPoints_ = new List<Point3D>();
 		int degree_;
-		Vector3D endTangent_ = Vector3D.ZAxis;
+		Vector3D endTangent_;
 		readonly List<Point3D> fitPoints_ = new List<Point3D>();
 		KnotParameterization knotParameterization_;
 		readonly List<double> knots_ = new List<double>();
 		bool rational_;
-		Vector3D startTangent_ = Vector3D.ZAxis;
+		Vector3D startTangent_;
 		readonly List<double> weights_ = new List<double>();
 		Vector3D zAxis_ = Vector3D.ZAxis;
 	}

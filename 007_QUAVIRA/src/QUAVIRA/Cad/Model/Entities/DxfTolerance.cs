@@ -114,7 +114,7 @@ namespace QUAVIRA.Cad.Model.Entities
 		DxfDimensionStyleOverrides dimensionStyleOverrides_;
 		Point3D insertionPoint_;
 		string text_;
-		Vector3D xAxis_ = Vector3D.ZAxis;
+		Vector3D xAxis_ = Vector3D.XAxis;
 		Vector3D zAxis_ = Vector3D.ZAxis;
 	}
 }

@@ -69,7 +69,7 @@ namespace QUAVIRA.Cad.Model.Entities
 			startPoint_ = other.startPoint_;
 		}
 
-		Vector3D direction_ = Vector3D.ZAxis;
+		Vector3D direction_ = Vector3D.XAxis;
 		Point3D startPoint_;
 	}
 }

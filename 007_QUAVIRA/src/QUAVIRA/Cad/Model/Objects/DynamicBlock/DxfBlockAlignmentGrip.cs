@@ -49,6 +49,6 @@ namespace QUAVIRA.Cad.Model.Objects.DynamicBlock
 			alignment_ = other.alignment_;
 		}
 
-		Vector3D alignment_ = Vector3D.ZAxis;
+		Vector3D alignment_;
 	}
 }

@@ -60,6 +60,6 @@ namespace QUAVIRA.Cad.Model.Objects.DynamicBlock
 		}
 
 		DxfEvalGraph.GraphNodeId flipExpression_;
-		Vector3D orientation_ = Vector3D.ZAxis;
+		Vector3D orientation_;
 	}
 }

@@ -49,6 +49,6 @@ namespace QUAVIRA.Cad.Model.Objects.DynamicBlock
 			distance_ = other.distance_;
 		}
 
-		Vector3D distance_ = Vector3D.ZAxis;
+		Vector3D distance_;
 	}
 }
