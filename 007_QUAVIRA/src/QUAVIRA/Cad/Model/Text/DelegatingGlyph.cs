@@ -2,8 +2,6 @@ using QUAVIRA.Cad.Drawing;
 using System.Drawing;
 using QUAVIRA.Math;
 using QUAVIRA.Math.Geometry;
-using QUAVIRA.Graphics;
-using QUAVIRA.Graphics.OpenGL;
 using QUAVIRA.Text;
 
 namespace QUAVIRA.Cad.Model.Text
@@ -70,6 +68,17 @@ namespace QUAVIRA.Cad.Model.Text
             // Every instance reports the same advance, one unit in negative Y, whatever the
             // wrapped glyph's own advance is.
             return _advance; 
+         }
+      }
+
+      /// <summary>
+      /// Whether the wrapped glyph has an outline.
+      /// </summary>
+      public bool HasPath
+      {
+         get
+         {
+            return _glyph.HasPath;
          }
       }
 
