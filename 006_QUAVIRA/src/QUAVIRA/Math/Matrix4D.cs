@@ -331,58 +331,7 @@ namespace QUAVIRA.Math
             return result;
         }
 
-        /// <summary>
-        /// The translation part: the last column's first three elements.
-        /// </summary>
-        public Vector3D GetTranslation()
-        {
-            return new Vector3D(M03, M13, M23);
-        }
-
-        /// <summary>
-        /// The determinant, by Gaussian elimination with partial pivoting.
-        /// </summary>
-        public double GetDeterminant()
-        {
-            double[,] a = new double[4, 4];
-            for (int i = 0; i < 4; i++)
-            {
-                for (int j = 0; j < 4; j++)
-                    a[i, j] = this[i, j];
-            }
-            double determinant = 1;
-            for (int col = 0; col < 4; col++)
-            {
-                int pivot = col;
-                for (int row = col + 1; row < 4; row++)
-                {
-                    if (System.Math.Abs(a[row, col]) > System.Math.Abs(a[pivot, col]))
-                        pivot = row;
-                }
-                if (a[pivot, col] == 0)
-                    return 0;
-                if (pivot != col)
-                {
-                    for (int j = 0; j < 4; j++)
-                    {
-                        double t = a[col, j];
-                        a[col, j] = a[pivot, j];
-                        a[pivot, j] = t;
-                    }
-                    determinant = -determinant;
-                }
-                determinant *= a[col, col];
-                for (int row = col + 1; row < 4; row++)
-                {
-                    double f = a[row, col] / a[col, col];
-                    for (int j = col; j < 4; j++)
-                        a[row, j] -= f * a[col, j];
-                }
-            }
-            return determinant;
-        }
-
-        public bool Equals(Matrix4D other)
+public bool Equals(Matrix4D other)
         {
             for (int i = 0; i < 4; i++)
             {
