@@ -37,6 +37,20 @@ namespace QUAVIRA.Cad.Base
 		}
 
 		/// <summary>
+		/// An exception with a message and the drawing messages that explain it.
+		/// </summary>
+		public DxfException( string message, DxfMessage[] messages )
+			: base( message )
+		{
+			Messages = messages;
+		}
+
+		/// <summary>
+		/// The drawing messages that explain the exception, or null.
+		/// </summary>
+		public DxfMessage[] Messages { get; }
+
+		/// <summary>
 		/// The status, <see cref="DxfStatus.Unknown"/> when none was given.
 		/// </summary>
 		public DxfStatus Status

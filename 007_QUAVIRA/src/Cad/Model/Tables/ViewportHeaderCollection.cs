@@ -21,7 +21,7 @@ namespace QUAVIRA.Cad.Model.Tables {
         Add( new DxfViewportEntityHeader() );
       }
 
-      DxfLayout layout = model.crp();
+      DxfLayout layout = model.GetActiveLayout();
       if ( layout == null || layout.Viewports.Count == 0 ) {
         // No layout or a layout without viewports, so there is nothing to mirror:
         Clear();

@@ -17,6 +17,7 @@ namespace QUAVIRA.Cad.Model
 			new Dictionary<IGraphCloneable, IGraphCloneable>( ReferenceComparer.Instance );
 		private bool cloneExact_;
 		private bool renameClashingBlocks_;
+		private readonly List<DxfMessage> messages_ = new List<DxfMessage>();
 
 		/// <summary>
 		/// Sets up a context for cloning from the source model into the target model.
@@ -69,6 +70,30 @@ namespace QUAVIRA.Cad.Model
 		{
 			get { return renameClashingBlocks_; }
 			set { renameClashingBlocks_ = value; }
+		}
+
+		/// <summary>
+		/// The messages of the cloning, such as the names of blocks that clash.
+		/// </summary>
+		public IList<DxfMessage> Messages
+		{
+			get { return messages_; }
+		}
+
+		/// <summary>
+		/// The second pass of a cloning: the clones that resolve references (<see cref="ICloneBuilder"/>)
+		/// point them at the copies, now that every copy is known.
+		/// </summary>
+		public void ResolveReferences()
+		{
+			foreach ( IGraphCloneable clone in new List<IGraphCloneable>( clones_.Values ) )
+			{
+				ICloneBuilder builder = clone as ICloneBuilder;
+				if ( builder != null )
+				{
+					builder.ResolveReferences( this );
+				}
+			}
 		}
 
 		/// <summary>

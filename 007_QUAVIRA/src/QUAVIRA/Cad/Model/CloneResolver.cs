@@ -33,7 +33,7 @@ namespace QUAVIRA.Cad.Model
 				// block.
 				if (result != null && context.RenameClashingBlocks && (object) context.SourceModel != (object) context.TargetModel)
 				{
-					name = MakeUniqueBlockName(context.TargetModel.Blocks, name, context.TargetModel.Header.abeq);
+					name = MakeUniqueBlockName(context.TargetModel.Blocks, name, context.TargetModel.Header.ExtendedNames);
 					result = null;
 				}
 			}
@@ -69,7 +69,7 @@ namespace QUAVIRA.Cad.Model
 							}
 						}
 						global::QUAVIRA.Cad.Model.Tables.DxfBlock existingBlock;
-						context.TargetModel.csq(clone, null, false, out existingBlock);
+						context.TargetModel.InitBlockEndEntity(clone, null, false, out existingBlock);
 					}
 					result = clone;
 					break;
@@ -556,7 +556,7 @@ namespace QUAVIRA.Cad.Model
 			global::QUAVIRA.Cad.Model.Tables.DxfViewportEntityHeader result = (global::QUAVIRA.Cad.Model.Tables.DxfViewportEntityHeader) context.GetExistingClone((IGraphCloneable) header);
 			if (result == null)
 			{
-				context.TargetModel.abfb.fgd(header.Name, out result);
+				context.TargetModel.ViewportEntityHeaders.TryGetByName(header.Name, out result);
 			}
 			if (result == null)
 			{
@@ -568,7 +568,7 @@ namespace QUAVIRA.Cad.Model
 					global::QUAVIRA.Cad.Model.Tables.DxfViewportEntityHeader clone = (global::QUAVIRA.Cad.Model.Tables.DxfViewportEntityHeader) header.Clone(context);
 					if (!context.CloneExact)
 					{
-						context.TargetModel.abfb.Add(clone);
+						context.TargetModel.ViewportEntityHeaders.Add(clone);
 					}
 					result = clone;
 					break;

@@ -1,4 +1,3 @@
-using System;
 using QUAVIRA.Cad.IO;
 using QUAVIRA.Cad.IO.Builders;
 using QUAVIRA.Cad.IO.Dwg;
@@ -11,7 +10,7 @@ namespace QUAVIRA.Cad.Model
 	/// objects override them, some under other names (ReadDxfData, GetOrAddClass, ...). Each
 	/// called member hands on to those other names, so that an override under any of them runs.
 	/// </summary>
-	public abstract partial class DxfHandledObject : IGraphNode
+	public abstract partial class DxfHandledObject
 	{
 		/// <summary>
 		/// Creates the builder that resolves the references read for this object.
@@ -70,29 +69,6 @@ namespace QUAVIRA.Cad.Model
 		}
 
 		/// <summary>
-		/// The class of this object type in the model's class list, added when missing; null for
-		/// the types every version knows.
-		/// </summary>
-		internal virtual DxfClass GetDxfClass( DxfModel model ) => GetOrAddClass( model );
-		internal virtual DxfClass GetOrAddClass( DxfModel model ) => GetOrCreateClass( model );
-		internal virtual DxfClass GetOrCreateClass( DxfModel model ) => GetOrCreateDxfClass( model );
-		internal virtual DxfClass GetOrCreateDxfClass( DxfModel model ) => GetOrAddDxfClass( model );
-		internal virtual DxfClass GetOrAddDxfClass( DxfModel model ) => EnsureDxfClass( model );
-		internal virtual DxfClass EnsureDxfClass( DxfModel model ) => GetOrCreateSectionClass( model );
-		internal virtual DxfClass GetOrCreateSectionClass( DxfModel model ) => GetOrCreateSettingsClass( model );
-		internal virtual DxfClass GetOrCreateSettingsClass( DxfModel model ) => null;
-
-		/// <summary>
-		/// Tells whether the object can be written for the model's header (its version and
-		/// settings).
-		/// </summary>
-		internal virtual bool IsEnabledInHeader( DxfModel model ) => IsAvailableInAcad2007( model );
-		internal virtual bool IsAvailableInAcad2007( DxfModel model ) => IsAvailableFor( model );
-		internal virtual bool IsAvailableFor( DxfModel model ) => IsAvailableIn( model );
-		internal virtual bool IsAvailableIn( DxfModel model ) => SupportsModelVersion( model );
-		internal virtual bool SupportsModelVersion( DxfModel model ) => true;
-
-		/// <summary>
 		/// The type code of the object in a DWG file.
 		/// </summary>
 		internal virtual short GetObjectTypeCode( DxfWriter2 writer ) => GetTypeCode( writer );
@@ -122,32 +98,5 @@ namespace QUAVIRA.Cad.Model
 		{
 		}
 
-		/// <summary>
-		/// Runs the action on this object and on every object it holds, each once.
-		/// </summary>
-		public void ExecuteDeep( Action<IGraphNode> action, ExecutionContext context )
-		{
-			ExecuteDeepInternal( action, context );
-		}
-
-		internal void ExecuteDeepInternal( Action<IGraphNode> action, ExecutionContext context )
-		{
-			if ( context.HandledObjects.Add( this ) )
-			{
-				action( this );
-				ExecuteDeepHelper( action, context );
-			}
-		}
-
-		/// <summary>
-		/// Runs the action on the objects this object holds; the extension dictionary by default.
-		/// </summary>
-		protected internal virtual void ExecuteDeepHelper( Action<IGraphNode> action, ExecutionContext context )
-		{
-			if ( extensionDictionary_ != null )
-			{
-				extensionDictionary_.ExecuteDeepInternal( action, context );
-			}
-		}
 	}
 }

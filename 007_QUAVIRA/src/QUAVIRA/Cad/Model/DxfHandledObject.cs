@@ -11,7 +11,7 @@ namespace QUAVIRA.Cad.Model
 	/// extension dictionary, the persistent reactors and the extended data, and clones through a
 	/// <see cref="CloneContext"/>.
 	/// </summary>
-	public abstract partial class DxfHandledObject : IDxfHandledObject, IGraphCloneable
+	public abstract partial class DxfHandledObject : IDxfHandledObject, IGraphCloneable, IGraphNode
 	{
 		private ulong handle_;
 		private DxfObjectReference reference_;
@@ -189,6 +189,63 @@ namespace QUAVIRA.Cad.Model
 		}
 
 		/// <summary>
+		/// The class of the object in the model's class list, for the types that have one.
+		/// </summary>
+		public DxfClass Class { get; set; }
+
+		/// <summary>
+		/// The type of the object as DXF and DWG name it; the class name for objects without one.
+		/// </summary>
+		public virtual string EntityType
+		{
+			get { return GetType().Name; }
+		}
+
+		/// <summary>
+		/// The handle in hexadecimal, as DXF writes it.
+		/// </summary>
+		public string HandleString
+		{
+			get { return HandleFormatter.Format( handle_ ); }
+		}
+
+		/// <summary>
+		/// True: every handled object keeps its own list of persistent reactors.
+		/// </summary>
+		public bool ManagesReactors
+		{
+			get { return true; }
+		}
+
+		/// <summary>
+		/// The number of persistent reactors.
+		/// </summary>
+		public int PersistentReactorCount
+		{
+			get { return persistentReactors_ == null ? 0 : persistentReactors_.Count; }
+		}
+
+		/// <summary>
+		/// The name of the block this object lies in, through its owners; empty when it lies in
+		/// none.
+		/// </summary>
+		public string OwnerBlockName
+		{
+			get
+			{
+				for ( IDxfHandledObject owner = OwnerObjectSoftReference; owner != null && owner != this; owner = owner.OwnerObjectSoftReference )
+				{
+					Tables.DxfBlock block = owner as Tables.DxfBlock;
+					if ( block != null )
+					{
+						return block.Name;
+					}
+				}
+				return string.Empty;
+			}
+		}
+
+		/// <summary>
 		/// Creates a deep copy of this object through the clone context.
 		/// </summary>
 		public abstract IGraphCloneable Clone( CloneContext cloneContext );
@@ -226,9 +283,83 @@ namespace QUAVIRA.Cad.Model
 					}
 				}
 			}
+			Class = from.Class;
 			if ( from.extendedDataCollection_ != null )
 			{
 				extendedDataCollection_ = (DxfExtendedDataCollection)from.extendedDataCollection_.Clone( cloneContext );
+			}
+		}
+
+		/// <summary>
+		/// The class of this object type in the model's class list, added when missing; null for
+		/// the types every version knows.
+		/// </summary>
+		internal virtual DxfClass GetDxfClass( DxfModel model ) => GetOrAddClass( model );
+		internal virtual DxfClass GetOrAddClass( DxfModel model ) => GetOrCreateClass( model );
+		internal virtual DxfClass GetOrCreateClass( DxfModel model ) => GetOrCreateDxfClass( model );
+		internal virtual DxfClass GetOrCreateDxfClass( DxfModel model ) => GetOrAddDxfClass( model );
+		internal virtual DxfClass GetOrAddDxfClass( DxfModel model ) => EnsureDxfClass( model );
+		internal virtual DxfClass EnsureDxfClass( DxfModel model ) => GetOrCreateSectionClass( model );
+		internal virtual DxfClass GetOrCreateSectionClass( DxfModel model ) => GetOrCreateSettingsClass( model );
+		internal virtual DxfClass GetOrCreateSettingsClass( DxfModel model ) => null;
+
+		/// <summary>
+		/// Tells whether the object can be written for the model's header (its version and
+		/// settings).
+		/// </summary>
+		internal virtual bool IsEnabledInHeader( DxfModel model ) => IsAvailableInAcad2007( model );
+		internal virtual bool IsAvailableInAcad2007( DxfModel model ) => IsAvailableFor( model );
+		internal virtual bool IsAvailableFor( DxfModel model ) => IsAvailableIn( model );
+		internal virtual bool IsAvailableIn( DxfModel model ) => SupportsModelVersion( model );
+		internal virtual bool SupportsModelVersion( DxfModel model ) => true;
+
+		/// <summary>
+		/// Runs the action on this object and on every object it holds, each once.
+		/// </summary>
+		public void ExecuteDeep( Action<IGraphNode> action, ExecutionContext context )
+		{
+			ExecuteDeepInternal( action, context );
+		}
+
+		internal void ExecuteDeepInternal( Action<IGraphNode> action, ExecutionContext context )
+		{
+			if ( context.HandledObjects.Add( this ) )
+			{
+				action( this );
+				ExecuteDeepHelper( action, context );
+			}
+		}
+
+		/// <summary>
+		/// Runs the action on the objects this object holds; the extension dictionary by default.
+		/// </summary>
+		protected internal virtual void ExecuteDeepHelper( Action<IGraphNode> action, ExecutionContext context )
+		{
+			if ( extensionDictionary_ != null )
+			{
+				extensionDictionary_.ExecuteDeepInternal( action, context );
+			}
+		}
+
+		/// <summary>
+		/// Formats handles as DXF writes them: hexadecimal, upper case.
+		/// </summary>
+		public static class HandleFormatter
+		{
+			/// <summary>
+			/// The handle in hexadecimal.
+			/// </summary>
+			public static string Format( ulong handle )
+			{
+				return handle.ToString( "X" );
+			}
+
+			/// <summary>
+			/// The handle a soft pointer (group 330) holds: in hexadecimal, "0" for none.
+			/// </summary>
+			public static string HandleInSoftPointer( ulong handle )
+			{
+				return Format( handle );
 			}
 		}
 

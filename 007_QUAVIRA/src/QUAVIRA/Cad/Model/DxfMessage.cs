@@ -15,11 +15,23 @@ namespace QUAVIRA.Cad.Model
 		private readonly string message_;
 		private readonly ParameterCollection parameters_ = new ParameterCollection();
 
+		// Names of the parameters that the readers give their messages.
+		public const string k_actualStr = "Actual";
+		public const string k_correctedNameStr = "CorrectedName";
+		public const string k_expectedStr = "Expected";
+		public const string k_handleStr = "Handle";
+		public const string k_itemIndexStr = "ItemIndex";
+		public const string k_nameStr = "Name";
+		public const string k_ownerStr = "Owner";
+		public const string k_tableNameStr = "TableName";
+		public const string k_valueStr = "Value";
+		public const string k_VertexIndexStr = "VertexIndex";
+
 		/// <summary>
 		/// A message; the extra values are kept as parameters named by their position and, where
 		/// the text has placeholders, fill them.
 		/// </summary>
-		public DxfMessage( DxfStatus status, Severity severity, string message, params object[] parameters )
+		public DxfMessage( DxfStatus status, Severity severity, string message = null, params object[] parameters )
 		{
 			status_ = status;
 			severity_ = severity;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using QUAVIRA.Cad.Base;
 using QUAVIRA.Cad.Model.Entities;
 using QUAVIRA.Cad.Model.Objects;
@@ -52,6 +53,14 @@ namespace QUAVIRA.Cad.Model
 		private DxfLayout modelLayout_;
 		private DxfLayout activeLayout_;
 		private string filename_;
+		private readonly ViewportHeaderCollection viewportEntityHeaders_ = new ViewportHeaderCollection();
+		private readonly DxfTableStyleCollection tableStyles_ = new DxfTableStyleCollection();
+		private readonly MLineStyleCollection mlineStyles_ = new MLineStyleCollection();
+		private readonly DxfHandledObjectCollection<DxfImageDef> images_ = new DxfHandledObjectCollection<DxfImageDef>();
+		private readonly List<DxfHandledObject> unhandledObjects_ = new List<DxfHandledObject>();
+		private int resolveDepth_;
+		private uint blockHash_;
+		private uint oleItemCounter_;
 
 		/// <summary>
 		/// A new drawing, as a new drawing holds it: layer "0", the line types ByBlock, ByLayer
@@ -83,6 +92,10 @@ namespace QUAVIRA.Cad.Model
 			ListenTo( appIds_ );
 			ListenTo( layouts_ );
 			colors_.Added += ( sender, index, color ) => OnHandledObjectAdded( color );
+			ListenTo( viewportEntityHeaders_ );
+			ListenTo( tableStyles_ );
+			mlineStyles_.Added += ( sender, index, style ) => OnHandledObjectAdded( style );
+			images_.Added += ( sender, index, image ) => OnHandledObjectAdded( image );
 			blocks_.Added += ( sender, index, block ) => OnHandledObjectAdded( block );
 			anonymousBlocks_.Added += ( sender, index, block ) => OnHandledObjectAdded( block );
 			if ( createDefaultObjects )
@@ -329,6 +342,14 @@ namespace QUAVIRA.Cad.Model
 		/// </summary>
 		public void AssignHandle( DxfHandledObject handledObject )
 		{
+			handledObject.Model = this;
+			if ( handledObject.Handle == 0 && resolveDepth_ > 0 )
+			{
+				// While a drawing is read, objects get the handles of the file; one that has none
+				// yet is given a new handle when the reading ends.
+				unhandledObjects_.Add( handledObject );
+				return;
+			}
 			if ( handledObject.Handle == 0 )
 			{
 				handledObject.SetHandle( header_.HandleSeed );
@@ -339,7 +360,6 @@ namespace QUAVIRA.Cad.Model
 				header_.HandleSeed = handledObject.Handle + 1;
 			}
 			handledObjects_[handledObject.Handle] = handledObject;
-			handledObject.Model = this;
 		}
 
 		/// <summary>
@@ -383,6 +403,531 @@ namespace QUAVIRA.Cad.Model
 				layout = new DxfLayout( "Layout1" );
 				layout.OwnerBlock = paperSpaceBlock_;
 				layouts_.Add( layout );
+			}
+		}
+
+		/// <summary>
+		/// The model space block; the drawing code's name for <see cref="ModelSpaceBlock"/>.
+		/// </summary>
+		public DxfBlock BlockModelSpace
+		{
+			get { return modelSpaceBlock_; }
+		}
+
+		/// <summary>
+		/// The block of the paper space layout that is shown in the drawing's own window; the
+		/// block named "*Paper_Space".
+		/// </summary>
+		public DxfBlock ActivePaperSpaceBlock
+		{
+			get { return paperSpaceBlock_; }
+		}
+
+		/// <summary>
+		/// The layout of <see cref="ActivePaperSpaceBlock"/>.
+		/// </summary>
+		public DxfLayout PaperSpaceLayout
+		{
+			get
+			{
+				foreach ( DxfLayout layout in layouts_ )
+				{
+					if ( layout.OwnerBlock == paperSpaceBlock_ )
+					{
+						return layout;
+					}
+				}
+				return null;
+			}
+		}
+
+		/// <summary>
+		/// The layout shown.
+		/// </summary>
+		public DxfLayout GetActiveLayout()
+		{
+			return ActiveLayout;
+		}
+
+		/// <summary>
+		/// False while the model is only kept, not shown or edited: the layouts and viewports are
+		/// then not brought up to date after reading.
+		/// </summary>
+		public bool Active { get; set; } = true;
+
+		/// <summary>
+		/// The root dictionary of the named objects.
+		/// </summary>
+		public DxfDictionary DictionaryRoot { get; set; }
+
+		/// <summary>
+		/// The dictionary of the layouts (ACAD_LAYOUT), or null.
+		/// </summary>
+		public DxfDictionary LayoutDictionary => GetRootDictionary( "ACAD_LAYOUT" );
+
+		/// <summary>
+		/// The dictionary of the groups (ACAD_GROUP), or null.
+		/// </summary>
+		public DxfDictionary GroupDictionary => GetRootDictionary( "ACAD_GROUP" );
+
+		/// <summary>
+		/// The dictionary of the colour book colours (ACAD_COLOR), or null.
+		/// </summary>
+		public DxfDictionary ColorDictionary => GetRootDictionary( "ACAD_COLOR" );
+
+		/// <summary>
+		/// The dictionary of the materials (ACAD_MATERIAL), or null.
+		/// </summary>
+		public DxfDictionary MaterialDictionary => GetRootDictionary( "ACAD_MATERIAL" );
+
+		/// <summary>
+		/// The dictionary of the multiline styles (ACAD_MLINESTYLE), or null.
+		/// </summary>
+		public DxfDictionary MultilineStyleDictionary => GetRootDictionary( "ACAD_MLINESTYLE" );
+
+		/// <summary>
+		/// The dictionary of the plot settings (ACAD_PLOTSETTINGS), or null.
+		/// </summary>
+		public DxfDictionary PlotSettingsDictionary => GetRootDictionary( "ACAD_PLOTSETTINGS" );
+
+		/// <summary>
+		/// The dictionary of the plot style names (ACAD_PLOTSTYLENAME), or null.
+		/// </summary>
+		public DxfDictionary PlotStyleDictionary => GetRootDictionary( "ACAD_PLOTSTYLENAME" );
+
+		/// <summary>
+		/// The dictionary of the visual styles (ACAD_VISUALSTYLE), or null.
+		/// </summary>
+		public DxfDictionary VisualStyleDictionary => GetRootDictionary( "ACAD_VISUALSTYLE" );
+
+		private DxfDictionary GetRootDictionary( string name )
+		{
+			return DictionaryRoot == null ? null : DictionaryRoot.GetValueByName( name ) as DxfDictionary;
+		}
+
+		/// <summary>
+		/// The table styles.
+		/// </summary>
+		public DxfTableStyleCollection TableStyles
+		{
+			get { return tableStyles_; }
+		}
+
+		/// <summary>
+		/// The multiline styles.
+		/// </summary>
+		public MLineStyleCollection MLineStyles
+		{
+			get { return mlineStyles_; }
+		}
+
+		/// <summary>
+		/// The multiline style "Standard", or null.
+		/// </summary>
+		public DxfMLineStyle DefaultMLineStyle
+		{
+			get { return mlineStyles_.Find( "Standard" ); }
+		}
+
+		/// <summary>
+		/// The raster image definitions.
+		/// </summary>
+		public DxfHandledObjectCollection<DxfImageDef> Images
+		{
+			get { return images_; }
+		}
+
+		/// <summary>
+		/// The fields of the drawing, or null.
+		/// </summary>
+		public DxfFieldList FieldList { get; set; }
+
+		/// <summary>
+		/// The placeholder object the "Normal" plot style name points at, or null.
+		/// </summary>
+		public DxfPlaceHolder PlaceHolder { get; set; }
+
+		/// <summary>
+		/// The preview image of the drawing, or null.
+		/// </summary>
+		public Image Preview { get; set; }
+
+		/// <summary>
+		/// The security (encryption and signature) flags of the file.
+		/// </summary>
+		public SecurityFlags SecurityFlags { get; set; }
+
+		/// <summary>
+		/// How often the drawing has been saved.
+		/// </summary>
+		public int NumberOfSaves { get; set; }
+
+		/// <summary>
+		/// The headers of the viewport entities, which mirror the viewports of the active layout.
+		/// </summary>
+		internal ViewportHeaderCollection ViewportEntityHeaders
+		{
+			get { return viewportEntityHeaders_; }
+		}
+
+		/// <summary>
+		/// The DWG writer's name for <see cref="ViewportEntityHeaders"/>.
+		/// </summary>
+		internal ViewportHeaderCollection VportEntityHeaders
+		{
+			get { return viewportEntityHeaders_; }
+		}
+
+		/// <summary>
+		/// The application id "ACAD", under which dimension style overrides (DSTYLE) are kept in
+		/// extended data; added when missing.
+		/// </summary>
+		public DxfAppId DstyleAppId
+		{
+			get
+			{
+				DxfAppId appId;
+				if ( !appIds_.TryGetValue( "ACAD", out appId ) )
+				{
+					appId = new DxfAppId( "ACAD" );
+					appIds_.Add( appId );
+				}
+				return appId;
+			}
+		}
+
+		/// <summary>
+		/// The dimension readers' name for <see cref="DstyleAppId"/>.
+		/// </summary>
+		public DxfAppId Ac1021ExtendedDataAppName => DstyleAppId;
+
+		/// <summary>
+		/// The layer an entity is drawn and written on: its own, else layer "0".
+		/// </summary>
+		public DxfLayer GetLayer( DxfEntity entity )
+		{
+			return entity.Layer ?? zeroLayer_;
+		}
+
+		/// <summary>
+		/// The named or anonymous block with the name, or null.
+		/// </summary>
+		public DxfBlock GetBlockWithName( string name )
+		{
+			DxfBlock block;
+			if ( name == null || ( !blocks_.TryGetValue( name, out block ) && !anonymousBlocks_.TryGetValue( name, out block ) ) )
+			{
+				return null;
+			}
+			return block;
+		}
+
+		/// <summary>
+		/// The layer with the name, or null.
+		/// </summary>
+		public DxfLayer GetLayerWithName( string name ) => GetRecord( layers_, name );
+
+		/// <summary>
+		/// The line type with the name, or null.
+		/// </summary>
+		public DxfLineType GetLineTypeWithName( string name ) => GetRecord( lineTypes_, name );
+
+		/// <summary>
+		/// The text style with the name, or null.
+		/// </summary>
+		public DxfTextStyle GetTextStyleWithName( string name ) => GetRecord( textStyles_, name );
+
+		/// <summary>
+		/// The dimension style with the name, or null.
+		/// </summary>
+		public DxfDimensionStyle GetDimensionStyleWithName( string name ) => GetRecord( dimensionStyles_, name );
+
+		/// <summary>
+		/// The UCS with the name, or null.
+		/// </summary>
+		public DxfUcs GetUcsWithName( string name ) => GetRecord( ucsCollection_, name );
+
+		/// <summary>
+		/// The view with the name, or null.
+		/// </summary>
+		public DxfView GetViewWithName( string name )
+		{
+			DxfView view;
+			return name != null && views_.TryGetValue( name, out view ) ? view : null;
+		}
+
+		private static T GetRecord<T>( TableRecordCollection<T> table, string name ) where T : DxfTableRecord
+		{
+			T record;
+			return name != null && table.TryGetValue( name, out record ) ? record : null;
+		}
+
+		/// <summary>
+		/// A number for the name of a new anonymous block; each call gives the next.
+		/// </summary>
+		public uint NextBlockHash()
+		{
+			return ++blockHash_;
+		}
+
+		/// <summary>
+		/// Keeps the counter of OLE items past the id of an OLE item that was read.
+		/// </summary>
+		public void UpdateOleItemCounter( uint itemId )
+		{
+			if ( itemId >= oleItemCounter_ )
+			{
+				oleItemCounter_ = itemId + 1;
+			}
+		}
+
+		/// <summary>
+		/// Marks the model as changed, or as unchanged after it was read.
+		/// </summary>
+		public void SetTainted( bool tainted )
+		{
+			Tainted = tainted;
+		}
+
+		/// <summary>
+		/// Marks the elevations of the model as changed, so that they are written again.
+		/// </summary>
+		public void SetTaintedElevation( bool tainted )
+		{
+			TaintedElevation = tainted;
+		}
+
+		/// <summary>
+		/// Marks the transformations of the model as changed, so that they are written again.
+		/// </summary>
+		public void SetTaintedTransform( bool tainted )
+		{
+			TaintedTransform = tainted;
+		}
+
+		/// <summary>
+		/// True when the model changed since it was read.
+		/// </summary>
+		public bool Tainted { get; private set; } = true;
+
+		/// <summary>
+		/// True when the elevations changed since the model was read.
+		/// </summary>
+		public bool TaintedElevation { get; private set; }
+
+		/// <summary>
+		/// True when the transformations changed since the model was read.
+		/// </summary>
+		public bool TaintedTransform { get; private set; }
+
+		/// <summary>
+		/// Starts reading into the model: objects keep the handles of the file, and those that
+		/// have none yet get theirs at <see cref="EndResolve"/>.
+		/// </summary>
+		public void BeginResolve()
+		{
+			resolveDepth_++;
+		}
+
+		/// <summary>
+		/// Ends reading into the model: the objects added while reading are registered under their
+		/// handles, and those still without one get a new handle.
+		/// </summary>
+		public void EndResolve()
+		{
+			if ( resolveDepth_ > 0 && --resolveDepth_ == 0 )
+			{
+				foreach ( DxfHandledObject handledObject in unhandledObjects_ )
+				{
+					if ( handledObject.Handle != 0 && handledObject.Handle >= header_.HandleSeed )
+					{
+						header_.HandleSeed = handledObject.Handle + 1;
+					}
+				}
+				foreach ( DxfHandledObject handledObject in unhandledObjects_ )
+				{
+					AssignHandle( handledObject );
+				}
+				unhandledObjects_.Clear();
+			}
+		}
+
+		/// <summary>
+		/// Starts the update of the header's references after reading.
+		/// </summary>
+		public void BeginUpdateShapeFile( bool update )
+		{
+			updatingShapeFiles_ = update;
+		}
+
+		/// <summary>
+		/// Ends the update of the header's references: the header's current layer, line type,
+		/// text style and dimension style are set to the defaults where the file named none.
+		/// </summary>
+		public void EndUpdateShapeFile()
+		{
+			if ( updatingShapeFiles_ )
+			{
+				UpdateObjectReferences();
+				updatingShapeFiles_ = false;
+			}
+		}
+
+		private bool updatingShapeFiles_;
+
+		/// <summary>
+		/// Sets the line type of the dimension lines ($DIMLTYPE).
+		/// </summary>
+		public void SetPrimaryLineType( DxfLineType lineType )
+		{
+			header_.DimensionStyleOverrides.DimensionLineLineType = lineType;
+		}
+
+		/// <summary>
+		/// Sets the line type of the first extension lines ($DIMLTEX1).
+		/// </summary>
+		public void SetSecondaryLineType( DxfLineType lineType )
+		{
+			header_.DimensionStyleOverrides.FirstExtensionLineLineType = lineType;
+		}
+
+		/// <summary>
+		/// Sets the line type of the second extension lines ($DIMLTEX2).
+		/// </summary>
+		public void SetTertiaryLineType( DxfLineType lineType )
+		{
+			header_.DimensionStyleOverrides.SecondExtensionLineLineType = lineType;
+		}
+
+		/// <summary>
+		/// Points the model's default records at the tables' records of their names (after a
+		/// read), adding the ones that are missing.
+		/// </summary>
+		public void UpdateTableReferences()
+		{
+			byBlockLineType_ = GetOrAdd( lineTypes_, "ByBlock", name => new DxfLineType( name ) );
+			byLayerLineType_ = GetOrAdd( lineTypes_, "ByLayer", name => new DxfLineType( name ) );
+			continuousLineType_ = GetOrAdd( lineTypes_, "Continuous", name => new DxfLineType( name ) );
+			zeroLayer_ = GetOrAdd( layers_, "0", name => new DxfLayer( name ) { LineType = continuousLineType_ } );
+			defaultTextStyle_ = GetOrAdd( textStyles_, "Standard", name => new DxfTextStyle( name, "txt" ) );
+			defaultDimensionStyle_ = GetOrAdd( dimensionStyles_, "Standard", name => new DxfDimensionStyle( this ) { Name = name } );
+		}
+
+		private static T GetOrAdd<T>( TableRecordCollection<T> table, string name, Func<string, T> create ) where T : DxfTableRecord
+		{
+			T record;
+			if ( !table.TryGetValue( name, out record ) )
+			{
+				record = create( name );
+				table.Add( record );
+			}
+			return record;
+		}
+
+		/// <summary>
+		/// Gives the header's current layer, line type, text style and dimension style the
+		/// model's defaults where they are unset.
+		/// </summary>
+		public void UpdateObjectReferences()
+		{
+			header_.CurrentLayer = header_.CurrentLayer ?? zeroLayer_;
+			header_.CurrentEntityLineType = header_.CurrentEntityLineType ?? byLayerLineType_;
+			header_.CurrentTextStyle = header_.CurrentTextStyle ?? defaultTextStyle_;
+			header_.DimensionStyle = header_.DimensionStyle ?? CurrentDimensionStyle;
+		}
+
+		/// <summary>
+		/// Picks the model and active layouts after reading: the model layout is the one of the
+		/// model space block; the active one is the model layout when model space is shown
+		/// ($TILEMODE), else the layout of the active paper space block.
+		/// </summary>
+		public void ActivateLayouts()
+		{
+			foreach ( DxfLayout layout in layouts_ )
+			{
+				if ( layout.OwnerBlock == modelSpaceBlock_ )
+				{
+					modelLayout_ = layout;
+				}
+			}
+			activeLayout_ = header_.ShowModelSpace ? modelLayout_ : PaperSpaceLayout ?? modelLayout_;
+		}
+
+		/// <summary>
+		/// Brings the viewport entity headers in line with the viewports of the active layout.
+		/// </summary>
+		public void UpdateActiveViewport()
+		{
+			viewportEntityHeaders_.UpdateFromLayout( this );
+		}
+
+		/// <summary>
+		/// Marks the entities of a paper space block as lying in paper space.
+		/// </summary>
+		public void AssignPaperSpaceEntities( IEnumerable<DxfEntity> entities )
+		{
+			foreach ( DxfEntity entity in entities )
+			{
+				entity.PaperSpace = true;
+			}
+		}
+
+		/// <summary>
+		/// Adds a block to the named or anonymous blocks. When a block of that name is there
+		/// already, it stays and is given out as <paramref name="resultBlock"/> (with a message),
+		/// unless <paramref name="replaceExisting"/> is set.
+		/// </summary>
+		public void InitBlockEndEntity( DxfBlock block, IList<DxfMessage> messages, bool replaceExisting, out DxfBlock resultBlock )
+		{
+			bool anonymous = block.Name != null && block.Name.StartsWith( "*" );
+			DxfBlock existing = GetBlockWithName( block.Name );
+			if ( existing != null && existing != block && !replaceExisting )
+			{
+				if ( messages != null )
+				{
+					messages.Add( new DxfMessage( DxfStatus.SkippedDuplicateTableRecord, Severity.Warning, "Block", block.Name ) );
+				}
+				resultBlock = existing;
+				return;
+			}
+			if ( existing != null && existing != block )
+			{
+				if ( anonymous )
+				{
+					anonymousBlocks_.Remove( existing );
+				}
+				else
+				{
+					blocks_.Remove( existing );
+				}
+			}
+			if ( existing != block )
+			{
+				if ( anonymous )
+				{
+					anonymousBlocks_.Add( block );
+				}
+				else
+				{
+					blocks_.Add( block );
+				}
+			}
+			resultBlock = block;
+		}
+
+		/// <summary>
+		/// Mends what a read drawing lacks: entities without a layer get layer "0", each with a
+		/// message.
+		/// </summary>
+		public void Repair( IList<DxfMessage> messages )
+		{
+			foreach ( DxfEntity entity in entities_ )
+			{
+				if ( entity.Layer == null )
+				{
+					entity.Layer = zeroLayer_;
+					messages.Add( new DxfMessage( DxfStatus.InvalidValue, Severity.Warning, "Layer", entity.Handle ) );
+				}
 			}
 		}
 
@@ -441,6 +986,27 @@ namespace QUAVIRA.Cad.Model
 			protected override string GetKeyForItem( T item )
 			{
 				return item.Name;
+			}
+		}
+
+		/// <summary>
+		/// The multiline styles; they are found by name.
+		/// </summary>
+		public class MLineStyleCollection : DxfHandledObjectCollection<DxfMLineStyle>
+		{
+			/// <summary>
+			/// The style with the name, ignoring case, or null.
+			/// </summary>
+			public DxfMLineStyle Find( string name )
+			{
+				foreach ( DxfMLineStyle style in this )
+				{
+					if ( string.Equals( style.Name, name, StringComparison.OrdinalIgnoreCase ) )
+					{
+						return style;
+					}
+				}
+				return null;
 			}
 		}
 

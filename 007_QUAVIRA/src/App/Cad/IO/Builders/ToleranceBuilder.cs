@@ -37,7 +37,7 @@ namespace QUAVIRA.Cad.IO.Builders
          // Overrides are read from extended data under the model's key, and only when the
          // tolerance has an overrides object.
          if (tolerance.DimensionStyleOverrides != null &&
-             tolerance.ExtendedDataCollection.TryGetValue(context.Model.abff, out DxfExtendedData extendedData))
+             tolerance.ExtendedDataCollection.TryGetValue(context.Model.DstyleAppId, out DxfExtendedData extendedData))
          {
             DimensionStyleBuilder.ApplyExtendedData(tolerance.DimensionStyleOverrides, extendedData, context);
          }

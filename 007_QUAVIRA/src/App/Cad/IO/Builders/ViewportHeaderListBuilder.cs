@@ -43,7 +43,7 @@ namespace QUAVIRA.Cad.IO.Builders
          DxfViewportEntityHeader header = dxfObject as DxfViewportEntityHeader;
          if (header != null)
          {
-            model.abfb.Add(header);
+            model.ViewportEntityHeaders.Add(header);
          }
          else
          {

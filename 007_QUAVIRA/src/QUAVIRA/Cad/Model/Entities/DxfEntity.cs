@@ -18,7 +18,6 @@ namespace QUAVIRA.Cad.Model.Entities
 		private Transparency transparency_ = Transparency.ByLayer;
 		private bool visible_ = true;
 		private bool paperSpace_;
-		private DxfClass class_;
 
 		protected DxfEntity()
 		{
@@ -27,7 +26,7 @@ namespace QUAVIRA.Cad.Model.Entities
 		/// <summary>
 		/// The type of the entity as DXF and DWG name it, such as "LINE".
 		/// </summary>
-		public abstract string EntityType
+		public abstract override string EntityType
 		{
 			get;
 		}
@@ -128,15 +127,6 @@ namespace QUAVIRA.Cad.Model.Entities
 		}
 
 		/// <summary>
-		/// The class of the entity in the model's class list, for entity types that have one.
-		/// </summary>
-		public DxfClass Class
-		{
-			get { return class_; }
-			set { class_ = value; }
-		}
-
-		/// <summary>
 		/// Copies the common entity properties; the layer, line type and colour book colour are
 		/// resolved in the target model.
 		/// </summary>
@@ -153,7 +143,6 @@ namespace QUAVIRA.Cad.Model.Entities
 			transparency_ = entity.transparency_;
 			visible_ = entity.visible_;
 			paperSpace_ = entity.paperSpace_;
-			class_ = CloneResolver.ResolveClass( cloneContext, entity.class_ );
 		}
 	}
 }

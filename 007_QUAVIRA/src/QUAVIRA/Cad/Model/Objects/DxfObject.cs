@@ -1,14 +1,10 @@
-using QUAVIRA.Cad.IO;
-using QUAVIRA.Cad.IO.Builders;
-using QUAVIRA.Cad.IO.Dwg;
-
 namespace QUAVIRA.Cad.Model.Objects
 {
 	/// <summary>
 	/// Base class for non-graphical entities.
 	/// </summary>
 	[System.Diagnostics.CodeAnalysis.SuppressMessage( "Microsoft.Maintainability", "CA1506:AvoidExcessiveClassCoupling" )]
-	public abstract class DxfObject : DxfHandledObject
+	public abstract partial class DxfObject : DxfHandledObject
 	{
 		/// <summary>
 		/// Gets the type of the object as a string, an all caps string that
@@ -17,6 +13,14 @@ namespace QUAVIRA.Cad.Model.Objects
 		public abstract string ObjectType
 		{
 			get;
+		}
+
+		/// <summary>
+		/// The type of the object, <see cref="ObjectType"/>.
+		/// </summary>
+		public override string EntityType
+		{
+			get { return ObjectType; }
 		}
 
 		/// <summary>
@@ -43,27 +47,6 @@ namespace QUAVIRA.Cad.Model.Objects
 			// Every object shares the header's single objects switch; subclasses override this to
 			// add their own condition.
 			return model.Header.ObjectsEnabled;
-		}
-
-		/// <summary>
-		/// Writes the references to handled objects.
-		/// </summary>
-		/// <param name="writer"></param>
-		/// <param name="handled"></param>
-		internal override void WriteReferences( DwgEntityWriter writer, bool handled )
-		{
-			// The base writes its own references first, so the owner soft pointer, reactors and
-			// extension dictionary follow in this order in the binary record.
-			base.WriteReferences( writer, handled );
-			writer.WriteReference( ReferenceType.SoftPointerReference, this, this.OwnerObjectSoftReference );
-			writer.WritePersistentReactors( this );
-			writer.WriteExtensionDictionary( this.ExtensionDictionary );
-		}
-
-		internal override HandledObjectBuilder CreateBuilder( FileFormat fileFormat )
-		{
-			// One builder type serves every object, whatever the file format passed in.
-			return new ObjectBuilder( this );
 		}
 
 		protected DxfObject()
