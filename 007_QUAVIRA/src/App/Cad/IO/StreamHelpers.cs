@@ -7,8 +7,8 @@ using QUAVIRA.Cad.IO.Dwg;
 using QUAVIRA.Cad.Model;
 using QUAVIRA.Cad.Model.Entities;
 using QUAVIRA.Cad.Model.Text;
-using WW.IO;
-using WW.Text;
+using QUAVIRA.IO;
+using QUAVIRA.Text;
 
 internal static class StreamHelpers
 {
@@ -89,14 +89,14 @@ internal static class StreamHelpers
         // these two bytes.
         if (tracer != null)
         {
-            tracer.AddField(DwgTraceKind.UInt16, value);
+            tracer.BeginEntry(DwgTraceKind.UInt16, value);
         }
 
         byte[] bytes = LittleEndianBitConverter.GetBytes(value);
         stream.Write(bytes, 0, 2);
         if (tracer != null)
         {
-            tracer.AddEndOfField();
+            tracer.EndEntry();
         }
     }
 
