@@ -87,6 +87,15 @@ namespace QUAVIRA.Cad.Drawing
 		}
 
 		/// <summary>
+		/// The context this one was derived from for a block reference, or null at the top level;
+		/// an entity inside a block takes its by-block properties from the block reference there.
+		/// </summary>
+		internal DrawContext ParentContext
+		{
+			get { return parent_; }
+		}
+
+		/// <summary>
 		/// The block reference whose block is being drawn, or null at the top level.
 		/// </summary>
 		public DxfInsert BlockContext
