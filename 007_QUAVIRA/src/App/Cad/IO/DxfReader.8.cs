@@ -674,7 +674,7 @@ public partial class DxfReader : IDisposable
                 {
                     // The new color keeps the existing color's abea value, so a 63 or 421 tag read
                     // earlier still contributes to it.
-                    mtext.BackgroundFillInfo.Color = Color.CreateFromData(mtext.BackgroundFillInfo.Color.abea, array[0], array[1]);
+                    mtext.BackgroundFillInfo.Color = Color.CreateFromData(mtext.BackgroundFillInfo.Color.Data, array[0], array[1]);
                 }
 
                 break;

@@ -533,7 +533,7 @@ public partial class DxfWriter {
 				&& mtext.BackgroundFillInfo != null) {
 				WriteColor(63, mtext.BackgroundFillInfo.Color);
 				WriteValue(45, (object)mtext.BackgroundFillInfo.BorderOffsetFactor);
-				WriteValue(441, (object)(int)mtext.BackgroundFillInfo.Transparency.RawValue);
+				WriteValue(441, (object)(int)mtext.BackgroundFillInfo.Transparency.Data);
 			}
 		}
 

@@ -1073,11 +1073,11 @@ namespace QUAVIRA.Cad.IO
 				if (entity.DxfColor != null)
 				{
 					WriteValue(420, entity.DxfColor.Color.ToArgb(0));
-					WriteValue(430, entity.DxfColor.Color.GetName());
+					WriteValue(430, entity.DxfColor.Color.GetExtendedColorInfo());
 				}
 				if (entity.Transparency != Transparency.ByLayer)
 				{
-					WriteValue(440, (int) entity.Transparency.PackedValue);
+					WriteValue(440, (int) entity.Transparency.Data);
 				}
 			}
 			// The default scale of 1 is omitted.

@@ -707,7 +707,7 @@ namespace QUAVIRA.Cad.IO.Builders
                     string displayValue = parts[1];
                     // The ARGB value of the current colour is kept and only its extra data is
                     // replaced.
-                    dxfLayer.Color = Color.CreateFromData(dxfLayer.Color.Argb, baseColorValue,
+                    dxfLayer.Color = Color.CreateFromData(dxfLayer.Color.Data, baseColorValue,
                         displayValue);
                 }
             }

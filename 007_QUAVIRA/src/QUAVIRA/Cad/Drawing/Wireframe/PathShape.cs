@@ -683,7 +683,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
         bool canFill = this.isFilled;
         if (this.isFilled)
         {
-          Vector3D direction = context.CurrentCoordSystem.OcsToDcs.Transform(context.CurrentEntity.__nddbbb6e3dcf507ff32652006());
+          Vector3D direction = context.CurrentCoordSystem.OcsToDcs.Transform(context.CurrentEntity.GetNormal());
           if (!MathUtil.AreApproxEqual(direction.X, 0.0) || !MathUtil.AreApproxEqual(direction.Y, 0.0))
             canFill = false;
         }

@@ -231,7 +231,7 @@ namespace QUAVIRA.Cad.IO.Builders {
 					string bookPart = array[1];
 					DxfColor colorForBook = reader.Model.Colors.GetColor(colorPart, bookPart);
 					if (colorForBook != null) {
-						dxfEntity.ise(colorForBook);
+						dxfEntity.DxfColor = colorForBook;
 					}
 				}
 			}

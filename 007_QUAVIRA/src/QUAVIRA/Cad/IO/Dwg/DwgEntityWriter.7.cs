@@ -787,7 +787,7 @@ internal partial class DwgEntityWriter : IEntityVisitor, IObjectVisitor, DxfHatc
 			// name follows and bit 2 means a color book name follows. The strings are only written
 			// when their flag is set.
 			writer.WriteBitShort(0);
-			writer.WriteBitLong((int)entity.Color.RawValue);
+			writer.WriteBitLong((int)entity.Color.Data);
 			byte b = 0;
 			if (!string.IsNullOrEmpty(entity.Color.Name))
 			{

@@ -232,7 +232,7 @@ internal abstract class DwgWriterBase : DwgFilerBase, DwgBitWriter
 			tracer.BeginEntry(DwgTraceKind.CmColor, color);
 		}
 		WriteBitShort(0);
-		WriteBitLong((int)color.RawValue);
+		WriteBitLong((int)color.Data);
 		byte flags = 0;
 		bool hasName = !string.IsNullOrEmpty(color.Name);
 		if (hasName)

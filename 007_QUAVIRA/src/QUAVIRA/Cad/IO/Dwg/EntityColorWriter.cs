@@ -111,13 +111,13 @@ namespace QUAVIRA.Cad.IO.Dwg
 					int approx = DxfIndexedColorSet.GetColorIndex(color.ToArgbColor(), out approximationErrorSq);
 					mc |= (ushort)(0x8000 | approx);
 					WriteBitShort((short)mc);
-					WriteBitLong((int)color.Color);
+					WriteBitLong((int)color.Data);
 				}
 
 				// Transparency always comes last, after any color long.
 				if (hasTransparency)
 				{
-					WriteBitLong((int)transparency.Transparency);
+					WriteBitLong((int)transparency.Data);
 				}
 			}
 			if (tracer != null)
