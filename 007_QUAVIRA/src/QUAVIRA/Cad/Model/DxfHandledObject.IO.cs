@@ -21,6 +21,16 @@ namespace QUAVIRA.Cad.Model
 		}
 
 		/// <summary>
+		/// The DWG reader's name for <see cref="CreateBuilder"/>.
+		/// </summary>
+		internal HandledObjectBuilder CreateObjectBuilder( FileFormat fileFormat ) => CreateBuilder( fileFormat );
+
+		/// <summary>
+		/// The DWG reader's name for <see cref="ReadDwg"/>.
+		/// </summary>
+		internal void Read( DwgEntityReader reader, HandledObjectBuilder builder ) => ReadDwg( reader, builder );
+
+		/// <summary>
 		/// Reads the object's own DXF groups, up to the next group 0.
 		/// </summary>
 		internal virtual void ReadDxf( DxfReader reader, HandledObjectBuilder builder ) => ReadDxfData( reader, builder );
@@ -60,6 +70,8 @@ namespace QUAVIRA.Cad.Model
 		internal virtual void WriteDwgData( DwgEntityWriter writer, bool flag )
 		{
 		}
+
+		internal void WriteDwgData( DwgEntityWriter writer ) => WriteDwgData( writer, false );
 
 		/// <summary>
 		/// Writes the handles this object refers to, after its data.

@@ -181,6 +181,14 @@ namespace QUAVIRA.Cad.Model
 		}
 
 		/// <summary>
+		/// Replaces the extended data.
+		/// </summary>
+		internal void SetExtendedData( DxfExtendedDataCollection extendedData )
+		{
+			extendedDataCollection_ = extendedData;
+		}
+
+		/// <summary>
 		/// True when this object has extended data.
 		/// </summary>
 		public bool HasExtendedData

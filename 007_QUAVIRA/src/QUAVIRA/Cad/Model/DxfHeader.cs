@@ -833,7 +833,7 @@ namespace QUAVIRA.Cad.Model
 		/// <summary>
 		/// Keeps a variable this header has no property for, with its values.
 		/// </summary>
-		public void SetCustomVariable( string name, List<GroupValue> values )
+		internal void SetCustomVariable( string name, List<GroupValue> values )
 		{
 			customVariables_[name] = values;
 		}

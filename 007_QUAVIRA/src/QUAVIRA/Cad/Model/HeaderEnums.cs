@@ -12,18 +12,6 @@ namespace QUAVIRA.Cad.Model
 	}
 
 	/// <summary>
-	/// The format of angles ($AUNITS).
-	/// </summary>
-	public enum AngularUnit : short
-	{
-		DecimalDegrees = 0,
-		DegreesMinutesSeconds = 1,
-		Gradians = 2,
-		Radians = 3,
-		SurveyorsUnits = 4,
-	}
-
-	/// <summary>
 	/// Which attributes are shown ($ATTMODE).
 	/// </summary>
 	public enum AttributeVisibility : short

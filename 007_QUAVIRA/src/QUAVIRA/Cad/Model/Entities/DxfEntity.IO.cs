@@ -1,5 +1,6 @@
 using QUAVIRA.Cad.IO;
 using QUAVIRA.Cad.IO.Builders;
+using QUAVIRA.Cad.IO.Dwg;
 
 namespace QUAVIRA.Cad.Model.Entities
 {
@@ -18,8 +19,64 @@ namespace QUAVIRA.Cad.Model.Entities
 		/// </summary>
 		internal override void WriteDxf( DxfWriter writer )
 		{
-			writer.WriteEntityHeader( this );
+			writer.WriteEntityCommon( this );
 			base.WriteDxf( writer );
+		}
+
+		/// <summary>
+		/// Writes the extended data: per application its name (group 1001) and its values.
+		/// </summary>
+		internal void WriteExtendedData( DxfWriter writer )
+		{
+			if ( !HasExtendedData )
+			{
+				return;
+			}
+			DxfWriter.ExtendedDataVisitor visitor = new DxfWriter.ExtendedDataVisitor( writer );
+			foreach ( DxfExtendedData extendedData in ExtendedDataCollection )
+			{
+				writer.WriteValue( 1001, extendedData.AppId.Name );
+				foreach ( IExtendedDataValue value in extendedData.Values )
+				{
+					value.Accept( visitor );
+				}
+			}
+		}
+
+		/// <summary>
+		/// The DWG type code of the entity.
+		/// </summary>
+		internal short GetEntityType( DxfWriter2 writer ) => GetObjectTypeCode( writer );
+
+		/// <summary>
+		/// Writes the extended data of the DWG record, each application's, then a zero size.
+		/// </summary>
+		internal void WriteXData( DwgEntityWriter writer )
+		{
+			if ( HasExtendedData )
+			{
+				foreach ( DxfExtendedData extendedData in ExtendedDataCollection )
+				{
+					writer.WriteExtendedData( extendedData );
+				}
+			}
+			writer.RecordWriter.WriteBitShort( 0 );
+		}
+
+		/// <summary>
+		/// Writes the graphics flag of the DWG record: entities here keep no proxy graphics.
+		/// </summary>
+		internal void WriteGraphicData( DwgEntityWriter writer )
+		{
+			writer.RecordWriter.WriteBit( false );
+		}
+
+		/// <summary>
+		/// Reads past the proxy graphics of a DWG record; the entity is drawn from its own data.
+		/// </summary>
+		internal void ReadGraphicsData( DwgEntityReader reader, HandledObjectBuilder builder, long size )
+		{
+			reader.CurrentStream.ReadBytes( (int)size );
 		}
 	}
 }

@@ -14,7 +14,7 @@ namespace QUAVIRA.Cad.Model.Entities
 		private double lineTypeScale_ = 1.0;
 		private EntityColor color_ = EntityColor.ByLayer;
 		private DxfColor dxfColor_;
-		private short lineWeight_ = LineWeight.ByLayer;
+		private short lineWeight_ = global::QUAVIRA.Cad.Model.LineWeight.ByLayer;
 		private Transparency transparency_ = Transparency.ByLayer;
 		private bool visible_ = true;
 		private bool paperSpace_;
@@ -81,13 +81,39 @@ namespace QUAVIRA.Cad.Model.Entities
 		}
 
 		/// <summary>
-		/// A colour book colour that the entity uses, or null.
+		/// A colour book colour that the entity uses, or null; setting one sets
+		/// <see cref="Color"/> to its value too.
 		/// </summary>
 		public DxfColor DxfColor
 		{
 			get { return dxfColor_; }
-			set { dxfColor_ = value; }
+			set
+			{
+				dxfColor_ = value;
+				if ( value != null )
+				{
+					color_ = EntityColor.CreateFrom( value.Color );
+				}
+			}
 		}
+
+		/// <summary>
+		/// Sets the colour.
+		/// </summary>
+		public void SetColor( EntityColor color )
+		{
+			color_ = color;
+		}
+
+		/// <summary>
+		/// The material, or null for the layer's.
+		/// </summary>
+		public DxfMaterial Material { get; set; }
+
+		/// <summary>
+		/// The plot style name object, or null for the layer's.
+		/// </summary>
+		public DxfPlaceHolder PlotStyle { get; set; }
 
 		/// <summary>
 		/// The line weight in hundredths of a millimetre, or one of the <see cref="LineWeight"/>
@@ -127,6 +153,22 @@ namespace QUAVIRA.Cad.Model.Entities
 		}
 
 		/// <summary>
+		/// True when the entity lies in paper space, or is written in a paper space block.
+		/// </summary>
+		public bool IsInPaperSpace( bool inPaperSpaceBlock )
+		{
+			return paperSpace_ || inPaperSpaceBlock;
+		}
+
+		/// <summary>
+		/// True when the entity is written for the model's version.
+		/// </summary>
+		public bool ShouldWrite( DxfModel model )
+		{
+			return IsEnabledInHeader( model );
+		}
+
+		/// <summary>
 		/// Copies the common entity properties; the layer, line type and colour book colour are
 		/// resolved in the target model.
 		/// </summary>
@@ -141,6 +183,8 @@ namespace QUAVIRA.Cad.Model.Entities
 			dxfColor_ = CloneResolver.ResolveColor( cloneContext, entity.dxfColor_ );
 			lineWeight_ = entity.lineWeight_;
 			transparency_ = entity.transparency_;
+			Material = CloneResolver.ResolveMaterial( cloneContext, entity.Material );
+			PlotStyle = CloneResolver.ResolvePlaceHolder( cloneContext, entity.PlotStyle );
 			visible_ = entity.visible_;
 			paperSpace_ = entity.paperSpace_;
 		}
