@@ -17,6 +17,20 @@ namespace QUAVIRA.Math
         {
         }
 
+        public Bounds2D(Bounds2D bounds)
+        {
+            CopyFrom(bounds);
+        }
+
+        /// <summary>
+        /// The bounds of the two points.
+        /// </summary>
+        public Bounds2D(Point2D p1, Point2D p2)
+        {
+            Update(p1);
+            Update(p2);
+        }
+
         /// <summary>
         /// Whether any point has been added.
         /// </summary>
@@ -25,14 +39,70 @@ namespace QUAVIRA.Math
             get { return initialized; }
         }
 
+        /// <summary>
+        /// The lower left corner; setting it makes the bounds initialized.
+        /// </summary>
         public Point2D Min
         {
             get { return min; }
+            set
+            {
+                min = value;
+                initialized = true;
+            }
         }
 
+        /// <summary>
+        /// The upper right corner; setting it makes the bounds initialized.
+        /// </summary>
         public Point2D Max
         {
             get { return max; }
+            set
+            {
+                max = value;
+                initialized = true;
+            }
+        }
+
+        /// <summary>
+        /// The 4 corners, counterclockwise from Min; none when empty.
+        /// </summary>
+        public Point2D[] Corners
+        {
+            get
+            {
+                return initialized
+                    ? new Point2D[] { min, new Point2D(max.X, min.Y), max, new Point2D(min.X, max.Y) }
+                    : new Point2D[0];
+            }
+        }
+
+        public void CopyFrom(Bounds2D bounds)
+        {
+            min = bounds.min;
+            max = bounds.max;
+            initialized = bounds.initialized;
+        }
+
+        public void Move(double dx, double dy)
+        {
+            if (!initialized)
+                return;
+            min = new Point2D(min.X + dx, min.Y + dy);
+            max = new Point2D(max.X + dx, max.Y + dy);
+        }
+
+        /// <summary>
+        /// How the other bounds lie in these: interior when wholly inside (borders included),
+        /// overlap when they share any point.
+        /// </summary>
+        public void IsInside(Bounds2D other, out bool interior, out bool overlap)
+        {
+            overlap = initialized && other.initialized && other.min.X <= max.X && other.max.X >= min.X &&
+                other.min.Y <= max.Y && other.max.Y >= min.Y;
+            interior = overlap && other.min.X >= min.X && other.max.X <= max.X && other.min.Y >= min.Y &&
+                other.max.Y <= max.Y;
         }
 
         public Point2D Corner1

@@ -173,6 +173,69 @@ namespace QUAVIRA.Math
             return Transform(new Vector4D(p.X, p.Y, p.Z, 1));
         }
 
+        public static Vector4D operator *(Matrix4D m, Vector4D v)
+        {
+            return m.Transform(v);
+        }
+
+        /// <summary>
+        /// Transform a point in the plane z = 0 and drop the resulting Z (dividing by the weight).
+        /// </summary>
+        public Point2D Transform(Point2D p)
+        {
+            return TransformTo2D(p);
+        }
+
+        /// <summary>
+        /// Transform a direction in the plane z = 0 and drop the resulting Z.
+        /// </summary>
+        public Vector2D Transform(Vector2D v)
+        {
+            return new Vector2D(M00 * v.X + M01 * v.Y, M10 * v.X + M11 * v.Y);
+        }
+
+        public Point2D TransformToPoint2D(Point3D p)
+        {
+            return TransformTo2D(p);
+        }
+
+        /// <summary>
+        /// Transform a direction (weight 0) to homogeneous coordinates.
+        /// </summary>
+        public Vector4D TransformTo4D(Vector3D v)
+        {
+            return Transform(new Vector4D(v.X, v.Y, v.Z, 0));
+        }
+
+        /// <summary>
+        /// Transform a direction and drop the resulting Z.
+        /// </summary>
+        public Vector2D TransformTo2D(Vector3D v)
+        {
+            return (Vector2D)Transform(v);
+        }
+
+        /// <summary>
+        /// Transform a point by the upper 2 rows only, with no division by a weight: X and Y of
+        /// an affine map.
+        /// </summary>
+        public Point2D Transform4x2(Point3D p)
+        {
+            return new Point2D(M00 * p.X + M01 * p.Y + M02 * p.Z + M03, M10 * p.X + M11 * p.Y + M12 * p.Z + M13);
+        }
+
+        /// <summary>
+        /// Transform a point by the upper 3 rows only, with no division by a weight (an affine
+        /// map).
+        /// </summary>
+        public Point3D Transform4x3(Point3D p)
+        {
+            return new Point3D(
+                M00 * p.X + M01 * p.Y + M02 * p.Z + M03,
+                M10 * p.X + M11 * p.Y + M12 * p.Z + M13,
+                M20 * p.X + M21 * p.Y + M22 * p.Z + M23);
+        }
+
         public Vector4D TransformTo4D(Point2D p)
         {
             return Transform(new Vector4D(p.X, p.Y, 0, 1));

@@ -120,6 +120,24 @@ namespace QUAVIRA.Math
         /// <summary>
         /// A 2D point is the 3D point in the plane z = 0.
         /// </summary>
+        public static explicit operator System.Drawing.PointF(Point2D p)
+        {
+            return new System.Drawing.PointF((float)p.X, (float)p.Y);
+        }
+
+        public static explicit operator Point2D(System.Drawing.PointF p)
+        {
+            return new Point2D(p.X, p.Y);
+        }
+
+        /// <summary>
+        /// The point in homogeneous coordinates, Z 0 and weight 1.
+        /// </summary>
+        public static explicit operator Vector4D(Point2D p)
+        {
+            return new Vector4D(p.X, p.Y, 0, 1);
+        }
+
         public static implicit operator Point3D(Point2D p)
         {
             return new Point3D(p.X, p.Y, 0);

@@ -18,5 +18,10 @@ namespace QUAVIRA.Math
             X = x;
             Y = y;
         }
+
+        public static Point2F operator +(Point2F p, Vector2F v)
+        {
+            return new Point2F(p.X + v.X, p.Y + v.Y);
+        }
     }
 }

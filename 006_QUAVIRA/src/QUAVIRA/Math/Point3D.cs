@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 
 namespace QUAVIRA.Math
@@ -7,7 +8,7 @@ namespace QUAVIRA.Math
     /// 3D point with double precision coordinates.
     /// </summary>
     [Serializable]
-    public struct Point3D : IEquatable<Point3D>
+    public struct Point3D : IEquatable<Point3D>, IBounds3D
     {
         public static readonly Point3D Zero = new Point3D(0, 0, 0);
         public static readonly Point3D Origin = Zero;
@@ -57,6 +58,61 @@ namespace QUAVIRA.Math
         public static bool AreApproxEqual(Point3D a, Point3D b)
         {
             return AreApproxEqual(a, b, 1e-8);
+        }
+
+        void IBounds3D.CollectCorners(IList<Point3D> points)
+        {
+            points.Add(this);
+        }
+
+        void IBounds3D.CollectCorners(List<Point3D> points)
+        {
+            points.Add(this);
+        }
+
+        void IBounds3D.CollectCorners(Matrix4D transform, IList<Point3D> points)
+        {
+            points.Add(transform.Transform(this));
+        }
+
+        void IBounds3D.CollectCorners(Action<Point3D> addPoint)
+        {
+            addPoint(this);
+        }
+
+        void IBounds3D.CollectCorners(Matrix4D transform, Action<Point3D> addPoint)
+        {
+            addPoint(transform.Transform(this));
+        }
+
+        IList<Point3D> IBounds3D.GetCorners()
+        {
+            return new Point3D[] { this };
+        }
+
+        double IBounds3D.GetLength()
+        {
+            return 0;
+        }
+
+        IBounds3D IBounds3D.GetTransformedBounds(Matrix4D transform)
+        {
+            return transform.Transform(this);
+        }
+
+        double IBounds3D.GetVolume()
+        {
+            return 0;
+        }
+
+        bool IBounds3D.IsInside(Point3D point, double precision)
+        {
+            return (point - this).GetLength() <= precision;
+        }
+
+        Point3D IBounds3D.UnspecifiedCornerPosition
+        {
+            get { return this; }
         }
 
         /// <summary>
@@ -121,6 +177,11 @@ namespace QUAVIRA.Math
         /// <summary>
         /// Drops Z.
         /// </summary>
+        public static explicit operator System.Drawing.PointF(Point3D p)
+        {
+            return new System.Drawing.PointF((float)p.X, (float)p.Y);
+        }
+
         public static explicit operator Point2D(Point3D p)
         {
             return new Point2D(p.X, p.Y);

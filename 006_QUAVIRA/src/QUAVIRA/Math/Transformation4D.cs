@@ -36,6 +36,34 @@ namespace QUAVIRA.Math
         }
 
         /// <summary>
+        /// The transform from a coordinate system with the given axes and origin to the one they
+        /// are given in: the axes are its columns.
+        /// </summary>
+        public static Matrix4D GetCoordSystem(Vector3D xAxis, Vector3D yAxis, Vector3D zAxis, Point3D origin)
+        {
+            return new Matrix4D(
+                xAxis.X, yAxis.X, zAxis.X, origin.X,
+                xAxis.Y, yAxis.Y, zAxis.Y, origin.Y,
+                xAxis.Z, yAxis.Z, zAxis.Z, origin.Z,
+                0, 0, 0, 1);
+        }
+
+        /// <summary>
+        /// The coordinate system of a plane with the given normal by the arbitrary axis
+        /// algorithm of drawing files: the X axis is the world Y axis (when the normal is within
+        /// 1/64 of the world Z axis) or the world Z axis crossed with the normal; Y completes it.
+        /// </summary>
+        public static Matrix4D GetArbitraryCoordSystem(Vector3D normal)
+        {
+            Vector3D zAxis = normal.GetUnit();
+            Vector3D xAxis = System.Math.Abs(zAxis.X) < 1.0 / 64 && System.Math.Abs(zAxis.Y) < 1.0 / 64
+                ? Vector3D.CrossProduct(Vector3D.YAxis, zAxis).GetUnit()
+                : Vector3D.CrossProduct(Vector3D.ZAxis, zAxis).GetUnit();
+            Vector3D yAxis = Vector3D.CrossProduct(zAxis, xAxis).GetUnit();
+            return GetCoordSystem(xAxis, yAxis, zAxis, Point3D.Zero);
+        }
+
+        /// <summary>
         /// Orthographic projection of the box [left, right] x [bottom, top] x [-near, -far] (the
         /// viewer looks along -Z) onto [-1, 1]^3, as OpenGL's glOrtho.
         /// </summary>

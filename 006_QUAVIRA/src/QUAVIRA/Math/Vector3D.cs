@@ -24,6 +24,40 @@ namespace QUAVIRA.Math
             Z = z;
         }
 
+        public Vector3D(Vector2D v, double z)
+        {
+            X = v.X;
+            Y = v.Y;
+            Z = z;
+        }
+
+        /// <summary>
+        /// X, Y or Z by index 0, 1 or 2.
+        /// </summary>
+        public double this[int index]
+        {
+            get
+            {
+                switch (index)
+                {
+                    case 0: return X;
+                    case 1: return Y;
+                    case 2: return Z;
+                    default: throw new IndexOutOfRangeException();
+                }
+            }
+            set
+            {
+                switch (index)
+                {
+                    case 0: X = value; break;
+                    case 1: Y = value; break;
+                    case 2: Z = value; break;
+                    default: throw new IndexOutOfRangeException();
+                }
+            }
+        }
+
         public double GetLengthSquared()
         {
             return X * X + Y * Y + Z * Z;

@@ -55,6 +55,11 @@ namespace QUAVIRA.Math
             return new Point2D(X / W, Y / W);
         }
 
+        public double GetLengthSquared()
+        {
+            return X * X + Y * Y + Z * Z + W * W;
+        }
+
         public double GetLength()
         {
             return System.Math.Sqrt(X * X + Y * Y + Z * Z + W * W);
@@ -127,9 +132,33 @@ namespace QUAVIRA.Math
         /// <summary>
         /// The point with weight 1.
         /// </summary>
-        public static explicit operator Vector4D(Point3D p)
+        public static implicit operator Vector4D(Point3D p)
         {
             return new Vector4D(p);
+        }
+
+        /// <summary>
+        /// The direction with weight 0 (so a translation does not act on it).
+        /// </summary>
+        public static explicit operator Vector4D(Vector3D v)
+        {
+            return new Vector4D(v.X, v.Y, v.Z, 0);
+        }
+
+        /// <summary>
+        /// X, Y and Z, the weight dropped.
+        /// </summary>
+        public static explicit operator Vector3D(Vector4D v)
+        {
+            return new Vector3D(v.X, v.Y, v.Z);
+        }
+
+        /// <summary>
+        /// The point moved by the offset (which scales with its weight).
+        /// </summary>
+        public static Vector4D operator +(Vector4D p, Vector3D offset)
+        {
+            return new Vector4D(p.X + p.W * offset.X, p.Y + p.W * offset.Y, p.Z + p.W * offset.Z, p.W);
         }
 
         public static explicit operator Point2D(Vector4D v)

@@ -123,9 +123,9 @@ namespace QUAVIRA.Math.Geometry
       /// ClipPlane implements IInsideTester, so the planes are stored directly as testers, again in
       /// enumeration order.
       /// </summary>
-      public BlinnClipper3D(ICollection<ClipPlane> clipPlanes)
+      public BlinnClipper3D(ClipPlane[] clipPlanes)
       {
-         testers = new IInsideTester[clipPlanes.Count];
+         testers = new IInsideTester[clipPlanes.Length];
          int num = 0;
          foreach (var current in clipPlanes)
          {

@@ -24,9 +24,10 @@ namespace QUAVIRA.Math.Geometry
         /// </summary>
         public BlinnClipper4D(ICollection<ClipPlane> clipPlanes)
         {
-            List<BlinnClipper3D.ClipPlane> planes = new List<BlinnClipper3D.ClipPlane>(clipPlanes.Count);
+            BlinnClipper3D.ClipPlane[] planes = new BlinnClipper3D.ClipPlane[clipPlanes.Count];
+            int i = 0;
             foreach (ClipPlane plane in clipPlanes)
-                planes.Add(plane.Plane);
+                planes[i++] = plane.Plane;
             clipper = new BlinnClipper3D(planes);
         }
 

@@ -22,6 +22,19 @@ namespace QUAVIRA.Math.Geometry
             ZAxis = zAxis;
         }
 
+        /// <summary>
+        /// The axis aligned box around the points; the empty bounds when there are none.
+        /// </summary>
+        public static IBounds3D FromPoints(IEnumerable<Point3D> points)
+        {
+            Bounds3D bounds = new Bounds3D();
+            bounds.Update(points);
+            if (!bounds.Initialized)
+                return EmptyBounds3D.Instance;
+            Vector3D delta = bounds.Delta;
+            return new OrientedBox3D(bounds.Min, new Vector3D(delta.X, 0, 0), new Vector3D(0, delta.Y, 0), new Vector3D(0, 0, delta.Z));
+        }
+
         public IList<Point3D> GetCorners()
         {
             List<Point3D> corners = new List<Point3D>(8);

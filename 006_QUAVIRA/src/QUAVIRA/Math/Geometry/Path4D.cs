@@ -322,6 +322,61 @@ namespace QUAVIRA.Math.Geometry
             }
 
             /// <summary>
+            /// A move or a line to the point, as the type says.
+            /// </summary>
+            public void To(PathSegmentType type, Vector4D p)
+            {
+                if (type == PathSegmentType.Move)
+                    MoveTo(p);
+                else
+                    LineTo(p);
+            }
+
+            /// <summary>
+            /// An arc of the unit circle from the current point (at startAngle) to endAngle,
+            /// placed by the transform: one rational quadratic B-spline of a quarter turn at most
+            /// a piece, exact. Counterclockwise, or clockwise (the long way round when endAngle
+            /// lies above startAngle) when clockwise is set.
+            /// </summary>
+            public void AddArc(Matrix4D transform, double startAngle, double endAngle, bool clockwise)
+            {
+                double sweep = endAngle - startAngle;
+                if (clockwise)
+                    sweep -= 2 * System.Math.PI;
+                int pieces = System.Math.Max(1, (int)System.Math.Ceiling(System.Math.Abs(sweep) / (0.5 * System.Math.PI) - 1e-9));
+                double step = sweep / pieces;
+                double weight = System.Math.Cos(0.5 * step);
+                SegmentTypes.Add(PathSegmentType.BSpline);
+                Ints.Add(2 * pieces + 1);
+                Doubles.AddRange(new double[] { 0, 0, 0 });
+                for (int i = 0; i < pieces; i++)
+                {
+                    double middle = startAngle + (i + 0.5) * step;
+                    double end = startAngle + (i + 1) * step;
+                    // The middle control point lies on the bisector at 1 / weight; in homogeneous
+                    // coordinates that is the unit direction with the weight as W.
+                    Points.Add(transform.Transform(new Vector4D(System.Math.Cos(middle), System.Math.Sin(middle), 0, weight)));
+                    Points.Add(transform.Transform(new Vector4D(System.Math.Cos(end), System.Math.Sin(end), 0, 1)));
+                    Doubles.Add(i + 1);
+                    Doubles.Add(i + 1);
+                }
+                Doubles.Add(pieces);
+                atStartOfPath = false;
+            }
+
+            /// <summary>
+            /// Add the segments of the other builder after these.
+            /// </summary>
+            public void Append(Builder other)
+            {
+                Points.AddRange(other.Points);
+                SegmentTypes.AddRange(other.SegmentTypes);
+                Ints.AddRange(other.Ints);
+                Doubles.AddRange(other.Doubles);
+                atStartOfPath = other.atStartOfPath;
+            }
+
+            /// <summary>
             /// A quadratic Bezier from the current point: control point and end in points[0] and
             /// points[1].
             /// </summary>

@@ -20,5 +20,29 @@ namespace QUAVIRA.Math.Geometry
         public Polyline2D(int capacity) : this(capacity, false) { }
 
         public Polyline2D(params Point2D[] points) : this(false, points) { }
+
+        public Polyline2D(IEnumerable<Point2D> points) : this(false, points) { }
+
+        /// <summary>
+        /// The polyline in the plane z = 0 transformed.
+        /// </summary>
+        public Polyline3D ToPolyline3D(Matrix4D transform)
+        {
+            Polyline3D result = new Polyline3D(Count, Closed);
+            foreach (Point2D p in this)
+                result.Add(transform.TransformTo3D(p));
+            return result;
+        }
+
+        /// <summary>
+        /// The polyline in the plane z = 0 transformed to homogeneous coordinates.
+        /// </summary>
+        public Polyline4D ToPolyline4D(Matrix4D transform)
+        {
+            Polyline4D result = new Polyline4D(Count, Closed);
+            foreach (Point2D p in this)
+                result.Add(transform.TransformTo4D(p));
+            return result;
+        }
     }
 }

@@ -6,7 +6,7 @@ namespace QUAVIRA.Math.Geometry
     /// 2D line segment.
     /// </summary>
     [Serializable]
-    public struct Segment2D
+    public struct Segment2D : IShape2D
     {
         public Point2D Start;
         public Point2D End;
@@ -21,6 +21,35 @@ namespace QUAVIRA.Math.Geometry
         {
             Start = new Point2D(startX, startY);
             End = new Point2D(endX, endY);
+        }
+
+        public bool HasSegments
+        {
+            get { return true; }
+        }
+
+        public ISegment2DIterator CreateIterator()
+        {
+            return new Line2D(Start, End - Start).CreateIterator();
+        }
+
+        public void AddToBounds(Bounds2D bounds)
+        {
+            bounds.Update(Start);
+            bounds.Update(End);
+        }
+
+        /// <summary>
+        /// The point of the segment nearest to p.
+        /// </summary>
+        public Point2D GetClosestPoint(Point2D p)
+        {
+            Vector2D d = GetDelta();
+            double lengthSquared = d.GetLengthSquared();
+            if (lengthSquared == 0)
+                return Start;
+            double t = Vector2D.DotProduct(p - Start, d) / lengthSquared;
+            return Start + System.Math.Max(0, System.Math.Min(1, t)) * d;
         }
 
         public Vector2D GetDelta()

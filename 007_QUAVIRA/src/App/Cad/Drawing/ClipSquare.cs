@@ -105,7 +105,7 @@ namespace QUAVIRA.Cad.Drawing
 			if (overlap)
 			{
 				_bothSidesCount++;
-				return InsideTestResult.BothSidesInsideOrOutside;
+				return InsideTestResult.BothSides;
 			}
 			_outsideCount++;
 			return InsideTestResult.Outside;
@@ -124,7 +124,7 @@ namespace QUAVIRA.Cad.Drawing
 		public InsideTestResult ClipTest(Point2D p0, Point2D p1)
 		{
 			// A segment is rejected only when both ends lie past the same edge on one axis. Any
-			// other segment, whether wholly inside or not, is reported as BothSidesInsideOrOutside
+			// other segment, whether wholly inside or not, is reported as BothSides
 			// and counted in _insideOrBothSidesCount.
 			_testCount++;
 			if (ClipLine(p0.X, p1.X, 0d, UnitIntervalD))
@@ -138,7 +138,7 @@ namespace QUAVIRA.Cad.Drawing
 				return InsideTestResult.Outside;
 			}
 			_insideOrBothSidesCount++;
-			return InsideTestResult.BothSidesInsideOrOutside;
+			return InsideTestResult.BothSides;
 		}
 
 		private static readonly IntervalD UnitIntervalD = new IntervalD(0d, 1d);

@@ -141,7 +141,7 @@ namespace QUAVIRA.Cad.Drawing
 				case InsideTestResult.Outside:
 				// A missed intersection is treated the same as lying wholly outside, and the shape
 				// is dropped.
-				case InsideTestResult.MissedIntersection:
+				case InsideTestResult.None:
 					return NullShape4D.Instance;
 				default:
 					// Get shape's outline.

@@ -131,7 +131,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe {
                 // Set to get potentially global line type.
                 drawContext.LineType = entity.GetLineType(drawContext);
                 // The inner result decides the wrapper. None and Inside keep this instance,
-                // Outside becomes the shared empty drawable and Intersects wraps the clipped inner
+                // Outside becomes the shared empty drawable and BothSides wraps the clipped inner
                 // drawable for the same entity. The entity's styles and line type are active
                 // during the inner clip, so line-type patterns are clipped as they will be drawn.
                 r = drawable.Clip(drawContext, out IDrawable clippedInner);
@@ -143,7 +143,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe {
                     case InsideTestResult.Outside:
                         clippedDrawable = EmptyDrawable.Empty;
                         break;
-                    case InsideTestResult.Intersects:
+                    case InsideTestResult.BothSides:
                         clippedDrawable = CreateNew(clippedInner);
                         break;
                 }

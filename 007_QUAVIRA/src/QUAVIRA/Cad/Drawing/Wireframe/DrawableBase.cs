@@ -77,9 +77,9 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
             bool result = true;
             if (bounds3 != null)
             {
-                // Starts as CombinedDrawParts, so the cases that skip the test never set
+                // Starts as BothSides, so the cases that skip the test never set
                 // hasInside.
-                InsideTestResult testResult = InsideTestResult.CombinedDrawParts;
+                InsideTestResult testResult = InsideTestResult.BothSides;
                 // Uses the depth offset of the bounds drawable so the bounds are tested in the
                 // coordinate system they were computed in.
                 ITransform4D ocsToViewClipCs = drawContext.GetDrawingCS(drawable.BoundsDrawable.CsDepthOffset).OcsToViewClipCs;

@@ -394,7 +394,7 @@ public class PathDrawable : Drawable, IDrawable2D
                 IDrawable clipped;
                 switch (shapeDrawable.Clip(drawContext, clipper, out clipped))
                 {
-                    case InsideTestResult.SomethingOutside:
+                    case InsideTestResult.BothSides:
                         allInside = false;
                         allOutside = false;
                         clippedOutput.Add(clipped);
@@ -423,7 +423,7 @@ public class PathDrawable : Drawable, IDrawable2D
         }
         else
         {
-            clipResult = InsideTestResult.SomethingOutside;
+            clipResult = InsideTestResult.BothSides;
             clippedDrawable = clippedOutput;
         }
         return clipResult;
@@ -515,7 +515,7 @@ public class PathDrawable : Drawable, IDrawable2D
         }
         else
         {
-            clipResult = InsideTestResult.SomethingOutside;
+            clipResult = InsideTestResult.BothSides;
             var drawable = new PolygonRegionDrawable(clippedPolygons, fill, fillMode);
             // Bounds are computed right away so the new region can be culled by its Draw.
             drawable.CalculateBounds(drawContext);

@@ -172,12 +172,12 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 				{
 					if (clippedPolyline == InsideTestResult.Outside)
 					{
-						clippedPolyline = InsideTestResult.Intersecting;
+						clippedPolyline = InsideTestResult.BothSides;
 						clippedDrawable = new ClippedPolylineDrawable(
 							new ClippedPolyline3D(polyline, true), CsDepthOffset,
 							ClippedPolylineDrawable.DefaultIndices);
 					}
-					else if (clippedPolyline == InsideTestResult.Intersecting)
+					else if (clippedPolyline == InsideTestResult.BothSides)
 					{
 						((ClippedPolylineDrawable)clippedDrawable).PatternIndices =
 							ClippedPolylineDrawable.DefaultIndices;
@@ -187,21 +187,21 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 				{
 					if (clippedPolyline == InsideTestResult.Inside)
 					{
-						clippedPolyline = InsideTestResult.Intersecting;
+						clippedPolyline = InsideTestResult.BothSides;
 					}
 				}
 				else
 				{
-					// Mixed pattern parts: the result is always Intersecting. The run lengths
+					// Mixed pattern parts: the result is always BothSides. The run lengths
 					// steer which pattern parts the clipped polyline draws, and the clipped
 					// pattern parts are drawn alongside it in the context CS depth.
 					if (clippedPolyline == InsideTestResult.Outside)
 					{
-						clippedPolyline = InsideTestResult.Intersecting;
+						clippedPolyline = InsideTestResult.BothSides;
 					}
 					if (clippedPolyline == InsideTestResult.Inside)
 					{
-						clippedPolyline = InsideTestResult.Intersecting;
+						clippedPolyline = InsideTestResult.BothSides;
 					}
 					((ClippedPolylineDrawable)clippedDrawable).PatternIndices = clipState.clipIndices;
 					int csDepthOffset = info.ContextCs.ContextCsDepthOffset;
@@ -293,7 +293,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 			ClippedPolyline3D clippedLines;
 			var insideTest = drawableClipper.Clip(
 				new ClippedPolyline3D(line), out clippedLines);
-			if (insideTest == InsideTestResult.Intersecting)
+			if (insideTest == InsideTestResult.BothSides)
 			{
 				foreach (Polyline3D clippedLine in clippedLines.ToPolylines())
 				{
@@ -305,7 +305,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 			case InsideTestResult.Inside:
 				allInside = false;
 				break;
-			case InsideTestResult.Intersecting:
+			case InsideTestResult.BothSides:
 				allOutside = false;
 				allInside = false;
 				break;

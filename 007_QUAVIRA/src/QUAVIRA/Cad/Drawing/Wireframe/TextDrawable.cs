@@ -11,9 +11,9 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
     {
         public override void Draw(DrawableDrawContext drawContext, IDrawer drawer, bool skipClipTest)
         {
-            // Starts as Completely, so when the caller skips the test or there is no viewport,
+            // Starts as Inside, so when the caller skips the test or there is no viewport,
             // every character is drawn without its own clip test.
-            InsideTestResult clipResult = InsideTestResult.Completely;
+            InsideTestResult clipResult = InsideTestResult.Inside;
             if (! skipClipTest)
             {
                 Viewport viewport = drawContext.Viewport;
@@ -27,7 +27,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
                 }
             }
             // Fully visible text passes true down, so the characters skip their tests.
-            if (clipResult == InsideTestResult.Completely)
+            if (clipResult == InsideTestResult.Inside)
                 skipClipTest = true;
             foreach (CharacterDrawable characterDrawable in wad)
                 characterDrawable.Draw(drawContext, drawer, skipClipTest);

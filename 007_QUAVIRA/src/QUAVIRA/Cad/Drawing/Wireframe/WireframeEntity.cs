@@ -91,7 +91,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 		/// </param>
 		/// <returns>
 		/// Whether the primitive was totally inside (<c>Inside</c>), partially inside
-		/// (<c>Intersects</c>), or totally outside (<c>Disjoint</c>) of the clip volume.
+		/// (<c>BothSides</c>), or totally outside (<c>Outside</c>) of the clip volume.
 		/// </returns>
 		protected InsideTestResult ClipAndCollect(DrawableDrawContext context, VariableWidthPolyline polyline, IList<WireframeEntity> insideEntities, DrawableList clippedDrawables)
 		{
@@ -109,7 +109,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 				case QUAVIRA.Math.Geometry.InsideTestResult.Inside:
 					insideEntities.Add(this);
 					break;
-				case QUAVIRA.Math.Geometry.InsideTestResult.Intersects:
+				case QUAVIRA.Math.Geometry.InsideTestResult.BothSides:
 					clippedDrawables.Add(clipped);
 					break;
 			}
@@ -219,7 +219,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 					output.Add(new GeometryDrawable.SegmentDrawable(depthOffset, segment[0], segment[1]));
 					allOutside = false;
 					break;
-				case InsideTestResult.Intersects:
+				case InsideTestResult.BothSides:
 					foreach (var clippedSegment in clippedSegments)
 					{
 						output.Add(GeometryDrawable.CreateDrawable(depthOffset, clippedSegment));
@@ -227,7 +227,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 					allInside = false;
 					allOutside = false;
 					break;
-				case InsideTestResult.Disjoint:
+				case InsideTestResult.Outside:
 					allInside = false;
 					break;
 			}
@@ -248,7 +248,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 					output.Add(new GeometryDrawable.SegmentDrawable(depthOffset, segment[0], segment[1]));
 					allOutside = false;
 					break;
-				case InsideTestResult.Intersects:
+				case InsideTestResult.BothSides:
 					foreach (var clippedSegment in clippedSegments)
 					{
 						output.Add(GeometryDrawable.CreateDrawable(depthOffset, clippedSegment));
@@ -256,7 +256,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 					allInside = false;
 					allOutside = false;
 					break;
-				case InsideTestResult.Disjoint:
+				case InsideTestResult.Outside:
 					allInside = false;
 					break;
 			}
@@ -662,7 +662,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 						// is fully inside.
 						if (isClipped && clippedPolys.Count == 0)
 						{
-							return InsideTestResult.Disjoint;
+							return InsideTestResult.Outside;
 						}
 						else
 						{
@@ -738,8 +738,8 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 								case InsideTestResult.Inside:
 									insideEntities.Add(this);
 									break;
-								case InsideTestResult.Intersects:
-									// Partial pieces are handed over only for Intersects. A fully
+								case InsideTestResult.BothSides:
+									// Partial pieces are handed over only for BothSides. A fully
 									// inside arc is kept as this entity and redrawn later, and a
 									// Disjoint arc adds nothing.
 									clippedDrawables.AddRange(output);
@@ -759,7 +759,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 				else
 				{
 					// A zero-radius arc is tested as its center point only. If the point is
-					// outside, Intersects is returned but nothing is added to either list.
+					// outside, BothSides is returned but nothing is added to either list.
 					if (clipper.IsInside(matrix.TransformTo3D(Center)))
 					{
 						insideEntities.Add(this);
@@ -767,7 +767,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 					}
 					else
 					{
-						return InsideTestResult.Intersects;
+						return InsideTestResult.BothSides;
 					}
 				}
 			}
@@ -982,7 +982,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 						// outside the view volume.
 						if (isClipped && clippedPolys.Count == 0)
 						{
-							return InsideTestResult.Disjoint;
+							return InsideTestResult.Outside;
 						}
 						else
 						{
@@ -1057,7 +1057,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 								case InsideTestResult.Inside:
 									insideEntities.Add(this);
 									break;
-								case InsideTestResult.Intersects:
+								case InsideTestResult.BothSides:
 									clippedDrawables.AddRange(output);
 									break;
 							}
@@ -1073,7 +1073,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 				else
 				{
 					// A zero-length line is tested by its start point only. If the point is
-					// outside, Intersects is returned with nothing added.
+					// outside, BothSides is returned with nothing added.
 					if (clipper.IsInside(matrix.TransformTo3D(startPoint)))
 					{
 						insideEntities.Add(this);
@@ -1081,7 +1081,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 					}
 					else
 					{
-						return InsideTestResult.Intersects;
+						return InsideTestResult.BothSides;
 					}
 				}
 			}

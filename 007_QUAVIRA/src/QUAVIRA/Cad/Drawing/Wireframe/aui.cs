@@ -287,7 +287,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 				allOutside = false;
 				break;
 				case
-					QUAVIRA.Math.Geometry.InsideTestResult.Intersecting:
+					QUAVIRA.Math.Geometry.InsideTestResult.BothSides:
 				foreach (QUAVIRA.Math.Geometry.Polyline3D piece in pieces)
 				{
 					target.Polylines.Add(piece);
