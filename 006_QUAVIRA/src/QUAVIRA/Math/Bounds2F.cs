@@ -51,6 +51,11 @@ namespace QUAVIRA.Math
             if (y > max.Y) max.Y = y;
         }
 
+        public void Update(System.Drawing.PointF p)
+        {
+            Update(p.X, p.Y);
+        }
+
         public void Update(Point2F p)
         {
             Update(p.X, p.Y);

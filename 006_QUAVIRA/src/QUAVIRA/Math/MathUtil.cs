@@ -8,6 +8,14 @@ namespace QUAVIRA.Math
     /// </summary>
     public static class MathUtil
     {
+        /// <summary>
+        /// Whether a and b differ by at most 1e-12, relative to the larger of them (absolute below 1).
+        /// </summary>
+        public static bool AreApproxEqual(double a, double b)
+        {
+            return AreApproxEqual(a, b, 1e-12 * System.Math.Max(1, System.Math.Max(System.Math.Abs(a), System.Math.Abs(b))));
+        }
+
         public static bool AreApproxEqual(double a, double b, double tolerance)
         {
             return System.Math.Abs(a - b) <= tolerance;

@@ -46,6 +46,24 @@ namespace QUAVIRA.Math
         }
 
         /// <summary>
+        /// The linear map of the 3x3 matrix, no translation.
+        /// </summary>
+        public Matrix4D(Matrix3D m)
+            : this(m.M00, m.M01, m.M02, 0, m.M10, m.M11, m.M12, 0, m.M20, m.M21, m.M22, 0, 0, 0, 0, 1)
+        {
+        }
+
+        /// <summary>
+        /// A matrix from its 16 elements, column after column (the order of ForEachElement).
+        /// </summary>
+        public Matrix4D(double[] elements)
+        {
+            this = new Matrix4D();
+            for (int i = 0; i < 16; i++)
+                this[i % 4, i / 4] = elements[i];
+        }
+
+        /// <summary>
         /// Element at row r and column c.
         /// </summary>
         public double this[int r, int c]

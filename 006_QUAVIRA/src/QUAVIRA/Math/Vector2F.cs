@@ -18,6 +18,11 @@ namespace QUAVIRA.Math
             Y = y;
         }
 
+        public static explicit operator Vector2F(Vector2D v)
+        {
+            return new Vector2F((float)v.X, (float)v.Y);
+        }
+
         public float GetLength()
         {
             return (float)System.Math.Sqrt(X * X + Y * Y);

@@ -1,21 +1,22 @@
 using System;
+using System.Collections.Generic;
 
 namespace QUAVIRA.Math.Geometry
 {
     /// <summary>
-    /// 2D B-spline curve held in plain arrays: degree, knots and control points.
+    /// 2D B-spline curve held in linked lists: degree, knots and control points.
     /// </summary>
     public class BSplineCurve2DLL
     {
         private int _degree;
-        private double[] _knots;
-        private Point2D[] _controlPoints;
+        private readonly LinkedList<double> _knots;
+        private readonly LinkedList<Point2D> _controlPoints;
 
-        public BSplineCurve2DLL(int degree, double[] knots, Point2D[] controlPoints)
+        public BSplineCurve2DLL(int degree, IEnumerable<double> knots, IEnumerable<Point2D> controlPoints)
         {
             _degree = degree;
-            _knots = knots;
-            _controlPoints = controlPoints;
+            _knots = new LinkedList<double>(knots);
+            _controlPoints = new LinkedList<Point2D>(controlPoints);
         }
 
         public int Degree
@@ -23,12 +24,12 @@ namespace QUAVIRA.Math.Geometry
             get { return _degree; }
         }
 
-        public double[] Knots
+        public LinkedList<double> Knots
         {
             get { return _knots; }
         }
 
-        public Point2D[] ControlPoints
+        public LinkedList<Point2D> ControlPoints
         {
             get { return _controlPoints; }
         }

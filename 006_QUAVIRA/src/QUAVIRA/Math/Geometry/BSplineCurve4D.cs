@@ -48,6 +48,16 @@ namespace QUAVIRA.Math.Geometry
         public int Degree
         {
             get { return degree; }
+            set { degree = value; }
+        }
+
+        /// <summary>
+        /// Drop the knots and control points (for reuse from a cache).
+        /// </summary>
+        public void Clear()
+        {
+            knots.Clear();
+            controlPoints.Clear();
         }
 
         public IList<double> Knots

@@ -23,6 +23,15 @@ namespace QUAVIRA.Math.Geometry
         }
 
         /// <summary>
+        /// The box over the rectangle of the bounds in the plane z = zMin, height high (along Z).
+        /// </summary>
+        public OrientedBox3D(Bounds2D bounds, double zMin, double height)
+            : this(new Point3D(bounds.Min, zMin), new Vector3D(bounds.Delta.X, 0, 0), new Vector3D(0, bounds.Delta.Y, 0),
+                new Vector3D(0, 0, height))
+        {
+        }
+
+        /// <summary>
         /// The axis aligned box around the points; the empty bounds when there are none.
         /// </summary>
         public static IBounds3D FromPoints(IEnumerable<Point3D> points)

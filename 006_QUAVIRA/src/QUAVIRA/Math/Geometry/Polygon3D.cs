@@ -14,6 +14,20 @@ namespace QUAVIRA.Math.Geometry
         {
         }
 
+        public Polygon3D(int capacity)
+            : base(capacity)
+        {
+        }
+
+        /// <summary>
+        /// The points of the plane z = 0 transformed.
+        /// </summary>
+        public Polygon3D(Matrix4D transform, IEnumerable<Point2D> points)
+        {
+            foreach (Point2D p in points)
+                Add(transform.TransformTo3D(p));
+        }
+
         /// <summary>
         /// The points transformed.
         /// </summary>

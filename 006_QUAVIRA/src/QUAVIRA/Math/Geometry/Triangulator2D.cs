@@ -18,6 +18,25 @@ namespace QUAVIRA.Math.Geometry
         {
             public int I0, I1, I2;
             public int Edge0FixCount, Edge1FixCount, Edge2FixCount;
+
+            /// <summary>
+            /// Whether the edge from I0 to I1 lies on a loop an odd number of times (so it is a
+            /// visible outline edge).
+            /// </summary>
+            public bool Edge0HasOddFixCount
+            {
+                get { return (Edge0FixCount & 1) != 0; }
+            }
+
+            public bool Edge1HasOddFixCount
+            {
+                get { return (Edge1FixCount & 1) != 0; }
+            }
+
+            public bool Edge2HasOddFixCount
+            {
+                get { return (Edge2FixCount & 1) != 0; }
+            }
         }
 
         private class Node

@@ -53,5 +53,12 @@ namespace QUAVIRA.Math.Geometry
         /// <param name="polyline">Polyline to clip.</param>
         /// <param name="clippedPolyline">The clipped polyline.</param>
         InsideTestResult Clip(ClippedPolyline3D polyline, out ClippedPolyline3D clippedPolyline);
+
+        /// <summary>
+        /// Clips the polyline into the parts inside.
+        /// </summary>
+        /// <param name="polyline">Polyline to clip.</param>
+        /// <param name="clippedPolylines">The parts inside.</param>
+        InsideTestResult Clip(Polyline3D polyline, out IList<Polyline3D> clippedPolylines);
     }
 }
