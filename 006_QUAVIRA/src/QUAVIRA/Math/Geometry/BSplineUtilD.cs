@@ -8,6 +8,15 @@ namespace QUAVIRA.Math.Geometry
     public static class BSplineUtilD
     {
         /// <summary>
+        /// A flattening epsilon as a distance: a negative epsilon is relative, its size times
+        /// the size of the bounds (the length of their diagonal); others are already absolute.
+        /// </summary>
+        public static double GetAbsoluteEpsilonFromRelativeEpsilon(double epsilon, IBounds3D bounds)
+        {
+            return epsilon < 0 ? -epsilon * bounds.GetLength() : epsilon;
+        }
+
+        /// <summary>
         /// The index k of the last knot not above u (knots[k] &lt;= u &lt; knots[k + 1] inside the
         /// range), and in multiplicity how often u occurs as a knot.
         /// </summary>

@@ -1,4 +1,5 @@
 using QUAVIRA.Cad.Drawing.Wireframe;
+using QUAVIRA.Math;
 using QUAVIRA.Math.Geometry;
 
 namespace QUAVIRA.Cad.Drawing

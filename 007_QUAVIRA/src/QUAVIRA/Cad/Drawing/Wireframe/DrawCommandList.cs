@@ -1,4 +1,5 @@
 namespace QUAVIRA.Cad.Drawing.Wireframe {
+    using QUAVIRA.Math;
     using QUAVIRA.Math.Geometry;
     using System.Collections.Generic;
 
