@@ -94,6 +94,16 @@ namespace QUAVIRA.Math
         }
 
         /// <summary>
+        /// Whether the bounds share any point (borders included).
+        /// </summary>
+        public bool Overlaps(Bounds2D other)
+        {
+            bool interior, overlap;
+            IsInside(other, out interior, out overlap);
+            return overlap;
+        }
+
+        /// <summary>
         /// How the other bounds lie in these: interior when wholly inside (borders included),
         /// overlap when they share any point.
         /// </summary>

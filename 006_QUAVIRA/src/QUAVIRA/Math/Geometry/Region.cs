@@ -3,22 +3,29 @@ using System.Collections.Generic;
 
 namespace QUAVIRA.Math.Geometry;
 
-/// <summary>
-/// The polygons of one operand of the boolean operations (<see cref="Polygon2D.BooleanOperations"/>);
-/// a reversed region holds its polygons walked backwards.
-/// </summary>
-[Serializable]
-public class Region : List<Polygon2D.BooleanOperations.Polygon>
+public partial class Polygon2D
 {
-    private bool reversed;
-
-    public Region(bool reversed)
+    public partial class BooleanOperations
     {
-        this.reversed = reversed;
-    }
+        /// <summary>
+        /// The polygons of one operand of the boolean operations; a reversed region holds its
+        /// polygons walked backwards. (Nested, so it doesn't clash with System.Drawing.Region where
+        /// both namespaces are used.)
+        /// </summary>
+        [Serializable]
+        public class Region : List<Polygon>
+        {
+            private bool reversed;
 
-    public bool Reversed
-    {
-        get { return reversed; }
+            public Region(bool reversed)
+            {
+                this.reversed = reversed;
+            }
+
+            public bool Reversed
+            {
+                get { return reversed; }
+            }
+        }
     }
 }

@@ -29,7 +29,7 @@ public class Segment
         get { return polygon; }
     }
 
-    public Region Region
+    public Polygon2D.BooleanOperations.Region Region
     {
         get { return polygon.Region; }
     }
