@@ -14,6 +14,15 @@ namespace QUAVIRA.Math.Geometry
         {
         }
 
+        /// <summary>
+        /// The points of the plane z = 0.
+        /// </summary>
+        public Polygon3D(IEnumerable<Point2D> points)
+        {
+            foreach (Point2D p in points)
+                Add(p);
+        }
+
         public Polygon3D(int capacity)
             : base(capacity)
         {

@@ -38,13 +38,13 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 		/// <value>
 		/// The bounds.
 		/// </value>
-		public QUAVIRA.Math.Geometry.IBounds3D Bounds
+		public QUAVIRA.Math.IBounds3D Bounds
 		{
 			get { return bounds; }
 			set { bounds = value; }
 		}
 
-		QUAVIRA.Math.Geometry.IBounds3D bounds;
+		QUAVIRA.Math.IBounds3D bounds;
 
 		public IDrawable GetOrCreateDrawable(DrawableDrawContext context, VariableWidthPolyline polyline)
 		{
