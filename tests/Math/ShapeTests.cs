@@ -54,5 +54,39 @@ namespace QUAVIRA.Tests.Math
             // The top of the wide arc, at 90 degrees, halfway along its single curve.
             Assert.Equal(center.Y + 2 * radius, bounds.Max.Y, 9);
         }
+
+        [Fact]
+        public void PathArcsAreExactCirclesFlattenedWithinEpsilon()
+        {
+            // A bulge of a wide polyline: three quarters of a circle of radius 10 around (5, 5),
+            // clockwise from 90 degrees down to 180 (the long way round).
+            Matrix4D placement = Transformation4D.Translation(5, 5, 0) * Transformation4D.Scaling(10);
+            Path4D.Builder builder = new Path4D.Builder();
+            builder.MoveTo(new Vector4D(5, 15, 0, 1));
+            builder.AddArc(placement, System.Math.PI / 2, System.Math.PI, true);
+            builder.End();
+            Path4D path = builder.GetPath();
+            path.AssertIsValid();
+
+            const double epsilon = 0.01;
+            var points = new System.Collections.Generic.List<Point2D>();
+            int starts = 0, closes = 0, ends = 0;
+            path.Render(epsilon, false, () => starts++, () => closes++, () => ends++, p => points.Add(p.ToPoint2D()), 0);
+            Assert.Equal(1, starts);
+            Assert.Equal(0, closes);
+            Assert.Equal(1, ends);
+            Point2D center = new Point2D(5, 5);
+            Polyline2D polyline = new Polyline2D(points);
+            // The rational curve lies on the circle, so every point does and chords stray by at
+            // most epsilon.
+            Assert.All(points, p => Assert.Equal(10, (p - center).GetLength(), 9));
+            Assert.InRange(MaxChordDeviation(polyline, center, 10), 0, epsilon);
+            Assert.True(Point2D.AreApproxEqual(new Point2D(-5, 5), points.Last(), 1e-9));
+            // Clockwise from the top through the right and the bottom: x reaches 15, y reaches -5.
+            Bounds2D bounds = path.GetBounds2D(1e-6);
+            Assert.Equal(15, bounds.Max.X, 5);
+            Assert.Equal(-5, bounds.Min.Y, 5);
+            Assert.Equal(-5, bounds.Min.X, 5);
+        }
     }
 }
