@@ -3,6 +3,7 @@ using QUAVIRA.Cad.Model;
 using QUAVIRA.Cad.Model.Entities;
 using QUAVIRA.Cad.Model.Tables;
 using QUAVIRA.Math;
+using QUAVIRA.Math.Geometry;
 
 namespace QUAVIRA.Cad.Model.Objects
 {
