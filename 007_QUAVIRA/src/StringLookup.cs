@@ -18,7 +18,7 @@ internal sealed class StringLookup
 
 		private ResourceStringTable()
 		{
-			Stream stream = bau.abcj(Assembly.GetExecutingAssembly().GetManifestResourceStream(decoder(0)));
+			Stream stream = Assembly.GetExecutingAssembly().GetManifestResourceStream(decoder(0));
 			long length = stream.Length;
 			BinaryReader reader = new BinaryReader(stream);
 			strings = new Dictionary<int, string>();
