@@ -1,0 +1,81 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+using QUAVIRA.Cad;
+using QUAVIRA.Math;
+using Xunit;
+
+namespace QUAVIRA.Tests.Text
+{
+    public class ShxFontTests
+    {
+        // An SHX text font ("shapes 1.0") with the font record (code 0: name, above 8, below 2) and
+        // two shapes: 'A', two vectors up and down then a pen-up move, and 'B', a half circle.
+        private static byte[] Font()
+        {
+            var shapes = new List<KeyValuePair<ushort, byte[]>>
+            {
+                new KeyValuePair<ushort, byte[]>(0, Concat(Encoding.ASCII.GetBytes("TEST\0"), new byte[] { 8, 2, 0, 0 })),
+                // Pen down, 8 units at 45 degrees (direction 2), 8 units at -45 (direction E), pen
+                // up, 2 units along +X, end.
+                new KeyValuePair<ushort, byte[]>(65, Concat(Encoding.ASCII.GetBytes("A\0"), new byte[] { 1, 0x82, 0x8E, 2, 0x20, 0 })),
+                // An octant arc (code 10) of radius 4 over four octants counterclockwise from
+                // octant 0: a half circle from the start, left over the top.
+                new KeyValuePair<ushort, byte[]>(66, Concat(Encoding.ASCII.GetBytes("B\0"), new byte[] { 10, 4, 0x04, 0 })),
+            };
+            var stream = new MemoryStream();
+            var writer = new BinaryWriter(stream);
+            writer.Write(Encoding.ASCII.GetBytes("AutoCAD-86 shapes 1.0\r\n\x1a"));
+            writer.Write((ushort)0);
+            writer.Write((ushort)66);
+            writer.Write((ushort)shapes.Count);
+            foreach (var shape in shapes)
+            {
+                writer.Write(shape.Key);
+                writer.Write((ushort)shape.Value.Length);
+            }
+            foreach (var shape in shapes)
+                writer.Write(shape.Value);
+            return stream.ToArray();
+        }
+
+        private static byte[] Concat(byte[] a, byte[] b)
+        {
+            var result = new byte[a.Length + b.Length];
+            a.CopyTo(result, 0);
+            b.CopyTo(result, a.Length);
+            return result;
+        }
+
+        private static Bounds2D Draw(ShxFile file, char c, out Point2D advance)
+        {
+            var bounds = new Bounds2D();
+            file.GetShape(c).GetGlyphShape(false, out advance, null).AddToBounds(bounds);
+            return bounds;
+        }
+
+        [Fact]
+        public void ShapesAreReadAndDrawnFromTheirVectorsAndArcs()
+        {
+            ShxFile file = ShxFile.Read(new MemoryStream(Font()), "test.shx", Encoding.ASCII);
+            Assert.Equal("TEST", file.Name);
+            Assert.Equal(8, file.Above);
+            Assert.Equal(2, file.Below);
+
+            Bounds2D a = Draw(file, 'A', out Point2D advanceA);
+            Assert.Equal(new Point2D(18, 0), advanceA);
+            Assert.Equal(0, a.Min.X, 9);
+            Assert.Equal(16, a.Max.X, 9);
+            Assert.Equal(0, a.Min.Y, 9);
+            Assert.Equal(8, a.Max.Y, 9);
+
+            Bounds2D b = Draw(file, 'B', out Point2D advanceB);
+            Assert.Equal(-8, advanceB.X, 9);
+            Assert.Equal(0, advanceB.Y, 9);
+            Assert.Equal(-8, b.Min.X, 9);
+            Assert.Equal(0, b.Max.X, 9);
+            Assert.Equal(4, b.Max.Y, 9);
+            Assert.Equal(0, b.Min.Y, 9);
+        }
+    }
+}
