@@ -117,7 +117,7 @@ namespace QUAVIRA.Cad.Model.Text
 		/// </summary>
 		private static TextStyle CreateStyle( DxfTextStyle style, double height, Color color )
 		{
-			TextStyle textStyle = new TextStyle( (DxfModel)null );
+			TextStyle textStyle = new TextStyle( style != null ? style.Model : null );
 			if ( style != null )
 			{
 				textStyle.FontName = style.FontFilename;
