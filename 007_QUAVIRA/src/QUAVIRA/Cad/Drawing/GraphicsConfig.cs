@@ -80,6 +80,8 @@ namespace QUAVIRA.Cad.Drawing
 		private HatchOverflowHandling hatchOverflowHandling_ = HatchOverflowHandling.SolidFill;
 		private int maxScalableImageSize_ = 4096;
 		private double nodeSize_ = 5.0;
+		private double clippingCoplanarityTolerance_ = 1e-6;
+		private double angularTolerance_ = 1e-6;
 		private bool displayLineWeight_ = true;
 		private bool displayLineType_ = true;
 		private bool applyLineType_ = true;
@@ -285,6 +287,24 @@ namespace QUAVIRA.Cad.Drawing
 		{
 			get { return nodeSize_; }
 			set { nodeSize_ = value; }
+		}
+
+		/// <summary>
+		/// How far a shape may lie off a clipping plane and still count as lying in it.
+		/// </summary>
+		public double ClippingCoplanarityTolerance
+		{
+			get { return clippingCoplanarityTolerance_; }
+			set { clippingCoplanarityTolerance_ = value; }
+		}
+
+		/// <summary>
+		/// The angle in radians within which two directions count as the same when clipping.
+		/// </summary>
+		public double AngularTolerance
+		{
+			get { return angularTolerance_; }
+			set { angularTolerance_ = value; }
 		}
 
 		/// <summary>
