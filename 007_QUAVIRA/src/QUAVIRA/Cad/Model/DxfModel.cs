@@ -314,6 +314,48 @@ namespace QUAVIRA.Cad.Model
 		}
 
 		/// <summary>
+		/// The SHX file <paramref name="fileName"/> (".shx" added when it has no extension), looked
+		/// for as given, beside the drawing and in the current directory, and read once per model;
+		/// null when it is not found or cannot be read. Each search is added to
+		/// <paramref name="searchResults"/> when that is not null.
+		/// </summary>
+		public ShxFile GetShxFile( string fileName, IList<QUAVIRA.Drawing.FontSearchResult> searchResults )
+		{
+			if ( string.IsNullOrEmpty( fileName ) )
+				return null;
+			if ( !System.IO.Path.HasExtension( fileName ) )
+				fileName += ".shx";
+			ShxFile shxFile;
+			if ( shxFiles_.TryGetValue( fileName, out shxFile ) )
+				return shxFile;
+			List<string> candidates = new List<string> { fileName };
+			if ( !System.IO.Path.IsPathRooted( fileName ) && !string.IsNullOrEmpty( filename_ ) )
+				candidates.Add( System.IO.Path.Combine( System.IO.Path.GetDirectoryName( System.IO.Path.GetFullPath( filename_ ) ), fileName ) );
+			candidates.Add( System.IO.Path.Combine( Environment.CurrentDirectory, System.IO.Path.GetFileName( fileName ) ) );
+			foreach ( string candidate in candidates )
+			{
+				if ( !System.IO.File.Exists( candidate ) )
+					continue;
+				try
+				{
+					shxFile = ShxFile.Load( candidate, QUAVIRA.Text.Encodings.GetEncoding( 1252 ) );
+					searchResults?.Add( new QUAVIRA.Cad.Drawing.ShxFontSearchResult( fileName, null, candidate, true ) );
+					break;
+				}
+				catch ( Exception e )
+				{
+					searchResults?.Add( new QUAVIRA.Cad.Drawing.ShxFontSearchResult( fileName, null, e ) );
+				}
+			}
+			if ( shxFile == null )
+				searchResults?.Add( new QUAVIRA.Cad.Drawing.ShxFontSearchResult( fileName, null, false ) );
+			shxFiles_[fileName] = shxFile;
+			return shxFile;
+		}
+
+		private readonly Dictionary<string, ShxFile> shxFiles_ = new Dictionary<string, ShxFile>( StringComparer.OrdinalIgnoreCase );
+
+		/// <summary>
 		/// The object with the handle, or null.
 		/// </summary>
 		public DxfHandledObject GetObjectByHandle( ulong handle )
