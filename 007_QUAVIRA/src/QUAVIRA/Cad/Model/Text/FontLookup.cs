@@ -355,7 +355,7 @@ namespace QUAVIRA.Cad.Model.Text
 							// The value is 0xRRGGBB, as DXF stores true colours.
 							int rgb;
 							if ( int.TryParse( ReadArgument(), NumberStyles.Integer, CultureInfo.InvariantCulture, out rgb ) )
-								ChangeStyle().Color = Color.CreateFromRgb( (byte)( rgb >> 16 ), (byte)( rgb >> 8 ), (byte)rgb );
+								ChangeStyle().Color = Color.CreateFromRgb( rgb );
 							break;
 						}
 					case 'S':
