@@ -162,6 +162,27 @@ namespace QUAVIRA.Cad.Model.Entities
 		}
 
 		/// <summary>
+		/// The text style the text is laid out in: its own, or else the model's default.
+		/// </summary>
+		public DxfTextStyle GetStyle( DxfModel model )
+		{
+			return style_ ?? model?.DefaultTextStyle;
+		}
+
+		/// <summary>
+		/// The context the text is laid out in: its reference width and columns, breaking lines
+		/// where <paramref name="resolver"/> finds breaks (none when it is null).
+		/// </summary>
+		internal QUAVIRA.Cad.Model.Text.LayoutContext CreateLayoutContext( QUAVIRA.Cad.Model.Text.ITokenParser resolver,
+			QUAVIRA.Cad.Model.Text.WhiteSpaceHandlingFlags whiteSpaceHandling )
+		{
+			return new QUAVIRA.Cad.Model.Text.LayoutContext( ReferenceRectangleWidth, whiteSpaceHandling, this )
+			{
+				Resolver = resolver ?? QUAVIRA.Cad.Model.Text.TextDefaults.NullResolver
+			};
+		}
+
+		/// <summary>
 		/// Gets or sets the text.
 		/// </summary>
 		public string Text
