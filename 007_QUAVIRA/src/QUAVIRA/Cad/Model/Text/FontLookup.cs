@@ -206,7 +206,6 @@ namespace QUAVIRA.Cad.Model.Text
 						case '{':
 							Flush();
 							styles_.Push( style_ );
-							paragraph_.StartSegment( style_ );
 							break;
 						case '}':
 							Flush();
@@ -237,10 +236,16 @@ namespace QUAVIRA.Cad.Model.Text
 				return paragraphs_.ToArray();
 			}
 
+			/// <summary>
+			/// Starts a paragraph in the current format; when that has tab stops, its text goes into
+			/// a segment that knows them (text straight on the line uses the default stops, and can
+			/// be justified word by word).
+			/// </summary>
 			private void StartParagraph()
 			{
 				paragraph_ = new ParagraphLayout( format_, lineSpacingFactor_, lineSpacingStyle_, style_ );
-				paragraph_.StartSegment( style_ );
+				if ( format_.TabStops.Length > 0 )
+					paragraph_.StartSegment( style_ );
 			}
 
 			private void EndParagraph()
