@@ -1,7 +1,6 @@
 using System;
 using QUAVIRA.Cad.Model;
 using QUAVIRA.Cad.Model.Entities;
-using QUAVIRA.Cad.Model.Layout;
 using QUAVIRA.Cad.Model.Tables;
 
 namespace QUAVIRA.Cad.IO.Dwg

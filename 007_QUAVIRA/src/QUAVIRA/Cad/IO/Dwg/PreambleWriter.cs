@@ -1,5 +1,4 @@
 using QUAVIRA.Cad.Model;
-using QUAVIRA.Cad.Model.Layout;
 using QUAVIRA.Cad.Model.Tables;
 using QUAVIRA.Cad.Model.Entities;
 

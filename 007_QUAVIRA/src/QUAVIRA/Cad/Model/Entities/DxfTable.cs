@@ -3,7 +3,6 @@ using System.Collections;
 using QUAVIRA.Cad.Base;
 using QUAVIRA.Cad.Drawing;
 using QUAVIRA.Cad.Model;
-using QUAVIRA.Cad.Model.Entities.Objects;
 using QUAVIRA.Cad.Model.Tables;
 using QUAVIRA.Collections;
 using QUAVIRA.Collections.Generic;

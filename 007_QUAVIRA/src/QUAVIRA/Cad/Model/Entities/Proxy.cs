@@ -1,5 +1,4 @@
 using QUAVIRA.Cad.Base;
-using QUAVIRA.Cad.Model.Entities.Objects;
 using QUAVIRA.Collections;
 using QUAVIRA.Collections.Generic;
 using QUAVIRA.Drawing;
