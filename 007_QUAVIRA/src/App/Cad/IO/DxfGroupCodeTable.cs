@@ -195,7 +195,7 @@ internal sealed class DxfGroupCodeTable
                     DxfStatus.InvalidGroupCode, Severity.Warning,
                     StringLookup.GetString(98560), group_code);
                 message.Parameters.Add(StringLookup.GetString(99062),
-                    dxf_reader.GroupReader.Position);
+                    dxf_reader.Tokenizer.Location);
                 dxf_reader.Messages.Add(message);
                 return value;
             }
@@ -238,7 +238,7 @@ internal sealed class DxfGroupCodeTable
                     DxfStatus.InvalidGroupCode, Severity.Warning,
                     StringLookup.GetString(99052), group_code);
                 message.Parameters.Add(StringLookup.GetString(99026),
-                    dxf_reader.GroupReader.Position);
+                    dxf_reader.Tokenizer.Location);
                 dxf_reader.Messages.Add(message);
                 return value;
             }
@@ -390,7 +390,7 @@ internal sealed class DxfGroupCodeTable
                 }
                 if (!char.IsWhiteSpace(c))
                 {
-                    throw new FormatException(StringLookup.GetString(98897) + dxf_reader.GroupReader.Position);
+                    throw new FormatException(StringLookup.GetString(98897) + dxf_reader.Tokenizer.Location);
                 }
             }
             for (; i < text.Length; i++)
@@ -414,7 +414,7 @@ internal sealed class DxfGroupCodeTable
             }
             catch (Exception)
             {
-                throw new FormatException(StringLookup.GetString(98897) + dxf_reader.GroupReader.Position);
+                throw new FormatException(StringLookup.GetString(98897) + dxf_reader.Tokenizer.Location);
             }
         }
         return d;
@@ -433,7 +433,7 @@ internal sealed class DxfGroupCodeTable
                 DxfMessage message = new DxfMessage(
                     DxfStatus.ParseIntegralTypeErrorButCouldRoundFromFloatingPoint,
                     Severity.Error, StringLookup.GetString(98866),
-                    dxf_reader.GroupReader.Position);
+                    dxf_reader.Tokenizer.Location);
                 message.Parameters.Add(StringLookup.GetString(98873), text);
                 dxf_reader.Messages.Add(message);
                 // Truncation toward zero means "1.9" yields 1 and so true, while "0.9" yields 0
@@ -445,8 +445,8 @@ internal sealed class DxfGroupCodeTable
                 dxf_reader.Messages.Add(new DxfMessage(DxfStatus.ParseInt32Error,
                     Severity.Error,
                     StringLookup.GetString(98866),
-                    dxf_reader.GroupReader.Position));
-                throw new FormatException(StringLookup.GetString(98851) + dxf_reader.GroupReader.Position);
+                    dxf_reader.Tokenizer.Location));
+                throw new FormatException(StringLookup.GetString(98851) + dxf_reader.Tokenizer.Location);
             }
         }
         // Only exactly 1 means true. Text such as "2" or "-1" gives false, and "1.0" gives true
@@ -470,7 +470,7 @@ internal sealed class DxfGroupCodeTable
             }
             else
             {
-                throw new FormatException(StringLookup.GetString(98843) + dxf_reader.GroupReader.Position);
+                throw new FormatException(StringLookup.GetString(98843) + dxf_reader.Tokenizer.Location);
             }
         }
         return value;
@@ -504,15 +504,15 @@ internal sealed class DxfGroupCodeTable
                     dxf_reader.Messages.Add(new DxfMessage(
                         DxfStatus.ParseIntegralTypeErrorButCouldRoundFromFloatingPoint,
                         Severity.Error, StringLookup.GetString(99316),
-                        dxf_reader.GroupReader.Position));
+                        dxf_reader.Tokenizer.Location));
                 }
                 else
                 {
                     dxf_reader.Messages.Add(new DxfMessage(DxfStatus.ParseUInt16Error,
-                        Severity.Error, StringLookup.GetString(99316), dxf_reader.GroupReader.Position));
+                        Severity.Error, StringLookup.GetString(99316), dxf_reader.Tokenizer.Location));
                     if (!parsedAsFloatingPointValue)
                     {
-                        throw new FormatException(StringLookup.GetString(99323) + dxf_reader.GroupReader.Position);
+                        throw new FormatException(StringLookup.GetString(99323) + dxf_reader.Tokenizer.Location);
                     }
                 }
             }
@@ -553,15 +553,15 @@ internal sealed class DxfGroupCodeTable
                     dxf_reader.Messages.Add(new DxfMessage(
                         DxfStatus.ParseIntegralTypeErrorButCouldRoundFromFloatingPoint,
                         Severity.Error, StringLookup.GetString(99282),
-                        dxf_reader.GroupReader.Position));
+                        dxf_reader.Tokenizer.Location));
                 }
                 else
                 {
                     dxf_reader.Messages.Add(new DxfMessage(DxfStatus.ParseInt16Error,
-                        Severity.Error, StringLookup.GetString(99282), dxf_reader.GroupReader.Position));
+                        Severity.Error, StringLookup.GetString(99282), dxf_reader.Tokenizer.Location));
                     if (!parsedAsFloatingPointValue)
                     {
-                        throw new FormatException(StringLookup.GetString(99289) + dxf_reader.GroupReader.Position);
+                        throw new FormatException(StringLookup.GetString(99289) + dxf_reader.Tokenizer.Location);
                     }
                 }
             }
@@ -593,15 +593,15 @@ internal sealed class DxfGroupCodeTable
                 dxf_reader.Messages.Add(new DxfMessage(
                     DxfStatus.ParseIntegralTypeErrorButCouldRoundFromFloatingPoint,
                     Severity.Error, StringLookup.GetString(99249),
-                    dxf_reader.GroupReader.Position));
+                    dxf_reader.Tokenizer.Location));
             }
             else
             {
                 dxf_reader.Messages.Add(new DxfMessage(DxfStatus.ParseInt32Error,
-                    Severity.Error, StringLookup.GetString(99249), dxf_reader.GroupReader.Position));
+                    Severity.Error, StringLookup.GetString(99249), dxf_reader.Tokenizer.Location));
                 if (!parsedAsFloatingPointValue)
                 {
-                    throw new FormatException(StringLookup.GetString(99256) + dxf_reader.GroupReader.Position);
+                    throw new FormatException(StringLookup.GetString(99256) + dxf_reader.Tokenizer.Location);
                 }
             }
         }
@@ -614,7 +614,7 @@ internal sealed class DxfGroupCodeTable
         if (!long.TryParse(text, System.Globalization.NumberStyles.Integer, invariantFormat,
                 out value))
         {
-            throw new FormatException(StringLookup.GetString(99216) + dxf_reader.GroupReader.Position);
+            throw new FormatException(StringLookup.GetString(99216) + dxf_reader.Tokenizer.Location);
         }
         return value;
     }

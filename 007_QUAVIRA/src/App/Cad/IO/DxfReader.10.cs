@@ -30,7 +30,7 @@ namespace QUAVIRA.Cad.IO
                         ReadDictionaryEntries(dictionaryBuilder, dictionary);
                     else
                         // Not part of dictionary
-                        ReadNextRecord();
+                        AdvanceToken();
                 }
                 else
                     throw new DxfException("Expected dictionary record-type code.");
@@ -39,14 +39,14 @@ namespace QUAVIRA.Cad.IO
 
         private void ReadDictionaryEntries(DictionaryBuilder dictionaryBuilder, DxfDictionary dictionary)
         {
-            ExpectedDxfRecordType("ACDBDICTIONARYWDFLT");
-            ReadNextRecord();
+            ExpectString("ACDBDICTIONARYWDFLT");
+            AdvanceToken();
             DxfDictionaryEntry entry = null;
-            while (!IsClassEnd("ACDBDICTIONARYWDFLT"))
+            while (!TryMatchString("ACDBDICTIONARYWDFLT"))
             {
                 if (!ReadDictionaryEntry(dictionaryBuilder, dictionary, ref entry))
                 {
-                    ReadNextRecord();
+                    AdvanceToken();
                 }
             }
         }
@@ -58,7 +58,7 @@ namespace QUAVIRA.Cad.IO
                 case 280:
                     // The byte is turned into a bool by ConvertToBool rather than being cast
                     // directly.
-                    dictionary.HardOwner = ConvertToBool((byte)tagReader.Value);
+                    dictionary.HardOwner = ByteToBool((byte)tagReader.Value);
                     break;
                 case 281:
                     dictionary.DuplicateRecordCloning = (DuplicateRecordCloning)(byte)tagReader.Value;
@@ -89,7 +89,7 @@ namespace QUAVIRA.Cad.IO
                     // the caller advance one record, so the tag is skipped.
                     return dictionary.ReadRecord(this, dictionaryBuilder);
             }
-            ReadNextRecord();
+            AdvanceToken();
             // Returns true to tell the caller the reader has already advanced, so it must not
             // advance again.
             return true;
@@ -113,7 +113,7 @@ namespace QUAVIRA.Cad.IO
                         ReadDefaultEntries(dictionaryBuilder, dictionary);
                     } else // Not dictionary or dictionary with default data
                     {
-                        ReadNextRecord();
+                        AdvanceToken();
                     }
                 }
                 else
@@ -126,13 +126,13 @@ namespace QUAVIRA.Cad.IO
         {
             // This checks for "ACDBDICTIONARYWDFLT" even though the caller dispatches on
             // "ACDBPLACEHOLDER".
-            ExpectedDxfRecordType("ACDBDICTIONARYWDFLT");
-            ReadNextRecord();
-            while (!IsClassEnd("ACDBDICTIONARYWDFLT"))
+            ExpectString("ACDBDICTIONARYWDFLT");
+            AdvanceToken();
+            while (!TryMatchString("ACDBDICTIONARYWDFLT"))
             {
                 if (!ReadDefaultEntry(dictionaryBuilder, dictionary))
                 {
-                    ReadNextRecord();
+                    AdvanceToken();
                 }
             }
         }
@@ -150,7 +150,7 @@ namespace QUAVIRA.Cad.IO
             {
                 return dictionary.ReadRecord(this, dictionaryBuilder);
             }
-            ReadNextRecord();
+            AdvanceToken();
             return true;
         }
 
@@ -167,7 +167,7 @@ namespace QUAVIRA.Cad.IO
                         ReadVariableEntries(dictionaryBuilder, dictionary);
                     else
                         // Not part of dictionary
-                        ReadNextRecord();
+                        AdvanceToken();
                 }
                 else
                     throw new DxfException("Expected dictionary variable record-type code.");
@@ -176,13 +176,13 @@ namespace QUAVIRA.Cad.IO
 
         private void ReadVariableEntries(ObjectBuilder dictionaryBuilder, DxfDictionaryVariable dictionary)
         {
-            ExpectedDxfRecordType("DXFDICTIONARYVAR");
-            ReadNextRecord();
-            while (!IsClassEnd("DXFDICTIONARYVAR"))
+            ExpectString("DXFDICTIONARYVAR");
+            AdvanceToken();
+            while (!TryMatchString("DXFDICTIONARYVAR"))
             {
                 if (!ReadVariableEntry(dictionaryBuilder, dictionary))
                 {
-                    ReadNextRecord();
+                    AdvanceToken();
                 }
             }
         }
@@ -200,7 +200,7 @@ namespace QUAVIRA.Cad.IO
                 default:
                     return dictionary.ReadRecord(this, dictionaryBuilder);
             }
-            ReadNextRecord();
+            AdvanceToken();
             return true;
         }
 
@@ -217,7 +217,7 @@ namespace QUAVIRA.Cad.IO
                         ReadFieldEntries(fieldBuilder, field);
                     else
                         // Not part of field
-                        ReadNextRecord();
+                        AdvanceToken();
                 }
                 else
                     throw new DxfException("Expected field record-type code.");
@@ -226,13 +226,13 @@ namespace QUAVIRA.Cad.IO
 
         private void ReadFieldEntries(FieldBuilder fieldBuilder, DxfField field)
         {
-            ExpectedDxfRecordType("AcDbField");
-            ReadNextRecord();
-            while (!IsClassEnd("AcDbField"))
+            ExpectString("AcDbField");
+            AdvanceToken();
+            while (!TryMatchString("AcDbField"))
             {
                 if (!ReadFieldEntry(fieldBuilder, field))
                 {
-                    ReadNextRecord();
+                    AdvanceToken();
                 }
             }
         }
@@ -318,7 +318,7 @@ namespace QUAVIRA.Cad.IO
                 default:
                     return field.ReadRecord(this, fieldBuilder);
             }
-            ReadNextRecord();
+            AdvanceToken();
             return true;
         }
 
@@ -343,7 +343,7 @@ namespace QUAVIRA.Cad.IO
                     }
                     else
                     {
-                        ReadNextRecord();
+                        AdvanceToken();
                     }
                 }
                 else
@@ -353,27 +353,27 @@ namespace QUAVIRA.Cad.IO
 
         private void ReadFieldListEntries(FieldListBuilder fieldListBuilder, DxfFieldList fieldList)
         {
-            ExpectedDxfRecordType("AcDbFieldList");
-            ReadNextRecord();
-            while (!IsClassEnd("AcDbFieldList"))
+            ExpectString("AcDbFieldList");
+            AdvanceToken();
+            while (!TryMatchString("AcDbFieldList"))
             {
                 if (tagReader.GroupCode == 330)
                 {
                     // Only 330 handles are kept. Every other code in the list is read past.
                     fieldListBuilder.FieldHandles.Add((ulong)tagReader.Value);
                 }
-                ReadNextRecord();
+                AdvanceToken();
             }
         }
 
         private void SkipFieldListEntries(FieldListBuilder fieldListBuilder, DxfFieldList fieldList)
         {
-            ExpectedDxfRecordType("DxfFieldList");
-            ReadNextRecord();
-            while (!IsClassEnd("DxfFieldList"))
+            ExpectString("DxfFieldList");
+            AdvanceToken();
+            while (!TryMatchString("DxfFieldList"))
             {
                 // Ignore
-                ReadNextRecord();
+                AdvanceToken();
             }
         }
 
@@ -390,7 +390,7 @@ namespace QUAVIRA.Cad.IO
                         ReadMLineStyleElements(mlineStyleBuilder, mlineStyle);
                     else
                         // Not part of dictionary
-                        ReadNextRecord();
+                        AdvanceToken();
                 }
                 else
                     throw new DxfException("Expected dictionary variable record-type code.");
@@ -399,14 +399,14 @@ namespace QUAVIRA.Cad.IO
 
         private void ReadMLineStyleElements(ObjectBuilder dictionaryBuilder, DxfMLineStyle mlineStyle)
         {
-            ExpectedDxfRecordType("AcDbMlineStyle");
-            ReadNextRecord();
+            ExpectString("AcDbMlineStyle");
+            AdvanceToken();
             DxfMLineStyle.Element lastElement = null;
-            while (!IsClassEnd("AcDbMlineStyle"))
+            while (!TryMatchString("AcDbMlineStyle"))
             {
                 if (!ReadMLineStyleElement(dictionaryBuilder, mlineStyle, ref lastElement))
                 {
-                    ReadNextRecord();
+                    AdvanceToken();
                 }
             }
         }
@@ -462,7 +462,7 @@ namespace QUAVIRA.Cad.IO
                 default:
                     return mlineStyle.ReadRecord(this, dictionaryBuilder);
             }
-            ReadNextRecord();
+            AdvanceToken();
             return true;
         }
 
@@ -479,7 +479,7 @@ namespace QUAVIRA.Cad.IO
                         ReadIdBufferEntries(idBuilder, idBuffer);
                     else
                         // Not part of table
-                        ReadNextRecord();
+                        AdvanceToken();
                 }
                 else
                     throw new DxfException("Expected ID buffer record-type code.");
@@ -488,9 +488,9 @@ namespace QUAVIRA.Cad.IO
 
         private void ReadIdBufferEntries(IdBufferBuilder idBuilder, DxfIdBuffer idBuffer)
         {
-            ExpectedDxfRecordType("IdBuffer");
-            ReadNextRecord();
-            while (!IsClassEnd("IdBuffer"))
+            ExpectString("IdBuffer");
+            AdvanceToken();
+            while (!TryMatchString("IdBuffer"))
             {
                 if (tagReader.GroupCode == 330)
                 {
@@ -498,7 +498,7 @@ namespace QUAVIRA.Cad.IO
                     // been read.
                     idBuilder.Handles.Add((ulong)tagReader.Value);
                 }
-                ReadNextRecord();
+                AdvanceToken();
             }
         }
 
@@ -523,7 +523,7 @@ namespace QUAVIRA.Cad.IO
                         ReadPlotSettingsEntries(plotSettingsBuilder, plotSettings);
                     else
                         // Not part of dictionary
-                        ReadNextRecord();
+                        AdvanceToken();
                 }
                 else
                     throw new DxfException("Expected dictionary variable record-type code.");
@@ -532,13 +532,13 @@ namespace QUAVIRA.Cad.IO
 
         private void ReadPlotSettingsEntries(ObjectBuilder dictionaryBuilder, DxfPlotSettings plotSettings)
         {
-            ExpectedDxfRecordType("AcDbPlotSettings");
-            ReadNextRecord();
-            while (!IsClassEnd("AcDbPlotSettings"))
+            ExpectString("AcDbPlotSettings");
+            AdvanceToken();
+            while (!TryMatchString("AcDbPlotSettings"))
             {
                 if (!ReadPlotSettingsEntry(dictionaryBuilder, plotSettings))
                 {
-                    ReadNextRecord();
+                    AdvanceToken();
                 }
             }
         }
@@ -684,7 +684,7 @@ namespace QUAVIRA.Cad.IO
                 default:
                     return plotSettings.ReadRecord(this, dictionaryBuilder);
             }
-            ReadNextRecord();
+            AdvanceToken();
             return true;
         }
 
@@ -701,7 +701,7 @@ namespace QUAVIRA.Cad.IO
                         ReadTableStyleEntries(tableStyleBuilder);
                     else
                         // Not part of dictionary
-                        ReadNextRecord();
+                        AdvanceToken();
                 }
                 else
                     throw new DxfException("Expected dictionary variable record-type code.");
@@ -710,14 +710,14 @@ namespace QUAVIRA.Cad.IO
 
         private void ReadTableStyleEntries(TableStyleBuilder tableStyleBuilder)
         {
-            ExpectedDxfRecordType("AcDbTableStyle");
-            ReadNextRecord();
+            ExpectString("AcDbTableStyle");
+            AdvanceToken();
             List<int> recordTypesToTest = new List<int>();
-            while (!IsClassEnd("AcDbTableStyle"))
+            while (!TryMatchString("AcDbTableStyle"))
             {
                 if (!ReadTableStyleEntry(tableStyleBuilder, recordTypesToTest))
                 {
-                    ReadNextRecord();
+                    AdvanceToken();
                 }
             }
         }
@@ -743,10 +743,10 @@ namespace QUAVIRA.Cad.IO
                     tableStyle.VerticalCellMargin = (double)tagReader.Value;
                     break;
                 case 280:
-                    tableStyle.SuppressTitle = ConvertToBool((byte)tagReader.Value);
+                    tableStyle.SuppressTitle = ByteToBool((byte)tagReader.Value);
                     break;
                 case 281:
-                    tableStyle.SuppressHeaderRow = ConvertToBool((byte)tagReader.Value);
+                    tableStyle.SuppressHeaderRow = ByteToBool((byte)tagReader.Value);
                     break;
                 case 7:
                     PrepareTableStyleOverride(tableStyleBuilder, recordTypesToTest);
@@ -778,7 +778,7 @@ namespace QUAVIRA.Cad.IO
                     break;
                 case 283:
                     PrepareTableStyleOverride(tableStyleBuilder, recordTypesToTest);
-                    tableStyleBuilder.CellStyle.IsBackColorEnabled = ConvertToBool((byte)tagReader.Value);
+                    tableStyleBuilder.CellStyle.IsBackColorEnabled = ByteToBool((byte)tagReader.Value);
                     recordTypesToTest.Add(tagReader.GroupCode);
                     break;
                 case 90:
@@ -825,32 +825,32 @@ namespace QUAVIRA.Cad.IO
                     break;
                 case 284:
                     PrepareTableStyleOverride(tableStyleBuilder, recordTypesToTest);
-                    tableStyleBuilder.CellStyle.BorderTop.SetVisible(ConvertToBool((byte)tagReader.Value));
+                    tableStyleBuilder.CellStyle.BorderTop.SetVisible(ByteToBool((byte)tagReader.Value));
                     recordTypesToTest.Add(tagReader.GroupCode);
                     break;
                 case 285:
                     PrepareTableStyleOverride(tableStyleBuilder, recordTypesToTest);
-                    tableStyleBuilder.CellStyle.BorderInsideHorizontal.SetVisible(ConvertToBool((byte)tagReader.Value));
+                    tableStyleBuilder.CellStyle.BorderInsideHorizontal.SetVisible(ByteToBool((byte)tagReader.Value));
                     recordTypesToTest.Add(tagReader.GroupCode);
                     break;
                 case 286:
                     PrepareTableStyleOverride(tableStyleBuilder, recordTypesToTest);
-                    tableStyleBuilder.CellStyle.BorderBottom.SetVisible(ConvertToBool((byte)tagReader.Value));
+                    tableStyleBuilder.CellStyle.BorderBottom.SetVisible(ByteToBool((byte)tagReader.Value));
                     recordTypesToTest.Add(tagReader.GroupCode);
                     break;
                 case 287:
                     PrepareTableStyleOverride(tableStyleBuilder, recordTypesToTest);
-                    tableStyleBuilder.CellStyle.BorderLeft.SetVisible(ConvertToBool((byte)tagReader.Value));
+                    tableStyleBuilder.CellStyle.BorderLeft.SetVisible(ByteToBool((byte)tagReader.Value));
                     recordTypesToTest.Add(tagReader.GroupCode);
                     break;
                 case 288:
                     PrepareTableStyleOverride(tableStyleBuilder, recordTypesToTest);
-                    tableStyleBuilder.CellStyle.BorderInsideVertical.SetVisible(ConvertToBool((byte)tagReader.Value));
+                    tableStyleBuilder.CellStyle.BorderInsideVertical.SetVisible(ByteToBool((byte)tagReader.Value));
                     recordTypesToTest.Add(tagReader.GroupCode);
                     break;
                 case 289:
                     PrepareTableStyleOverride(tableStyleBuilder, recordTypesToTest);
-                    tableStyleBuilder.CellStyle.BorderRight.SetVisible(ConvertToBool((byte)tagReader.Value));
+                    tableStyleBuilder.CellStyle.BorderRight.SetVisible(ByteToBool((byte)tagReader.Value));
                     recordTypesToTest.Add(tagReader.GroupCode);
                     break;
                 case 64:
@@ -886,7 +886,7 @@ namespace QUAVIRA.Cad.IO
                 default:
                     return tableStyle.ReadRecord(this, tableStyleBuilder);
             }
-            ReadNextRecord();
+            AdvanceToken();
             return true;
         }
 
@@ -918,7 +918,7 @@ namespace QUAVIRA.Cad.IO
                         ReadCellStyleMapEntries(cellStyleMapBuilder);
                     else
                         // Not part of dictionary
-                        ReadNextRecord();
+                        AdvanceToken();
                 }
                 else
                     throw new DxfException("Expected dictionary variable record-type code.");
@@ -927,13 +927,13 @@ namespace QUAVIRA.Cad.IO
 
         private void ReadCellStyleMapEntries(CellStyleMapBuilder cellStyleMapbuilder)
         {
-            ExpectedDxfRecordType("AcDbCellStyleMap");
-            ReadNextRecord();
-            while (!IsClassEnd("AcDbCellStyleMap"))
+            ExpectString("AcDbCellStyleMap");
+            AdvanceToken();
+            while (!TryMatchString("AcDbCellStyleMap"))
             {
                 if (!ReadCellStyleMapEntry(cellStyleMapbuilder))
                 {
-                    ReadNextRecord();
+                    AdvanceToken();
                 }
             }
         }
@@ -957,13 +957,13 @@ namespace QUAVIRA.Cad.IO
                 default:
                     return cellStyleMapBuilder.HandledObject.ReadRecord(this, cellStyleMapBuilder);
             }
-            ReadNextRecord();
+            AdvanceToken();
             return true;
         }
 
         private void ReadCellStyle(CellStyleBuilder cell)
         {
-            ReadNextRecord();
+            AdvanceToken();
             // The style ends at the first tag whose code is not 1. "PropStart" and "BStart" open
             // nested blocks, and any other code-1 string is read past and ignored.
             while (tagReader.GroupCode == 1)
@@ -989,13 +989,29 @@ namespace QUAVIRA.Cad.IO
             }
             else
                 return false;
-            ReadNextRecord();
+            AdvanceToken();
             return true;
+        }
+
+        /// <summary>
+        /// Reads a "BStart" block of a cell style: its groups are those of the content style,
+        /// up to the 309 tag "BEnd".
+        /// </summary>
+        private void ReadCellStyle2(CellStyleBuilder cell)
+        {
+            AdvanceToken();
+            while (tagReader.GroupCode != 309 || (string)tagReader.Value != "BEnd")
+            {
+                if (!ReadCellContentStyleEntry(cell))
+                {
+                    AdvanceToken();
+                }
+            }
         }
 
         private void ReadCellContentStyle(CellStyleBuilder cell)
         {
-            ReadNextRecord();
+            AdvanceToken();
             // Loops until a 309 tag whose value is "PropEnd". A 309 tag with any other value does
             // not end the loop and is skipped as an unknown entry. A file with no "PropEnd" reads
             // on until the tag reader stops it.
@@ -1003,7 +1019,7 @@ namespace QUAVIRA.Cad.IO
             {
                 if (!ReadCellContentStyleEntry(cell))
                 {
-                    ReadNextRecord();
+                    AdvanceToken();
                 }
             }
         }
@@ -1033,7 +1049,7 @@ namespace QUAVIRA.Cad.IO
                 case 300:
                     if ((string)tagReader.Value == "Background")
                     {
-                        ReadNextRecord();
+                        AdvanceToken();
                         if (tagReader.GroupCode == 1 && (string)tagReader.Value == "ColorStart")
                         {
                             // The content style builder is passed as a ValueFormatBuilder here, so
@@ -1050,7 +1066,7 @@ namespace QUAVIRA.Cad.IO
                 case 301:
                     if ((string)tagReader.Value == "Margins")
                     {
-                        ReadNextRecord();
+                        AdvanceToken();
                         if (tagReader.GroupCode == 1 &&
                        (string)tagReader.Value == "MarginStart")
                         {
@@ -1066,7 +1082,7 @@ namespace QUAVIRA.Cad.IO
                 case 302:
                     if ((string)tagReader.Value == "DataType")
                     {
-                        ReadNextRecord();
+                        AdvanceToken();
                         if (tagReader.GroupCode == 1 && (string)tagReader.Value == "ValueTypeStart")
                         {
                             // The "DataType" block feeds ReadCellBorder, which fills the next
@@ -1083,18 +1099,18 @@ namespace QUAVIRA.Cad.IO
                 default:
                     return false;
             }
-            ReadNextRecord();
+            AdvanceToken();
             return true;
         }
 
         private void ReadCellFormat(ValueFormatBuilder cell)
         {
-            ReadNextRecord();
+            AdvanceToken();
             while (tagReader.GroupCode != 309 || (string)tagReader.Value != "ColorEnd")
             {
                 if (!ReadCellFormatEntry(cell))
                 {
-                    ReadNextRecord();
+                    AdvanceToken();
                 }
             }
         }
@@ -1143,7 +1159,7 @@ namespace QUAVIRA.Cad.IO
                 default:
                     return false;
             }
-            ReadNextRecord();
+            AdvanceToken();
             return true;
         }
 
@@ -1152,12 +1168,12 @@ namespace QUAVIRA.Cad.IO
             // The flag is set before any margin tags are read, so an empty margin block still
             // counts as an override.
             cell.Style.HasMarginOverrides = true;
-            ReadNextRecord();
+            AdvanceToken();
             while (tagReader.GroupCode != 309 || (string)tagReader.Value != "MarginEnd")
             {
                 if (!ReadCellMarginEntry(cell))
                 {
-                    ReadNextRecord();
+                    AdvanceToken();
                 }
             }
         }
@@ -1172,7 +1188,7 @@ namespace QUAVIRA.Cad.IO
             }
             else
                 return false;
-            ReadNextRecord();
+            AdvanceToken();
             return true;
         }
 
@@ -1182,12 +1198,12 @@ namespace QUAVIRA.Cad.IO
             // HasData is set before reading, so an empty "ValueTypeStart" block still marks the
             // border as present.
             tableBorder.HasData = true;
-            ReadNextRecord();
+            AdvanceToken();
             while (tagReader.GroupCode != 309 || (string)tagReader.Value != "ValueTypeEnd")
             {
                 if (!ReadCellBorderEntry(tableBorder))
                 {
-                    ReadNextRecord();
+                    AdvanceToken();
                 }
             }
         }
@@ -1227,7 +1243,7 @@ namespace QUAVIRA.Cad.IO
                 default:
                     return false;
             }
-            ReadNextRecord();
+            AdvanceToken();
             return true;
         }
         #endregion Private Methods

@@ -33,7 +33,7 @@ namespace QUAVIRA.Cad.IO
           DxfTableRow table_row
         )
         {
-            ReadNextGroup();
+            AdvanceToken();
             bool done = false;
             while (tagReader.GroupCode != 0)
             {
@@ -77,7 +77,7 @@ namespace QUAVIRA.Cad.IO
                 {
                     break;
                 }
-                ReadNextGroup();
+                AdvanceToken();
             }
         }
         
@@ -92,7 +92,7 @@ namespace QUAVIRA.Cad.IO
           DxfTableRow table_row
         )
         {
-            ReadNextGroup();
+            AdvanceToken();
             bool done = false;
             while (tagReader.GroupCode != 0)
             {
@@ -118,7 +118,7 @@ namespace QUAVIRA.Cad.IO
                 {
                     break;
                 }
-                ReadNextGroup();
+                AdvanceToken();
             }
         }
         
@@ -133,7 +133,7 @@ namespace QUAVIRA.Cad.IO
           DxfTableRow table_row
         )
         {
-            ReadNextGroup();
+            AdvanceToken();
             bool done = false;
             while (tagReader.GroupCode != 0)
             {
@@ -155,7 +155,7 @@ namespace QUAVIRA.Cad.IO
                 {
                     break;
                 }
-                ReadNextGroup();
+                AdvanceToken();
             }
         }
         
@@ -172,7 +172,7 @@ namespace QUAVIRA.Cad.IO
           DxfTableCell table_cell
         )
         {
-            ReadNextGroup();
+            AdvanceToken();
             bool done = false;
             while (tagReader.GroupCode != 0)
             {
@@ -200,7 +200,7 @@ namespace QUAVIRA.Cad.IO
                 {
                     break;
                 }
-                ReadNextGroup();
+                AdvanceToken();
             }
         }
         
@@ -211,7 +211,7 @@ namespace QUAVIRA.Cad.IO
           DxfTableCell table_cell
         )
         {
-            ReadNextGroup();
+            AdvanceToken();
             bool done = false;
             while (tagReader.GroupCode != 0)
             {
@@ -266,7 +266,7 @@ namespace QUAVIRA.Cad.IO
                 {
                     break;
                 }
-                ReadNextGroup();
+                AdvanceToken();
             }
         }
         
@@ -283,7 +283,7 @@ namespace QUAVIRA.Cad.IO
           DxfTableCellContent cell_content
         )
         {
-            ReadNextGroup();
+            AdvanceToken();
             bool done = false;
             while (tagReader.GroupCode != 0)
             {
@@ -319,7 +319,7 @@ namespace QUAVIRA.Cad.IO
                 {
                     break;
                 }
-                ReadNextGroup();
+                AdvanceToken();
             }
         }
         
@@ -330,7 +330,7 @@ namespace QUAVIRA.Cad.IO
           DxfTableCellContent cell_content
         )
         {
-            ReadNextGroup();
+            AdvanceToken();
             bool done = false;
             DxfTableAttribute attribute = null;
             TableAttributeLink attribute_link = null;
@@ -394,7 +394,7 @@ namespace QUAVIRA.Cad.IO
                 {
                     break;
                 }
-                ReadNextGroup();
+                AdvanceToken();
             }
         }
         
@@ -405,7 +405,7 @@ namespace QUAVIRA.Cad.IO
           DxfTableCellContent cell_content
         )
         {
-            ReadNextGroup();
+            AdvanceToken();
             bool done = false;
             while (tagReader.GroupCode != 0)
             {
@@ -421,7 +421,7 @@ namespace QUAVIRA.Cad.IO
                             // marker. If it does not match, that group is passed over by the
                             // ReadNextGroup at the bottom of the loop and never examined as a 309
                             // end marker.
-                            ReadNextGroup();
+                            AdvanceToken();
                             if (tagReader.GroupCode == 1 && (string)tagReader.Value == StringLookup.GetString(94912))
                             {
                                 ValueFormatBuilder format_builder = new ValueFormatBuilder(cell_content.Format);
@@ -438,7 +438,7 @@ namespace QUAVIRA.Cad.IO
                 {
                     break;
                 }
-                ReadNextGroup();
+                AdvanceToken();
             }
         }
         
@@ -449,7 +449,7 @@ namespace QUAVIRA.Cad.IO
           DxfTableCell table_cell
         )
         {
-            ReadNextGroup();
+            AdvanceToken();
             bool done = false;
             while (tagReader.GroupCode != 0)
             {
@@ -476,7 +476,7 @@ namespace QUAVIRA.Cad.IO
                 {
                     break;
                 }
-                ReadNextGroup();
+                AdvanceToken();
             }
         }
         
@@ -486,7 +486,7 @@ namespace QUAVIRA.Cad.IO
           DxfTableCell table_cell
         )
         {
-            ReadNextGroup();
+            AdvanceToken();
             bool done = false;
             bool first = true;
             while (tagReader.GroupCode != 0)
@@ -530,7 +530,7 @@ namespace QUAVIRA.Cad.IO
                 {
                     break;
                 }
-                ReadNextGroup();
+                AdvanceToken();
             }
         }
         
@@ -570,11 +570,120 @@ namespace QUAVIRA.Cad.IO
                 {
                     // An unknown subclass marker is stepped over by one group. Its data groups
                     // then fail the group 100 check on the next pass.
-                    ReadNextGroup();
+                    AdvanceToken();
                 }
             }
         }
         
+        /// <summary>
+        /// Reads the linked data subclass (the reader is on its marker): the name (1) and the
+        /// description (300), up to the next subclass marker.
+        /// </summary>
+        void ReadLinkedDataEntries
+        (
+            LinkedTableDataBuilder builder,
+            DxfLinkedData data
+        )
+        {
+            string marker = (string)tagReader.Value;
+            AdvanceToken();
+            while (!TryMatchString(marker))
+            {
+                switch (tagReader.GroupCode)
+                {
+                    case 1:
+                        data.Name = (string)tagReader.Value;
+                        break;
+                    case 300:
+                        data.Description = (string)tagReader.Value;
+                        break;
+                }
+                AdvanceToken();
+            }
+        }
+
+        /// <summary>
+        /// Reads the linked table subclass (the reader is on its marker): the column count (90)
+        /// adds the columns, and after the row count (91) each block that opens with a group 1 is
+        /// a row, read by ReadTableRow into a row of one cell per column.
+        /// </summary>
+        void ReadLinkedTableEntries
+        (
+            LinkedTableDataBuilder builder,
+            DxfLinkedTableData table
+        )
+        {
+            string marker = (string)tagReader.Value;
+            int columnCount = 0;
+            int rowsLeft = 0;
+            AdvanceToken();
+            while (!TryMatchString(marker))
+            {
+                switch (tagReader.GroupCode)
+                {
+                    case 90:
+                        if (columnCount == 0)
+                        {
+                            columnCount = (int)tagReader.Value;
+                            for (int i = 0; i < columnCount; i++)
+                            {
+                                DxfTableColumn column = new DxfTableColumn();
+                                builder.Entries.Add(new ColumnBuilder(column));
+                                table.AddColumn(column);
+                            }
+                        }
+                        break;
+                    case 91:
+                        rowsLeft = (int)tagReader.Value;
+                        break;
+                    case 1:
+                        if (rowsLeft > 0)
+                        {
+                            rowsLeft--;
+                            DxfTableRow row = new DxfTableRow();
+                            for (int i = 0; i < columnCount; i++)
+                            {
+                                row.Cells.Add(new DxfTableCell());
+                            }
+                            RowBuilder rowBuilder = new RowBuilder(row);
+                            builder.Records.Add(rowBuilder);
+                            table.AddRow(row);
+                            ReadTableRow(builder, rowBuilder, row);
+                        }
+                        break;
+                }
+                AdvanceToken();
+            }
+        }
+
+        /// <summary>
+        /// Reads the custom data items of a row or cell (the reader is on the group that opens
+        /// them): their count (90), then for each its name (300) and its value, whose handles are
+        /// resolved with the table. The reader is left on the last group read.
+        /// </summary>
+        void ReadTableCustomData
+        (
+            LinkedTableDataBuilder builder,
+            List<DxfTableCustomData> customDataCollection
+        )
+        {
+            AdvanceToken();
+            int count = tagReader.GroupCode == 90 ? (int)tagReader.Value : 0;
+            for (int i = 0; i < count; i++)
+            {
+                AdvanceToken();
+                DxfTableCustomData customData = new DxfTableCustomData();
+                if (tagReader.GroupCode == 300)
+                {
+                    customData.Name = (string)tagReader.Value;
+                }
+                ValueBuilder valueBuilder = new ValueBuilder(customData.Value);
+                ReadCellValue(valueBuilder);
+                builder.ChildResolvers.Add(valueBuilder);
+                customDataCollection.Add(customData);
+            }
+        }
+
         void ReadMergedCellRanges
         (
             ObjectBuilder builder,
@@ -582,15 +691,15 @@ namespace QUAVIRA.Cad.IO
         )
         {
             DxfTableCellRange merged_cell_range = null;
-            ReadBlockStart(StringLookup.GetString(94726));
-            ReadNextGroup();
+            ExpectString(StringLookup.GetString(94726));
+            AdvanceToken();
             // The loop runs until the named end of block. Any group that TryReadMergedRange does
             // not handle is skipped one at a time.
-            while (!IsBlockEnd(StringLookup.GetString(94726)))
+            while (!TryMatchString(StringLookup.GetString(94726)))
             {
                 if (!TryReadMergedRange(builder, table, ref merged_cell_range))
                 {
-                    ReadNextGroup();
+                    AdvanceToken();
                 }
             }
         }
@@ -661,7 +770,7 @@ namespace QUAVIRA.Cad.IO
                     // whenever it returns true.
                     return table.TryReadDxfGroup(this, builder);
             }
-            ReadNextGroup();
+            AdvanceToken();
             return true;
         }
         
@@ -700,7 +809,7 @@ namespace QUAVIRA.Cad.IO
                 }
                 else
                 {
-                    ReadNextGroup();
+                    AdvanceToken();
                 }
             }
         }
@@ -711,13 +820,13 @@ namespace QUAVIRA.Cad.IO
             DxfTableContent table
         )
         {
-            ReadBlockStart(StringLookup.GetString(95089));
-            ReadNextGroup();
-            while (!IsBlockEnd(StringLookup.GetString(95089)))
+            ExpectString(StringLookup.GetString(95089));
+            AdvanceToken();
+            while (!TryMatchString(StringLookup.GetString(95089)))
             {
                 if (!TryReadTableContentItem(builder, table))
                 {
-                    ReadNextGroup();
+                    AdvanceToken();
                 }
             }
         }
@@ -735,13 +844,13 @@ namespace QUAVIRA.Cad.IO
             // Only the raw handle is stored here. The style object is resolved later through the
             // builder.
             builder.StyleHandle = (ulong)tagReader.Value;
-            ReadNextGroup();
+            AdvanceToken();
             return true;
         }
         
         void ReadDataStorage()
         {
-            ReadNextGroup();
+            AdvanceToken();
             DocumentData.DwgModelSerializer serializer = new DocumentData.DwgModelSerializer();
             DocumentData data;
             // The serializer continues from the group after the current one. Its result replaces
@@ -757,7 +866,7 @@ namespace QUAVIRA.Cad.IO
         {
             ViewportBuilder builder = new ViewportBuilder(viewport);
             documentBuilder.BlockRecordBuilders.Add(builder);
-            ReadNextGroup();
+            AdvanceToken();
             while (tagReader.GroupCode != 0)
             {
                 if (tagReader.GroupCode == 100)
@@ -775,12 +884,12 @@ namespace QUAVIRA.Cad.IO
                     }
                     else
                     {
-                        ReadNextGroup();
+                        AdvanceToken();
                     }
                 }
                 else if (!TryReadViewportCore(builder, viewport))
                 {
-                    ReadNextGroup();
+                    AdvanceToken();
                 }
             }
         }
@@ -791,13 +900,13 @@ namespace QUAVIRA.Cad.IO
             DxfViewport viewport
         )
         {
-            ReadBlockStart(StringLookup.GetString(95064));
-            ReadNextGroup();
-            while (!IsBlockEnd(StringLookup.GetString(95064)))
+            ExpectString(StringLookup.GetString(95064));
+            AdvanceToken();
+            while (!TryMatchString(StringLookup.GetString(95064)))
             {
                 if (!TryReadViewportCore(builder, viewport))
                 {
-                    ReadNextGroup();
+                    AdvanceToken();
                 }
             }
         }
@@ -854,7 +963,7 @@ namespace QUAVIRA.Cad.IO
                     // result tells the caller whether to skip the group.
                     return TryReadCommonGroup(builder);
             }
-            ReadNextGroup();
+            AdvanceToken();
             return true;
         }
         
@@ -865,7 +974,7 @@ namespace QUAVIRA.Cad.IO
         {
             ViewportBuilder builder = new ViewportBuilder(viewport);
             documentBuilder.BlockRecordBuilders.Add(builder);
-            ReadNextGroup();
+            AdvanceToken();
             while (tagReader.GroupCode != 0)
             {
                 if (tagReader.GroupCode == 100)
@@ -881,12 +990,12 @@ namespace QUAVIRA.Cad.IO
                     }
                     else
                     {
-                        ReadNextGroup();
+                        AdvanceToken();
                     }
                 }
                 else if (!TryReadViewportDetail(builder, viewport))
                 {
-                    ReadNextGroup();
+                    AdvanceToken();
                 }
             }
         }
@@ -897,13 +1006,13 @@ namespace QUAVIRA.Cad.IO
             DxfViewport viewport
         )
         {
-            ReadBlockStart(StringLookup.GetString(95011));
-            ReadNextGroup();
-            while (!IsBlockEnd(StringLookup.GetString(95011)))
+            ExpectString(StringLookup.GetString(95011));
+            AdvanceToken();
+            while (!TryMatchString(StringLookup.GetString(95011)))
             {
                 if (!TryReadViewportDetail(builder, viewport))
                 {
-                    ReadNextGroup();
+                    AdvanceToken();
                 }
             }
         }
@@ -1056,7 +1165,7 @@ namespace QUAVIRA.Cad.IO
                 case 341:
                 {
                     ulong handle = (ulong)tagReader.Value;
-                    DxfHandledObject handled_object = GetObjectByHandle(handle);
+                    DxfHandledObject handled_object = FindHandledObject(handle);
                     // Frozen layers are resolved immediately rather than deferred, so the layer
                     // must already be known by handle when this group is read. A missing handle is
                     // only a warning and a wrong type is an error. Neither stops the read, and
@@ -1211,7 +1320,7 @@ namespace QUAVIRA.Cad.IO
                 default:
                     return TryReadCommonGroup(builder);
             }
-            ReadNextGroup();
+            AdvanceToken();
             return true;
         }
         
@@ -1221,7 +1330,7 @@ namespace QUAVIRA.Cad.IO
             // find the header variables have to decode correctly at this stage.
             CreateTokenReader(Encodings.GetEncoding(config.DefaultCodePage));
             SkipUntilToken(CommonGroupValues.ZeroCodeValue01);
-            ReadNextGroup();
+            AdvanceToken();
             GroupValue code_page_variable = new GroupValue(9, StringLookup.GetString(95444));
             GroupValue version_variable = new GroupValue(9, StringLookup.GetString(95431));
             Encoding encoding = null;
@@ -1229,7 +1338,7 @@ namespace QUAVIRA.Cad.IO
             // and the default code page is used.
             if (tagReader == CommonGroupValues.TwoCodeValue01)
             {
-                ReadNextGroup();
+                AdvanceToken();
                 while (tagReader != CommonGroupValues.ZeroCodeValue02)
                 {
                     // Whichever of the two header variables comes first decides the encoding,
@@ -1237,7 +1346,7 @@ namespace QUAVIRA.Cad.IO
                     // first, a version of 21 or more found later is never seen.
                     if (tagReader == code_page_variable)
                     {
-                        ReadNextGroup();
+                        AdvanceToken();
                         int code_page = (int)DxfHeader.GetDrawingCodePage((string)tagReader.Value);
                         // A code page lookup that yields 0 falls back to the configured default
                         // rather than failing.
@@ -1250,7 +1359,7 @@ namespace QUAVIRA.Cad.IO
                     }
                     if (tagReader == version_variable)
                     {
-                        ReadNextGroup();
+                        AdvanceToken();
                         // Version 21 and above is read as UTF-8 without a byte order mark,
                         // whatever code page the header names.
                         if ((short)DxfUtil.ParseVersion((string)tagReader.Value) >= 21)
@@ -1259,7 +1368,7 @@ namespace QUAVIRA.Cad.IO
                             break;
                         }
                     }
-                    ReadNextGroup();
+                    AdvanceToken();
                 }
             }
             // The probe reader is dropped here. The caller has to call CreateTokenReader again
@@ -1282,7 +1391,7 @@ namespace QUAVIRA.Cad.IO
             // forever, and the reader is then left on the sentinel.
             while (!found && tagReader != GroupValue.Sentinel)
             {
-                ReadNextGroup();
+                AdvanceToken();
                 found = tagReader == token;
             }
             return found;
@@ -1297,7 +1406,7 @@ namespace QUAVIRA.Cad.IO
             // Matches on group code alone, whatever the value.
             while (!found && tagReader != GroupValue.Sentinel)
             {
-                ReadNextGroup();
+                AdvanceToken();
                 found = tagReader.GroupCode == code;
             }
             return found;
@@ -1313,7 +1422,7 @@ namespace QUAVIRA.Cad.IO
             // boundary. Reaching the boundary returns false.
             while (!found && tagReader != GroupValue.Sentinel && tagReader != CommonGroupValues.ZeroCodeValue21)
             {
-                ReadNextGroup();
+                AdvanceToken();
                 found = tagReader == token;
             }
             return found;

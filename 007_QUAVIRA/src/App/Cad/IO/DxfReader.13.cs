@@ -15,17 +15,17 @@ namespace QUAVIRA.Cad.IO {
             // subclass marker (100), so ExpectSubclassMarker below checks the tag it left.
             DxfBlockScaleAction actionElement = (DxfBlockScaleAction)((ObjectBuilder)contextBuilder).AsObject;
             ReadBasePointAction(contextBuilder);
-            ExpectSubclassMarker(StringLookup.GetString(95530));
+            ExpectString(StringLookup.GetString(95530));
             // The number of pointers read comes from the array's current length, so the model must
             // size ActionConnections before this call.
-            actionElement.ActionConnections = ReadHardPointers(actionElement.ActionConnections.Length, 94, 303);
-            NextGroup();
+            actionElement.ActionConnections = ReadConnectionPoints(actionElement.ActionConnections.Length, 94, 303);
+            AdvanceToken();
             // The loop ends at the next entity (0) or the next subclass marker (100).
             // HandleCommonSubentities returning true means it already moved past its tags, so
             // NextGroup runs only when it returns false.
             while (tagReader.GroupCode != 0 && tagReader.GroupCode != 100) {
                 if (!actionElement.HandleCommonSubentities(this, contextBuilder)) {
-                    NextGroup();
+                    AdvanceToken();
                 }
             }
         }
@@ -36,8 +36,8 @@ namespace QUAVIRA.Cad.IO {
         {
             DxfBlockRotationParameter parameter = (DxfBlockRotationParameter)((ObjectBuilder)contextBuilder).AsObject;
             ReadPointParameter(contextBuilder);
-            ExpectSubclassMarker(StringLookup.GetString(95493));
-            NextGroup();
+            ExpectString(StringLookup.GetString(95493));
+            AdvanceToken();
             while (tagReader.GroupCode != 0 && tagReader.GroupCode != 100) {
                 switch (tagReader.GroupCode) {
                     // Codes in this switch may come in any order. A repeated code overwrites the
@@ -57,7 +57,7 @@ namespace QUAVIRA.Cad.IO {
                     case 307:
                         // This reads several tags. Afterwards the reader is on the last of them,
                         // and the loop's NextGroup moves past it.
-                        parameter.Angle = ReadConnectionLocation(96, 141, 175, 307);
+                        parameter.Angle = ReadParameterValueSet(96, 141, 175, 307);
                         break;
                     default:
                         // `continue` skips the loop's NextGroup because the handler has already
@@ -67,19 +67,19 @@ namespace QUAVIRA.Cad.IO {
                         }
                         break;
                 }
-                NextGroup();
+                AdvanceToken();
             }
         }
         private void ReadRotateAction(AttachedEntitiesBuilder contextBuilder)
         {
             DxfBlockRotateAction actionElement = (DxfBlockRotateAction)((ObjectBuilder)contextBuilder).AsObject;
             ReadBasePointAction(contextBuilder);
-            ExpectSubclassMarker(StringLookup.GetString(95994));
-            actionElement.ActionConnection = ReadHardPointer(94, 303);
-            NextGroup();
+            ExpectString(StringLookup.GetString(95994));
+            actionElement.ActionConnection = ReadConnectionPoint(94, 303);
+            AdvanceToken();
             while (tagReader.GroupCode != 0 && tagReader.GroupCode != 100) {
                 if (!actionElement.HandleCommonSubentities(this, contextBuilder)) {
-                    NextGroup();
+                    AdvanceToken();
                 }
             }
         }
@@ -91,8 +91,8 @@ namespace QUAVIRA.Cad.IO {
         {
             DxfBlockPolarStretchAction actionElement = (DxfBlockPolarStretchAction)((ObjectBuilder)contextBuilder).AsObject;
             ReadAction(contextBuilder);
-            ExpectSubclassMarker(StringLookup.GetString(95954));
-            actionElement.ActionConnections = ReadHardPointers(actionElement.ActionConnections.Length, 92, 301);
+            ExpectString(StringLookup.GetString(95954));
+            actionElement.ActionConnections = ReadConnectionPoints(actionElement.ActionConnections.Length, 92, 301);
             // These are cleared first, so a count that is absent or zero leaves the member null
             // instead of a leftover value.
             actionElement.StretchNodes = null;
@@ -100,7 +100,7 @@ namespace QUAVIRA.Cad.IO {
             actionElement.StretchEntities = null;
             actionElement.RotateSelection = null;
             ulong[] rotateSelection = null, selection = null;
-            NextGroup();
+            AdvanceToken();
             while (tagReader.GroupCode != 0 && tagReader.GroupCode != 100) {
                 switch (tagReader.GroupCode) {
                     case 73: {
@@ -110,7 +110,7 @@ namespace QUAVIRA.Cad.IO {
                         if (n != 0) {
                             actionElement.Frame = new Point2D[n];
                             for (int i = 0; i < n; i++) {
-                                NextGroup();
+                                AdvanceToken();
                                 // Each frame vertex has to follow at once as a 1011 tag. Any other
                                 // code ends the read with an error.
                                 ExpectGroupCode(1011);
@@ -125,7 +125,7 @@ namespace QUAVIRA.Cad.IO {
                         if (n != 0) {
                             rotateSelection = new ulong[n];
                             for (int i = 0; i < n; i++) {
-                                NextGroup();
+                                AdvanceToken();
                                 ExpectGroupCode(331);
 
                                 rotateSelection[i] = (UInt64)tagReader.Value;
@@ -142,19 +142,19 @@ namespace QUAVIRA.Cad.IO {
                             // 76=3 gives one entity with PointIndexes {0, 3}.
                             actionElement.StretchEntities = new DxfBlockPolarStretchAction.StretchEntity[n];
                             for (int i = 0; i < n; i++) {
-                                NextGroup();
+                                AdvanceToken();
                                 ExpectGroupCode(332);
 
                                 // Only the handle is kept here. The builder resolves it to an
                                 // entity later through StretchEntityHandles.
                                 selection[i] = (UInt64)tagReader.Value;
-                                NextGroup();
+                                AdvanceToken();
                                 ExpectGroupCode(75);
 
                                 int n2 = (Int16)tagReader.Value;
                                 actionElement.StretchEntities[i].PointIndexes = new int[n2];
                                 for (int j = 0; j < n2; j++) {
-                                    NextGroup();
+                                    AdvanceToken();
                                     actionElement.StretchEntities[i].PointIndexes[j] = ExpectShort(76);
                                 }
                             }
@@ -168,17 +168,17 @@ namespace QUAVIRA.Cad.IO {
                             // same layout as the stretch entities.
                             actionElement.StretchNodes = new DxfBlockPolarStretchAction.StretchNode[n];
                             for (int i = 0; i < n; i++) {
-                                NextGroup();
+                                AdvanceToken();
                                 ExpectGroupCode(98);
 
                                 actionElement.StretchNodes[i].Node = new DxfEvalGraph.GraphNodeId((int)tagReader.Value);
-                                NextGroup();
+                                AdvanceToken();
                                 ExpectGroupCode(79);
 
                                 int n2 = (Int16)tagReader.Value;
                                 actionElement.StretchNodes[i].PointIndexes = new int[n2];
                                 for (int j = 0; j < n2; j++) {
-                                    NextGroup();
+                                    AdvanceToken();
                                     actionElement.StretchNodes[i].PointIndexes[j] = ExpectShort(76);
                                 }
                             }
@@ -193,7 +193,7 @@ namespace QUAVIRA.Cad.IO {
                         if (n > 0) {
                             actionElement.SelectionSet2 = new DxfEvalGraph.GraphNodeId[n];
                             for (int i = 0; i < n; i++) {
-                                NextGroup();
+                                AdvanceToken();
                                 ExpectGroupCode(91);
 
                                 actionElement.SelectionSet2[i] = new DxfEvalGraph.GraphNodeId((int)tagReader.Value);
@@ -213,7 +213,7 @@ namespace QUAVIRA.Cad.IO {
                         }
                         break;
                 }
-                NextGroup();
+                AdvanceToken();
             }
             // These are null if 72 or 74 never appeared or had a zero count.
             contextBuilder.RotateSelectionHandles = rotateSelection;
@@ -226,8 +226,8 @@ namespace QUAVIRA.Cad.IO {
         {
             DxfBlockPolarParameter parameter = (DxfBlockPolarParameter)((ObjectBuilder)contextBuilder).AsObject;
             ReadPointParameter(contextBuilder);
-            ExpectSubclassMarker(StringLookup.GetString(95854));
-            NextGroup();
+            ExpectString(StringLookup.GetString(95854));
+            AdvanceToken();
             while (tagReader.GroupCode != 0 && tagReader.GroupCode != 100) {
                 switch (tagReader.GroupCode) {
                     case 305:
@@ -246,12 +246,12 @@ namespace QUAVIRA.Cad.IO {
                         parameter.LabelOffset = (double)tagReader.Value;
                         break;
                     case 309:
-                        parameter.Distance = ReadConnectionLocation(96, 141, 175, 309);
+                        parameter.Distance = ReadParameterValueSet(96, 141, 175, 309);
                         break;
                     case 410:
                         // The angle connection uses its own code set (97/145/176/410), separate
                         // from the distance set (96/141/175/309).
-                        parameter.Angle = ReadConnectionLocation(97, 145, 176, 410);
+                        parameter.Angle = ReadParameterValueSet(97, 145, 176, 410);
                         break;
                     default:
                         if (parameter.HandleCommonSubentities(this, contextBuilder)) {
@@ -259,7 +259,7 @@ namespace QUAVIRA.Cad.IO {
                         }
                         break;
                 }
-                NextGroup();
+                AdvanceToken();
             }
         }
         /// <summary>
@@ -270,8 +270,8 @@ namespace QUAVIRA.Cad.IO {
         {
             DxfBlockParameter parameter = (DxfBlockParameter)((ObjectBuilder)contextBuilder).AsObject;
             ReadElement(contextBuilder, readStatistics);
-            ExpectSubclassMarker(StringLookup.GetString(95786));
-            NextGroup();
+            ExpectString(StringLookup.GetString(95786));
+            AdvanceToken();
             while (tagReader.GroupCode != 0 && tagReader.GroupCode != 100) {
                 switch (tagReader.GroupCode) {
                     case 280:
@@ -287,26 +287,26 @@ namespace QUAVIRA.Cad.IO {
                         }
                         break;
                 }
-                NextGroup();
+                AdvanceToken();
             }
         }
         private void ReadMoveAction(AttachedEntitiesBuilder contextBuilder)
         {
             DxfBlockMoveAction actionElement = (DxfBlockMoveAction)((ObjectBuilder)contextBuilder).AsObject;
             ReadAction(contextBuilder);
-            ExpectSubclassMarker(StringLookup.GetString(95751));
-            actionElement.ActionConnections = ReadHardPointers(actionElement.ActionConnections.Length, 92, 301);
+            ExpectString(StringLookup.GetString(95751));
+            actionElement.ActionConnections = ReadConnectionPoints(actionElement.ActionConnections.Length, 92, 301);
             // ReadAngleOffsetAction takes a ref. It is given a base-typed local so the call
             // accepts the move action.
             DxfBlockAngleOffsetAction angleOffsetAction = actionElement;
             // The angle-offset tags come straight after the pointers. One NextGroup puts the
             // reader on them and another moves past where that call stops.
-            NextGroup();
+            AdvanceToken();
             ReadAngleOffsetAction(ref angleOffsetAction);
-            NextGroup();
+            AdvanceToken();
             while (tagReader.GroupCode != 0 && tagReader.GroupCode != 100) {
                 if (!actionElement.HandleCommonSubentities(this, contextBuilder)) {
-                    NextGroup();
+                    AdvanceToken();
                 }
             }
         }
@@ -314,8 +314,8 @@ namespace QUAVIRA.Cad.IO {
         {
             DxfBlockLookUpParameter parameter = (DxfBlockLookUpParameter)((ObjectBuilder)contextBuilder).AsObject;
             ReadSinglePointParameter(contextBuilder);
-            ExpectSubclassMarker(StringLookup.GetString(96243));
-            NextGroup();
+            ExpectString(StringLookup.GetString(96243));
+            AdvanceToken();
             while (tagReader.GroupCode != 0 && tagReader.GroupCode != 100) {
                 switch (tagReader.GroupCode) {
                     case 94:
@@ -333,7 +333,7 @@ namespace QUAVIRA.Cad.IO {
                         }
                         break;
                 }
-                NextGroup();
+                AdvanceToken();
             }
         }
         /// <summary>
@@ -344,11 +344,11 @@ namespace QUAVIRA.Cad.IO {
         {
             DxfBlockLookupAction actionElement = (DxfBlockLookupAction)((ObjectBuilder)contextBuilder).AsObject;
             ReadAction(contextBuilder);
-            ExpectSubclassMarker(StringLookup.GetString(96234));
+            ExpectString(StringLookup.GetString(96234));
             // Cleared, so a file with no 301 tag leaves both arrays null.
             actionElement.Text = null;
             actionElement.Information = null;
-            NextGroup();
+            AdvanceToken();
             while (tagReader.GroupCode != 0 && tagReader.GroupCode != 100) {
                 switch (tagReader.GroupCode) {
                     case 92:
@@ -372,7 +372,7 @@ namespace QUAVIRA.Cad.IO {
                         // Cells must follow 301 directly, all as 302 tags. Any other code stops
                         // the read with an error.
                         for (int i = 0; i < cellCount; i++) {
-                            NextGroup();
+                            AdvanceToken();
                             ExpectGroupCode(302);
 
                             text.Add((string)tagReader.Value);
@@ -384,35 +384,35 @@ namespace QUAVIRA.Cad.IO {
                         // stored.
                         for (int i = 0; i < columns; i++) {
                             DxfLookupActionInformation info = new DxfLookupActionInformation();
-                            NextGroup();
+                            AdvanceToken();
                             ExpectGroupCode(303);
 
-                            NextGroup();
+                            AdvanceToken();
                             ExpectGroupCode(94);
 
                             info.Id = new DxfEvalGraph.GraphNodeId((int)tagReader.Value);
-                            NextGroup();
+                            AdvanceToken();
                             ExpectGroupCode(95);
 
                             info.ResourceType = (int)tagReader.Value;
-                            NextGroup();
+                            AdvanceToken();
                             ExpectGroupCode(96);
 
                             info.Type = (int)tagReader.Value;
-                            NextGroup();
+                            AdvanceToken();
                             ExpectGroupCode(282);
 
                             // A nonzero byte means true.
                             info.PropertyType = (byte)tagReader.Value != 0;
-                            NextGroup();
+                            AdvanceToken();
                             ExpectGroupCode(305);
 
                             info.Unmatched = (string)tagReader.Value;
-                            NextGroup();
+                            AdvanceToken();
                             ExpectGroupCode(281);
 
                             info.AllowEditing = (byte)tagReader.Value != 0;
-                            NextGroup();
+                            AdvanceToken();
                             ExpectGroupCode(304);
 
                             info.ConnectionText = (string)tagReader.Value;
@@ -430,15 +430,15 @@ namespace QUAVIRA.Cad.IO {
                         }
                         break;
                 }
-                NextGroup();
+                AdvanceToken();
             }
         }
         private void ReadLinearParameter(EvalGraphExpressionBinder contextBuilder)
         {
             DxfBlockLinearParameter parameter = (DxfBlockLinearParameter)((ObjectBuilder)contextBuilder).AsObject;
             ReadPointParameter(contextBuilder);
-            ExpectSubclassMarker(StringLookup.GetString(96193));
-            NextGroup();
+            ExpectString(StringLookup.GetString(96193));
+            AdvanceToken();
             while (tagReader.GroupCode != 0 && tagReader.GroupCode != 100) {
                 switch (tagReader.GroupCode) {
                     case 305:
@@ -451,7 +451,7 @@ namespace QUAVIRA.Cad.IO {
                         parameter.LabelOffset = (double)tagReader.Value;
                         break;
                     case 307:
-                        parameter.Distance = ReadConnectionLocation(96, 141, 175, 307);
+                        parameter.Distance = ReadParameterValueSet(96, 141, 175, 307);
                         break;
                     default:
                         if (parameter.HandleCommonSubentities(this, contextBuilder)) {
@@ -459,7 +459,7 @@ namespace QUAVIRA.Cad.IO {
                         }
                         break;
                 }
-                NextGroup();
+                AdvanceToken();
             }
         }
         /// <summary>
@@ -470,8 +470,8 @@ namespace QUAVIRA.Cad.IO {
         {
             DxfBlockFlipParameter parameter = (DxfBlockFlipParameter)((ObjectBuilder)contextBuilder).AsObject;
             ReadPointParameter(contextBuilder);
-            ExpectSubclassMarker(StringLookup.GetString(96184));
-            NextGroup();
+            ExpectString(StringLookup.GetString(96184));
+            AdvanceToken();
             while (tagReader.GroupCode != 0 && tagReader.GroupCode != 100) {
                 switch (tagReader.GroupCode) {
                     case 305:
@@ -509,19 +509,19 @@ namespace QUAVIRA.Cad.IO {
                         }
                         break;
                 }
-                NextGroup();
+                AdvanceToken();
             }
         }
         private void ReadFlipAction(AttachedEntitiesBuilder contextBuilder)
         {
             DxfBlockFlipAction actionElement = (DxfBlockFlipAction)((ObjectBuilder)contextBuilder).AsObject;
             ReadAction(contextBuilder);
-            ExpectSubclassMarker(StringLookup.GetString(96145));
-            actionElement.ActionConnections = ReadHardPointers(actionElement.ActionConnections.Length, 92, 301);
-            NextGroup();
+            ExpectString(StringLookup.GetString(96145));
+            actionElement.ActionConnections = ReadConnectionPoints(actionElement.ActionConnections.Length, 92, 301);
+            AdvanceToken();
             while (tagReader.GroupCode != 0 && tagReader.GroupCode != 100) {
                 if (!actionElement.HandleCommonSubentities(this, contextBuilder)) {
-                    NextGroup();
+                    AdvanceToken();
                 }
             }
         }
@@ -533,8 +533,8 @@ namespace QUAVIRA.Cad.IO {
         {
             DxfBlockElement blockElement = (DxfBlockElement)((ObjectBuilder)contextBuilder).AsObject;
             ReadEvalGraphExpression(contextBuilder, readStatistics);
-            ExpectSubclassMarker(StringLookup.GetString(96141));
-            NextGroup();
+            ExpectString(StringLookup.GetString(96141));
+            AdvanceToken();
             while (tagReader.GroupCode != 0 && tagReader.GroupCode != 100) {
                 switch (tagReader.GroupCode) {
                     case 300:
@@ -555,15 +555,15 @@ namespace QUAVIRA.Cad.IO {
                         }
                         break;
                 }
-                NextGroup();
+                AdvanceToken();
             }
         }
         private void ReadBasePointParameter(EvalGraphExpressionBinder contextBuilder)
         {
             DxfBlockBasePointParameter parameter = (DxfBlockBasePointParameter)((ObjectBuilder)contextBuilder).AsObject;
             ReadSinglePointParameter(contextBuilder);
-            ExpectSubclassMarker(StringLookup.GetString(96124));
-            NextGroup();
+            ExpectString(StringLookup.GetString(96124));
+            AdvanceToken();
             while (tagReader.GroupCode != 0 && tagReader.GroupCode != 100) {
                 switch (tagReader.GroupCode) {
                     case 1011:
@@ -578,7 +578,7 @@ namespace QUAVIRA.Cad.IO {
                         }
                         break;
                 }
-                NextGroup();
+                AdvanceToken();
             }
         }
         /// <summary>
@@ -595,8 +595,8 @@ namespace QUAVIRA.Cad.IO {
             element.UnknownString = "";
             element.ValueType = 0;
             element.Unknown = null;
-            ExpectSubclassMarker(StringLookup.GetString(96080));
-            NextGroup();
+            ExpectString(StringLookup.GetString(96080));
+            AdvanceToken();
             while (tagReader.GroupCode != 0 && tagReader.GroupCode != 100) {
                 switch (tagReader.GroupCode) {
                     case 90:
@@ -626,16 +626,16 @@ namespace QUAVIRA.Cad.IO {
                         }
                         break;
                 }
-                NextGroup();
+                AdvanceToken();
             }
         }
         private void ReadArrayAction(AttachedEntitiesBuilder contextBuilder)
         {
             DxfBlockArrayAction actionElement = (DxfBlockArrayAction)((ObjectBuilder)contextBuilder).AsObject;
             ReadAction(contextBuilder);
-            ExpectSubclassMarker(StringLookup.GetString(96014));
-            actionElement.ActionConnections = ReadHardPointers(actionElement.ActionConnections.Length, 92, 301);
-            NextGroup();
+            ExpectString(StringLookup.GetString(96014));
+            actionElement.ActionConnections = ReadConnectionPoints(actionElement.ActionConnections.Length, 92, 301);
+            AdvanceToken();
             while (tagReader.GroupCode != 0 && tagReader.GroupCode != 100) {
                 switch (tagReader.GroupCode) {
                     case 140:
@@ -650,7 +650,7 @@ namespace QUAVIRA.Cad.IO {
                         }
                         break;
                 }
-                NextGroup();
+                AdvanceToken();
             }
         }
         /// <summary>
@@ -661,8 +661,8 @@ namespace QUAVIRA.Cad.IO {
         {
             DxfBlockAlignmentParameter parameter = (DxfBlockAlignmentParameter)((ObjectBuilder)contextBuilder).AsObject;
             ReadPointParameter(contextBuilder);
-            ExpectSubclassMarker(StringLookup.GetString(92409));
-            NextGroup();
+            ExpectString(StringLookup.GetString(92409));
+            AdvanceToken();
             // 280 must come immediately after the marker. Any other code throws instead of being
             // handed to the common handler.
             if (tagReader.GroupCode == 280) {
@@ -671,10 +671,10 @@ namespace QUAVIRA.Cad.IO {
             else {
                 throw new Exception(StringLookup.GetString(92381));
             }
-            NextGroup();
+            AdvanceToken();
             while (tagReader.GroupCode != 0 && tagReader.GroupCode != 100) {
                 if (!parameter.HandleCommonSubentities(this, contextBuilder)) {
-                    NextGroup();
+                    AdvanceToken();
                 }
             }
         }
@@ -685,9 +685,9 @@ namespace QUAVIRA.Cad.IO {
         {
             DxfBlockBasePointAction actionElement = (DxfBlockBasePointAction)((ObjectBuilder)contextBuilder).AsObject;
             ReadAction(contextBuilder);
-            ExpectSubclassMarker(StringLookup.GetString(92365));
-            actionElement.Connections = ReadHardPointers(actionElement.Connections.Length, 92, 301);
-            NextGroup();
+            ExpectString(StringLookup.GetString(92365));
+            actionElement.Connections = ReadConnectionPoints(actionElement.Connections.Length, 92, 301);
+            AdvanceToken();
             while (tagReader.GroupCode != 0 && tagReader.GroupCode != 100) {
                 switch (tagReader.GroupCode) {
                     case 1011:
@@ -706,7 +706,7 @@ namespace QUAVIRA.Cad.IO {
                         }
                         break;
                 }
-                NextGroup();
+                AdvanceToken();
             }
         }
         /// <summary>
@@ -717,8 +717,8 @@ namespace QUAVIRA.Cad.IO {
         {
             DxfBlockGrip grip = (DxfBlockGrip)((ObjectBuilder)contextBuilder).AsObject;
             ReadElement(contextBuilder, true);
-            ExpectSubclassMarker(StringLookup.GetString(92323));
-            NextGroup();
+            ExpectString(StringLookup.GetString(92323));
+            AdvanceToken();
             while (tagReader.GroupCode != 0 && tagReader.GroupCode != 100) {
                 switch (tagReader.GroupCode) {
                     case 91:
@@ -741,7 +741,7 @@ namespace QUAVIRA.Cad.IO {
                         // so the caller sees that tag next.
                         return;
                 }
-                NextGroup();
+                AdvanceToken();
             }
         }
         /// <summary>
@@ -752,12 +752,12 @@ namespace QUAVIRA.Cad.IO {
         {
             DxfBlockAction actionElement = (DxfBlockAction)((ObjectBuilder)contextBuilder).AsObject;
             ReadElement(contextBuilder, true);
-            ExpectSubclassMarker(StringLookup.GetString(92309));
+            ExpectString(StringLookup.GetString(92309));
             // Cleared, so a missing count leaves them null. A zero count gives an empty array.
             actionElement.AttachedElements = null;
             actionElement.AttachedEntities = null;
             ulong[] selection = null;
-            NextGroup();
+            AdvanceToken();
             while (tagReader.GroupCode != 0 && tagReader.GroupCode != 100) {
                 switch (tagReader.GroupCode) {
                     case 70: {
@@ -766,7 +766,7 @@ namespace QUAVIRA.Cad.IO {
                         int n = (Int16)tagReader.Value;
                         actionElement.AttachedElements = new DxfEvalGraph.GraphNodeId[n];
                         for (int i = 0; i < n; i++) {
-                            NextGroup();
+                            AdvanceToken();
                             ExpectGroupCode(91);
 
                             actionElement.AttachedElements[i] = new DxfEvalGraph.GraphNodeId((int)tagReader.Value);
@@ -777,7 +777,7 @@ namespace QUAVIRA.Cad.IO {
                         int n = (Int16)tagReader.Value;
                         selection = new ulong[n];
                         for (int i = 0; i < n; i++) {
-                            NextGroup();
+                            AdvanceToken();
                             ExpectGroupCode(330);
 
                             selection[i] = (UInt64)tagReader.Value;
@@ -793,7 +793,7 @@ namespace QUAVIRA.Cad.IO {
                         }
                         break;
                 }
-                NextGroup();
+                AdvanceToken();
             }
             // Null if no 71 tag was present.
             contextBuilder.AttachedHandles = selection;
@@ -811,11 +811,11 @@ namespace QUAVIRA.Cad.IO {
             // Each connection is a pair of tags, an id then a string, read in that order.
             result.ConnectionPoints = new DxfConnectionPoint[n];
             for (int i = 0; i < n; i++) {
-                NextGroup();
+                AdvanceToken();
                 ExpectGroupCode(connectionPointHandleCode);
                 result.ConnectionPoints[i] = new DxfConnectionPoint();
                 result.ConnectionPoints[i].ConnectionPointId = new DxfEvalGraph.GraphNodeId((int)tagReader.Value);
-                NextGroup();
+                AdvanceToken();
                 ExpectGroupCode(connectionStringCode);
                 result.ConnectionPoints[i].ConnectionString = (string)tagReader.Value;
             }
@@ -832,9 +832,9 @@ namespace QUAVIRA.Cad.IO {
         {
             DxfBlockTwoPointsParameter parameter = (DxfBlockTwoPointsParameter)((ObjectBuilder)contextBuilder).AsObject;
             ReadParameterBase(contextBuilder, readStatistics);
-            ExpectSubclassMarker(StringLookup.GetString(92293));
+            ExpectString(StringLookup.GetString(92293));
             parameter.GripIds = null;
-            NextGroup();
+            AdvanceToken();
             while (tagReader.GroupCode != 0 && tagReader.GroupCode != 100) {
                 switch (tagReader.GroupCode) {
                     case 1010:
@@ -847,7 +847,7 @@ namespace QUAVIRA.Cad.IO {
                         int n = (Int16)tagReader.Value;
                         parameter.GripIds = new DxfEvalGraph.GraphNodeId[n];
                         for (int i = 0; i < n; i++) {
-                            NextGroup();
+                            AdvanceToken();
                             ExpectGroupCode(91);
 
                             parameter.GripIds[i] = new DxfEvalGraph.GraphNodeId((int)tagReader.Value);
@@ -863,7 +863,7 @@ namespace QUAVIRA.Cad.IO {
                             // No NextGroup after the last block, because the loop's own NextGroup
                             // moves past it.
                             if (i != 3) {
-                                NextGroup();
+                                AdvanceToken();
                             }
                         }
                         break;
@@ -877,7 +877,7 @@ namespace QUAVIRA.Cad.IO {
                         }
                         break;
                 }
-                NextGroup();
+                AdvanceToken();
             }
         }
         /// <summary>
@@ -888,8 +888,8 @@ namespace QUAVIRA.Cad.IO {
         {
             DxfBlockSinglePointParameter parameter = (DxfBlockSinglePointParameter)((ObjectBuilder)contextBuilder).AsObject;
             ReadParameterBase(contextBuilder, true);
-            ExpectSubclassMarker(StringLookup.GetString(92287));
-            NextGroup();
+            ExpectString(StringLookup.GetString(92287));
+            AdvanceToken();
             while (tagReader.GroupCode != 0 && tagReader.GroupCode != 100) {
                 switch (tagReader.GroupCode) {
                     case 1010:
@@ -910,7 +910,7 @@ namespace QUAVIRA.Cad.IO {
                         }
                         break;
                 }
-                NextGroup();
+                AdvanceToken();
             }
         }
         /// <summary>
@@ -924,7 +924,7 @@ namespace QUAVIRA.Cad.IO {
             if ((Int16)tagReader.Value == -9999) {
                 return null;
             }
-            NextGroup();
+            AdvanceToken();
             return ReadXRecordValue(ref binder);
         }
         /// <summary>
@@ -1012,8 +1012,8 @@ namespace QUAVIRA.Cad.IO {
             if (readStatistics) {
                 node.ReadStatistics(this, contextBuilder);
             }
-            ExpectSubclassMarker(StringLookup.GetString(92658));
-            NextGroup();
+            ExpectString(StringLookup.GetString(92658));
+            AdvanceToken();
             while (tagReader.GroupCode != 0 && tagReader.GroupCode != 100) {
                 switch (tagReader.GroupCode) {
                     case 90:
@@ -1028,7 +1028,7 @@ namespace QUAVIRA.Cad.IO {
                     // Code 1 is followed directly by a 70 tag that is either -9999 for no value or
                     // precedes a value tag. The binder is null unless that value is a handle.
                     case 1: {
-                        NextGroup();
+                        AdvanceToken();
                         XRecordHandleBinder binder = null;
                         node.DataValue = ReadOptionalXRecordValue(70, ref binder);
                         contextBuilder.Binder = binder;
@@ -1040,7 +1040,7 @@ namespace QUAVIRA.Cad.IO {
                         }
                         break;
                 }
-                NextGroup();
+                AdvanceToken();
             }
         }
     }

@@ -126,7 +126,7 @@ namespace QUAVIRA.Cad.IO
             set { transparency = value; }
          }
          private Transparency transparency = Transparency.ByLayer;
-         internal bool IsHidden
+         internal bool PaperSpace
          {
             get { return isHidden; }
             set { isHidden = value; }
@@ -204,15 +204,15 @@ namespace QUAVIRA.Cad.IO
             get { return flags; }
             set { flags = value; }
          }
-         public bool IsClosed
+         public bool Closed
          {
             get { return (flags & PolylineFlags.Closed) != 0; }
          }
-         public bool IsPlinegen
+         public bool PlineGen
          {
             get { return (flags & PolylineFlags.Plinegen) != 0; }
          }
-         public bool IsClosedInNDirection
+         public bool Closed2
          {
             get { return (flags & PolylineFlags.PolygonMeshClosedInNDirection) != 0; }
          }
@@ -220,7 +220,7 @@ namespace QUAVIRA.Cad.IO
          {
             get { return (flags & PolylineFlags.Is3DPolyline) != 0; }
          }
-         public bool Is3DPolygonMesh
+         public bool IsPolygonMesh
          {
             get { return (flags & PolylineFlags.Is3DPolygonMesh) != 0; }
          }
@@ -235,27 +235,27 @@ namespace QUAVIRA.Cad.IO
             get { return (flags & (PolylineFlags.Is3DPolyline | PolylineFlags.Is3DPolygonMesh | PolylineFlags.IsPolyfaceMesh)) != 0; }
          }
 
-         public bool HasSplineFitVertices
+         public bool IsSplineFit
          {
             get { return (flags & PolylineFlags.HasSplineFitVertices) != 0; }
          }
 
-         public ushort ControlPointCount
+         public ushort MVertexCount
          {
             get { return controlPointCount; }
             set { controlPointCount = value; }
          }
-         public ushort FitPointCount
+         public ushort NVertexCount
          {
             get { return fitPointCount; }
             set { fitPointCount = value; }
          }
-         public ushort KnotCount
+         public ushort MSurfaceDensity
          {
             get { return knotCount; }
             set { knotCount = value; }
          }
-         public ushort WeightCount
+         public ushort NSurfaceDensity
          {
             get { return weightCount; }
             set { weightCount = value; }
@@ -270,7 +270,7 @@ namespace QUAVIRA.Cad.IO
             get { return elevation; }
             set { elevation = value; }
          }
-         public Vector3D ExtrusionDirection
+         public Vector3D ZAxis
          {
             get { return extrusionDirection; }
             set { extrusionDirection = value; }
@@ -293,17 +293,17 @@ namespace QUAVIRA.Cad.IO
          private short count;
          private short level;
 
-         public Point3D Location
+         public Point3D Vertex
          {
             get { return location; }
             set { location = value; }
          }
-         public VertexFlags Flags
+         public VertexFlags VertexFlags
          {
             get { return flags; }
             set { flags = value; }
          }
-         public bool HasFlag16
+         public bool IsControlPoint
          {
             get { return (flags & VertexFlags.SplineFrameControlPoint) != 0; }
          }
@@ -318,16 +318,16 @@ namespace QUAVIRA.Cad.IO
          /// <summary>
          /// True for a vertex that is a polyface mesh vertex but not a 3D polygon mesh vertex.
          /// </summary>
-         public bool IsFlag128Only
+         public bool IsFace
          {
             get { return HasFlag128 && !HasFlag64; }
          }
-         public double Weight
+         public double StartWidth
          {
             get { return weight; }
             set { weight = value; }
          }
-         public double Tension
+         public double TangentDirection
          {
             get { return tension; }
             set { tension = value; }
@@ -337,27 +337,27 @@ namespace QUAVIRA.Cad.IO
             get { return bulge; }
             set { bulge = value; }
          }
-         public double Offset
+         public double EndWidth
          {
             get { return offset; }
             set { offset = value; }
          }
-         public short Code
+         public short VertexIndex1
          {
             get { return code; }
             set { code = value; }
          }
-         public short Index
+         public short VertexIndex2
          {
             get { return index; }
             set { index = value; }
          }
-         public short Count
+         public short VertexIndex3
          {
             get { return count; }
             set { count = value; }
          }
-         public short Level
+         public short VertexIndex4
          {
             get { return level; }
             set { level = value; }
@@ -398,146 +398,146 @@ namespace QUAVIRA.Cad.IO
       /// </summary>
       private class DimensionData : CommonEntityData
       {
-         private Point3D position;
-         private Point3D secondaryPosition;
-         private AttachmentPoint attachment;
-         private LineSpacingStyle lineSpacing;
+         private Point3D dimensionLineArcPoint;
+         private Point3D textMiddlePoint;
+         private AttachmentPoint attachmentPoint;
+         private LineSpacingStyle lineSpacingStyle;
          /// <summary>
-         /// The spacing factor defaults to 1, the normal defaults to the Z axis and the scale
+         /// The leaderLength factor defaults to 1, the normal defaults to the Z axis and the insertionScaleFactor
          /// defaults to (1, 1, 1), for tags that never appear.
          /// </summary>
          private double lineSpacingFactor = 1;
-         private double width;
+         private double measurement;
          private string text;
-         private double height;
+         private double horizontalDirection;
          /// <summary>
-         /// Null means no width tag was read, which is kept apart from an explicit width of zero.
+         /// Null means no measurement tag was read, which is kept apart from an explicit measurement of zero.
          /// </summary>
-         private double? optionalWidth;
-         private Vector3D normalVector = Vector3D.ZAxis;
-         private Vector3D scale = new Vector3D(1, 1, 1);
-         private double depth;
+         private double? textRotation;
+         private Vector3D zAxis = Vector3D.ZAxis;
+         private Vector3D insertionScaleFactor = new Vector3D(1, 1, 1);
+         private double obliqueAngle;
          private DxfDimensionStyle dimensionStyle;
-         private short styleIndex;
-         private string label;
-         private Point3D firstPoint;
-         private Point3D secondPoint;
-         private Point3D thirdPoint;
-         private Point3D fourthPoint;
-         private Point3D fifthPoint;
-         private double spacing;
-         private double offset;
+         private short flags;
+         private string blockName;
+         private Point3D insertionPointWcs;
+         private Point3D extensionLine1StartPoint;
+         private Point3D extensionLine2StartPoint;
+         private Point3D center2D;
+         private Point3D arcDefinitionPoint;
+         private double leaderLength;
+         private double insertionRotation;
          private double rotation;
 
-         public Point3D Position
+         public Point3D DimensionLineArcPoint
          {
-            get { return position; }
-            set { position = value; }
+            get { return dimensionLineArcPoint; }
+            set { dimensionLineArcPoint = value; }
          }
-         public Point3D SecondaryPosition
+         public Point3D TextMiddlePoint
          {
-            get { return secondaryPosition; }
-            set { secondaryPosition = value; }
+            get { return textMiddlePoint; }
+            set { textMiddlePoint = value; }
          }
-         public AttachmentPoint Attachment
+         public AttachmentPoint AttachmentPoint
          {
-            get { return attachment; }
-            set { attachment = value; }
+            get { return attachmentPoint; }
+            set { attachmentPoint = value; }
          }
-         public LineSpacingStyle LineSpacing
+         public LineSpacingStyle LineSpacingStyle
          {
-            get { return lineSpacing; }
-            set { lineSpacing = value; }
+            get { return lineSpacingStyle; }
+            set { lineSpacingStyle = value; }
          }
          public double LineSpacingFactor
          {
             get { return lineSpacingFactor; }
             set { lineSpacingFactor = value; }
          }
-         public double Width
+         public double Measurement
          {
-            get { return width; }
-            set { width = value; }
+            get { return measurement; }
+            set { measurement = value; }
          }
          public string Text
          {
             get { return text; }
             set { text = value; }
          }
-         public double Height
+         public double HorizontalDirection
          {
-            get { return height; }
-            set { height = value; }
+            get { return horizontalDirection; }
+            set { horizontalDirection = value; }
          }
-         public double? OptionalWidth
+         public double? TextRotation
          {
-            get { return optionalWidth; }
-            set { optionalWidth = value; }
+            get { return textRotation; }
+            set { textRotation = value; }
          }
-         public Vector3D NormalVector
+         public Vector3D ZAxis
          {
-            get { return normalVector; }
-            set { normalVector = value; }
+            get { return zAxis; }
+            set { zAxis = value; }
          }
-         public Vector3D Scale
+         public Vector3D InsertionScaleFactor
          {
-            get { return scale; }
-            set { scale = value; }
+            get { return insertionScaleFactor; }
+            set { insertionScaleFactor = value; }
          }
-         public double Depth
+         public double ObliqueAngle
          {
-            get { return depth; }
-            set { depth = value; }
+            get { return obliqueAngle; }
+            set { obliqueAngle = value; }
          }
          public DxfDimensionStyle DimensionStyle
          {
             get { return dimensionStyle; }
             set { dimensionStyle = value; }
          }
-         public short StyleIndex
+         public short Flags
          {
-            get { return styleIndex; }
-            set { styleIndex = value; }
+            get { return flags; }
+            set { flags = value; }
          }
-         public string Label
+         public string BlockName
          {
-            get { return label; }
-            set { label = value; }
+            get { return blockName; }
+            set { blockName = value; }
          }
-         public Point3D FirstPoint
+         public Point3D InsertionPointWcs
          {
-            get { return firstPoint; }
-            set { firstPoint = value; }
+            get { return insertionPointWcs; }
+            set { insertionPointWcs = value; }
          }
-         public Point3D SecondPoint
+         public Point3D ExtensionLine1StartPoint
          {
-            get { return secondPoint; }
-            set { secondPoint = value; }
+            get { return extensionLine1StartPoint; }
+            set { extensionLine1StartPoint = value; }
          }
-         public Point3D ThirdPoint
+         public Point3D ExtensionLine2StartPoint
          {
-            get { return thirdPoint; }
-            set { thirdPoint = value; }
+            get { return extensionLine2StartPoint; }
+            set { extensionLine2StartPoint = value; }
          }
-         public Point3D FourthPoint
+         public Point3D Center2D
          {
-            get { return fourthPoint; }
-            set { fourthPoint = value; }
+            get { return center2D; }
+            set { center2D = value; }
          }
-         public Point3D FifthPoint
+         public Point3D ArcDefinitionPoint
          {
-            get { return fifthPoint; }
-            set { fifthPoint = value; }
+            get { return arcDefinitionPoint; }
+            set { arcDefinitionPoint = value; }
          }
-         public double Spacing
+         public double LeaderLength
          {
-            get { return spacing; }
-            set { spacing = value; }
+            get { return leaderLength; }
+            set { leaderLength = value; }
          }
-         public double Offset
+         public double InsertionRotation
          {
-            get { return offset; }
-            set { offset = value; }
+            get { return insertionRotation; }
+            set { insertionRotation = value; }
          }
          public double Rotation
          {
@@ -570,7 +570,7 @@ namespace QUAVIRA.Cad.IO
             // A true return means the grip consumed the tag and moved the reader on, so nothing is
             // advanced here. A false return means the tag is unknown and is skipped, which keeps
             // the loop from spinning on the same tag.
-            if (!visibilityGrip.ReadDxf(this, builder))
+            if (!visibilityGrip.HandleCommonSubentities(this, builder))
             {
                AdvanceToken();
             }
@@ -585,7 +585,7 @@ namespace QUAVIRA.Cad.IO
          AdvanceToken();
          while (tagReader.GroupCode != 0 && tagReader.GroupCode != 100)
          {
-            if (!rotationGrip.ReadDxf(this, builder))
+            if (!rotationGrip.HandleCommonSubentities(this, builder))
             {
                AdvanceToken();
             }
@@ -600,7 +600,7 @@ namespace QUAVIRA.Cad.IO
          AdvanceToken();
          while (tagReader.GroupCode != 0 && tagReader.GroupCode != 100)
          {
-            if (!polarGrip.ReadDxf(this, builder))
+            if (!polarGrip.HandleCommonSubentities(this, builder))
             {
                AdvanceToken();
             }
@@ -615,7 +615,7 @@ namespace QUAVIRA.Cad.IO
          // whatever tag ReadGrip left current.
          while (tagReader.GroupCode != 0 && tagReader.GroupCode != 100)
          {
-            if (!grip.ReadDxf(this, builder))
+            if (!grip.HandleCommonSubentities(this, builder))
             {
                AdvanceToken();
             }
@@ -630,7 +630,7 @@ namespace QUAVIRA.Cad.IO
          AdvanceToken();
          while (tagReader.GroupCode != 0 && tagReader.GroupCode != 100)
          {
-            if (!lookupGrip.ReadDxf(this, builder))
+            if (!lookupGrip.HandleCommonSubentities(this, builder))
             {
                AdvanceToken();
             }
@@ -666,7 +666,7 @@ namespace QUAVIRA.Cad.IO
                   // ReadDxf returning true skips the shared AdvanceToken below, so the object must
                   // already have moved the tag reader past what it consumed. Otherwise the loop
                   // would step over a tag it never looked at.
-                  if (linearGrip.ReadDxf(this, builder))
+                  if (linearGrip.HandleCommonSubentities(this, builder))
                   {
                      continue;
                   }
@@ -711,7 +711,7 @@ namespace QUAVIRA.Cad.IO
                   break;
 
                default:
-                  if (flipGrip.ReadDxf(this, builder))
+                  if (flipGrip.HandleCommonSubentities(this, builder))
                   {
                      continue;
                   }
@@ -739,7 +739,7 @@ namespace QUAVIRA.Cad.IO
             {
                purgePreventer.Version = (short)tagReader.Value;
             }
-            else if (purgePreventer.ReadDxf(this, builder))
+            else if (purgePreventer.HandleCommonSubentities(this, builder))
             {
                continue;
             }
@@ -772,7 +772,7 @@ namespace QUAVIRA.Cad.IO
                   break;
 
                default:
-                  if (representationData.ReadDxf(this, builder))
+                  if (representationData.HandleCommonSubentities(this, builder))
                   {
                      continue;
                   }
@@ -806,7 +806,7 @@ namespace QUAVIRA.Cad.IO
                   break;
 
                default:
-                  if (alignmentGrip.ReadDxf(this, builder))
+                  if (alignmentGrip.HandleCommonSubentities(this, builder))
                   {
                      continue;
                   }
@@ -825,7 +825,7 @@ namespace QUAVIRA.Cad.IO
          AdvanceToken();
          while (tagReader.GroupCode != 0 && tagReader.GroupCode != 100)
          {
-            if (!xyGrip.ReadDxf(this, builder))
+            if (!xyGrip.HandleCommonSubentities(this, builder))
             {
                AdvanceToken();
             }
@@ -844,7 +844,7 @@ namespace QUAVIRA.Cad.IO
          AdvanceToken();
          while (tagReader.GroupCode != 0 && tagReader.GroupCode != 100)
          {
-            if (!exprGrip.ReadDxf(this, builder))
+            if (!exprGrip.HandleCommonSubentities(this, builder))
             {
                AdvanceToken();
             }

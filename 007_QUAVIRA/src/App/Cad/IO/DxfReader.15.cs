@@ -33,7 +33,7 @@ public partial class DxfReader : IDisposable
         {
             // The flag comes in as a short and is turned into a bool by ParseBoolean. The value is
             // unboxed as short, so a boxed int throws instead.
-            header.DimensionStyleOverrides.LimitsGeneration = ParseBoolean((short)value);
+            header.DimensionStyleOverrides.LimitsGeneration = ShortToBool((short)value);
         }
 
         internal void StoreAuxText02(DxfHeader header, DxfReaderBase reader, object value)
@@ -84,7 +84,7 @@ public partial class DxfReader : IDisposable
 
         internal void SetDimSeparateArrowBlocks(DxfHeader header, DxfReaderBase reader, object value)
         {
-            header.DimensionStyleOverrides.SeparateArrowBlocks = ParseBoolean((short)value);
+            header.DimensionStyleOverrides.SeparateArrowBlocks = ShortToBool((short)value);
         }
 
         internal void SetDimScaleFactor(DxfHeader header, DxfReaderBase reader, object value)
@@ -94,32 +94,32 @@ public partial class DxfReader : IDisposable
 
         internal void SetDimSuppressFirstDimLine(DxfHeader header, DxfReaderBase reader, object value)
         {
-            header.DimensionStyleOverrides.SuppressFirstDimensionLine = ParseBoolean((short)value);
+            header.DimensionStyleOverrides.SuppressFirstDimensionLine = ShortToBool((short)value);
         }
 
         internal void SetDimSuppressSecondDimLine(DxfHeader header, DxfReaderBase reader, object value)
         {
-            header.DimensionStyleOverrides.SuppressSecondDimensionLine = ParseBoolean((short)value);
+            header.DimensionStyleOverrides.SuppressSecondDimensionLine = ShortToBool((short)value);
         }
 
         internal void SetDimSuppressFirstExtLine(DxfHeader header, DxfReaderBase reader, object value)
         {
-            header.DimensionStyleOverrides.SuppressFirstExtensionLine = ParseBoolean((short)value);
+            header.DimensionStyleOverrides.SuppressFirstExtensionLine = ShortToBool((short)value);
         }
 
         internal void SetDimSuppressSecondExtLine(DxfHeader header, DxfReaderBase reader, object value)
         {
-            header.DimensionStyleOverrides.SuppressSecondExtensionLine = ParseBoolean((short)value);
+            header.DimensionStyleOverrides.SuppressSecondExtensionLine = ShortToBool((short)value);
         }
 
         internal void SetUpdateDimsWhileDragging(DxfHeader header, DxfReaderBase reader, object value)
         {
-            header.UpdateDimensionsWhileDragging = ParseBoolean((short)value);
+            header.UpdateDimensionsWhileDragging = ShortToBool((short)value);
         }
 
         internal void SetDimSuppressOutsideExtensions(DxfHeader header, DxfReaderBase reader, object value)
         {
-            header.DimensionStyleOverrides.SuppressOutsideExtensions = ParseBoolean((short)value);
+            header.DimensionStyleOverrides.SuppressOutsideExtensions = ShortToBool((short)value);
         }
 
         /// <summary>
@@ -163,12 +163,12 @@ public partial class DxfReader : IDisposable
 
         internal void SetDimTextInsideHorizontal(DxfHeader header, DxfReaderBase reader, object value)
         {
-            header.DimensionStyleOverrides.TextInsideHorizontal = ParseBoolean((short)value);
+            header.DimensionStyleOverrides.TextInsideHorizontal = ShortToBool((short)value);
         }
 
         internal void SetDimTextInsideExtensions(DxfHeader header, DxfReaderBase reader, object value)
         {
-            header.DimensionStyleOverrides.TextInsideExtensions = ParseBoolean((short)value);
+            header.DimensionStyleOverrides.TextInsideExtensions = ShortToBool((short)value);
         }
 
         internal void SetDimMinusTolerance(DxfHeader header, DxfReaderBase reader, object value)
@@ -183,17 +183,17 @@ public partial class DxfReader : IDisposable
 
         internal void SetDimTextOutsideExtensions(DxfHeader header, DxfReaderBase reader, object value)
         {
-            header.DimensionStyleOverrides.TextOutsideExtensions = ParseBoolean((short)value);
+            header.DimensionStyleOverrides.TextOutsideExtensions = ShortToBool((short)value);
         }
 
         internal void SetDimTextOutsideHorizontal(DxfHeader header, DxfReaderBase reader, object value)
         {
-            header.DimensionStyleOverrides.TextOutsideHorizontal = ParseBoolean((short)value);
+            header.DimensionStyleOverrides.TextOutsideHorizontal = ShortToBool((short)value);
         }
 
         internal void SetDimGenerateTolerances(DxfHeader header, DxfReaderBase reader, object value)
         {
-            header.DimensionStyleOverrides.GenerateTolerances = ParseBoolean((short)value);
+            header.DimensionStyleOverrides.GenerateTolerances = ShortToBool((short)value);
         }
 
         internal void SetDimToleranceAlignment(DxfHeader header, DxfReaderBase reader, object value)
@@ -262,12 +262,12 @@ public partial class DxfReader : IDisposable
         {
             // This value arrives boxed as a byte, unlike most flags here, so it goes through
             // ParseBooleanFromByte. Unboxing it as short would throw.
-            header.LightGlyphDisplay = ParseBooleanFromByte((byte)value);
+            header.LightGlyphDisplay = ByteToBool((byte)value);
         }
 
         internal void SetDisplaySilhouetteCurves(DxfHeader header, DxfReaderBase reader, object value)
         {
-            header.DisplaySilhouetteCurves = ParseBoolean((short)value);
+            header.DisplaySilhouetteCurves = ShortToBool((short)value);
         }
 
         internal void StoreHeaderText01(DxfHeader header, DxfReaderBase reader, object value)
@@ -290,12 +290,12 @@ public partial class DxfReader : IDisposable
         {
             // Extents come as a list of group values that ParsePoint3D turns into one point. The
             // cast requires a List<GroupValue>, not a single value.
-            header.ExtMax = ParsePoint3D((List<GroupValue>)value);
+            header.ExtMax = ReadPoint3D((List<GroupValue>)value);
         }
 
         internal void SetExtMin(DxfHeader header, DxfReaderBase reader, object value)
         {
-            header.ExtMin = ParsePoint3D((List<GroupValue>)value);
+            header.ExtMin = ReadPoint3D((List<GroupValue>)value);
         }
 
         internal void SetExtendedNames(DxfHeader header, DxfReaderBase reader, object value)
@@ -316,7 +316,7 @@ public partial class DxfReader : IDisposable
 
         internal void SetFillMode(DxfHeader header, DxfReaderBase reader, object value)
         {
-            header.FillMode = ParseBoolean((short)value);
+            header.FillMode = ShortToBool((short)value);
         }
 
         internal void SetFingerPrintGuid(DxfHeader header, DxfReaderBase reader, object value)
@@ -332,7 +332,7 @@ public partial class DxfReader : IDisposable
 
         internal void SetHandling(DxfHeader header, DxfReaderBase reader, object value)
         {
-            header.Handling = ParseBoolean((short)value);
+            header.Handling = ShortToBool((short)value);
         }
 
         internal void StoreHeaderText02(DxfHeader header, DxfReaderBase reader, object value)
@@ -354,7 +354,7 @@ public partial class DxfReader : IDisposable
 
         internal void SetInsertionBase(DxfHeader header, DxfReaderBase reader, object value)
         {
-            header.InsertionBase = ParsePoint3D((List<GroupValue>)value);
+            header.InsertionBase = ReadPoint3D((List<GroupValue>)value);
         }
 
         internal void SetInsUnits(DxfHeader header, DxfReaderBase reader, object value)
@@ -388,7 +388,7 @@ public partial class DxfReader : IDisposable
 
         internal void SetIntersectionDisplay(DxfHeader header, DxfReaderBase reader, object value)
         {
-            header.IntersectionDisplay = ParseBooleanFromByte((byte)value);
+            header.IntersectionDisplay = ByteToBool((byte)value);
         }
 
         internal void SetSurfaceIsolineCount(DxfHeader header, DxfReaderBase reader, object value)
@@ -413,7 +413,7 @@ public partial class DxfReader : IDisposable
 
         internal void SetLimitCheckingOn(DxfHeader header, DxfReaderBase reader, object value)
         {
-            header.LimitCheckingOn = ParseBoolean((short)value);
+            header.LimitCheckingOn = ShortToBool((short)value);
             // Only the true case touches LayoutOptions. The flag is added but never removed, so a
             // later false value leaves LimitsChecking set.
             if (header.LimitCheckingOn)
@@ -472,7 +472,7 @@ public partial class DxfReader : IDisposable
 
         internal void SetMirrorText(DxfHeader header, DxfReaderBase reader, object value)
         {
-            header.MirrorText = ParseBoolean((short)value);
+            header.MirrorText = ShortToBool((short)value);
         }
 
         internal void SetObscuredColor(DxfHeader header, DxfReaderBase reader, object value)
@@ -487,7 +487,7 @@ public partial class DxfReader : IDisposable
 
         internal void SetOrthoMode(DxfHeader header, DxfReaderBase reader, object value)
         {
-            header.OrthoMode = ParseBoolean((short)value);
+            header.OrthoMode = ShortToBool((short)value);
         }
 
         internal void SetObjectSnapMode(DxfHeader header, DxfReaderBase reader, object value)
@@ -514,22 +514,22 @@ public partial class DxfReader : IDisposable
 
         internal void SetPaperSpaceExtMax(DxfHeader header, DxfReaderBase reader, object value)
         {
-            header.PaperSpaceExtMax = ParsePoint3D((List<GroupValue>)value);
+            header.PaperSpaceExtMax = ReadPoint3D((List<GroupValue>)value);
         }
 
         internal void SetPaperSpaceExtMin(DxfHeader header, DxfReaderBase reader, object value)
         {
-            header.PaperSpaceExtMin = ParsePoint3D((List<GroupValue>)value);
+            header.PaperSpaceExtMin = ReadPoint3D((List<GroupValue>)value);
         }
 
         internal void SetPaperSpaceInsertionBase(DxfHeader header, DxfReaderBase reader, object value)
         {
-            header.PaperSpaceInsertionBase = ParsePoint3D((List<GroupValue>)value);
+            header.PaperSpaceInsertionBase = ReadPoint3D((List<GroupValue>)value);
         }
 
         internal void SetPaperSpaceLimitsChecking(DxfHeader header, DxfReaderBase reader, object value)
         {
-            header.PaperSpaceLimitsChecking = ParseBoolean((short)value);
+            header.PaperSpaceLimitsChecking = ShortToBool((short)value);
         }
 
         internal void SetPaperSpaceLimitsMax(DxfHeader header, DxfReaderBase reader, object value)
@@ -559,7 +559,7 @@ public partial class DxfReader : IDisposable
 
         internal void SetProxyGraphics(DxfHeader header, DxfReaderBase reader, object value)
         {
-            header.ProxyGraphics = ParseBoolean((short)value);
+            header.ProxyGraphics = ShortToBool((short)value);
         }
 
         internal void SetPaperSpaceLineTypeScaling(DxfHeader header, DxfReaderBase reader, object value)
@@ -601,39 +601,39 @@ public partial class DxfReader : IDisposable
 
         internal void SetPaperSpaceUcsOrigin(DxfHeader header, DxfReaderBase reader, object value)
         {
-            header.PaperSpaceUcs.Origin = ParsePoint3D((List<GroupValue>)value);
+            header.PaperSpaceUcs.Origin = ReadPoint3D((List<GroupValue>)value);
         }
 
         internal void SetPaperSpaceUcsBackDOrigin(DxfHeader header, DxfReaderBase reader, object value)
         {
             // The orthographic origins are parsed as vectors, while the UCS origin is parsed as a
             // point.
-            header.PaperSpaceUcs.OrthographicBackDOrigin = ParseVector3D((List<GroupValue>)value);
+            header.PaperSpaceUcs.OrthographicBackDOrigin = ReadVector3D((List<GroupValue>)value);
         }
 
         internal void SetPaperSpaceUcsBottomDOrigin(DxfHeader header, DxfReaderBase reader, object value)
         {
-            header.PaperSpaceUcs.OrthographicBottomDOrigin = ParseVector3D((List<GroupValue>)value);
+            header.PaperSpaceUcs.OrthographicBottomDOrigin = ReadVector3D((List<GroupValue>)value);
         }
 
         internal void SetPaperSpaceUcsFrontDOrigin(DxfHeader header, DxfReaderBase reader, object value)
         {
-            header.PaperSpaceUcs.OrthographicFrontDOrigin = ParseVector3D((List<GroupValue>)value);
+            header.PaperSpaceUcs.OrthographicFrontDOrigin = ReadVector3D((List<GroupValue>)value);
         }
 
         internal void SetPaperSpaceUcsLeftDOrigin(DxfHeader header, DxfReaderBase reader, object value)
         {
-            header.PaperSpaceUcs.OrthographicLeftDOrigin = ParseVector3D((List<GroupValue>)value);
+            header.PaperSpaceUcs.OrthographicLeftDOrigin = ReadVector3D((List<GroupValue>)value);
         }
 
         internal void SetPaperSpaceUcsRightDOrigin(DxfHeader header, DxfReaderBase reader, object value)
         {
-            header.PaperSpaceUcs.OrthographicRightDOrigin = ParseVector3D((List<GroupValue>)value);
+            header.PaperSpaceUcs.OrthographicRightDOrigin = ReadVector3D((List<GroupValue>)value);
         }
 
         internal void SetPaperSpaceUcsTopDOrigin(DxfHeader header, DxfReaderBase reader, object value)
         {
-            header.PaperSpaceUcs.OrthographicTopDOrigin = ParseVector3D((List<GroupValue>)value);
+            header.PaperSpaceUcs.OrthographicTopDOrigin = ReadVector3D((List<GroupValue>)value);
         }
 
         internal void StoreAuxText09(DxfHeader header, DxfReaderBase reader, object value)
@@ -650,22 +650,22 @@ public partial class DxfReader : IDisposable
 
         internal void SetPaperSpaceUcsXAxis(DxfHeader header, DxfReaderBase reader, object value)
         {
-            header.PaperSpaceUcs.XAxis = ParseVector3D((List<GroupValue>)value);
+            header.PaperSpaceUcs.XAxis = ReadVector3D((List<GroupValue>)value);
         }
 
         internal void SetPaperSpaceUcsYAxis(DxfHeader header, DxfReaderBase reader, object value)
         {
-            header.PaperSpaceUcs.YAxis = ParseVector3D((List<GroupValue>)value);
+            header.PaperSpaceUcs.YAxis = ReadVector3D((List<GroupValue>)value);
         }
 
         internal void SetQuickTextMode(DxfHeader header, DxfReaderBase reader, object value)
         {
-            header.QuickTextMode = ParseBoolean((short)value);
+            header.QuickTextMode = ShortToBool((short)value);
         }
 
         internal void SetRegenerationMode(DxfHeader header, DxfReaderBase reader, object value)
         {
-            header.RegenerationMode = ParseBoolean((short)value);
+            header.RegenerationMode = ShortToBool((short)value);
         }
 
         internal void SetRequiredVersions(DxfHeader header, DxfReaderBase reader, object value)
@@ -701,7 +701,7 @@ public partial class DxfReader : IDisposable
 
         internal void SetSketchPolylines(DxfHeader header, DxfReaderBase reader, object value)
         {
-            header.SketchPolylines = ParseBoolean((short)value);
+            header.SketchPolylines = ShortToBool((short)value);
         }
 
         internal void SetEntitySortingFlags(DxfHeader header, DxfReaderBase reader, object value)
@@ -711,7 +711,7 @@ public partial class DxfReader : IDisposable
 
         internal void SetShowSplineControlPoints(DxfHeader header, DxfReaderBase reader, object value)
         {
-            header.ShowSplineControlPoints = ParseBoolean((short)value);
+            header.ShowSplineControlPoints = ShortToBool((short)value);
         }
 
         internal void SetNumberOfSplineSegments(DxfHeader header, DxfReaderBase reader, object value)
@@ -743,7 +743,7 @@ public partial class DxfReader : IDisposable
 
         internal void SetSnapMode(DxfHeader header, DxfReaderBase reader, object value)
         {
-            header.SnapMode = ParseBoolean((short)value);
+            header.SnapMode = ShortToBool((short)value);
         }
 
         internal void SetSnapStyle(DxfHeader header, DxfReaderBase reader, object value)
@@ -849,7 +849,7 @@ public partial class DxfReader : IDisposable
 
         internal void SetShowModelSpace(DxfHeader header, DxfReaderBase reader, object value)
         {
-            header.ShowModelSpace = ParseBoolean((short)value);
+            header.ShowModelSpace = ShortToBool((short)value);
         }
 
         internal void SetSummaryTitle(DxfHeader header, DxfReaderBase reader, object value)
@@ -881,37 +881,37 @@ public partial class DxfReader : IDisposable
 
         internal void SetUcsOrigin(DxfHeader header, DxfReaderBase reader, object value)
         {
-            header.Ucs.Origin = ParsePoint3D((List<GroupValue>)value);
+            header.Ucs.Origin = ReadPoint3D((List<GroupValue>)value);
         }
 
         internal void SetUcsBackDOrigin(DxfHeader header, DxfReaderBase reader, object value)
         {
-            header.Ucs.OrthographicBackDOrigin = ParseVector3D((List<GroupValue>)value);
+            header.Ucs.OrthographicBackDOrigin = ReadVector3D((List<GroupValue>)value);
         }
 
         internal void SetUcsBottomDOrigin(DxfHeader header, DxfReaderBase reader, object value)
         {
-            header.Ucs.OrthographicBottomDOrigin = ParseVector3D((List<GroupValue>)value);
+            header.Ucs.OrthographicBottomDOrigin = ReadVector3D((List<GroupValue>)value);
         }
 
         internal void SetUcsFrontDOrigin(DxfHeader header, DxfReaderBase reader, object value)
         {
-            header.Ucs.OrthographicFrontDOrigin = ParseVector3D((List<GroupValue>)value);
+            header.Ucs.OrthographicFrontDOrigin = ReadVector3D((List<GroupValue>)value);
         }
 
         internal void SetUcsLeftDOrigin(DxfHeader header, DxfReaderBase reader, object value)
         {
-            header.Ucs.OrthographicLeftDOrigin = ParseVector3D((List<GroupValue>)value);
+            header.Ucs.OrthographicLeftDOrigin = ReadVector3D((List<GroupValue>)value);
         }
 
         internal void SetUcsRightDOrigin(DxfHeader header, DxfReaderBase reader, object value)
         {
-            header.Ucs.OrthographicRightDOrigin = ParseVector3D((List<GroupValue>)value);
+            header.Ucs.OrthographicRightDOrigin = ReadVector3D((List<GroupValue>)value);
         }
 
         internal void SetUcsTopDOrigin(DxfHeader header, DxfReaderBase reader, object value)
         {
-            header.Ucs.OrthographicTopDOrigin = ParseVector3D((List<GroupValue>)value);
+            header.Ucs.OrthographicTopDOrigin = ReadVector3D((List<GroupValue>)value);
         }
 
         internal void StoreAuxText13(DxfHeader header, DxfReaderBase reader, object value)
@@ -927,12 +927,12 @@ public partial class DxfReader : IDisposable
 
         internal void SetUcsXAxis(DxfHeader header, DxfReaderBase reader, object value)
         {
-            header.Ucs.XAxis = ParseVector3D((List<GroupValue>)value);
+            header.Ucs.XAxis = ReadVector3D((List<GroupValue>)value);
         }
 
         internal void SetUcsYAxis(DxfHeader header, DxfReaderBase reader, object value)
         {
-            header.Ucs.YAxis = ParseVector3D((List<GroupValue>)value);
+            header.Ucs.YAxis = ReadVector3D((List<GroupValue>)value);
         }
 
         internal void SetUnitMode(DxfHeader header, DxfReaderBase reader, object value)
@@ -992,7 +992,7 @@ public partial class DxfReader : IDisposable
 
         internal void SetUserTimer(DxfHeader header, DxfReaderBase reader, object value)
         {
-            header.UserTimer = ParseBoolean((short)value);
+            header.UserTimer = ShortToBool((short)value);
         }
 
         internal void SetVersionGuid(DxfHeader header, DxfReaderBase reader, object value)
@@ -1002,12 +1002,12 @@ public partial class DxfReader : IDisposable
 
         internal void SetRetainXRefDependentVisibility(DxfHeader header, DxfReaderBase reader, object value)
         {
-            header.RetainXRefDependentVisibilitySettings = ParseBoolean((short)value);
+            header.RetainXRefDependentVisibilitySettings = ShortToBool((short)value);
         }
 
         internal void SetWorldView(DxfHeader header, DxfReaderBase reader, object value)
         {
-            header.WorldView = ParseBoolean((short)value);
+            header.WorldView = ShortToBool((short)value);
         }
 
         internal void SetExternalReferenceClippingBoundaryType(DxfHeader header, DxfReaderBase reader, object value)

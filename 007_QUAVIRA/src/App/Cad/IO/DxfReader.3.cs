@@ -143,7 +143,7 @@ namespace QUAVIRA.Cad.IO {
 				ResolveReferences();
 			} catch (Exception e) {
 				DxfMessage dxfMessage = new DxfMessage(DxfStatus.DxfReadError, Severity.Error);
-				dxfMessage.Parameters.Add(StringLookup.GetString(70362), context.DisplayName);
+				dxfMessage.Parameters.Add(StringLookup.GetString(70362), context.Location);
 				messages.Add(dxfMessage);
 				throw new Exception(dxfMessage.ToString(), e);
 			} finally {
@@ -151,7 +151,7 @@ namespace QUAVIRA.Cad.IO {
 				Thread.CurrentThread.CurrentCulture = currentCulture;
 				// This runs even when reading failed: the resolve phase is closed, the thread
 				// culture restored and a final progress of 1 reported.
-				context.SetSkipUnknown(keepGoing);
+				context.Close(keepGoing);
 				OnProgress(1f);
 			}
 		}
@@ -217,7 +217,7 @@ namespace QUAVIRA.Cad.IO {
 			// Group code 999 tags are DXF comments; they are skipped here, so no caller ever sees
 			// them as data.
 			do {
-				tagReader = context.ReadObject(this);
+				tagReader = context.ReadGroup(this);
 			} while (tagReader.GroupCode == 999);
 			CheckEndAndReport();
 		}
@@ -225,7 +225,7 @@ namespace QUAVIRA.Cad.IO {
 		internal object ReadValue(short dxfCode) {
 			previousToken = tagReader;
 			do {
-				tagReader = context.ReadObject(this);
+				tagReader = context.ReadGroup(this);
 			} while (tagReader.GroupCode == 999);
 			CheckEndAndReport();
 			RequireGroupCode(dxfCode);
@@ -307,7 +307,7 @@ namespace QUAVIRA.Cad.IO {
 		internal void AdvanceTokenRaw() {
 			previousToken = tagReader;
 			do {
-				tagReader = context.ReadEntity(this);
+				tagReader = context.ReadGroupRaw(this);
 			} while (tagReader.GroupCode == 999);
 			CheckEndAndReport();
 		}
@@ -315,7 +315,7 @@ namespace QUAVIRA.Cad.IO {
 		internal void AdvanceTokenWithFlag(int expectedLength) {
 			previousToken = tagReader;
 			do {
-				tagReader = context.ReadObject(this, expectedLength);
+				tagReader = context.ReadGroup(this, expectedLength);
 			} while (tagReader.GroupCode == 999);
 			CheckEndAndReport();
 		}
@@ -350,15 +350,15 @@ namespace QUAVIRA.Cad.IO {
 		}
 
 		internal void AddBuilder(HandledObjectBuilder builder) {
-			documentBuilder.Builders.Add(builder);
+			documentBuilder.EntityBuilders.Add(builder);
 		}
 
 		internal void RegisterBuilder(HandledObjectBuilder builder) {
-			documentBuilder.AddAndExpectSubTags(builder);
+			documentBuilder.AddEntityBuilder(builder);
 		}
 
 		internal void ReadObjectHandle(Action<DxfObjectReference> reference) {
-			documentBuilder.SetHandleCallback((ulong)tagReader.Value, reference);
+			documentBuilder.AddReferenceResolution((ulong)tagReader.Value, reference);
 		}
 
 		internal ulong ReadHandle(short dxfCode) {
@@ -369,7 +369,7 @@ namespace QUAVIRA.Cad.IO {
 			// The handle tag is consumed even when no callback is given.
 			ulong handle = (ulong)ReadValue(dxfCode);
 			if (reference != null) {
-				documentBuilder.SetHandleCallback(handle, reference);
+				documentBuilder.AddReferenceResolution(handle, reference);
 			}
 		}
 
@@ -590,11 +590,11 @@ namespace QUAVIRA.Cad.IO {
 					DxfTextStyle existing = model.GetTextStyleWithName(style.Name);
 					if (existing != null) {
 						skipped = true;
-						documentBuilder.AssociateHandle(style);
+						documentBuilder.UnregisterObject(style);
 						// The handle of the dropped style is mapped to the kept one, so references
 						// to it still reach a style.
 						if (style.Handle != 0uL && existing.Handle != 0uL) {
-							documentBuilder.messageMap.Add(style.Handle, documentBuilder.GetIHandlableByHandle(existing.Handle));
+							documentBuilder.HandleMap.Add(style.Handle, documentBuilder.FindObjectEntryByHandle(existing.Handle));
 						}
 						DxfMessage message = new DxfMessage(DxfStatus.SkippedDuplicateTableRecord, Severity.Information, StringLookup.GetString(70153), style.Name);
 						message.Parameters.Add(StringLookup.GetString(70654), StringLookup.GetString(70628));
@@ -612,7 +612,7 @@ namespace QUAVIRA.Cad.IO {
 		/// </summary>
 		private void ReadTextStyleProperties(DxfTextStyle style) {
 			var styleBuilder = new HandledObjectBuilder(style);
-			documentBuilder.Builders.Add(styleBuilder);
+			documentBuilder.EntityBuilders.Add(styleBuilder);
 			AdvanceToken();
 			while (CurrentToken.GroupCode != 0) {
 				switch (CurrentToken.GroupCode) {
@@ -681,7 +681,7 @@ namespace QUAVIRA.Cad.IO {
 		/// </summary>
 		private void ReadLineTypeProperties(DxfLineType lineType) {
 			var lineTypeBuilder = new LineTypeBuilder(lineType);
-			documentBuilder.Builders.Add(lineTypeBuilder);
+			documentBuilder.EntityBuilders.Add(lineTypeBuilder);
 			AdvanceToken();
 			// Since the element start tag has the value 49.
 			DxfLineType.Element currentElement = null;
@@ -781,7 +781,7 @@ namespace QUAVIRA.Cad.IO {
 
 		private void ReportLineTypeError(DxfLineType lineType, string propertyName) {
 			messages.Add(new DxfMessage(DxfStatus.InvalidLineType_UnexpectedElementPropertyDefinition,
-				Severity.Information, StringLookup.GetString(70596), lineType, StringLookup.GetString(70605), propertyName, StringLookup.GetString(70576), context.DisplayName));
+				Severity.Information, StringLookup.GetString(70596), lineType, StringLookup.GetString(70605), propertyName, StringLookup.GetString(70576), context.Location));
 		}
 
 		private void StartLineTypeElement(DxfLineType lineType, LineTypeBuilder lineTypeBuilder, ref DxfLineType.Element element,
@@ -815,7 +815,7 @@ namespace QUAVIRA.Cad.IO {
 		/// </summary>
 		private void ReadUcsProperties(DxfUcs ucs) {
 			var ucsBuilder = new HandledObjectBuilder(ucs);
-			documentBuilder.Builders.Add(ucsBuilder);
+			documentBuilder.EntityBuilders.Add(ucsBuilder);
 			AdvanceToken();
 			Point3D location;
 			Vector3D direction;
@@ -935,7 +935,7 @@ namespace QUAVIRA.Cad.IO {
 			VisualStyleContext readViewState = new VisualStyleContext();
 			readViewState.View = view;
 			var viewBuilder = new HandledObjectBuilder(readViewState.View);
-			documentBuilder.Builders.Add(viewBuilder);
+			documentBuilder.EntityBuilders.Add(viewBuilder);
 			AdvanceToken();
 			while (CurrentToken.GroupCode != 0) {
 				Point2D center;
@@ -1110,11 +1110,11 @@ namespace QUAVIRA.Cad.IO {
 					readViewState.View.AmbientColor = ambientColor.SetColorName((string)CurrentToken.Value);
 					break;
 				case 348:
-					documentBuilder.SetHandleCallback((ulong)CurrentToken.Value,
+					documentBuilder.AddReferenceResolution((ulong)CurrentToken.Value,
 						  readViewState.ReferenceLoaded ?? (readViewState.ReferenceLoaded = readViewState.ApplyVisualStyle));
 					break;
 				case 361:
-					documentBuilder.SetHandleCallback((ulong)CurrentToken.Value,
+					documentBuilder.AddReferenceResolution((ulong)CurrentToken.Value,
 						 readViewState.ReferenceResolved ?? (readViewState.ReferenceResolved = readViewState.AssignSun));
 					break;
 				default:

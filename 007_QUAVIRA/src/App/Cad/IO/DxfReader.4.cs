@@ -20,7 +20,7 @@ namespace QUAVIRA.Cad.IO
 		private void ReadVPort(DxfVPort vport)
 		{
 			VPortBuilder builder = new VPortBuilder(vport);
-			documentBuilder.HandledObjectBuilders.Add(builder);
+			documentBuilder.EntityBuilders.Add(builder);
 			AdvanceToken();
 			while (tagReader.GroupCode != 0)
 			{
@@ -328,7 +328,7 @@ namespace QUAVIRA.Cad.IO
 					case 348:
 						// The callback runs later, once the handle can be looked up, and stores
 						// the object it finds.
-						documentBuilder.AddReferenceResolver((ulong) tagReader.Value, reference => vport.VisualStyle = reference);
+						documentBuilder.AddReferenceResolution((ulong) tagReader.Value, reference => vport.VisualStyle = reference);
 						break;
 					case 60:
 						vport.IconFlags = (FontDecorationFlags) tagReader.ShortValue;
@@ -361,7 +361,7 @@ namespace QUAVIRA.Cad.IO
 						vport.AmbientColor = vport.AmbientColor.SetColorName((string) tagReader.Value);
 						break;
 					case 361:
-						documentBuilder.AddReferenceResolver((ulong) tagReader.Value, reference => vport.SunDefinition = reference);
+						documentBuilder.AddReferenceResolution((ulong) tagReader.Value, reference => vport.SunDefinition = reference);
 						break;
 					default:
 						// TryReadGroup advances the reader itself when it takes a group, so the
@@ -396,7 +396,7 @@ namespace QUAVIRA.Cad.IO
 		private void ReadDimensionStyle(DxfDimensionStyle dimensionStyle)
 		{
 			DimensionStyleBuilder builder = new DimensionStyleBuilder(dimensionStyle);
-			documentBuilder.HandledObjectBuilders.Add(builder);
+			documentBuilder.EntityBuilders.Add(builder);
 			AdvanceToken();
 			int flagsCount = 0;
 			while (tagReader.GroupCode != 0)
@@ -726,13 +726,13 @@ namespace QUAVIRA.Cad.IO
 		{
 			model.BlockTableObject = ReadHandledObject2();
 			// The block group builder must exist before any block record is read.
-			documentBuilder.BlocksBuilder = new BlockHolderBase.BlockGroupBuilder(model.BlockTableObject);
+			documentBuilder.HeaderBuilder = new BlockHolderBase.BlockGroupBuilder(model.BlockTableObject);
 			while (tagReader == CommonGroupValues.ZeroCodeValue16)
 			{
 				DxfBlock dxfBlock = new DxfBlock(false);
 				BlockContentBuilder blockBuilder =
 					new BlockContentBuilder(dxfBlock);
-				documentBuilder.BlockBuilders.Add(blockBuilder);
+				documentBuilder.TableBuilders.Add(blockBuilder);
 				ReadBlock(blockBuilder, dxfBlock);
 				// The block is added to the document only after ReadBlock, so it already carries
 				// the name and units read from the file.
@@ -796,7 +796,7 @@ namespace QUAVIRA.Cad.IO
 		private void ReadAppId(DxfAppId appId)
 		{
 			HandledObjectBuilder builder = new HandledObjectBuilder(appId);
-			documentBuilder.HandledObjectBuilders.Add(builder);
+			documentBuilder.EntityBuilders.Add(builder);
 			AdvanceToken();
 			while (tagReader.GroupCode != 0)
 			{
@@ -822,7 +822,7 @@ namespace QUAVIRA.Cad.IO
 			AdvanceToken();
 			DxfHandledObject handledObject = new DxfHandledObject();
 			HandledObjectBuilder builder = new HandledObjectBuilder(handledObject);
-			documentBuilder.HandledObjectBuilders.Add(builder);
+			documentBuilder.EntityBuilders.Add(builder);
 			while (tagReader.GroupCode != 0)
 			{
 				switch (tagReader.GroupCode)
@@ -1023,7 +1023,7 @@ namespace QUAVIRA.Cad.IO
 		private void ResolveReferences()
 		{
 			// Handles must be prepared before any lookup by handle below.
-			documentBuilder.PrepareHandles();
+			documentBuilder.ApplyEntityOwnership();
 			foreach (Pair<DxfEntity, string> pair in layerNames)
 			{
 				string second = pair.Second;
@@ -1092,8 +1092,8 @@ namespace QUAVIRA.Cad.IO
 				first6.ClippingBoundaryEntity = FindHandledObject2<DxfEntity>(pointer3);
 			}
 			AssignEntitiesToLayouts();
-			documentBuilder.ResolveBuilderReferences();
-			documentBuilder.CompleteResolution();
+			documentBuilder.FinalizeDocument();
+			documentBuilder.ResolveAnnotativeBlocks();
 		}
 
 		private void AssignEntitiesToLayouts()
@@ -1149,7 +1149,7 @@ namespace QUAVIRA.Cad.IO
 
 		private DxfHandledObject FindHandledObject(ulong handle)
 		{
-			return documentBuilder.GetHandledObject(handle);
+			return documentBuilder.FindObjectByHandle(handle);
 		}
 
 		private T0 FindHandledObject2<T0>(ulong pointer) where T0 : DxfHandledObject

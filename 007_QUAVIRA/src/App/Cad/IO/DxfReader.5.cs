@@ -218,7 +218,7 @@ namespace QUAVIRA.Cad.IO
 			}
 			if (loadCurrentCode_None)
 			{
-				LoadCurrentCode();
+				AdvanceToken();
 			}
 			return true;
 		}
@@ -235,7 +235,7 @@ namespace QUAVIRA.Cad.IO
 			TableEntityBuilder rowsBuilder = new TableEntityBuilder(table.TableContent);
 			tableBuilder.Records.Add(rowsBuilder);
 
-			LoadCurrentCode();
+			AdvanceToken();
 
 			while (tagReader.GroupCode != 0)
 			{
@@ -256,7 +256,7 @@ namespace QUAVIRA.Cad.IO
 					}
 					else
 					{
-						LoadCurrentCode();
+						AdvanceToken();
 					}
 				}
 				else
@@ -266,7 +266,7 @@ namespace QUAVIRA.Cad.IO
 					if (!table.TryReadGroup(this, tableBuilder))
 					{
 						// Ignore.
-						LoadCurrentCode();
+						AdvanceToken();
 					}
 				}
 			}
@@ -278,16 +278,16 @@ namespace QUAVIRA.Cad.IO
 		/// </summary>
 		private void ReadInsertBlock(InsertBuilder tableBuilder)
 		{
-			ExpectStartBlock(StringLookup.GetString(68932));
+			ExpectString(StringLookup.GetString(68932));
 
-			LoadCurrentCode();
+			AdvanceToken();
 
-			while (!TestStartBlock(StringLookup.GetString(68932)))
+			while (!TryMatchString(StringLookup.GetString(68932)))
 			{
 				if (!ApplyInsertTag(tableBuilder))
 				{
 					// Ignore current.
-					LoadCurrentCode();
+					AdvanceToken();
 				}
 			}
 		}
@@ -328,7 +328,7 @@ namespace QUAVIRA.Cad.IO
 				default:
 					return false;
 			}
-			LoadCurrentCode();
+			AdvanceToken();
 			return true;
 		}
 
@@ -339,7 +339,7 @@ namespace QUAVIRA.Cad.IO
 		/// </summary>
 		private void ReadTableCell(TableEntityBuilder builder)
 		{
-			ExpectStartBlock(StringLookup.GetString(68913));
+			ExpectString(StringLookup.GetString(68913));
 
 			TableEntity table = builder.Table;
 			ValueDataType? dataType = null;
@@ -348,9 +348,9 @@ namespace QUAVIRA.Cad.IO
 			// format string uses up one flag bit.
 			CellOverrideFlags overrideFlags = 0;
 
-			LoadCurrentCode();
+			AdvanceToken();
 
-			while (!TestStartBlock(StringLookup.GetString(68913)))
+			while (!TryMatchString(StringLookup.GetString(68913)))
 			{
 				switch (tagReader.GroupCode)
 				{
@@ -393,8 +393,8 @@ namespace QUAVIRA.Cad.IO
 					case 91:
 						if (builder.HasCurrentCell)
 						{
-							builder.CurrentCellBuilder.OverrideFlags = (int)tagReader.Value;
-							overrideFlags = (CellOverrideFlags)builder.CurrentCellBuilder.OverrideFlags;
+							builder.CurrentCellBuilder.Sequence = (int)tagReader.Value;
+							overrideFlags = (CellOverrideFlags)builder.CurrentCellBuilder.Sequence;
 						}
 						else
 						{
@@ -445,7 +445,7 @@ namespace QUAVIRA.Cad.IO
 						builder.BeginCell((CellKind)(short)tagReader.Value);
 						break;
 					case 172:
-						builder.CurrentCellBuilder.CellFlags = (short)tagReader.Value;
+						builder.CurrentCellBuilder.Flags = (short)tagReader.Value;
 						break;
 					case 174:
 						builder.CurrentCell.AutoFit = ShortToBool((short)tagReader.Value);
@@ -459,17 +459,17 @@ namespace QUAVIRA.Cad.IO
 					case 177:
 						if (builder.HasCurrentCell)
 						{
-							builder.CurrentCellBuilder.OverrideFlags = (short)tagReader.Value;
+							builder.CurrentCellBuilder.Sequence = (short)tagReader.Value;
 						}
 						break;
 					case 178:
-						builder.CurrentCellBuilder.VirtualEdgeFlags = (short)tagReader.Value;
+						builder.CurrentCellBuilder.State = (short)tagReader.Value;
 						break;
 					case 145:
 						builder.CurrentCell.Rotation = (double)tagReader.Value;
 						break;
 					case 344:
-						builder.CurrentCellBuilder.ContentHandle = (UInt64)tagReader.Value;
+						builder.CurrentCellBuilder.ValueHandle = (UInt64)tagReader.Value;
 						break;
 					case 1:
 					case 2:
@@ -493,13 +493,13 @@ namespace QUAVIRA.Cad.IO
 						}
 						break;
 					case 340:
-						builder.CurrentCellBuilder.ContentHandle = (UInt64)tagReader.Value;
+						builder.CurrentCellBuilder.ValueHandle = (UInt64)tagReader.Value;
 						break;
 					case 144:
 						builder.CurrentCell.BlockScale = (double)tagReader.Value;
 						break;
 					case 179:
-						builder.CurrentCellBuilder.AttributeCount = (short)tagReader.Value;
+						builder.CurrentCellBuilder.Options = (short)tagReader.Value;
 						break;
 					case 331:
 						builder.CurrentCellBuilder.AddAttribute().DefinitionHandle = (UInt64)tagReader.Value;
@@ -627,7 +627,7 @@ namespace QUAVIRA.Cad.IO
 				}
 				// Every tag advances the reader here, handled or not. Because of this, the switch
 				// cases must not call LoadCurrentCode themselves.
-				LoadCurrentCode();
+				AdvanceToken();
 			}
 		}
 
@@ -644,7 +644,7 @@ namespace QUAVIRA.Cad.IO
 			string format = null;
 			StringBuilder longText = null;
 
-			LoadCurrentCode();
+			AdvanceToken();
 
 			StringBuilder longString = null;
 			while (tagReader.GroupCode != 304 || (string)tagReader.Value != StringLookup.GetString(69234))
@@ -732,7 +732,7 @@ namespace QUAVIRA.Cad.IO
 					(value.Value != null || builder.ValueHandle != 0))
 					break;
 
-				LoadCurrentCode();
+				AdvanceToken();
 			}
 
 			// A long string that was started by code 2 but never followed by code 1 still becomes
@@ -761,7 +761,7 @@ namespace QUAVIRA.Cad.IO
 			int groupCode = tagReader.GroupCode;
 			double x = (double)tagReader.Value;
 
-			LoadCurrentCode();
+			AdvanceToken();
 
 			double y = 0;
 			double z = 0;
@@ -771,7 +771,7 @@ namespace QUAVIRA.Cad.IO
 			{
 				y = (double)tagReader.Value;
 
-				LoadCurrentCode();
+				AdvanceToken();
 				if (tagReader.GroupCode == groupCode + 20)
 				{
 					z = (double)tagReader.Value;
@@ -789,7 +789,7 @@ namespace QUAVIRA.Cad.IO
 			int groupCode = tagReader.GroupCode;
 			double x = (double)tagReader.Value;
 
-			LoadCurrentCode();
+			AdvanceToken();
 
 			double y = 0;
 			if (tagReader.GroupCode == groupCode + 10)
@@ -804,14 +804,14 @@ namespace QUAVIRA.Cad.IO
 			ToleranceBuilder toleranceBuilder = new ToleranceBuilder(tolerance);
 			documentBuilder.EntityBuilders.Add(toleranceBuilder);
 
-			LoadCurrentCode();
+			AdvanceToken();
 
 			while (tagReader.GroupCode != 0)
 			{
 				if (!ApplyToleranceTag(toleranceBuilder, tolerance))
 				{
 					// Ignore.
-					LoadCurrentCode();
+					AdvanceToken();
 				}
 			}
 		}
@@ -913,7 +913,7 @@ namespace QUAVIRA.Cad.IO
 			}
 			if (loadCurrentCode_None)
 			{
-				LoadCurrentCode();
+				AdvanceToken();
 			}
 			return true;
 		}
@@ -923,7 +923,7 @@ namespace QUAVIRA.Cad.IO
 			EntityBuilder lineBuilder = new EntityBuilder(line);
 			documentBuilder.EntityBuilders.Add(lineBuilder);
 
-			LoadCurrentCode();
+			AdvanceToken();
 
 			while (tagReader.GroupCode != 0)
 			{
@@ -940,7 +940,7 @@ namespace QUAVIRA.Cad.IO
 					}
 					else
 					{
-						LoadCurrentCode();
+						AdvanceToken();
 					}
 				}
 				else
@@ -948,7 +948,7 @@ namespace QUAVIRA.Cad.IO
 					if (!ApplyLineTag(lineBuilder, line))
 					{
 						// Ignore.
-						LoadCurrentCode();
+						AdvanceToken();
 					}
 				}
 			}
@@ -960,15 +960,15 @@ namespace QUAVIRA.Cad.IO
 		/// </summary>
 		private void ReadLineSubclass(EntityBuilder builder, DxfLine line)
 		{
-			ExpectStartBlock(StringLookup.GetString(69155));
+			ExpectString(StringLookup.GetString(69155));
 
-			LoadCurrentCode();
+			AdvanceToken();
 
-			while (!TestStartBlock(StringLookup.GetString(69155)))
+			while (!TryMatchString(StringLookup.GetString(69155)))
 			{
 				if (!ApplyLineTag(builder, line))
 				{
-					LoadCurrentCode();
+					AdvanceToken();
 				}
 			}
 		}
@@ -1049,7 +1049,7 @@ namespace QUAVIRA.Cad.IO
 			}
 			if (loadCurrentCode_None)
 			{
-				LoadCurrentCode();
+				AdvanceToken();
 			}
 			return true;
 		}
@@ -1059,14 +1059,14 @@ namespace QUAVIRA.Cad.IO
 			EntityBuilder rayBuilder = new EntityBuilder(ray);
 			documentBuilder.EntityBuilders.Add(rayBuilder);
 
-			LoadCurrentCode();
+			AdvanceToken();
 
 			while (tagReader.GroupCode != 0)
 			{
 				if (!ApplyRayTag(rayBuilder, ray))
 				{
 					// Ignore.
-					LoadCurrentCode();
+					AdvanceToken();
 				}
 			}
 		}
@@ -1123,7 +1123,7 @@ namespace QUAVIRA.Cad.IO
 			}
 			if (loadCurrentCode_None)
 			{
-				LoadCurrentCode();
+				AdvanceToken();
 			}
 			return true;
 		}
@@ -1135,7 +1135,7 @@ namespace QUAVIRA.Cad.IO
 		/// </summary>
 		private bool ReadOleData(EntityBuilder builder)
 		{
-			ExpectStartBlock(StringLookup.GetString(69540));
+			ExpectString(StringLookup.GetString(69540));
 
 			// The "as" cast gives null for an entity that is not DxfOle, and any later property
 			// set on it would then throw.
@@ -1144,9 +1144,9 @@ namespace QUAVIRA.Cad.IO
 			List<byte[]> data = new List<byte[]>();
 
 			bool loadCurrentCode_None = true;
-			LoadCurrentCode();
+			AdvanceToken();
 
-			while (!TestStartBlock(StringLookup.GetString(69540)))
+			while (!TryMatchString(StringLookup.GetString(69540)))
 			{
 				// The flag is set to false for each tag, so the reader advances after every tag.
 				// The exception is a default tag that TryReadCommonGroup reports as consumed.
@@ -1192,7 +1192,7 @@ namespace QUAVIRA.Cad.IO
 				}
 				if (!loadCurrentCode_None)
 				{
-					LoadCurrentCode();
+					AdvanceToken();
 					loadCurrentCode_None = true;
 				}
 			}
@@ -1241,7 +1241,7 @@ namespace QUAVIRA.Cad.IO
 
 			try
 			{
-				LoadCurrentCode();
+				AdvanceToken();
 
 				while (tagReader.GroupCode != 0)
 				{
@@ -1258,7 +1258,7 @@ namespace QUAVIRA.Cad.IO
 						}
 						else
 						{
-							LoadCurrentCode();
+							AdvanceToken();
 						}
 					}
 					else
@@ -1282,7 +1282,7 @@ namespace QUAVIRA.Cad.IO
 			IdBlockReferenceBuilder builder = new IdBlockReferenceBuilder(blockReference);
 			documentBuilder.EntityBuilders.Add(builder);
 
-			LoadCurrentCode();
+			AdvanceToken();
 
 			while (tagReader.GroupCode != 0)
 			{
@@ -1299,7 +1299,7 @@ namespace QUAVIRA.Cad.IO
 					}
 					else
 					{
-						LoadCurrentCode();
+						AdvanceToken();
 					}
 				}
 				else
@@ -1320,7 +1320,7 @@ namespace QUAVIRA.Cad.IO
 			// into a string only after the entity ends, because the text arrives spread over many
 			// tags.
 			StringBuilder satTextBuilder = new StringBuilder(65536);
-			LoadCurrentCode();
+			AdvanceToken();
 
 			while (tagReader.GroupCode != 0)
 			{
@@ -1329,14 +1329,14 @@ namespace QUAVIRA.Cad.IO
 					string subclassMarker = (string)tagReader.Value;
 					if (subclassMarker == StringLookup.GetString(65695))
 					{
-						LoadCurrentCode();
+						AdvanceToken();
 						// A history id that directly follows this marker is consumed, and the
 						// stored value is always reset to 0.
 						if (tagReader.GroupCode == 350)
 						{
 							solid.HistoryId = (UInt64)tagReader.Value;
 							solid.HistoryId = 0ul;
-							LoadCurrentCode();
+							AdvanceToken();
 						}
 					}
 					else if (subclassMarker == StringLookup.GetString(65658))
@@ -1349,7 +1349,7 @@ namespace QUAVIRA.Cad.IO
 					}
 					else
 					{
-						LoadCurrentCode();
+						AdvanceToken();
 					}
 				}
 				else
@@ -1359,7 +1359,7 @@ namespace QUAVIRA.Cad.IO
 					if (!ReadModelerGeometryCode(fragmentBuilder, solid, satTextBuilder))
 					{
 						// Ignore.
-						LoadCurrentCode();
+						AdvanceToken();
 					}
 				}
 			}
@@ -1373,7 +1373,7 @@ namespace QUAVIRA.Cad.IO
 			documentBuilder.EntityBuilders.Add(fragmentBuilder);
 
 			StringBuilder satTextBuilder = new StringBuilder(65536);
-			LoadCurrentCode();
+			AdvanceToken();
 
 			while (tagReader.GroupCode != 0)
 			{
@@ -1390,7 +1390,7 @@ namespace QUAVIRA.Cad.IO
 					}
 					else
 					{
-						LoadCurrentCode();
+						AdvanceToken();
 					}
 				}
 				else
@@ -1398,7 +1398,7 @@ namespace QUAVIRA.Cad.IO
 					if (!ReadModelerGeometryCode(fragmentBuilder, region, satTextBuilder))
 					{
 						// Ignore.
-						LoadCurrentCode();
+						AdvanceToken();
 					}
 				}
 			}
@@ -1412,7 +1412,7 @@ namespace QUAVIRA.Cad.IO
 			documentBuilder.EntityBuilders.Add(fragmentBuilder);
 
 			StringBuilder satTextBuilder = new StringBuilder(65536);
-			LoadCurrentCode();
+			AdvanceToken();
 
 			while (tagReader.GroupCode != 0)
 			{
@@ -1429,7 +1429,7 @@ namespace QUAVIRA.Cad.IO
 					}
 					else
 					{
-						LoadCurrentCode();
+						AdvanceToken();
 					}
 				}
 				else
@@ -1437,7 +1437,7 @@ namespace QUAVIRA.Cad.IO
 					if (!ReadModelerGeometryCode(fragmentBuilder, body, satTextBuilder))
 					{
 						// Ignore.
-						LoadCurrentCode();
+						AdvanceToken();
 					}
 				}
 			}

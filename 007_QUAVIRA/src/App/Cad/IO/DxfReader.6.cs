@@ -20,14 +20,14 @@ namespace QUAVIRA.Cad.IO
     {
         internal void ReadModelerGeometry(EntityBuilder aBuilder, DxfModelerGeometry dxfObject, StringBuilder acisText)
         {
-            Expect(StringLookup.GetString(80141));
-            ReadGroup();
+            ExpectString(StringLookup.GetString(80141));
+            AdvanceToken();
 
             // Reading continues until the same subclass marker that Expect checked is reached.
-            while (!IsAtSubclassMarker(StringLookup.GetString(80141)))
+            while (!TryMatchString(StringLookup.GetString(80141)))
             {
                 if (!ReadModelerGeometryCode(aBuilder, dxfObject, acisText))
-                    ReadGroup();
+                    AdvanceToken();
             }
         }
 
@@ -58,7 +58,7 @@ namespace QUAVIRA.Cad.IO
                     return TryReadCommonGroup(aBuilder);
             }
 
-            ReadGroup();
+            AdvanceToken();
             return true;
         }
 
@@ -67,12 +67,12 @@ namespace QUAVIRA.Cad.IO
             EntityBuilder builder = new EntityBuilder(entity);
             documentBuilder.EntityBuilders.Add(builder);
 
-            ReadGroup();
+            AdvanceToken();
             
             while (tagReader.GroupCode != 0)
             {
                 if (!ReadXLineCode(builder, entity))
-                    ReadGroup();
+                    AdvanceToken();
             }
         }
 
@@ -117,7 +117,7 @@ namespace QUAVIRA.Cad.IO
                     return TryReadCommonGroup(aBuilder);
             }
 
-            ReadGroup();
+            AdvanceToken();
             return true;
         }
 
@@ -126,14 +126,14 @@ namespace QUAVIRA.Cad.IO
             EntityBuilder builder = new EntityBuilder(entity);
             documentBuilder.EntityBuilders.Add(builder);
 
-            ReadGroup();
+            AdvanceToken();
 
             DxfMLine.Segment segment = null;
             DxfMLine.Segment.Element element = null;
             while (tagReader.GroupCode != 0)
             {
                 if (!ReadMLineCode(builder, entity, ref segment, ref element))
-                    ReadGroup();
+                    AdvanceToken();
             }
         }
 
@@ -259,7 +259,7 @@ namespace QUAVIRA.Cad.IO
                     return TryReadCommonGroup(aBuilder);
             }
 
-            ReadGroup();
+            AdvanceToken();
             return true;
         }
 
@@ -268,7 +268,7 @@ namespace QUAVIRA.Cad.IO
             EntityBuilder builder = new EntityBuilder(entity);
             documentBuilder.EntityBuilders.Add(builder);
 
-            ReadGroup();
+            AdvanceToken();
 
             while (tagReader.GroupCode != 0)
             {
@@ -282,24 +282,24 @@ namespace QUAVIRA.Cad.IO
                     else if (subclassMarker == StringLookup.GetString(80617))
                         ReadSubEntity(builder);
                     else
-                        ReadGroup();
+                        AdvanceToken();
                 }
                 else if (!ReadLwPolylineCode(builder, entity))
                 {
-                    ReadGroup();
+                    AdvanceToken();
                 }
             }
         }
 
         private void ReadLwPolylineVertices(EntityBuilder aBuilder, DxfLwPolyline entity)
         {
-            Expect(StringLookup.GetString(80606));
+            ExpectString(StringLookup.GetString(80606));
 
-            ReadGroup();
-            while (!IsAtSubclassMarker(StringLookup.GetString(80606)))
+            AdvanceToken();
+            while (!TryMatchString(StringLookup.GetString(80606)))
             {
                 if (!ReadLwPolylineCode(aBuilder, entity))
-                    ReadGroup();
+                    AdvanceToken();
             }
         }
 
@@ -375,7 +375,7 @@ namespace QUAVIRA.Cad.IO
                     return TryReadCommonGroup(aBuilder);
             }
 
-            ReadGroup();
+            AdvanceToken();
             return true;
         }
 
@@ -387,12 +387,12 @@ namespace QUAVIRA.Cad.IO
             // then added to the document builders.
             EntityBuilder builder = new EntityBuilder(null);
 
-            ReadGroup();
+            AdvanceToken();
             
             while (tagReader.GroupCode != 0)
             {
                 if (!ReadPolylineCode(builder, properties))
-                    ReadGroup();
+                    AdvanceToken();
             }
 
             DxfPolylineBase entity = null;
@@ -433,7 +433,7 @@ namespace QUAVIRA.Cad.IO
                 ReadObjectHandles(entity.SeqEnd);
 
             builder.Entity = entity;
-            CompleteBuilder(builder);
+            RegisterBuilder(builder);
 
             documentBuilder.EntityBuilders.Add(builder);
 
@@ -493,7 +493,7 @@ namespace QUAVIRA.Cad.IO
                     return TryReadGroupWithData(aBuilder, aProperties);
             }
 
-            ReadGroup();
+            AdvanceToken();
             return true;
         }
 
@@ -692,13 +692,13 @@ namespace QUAVIRA.Cad.IO
                     // indices gets fewer corners. The sign of each index is kept as the corner's
                     // second argument, and the stored index is the absolute value.
                     if (vertexProperties.VertexIndex1 != 0)
-                        face.Corners.Add(new DxfMeshFace.Corner(VertexData.GetAbsoluteVertexIndex(vertexProperties.VertexIndex1), vertexProperties.VertexIndex1 > 0));
+                        face.Corners.Add(new DxfMeshFace.Corner(VertexData.ToZeroBasedIndex(vertexProperties.VertexIndex1), vertexProperties.VertexIndex1 > 0));
                     if (vertexProperties.VertexIndex2 != 0)
-                        face.Corners.Add(new DxfMeshFace.Corner(VertexData.GetAbsoluteVertexIndex(vertexProperties.VertexIndex2), vertexProperties.VertexIndex2 > 0));
+                        face.Corners.Add(new DxfMeshFace.Corner(VertexData.ToZeroBasedIndex(vertexProperties.VertexIndex2), vertexProperties.VertexIndex2 > 0));
                     if (vertexProperties.VertexIndex3 != 0)
-                        face.Corners.Add(new DxfMeshFace.Corner(VertexData.GetAbsoluteVertexIndex(vertexProperties.VertexIndex3), vertexProperties.VertexIndex3 > 0));
+                        face.Corners.Add(new DxfMeshFace.Corner(VertexData.ToZeroBasedIndex(vertexProperties.VertexIndex3), vertexProperties.VertexIndex3 > 0));
                     if (vertexProperties.VertexIndex4 != 0)
-                        face.Corners.Add(new DxfMeshFace.Corner(VertexData.GetAbsoluteVertexIndex(vertexProperties.VertexIndex4), vertexProperties.VertexIndex4 > 0));
+                        face.Corners.Add(new DxfMeshFace.Corner(VertexData.ToZeroBasedIndex(vertexProperties.VertexIndex4), vertexProperties.VertexIndex4 > 0));
 
                     builder.Entity = face;
                     entity.Faces.Add(face);
@@ -719,23 +719,23 @@ namespace QUAVIRA.Cad.IO
 
         private void ApplyEntityCommon(CommonEntityData aProperties, DxfEntity aCreatedEntity)
         {
-            aCreatedEntity.SetEntityFlags(aProperties.EntityFlags);
+            aCreatedEntity.SetPaperSpace(aProperties.PaperSpace);
             aCreatedEntity.Transparency = aProperties.Transparency;
-            aCreatedEntity.SetColorId(aProperties.ColorId);
+            aCreatedEntity.SetColor(aProperties.Color);
             // Layer and line type are stored by name and resolved later. A null name means the
             // entity keeps its default reference.
-            if (aProperties.LayerId != null)
-                layerNames.Add(new Pair<DxfEntity, string>(aCreatedEntity, aProperties.LayerId));
-            if (aProperties.LineTypeId != null)
-                lineTypeNames.Add(new Pair<DxfEntity, string>(aCreatedEntity, aProperties.LineTypeId));
-            aCreatedEntity.LineTypeScale = aProperties.LineTypeScale;
-            aCreatedEntity.SetTransparentColorId(aProperties.TransparentColorId);
-            aCreatedEntity.Visible = aProperties.Visible;
+            if (aProperties.LayerName != null)
+                layerNames.Add(new Pair<DxfEntity, string>(aCreatedEntity, aProperties.LayerName));
+            if (aProperties.LinetypeName != null)
+                lineTypeNames.Add(new Pair<DxfEntity, string>(aCreatedEntity, aProperties.LinetypeName));
+            aCreatedEntity.LineTypeScale = aProperties.LinetypeScale;
+            aCreatedEntity.Transparency = aProperties.Transparency;
+            aCreatedEntity.Visible = aProperties.IsVisible;
             aCreatedEntity.LineWeight = aProperties.LineWeight;
 
             // Any remaining data the properties collected is applied last, after the explicit
             // fields are set.
-            aProperties.ApplyTo(aCreatedEntity);
+            aProperties.ApplyExtendedData(aCreatedEntity);
         }
 
         private DxfVertex3D ReadVertex3D(VertexData aProperties)
@@ -768,7 +768,7 @@ namespace QUAVIRA.Cad.IO
 
         private void ReadObjectHandles(DxfHandledObject entity)
         {
-            ReadGroup();
+            AdvanceToken();
 
             while (tagReader.GroupCode != 0)
             {
@@ -781,21 +781,21 @@ namespace QUAVIRA.Cad.IO
 
                     // The builder is completed right after the handle is set, so the object can be
                     // looked up by that handle.
-                    CompleteBuilder(new HandledObjectBuilder(entity));
+                    RegisterBuilder(new HandledObjectBuilder(entity));
                 }
-                ReadGroup();
+                AdvanceToken();
             }
         }
 
         private VertexData ReadVertexData(EntityBuilder aBuilder)
         {
             VertexData properties = new VertexData();
-            ReadGroup();
+            AdvanceToken();
 
             while (tagReader.GroupCode != 0)
             {
                 if (!ReadVertexDataCode(aBuilder, properties))
-                    ReadGroup();
+                    AdvanceToken();
             }
 
             return properties;
@@ -853,7 +853,7 @@ namespace QUAVIRA.Cad.IO
                     return TryReadGroupWithData(aBuilder, properties);
             }
 
-            ReadGroup();
+            AdvanceToken();
             return true;
         }
 
@@ -862,7 +862,7 @@ namespace QUAVIRA.Cad.IO
             InsertBuilder builder = new InsertBuilder(entity);
             documentBuilder.EntityBuilders.Add(builder);
 
-            ReadGroup();
+            AdvanceToken();
 
             while (tagReader.GroupCode != 0)
             {
@@ -876,12 +876,12 @@ namespace QUAVIRA.Cad.IO
                     else if (subclassMarker == StringLookup.GetString(79001))
                         ReadSubEntity(builder);
                     else
-                        ReadGroup();
+                        AdvanceToken();
                     continue;
                 }
 
                 if (!ReadInsertCode(builder, entity))
-                    ReadGroup();
+                    AdvanceToken();
             }
 
             // Attributes and the sequence end are read only when group 66 was 1. Otherwise the
@@ -902,25 +902,25 @@ namespace QUAVIRA.Cad.IO
 
         private void ReadInsertSubclass(InsertBuilder aBuilder, DxfInsert entity)
         {
-            Expect(StringLookup.GetString(78975));
-            ReadGroup();
+            ExpectString(StringLookup.GetString(78975));
+            AdvanceToken();
 
-            while (!IsAtSubclassMarker(StringLookup.GetString(78975)))
+            while (!TryMatchString(StringLookup.GetString(78975)))
             {
                 if (!ReadInsertCode(aBuilder, entity))
-                    ReadGroup();
+                    AdvanceToken();
             }
         }
 
         private void ReadInsertAttributes(InsertBuilder aBuilder, DxfInsert entity)
         {
-            Expect(StringLookup.GetString(78938));
-            ReadGroup();
+            ExpectString(StringLookup.GetString(78938));
+            AdvanceToken();
 
-            while (!IsAtSubclassMarker(StringLookup.GetString(78938)))
+            while (!TryMatchString(StringLookup.GetString(78938)))
             {
                 if (!ReadInsertCode(aBuilder, entity))
-                    ReadGroup();
+                    AdvanceToken();
             }
         }
 
@@ -1010,7 +1010,7 @@ namespace QUAVIRA.Cad.IO
                     return TryReadCommonGroup(aBuilder);
             }
 
-            ReadGroup();
+            AdvanceToken();
             return true;
         }
 
@@ -1020,17 +1020,17 @@ namespace QUAVIRA.Cad.IO
 
             DimensionBuilder builder = new DimensionBuilder(null);
 
-            ReadGroup();
+            AdvanceToken();
 
             while (tagReader.GroupCode != 0)
             {
                 if (!ReadCommonDimensionTag(builder, dimensionProperties))
-                    ReadGroup();
+                    AdvanceToken();
             }
 
             DxfDimension entity = null;
 
-            switch ((DimensionType) (dimensionProperties.TypeFlag & 0x07))
+            switch ((DimensionType) (dimensionProperties.Flags & 0x07))
             {
                 case DimensionType.Linear:
                     entity = CreateLinearDimension(dimensionProperties);
@@ -1062,10 +1062,10 @@ namespace QUAVIRA.Cad.IO
 
             // The dimension style is recorded by name for later resolution, even when the name is
             // null.
-            dimensionStyleNames.Add(new Pair<DxfDimension, string>(entity, dimensionProperties.StyleName));
+            dimensionStyleNames.Add(new Pair<DxfDimension, string>(entity, dimensionProperties.BlockName));
 
             builder.Entity = entity;
-            CompleteBuilder(builder);
+            RegisterBuilder(builder);
 
             documentBuilder.EntityBuilders.Add(builder);
 
@@ -1076,7 +1076,7 @@ namespace QUAVIRA.Cad.IO
         {
             DxfDimension.Arc arc = new DxfDimension.Arc(model);
             DimensionBuilder builder = new DimensionBuilder(arc);
-            ReadGroup();
+            AdvanceToken();
 
             Point3D? position = null;
 
@@ -1103,17 +1103,17 @@ namespace QUAVIRA.Cad.IO
                     }
                     else
                     {
-                        ReadGroup();
+                        AdvanceToken();
                     }
                 }
                 else
                 {
                     // Groups outside a known subclass are skipped without being interpreted.
-                    ReadGroup();
+                    AdvanceToken();
                 }
             }
             
-            CompleteBuilder(builder);
+            RegisterBuilder(builder);
             documentBuilder.EntityBuilders.Add(builder);
 
             return arc;
@@ -1121,13 +1121,13 @@ namespace QUAVIRA.Cad.IO
 
         private void ReadArcPoint(DimensionBuilder aBuilder, DxfDimension arc, ref Point3D? position)
         {
-            Expect(StringLookup.GetString(79323));
-            ReadGroup();
+            ExpectString(StringLookup.GetString(79323));
+            AdvanceToken();
 
-            while (!IsAtSubclassMarker(StringLookup.GetString(79323)))
+            while (!TryMatchString(StringLookup.GetString(79323)))
             {
                 if (!ReadDimensionTag(aBuilder, arc, ref position))
-                    ReadGroup();
+                    AdvanceToken();
             }
         }
     }

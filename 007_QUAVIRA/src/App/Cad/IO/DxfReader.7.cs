@@ -307,7 +307,7 @@ namespace QUAVIRA.Cad.IO
                         {
                             var msg = new DxfMessage(DxfStatus.DimStyleAlreadySet, Severity.Warning);
                             msg.Parameters.Add(StringLookup.GetString(79197), dimstyle.Handle);
-                            msg.Parameters.Add(StringLookup.GetString(79174), context.CurrentBlockName);
+                            msg.Parameters.Add(StringLookup.GetString(79174), context.Location);
                             msg.Parameters.Add(StringLookup.GetString(79181), name);
                             messages.Add(msg);
                         }
@@ -322,7 +322,7 @@ namespace QUAVIRA.Cad.IO
         }
         if (processed)
         {
-            ReadNextPair();
+            AdvanceToken();
         }
         return true;
     }
@@ -507,7 +507,7 @@ namespace QUAVIRA.Cad.IO
                     {
                         var msg = new DxfMessage(DxfStatus.DimStyleAlreadySet, Severity.Warning);
                         msg.Parameters.Add(StringLookup.GetString(79543), dimstyle.Handle);
-                        msg.Parameters.Add(StringLookup.GetString(79536), context.CurrentBlockName);
+                        msg.Parameters.Add(StringLookup.GetString(79536), context.Location);
                         msg.Parameters.Add(StringLookup.GetString(79527), name);
                         messages.Add(msg);
                     }
@@ -523,7 +523,7 @@ namespace QUAVIRA.Cad.IO
             case 70:
                 break;
         }
-        ReadNextPair();
+        AdvanceToken();
         return true;
     }
 
@@ -531,14 +531,14 @@ namespace QUAVIRA.Cad.IO
     private void ReadArcDimensionBody(DimensionBuilder builder, DxfDimension.Arc arc)
     {
         // Validates that the reader sits on this subclass marker, and the next line steps past it.
-        CheckStartSubclassMarker(StringLookup.GetString(79496));
-        ReadNextPair();
+        ExpectString(StringLookup.GetString(79496));
+        AdvanceToken();
 
-        while (!IsSubclassMarker(StringLookup.GetString(79496)))
+        while (!TryMatchString(StringLookup.GetString(79496)))
         {
             if (!ReadArcDimensionTag(builder, arc))
             {
-                ReadNextPair();
+                AdvanceToken();
             }
         }
     }
@@ -701,7 +701,7 @@ namespace QUAVIRA.Cad.IO
                 return processed;
         }
 
-        ReadNextPair();
+        AdvanceToken();
         return true;
     }
 
@@ -838,7 +838,7 @@ namespace QUAVIRA.Cad.IO
     {
         var builder = new EntityBuilder(circle);
         documentBuilder.EntityBuilders.Add(builder);
-        ReadNextPair();
+        AdvanceToken();
         while (tagReader.GroupCode != 0)
         {
             // Group 100 markers route to the subclass readers. Unknown markers are skipped, and
@@ -856,25 +856,25 @@ namespace QUAVIRA.Cad.IO
                 }
                 else
                 {
-                    ReadNextPair();
+                    AdvanceToken();
                 }
             }
             else if (!ReadCircleTag(builder, circle))
             {
-                ReadNextPair();
+                AdvanceToken();
             }
         }
     }
 
     private void ReadCircleSubclassData(EntityBuilder builder, DxfCircle circle)
     {
-        CheckStartSubclassMarker(StringLookup.GetString(79370));
-        ReadNextPair();
-        while (!IsSubclassMarker(StringLookup.GetString(79370)))
+        ExpectString(StringLookup.GetString(79370));
+        AdvanceToken();
+        while (!TryMatchString(StringLookup.GetString(79370)))
         {
             if (!ReadCircleTag(builder, circle))
             {
-                ReadNextPair();
+                AdvanceToken();
             }
         }
     }
@@ -950,7 +950,7 @@ namespace QUAVIRA.Cad.IO
             default:
                 return TryReadCommonGroup(builder);
         }
-        ReadNextPair();
+        AdvanceToken();
         return true;
     }
 
@@ -962,7 +962,7 @@ namespace QUAVIRA.Cad.IO
     {
         var builder = new EntityBuilder(arc);
         documentBuilder.EntityBuilders.Add(builder);
-        ReadNextPair();
+        AdvanceToken();
         while (tagReader.GroupCode != 0)
         {
             if (tagReader.GroupCode == 100)
@@ -982,38 +982,38 @@ namespace QUAVIRA.Cad.IO
                 }
                 else
                 {
-                    ReadNextPair();
+                    AdvanceToken();
                 }
             }
             else if (!ReadArcTag(builder, arc))
             {
-                ReadNextPair();
+                AdvanceToken();
             }
         }
     }
 
     private void ReadCircleBaseData(EntityBuilder builder, DxfArc arc)
     {
-        CheckStartSubclassMarker(StringLookup.GetString(79825));
-        ReadNextPair();
-        while (!IsSubclassMarker(StringLookup.GetString(79825)))
+        ExpectString(StringLookup.GetString(79825));
+        AdvanceToken();
+        while (!TryMatchString(StringLookup.GetString(79825)))
         {
             if (!ReadArcTag(builder, arc))
             {
-                ReadNextPair();
+                AdvanceToken();
             }
         }
     }
 
     private void ReadArcSubclassData(EntityBuilder builder, DxfArc arc)
     {
-        CheckStartSubclassMarker(StringLookup.GetString(79833));
-        ReadNextPair();
-        while (!IsSubclassMarker(StringLookup.GetString(79833)))
+        ExpectString(StringLookup.GetString(79833));
+        AdvanceToken();
+        while (!TryMatchString(StringLookup.GetString(79833)))
         {
             if (!ReadArcTag(builder, arc))
             {
-                ReadNextPair();
+                AdvanceToken();
             }
         }
     }
@@ -1064,7 +1064,7 @@ namespace QUAVIRA.Cad.IO
             default:
                 return ReadCircleTag(builder, arc);
         }
-        ReadNextPair();
+        AdvanceToken();
         return true;
     }
 
@@ -1076,7 +1076,7 @@ namespace QUAVIRA.Cad.IO
     {
         var builder = new EntityBuilder(ellipse);
         documentBuilder.EntityBuilders.Add(builder);
-        ReadNextPair();
+        AdvanceToken();
         while (tagReader.GroupCode != 0)
         {
             if (tagReader.GroupCode == 100)
@@ -1092,25 +1092,25 @@ namespace QUAVIRA.Cad.IO
                 }
                 else
                 {
-                    ReadNextPair();
+                    AdvanceToken();
                 }
             }
             else if (!ReadEllipseTag(builder, ellipse))
             {
-                ReadNextPair();
+                AdvanceToken();
             }
         }
     }
 
     private void ReadEllipseSubclassData(EntityBuilder builder, DxfEllipse ellipse)
     {
-        CheckStartSubclassMarker(StringLookup.GetString(79783));
-        ReadNextPair();
-        while (!IsSubclassMarker(StringLookup.GetString(79783)))
+        ExpectString(StringLookup.GetString(79783));
+        AdvanceToken();
+        while (!TryMatchString(StringLookup.GetString(79783)))
         {
             if (!ReadEllipseTag(builder, ellipse))
             {
-                ReadNextPair();
+                AdvanceToken();
             }
         }
     }
@@ -1215,7 +1215,7 @@ namespace QUAVIRA.Cad.IO
             default:
                 return TryReadCommonGroup(builder);
         }
-        ReadNextPair();
+        AdvanceToken();
         return true;
     }
 
@@ -1227,12 +1227,12 @@ namespace QUAVIRA.Cad.IO
     {
         var builder = new EntityBuilder(image);
         documentBuilder.EntityBuilders.Add(builder);
-        ReadNextPair();
+        AdvanceToken();
         while (tagReader.GroupCode != 0)
         {
             if (!ReadRasterImageTag(builder, image))
             {
-                ReadNextPair();
+                AdvanceToken();
             }
         }
         // acad adds the first point of the boundary vertices also as the last. Delete that last one due to that.
@@ -1420,7 +1420,7 @@ namespace QUAVIRA.Cad.IO
                 break;
         }
 
-        ReadNextPair();
+        AdvanceToken();
         return true;
     }
 
@@ -1432,7 +1432,7 @@ namespace QUAVIRA.Cad.IO
     {
         var builder = new ShapeLinks(shape);
         documentBuilder.EntityBuilders.Add(builder);
-        ReadNextPair();
+        AdvanceToken();
         while (tagReader.GroupCode != 0)
         {
             if (tagReader.GroupCode == 100)
@@ -1448,14 +1448,14 @@ namespace QUAVIRA.Cad.IO
                 }
                 else
                 {
-                    ReadNextPair();
+                    AdvanceToken();
                 }
             }
             else
             {
                 if (!ReadShapeTag(builder, shape))
                 {
-                    ReadNextPair();
+                    AdvanceToken();
                 }
             }
         }
@@ -1463,13 +1463,13 @@ namespace QUAVIRA.Cad.IO
 
     private void ReadShapeSubclassData(ShapeLinks builder, DxfShape shape)
     {
-        CheckStartSubclassMarker(StringLookup.GetString(76030));
-        ReadNextPair();
-        while (!IsSubclassMarker(StringLookup.GetString(76030)))
+        ExpectString(StringLookup.GetString(76030));
+        AdvanceToken();
+        while (!TryMatchString(StringLookup.GetString(76030)))
         {
             if (!ReadShapeTag(builder, shape))
             {
-                ReadNextPair();
+                AdvanceToken();
             }
         }
     }
@@ -1570,7 +1570,7 @@ namespace QUAVIRA.Cad.IO
             default:
                 return TryReadCommonGroup(builder);
         }
-        ReadNextPair();
+        AdvanceToken();
         return true;
     }
   }

@@ -70,9 +70,9 @@ public partial class DxfReader : IDisposable
     /// </summary>
     private void ReadSolidSubclass(EntityBuilder builder, DxfSolid solid, Point3D?[] points)
     {
-        ppv(StringLookup.GetString(75911));
+        ExpectString(StringLookup.GetString(75911));
         AdvanceToken();
-        while (!ppw(StringLookup.GetString(75911)))
+        while (!TryMatchString(StringLookup.GetString(75911)))
         {
             if (!TrySetSolidValue(builder, solid, points))
             {
@@ -197,9 +197,9 @@ public partial class DxfReader : IDisposable
 
     private void ReadTextSubclass(EntityBuilder builder, DxfText text, int verticalAlignGroupCode)
     {
-        ppv(StringLookup.GetString(76245));
+        ExpectString(StringLookup.GetString(76245));
         AdvanceToken();
-        while (!ppw(StringLookup.GetString(76245)))
+        while (!TryMatchString(StringLookup.GetString(76245)))
         {
             if (!TrySetTextValue(builder, text, verticalAlignGroupCode))
             {
@@ -371,9 +371,9 @@ public partial class DxfReader : IDisposable
 
     private void ReadAttributeDefinitionSubclass(EntityBuilder builder, DxfAttributeDefinition attdef)
     {
-        ppv(StringLookup.GetString(76349));
+        ExpectString(StringLookup.GetString(76349));
         AdvanceToken();
-        while (!ppw(StringLookup.GetString(76349)))
+        while (!TryMatchString(StringLookup.GetString(76349)))
         {
             if (!TrySetAttributeDefinitionValue(builder, attdef))
             {
@@ -440,9 +440,9 @@ public partial class DxfReader : IDisposable
 
     private void ReadAttributeSubclass(EntityBuilder builder, DxfAttribute attrib)
     {
-        ppv(StringLookup.GetString(76691));
+        ExpectString(StringLookup.GetString(76691));
         AdvanceToken();
-        while (!ppw(StringLookup.GetString(76691)))
+        while (!TryMatchString(StringLookup.GetString(76691)))
         {
             if (!TrySetAttributeValue(builder, attrib))
             {
@@ -554,9 +554,9 @@ public partial class DxfReader : IDisposable
 
     private void ReadMTextSubclass(EntityBuilder builder, DxfMText mtext)
     {
-        ppv(StringLookup.GetString(76614));
+        ExpectString(StringLookup.GetString(76614));
         AdvanceToken();
-        while (!ppw(StringLookup.GetString(76614)))
+        while (!TryMatchString(StringLookup.GetString(76614)))
         {
             if (!TrySetMTextValue(builder, mtext))
             {
@@ -867,9 +867,9 @@ public partial class DxfReader : IDisposable
 
     private void Read3DFaceSubclass(EntityBuilder builder, Dxf3DFace face, Point3D?[] points)
     {
-        ppv(StringLookup.GetString(76600));
+        ExpectString(StringLookup.GetString(76600));
         AdvanceToken();
-        while (!ppw(StringLookup.GetString(76600)))
+        while (!TryMatchString(StringLookup.GetString(76600)))
         {
             if (!TrySet3DFaceValue(builder, face, points))
             {
@@ -972,9 +972,9 @@ public partial class DxfReader : IDisposable
 
     private void ReadHatchSubclass(HatchBuilder builder, DxfHatch hatch, ref Point3D? elevationPoint, ref bool isFirstEdge, ref DxfGradientColor gradientInfo)
     {
-        ppv(StringLookup.GetString(76997));
+        ExpectString(StringLookup.GetString(76997));
         AdvanceToken();
-        while (!ppw(StringLookup.GetString(76997)))
+        while (!TryMatchString(StringLookup.GetString(76997)))
         {
             if (!ParseHatchTag(builder, hatch, ref elevationPoint, ref isFirstEdge, ref gradientInfo))
             {

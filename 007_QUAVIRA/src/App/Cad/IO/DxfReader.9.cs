@@ -33,7 +33,7 @@ namespace QUAVIRA.Cad.IO
 					// tag after it and owns the stream position afterwards; movenext is cleared so
 					// the shared MoveNext at the end does not skip a tag.
 					ushort definitionCount = (ushort)(short)tagReader.Value;
-					movenext = false; MoveNext();
+					movenext = false; AdvanceToken();
 					hatch.CreatePattern();
 					hatch.Pattern.DxfReadPatternLines(this, definitionCount);
 					break;
@@ -41,7 +41,7 @@ namespace QUAVIRA.Cad.IO
 					// Same hand-off as the pattern: ReadBoundaryPaths expects to start on the
 					// first 92 tag and leaves the reader on the first tag it does not consume.
 					int pathsCount = (int)tagReader.Value;
-					movenext = false; MoveNext();
+					movenext = false; AdvanceToken();
 					ReadBoundaryPaths(builderDepth, hatch, pathsCount);
 					break;
 				case 10:
@@ -184,7 +184,7 @@ namespace QUAVIRA.Cad.IO
 			}
 			if (movenext)
 			{
-				MoveNext();
+				AdvanceToken();
 			}
 			return true;
 		}
@@ -226,12 +226,12 @@ namespace QUAVIRA.Cad.IO
 			if ((boundaryPath.Type & BoundaryPathType.Polyline) == BoundaryPathType.Polyline)
 			{
 				boundaryPath.PolylineData = new DxfHatch.BoundaryPath.Polyline();
-				MoveNext();
+				AdvanceToken();
 				boundaryPath.PolylineData.DxfReadProperties(this);
 			}
 			else
 			{
-				MoveNext();
+				AdvanceToken();
 			}
 			// The loop ends on the first tag that is not 93, 97 or 330, leaving the reader
 			// positioned on it for the caller.
@@ -242,16 +242,16 @@ namespace QUAVIRA.Cad.IO
 				{
 					case 93:
 						int edgeCount = (int)tagReader.Value;
-						MoveNext();
+						AdvanceToken();
 						boundaryPath.DxfReadEdgesProperties(edgeCount, this);
 						break;
 					case 97:
 						// The 97 value is skipped; only the 330 handles that follow are kept.
-						MoveNext();
+						AdvanceToken();
 						break;
 					case 330:
 						builderDepth.AddBoundaryHandle((ulong)tagReader.Value);
-						MoveNext();
+						AdvanceToken();
 						break;
 					default:
 						goodGohan = false;

@@ -29,7 +29,7 @@ namespace QUAVIRA.Cad.IO
                 // skipped one at a time.
                 if (tagReader.GroupCode != 0)
                 {
-                    NextGroupCodeValue();
+                    AdvanceToken();
                     continue;
                 }
 
@@ -73,20 +73,20 @@ namespace QUAVIRA.Cad.IO
                         ReadCircle((DxfCircle) entity);
                         break;
                     case "DGNUNDERLAY":
-                        entity = ReadHandledObject<DxfUnderlayReference.Dgn>();
+                        entity = CreateEntity<DxfUnderlayReference.Dgn>();
                         break;
                     case "DIMENSION":
                         entity = ReadDimension();
                         break;
                     case "DWFUNDERLAY":
-                        entity = ReadHandledObject<DxfUnderlayReference.Dwf>();
+                        entity = CreateEntity<DxfUnderlayReference.Dwf>();
                         break;
                     case "ELLIPSE":
                         entity = new DxfEllipse();
                         ReadEllipse((DxfEllipse) entity);
                         break;
                     case "EXTRUDEDSURFACE":
-                        entity = ReadHandledObject<DxfSurface.Extruded>();
+                        entity = CreateEntity<DxfSurface.Extruded>();
                         break;
                     case "HATCH":
                         var hatch = new DxfHatch();
@@ -109,21 +109,21 @@ namespace QUAVIRA.Cad.IO
                         ReadLeader((DxfLeader) entity);
                         break;
                     case "LIGHT":
-                        entity = ReadHandledObject<DxfLight>();
+                        entity = CreateEntity<DxfLight>();
                         break;
                     case "LINE":
                         entity = new DxfLine();
                         ReadLine((DxfLine) entity);
                         break;
                     case "LOFTEDSURFACE":
-                        entity = ReadHandledObject<DxfSurface.Lofted>();
+                        entity = CreateEntity<DxfSurface.Lofted>();
                         break;
                     case "LWPOLYLINE":
                         entity = new DxfLwPolyline();
                         ReadLwPolyline((DxfLwPolyline) entity);
                         break;
                     case "MESH":
-                        entity = ReadHandledObject<DxfMesh>();
+                        entity = CreateEntity<DxfMesh>();
                         break;
                     case "MULTILEADER":
                         entity = ReadEntityWithBuilder(new DxfMLeader());
@@ -138,10 +138,10 @@ namespace QUAVIRA.Cad.IO
                         ReadOle(ole);
                         break;
                     case "PDFUNDERLAY":
-                        entity = ReadHandledObject<DxfUnderlayReference.Pdf>();
+                        entity = CreateEntity<DxfUnderlayReference.Pdf>();
                         break;
                     case "PLANESURFACE":
-                        entity = ReadHandledObject<DxfSurface.Plane>();
+                        entity = CreateEntity<DxfSurface.Plane>();
                         break;
                     case "POINT":
                         entity = new DxfPoint();
@@ -159,7 +159,7 @@ namespace QUAVIRA.Cad.IO
                         ReadRegion((DxfRegion) entity);
                         break;
                     case "REVOLVEDSURFACE":
-                        entity = ReadHandledObject<DxfSurface.Revolved>();
+                        entity = CreateEntity<DxfSurface.Revolved>();
                         break;
                     case "SHAPE":
                         entity = new DxfShape();
@@ -170,13 +170,13 @@ namespace QUAVIRA.Cad.IO
                         ReadSolid((DxfSolid) entity);
                         break;
                     case "SPLINE":
-                        entity = ReadHandledObject<DxfSpline>();
+                        entity = CreateEntity<DxfSpline>();
                         break;
                     case "SURFACE":
-                        entity = ReadHandledObject<DxfSurface>();
+                        entity = CreateEntity<DxfSurface>();
                         break;
                     case "SWEPTSURFACE":
-                        entity = ReadHandledObject<DxfSurface.Swept>();
+                        entity = CreateEntity<DxfSurface.Swept>();
                         break;
                     case "TEXT":
                         entity = new DxfText();
@@ -228,7 +228,7 @@ namespace QUAVIRA.Cad.IO
                         }
                         else if (entityName == StringLookup.GetString(70815))
                         {
-                            entity = ReadHandledObject<DxfSection>();
+                            entity = CreateEntity<DxfSection>();
                         }
                         else if (entityName == StringLookup.GetString(70938))
                         {
@@ -297,7 +297,7 @@ namespace QUAVIRA.Cad.IO
             
             // Moves past the group 0 name tag, so the entity's own reader starts on its first
             // property tag.
-            NextGroupCodeValue();
+            AdvanceToken();
             entity.ReadDxf(this, entityBuilder);
 
             return entity;
@@ -327,7 +327,7 @@ namespace QUAVIRA.Cad.IO
             // The placeholder entity gives the common-property readers somewhere to write; the
             // entity itself is never added to the model.
             EntityBuilder entityBuilder = new EntityBuilder(new DxfUnknownEntity());
-            NextGroupCodeValue();
+            AdvanceToken();
             
             // Every tag up to the next group 0 belongs to this record, so the loop reads or skips
             // each one and stops on the next record's name.
@@ -338,27 +338,27 @@ namespace QUAVIRA.Cad.IO
                     if ((string)tagReader.Value == DxfSubclassMarker.AcDbEntity)
                         ReadSubEntity(entityBuilder);
                     else
-                        NextGroupCodeValue();
+                        AdvanceToken();
                 }
                 else if (!TryReadCommonGroup(entityBuilder))
-                    NextGroupCodeValue();
+                    AdvanceToken();
             }
             // Called after the loop, so the builder sees any handle read from group 5.
-            SetBuilderHandle(entityBuilder);
+            RegisterBuilder(entityBuilder);
         }
 
         internal void ReadSubEntity(EntityBuilder entityBuilder)
         {
             // Must be called while the reader is on the AcDbEntity marker tag, because the marker
             // is checked before the reader advances.
-            CheckSubclassMarker(DxfSubclassMarker.AcDbEntity);
-            NextGroupCodeValue();
+            ExpectString(DxfSubclassMarker.AcDbEntity);
+            AdvanceToken();
             // Each pass either reads a tag or skips it, so the loop always advances and ends at
             // the next subclass marker or record.
-            while (!AtSubclassEnd(DxfSubclassMarker.AcDbEntity))
+            while (!TryMatchString(DxfSubclassMarker.AcDbEntity))
             {
                 if (!TryReadCommonGroup(entityBuilder))
-                    NextGroupCodeValue();
+                    AdvanceToken();
             }
         }
 
@@ -369,7 +369,7 @@ namespace QUAVIRA.Cad.IO
         internal bool TryReadCommonGroup(EntityBuilder entityBuilder)
         {
             DxfReader.EntityPropertyBinder lineHandler = new DxfReader.EntityPropertyBinder();
-            lineHandler.entity = entityBuilder.Entity;
+            lineHandler.Entity = entityBuilder.Entity;
 
             switch (tagReader.GroupCode)
             {
@@ -380,17 +380,17 @@ namespace QUAVIRA.Cad.IO
                     DxfLayer layer;
 
                     if (model.Layers.TryGetValue(layerName, out layer))
-                        lineHandler.entity.Layer = layer;
+                        lineHandler.Entity.Layer = layer;
                     else
                     {
                         // Add to pending list of entities where the layer has yet to be set.
                         layerNames.Add(
-                            new Pair<DxfEntity, string>(lineHandler.entity, layerName));
+                            new Pair<DxfEntity, string>(lineHandler.Entity, layerName));
                     }
                     break;
                 case 5:
                     string handleString = (string) tagReader.Value;
-                    lineHandler.entity.SetHandle(handleString);
+                    lineHandler.Entity.SetHandle(handleString);
                     // The builder is registered under its handle only when a group 5 tag appears,
                     // so records without a handle are not indexed by handle.
                     documentBuilder.AddEntityBuilder(entityBuilder);
@@ -399,30 +399,30 @@ namespace QUAVIRA.Cad.IO
                     entityBuilder.LineTypeName = (string) tagReader.Value;
                     break;
                 case 48:
-                    lineHandler.entity.LineTypeScale = (double) tagReader.Value;
+                    lineHandler.Entity.LineTypeScale = (double) tagReader.Value;
                     break;
                 case 60:
                     // Group 60 holds 1 for invisible; any other value, including 0, means visible.
-                    lineHandler.entity.Visible = ((short) tagReader.Value != 1);
+                    lineHandler.Entity.Visible = ((short) tagReader.Value != 1);
                     break;
                 case 62:
                     short colorIndex = (short) tagReader.Value;
-                    lineHandler.entity.SetColor(EntityColor.CreateFromColorIndex(colorIndex));
+                    lineHandler.Entity.SetColor(EntityColor.CreateFromColorIndex(colorIndex));
                     break;
                 case 67:
                     // Only a value of 1 turns paper space on; a 0 leaves the current setting as it
                     // is.
                     if ((short) tagReader.Value == 1)
-                        lineHandler.entity.SetPaperSpace(true);
+                        lineHandler.Entity.SetPaperSpace(true);
                     break;
                 case 370:
-                    lineHandler.entity.LineWeight = tagReader.ShortValue;
+                    lineHandler.Entity.LineWeight = tagReader.ShortValue;
                     break;
                 // Group 420 is read after group 62 in this switch, so whichever color tag comes
                 // later in the file sets the final color.
                 case 420:
                     int rgb = (int) tagReader.Value;
-                    lineHandler.entity.SetColor(EntityColor.CreateFromRgb(rgb));
+                    lineHandler.Entity.SetColor(EntityColor.CreateFromRgb(rgb));
                     break;
                 case 430:
                     entityBuilder.ColorName = (string) tagReader.Value;
@@ -430,10 +430,10 @@ namespace QUAVIRA.Cad.IO
                 case 440:
                     // The signed value is reinterpreted as unsigned with its bits unchanged, so
                     // negative file values become large unsigned values and do not throw.
-                    lineHandler.entity.Transparency = new Transparency((uint) (int) tagReader.Value);
+                    lineHandler.Entity.Transparency = new Transparency((uint) (int) tagReader.Value);
                     break;
                 case 390:
-                    ReadObjectReference(lineHandler.SetPlotStyle);
+                    ReadObjectHandle(lineHandler.AssignPlotStyle);
                     break;
                 case 347:
                     entityBuilder.MaterialHandle = (ulong) tagReader.Value;
@@ -445,9 +445,9 @@ namespace QUAVIRA.Cad.IO
                 default:
                     // Tags that are not common go to the entity, which decides whether it uses
                     // them and whether it advances the reader.
-                    return lineHandler.entity.TryReadDxfGroup(this, entityBuilder);
+                    return lineHandler.Entity.TryReadDxfGroup(this, entityBuilder);
             }
-            NextGroupCodeValue();
+            AdvanceToken();
             return true;
         }
 
@@ -464,37 +464,37 @@ namespace QUAVIRA.Cad.IO
             switch (tagReader.GroupCode)
             {
                 case 8:
-                    lineHandler.layerName = (string)tagReader.Value;
+                    lineHandler.LayerName = (string)tagReader.Value;
                     break;
                 case 6:
-                    lineHandler.lineType = (string) tagReader.Value;
+                    lineHandler.LinetypeName = (string) tagReader.Value;
                     break;
                 case 48:
-                    lineHandler.lineTypeScale = (double) tagReader.Value;
+                    lineHandler.LinetypeScale = (double) tagReader.Value;
                     break;
                 case 60:
-                    lineHandler.visible = ((short) tagReader.Value != 1);
+                    lineHandler.IsVisible = ((short) tagReader.Value != 1);
                     break;
                 case 62:
                     short colorIndex = (short) tagReader.Value;
-                    lineHandler.color = EntityColor.CreateFromColorIndex(colorIndex);
+                    lineHandler.Color = EntityColor.CreateFromColorIndex(colorIndex);
                     break;
                 case 67:
                     if ((short) tagReader.Value == 1)
-                        lineHandler.paperSpace = true;
+                        lineHandler.PaperSpace = true;
                     break;
                 case 370:
-                    lineHandler.lineWeight = tagReader.ShortValue;
+                    lineHandler.LineWeight = tagReader.ShortValue;
                     break;
                 case 420:
                     int rgb = (int) tagReader.Value;
-                    lineHandler.color = EntityColor.CreateFromRgb(rgb);
+                    lineHandler.Color = EntityColor.CreateFromRgb(rgb);
                     break;
                 case 430:
                     entityBuilder.ColorName = (string) tagReader.Value;
                     break;
                 case 440:
-                    lineHandler.transparency = new Transparency((uint) (int) tagReader.Value);
+                    lineHandler.Transparency = new Transparency((uint) (int) tagReader.Value);
                     break;
                 case 390:
                     entityBuilder.PlotStyleHandle = (ulong) tagReader.Value;
@@ -506,7 +506,7 @@ namespace QUAVIRA.Cad.IO
                     // Here the handle string is parsed to a number, while the other reader passes
                     // the string to the entity.
                     ulong handle = DxfHandledObject.Parse((string) tagReader.Value);
-                    lineHandler.handle = handle;
+                    lineHandler.Handle = handle;
                     break;
                 case 102:
                     DxfHandledObject.ReadExtensionDictionary(this, entityBuilder);
@@ -522,7 +522,7 @@ namespace QUAVIRA.Cad.IO
                     model.AppIds.TryGetValue(appIdName, out appId);
                     DxfExtendedData extData = new DxfExtendedData(appId,
                         DxfExtendedData.ValueCollection.Read(entityBuilder, this));
-                    lineHandler.extendedDatas.Add(extData);
+                    lineHandler.ExtendedData.Add(extData);
                     nextGroupCodeValue = false; // Already advanced.
                     break;
                 case 92:
@@ -532,7 +532,7 @@ namespace QUAVIRA.Cad.IO
                     return false;
             }
             if (nextGroupCodeValue)
-                NextGroupCodeValue();
+                AdvanceToken();
             return true;
         }
 
@@ -606,7 +606,7 @@ namespace QUAVIRA.Cad.IO
             var message = new DxfMessage(DxfStatus.DxfDiscardedUnexpectedGroupCode, Severity.Warning,
                 StringTable.DxfUnexpectedGroupCode, tagReader.GroupCode);
             message.Parameters.Add(StringTable.DxfUnexpectedGroupCodeValue, tagReader.Value);
-            message.Parameters.Add(StringTable.DxfFileLineNumber, context.LineNumber);
+            message.Parameters.Add(StringTable.DxfFileLineNumber, context.Location);
             messages.Add(message);
         }
         
@@ -615,7 +615,7 @@ namespace QUAVIRA.Cad.IO
             var pointBuilder = new EntityBuilder(entity);
             documentBuilder.EntityBuilders.Add(pointBuilder);
             
-            NextGroupCodeValue();
+            AdvanceToken();
             while (tagReader.GroupCode != 0)
             {
                 if (tagReader.GroupCode == 100)
@@ -626,26 +626,24 @@ namespace QUAVIRA.Cad.IO
                     else if (subclassMarker == DxfSubclassMarker.AcDbEntity)
                         ReadSubEntity(pointBuilder);
                     else
-                        NextGroupCodeValue();
+                        AdvanceToken();
                 }
                 else if (!TryReadPointGroup(pointBuilder, entity))
                 {
-                    NextGroupCodeValue();
+                    AdvanceToken();
                 }
             }
         }
         
         private void ReadPointSubclassData(EntityBuilder pointBuilder, DxfPoint point)
         {
-            // This checks for the point-extrusion marker, not the point marker the caller tested,
-            // and the loop ends at that same marker.
-            CheckSubclassMarker(DxfSubclassMarker.AcDbPointExtrusion);
-            NextGroupCodeValue();
+            ExpectString(DxfSubclassMarker.AcDbPoint);
+            AdvanceToken();
             
-            while (!AtSubclassEnd(DxfSubclassMarker.AcDbPointExtrusion))
+            while (!TryMatchString(DxfSubclassMarker.AcDbPoint))
             {
                 if (!TryReadPointGroup(pointBuilder, point))
-                    NextGroupCodeValue();
+                    AdvanceToken();
             }
         }
 
@@ -698,19 +696,19 @@ namespace QUAVIRA.Cad.IO
                     // advance-or-not result.
                     return TryReadCommonGroup(pointBuilder);
             }
-            NextGroupCodeValue();
+            AdvanceToken();
             return true;
         }
 
         private void ReadLeader(DxfLeader entity)
         {
             var entityBuilder = new LeaderBuilder(entity);
-            NextGroupCodeValue();
+            AdvanceToken();
 
             while (tagReader.GroupCode != 0)
             {
                 if (!ApplyLeaderTag(entityBuilder, entity))
-                    NextGroupCodeValue();
+                    AdvanceToken();
             }
             
             // Assumes at least one vertex was read; a leader with no vertices throws here. The

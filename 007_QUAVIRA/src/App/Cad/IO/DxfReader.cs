@@ -177,8 +177,8 @@ namespace QUAVIRA.Cad.IO
 
         private static readonly Dictionary<string, GroupCodeAction> groupCodeActions;
 
-        private ReadContext context;
-        private DxfParser documentBuilder;
+        private HandleReader context;
+        private DxfFileReader documentBuilder;
         private ReadConfig config;
         private Stream stream;
         private string fileName;
@@ -191,8 +191,8 @@ namespace QUAVIRA.Cad.IO
         private int pendingCount;
         private bool isBinary;
         private bool hasVersionFlag;
-        private TagReader previousToken;
-        private TagReader tagReader;
+        private GroupValue previousToken;
+        private GroupValue tagReader;
         private DxfModel model;
         private EventHandler<ReadEventArgs> beforeRead;
         private ProgressEventHandler progressHandler;
@@ -230,7 +230,7 @@ namespace QUAVIRA.Cad.IO
 		/// </summary>
 		/// <param name="model">Model to add the parsed data to.</param>
 		/// <param name="context">Read context to get the data from.</param>
-		private DxfReader(DxfModel model, ReadContext context)
+		private DxfReader(DxfModel model, HandleReader context)
 		{
 			// Field initializers run before a constructor body, so this -1 replaces the 2000 set
 			// above.
@@ -239,7 +239,7 @@ namespace QUAVIRA.Cad.IO
 			this.context = context;
             // messages is already set by its field initializer at this point. The parser and this
             // reader therefore share one message collection.
-            documentBuilder = new DxfParser(model, messages, config);
+            documentBuilder = new DxfFileReader(model, messages, config);
 		}
 	}
 }

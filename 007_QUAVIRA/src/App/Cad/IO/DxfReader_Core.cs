@@ -1,4 +1,7 @@
 using System;
+using System.Collections.Generic;
+using QUAVIRA.Cad.IO.Builders;
+using QUAVIRA.Math;
 using QUAVIRA.Cad.Model;
 using QUAVIRA.Cad.Model.Objects;
 using QUAVIRA.Cad.Model.Objects.Annotations;
@@ -15,7 +18,7 @@ private void ReadNextObject()
 {
 // Moves onto the first pair after the section header, so the loop starts on an object's type name
 // or on the end of the section.
-this.ReadToNextSectionOrCodePair();
+this.AdvanceToken();
 // The loop ends on the end-of-section pair or on the sentinel. The sentinel stop means a file cut
 // off before its end-of-section marker still ends the loop instead of reading on.
 while (this.tagReader != CommonGroupValues.ZeroCodeValue02 && this.tagReader != GroupValue.Sentinel)
@@ -202,7 +205,7 @@ if (dxfObjectName == StringLookup.GetString(89477))
 {
 DxfBlockXYGrip dxfBlockXYGrip;
 dxfObject = dxfBlockXYGrip = new DxfBlockXYGrip();
-this.ReadBlockXYGrip(dxfBlockXYGrip);
+this.ReadXYGrip(dxfBlockXYGrip);
 }
 break;
 case 'V':
@@ -282,7 +285,7 @@ if (dxfObjectName == StringLookup.GetString(77210))
 {
 DxfBlockFlipGrip dxfBlockFlipGrip;
 dxfObject = dxfBlockFlipGrip = new DxfBlockFlipGrip();
-this.ReadBlockFlipGrip(dxfBlockFlipGrip);
+this.ReadFlipGrip(dxfBlockFlipGrip);
 }
 break;
 case 'O':
@@ -309,7 +312,7 @@ if (dxfObjectName == StringLookup.GetString(89151))
 {
 DxfBlockPolarGrip dxfBlockPolarGrip;
 dxfObject = dxfBlockPolarGrip = new DxfBlockPolarGrip();
-this.ReadBlockPolarGrip(dxfBlockPolarGrip);
+this.ReadPolarGrip(dxfBlockPolarGrip);
 }
 break;
 case 'S':
@@ -348,7 +351,7 @@ if (dxfObjectName == StringLookup.GetString(89231))
 {
 DxfBlockFlipAction dxfBlockFlipAction;
 dxfObject = dxfBlockFlipAction = new DxfBlockFlipAction();
-this.ReadBlockFlipAction(dxfBlockFlipAction);
+this.ReadFlipAction(dxfBlockFlipAction);
 }
 break;
 case 'N':
@@ -356,7 +359,7 @@ if (dxfObjectName == StringLookup.GetString(89322))
 {
 DxfBlockLinearGrip dxfBlockLinearGrip;
 dxfObject = dxfBlockLinearGrip = new DxfBlockLinearGrip();
-this.ReadBlockLinearGrip(dxfBlockLinearGrip);
+this.ReadLinearGrip(dxfBlockLinearGrip);
 }
 break;
 case 'O':
@@ -364,7 +367,7 @@ if (dxfObjectName == StringLookup.GetString(89247))
 {
 DxfBlockLookupGrip dxfBlockLookupGrip;
 dxfObject = dxfBlockLookupGrip = new DxfBlockLookupGrip();
-this.ReadBlockLookupGrip(dxfBlockLookupGrip);
+this.ReadLookupGrip(dxfBlockLookupGrip);
 }
 break;
 case 'V':
@@ -372,7 +375,7 @@ if (dxfObjectName == StringLookup.GetString(89215))
 {
 DxfBlockMoveAction dxfBlockMoveAction;
 dxfObject = dxfBlockMoveAction = new DxfBlockMoveAction();
-this.ReadBlockMoveAction(dxfBlockMoveAction);
+this.ReadMoveAction(dxfBlockMoveAction);
 }
 break;
 case '_':
@@ -391,7 +394,7 @@ if (dxfObjectName == "BLOCKARRAYACTION")
 {
 DxfBlockArrayAction dxfBlockArrayAction;
 dxfObject = dxfBlockArrayAction = new DxfBlockArrayAction();
-this.ReadBlockArrayAction(dxfBlockArrayAction);
+this.ReadArrayAction(dxfBlockArrayAction);
 }
 break;
 case 'O':
@@ -405,7 +408,7 @@ if (dxfObjectName == StringLookup.GetString(87083))
 {
 DxfBlockScaleAction dxfBlockScaleAction;
 dxfObject = dxfBlockScaleAction = new DxfBlockScaleAction();
-this.ReadBlockScaleAction(dxfBlockScaleAction);
+this.ReadScaleAction(dxfBlockScaleAction);
 }
 break;
 case 'U':
@@ -419,7 +422,7 @@ if (dxfObjectName == StringLookup.GetString(87100))
 {
 DxfBlockXYParameter dxfBlockXYParameter;
 dxfObject = dxfBlockXYParameter = new DxfBlockXYParameter();
-this.ReadBlockXYParameter(dxfBlockXYParameter);
+this.ReadXYParameter(dxfBlockXYParameter);
 }
 break;
 }
@@ -432,7 +435,7 @@ if (dxfObjectName == "BLOCKROTATEACTION")
 {
 DxfBlockRotateAction dxfBlockRotateAction;
 dxfObject = dxfBlockRotateAction = new DxfBlockRotateAction();
-this.ReadBlockRotateAction(dxfBlockRotateAction);
+this.ReadRotateAction(dxfBlockRotateAction);
 }
 break;
 case 'I':
@@ -440,7 +443,7 @@ if (dxfObjectName == StringLookup.GetString(89580))
 {
 DxfBlockRotationGrip dxfBlockRotationGrip;
 dxfObject = dxfBlockRotationGrip = new DxfBlockRotationGrip();
-this.ReadBlockRotationGrip(dxfBlockRotationGrip);
+this.ReadRotationGrip(dxfBlockRotationGrip);
 }
 break;
 case 'P':
@@ -448,7 +451,7 @@ if (dxfObjectName == "BLOCKLOOKUPACTION")
 {
 DxfBlockLookupAction dxfBlockLookupAction;
 dxfObject = dxfBlockLookupAction = new DxfBlockLookupAction();
-this.ReadBlockLookupAction(dxfBlockLookupAction);
+this.ReadLookupAction(dxfBlockLookupAction);
 }
 break;
 case '_':
@@ -467,7 +470,7 @@ if (dxfObjectName == "BLOCKALIGNMENTGRIP")
 {
 DxfBlockAlignmentGrip dxfBlockAlignmentGrip;
 dxfObject = dxfBlockAlignmentGrip = new DxfBlockAlignmentGrip();
-this.ReadBlockAlignmentGrip(dxfBlockAlignmentGrip);
+this.ReadAlignmentGrip(dxfBlockAlignmentGrip);
 }
 break;
 case 'F':
@@ -475,7 +478,7 @@ if (dxfObjectName == "BLOCKFLIPPARAMETER")
 {
 DxfBlockFlipParameter dxfBlockFlipParameter;
 dxfObject = dxfBlockFlipParameter = new DxfBlockFlipParameter();
-this.ReadBlockFlipParameter(dxfBlockFlipParameter);
+this.ReadFlipParameter(dxfBlockFlipParameter);
 }
 break;
 case 'S':
@@ -483,7 +486,7 @@ if (dxfObjectName == "BLOCKSTRETCHACTION")
 {
 DxfBlockStretchAction dxfBlockStretchAction;
 dxfObject = dxfBlockStretchAction = new DxfBlockStretchAction();
-this.ReadBlockStretchAction(dxfBlockStretchAction);
+this.ReadStretchAction(dxfBlockStretchAction);
 }
 break;
 case 'U':
@@ -491,7 +494,7 @@ if (dxfObjectName == "BLOCKUSERPARAMETER")
 {
 DxfBlockUserParameter dxfBlockUserParameter;
 dxfObject = dxfBlockUserParameter = new DxfBlockUserParameter();
-this.ReadBlockUserParameter(dxfBlockUserParameter);
+this.ReadUserParameter(dxfBlockUserParameter);
 }
 break;
 }
@@ -504,7 +507,7 @@ if (dxfObjectName == "BLOCKPOINTPARAMETER")
 {
 DxfBlockPointParameter dxfBlockPointParameter;
 dxfObject = dxfBlockPointParameter = new DxfBlockPointParameter();
-this.ReadBlockPointParameter(dxfBlockPointParameter);
+this.ReadPointParameter(dxfBlockPointParameter);
 }
 break;
 case 'L':
@@ -512,7 +515,7 @@ if (dxfObjectName == "BLOCKPOLARPARAMETER")
 {
 DxfBlockPolarParameter dxfBlockPolarParameter;
 dxfObject = dxfBlockPolarParameter = new DxfBlockPolarParameter();
-this.ReadBlockPolarParameter(dxfBlockPolarParameter);
+this.ReadPolarParameter(dxfBlockPolarParameter);
 }
 break;
 case 'S':
@@ -520,7 +523,7 @@ if (dxfObjectName == "BLOCKVISIBILITYGRIP")
 {
 DxfBlockVisibilityGrip dxfBlockVisibilityGrip;
 dxfObject = dxfBlockVisibilityGrip = new DxfBlockVisibilityGrip();
-this.ReadBlockVisibilityGrip(dxfBlockVisibilityGrip);
+this.ReadVisibilityGrip(dxfBlockVisibilityGrip);
 }
 break;
 case 'T':
@@ -541,7 +544,7 @@ if (dxfObjectName == "BLOCKLINEARPARAMETER")
 {
 DxfBlockLinearParameter dxfBlockLinearParameter;
 dxfObject = dxfBlockLinearParameter = new DxfBlockLinearParameter();
-this.ReadBlockLinearParameter(dxfBlockLinearParameter);
+this.ReadLinearParameter(dxfBlockLinearParameter);
 }
 break;
 case 'O':
@@ -549,7 +552,7 @@ if (dxfObjectName == StringLookup.GetString(89060))
 {
 DxfBlockLookUpParameter dxfBlockLookUpParameter;
 dxfObject = dxfBlockLookUpParameter = new DxfBlockLookUpParameter();
-this.ReadBlockLookUpParameter(dxfBlockLookUpParameter);
+this.ReadLookUpParameter(dxfBlockLookUpParameter);
 }
 break;
 case 'R':
@@ -557,7 +560,7 @@ if (dxfObjectName == StringLookup.GetString(89055))
 {
 DxfBlockPropertiesTable dxfBlockPropertiesTable;
 dxfObject = dxfBlockPropertiesTable = new DxfBlockPropertiesTable();
-this.ReadBlockPropertiesTable(dxfBlockPropertiesTable);
+this.ReadPropertiesTable(dxfBlockPropertiesTable);
 }
 break;
 }
@@ -575,7 +578,7 @@ if (dxfObjectName == "BLOCKROTATIONPARAMETER")
 {
 DxfBlockRotationParameter dxfBlockRotationParameter;
 dxfObject = dxfBlockRotationParameter = new DxfBlockRotationParameter();
-this.ReadBlockRotationParameter(dxfBlockRotationParameter);
+this.ReadRotationParameter(dxfBlockRotationParameter);
 }
 break;
 case 23:
@@ -586,7 +589,7 @@ if (dxfObjectName == StringLookup.GetString(88688))
 {
 DxfBlockAlignmentParameter dxfBlockAlignmentParameter;
 dxfObject = dxfBlockAlignmentParameter = new DxfBlockAlignmentParameter();
-this.ReadBlockAlignmentParameter(dxfBlockAlignmentParameter);
+this.ReadAlignmentParameter(dxfBlockAlignmentParameter);
 }
 break;
 case 'B':
@@ -594,7 +597,7 @@ if (dxfObjectName == "BLOCKBASEPOINTPARAMETER")
 {
 DxfBlockBasePointParameter dxfBlockBasePointParameter;
 dxfObject = dxfBlockBasePointParameter = new DxfBlockBasePointParameter();
-this.ReadBlockBasePointParameter(dxfBlockBasePointParameter);
+this.ReadBasePointParameter(dxfBlockBasePointParameter);
 }
 break;
 case 'P':
@@ -602,7 +605,7 @@ if (dxfObjectName == "BLOCKPOLARSTRETCHACTION")
 {
 DxfBlockPolarStretchAction dxfBlockPolarStretchAction;
 dxfObject = dxfBlockPolarStretchAction = new DxfBlockPolarStretchAction();
-this.ReadBlockPolarStretchAction(dxfBlockPolarStretchAction);
+this.ReadPolarStretchAction(dxfBlockPolarStretchAction);
 }
 break;
 }
@@ -615,7 +618,7 @@ if (dxfObjectName == StringLookup.GetString(88972))
 {
 DxfBlockPropertiesTableGrip dxfBlockPropertiesTableGrip;
 dxfObject = dxfBlockPropertiesTableGrip = new DxfBlockPropertiesTableGrip();
-this.ReadBlockPropertiesTableGrip(dxfBlockPropertiesTableGrip);
+this.ReadPropertiesTableGrip(dxfBlockPropertiesTableGrip);
 }
 break;
 case 'V':
@@ -623,7 +626,7 @@ if (dxfObjectName == "BLOCKVISIBILITYPARAMETER")
 {
 DxfBlockVisibilityParameter dxfBlockVisibilityParameter;
 dxfObject = dxfBlockVisibilityParameter = new DxfBlockVisibilityParameter();
-this.ReadBlockVisibilityParameter(dxfBlockVisibilityParameter);
+this.ReadVisibilityParameter(dxfBlockVisibilityParameter);
 }
 break;
 }
@@ -644,7 +647,7 @@ if (dxfObjectName == "BLOCKGRIPLOCATIONCOMPONENT")
 {
 DxfBlockGripExpression dxfBlockGripExpression;
 dxfObject = dxfBlockGripExpression = new DxfBlockGripExpression();
-this.ReadBlockGripExpression(dxfBlockGripExpression);
+this.ReadGripExpression(dxfBlockGripExpression);
 }
 break;
 }
@@ -654,7 +657,7 @@ if (dxfObjectName == StringLookup.GetString(88931))
 {
 DxfBlockRepresentationData dxfBlockRepresentationData;
 dxfObject = dxfBlockRepresentationData = new DxfBlockRepresentationData();
-this.ReadBlockRepresentationData(dxfBlockRepresentationData);
+this.ReadRepresentationData(dxfBlockRepresentationData);
 }
 break;
 case 30:
@@ -804,7 +807,7 @@ if (dxfObjectName == StringLookup.GetString(88905))
 {
 DxfBlockPurgePreventer dxfBlockPurgePreventer;
 dxfObject = dxfBlockPurgePreventer = new DxfBlockPurgePreventer();
-this.ReadBlockPurgePreventer(dxfBlockPurgePreventer);
+this.ReadPurgePreventer(dxfBlockPurgePreventer);
 }
 break;
 case 42:
@@ -821,7 +824,7 @@ break;
 // a Class.
 if (dxfObject == null)
 {
-this.ReadToNextSectionOrCodePair();
+this.AdvanceToken();
 this.SkipUntilCode(0);
 continue;
 }
@@ -830,8 +833,347 @@ continue;
 dxfObject.Class = this.model.Classes.GetClassWithDxfName(dxfObjectName);
 }
 else
-this.ReadToNextSectionOrCodePair();
+this.AdvanceToken();
 }
 }
+	/// <summary>
+	/// Reads an entity or object that reads its own groups: the builder its type makes for DXF is
+	/// registered, and the object reads from the group after its name up to the next group 0.
+	/// </summary>
+	private T ReadHandledObject<T>() where T : DxfHandledObject, new()
+	{
+		T handledObject = new T();
+		HandledObjectBuilder builder = handledObject.CreateBuilder( FileFormat.Dxf );
+		documentBuilder.EntityBuilders.Add( builder );
+		AdvanceToken();
+		handledObject.ReadDxf( this, builder );
+		return handledObject;
+	}
+
+	/// <summary>
+	/// Reads the body of an object read by one of the readers below: the common groups up to the
+	/// first subclass marker, then each group through <paramref name="readGroup"/>, which moves
+	/// past the groups it takes and returns false for the others (subclass markers included);
+	/// those go to the object, and else are passed over.
+	/// </summary>
+	private void ReadObjectBody( DxfObject dxfObject, ObjectBuilder builder, Func<bool> readGroup )
+	{
+		documentBuilder.EntityBuilders.Add( builder );
+		dxfObject.AllocateExtensionData( this, builder );
+		while ( tagReader.GroupCode != 0 )
+		{
+			if ( !readGroup() && !dxfObject.ReadRecord( this, builder ) )
+			{
+				AdvanceToken();
+			}
+		}
+	}
+
+	private void ReadColor( DxfColor color )
+	{
+		ObjectBuilder builder = new ObjectBuilder( color );
+		ReadObjectBody( color, builder, () =>
+		{
+			switch ( tagReader.GroupCode )
+			{
+				case 62:
+					color.Color = Color.CreateFromColorIndex( (short)tagReader.Value );
+					break;
+				case 420:
+					color.Color = Color.CreateFromRgb( (int)tagReader.Value );
+					break;
+				default:
+					return false;
+			}
+			AdvanceToken();
+			return true;
+		} );
+	}
+
+	private void ReadGroup( DxfGroup group )
+	{
+		GroupBuilder builder = new GroupBuilder( group );
+		ReadObjectBody( group, builder, () =>
+		{
+			switch ( tagReader.GroupCode )
+			{
+				case 300:
+					group.Description = (string)tagReader.Value;
+					break;
+				case 70:
+					group.IsAnonymous = (short)tagReader.Value != 0;
+					break;
+				case 71:
+					group.Selectable = (short)tagReader.Value != 0;
+					break;
+				case 340:
+					builder.MemberHandles.Add( (ulong)tagReader.Value );
+					break;
+				default:
+					return false;
+			}
+			AdvanceToken();
+			return true;
+		} );
+	}
+
+	private void ReadImageDef( DxfImageDef imageDef )
+	{
+		ObjectBuilder builder = new ObjectBuilder( imageDef );
+		ReadObjectBody( imageDef, builder, () =>
+		{
+			switch ( tagReader.GroupCode )
+			{
+				case 90:
+					imageDef.ClassVersion = (int)tagReader.Value;
+					break;
+				case 1:
+					imageDef.Filename = (string)tagReader.Value;
+					break;
+				case 10:
+					imageDef.Size = new Size2D( (double)tagReader.Value, imageDef.Size.Height );
+					break;
+				case 20:
+					imageDef.Size = new Size2D( imageDef.Size.Width, (double)tagReader.Value );
+					break;
+				case 11:
+					imageDef.DefaultPixelSize = new Size2D( (double)tagReader.Value, imageDef.DefaultPixelSize.Height );
+					break;
+				case 21:
+					imageDef.DefaultPixelSize = new Size2D( imageDef.DefaultPixelSize.Width, (double)tagReader.Value );
+					break;
+				case 280:
+					imageDef.ImageIsLoaded = (byte)tagReader.Value != 0;
+					break;
+				case 281:
+					imageDef.ResolutionUnits = (ResolutionUnits)(byte)tagReader.Value;
+					break;
+				default:
+					return false;
+			}
+			AdvanceToken();
+			return true;
+		} );
+	}
+
+	/// <summary>
+	/// A layout is plot settings (its first subclass) followed by the layout's own subclass.
+	/// </summary>
+	private void ReadLayout( DxfLayout layout )
+	{
+		LayoutBuilder builder = new LayoutBuilder( layout );
+		bool inLayout = false;
+		ReadObjectBody( layout, builder, () =>
+		{
+			if ( tagReader.GroupCode == 100 )
+			{
+				inLayout = (string)tagReader.Value != "AcDbPlotSettings";
+				AdvanceToken();
+				return true;
+			}
+			if ( !inLayout )
+			{
+				return ReadPlotSettingsEntry( builder, layout );
+			}
+			switch ( tagReader.GroupCode )
+			{
+				case 1:
+					layout.Name = (string)tagReader.Value;
+					break;
+				case 70:
+					layout.Options = (LayoutOptions)(short)tagReader.Value;
+					break;
+				case 71:
+					layout.TabOrder = (short)tagReader.Value;
+					break;
+				case 10:
+				case 20:
+				case 11:
+				case 21:
+				{
+					Point2D corner1 = layout.Limits.Corner1, corner2 = layout.Limits.Corner2;
+					double value = (double)tagReader.Value;
+					switch ( tagReader.GroupCode )
+					{
+						case 10: corner1.X = value; break;
+						case 20: corner1.Y = value; break;
+						case 11: corner2.X = value; break;
+						default: corner2.Y = value; break;
+					}
+					layout.Limits = new Rectangle2D( corner1, corner2 );
+					break;
+				}
+				case 12:
+					layout.InsertionBasePoint = ReadPoint3D();
+					break;
+				case 14:
+					layout.MinExtents = ReadPoint3D();
+					break;
+				case 15:
+					layout.MaxExtents = ReadPoint3D();
+					break;
+				case 76:
+					layout.UcsOrthographicType = (OrthographicType)(short)tagReader.Value;
+					break;
+				case 330:
+					builder.BlockHandle = (ulong)tagReader.Value;
+					break;
+				case 331:
+					builder.LastActiveViewportHandle = (ulong)tagReader.Value;
+					break;
+				case 345:
+					builder.UcsHandle = (ulong)tagReader.Value;
+					break;
+				case 346:
+					builder.OrthoUcsHandle = (ulong)tagReader.Value;
+					break;
+				default:
+					return false;
+			}
+			AdvanceToken();
+			return true;
+		} );
+	}
+
+	private void ReadSortEntsTable( DxfSortEntsTable sortEntsTable )
+	{
+		SortEntsTableLinks builder = new SortEntsTableLinks( sortEntsTable, messages );
+		ulong entityHandle = 0;
+		ReadObjectBody( sortEntsTable, builder, () =>
+		{
+			switch ( tagReader.GroupCode )
+			{
+				case 330:
+					builder.OwnerBlockHandle = (ulong)tagReader.Value;
+					break;
+				case 331:
+					entityHandle = (ulong)tagReader.Value;
+					break;
+				case 5:
+					// The sort handle follows the entity it belongs to.
+					builder.EntityHandlePairs.Add( new Pair<ulong>( entityHandle, DxfHandledObject.Parse( (string)tagReader.Value ) ) );
+					break;
+				default:
+					return false;
+			}
+			AdvanceToken();
+			return true;
+		} );
+	}
+
+	/// <summary>
+	/// The 24 values of group 40 that follow the clip distances are the first three rows of the
+	/// inverse insertion transform, then of the clip boundary transform.
+	/// </summary>
+	private void ReadSpatialFilter( DxfSpatialFilter spatialFilter )
+	{
+		ObjectBuilder builder = new ObjectBuilder( spatialFilter );
+		bool frontClip = false, backClip = false;
+		List<double> transforms = new List<double>();
+		ReadObjectBody( spatialFilter, builder, () =>
+		{
+			switch ( tagReader.GroupCode )
+			{
+				case 10:
+					spatialFilter.ClipBoundaryPoints.Add( ReadPoint2D() );
+					break;
+				case 210:
+				{
+					Point3D normal = ReadPoint3D();
+					spatialFilter.ClipBoundaryPlaneNormal = new Vector3D( normal.X, normal.Y, normal.Z );
+					break;
+				}
+				case 11:
+					spatialFilter.ClipBoundaryPlaneOrigin = ReadPoint3D();
+					break;
+				case 71:
+					spatialFilter.ClipBoundaryDisplayEnabled = (short)tagReader.Value != 0;
+					break;
+				case 72:
+					frontClip = (short)tagReader.Value != 0;
+					break;
+				case 73:
+					backClip = (short)tagReader.Value != 0;
+					break;
+				case 40:
+					if ( frontClip && spatialFilter.FrontClippingPlaneDistance == null )
+						spatialFilter.FrontClippingPlaneDistance = (double)tagReader.Value;
+					else
+						transforms.Add( (double)tagReader.Value );
+					break;
+				case 41:
+					if ( backClip )
+						spatialFilter.BackClippingPlaneDistance = (double)tagReader.Value;
+					break;
+				default:
+					return false;
+			}
+			AdvanceToken();
+			return true;
+		} );
+		if ( transforms.Count >= 24 )
+		{
+			spatialFilter.InverseInsertionTransform = ToMatrix4D( transforms, 0 );
+			spatialFilter.ClipBoundaryTransform = ToMatrix4D( transforms, 12 );
+		}
+	}
+
+	private static Matrix4D ToMatrix4D( List<double> values, int start )
+	{
+		return new Matrix4D(
+			values[start], values[start + 1], values[start + 2], values[start + 3],
+			values[start + 4], values[start + 5], values[start + 6], values[start + 7],
+			values[start + 8], values[start + 9], values[start + 10], values[start + 11],
+			0, 0, 0, 1 );
+	}
+
+	/// <summary>
+	/// Each group after the cloning flag is a value; handle values are resolved once all objects
+	/// are read.
+	/// </summary>
+	private void ReadXRecord( DxfXRecord xrecord )
+	{
+		ObjectBuilder builder = new ObjectBuilder( xrecord );
+		documentBuilder.EntityBuilders.Add( builder );
+		xrecord.AllocateExtensionData( this, builder );
+		while ( tagReader.GroupCode != 0 )
+		{
+			int code = tagReader.GroupCode;
+			if ( code == 100 )
+			{
+				AdvanceToken();
+				continue;
+			}
+			if ( code == 280 && xrecord.Values.Count == 0 )
+			{
+				xrecord.DuplicateRecordCloningFlag = (DuplicateRecordCloning)(byte)tagReader.Value;
+				AdvanceToken();
+				continue;
+			}
+			DxfXRecordValue value;
+			switch ( DxfGroupCodeTable.GetValueType( code ) )
+			{
+				case GroupValueType.Point3D:
+					value = new DxfXRecordValue( (short)code, ReadPoint3D() );
+					break;
+				case GroupValueType.Handle:
+				case GroupValueType.ObjectId:
+				case GroupValueType.HardPointer:
+				case GroupValueType.SoftPointer:
+				case GroupValueType.HardOwner:
+				case GroupValueType.SoftOwner:
+				{
+					DxfXRecordValue referenceValue = value = new DxfXRecordValue( (short)code, null );
+					documentBuilder.AddReferenceResolution( (ulong)tagReader.Value, reference => referenceValue.Value = reference.Value );
+					break;
+				}
+				default:
+					value = new DxfXRecordValue( (short)code, tagReader.Value );
+					break;
+			}
+			xrecord.Values.Add( value );
+			AdvanceToken();
+		}
+	}
 }
 }

@@ -229,7 +229,7 @@ namespace QUAVIRA.Cad.IO
                         objectHandles[nodeIndex] = objectHandle;
 
                         if (graphBuilder.BlockParameter is null)
-                           documentBuilder.Builders.Add(graphBuilder);
+                           documentBuilder.EntityBuilders.Add(graphBuilder);
 
                         AdvanceToken();
                         nodes[nodeIndex].FirstIncomingEdge = ExpectInt(92);
@@ -330,7 +330,7 @@ namespace QUAVIRA.Cad.IO
       private void ReadEvalGraph(DxfEvalGraph graph)
       {
          var builder = new EvalGraphBuilder(graph);
-         documentBuilder.Builders.Add(builder);
+         documentBuilder.EntityBuilders.Add(builder);
 
          ReadEvalGraphBody(builder);
       }
@@ -343,7 +343,7 @@ namespace QUAVIRA.Cad.IO
       private void ReadSinglePointParameter(DxfBlockSinglePointParameter parameter)
       {
          var builder = new EvalGraphExpressionBinder(parameter);
-         documentBuilder.Builders.Add(builder);
+         documentBuilder.EntityBuilders.Add(builder);
 
          ReadSinglePointParameter(builder);
       }
@@ -351,7 +351,7 @@ namespace QUAVIRA.Cad.IO
       private void ReadTwoPointsParameter(DxfBlockTwoPointsParameter parameter)
       {
          var builder = new EvalGraphExpressionBinder(parameter);
-         documentBuilder.Builders.Add(builder);
+         documentBuilder.EntityBuilders.Add(builder);
 
          ReadPointParameter(builder);
       }
@@ -359,7 +359,7 @@ namespace QUAVIRA.Cad.IO
       private void ReadBasePointParameter(DxfBlockBasePointParameter parameter)
       {
          var builder = new EvalGraphExpressionBinder(parameter);
-         documentBuilder.Builders.Add(builder);
+         documentBuilder.EntityBuilders.Add(builder);
 
          ReadBasePointParameter(builder);
       }
@@ -367,7 +367,7 @@ namespace QUAVIRA.Cad.IO
       private void ReadUserParameter(DxfBlockUserParameter parameter)
       {
          var builder = new UserParameterBuilder(parameter);
-         documentBuilder.Builders.Add(builder);
+         documentBuilder.EntityBuilders.Add(builder);
 
          ReadUserParameter(builder);
       }
@@ -375,7 +375,7 @@ namespace QUAVIRA.Cad.IO
       private void ReadPolarParameter(DxfBlockPolarParameter parameter)
       {
          var builder = new EvalGraphExpressionBinder(parameter);
-         documentBuilder.Builders.Add(builder);
+         documentBuilder.EntityBuilders.Add(builder);
 
          ReadPolarParameter(builder);
       }
@@ -383,7 +383,7 @@ namespace QUAVIRA.Cad.IO
       private void ReadFlipAction(DxfBlockFlipAction action)
       {
          var builder = new AttachedEntitiesBuilder(action);
-         documentBuilder.Builders.Add(builder);
+         documentBuilder.EntityBuilders.Add(builder);
 
          ReadFlipAction(builder);
       }
@@ -391,7 +391,7 @@ namespace QUAVIRA.Cad.IO
       private void ReadLookupAction(DxfBlockLookupAction action)
       {
          var builder = new AttachedEntitiesBuilder(action);
-         documentBuilder.Builders.Add(builder);
+         documentBuilder.EntityBuilders.Add(builder);
 
          ReadLookupAction(builder);
       }
@@ -399,7 +399,7 @@ namespace QUAVIRA.Cad.IO
       private void ReadMoveAction(DxfBlockMoveAction action)
       {
          var builder = new AttachedEntitiesBuilder(action);
-         documentBuilder.Builders.Add(builder);
+         documentBuilder.EntityBuilders.Add(builder);
 
          ReadMoveAction(builder);
       }
@@ -407,7 +407,7 @@ namespace QUAVIRA.Cad.IO
       private void ReadStretchAction(DxfBlockStretchAction action)
       {
          var builder = new StretchActionBuilder(action);
-         documentBuilder.Builders.Add(builder);
+         documentBuilder.EntityBuilders.Add(builder);
 
          ReadStretchActionBody(builder);
       }
@@ -415,7 +415,7 @@ namespace QUAVIRA.Cad.IO
       private void ReadPolarStretchAction(DxfBlockPolarStretchAction action)
       {
          var builder = new PolarStretchActionBuilder(action);
-         documentBuilder.Builders.Add(builder);
+         documentBuilder.EntityBuilders.Add(builder);
 
          ReadPolarStretchAction(builder);
       }
@@ -423,7 +423,7 @@ namespace QUAVIRA.Cad.IO
       private void ReadArrayAction(DxfBlockArrayAction action)
       {
          var builder = new AttachedEntitiesBuilder(action);
-         documentBuilder.Builders.Add(builder);
+         documentBuilder.EntityBuilders.Add(builder);
 
          ReadArrayAction(builder);
       }
@@ -431,7 +431,7 @@ namespace QUAVIRA.Cad.IO
       private void ReadScaleAction(DxfBlockScaleAction action)
       {
          var builder = new AttachedEntitiesBuilder(action);
-         documentBuilder.Builders.Add(builder);
+         documentBuilder.EntityBuilders.Add(builder);
 
          ReadBlockScaleAction(builder);
       }
@@ -439,7 +439,7 @@ namespace QUAVIRA.Cad.IO
       private void ReadRotateAction(DxfBlockRotateAction action)
       {
          var builder = new AttachedEntitiesBuilder(action);
-         documentBuilder.Builders.Add(builder);
+         documentBuilder.EntityBuilders.Add(builder);
 
          ReadRotateAction(builder);
       }
@@ -447,7 +447,7 @@ namespace QUAVIRA.Cad.IO
       private void ReadRotationParameter(DxfBlockRotationParameter parameter)
       {
          var builder = new EvalGraphExpressionBinder(parameter);
-         documentBuilder.Builders.Add(builder);
+         documentBuilder.EntityBuilders.Add(builder);
 
          ReadRotationParameter(builder);
       }
@@ -455,7 +455,7 @@ namespace QUAVIRA.Cad.IO
       private void ReadXYParameter(DxfBlockXYParameter parameter)
       {
          var builder = new EvalGraphExpressionBinder(parameter);
-         documentBuilder.Builders.Add(builder);
+         documentBuilder.EntityBuilders.Add(builder);
 
          ReadXYParameterBody(builder);
       }
@@ -463,7 +463,7 @@ namespace QUAVIRA.Cad.IO
       private void ReadLinearParameter(DxfBlockLinearParameter parameter)
       {
          var builder = new EvalGraphExpressionBinder(parameter);
-         documentBuilder.Builders.Add(builder);
+         documentBuilder.EntityBuilders.Add(builder);
 
          ReadLinearParameter(builder);
       }
@@ -471,7 +471,7 @@ namespace QUAVIRA.Cad.IO
       private void ReadFlipParameter(DxfBlockFlipParameter parameter)
       {
          var builder = new EvalGraphExpressionBinder(parameter);
-         documentBuilder.Builders.Add(builder);
+         documentBuilder.EntityBuilders.Add(builder);
 
          ReadFlipParameter(builder);
       }
@@ -479,7 +479,7 @@ namespace QUAVIRA.Cad.IO
       private void ReadAlignmentGrip(DxfBlockAlignmentGrip grip)
       {
          var builder = new EvalGraphExpressionBinder(grip);
-         documentBuilder.Builders.Add(builder);
+         documentBuilder.EntityBuilders.Add(builder);
 
          ReadBlockAlignmentGrip(builder);
       }
@@ -487,7 +487,7 @@ namespace QUAVIRA.Cad.IO
       private void ReadFlipGrip(DxfBlockFlipGrip grip)
       {
          var builder = new EvalGraphExpressionBinder(grip);
-         documentBuilder.Builders.Add(builder);
+         documentBuilder.EntityBuilders.Add(builder);
 
          ReadBlockFlipGrip(builder);
       }
@@ -495,7 +495,7 @@ namespace QUAVIRA.Cad.IO
       private void ReadRepresentationData(DxfBlockRepresentationData representation)
       {
          var builder = new DynamicBlockBuilder(representation);
-         documentBuilder.Builders.Add(builder);
+         documentBuilder.EntityBuilders.Add(builder);
 
          ReadBlockRepresentationData(builder);
       }
@@ -503,7 +503,7 @@ namespace QUAVIRA.Cad.IO
       private void ReadPurgePreventer(DxfBlockPurgePreventer preventer)
       {
          var builder = new ObjectBuilder(preventer);
-         documentBuilder.Builders.Add(builder);
+         documentBuilder.EntityBuilders.Add(builder);
 
          ReadBlockPurgePreventer(builder);
       }
@@ -511,7 +511,7 @@ namespace QUAVIRA.Cad.IO
       private void ReadGripExpression(DxfBlockGripExpression expression)
       {
          var builder = new EvalGraphExpressionBinder(expression);
-         documentBuilder.Builders.Add(builder);
+         documentBuilder.EntityBuilders.Add(builder);
 
          ReadBlockGripExpression(builder);
       }
@@ -519,7 +519,7 @@ namespace QUAVIRA.Cad.IO
       private void ReadDynamicBlockProxyNode(DxfDynamicBlockProxyNode node)
       {
          var builder = new EvalGraphExpressionBinder(node);
-         documentBuilder.Builders.Add(builder);
+         documentBuilder.EntityBuilders.Add(builder);
 
          ReadDynamicBlockProxyNode(builder);
       }
@@ -527,7 +527,7 @@ namespace QUAVIRA.Cad.IO
       private void ReadLinearGrip(DxfBlockLinearGrip grip)
       {
          var builder = new EvalGraphExpressionBinder(grip);
-         documentBuilder.Builders.Add(builder);
+         documentBuilder.EntityBuilders.Add(builder);
 
          ReadBlockLinearGrip(builder);
       }
@@ -535,7 +535,7 @@ namespace QUAVIRA.Cad.IO
       private void ReadLookupGrip(DxfBlockLookupGrip grip)
       {
          var builder = new EvalGraphExpressionBinder(grip);
-         documentBuilder.Builders.Add(builder);
+         documentBuilder.EntityBuilders.Add(builder);
 
          ReadBlockLookupGrip(builder);
       }
@@ -543,7 +543,7 @@ namespace QUAVIRA.Cad.IO
       private void ReadPolarGrip(DxfBlockPolarGrip grip)
       {
          var builder = new EvalGraphExpressionBinder(grip);
-         documentBuilder.Builders.Add(builder);
+         documentBuilder.EntityBuilders.Add(builder);
 
          ReadBlockPolarGrip(builder);
       }
@@ -551,7 +551,7 @@ namespace QUAVIRA.Cad.IO
       private void ReadPropertiesTableGrip(DxfBlockPropertiesTableGrip grip)
       {
          var builder = new EvalGraphExpressionBinder(grip);
-         documentBuilder.Builders.Add(builder);
+         documentBuilder.EntityBuilders.Add(builder);
 
          ReadBlockPropertiesTableGrip(builder);
       }
@@ -559,7 +559,7 @@ namespace QUAVIRA.Cad.IO
       private void ReadRotationGrip(DxfBlockRotationGrip grip)
       {
          var builder = new EvalGraphExpressionBinder(grip);
-         documentBuilder.Builders.Add(builder);
+         documentBuilder.EntityBuilders.Add(builder);
 
          ReadBlockRotationGrip(builder);
       }
@@ -567,7 +567,7 @@ namespace QUAVIRA.Cad.IO
       private void ReadVisibilityGrip(DxfBlockVisibilityGrip grip)
       {
          var builder = new EvalGraphExpressionBinder(grip);
-         documentBuilder.Builders.Add(builder);
+         documentBuilder.EntityBuilders.Add(builder);
 
          ReadBlockVisibilityGrip(builder);
       }
@@ -575,7 +575,7 @@ namespace QUAVIRA.Cad.IO
       private void ReadXYGrip(DxfBlockXYGrip grip)
       {
          var builder = new EvalGraphExpressionBinder(grip);
-         documentBuilder.Builders.Add(builder);
+         documentBuilder.EntityBuilders.Add(builder);
 
          ReadBlockXYGrip(builder);
       }
@@ -583,7 +583,7 @@ namespace QUAVIRA.Cad.IO
       private void ReadAlignmentParameter(DxfBlockAlignmentParameter parameter)
       {
          var builder = new EvalGraphExpressionBinder(parameter);
-         documentBuilder.Builders.Add(builder);
+         documentBuilder.EntityBuilders.Add(builder);
 
          ReadAlignmentParameter(builder);
       }
@@ -591,7 +591,7 @@ namespace QUAVIRA.Cad.IO
       private void ReadLookUpParameter(DxfBlockLookUpParameter parameter)
       {
          var builder = new EvalGraphExpressionBinder(parameter);
-         documentBuilder.Builders.Add(builder);
+         documentBuilder.EntityBuilders.Add(builder);
 
          ReadLookUpParameter(builder);
       }
@@ -599,7 +599,7 @@ namespace QUAVIRA.Cad.IO
       private void ReadVisibilityParameter(DxfBlockVisibilityParameter parameter)
       {
          var builder = new VisibilityParameterBuilder(parameter);
-         documentBuilder.Builders.Add(builder);
+         documentBuilder.EntityBuilders.Add(builder);
 
          ReadVisibilityParameterBody(builder);
       }
@@ -607,7 +607,7 @@ namespace QUAVIRA.Cad.IO
       private void ReadPropertiesTable(DxfBlockPropertiesTable parameter)
       {
          var builder = new PropertiesTableBuilder(parameter);
-         documentBuilder.Builders.Add(builder);
+         documentBuilder.EntityBuilders.Add(builder);
 
          ReadPropertiesTableBody(builder);
       }
@@ -620,7 +620,7 @@ namespace QUAVIRA.Cad.IO
       private void ReadPointParameter(DxfBlockPointParameter parameter)
       {
          var builder = new EvalGraphExpressionBinder(parameter);
-         documentBuilder.Builders.Add(builder);
+         documentBuilder.EntityBuilders.Add(builder);
 
          ReadSinglePointParameter(builder);
          ExpectString(StringLookup.GetString(95330));

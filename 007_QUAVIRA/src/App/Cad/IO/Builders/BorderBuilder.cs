@@ -6,7 +6,7 @@ namespace QUAVIRA.Cad.IO.Builders
    /// <summary>
    /// Holds a table border until its line type can be resolved by handle.
    /// </summary>
-   internal class BorderBuilder : BuildItem
+   internal class BorderBuilder : BuilderBase
    {
       private DxfTableBorder border;
       private ulong lineTypeHandle;
@@ -22,7 +22,7 @@ namespace QUAVIRA.Cad.IO.Builders
          this.border = border;
       }
 
-      public void Apply(DxfReaderBase context)
+      public void ResolveReferences(DxfReaderBase context)
       {
          // Zero means no line type was stored, so the border keeps its current line type.
          if (this.lineTypeHandle != 0UL)

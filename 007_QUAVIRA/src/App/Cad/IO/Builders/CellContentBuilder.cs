@@ -6,7 +6,7 @@ namespace QUAVIRA.Cad.IO.Builders
    /// <summary>
    /// Holds a cell content's value handle and attribute links until references are resolved.
    /// </summary>
-   internal class CellContentBuilder : BuildItem
+   internal class CellContentBuilder : BuilderBase
    {
       private readonly DxfTableCellContent cellContent;
       private ulong valueHandle;
@@ -32,7 +32,7 @@ namespace QUAVIRA.Cad.IO.Builders
          this.attributes.Add(attribute);
       }
 
-      public void Apply(DxfReaderBase context)
+      public void ResolveReferences(DxfReaderBase context)
       {
          // Zero means no value object was stored, so ValueObject is left as it is.
          if (this.valueHandle != 0UL)

@@ -10,7 +10,7 @@ namespace QUAVIRA.Cad.IO.Builders
    /// Holds a table cell's value handle, text style and attributes until the whole file has been
    /// read.
    /// </summary>
-   internal class CellDetailBuilder : BuildItem
+   internal class CellDetailBuilder : BuilderBase
    {
       private TableCellProperties cell;
       private short flags;
@@ -109,7 +109,7 @@ namespace QUAVIRA.Cad.IO.Builders
          this.attributes.Add(attribute);
       }
 
-      public void Apply(DxfReaderBase context)
+      public void ResolveReferences(DxfReaderBase context)
       {
          // Handle 0 is looked up too; the content reference is set only when an object comes back.
          DxfHandledObject value = context.FindObjectByHandle(this.valueHandle);

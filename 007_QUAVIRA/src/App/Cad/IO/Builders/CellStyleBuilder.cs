@@ -12,7 +12,7 @@ namespace QUAVIRA.Cad.IO.Builders
    {
       private int borderFlags;
       private short valueCount;
-      private LinkedList<BuildItem> children = new LinkedList<BuildItem>();
+      private LinkedList<BuilderBase> children = new LinkedList<BuilderBase>();
 
       public CellStyleBuilder(DxfTableCellStyle style)
          : base(style)
@@ -61,7 +61,7 @@ namespace QUAVIRA.Cad.IO.Builders
          this.valueCount++;
       }
 
-      public ICollection<BuildItem> Children
+      public ICollection<BuilderBase> Children
       {
          get { return this.children; }
       }
@@ -77,7 +77,7 @@ namespace QUAVIRA.Cad.IO.Builders
       /// </summary>
       public void Resolve(DxfReaderBase context)
       {
-         base.Apply(context);
+         base.ResolveReferences(context);
          // Styles with an id other than 1 to 3, or with a name already set, keep their name.
          if (this.Style.Id != 0)
          {

@@ -12,7 +12,7 @@ namespace QUAVIRA.Cad.IO.Builders
       private DxfTableCell cell;
       private ulong contentHandle;
       private int cellStyleId;
-      private List<BuildItem> children = new List<BuildItem>();
+      private List<BuilderBase> children = new List<BuilderBase>();
 
       public TableCellBuilder(DxfTableCell cell)
       {
@@ -31,7 +31,7 @@ namespace QUAVIRA.Cad.IO.Builders
          set { this.cellStyleId = value; }
       }
 
-      public List<BuildItem> Children
+      public List<BuilderBase> Children
       {
          get { return this.children; }
       }
@@ -54,7 +54,7 @@ namespace QUAVIRA.Cad.IO.Builders
          }
          foreach (var child in this.children)
          {
-            child.Apply(context);
+            child.ResolveReferences(context);
          }
       }
    }

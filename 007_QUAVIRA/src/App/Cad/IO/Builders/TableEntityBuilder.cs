@@ -8,7 +8,7 @@ namespace QUAVIRA.Cad.IO.Builders
    /// Collects table entity data while reading and resolves style, cell and format references
    /// afterwards.
    /// </summary>
-   internal class TableEntityBuilder : BuildItem
+   internal class TableEntityBuilder : BuilderBase
    {
       private TableEntity table;
       private ulong styleHandle;
@@ -26,8 +26,8 @@ namespace QUAVIRA.Cad.IO.Builders
       private FormatBuilder titleFormat;
       private FormatBuilder headerFormat;
       private int cellIndex = -1;
-      private List<BuildItem> items = new List<BuildItem>();
-      private List<BuildItem> children = new List<BuildItem>();
+      private List<BuilderBase> items = new List<BuilderBase>();
+      private List<BuilderBase> children = new List<BuilderBase>();
 
       public TableEntityBuilder(TableEntity table)
       {
@@ -132,7 +132,7 @@ namespace QUAVIRA.Cad.IO.Builders
          set { this.headerFormat = value; }
       }
 
-      public List<BuildItem> Children
+      public List<BuilderBase> Children
       {
          get { return this.children; }
       }
@@ -157,7 +157,7 @@ namespace QUAVIRA.Cad.IO.Builders
          this.items.Add(this.currentCellBuilder);
       }
 
-      public void AddItem(BuildItem item)
+      public void AddItem(BuilderBase item)
       {
          this.items.Add(item);
       }
@@ -166,11 +166,11 @@ namespace QUAVIRA.Cad.IO.Builders
       /// Children are applied before the table style is set; the cell items and formats are
       /// resolved after it.
       /// </summary>
-      public void Apply(DxfReaderBase context)
+      public void ResolveReferences(DxfReaderBase context)
       {
-         foreach (BuildItem child in this.children)
+         foreach (BuilderBase child in this.children)
          {
-            child.Apply(context);
+            child.ResolveReferences(context);
          }
          if (this.styleHandle != 0UL)
          {

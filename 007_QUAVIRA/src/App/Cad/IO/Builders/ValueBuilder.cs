@@ -5,7 +5,7 @@ namespace QUAVIRA.Cad.IO.Builders
    /// <summary>
    /// Sets a value's object from its handle once all objects are loaded.
    /// </summary>
-   internal class ValueBuilder : BuildItem
+   internal class ValueBuilder : BuilderBase
    {
       private readonly DxfValue value;
       private ulong valueHandle;
@@ -26,7 +26,7 @@ namespace QUAVIRA.Cad.IO.Builders
          set { this.valueHandle = value; }
       }
 
-      public void Apply(DxfReaderBase context)
+      public void ResolveReferences(DxfReaderBase context)
       {
          // Zero means no object was stored, so the value is left unset.
          if (this.valueHandle != 0UL)

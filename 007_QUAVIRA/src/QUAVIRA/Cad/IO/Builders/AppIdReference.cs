@@ -34,7 +34,7 @@ namespace QUAVIRA.Cad.IO.Builders {
 			this.extendedData = extendedData;
 		}
 
-		public void Resolve(DxfReaderBase reader) {
+		public void ResolveReferences(DxfReaderBase reader) {
 			// An empty or unknown id name leaves the extended data unlinked.
 			if (!string.IsNullOrEmpty(appIdName) && reader.Model.AppIds.TryGetValue(appIdName, out var appId)) {
 				extendedDataCollection.bwv(extendedData, appId);

@@ -24,7 +24,7 @@ namespace QUAVIRA.Cad.IO.Builders {
 			this.databaseHandle = databaseHandle;
 		}
 
-		public void Resolve(DxfReaderBase reader) {
+		public void ResolveReferences(DxfReaderBase reader) {
 			// A zero handle leaves the value as it is; a nonzero handle sets whatever the lookup
 			// returns.
 			if (targetHandle != 0L) {

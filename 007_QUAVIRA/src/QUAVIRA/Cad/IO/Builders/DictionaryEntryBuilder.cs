@@ -50,7 +50,7 @@ namespace QUAVIRA.Cad.IO.Builders
       /// Sets the referred object as the item of the entry.
       /// </summary>
       /// <param name="reader">Reader.</param>
-      public void Apply( DxfReaderBase reader )
+      public void ResolveReferences( DxfReaderBase reader )
       {
          // A zero handle means no item was read, so the entry stays without one.
          if (itemHandle_ != 0)

@@ -16,7 +16,7 @@ namespace QUAVIRA.Cad.IO.Builders {
 			this.layerHandle = layerHandle;
 		}
 
-		public void Resolve(DxfReaderBase reader) {
+		public void ResolveReferences(DxfReaderBase reader) {
 			// Handle 0 means no layer, and the reference is left untouched.
 			if (layerHandle != 0L) {
 				layerReference.Value = reader.GetHandledObject<DxfLayer>(layerHandle);

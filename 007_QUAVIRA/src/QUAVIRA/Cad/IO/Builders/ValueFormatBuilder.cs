@@ -73,7 +73,7 @@ namespace QUAVIRA.Cad.IO.Builders
       /// Applies the value format and text style to the content format.
       /// </summary>
       /// <param name="reader">Reader.</param>
-      public void Apply(DxfReaderBase reader)
+      public void ResolveReferences(DxfReaderBase reader)
       {
          // A fresh value format is always set, replacing any existing one, from the data and unit
          // types.

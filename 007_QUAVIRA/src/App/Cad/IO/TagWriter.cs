@@ -1,0 +1,31 @@
+namespace QUAVIRA.Cad.IO
+{
+	/// <summary>
+	/// Writes DXF groups; the text and binary group writers implement it.
+	/// </summary>
+	internal interface TagWriter
+	{
+		void WriteGroup( GroupValue group );
+
+		/// <summary>
+		/// Writes the group with its own code and its value formatted as for <paramref name="groupCode"/>.
+		/// </summary>
+		void WriteGroup( int groupCode, GroupValue group );
+
+		/// <summary>
+		/// Writes a 16-bit value.
+		/// </summary>
+		void WriteDouble( GroupValue group );
+
+		/// <summary>
+		/// Writes a 16-bit value as unsigned.
+		/// </summary>
+		void WriteInteger( GroupValue group );
+
+		void WriteString( GroupValue group );
+
+		void Flush();
+
+		void Close();
+	}
+}
