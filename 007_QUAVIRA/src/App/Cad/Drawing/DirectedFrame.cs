@@ -7,14 +7,14 @@ using QUAVIRA.Math;
 namespace QUAVIRA.Cad.Drawing
 {
 	/// <summary>
-	/// Pairs a 2D direction with a ClipFrame. The pair cannot be changed after construction.
+	/// Pairs a 2D direction with a CharTriangulation. The pair cannot be changed after construction.
 	/// </summary>
 	internal class DirectedFrame
 	{
 		private readonly Vector2D direction;
-		private readonly ClipFrame frame;
+		private readonly CharTriangulation frame;
 
-		public DirectedFrame(Vector2D direction, ClipFrame frame)
+		public DirectedFrame(Vector2D direction, CharTriangulation frame)
 		{
 			this.direction = direction;
 			this.frame = frame;
@@ -27,7 +27,7 @@ namespace QUAVIRA.Cad.Drawing
 			}
 		}
 
-		public ClipFrame Frame
+		public CharTriangulation Frame
 		{
 			get {
 				return frame;

@@ -3,6 +3,7 @@
 using System;
 
 using QUAVIRA.Cad.Model;
+using QUAVIRA.Math;
 using QUAVIRA.Math.Geometry;
 
 #endregion

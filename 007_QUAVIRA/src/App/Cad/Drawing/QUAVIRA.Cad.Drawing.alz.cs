@@ -264,9 +264,9 @@ namespace QUAVIRA.Cad.Drawing
             Point3D p1;
             Polyline4D polyline4D;
             Segment4D seg;
-            // Everything below is mapped through the DrawingEntity returned by context.wrc(), so
+            // Everything below is mapped through the DrawingEntity returned by context.GetSurfaceTransformer(), so
             // base, walls and top all land in the same output space.
-            m = context.wrc();
+            m = context.GetSurfaceTransformer();
             // A single point extrudes to a line segment along the extrusion vector, not to a
             // surface.
             if (polyline.Count == 1)
@@ -382,17 +382,17 @@ namespace QUAVIRA.Cad.Drawing
             Vector4D offset;
             // Clone before adding the matrix, because wrc() hands out an object that other drawing
             // code shares. Changing it in place would move everything drawn after this.
-            transformation = (DrawingEntity)context.wrc().Clone();
-            transformation.__n24592c12cb3480b4cb417d5d(matrix);
+            transformation = (DrawingEntity)context.GetSurfaceTransformer().Clone();
+            transformation.Compose(matrix);
             // The thickness is mapped as a direction through the combined transformation, so it
             // follows any scaling or rotation in the matrix. For example, a matrix that scales by
             // 2 turns a thickness of 3 into an offset of length 6.
-            d = transformation.__nf06c60f3611e4608d12ba86c(new Vector3D(0.0, 0.0, thickness));
+            d = transformation.TransformVector3D(new Vector3D(0.0, 0.0, thickness));
             offset = (Vector4D)d;
             if (polyline.Count == 1)
             {
                 Point2D2N point0 = polyline[0];
-                Vector4D r0 = transformation.__nf06c60f3611e4608d12ba86c(point0.Position);
+                Vector4D r0 = transformation.TransformVector3D(point0.Position);
                 // A single point with thickness becomes a vertical segment of that thickness.
                 graphicsFactory.CreateSegment(r0, r0 + offset);
             }
@@ -405,8 +405,8 @@ namespace QUAVIRA.Cad.Drawing
                 {
                     Point2D2N point0 = polyline[0];
                     Point2D2N point1 = polyline[1];
-                    Vector4D r0 = transformation.__nf06c60f3611e4608d12ba86c(point0.Position);
-                    Vector4D r1 = transformation.__nf06c60f3611e4608d12ba86c(point1.Position);
+                    Vector4D r0 = transformation.TransformVector3D(point0.Position);
+                    Vector4D r1 = transformation.TransformVector3D(point1.Position);
                     Vector4D t0 = r0 + offset;
                     Vector4D t1 = r1 + offset;
                     // The quad strip takes one bottom row, one top row and one normal per edge
@@ -416,8 +416,8 @@ namespace QUAVIRA.Cad.Drawing
                         new Vector4D[] { t0, t1 },
                         new Vector3D[]
                         {
-                            transformation.__nf06c60f3611e4608d12ba86c(new Vector3D(point0.StartNormal, 0.0)),
-                            transformation.__nf06c60f3611e4608d12ba86c(new Vector3D(point0.EndNormal, 0.0))
+                            transformation.TransformVector3D(new Vector3D(point0.StartNormal, 0.0)),
+                            transformation.TransformVector3D(new Vector3D(point0.EndNormal, 0.0))
                         },
                         0, 1);
                 }
@@ -425,8 +425,8 @@ namespace QUAVIRA.Cad.Drawing
                 {
                     Point2D2N point0 = polyline[0];
                     Point2D2N point1 = polyline[1];
-                    Vector4D r0 = transformation.__nf06c60f3611e4608d12ba86c(point0.Position);
-                    Vector4D r1 = transformation.__nf06c60f3611e4608d12ba86c(point1.Position);
+                    Vector4D r0 = transformation.TransformVector3D(point0.Position);
+                    Vector4D r1 = transformation.TransformVector3D(point1.Position);
                     Vector4D t0 = r0 + offset;
                     Vector4D t1 = r1 + offset;
                     // Unfilled, a two-point polyline becomes one closed outline: r0, r1, t1, t0.
@@ -498,11 +498,11 @@ namespace QUAVIRA.Cad.Drawing
             Vector4D r1;
             Vector4D r2;
             Vector4D[] array;
-            transformation = (DrawingEntity)context.wrc().Clone();
-            transformation.__n24592c12cb3480b4cb417d5d(matrix);
+            transformation = (DrawingEntity)context.GetSurfaceTransformer().Clone();
+            transformation.Compose(matrix);
             // The thickness offset goes through the cloned transformation, as in
             // ExtrudeNormalPolyline. The shared wrc() object is left as it was.
-            vec = transformation.__nf06c60f3611e4608d12ba86c(new Vector3D(0.0, 0.0, thickness));
+            vec = transformation.TransformVector3D(new Vector3D(0.0, 0.0, thickness));
             offset = (Vector4D)vec;
             if (polyline.Count == 1)
             {
@@ -512,13 +512,13 @@ namespace QUAVIRA.Cad.Drawing
                 // thickness segment remains.
                 if (point0.Position == otherPoint0.Position)
                 {
-                    r0 = transformation.__nf06c60f3611e4608d12ba86c((Point3D)point0.Position);
+                    r0 = transformation.TransformVector3D((Point3D)point0.Position);
                     graphicsFactory.CreateSegment(r0, r0 + offset);
                 }
                 else
                 {
-                    r0 = transformation.__nf06c60f3611e4608d12ba86c(point0.Position);
-                    r1 = transformation.__nf06c60f3611e4608d12ba86c(otherPoint0.Position);
+                    r0 = transformation.TransformVector3D(point0.Position);
+                    r1 = transformation.TransformVector3D(otherPoint0.Position);
                     r2 = r1 + offset;
                     Vector4D r3 = r0 + offset;
                     // The order is both bottoms, then both tops in reverse, so the four corners go
@@ -545,10 +545,10 @@ namespace QUAVIRA.Cad.Drawing
                 Point2D2N otherPoint1 = otherPolyline[1];
                 // The 2D positions get z = 0 before they are transformed. The top layer is then
                 // the bottom plus the thickness offset.
-                r0 = transformation.__nf06c60f3611e4608d12ba86c(new Point3D(point0.Position, 0.0));
-                r1 = transformation.__nf06c60f3611e4608d12ba86c(new Point3D(point1.Position, 0.0));
-                r2 = transformation.__nf06c60f3611e4608d12ba86c(new Point3D(otherPoint0.Position, 0.0));
-                Vector4D r3 = transformation.__nf06c60f3611e4608d12ba86c(new Point3D(otherPoint1.Position, 0.0));
+                r0 = transformation.TransformVector3D(new Point3D(point0.Position, 0.0));
+                r1 = transformation.TransformVector3D(new Point3D(point1.Position, 0.0));
+                r2 = transformation.TransformVector3D(new Point3D(otherPoint0.Position, 0.0));
+                Vector4D r3 = transformation.TransformVector3D(new Point3D(otherPoint1.Position, 0.0));
                 Vector4D r4 = r0 + offset;
                 Vector4D r5 = r1 + offset;
                 Vector4D r6 = r2 + offset;
@@ -574,8 +574,8 @@ namespace QUAVIRA.Cad.Drawing
                         new Vector4D[] { r4, r5 },
                         new Vector3D[]
                         {
-                            transformation.__nf06c60f3611e4608d12ba86c(new Vector3D(point0.StartNormal, 0.0)),
-                            transformation.__nf06c60f3611e4608d12ba86c(new Vector3D(point0.EndNormal, 0.0))
+                            transformation.TransformVector3D(new Vector3D(point0.StartNormal, 0.0)),
+                            transformation.TransformVector3D(new Vector3D(point0.EndNormal, 0.0))
                         },
                         0, 1);
                     graphicsFactory.CreateQuadStrip(
@@ -583,8 +583,8 @@ namespace QUAVIRA.Cad.Drawing
                         new Vector4D[] { r2, r3 },
                         new Vector3D[]
                         {
-                            transformation.__nf06c60f3611e4608d12ba86c(new Vector3D(otherPoint0.StartNormal, 0.0)),
-                            transformation.__nf06c60f3611e4608d12ba86c(new Vector3D(otherPoint0.EndNormal, 0.0)),
+                            transformation.TransformVector3D(new Vector3D(otherPoint0.StartNormal, 0.0)),
+                            transformation.TransformVector3D(new Vector3D(otherPoint0.EndNormal, 0.0)),
                         },
                         0, 1);
                 }
@@ -755,15 +755,15 @@ namespace QUAVIRA.Cad.Drawing
                 // segment, then one more normal for each further vertex. For example, val = 1 and
                 // i = 3 give 3 - 1 + 2 = 4 normals.
                 Vector3D[] normals = new Vector3D[i - val + 2];
-                normals[0] = transformation.__nf06c60f3611e4608d12ba86c((Vector3D)first.StartNormal);
-                normals[1] = transformation.__nf06c60f3611e4608d12ba86c((Vector3D)first.EndNormal);
+                normals[0] = transformation.TransformVector3D((Vector3D)first.StartNormal);
+                normals[1] = transformation.TransformVector3D((Vector3D)first.EndNormal);
                 int num2 = val;
                 int num3 = 2;
                 while (num2 < i)
                 {
                     // Wraps an index that reaches count back to vertex 0.
                     int index = ((num2 < count) ? num2 : 0);
-                    normals[num3] = transformation.__nf06c60f3611e4608d12ba86c((Vector3D)polyline[index].EndNormal);
+                    normals[num3] = transformation.TransformVector3D((Vector3D)polyline[index].EndNormal);
                     num2++;
                     num3++;
                 }
@@ -794,8 +794,8 @@ namespace QUAVIRA.Cad.Drawing
             DrawingEntity transformation;
             Point2D2N point0;
             Point2D2N otherPoint0;
-            transformation = (DrawingEntity)context.wrc().Clone();
-            transformation.__n24592c12cb3480b4cb417d5d(matrix);
+            transformation = (DrawingEntity)context.GetSurfaceTransformer().Clone();
+            transformation.Compose(matrix);
             // One point in each outline gives a point if the two are equal, otherwise the segment
             // joining them.
             if (polyline.Count == 1)
@@ -804,12 +804,12 @@ namespace QUAVIRA.Cad.Drawing
                 otherPoint0 = otherPolyline[0];
                 if (point0.Position == otherPoint0.Position)
                 {
-                    graphicsFactory.CreatePoint(transformation.__nf06c60f3611e4608d12ba86c(point0.Position));
+                    graphicsFactory.CreatePoint(transformation.TransformVector3D(point0.Position));
                 }
                 else
                 {
-                    graphicsFactory.CreateSegment(transformation.__nf06c60f3611e4608d12ba86c(point0.Position),
-                        transformation.__nf06c60f3611e4608d12ba86c(otherPoint0.Position));
+                    graphicsFactory.CreateSegment(transformation.TransformVector3D(point0.Position),
+                        transformation.TransformVector3D(otherPoint0.Position));
                 }
             }
             else if (polyline.Count == 2)
@@ -825,10 +825,10 @@ namespace QUAVIRA.Cad.Drawing
                 // closed outline does not cross itself.
                 Vector4D[] array = new Vector4D[]
                 {
-                    transformation.__nf06c60f3611e4608d12ba86c(point0.Position),
-                    transformation.__nf06c60f3611e4608d12ba86c(point1.Position),
-                    transformation.__nf06c60f3611e4608d12ba86c(otherPoint1.Position),
-                    transformation.__nf06c60f3611e4608d12ba86c(otherPoint0.Position)
+                    transformation.TransformVector3D(point0.Position),
+                    transformation.TransformVector3D(point1.Position),
+                    transformation.TransformVector3D(otherPoint1.Position),
+                    transformation.TransformVector3D(otherPoint0.Position)
                 };
                 if (filled)
                 {
@@ -1043,7 +1043,7 @@ namespace QUAVIRA.Cad.Drawing
             System.Collections.Generic.IList<Polyline3D> polylines)
         {
             DrawingEntity m;
-            m = context.wrc();
+            m = context.GetSurfaceTransformer();
             // Only outlines are created here. Nothing is filled, whatever the Closed flag says.
             foreach (Polyline3D i in polylines)
             {
@@ -1068,7 +1068,7 @@ namespace QUAVIRA.Cad.Drawing
         {
             DrawingEntity m;
             Polyline4D polyline4D;
-            m = context.wrc();
+            m = context.GetSurfaceTransformer();
             polyline4D = DxfUtil.aagp(polyline, m);
             if (filled)
             {
@@ -1087,7 +1087,7 @@ namespace QUAVIRA.Cad.Drawing
             DrawingEntity m;
             Polyline4D polyline4D;
 
-            m = context.wrc();
+            m = context.GetSurfaceTransformer();
             polyline4D = DxfUtil.aagp(polyline, m);
             CreateFilledPolygon(entity, context, graphicsFactory, polyline4D, edgeVisibilities);
         }
@@ -1098,7 +1098,7 @@ namespace QUAVIRA.Cad.Drawing
         {
             DrawingEntity m;
             Polyline4D polyline4D;
-            m = context.wrc();
+            m = context.GetSurfaceTransformer();
             polyline4D = DxfUtil.aagp(new Polyline3D(points), m);
             CreateFilledPolygon(entity, context, graphicsFactory, polyline4D, edgeVisibilities);
         }

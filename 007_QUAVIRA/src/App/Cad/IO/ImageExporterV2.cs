@@ -177,13 +177,13 @@ namespace QUAVIRA.Cad.IO {
         int height = maxSize.Height - 4;
         // This fits the bounds into the width x height area at offset (2, 2). The target corner
         // (0, height) against (width, 0) flips Y, so drawing Y up becomes image Y down.
-        Matrix4D boundsTransform = DxfUtil.GetScaleTransform(
+        Matrix4D boundsTransform = Transformation4D.GetScaleTransform(
             bounds.Corner1,
             bounds.Corner2,
             new Point3D(bounds.Corner1.X, bounds.Corner2.Y, 0),
             new Point3D(0, height, 0),
             new Point3D(width, 0, 0),
-            new Point3D(2, 2, 0));
+            new Point3D(2, 2, 0), out _);
         // The bounds transform is applied after the caller's pre-transform, because the bounds
         // were measured in pre-transformed space.
         Matrix4D exportTransform = boundsTransform * transform;
@@ -263,12 +263,12 @@ namespace QUAVIRA.Cad.IO {
       // This maps pixel space onto a unit square centered at (0.5 * width, 0.5 * height). For 200
       // x 100, the pixel (100, 50) maps to (0.5, 0.5).
       Matrix4D viewportTransform =
-          DxfUtil.GetScaleTransform(new Point3D(0, 0, 0),
+          Transformation4D.GetScaleTransform(new Point3D(0, 0, 0),
                                     new Point3D(width, height, 0),
                                     new Point3D(0.5 * width, 0.5 * height, 0),
                                     new Point3D(0, 0, 0),
                                     new Point3D(1, 1, 0),
-                                    new Point3D(0.5, 0.5, 0));
+                                    new Point3D(0.5, 0.5, 0), out _);
       Matrix4D viewportInvTransform = viewportTransform.GetInverse();
       // The combined transform applies the caller's transform first and the viewport mapping
       // second. The inverse lets the context map pixels back, for example when clipping.

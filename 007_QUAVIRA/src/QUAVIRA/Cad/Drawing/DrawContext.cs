@@ -339,10 +339,20 @@ namespace QUAVIRA.Cad.Drawing
 			/// The transform from the coordinates of the entities being drawn to the output, with
 			/// its line type scaler.
 			/// </summary>
-			internal EntityTransform GetSurfaceTransformer()
+			internal DrawingEntity GetSurfaceTransformer()
 			{
 				return new EntityTransform( Transform );
 			}
+
+			/// <summary>
+			/// The triangulations of the characters drawn so far.
+			/// </summary>
+			public CharTriangulationCache CharTriangulationCache
+			{
+				get { return charTriangulationCache_; }
+			}
+
+			private readonly CharTriangulationCache charTriangulationCache_ = new CharTriangulationCache();
 
 			/// <summary>
 			/// Draws model space in model coordinates.

@@ -8,7 +8,7 @@ namespace QUAVIRA.Cad.Drawing
 	/// Something drawn in a wireframe drawing (a line, a shape, an entity, a block...), made once
 	/// from the model and then drawn, bounded and clipped any number of times.
 	/// </summary>
-	public interface IDrawable
+	public interface IDrawable : IDrawableWithOptionalBounds
 	{
 		/// <summary>
 		/// How many coordinate systems above the current one this drawable is drawn in.

@@ -1,12 +1,13 @@
 using QUAVIRA.Cad.Drawing.Wireframe;
+using QUAVIRA.Math;
 using QUAVIRA.Math.Geometry;
 
 namespace QUAVIRA.Cad.Drawing
 {
 	/// <summary>
-	/// A drawable that may keep bounds, tested against the clip square before it is drawn.
+	/// Something drawn that may keep bounds, tested against the clip square before it is drawn.
 	/// </summary>
-	public interface IDrawableWithOptionalBounds : IDrawable
+	public interface IDrawableWithOptionalBounds
 	{
 		/// <summary>
 		/// The kept bounds, or null.

@@ -81,8 +81,8 @@ namespace QUAVIRA.Cad.Model
       surfaceGraphicsFactory.SetColor(context.GetPlotColor(ent, color, false));
 
       // The context stack is cloned so the pushes below never change the shared stack.
-      DrawingEntity transformationStack = (DrawingEntity) context.ShapeTransformationStackInner().Clone();
-      transformationStack.Push(shape2DTransformation);
+      DrawingEntity transformationStack = (DrawingEntity) context.GetSurfaceTransformer().Clone();
+      transformationStack.Compose(shape2DTransformation);
       if (!filled)
       {
         IList<Polyline4D> flattenedPolylines = flattened.ToPolyline4Ds(transformationStack);
@@ -93,7 +93,7 @@ namespace QUAVIRA.Cad.Model
         if (hatch != 0)
         {
           // This push stays on the cloned stack; everything built after it is offset by the depth.
-          transformationStack.Push(Transformation4D.Translation(0, 0, hatch));
+          transformationStack.Compose(Transformation4D.Translation(0, 0, hatch));
           IList<Polyline4D> translatedPolylines = flattened.ToPolyline4Ds(transformationStack);
           foreach (Polyline4D translatedPolyline in translatedPolylines)
           {
@@ -163,7 +163,7 @@ namespace QUAVIRA.Cad.Model
           // The base outlines must be built before the depth translation is pushed onto the stack.
           IList<Polyline4D> flattenedPolylines = flattened.ToPolyline4Ds(transformationStack);
 
-          transformationStack.Push(Transformation4D.Translation(0, 0, hatch));
+          transformationStack.Compose(Transformation4D.Translation(0, 0, hatch));
           Polyline4D translatedPoints4D = pointsPolyline2D.ToPolyline4D(transformationStack);
           IList<Polyline4D> translatedPolylines = flattened.ToPolyline4Ds(transformationStack);
           // One cap has its winding reversed so both caps face outward; which one depends on the
@@ -212,7 +212,7 @@ namespace QUAVIRA.Cad.Model
               Vector2D dir = original[next] - original[j];
               // Normals are transformed by the stack after the depth push; a pure translation
               // leaves a direction vector as it is.
-              normals.Add(transformationStack.Transform(new Vector3D(dir.Y, -dir.X, 0)));
+              normals.Add(transformationStack.TransformVector3D(new Vector3D(dir.Y, -dir.X, 0)));
             }
             // Repeating the first normal gives Count + 1 entries for the closing quad.
             normals.Add(normals[0]);

@@ -4,7 +4,6 @@ using QUAVIRA.Math.Geometry;
 using QUAVIRA.Cad.Model;
 using QUAVIRA.Cad.Model.Entities;
 using QUAVIRA.Drawing;
-using QUAVIRA.Drawing.GDI;
 using System.Drawing.Drawing2D;
 namespace QUAVIRA.Cad.Drawing.GDI
 {

@@ -6,7 +6,6 @@ using QUAVIRA.Cad.Model;
 using QUAVIRA.Cad.Drawing;
 using QUAVIRA.Cad.Model.Entities;
 using QUAVIRA.Drawing;
-using QUAVIRA.Drawing.GDI;
 using System.Drawing.Drawing2D;
 namespace QUAVIRA.Cad.Drawing.GDI
 {

@@ -97,7 +97,7 @@ namespace QUAVIRA.Cad.Drawing.GDI
 		/// </summary>
 		/// <param name="boundsInModel">Calculated extents of model(s) geometry are accumulated in this Bounds.</param>
 		/// <param name="xform">The World->Model transformation.</param>
-		public void ExtendBounds(Bounds3D boundsInModel, Matrix4D xform)
+		public void UpdateBounds(Bounds3D boundsInModel, Matrix4D xform)
 		{
 			Vector4D pt1 = xform.Transform(start_);
 			boundsInModel.Update(pt1);
@@ -109,7 +109,7 @@ namespace QUAVIRA.Cad.Drawing.GDI
 		/// Transform this primitive's geometry with the supplied transformer.
 		/// </summary>
 		/// <param name="transformer">Any transformer of math points.</param>
-		public void ApplyTransform(ITransformer4D transformer)
+		public void Transform(ITransformer4D transformer)
 		{
 			// Both endpoints change in place; after this the model-space vertices are the
 			// transformed ones.

@@ -16,11 +16,11 @@ namespace QUAVIRA.Cad.Drawing.GDI
 		{ }
 
 		/// <inheritdoc />
-		public void Draw(GdiRenderState drawArgs)
+		public void Render(GdiRenderState drawArgs)
 		{}
 
 		/// <inheritdoc />
-		public void Draw(RasterContext drawArgs)
+		public void Render(RasterContext drawArgs)
 		{}
 
 		/// <summary>
@@ -28,7 +28,7 @@ namespace QUAVIRA.Cad.Drawing.GDI
 		/// </summary>
 		/// <param name="boundsInModel">Calculated extents of model(s) geometry are accumulated in this Bounds.</param>
 		/// <param name="xform">The World->Model transformation.</param>
-		public void ExtendBounds(Bounds3D boundsInModel, Matrix4D xform)
+		public void UpdateBounds(Bounds3D boundsInModel, Matrix4D xform)
 		{}
 
 		/// <summary>
@@ -36,7 +36,7 @@ namespace QUAVIRA.Cad.Drawing.GDI
 		/// </summary>
 		/// <param name="transformer">Any transformer of math points.</param>
 		/// <param name="gfxConfig">Graphics Config</param>
-		public void ApplyTransform(ITransformer4D transformer, GraphicsConfig gfxConfig)
+		public void Transform(ITransformer4D transformer, GraphicsConfig gfxConfig)
 		{}
 	}
 }

@@ -78,7 +78,7 @@ namespace QUAVIRA.Cad.Drawing.GDI
 		/// </summary>
 		/// <param name="boundsInModel">Bounds in model space.</param>
 		/// <param name="xform">Transformation from global to /this/ models boundary.</param>
-		public void ExtendBounds(Bounds3D boundsInModel, Matrix4D xform)
+		public void UpdateBounds(Bounds3D boundsInModel, Matrix4D xform)
 		{
 			// Unlike the path overloads, this counts the point in model extents.
 			Vector4D pt1 = xform.Transform(pt_);
@@ -89,7 +89,7 @@ namespace QUAVIRA.Cad.Drawing.GDI
 		/// Transform this point with the specified transformation.
 		/// </summary>
 		/// <param name="transformer">The transformation.</param>
-		public void ApplyTransform(ITransformer4D transformer)
+		public void Transform(ITransformer4D transformer)
 		{
 			pt_ = transformer.Transform(pt_);
 		}

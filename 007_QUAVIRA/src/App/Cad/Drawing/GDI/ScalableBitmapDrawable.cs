@@ -32,7 +32,7 @@ namespace QUAVIRA.Cad.Drawing.GDI
 		}
 
 		/// <inheritdoc />
-		public void Draw(GdiRenderState drawArgs)
+		public void Render(GdiRenderState drawArgs)
 		{
 			if (bitmapProvider_ != null)
 			{
@@ -128,7 +128,7 @@ namespace QUAVIRA.Cad.Drawing.GDI
 		}
 
 		/// <inheritdoc />
-		public void Draw(RasterContext drawArgs)
+		public void Render(RasterContext drawArgs)
 		{
 		}
 
@@ -137,7 +137,7 @@ namespace QUAVIRA.Cad.Drawing.GDI
 		/// </summary>
 		/// <param name="boundsInModel">Calculated extents of model(s) geometry are accumulated in this Bounds.</param>
 		/// <param name="xform">The World->Model transformation.</param>
-		public void ExtendBounds(Bounds3D boundsInModel, Matrix4D xform)
+		public void UpdateBounds(Bounds3D boundsInModel, Matrix4D xform)
 		{
 			// The corners are the insertion point plus the U and V offsets scaled by the image
 			// size, covering the whole image rectangle.
@@ -154,7 +154,7 @@ namespace QUAVIRA.Cad.Drawing.GDI
 		/// </summary>
 		/// <param name="transformer">Any transformer of math points.</param>
 		/// <param name="gfxConfig">Graphics Config</param>
-		public void ApplyTransform(ITransformer4D transformer, GraphicsConfig gfxConfig)
+		public void Transform(ITransformer4D transformer, GraphicsConfig gfxConfig)
 		{
 			insertPoint_ = transformer.Transform(insertPoint_);
 			uVector_ = transformer.Transform(uVector_);

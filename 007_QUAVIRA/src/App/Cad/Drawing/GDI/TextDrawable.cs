@@ -29,7 +29,7 @@ namespace QUAVIRA.Cad.Drawing.GDI
 		/// Draw the text using the supplied render state.
 		/// </summary>
 		/// <param name="drawArgs">The render state to draw with.</param>
-		public void Draw(GdiRenderState drawArgs)
+		public void Render(GdiRenderState drawArgs)
 		{
 			// A chunk with a TrueType font is drawn with GDI text; otherwise its shape font paths
 			// are drawn with the pen.
@@ -100,7 +100,7 @@ namespace QUAVIRA.Cad.Drawing.GDI
 		/// Draw the text using the supplied raster context.
 		/// </summary>
 		/// <param name="drawArgs">The raster context to draw with.</param>
-		public void Draw(RasterContext drawArgs)
+		public void Render(RasterContext drawArgs)
 		{
 			Draw((GdiRenderState) drawArgs);
 		}
@@ -110,7 +110,7 @@ namespace QUAVIRA.Cad.Drawing.GDI
 		/// </summary>
 		/// <param name="boundsInModel">Calculated extents of model(s) geometry are accumulated in this Bounds.</param>
 		/// <param name="xform">The World->Model transformation.</param>
-		public void ExtendBounds(Bounds3D boundsInModel, Matrix4D xform)
+		public void UpdateBounds(Bounds3D boundsInModel, Matrix4D xform)
 		{
 			Matrix4D transform = xform * chunk_.Transformation;
 			// Corners are taken in the text's own 2D frame; all four are used so a rotated chunk
@@ -131,7 +131,7 @@ namespace QUAVIRA.Cad.Drawing.GDI
 		/// </summary>
 		/// <param name="transformer">Any transformer of math points.</param>
 		/// <param name="gfxConfig">Graphics Config</param>
-		public void ApplyTransform(ITransformer4D transformer, GraphicsConfig gfxConfig)
+		public void Transform(ITransformer4D transformer, GraphicsConfig gfxConfig)
 		{
 			// The chunk is changed in place, so its transformation takes the new geometry for
 			// later draws and bounds.

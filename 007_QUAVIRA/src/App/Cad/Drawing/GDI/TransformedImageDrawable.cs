@@ -46,7 +46,7 @@ namespace QUAVIRA.Cad.Drawing.GDI
 		}
 
 		/// <inheritdoc />
-		public void Draw(GdiRenderState drawArgs)
+		public void Render(GdiRenderState drawArgs)
 		{
 			if (image_ != null)
 			{
@@ -131,7 +131,7 @@ namespace QUAVIRA.Cad.Drawing.GDI
 		}
 
 		/// <inheritdoc />
-		public void Draw(RasterContext drawArgs)
+		public void Render(RasterContext drawArgs)
 		{
 			// This cast throws unless the raster context is in fact a GdiRenderState.
 			Draw((GdiRenderState) drawArgs);
@@ -142,7 +142,7 @@ namespace QUAVIRA.Cad.Drawing.GDI
 		/// </summary>
 		/// <param name="boundsInModel">Calculated extents of model(s) geometry are accumulated in this Bounds.</param>
 		/// <param name="xform">The World->Model transformation.</param>
-		public void ExtendBounds(Bounds3D boundsInModel, Matrix4D xform)
+		public void UpdateBounds(Bounds3D boundsInModel, Matrix4D xform)
 		{
 			if (frameBoundary_ != null)
 			{
@@ -160,7 +160,7 @@ namespace QUAVIRA.Cad.Drawing.GDI
 		/// </summary>
 		/// <param name="transformer">Any transformer of math points.</param>
 		/// <param name="gfxConfig">Graphics Config</param>
-		public void ApplyTransform(ITransformer4D transformer, GraphicsConfig gfxConfig)
+		public void Transform(ITransformer4D transformer, GraphicsConfig gfxConfig)
 		{
 			if (clipBoundary_ != null)
 			{

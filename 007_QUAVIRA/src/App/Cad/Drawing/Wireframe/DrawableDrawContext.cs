@@ -53,6 +53,17 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
     internal ITransform4D transform = MatrixTransform.Identity;
 
     /// <summary>
+    /// True while entities are drawn for a selection brush: line type patterns are then walked in
+    /// 2D device coordinates.
+    /// </summary>
+    internal bool BrushingEntities { get; set; }
+
+    /// <summary>
+    /// True to measure line type patterns with the 2D maths of earlier versions.
+    /// </summary>
+    internal bool UseLegacyMath2D { get; set; }
+
+    /// <summary>
     /// The clip scope whose state is saved and restored along with the coordinate systems.
     /// </summary>
     internal ClipScope ContextState
@@ -387,6 +398,26 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
       // undoes the matching SetPreTransform on the scope.
       if (m_contextState != null)
         m_currentCoordSystem.CoordSystemContextState.RestoreState(m_contextState);
+    }
+
+    /// <summary>
+    /// The viewport decides visibility and line type scaling; what was derived before it changed
+    /// is dropped.
+    /// </summary>
+    private void UpdateViewportRelatedFields()
+    {
+      ResetCachedState();
+    }
+
+    /// <summary>
+    /// Undoes what an entity's TransformationApplied set up: the pre-transform it pushed with
+    /// <see cref="SetPreTransform(in Matrix4D,bool)"/> and the settings saved in
+    /// <paramref name="state"/>.
+    /// </summary>
+    internal void ReleaseTransformScopeState(SavedEntityState state)
+    {
+      RestoreTransforms();
+      RestoreEntitySettings(state);
     }
 
     internal override void ResetCachedState()

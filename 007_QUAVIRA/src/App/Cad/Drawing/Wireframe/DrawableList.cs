@@ -35,6 +35,36 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
       get { return null; }
     }
 
+    /// <summary>
+    /// The list keeps no bounds of its own.
+    /// </summary>
+    public IBounds3D GetBounds(DrawableDrawContext drawContext, out bool isOwnBounds)
+    {
+      isOwnBounds = false;
+      return null;
+    }
+
+    /// <summary>
+    /// Draws the children in order, each one that its clip test keeps.
+    /// </summary>
+    public void Draw(DrawableDrawContext drawContext, IDrawer2D drawer)
+    {
+      foreach (IDrawable child in this)
+      {
+        bool hasInside = false;
+        if (child.ClipTest(drawContext, ref hasInside))
+          child.Draw(drawContext, drawer);
+      }
+    }
+
+    /// <summary>
+    /// Without bounds of its own the list is always drawn; its children test theirs.
+    /// </summary>
+    public bool ClipTest(DrawableDrawContext drawContext, ref bool hasInside)
+    {
+      return true;
+    }
+
     internal void DrawInstances(DrawableDrawContext drawContext, IDrawer2D drawer, bool boundsAvailable, IDrawableInstance[] instances)
     {
       int count = instances.Length;

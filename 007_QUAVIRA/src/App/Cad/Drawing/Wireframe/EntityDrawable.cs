@@ -74,6 +74,25 @@ namespace QUAVIRA.Cad.Drawing.Wireframe {
         }
 
         /// <summary>
+        /// Has no bounds of its own to test, so it is always drawn; the entity's visibility is
+        /// tested in <see cref="Draw"/>.
+        /// </summary>
+        public bool ClipTest(DrawableDrawContext drawContext, ref bool hasInside) {
+            return true;
+        }
+
+        /// <summary>
+        /// Draws the drawable of a visible entity with the entity as the current one.
+        /// </summary>
+        public virtual void Draw(DrawableDrawContext drawContext, IDrawer2D drawer) {
+            DxfEntity prevEntity = drawContext.SetCurrentEntity(entity);
+            if (entity.IsVisible(drawContext, entity.Layer)) {
+                DrawAfterVisibilityTest(drawContext, drawer);
+            }
+            drawContext.CurrentEntity = prevEntity;
+        }
+
+        /// <summary>
         /// Called after having performed the visibility test.
         /// </summary>
         /// <param name="drawContext">The drawable draw context.</param>

@@ -12,7 +12,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 	/// scope rooted at this wrapper, then clips the result again against whatever scope encloses
 	/// it.
 	/// </summary>
-	internal class ClippedDrawable : DrawableBase, IDrawableFactory, IBoundsCornerCollector, IDrawable, IDrawableWithOptionalBounds
+	internal class ClippedDrawable : DrawableBase, IDrawableFactory, GroupDrawable, IDrawable, IDrawableWithOptionalBounds
 	{
 		IClipper3D m_clipper;
 		IDrawable m_drawable;
@@ -62,12 +62,12 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 			IDrawable clippedDrawable;
 			// The outer scope is saved so it can be put back once the inner drawable has been
 			// clipped.
-			ClipScope csContext = drawContext.ClipSquareContext;
+			ClipScope csContext = drawContext.ContextState;
 			// Identity matrix at the current depth: the inner drawable clips in the coordinates of
 			// the current coordinate system.
-			drawContext.ClipSquareContext = new ClipScope(this, Matrix4D.Identity, drawContext.CurrentCsDepth);
+			drawContext.ContextState = new ClipScope(this, Matrix4D.Identity, drawContext.CurrentCsDepth);
 			InsideTestResult insideTestResult = m_drawable.Clip(drawContext, out clippedDrawable);
-			drawContext.ClipSquareContext = csContext;
+			drawContext.ContextState = csContext;
 
 			// The inner result is wrapped and clipped again. With no enclosing scope this returns
 			// the wrapper and the inner result unchanged.
@@ -85,7 +85,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 			return new EmptyDrawableInstance.GroupInstance(this, ( m_drawable as IDrawableFactory ).CreateInstance(drawContext));
 		}
 
-		public void CalculateInstanceBounds(DrawableDrawContext drawContext, IDrawableInstance drawable)
+		public void ApplyBounds(DrawableDrawContext drawContext, IDrawableInstance drawable)
 		{
 			drawable.CalculateBounds(drawContext);
 		}
@@ -95,7 +95,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 			drawable.Draw(drawContext, drawer, draw2DLinesOnTop);
 		}
 
-		void IBoundsCornerCollector.CollectInstanceBoundsCorners(CoordSystemContext csContext, Action<Point3D> addPoint, IDrawableInstance model)
+		void GroupDrawable.CollectCorners(CoordSystemContext csContext, Action<Point3D> addPoint, IDrawableInstance model)
 		{
 			model.CollectBoundsCorners(csContext, addPoint);
 		}
@@ -105,7 +105,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 	/// Holds the outcome of one clip pass. The substituting drawable is what gets drawn in place of
 	/// the original.
 	/// </summary>
-	internal class ClipResultDrawable : IDrawable, IDrawableWithOptionalBounds, IDrawableFactory, IBoundsCornerCollector
+	internal class ClipResultDrawable : IDrawable, IDrawableWithOptionalBounds, IDrawableFactory, GroupDrawable
 	{
 		private ClippedDrawable m_clipSquareClipper;
 		private IDrawable m_originalDrawable;
@@ -142,7 +142,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 		public InsideTestResult Clip(DrawableDrawContext drawContext, out IDrawable drawable)
 		{
 			// No enclosing clip scope: the stored result stands as is.
-			if (drawContext.ClipSquareContext == null)
+			if (drawContext.ContextState == null)
 			{
 				drawable = this;
 				return m_insideTestResult;
@@ -158,7 +158,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 			{
 				IDrawable clippedDrawable;
 				result = m_substitutingDrawable.Clip(drawContext, out clippedDrawable);
-				drawable = new ClipResultDrawable(drawContext.ClipSquareContext.ClipSquareClipper, this, clippedDrawable, result);
+				drawable = new ClipResultDrawable(drawContext.ContextState.ClipSquareClipper, this, clippedDrawable, result);
 				// The substitute is already partial, so being fully inside the outer scope still
 				// counts as partial drawing.
 				if (m_insideTestResult == InsideTestResult.CombinedDrawParts && result == InsideTestResult.Inside)
@@ -192,7 +192,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 			return new EmptyDrawableInstance.GroupInstance(this, ( m_substitutingDrawable as IDrawableFactory ).CreateInstance(drawContext));
 		}
 
-		public void CalculateInstanceBounds(DrawableDrawContext drawContext, IDrawableInstance drawable)
+		public void ApplyBounds(DrawableDrawContext drawContext, IDrawableInstance drawable)
 		{
 			drawable.CalculateBounds(drawContext);
 		}
@@ -202,7 +202,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 			drawable.Draw(drawContext, drawer, draw2DLinesOnTop);
 		}
 
-		void IBoundsCornerCollector.CollectInstanceBoundsCorners(CoordSystemContext csContext, Action<Point3D> addPoint, IDrawableInstance model)
+		void GroupDrawable.CollectCorners(CoordSystemContext csContext, Action<Point3D> addPoint, IDrawableInstance model)
 		{
 			model.CollectBoundsCorners(csContext, addPoint);
 		}

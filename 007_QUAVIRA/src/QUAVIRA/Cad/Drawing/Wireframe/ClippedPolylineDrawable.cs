@@ -82,7 +82,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 
 		public override void Draw(DrawableDrawContext drawContext, IDrawer2D drawer)
 		{
-			CoordSystem current = drawContext.GetDrawingCS(m_csDepthOffset);
+			CoordSystem current = drawContext.GetRelativeCoordSystem(m_csDepthOffset);
 			if (drawContext.DrawContinuousLineType)
 			{
 				DrawAsContinuousPolyline(drawContext, drawer, current);
@@ -92,17 +92,17 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 				bool undrawnLineTypeElelemnts;
 				if (drawContext.LineType.ApproximatesContinuousType(drawContext.Model, false))
 				{
-					drawContext.LineTypeDrawer.DrawContinuousLineType(drawContext, current, drawer, m_polyline, m_polylineColors, drawContext.LineType, out undrawnLineTypeElelemnts);
+					drawContext.PendingState.DrawClippedDashedPolylineVectors(drawContext, current, drawer, m_polyline, m_polylineColors, drawContext.LineType, out undrawnLineTypeElelemnts);
 				}
 				else
 				{
-					if (drawContext.EntityDependentLineTypeScale)
+					if (!drawContext.IsPerspectiveLinetype)
 					{
-						drawContext.LineTypeDrawer.DrawClippedPolylineForEntityDependentScale(drawContext, current, drawer, m_polyline, m_polylineColors, drawContext.LineType, out undrawnLineTypeElelemnts);
+						drawContext.PendingState.DrawClippedDashedPolyline2D(drawContext, current, drawer, m_polyline, m_polylineColors, drawContext.LineType, out undrawnLineTypeElelemnts);
 					}
 					else
 					{
-						drawContext.LineTypeDrawer.DrawClippedPolylineForFixedScale(drawContext, current, drawer, m_polyline, m_polylineColors, drawContext.LineType, out undrawnLineTypeElelemnts);
+						drawContext.PendingState.DrawClippedDashedPolyline4D(drawContext, current, drawer, m_polyline, m_polylineColors, drawContext.LineType, out undrawnLineTypeElelemnts);
 					}
 				}
 				// Any pattern elements the line type drawer could not draw are covered by drawing
@@ -172,21 +172,21 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 		{
 			BoundsUpdater worldBoundsCollector = new BoundsUpdater();
 			worldBoundsCollector.bounds = bounds3;
-			CoordSystem drawingCS = drawContext.GetDrawingCS(m_csDepthOffset);
+			CoordSystem drawingCS = drawContext.GetRelativeCoordSystem(m_csDepthOffset);
 			worldBoundsCollector.transform = drawingCS.OcsToDcs;
 			m_polyline.IterateNonClippedVertices(worldBoundsCollector.AddTransformedPoint);
 
 			if (!drawContext.DrawContinuousLineType && drawContext.LineType.ApproximatesContinuousType(drawContext.Model))
 			{
 				// Points from the line type traversal are added without transformation.
-				drawContext.LineTypeDrawer.TraverseContinuousLineType(drawContext, worldBoundsCollector.AddRawPoint, drawingCS, m_polyline, m_polylineColors, drawContext.LineType);
+				drawContext.PendingState.DrawClippedDashedPoints(drawContext, worldBoundsCollector.AddRawPoint, drawingCS, m_polyline, m_polylineColors, drawContext.LineType);
 			}
 		}
 
 		public override InsideTestResult Clip(DrawableDrawContext drawContext, out IDrawable drawable)
 		{
 			ClipState clipPolylineContext = new ClipState();
-			clipPolylineContext.clipper = drawContext.ClipSquareContext?.Clipper;
+			clipPolylineContext.clipper = drawContext.ContextState?.Clipper;
 			// With no clipper, the polyline is fully inside and is returned unchanged.
 			if (clipPolylineContext.clipper == null)
 			{
@@ -197,9 +197,9 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 			// Points are moved into the clip context's coordinates only when the depths differ.
 			// The point types are kept.
 			ClippedPolyline3D polyline = new ClippedPolyline3D( 
-                m_csDepthOffset == drawContext.ClipSquareContext.ContextCsDepthOffset ? 
+                m_csDepthOffset == drawContext.ContextState.ContextCsDepthOffset ? 
                     m_polyline.Polyline : 
-                    m_polyline.Polyline.GetTransformed(drawContext.ClipSquareContext.GetOcsToContextCs(m_csDepthOffset)), 
+                    m_polyline.Polyline.GetTransformed(drawContext.ContextState.GetOcsToContextCs(m_csDepthOffset)), 
                 m_polyline.PointTypes);
 			ClippedPolyline3D clippedPolyline;
 			InsideTestResult clipResult = clipPolylineContext.clipper.Clip(polyline, out clippedPolyline);
@@ -214,7 +214,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 				default:
 					// The partial result sits at the context depth offset because its points are
 					// now in context coordinates.
-					drawable = new ClippedPolylineDrawable(clippedPolyline, drawContext.ClipSquareContext.ContextCsDepthOffset, m_polylineColors);
+					drawable = new ClippedPolylineDrawable(clippedPolyline, drawContext.ContextState.ContextCsDepthOffset, m_polylineColors);
 					break;
 			}
 			// Pattern shapes are clipped piece by piece only when the line type approximates a
@@ -230,9 +230,9 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 				// -1 is the previous pattern index before any segment. It stays negative only if
 				// the traversal visited no segment.
 				clipPolylineContext.lastDepth = -1;
-				CoordSystem drawingCS = drawContext.GetDrawingCS(drawContext.ClipSquareContext.ContextCsDepthOffset);
-				drawContext.LineTypeDrawer.TraverseContinuousLineType(drawContext, clipPolylineContext.AddSegment, 
-					        drawContext.ClipSquareContext, drawingCS, clippedPolyline, m_polylineColors, drawContext.LineType);
+				CoordSystem drawingCS = drawContext.GetRelativeCoordSystem(drawContext.ContextState.ContextCsDepthOffset);
+				drawContext.PendingState.DrawClippedDashedGeometry(drawContext, clipPolylineContext.AddSegment, 
+					        drawContext.ContextState, drawingCS, clippedPolyline, m_polylineColors, drawContext.LineType);
 				if (clipPolylineContext.runLength != 0)
 				{
 					// Flushes the last open run.
@@ -288,7 +288,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 						clipResult = InsideTestResult.CombinedDrawParts;
 					}
 					((ClippedPolylineDrawable)drawable).m_polylineColors = clipPolylineContext.runIndices;
-					int csDepth = drawContext.ClipSquareContext.ContextCsDepthOffset;
+					int csDepth = drawContext.ContextState.ContextCsDepthOffset;
 					// The pieces clipped out of the pattern are listed after the main drawable,
 					// all at the context depth.
 					DrawableList list = new DrawableList(csDepth);

@@ -182,7 +182,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
             // only while ClipSquareContext is set.
             if (csContextState != null)
             {
-                csContextState.RestoreState(drawContext.ClipSquareContext);
+                csContextState.RestoreState(drawContext.ContextState);
             }
         }
     }

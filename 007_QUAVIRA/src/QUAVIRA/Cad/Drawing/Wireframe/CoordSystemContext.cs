@@ -38,7 +38,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 			for (int csDepth = clipCsDepth + 1; csDepth <= drawContext.CurrentCsDepth; csDepth++)
 			{
 				int csDepthOffset = drawContext.CurrentCsDepth - csDepth;
-				Matrix4D toParentCs = drawContext.GetDrawingCS(csDepthOffset).ToParentCs;
+				Matrix4D toParentCs = drawContext.GetRelativeCoordSystem(csDepthOffset).ToParentCs;
 				SetPreTransform(toParentCs);
 			}
 		}

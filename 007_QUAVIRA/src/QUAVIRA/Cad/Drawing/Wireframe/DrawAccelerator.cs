@@ -22,7 +22,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 			_drawable = drawable;
 			// The cast assumes every accelerated drawable also implements IDrawableFactory; any
 			// other drawable throws an InvalidCastException here.
-			_drawableInstance = ((IDrawableFactory)drawable).GetInstance(context);
+			_drawableInstance = ((IDrawableFactory)drawable).CreateInstance(context);
 			// Bounds are calculated against the current coordinate system, so when none is set
 			// identity transforms are installed first and the bounds come out in the drawable's
 			// own coordinates.

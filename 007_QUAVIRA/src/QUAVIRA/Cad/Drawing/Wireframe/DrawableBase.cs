@@ -82,7 +82,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
                 InsideTestResult testResult = InsideTestResult.CombinedDrawParts;
                 // Uses the depth offset of the bounds drawable so the bounds are tested in the
                 // coordinate system they were computed in.
-                ITransform4D ocsToViewClipCs = drawContext.GetDrawingCS(drawable.BoundsDrawable.CsDepthOffset).OcsToViewClipCs;
+                ITransform4D ocsToViewClipCs = drawContext.GetRelativeCoordSystem(drawable.BoundsDrawable.CsDepthOffset).OcsToViewClipCs;
                 result = hasInside || drawContext.ClipSquare == null || ( testResult = drawContext.ClipSquare.ClipTest(ocsToViewClipCs.Matrix, bounds3) ) != InsideTestResult.Outside;
                 // Once true, hasInside stays true, and later calls skip the clip square test.
                 hasInside = hasInside || testResult == InsideTestResult.Inside;
@@ -97,7 +97,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
             if (corners.Count > 2)
             {
                 Point2D[] points = new Point2D[corners.Count];
-                Matrix4D ocsToDcs = drawContext.GetDrawingCS(csDepthOffset).OcsToDcs;
+                Matrix4D ocsToDcs = drawContext.GetRelativeCoordSystem(csDepthOffset).OcsToDcs;
                 for (int i = 0; i < points.Length; i++)
                 {
                     points[i] = ocsToDcs.TransformTo2D(corners[i]);
@@ -127,7 +127,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
             {
                 double maxAbsY = 0.0;
                 double lineTypeScale = drawContext.CurrentEntity.GetLineTypeScale(drawContext);
-                Matrix3D wcsToOcsLine = drawContext.GetDrawingCS(csDepthOffset).LineTypeScaler.ApplyWcsToOcsCorrection(Matrix3D.Identity);
+                Matrix3D wcsToOcsLine = drawContext.GetRelativeCoordSystem(csDepthOffset).LineTypeScaler.ApplyWcsToOcsCorrection(Matrix3D.Identity);
                 foreach (DxfLineType.Element element in drawContext.LineType.Elements)
                 {
                     FillableShape2D shape = element.GetExtendedShape(drawContext.Model);

@@ -67,7 +67,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 			return InsideTestResult.Inside;
 		}
 
-		IDrawableInstance IDrawableFactory.CreateDrawableInstance(DrawableDrawContext context)
+		IDrawableInstance IDrawableFactory.CreateInstance(DrawableDrawContext context)
 		{
 			// Every context gets the same shared instance, so no per-draw allocation is made.
 			return EmptyDrawableInstance.Shared;

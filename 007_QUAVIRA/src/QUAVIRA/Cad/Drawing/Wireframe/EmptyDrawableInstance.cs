@@ -251,7 +251,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
             foreach ( IDrawable childDrawable in drawableList )
             {
                // Each child must implement IDrawableFactory; the cast throws otherwise.
-               drawableInstances[ drawablesIndex++ ] = ( ( IDrawableFactory )( object )childDrawable ).GetDrawableInstance( context );
+               drawableInstances[ drawablesIndex++ ] = ( ( IDrawableFactory )( object )childDrawable ).CreateInstance( context );
             }
          }
 
@@ -268,7 +268,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
             Bounds3D bounds3D = new Bounds3D();
             // Corners are gathered in the list's own offset coordinate system, so the stored
             // bounds match what CollectBoundsCorners later transforms by the same CsDepthOffset.
-            CoordSystemContext coordSystemContext = new CoordSystemContext( context, context.GetOffsetNormalTransform( drawableList.CsDepthOffset ) );
+            CoordSystemContext coordSystemContext = new CoordSystemContext( context, context.GetRelativeDepth( drawableList.CsDepthOffset ) );
             Action<Point3D> updateBounds = point => bounds3D.Update( point );
             foreach ( IDrawableInstance drawableInstance in drawableInstances )
             {
@@ -286,7 +286,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
          {
             if ( DrawableBase.TestBoundsClip( context, drawableList, bounds, ref clipTest ) )
             {
-               drawableList.DrawOverride( context, drawer, clipTest, drawableInstances );
+               drawableList.DrawInstances( context, drawer, clipTest, drawableInstances );
             }
 
             // The outline is drawn even when the clip test rejected the contents.
@@ -320,10 +320,10 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
       /// </summary>
       internal class GroupInstance : IDrawableInstance
       {
-         private IBoundsCornerCollector drawable;
+         private GroupDrawable drawable;
          private IDrawableInstance topLevelDrawable;
 
-         public GroupInstance( IBoundsCornerCollector drawable, IDrawableInstance topLevelDrawable )
+         public GroupInstance( GroupDrawable drawable, IDrawableInstance topLevelDrawable )
          {
             this.drawable = drawable;
             this.topLevelDrawable = topLevelDrawable;
@@ -331,9 +331,9 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 
          public void CalculateBounds( DrawableDrawContext context )
          {
-            // For bounds, the collector's PrepareAndDraw is used instead of a direct bounds
+            // For bounds, the collector's ApplyBounds is used instead of a direct bounds
             // calculation.
-            drawable.PrepareAndDraw( context, topLevelDrawable );
+            drawable.ApplyBounds( context, topLevelDrawable );
          }
 
          public void Draw( DrawableDrawContext context, IDrawer2D drawer, bool clipTest )
@@ -352,7 +352,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 
          public void CollectBoundsCorners( CoordSystemContext context, Action<Point3D> addPoint )
          {
-            drawable.CollectBoundsCorners( context, addPoint, topLevelDrawable );
+            drawable.CollectCorners( context, addPoint, topLevelDrawable );
          }
 
          public void Update( DrawableDrawContext context )
@@ -397,13 +397,13 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 
          public void CalculateBounds( DrawableDrawContext context )
          {
-            ( ( IBoundsCornerCollector )drawable ).PrepareAndDraw( context, topLevelDrawable );
+            ( ( GroupDrawable )drawable ).ApplyBounds( context, topLevelDrawable );
          }
 
          public void Draw( DrawableDrawContext context, IDrawer2D drawer, bool clipTest )
          {
             drawer.BeginEntity( this );
-            ( ( IBoundsCornerCollector )drawable ).Draw( context, drawer, clipTest, topLevelDrawable );
+            ( ( GroupDrawable )drawable ).Draw( context, drawer, clipTest, topLevelDrawable );
             drawer.EndEntity();
 
             if ( context.ShowDrawableBounds )
@@ -418,7 +418,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 
          public void CollectBoundsCorners( CoordSystemContext context, Action<Point3D> addPoint )
          {
-            ( ( IBoundsCornerCollector )drawable ).CollectBoundsCorners( context, addPoint, topLevelDrawable );
+            ( ( GroupDrawable )drawable ).CollectCorners( context, addPoint, topLevelDrawable );
          }
 
          public void Update( DrawableDrawContext context )
@@ -427,7 +427,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
             {
                // The viewport is switched for the nested update and then restored, so settings
                // that depend on the viewport resolve against this viewport.
-               var previousViewport = context.ViewportEntity;
+               var previousViewport = context.Viewport;
                // Assumes the entity is a DxfViewport; the cast throws otherwise.
                context.SetViewport( ( DxfViewport )drawable.Entity );
                topLevelDrawable.Update( context );

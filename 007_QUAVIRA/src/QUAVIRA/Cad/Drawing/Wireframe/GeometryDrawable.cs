@@ -119,7 +119,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 					break;
 
 				case InsideTestResult.Crossing:
-					int csDepthOffset = context.CsInfo!.ContextCsDepthOffset;
+					int csDepthOffset = context.ContextState!.ContextCsDepthOffset;
 					// With a single piece the result is a point, segment or polyline rather than a
 					// list of one. The null-forgiving operator assumes the clipper never returns
 					// an empty piece here.
@@ -204,7 +204,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 		}
 		#endregion
 
-		IDrawableInstance IDrawableFactory.CreateDrawableInstance(DrawableDrawContext context)
+		IDrawableInstance IDrawableFactory.CreateInstance(DrawableDrawContext context)
 		{
 			// Each call wraps this drawable in a new instance of its own.
 			return new EmptyDrawableInstance.BoundsWrapperInstance(this);
@@ -297,14 +297,14 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 			/// <returns>Whether the drawable was inside, outside or crossed the clipping planes.</returns>
 			public override InsideTestResult Clip(DrawableDrawContext context, out IDrawable clippedDrawable)
 			{
-				IClipper3D? clipper = context.CsInfo?.Clipper;
+				IClipper3D? clipper = context.ContextState?.Clipper;
 				if (clipper == null)
 				{
 					clippedDrawable = this;
 					return InsideTestResult.Inside;
 				}
 
-				Matrix4D ocsToContextCs = context.CsInfo!.GetOcsToContextCs(CsDepthOffset);
+				Matrix4D ocsToContextCs = context.ContextState!.GetOcsToContextCs(CsDepthOffset);
 				// A single point is passed as a one-point polyline, so a Crossing result becomes a
 				// PointDrawable again via CreateDrawable.
 				Polyline3D line = new Polyline3D(ocsToContextCs.Transform(_point));
@@ -319,7 +319,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 			/// <param name="drawer">The drawer to draw to.</param>
 			public override void Draw(DrawableDrawContext context, IDrawer2D drawer)
 			{
-				Matrix4D ocsToDcs = context.GetTransforms(CsDepthOffset).OcsToDcs;
+				Matrix4D ocsToDcs = context.GetRelativeCoordSystem(CsDepthOffset).OcsToDcs;
 				drawer.DrawDot(ocsToDcs.TransformTo2D(_point));
 			}
 
@@ -331,7 +331,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 			/// <param name="byZoomExtents">Whether to include only what we want included as bounds for zoom extents.</param>
 			public override void GetWorldBounds(DrawableDrawContext context, Bounds3D worldBounds, bool byZoomExtents)
 			{
-				Matrix4D ocsToDcs = context.GetTransforms(CsDepthOffset).OcsToDcs;
+				Matrix4D ocsToDcs = context.GetRelativeCoordSystem(CsDepthOffset).OcsToDcs;
 				worldBounds.Update(ocsToDcs.Transform(_point));
 			}
 			#endregion
@@ -419,14 +419,14 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 			/// <returns>Whether the drawable was inside, outside or crossed the clipping planes.</returns>
 			public override InsideTestResult Clip(DrawableDrawContext context, out IDrawable clippedDrawable)
 			{
-				IClipper3D? clipper = context.CsInfo?.Clipper;
+				IClipper3D? clipper = context.ContextState?.Clipper;
 				if (clipper == null)
 				{
 					clippedDrawable = this;
 					return InsideTestResult.Inside;
 				}
 
-				Matrix4D ocsToContextCs = context.CsInfo!.GetOcsToContextCs(CsDepthOffset);
+				Matrix4D ocsToContextCs = context.ContextState!.GetOcsToContextCs(CsDepthOffset);
 				Polyline3D line = _polyline.GetTransformed(ocsToContextCs);
 
 				return Clip(context, clipper, line, out clippedDrawable);
@@ -439,10 +439,10 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 			/// <param name="drawer">The drawer to draw to.</param>
 			public override void Draw(DrawableDrawContext context, IDrawer2D drawer)
 			{
-				Matrix4D ocsToDcs = context.GetTransforms(CsDepthOffset).OcsToDcs;
+				Matrix4D ocsToDcs = context.GetRelativeCoordSystem(CsDepthOffset).OcsToDcs;
 				// The work list is filled in point order because DrawLines connects consecutive
 				// points. The Closed flag adds the closing edge.
-				IList<Point2D> vertices = context.GetWorkVertices();
+				IList<Point2D> vertices = context.GetPoints2DBuffer();
 				int count = _polyline.Count;
 				for (int i = 0; i < count; i++)
 				{
@@ -459,7 +459,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 			/// <param name="byZoomExtents">Whether to include only what we want included as bounds for zoom extents.</param>
 			public override void GetWorldBounds(DrawableDrawContext context, Bounds3D worldBounds, bool byZoomExtents)
 			{
-				Matrix4D ocsToDcs = context.GetTransforms(CsDepthOffset).OcsToDcs;
+				Matrix4D ocsToDcs = context.GetRelativeCoordSystem(CsDepthOffset).OcsToDcs;
 				// Every polyline point widens the bounds, including the points of a closed
 				// polyline's closing edge.
 				int count = _polyline.Count;
@@ -559,14 +559,14 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 			/// <returns>Whether the drawable was inside, outside or crossed the clipping planes.</returns>
 			public override InsideTestResult Clip(DrawableDrawContext context, out IDrawable clippedDrawable)
 			{
-				IClipper3D? clipper = context.CsInfo?.Clipper;
+				IClipper3D? clipper = context.ContextState?.Clipper;
 				if (clipper == null)
 				{
 					clippedDrawable = this;
 					return InsideTestResult.Inside;
 				}
 
-				Matrix4D ocsToContextCs = context.CsInfo!.GetOcsToContextCs(CsDepthOffset);
+				Matrix4D ocsToContextCs = context.ContextState!.GetOcsToContextCs(CsDepthOffset);
 				Polyline3D line = new Polyline3D(ocsToContextCs.Transform(_segment.Start),
 				                                 ocsToContextCs.Transform(_segment.End));
 
@@ -580,7 +580,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 			/// <param name="drawer">The drawer to draw to.</param>
 			public override void Draw(DrawableDrawContext context, IDrawer2D drawer)
 			{
-				Matrix4D ocsToDcs = context.GetTransforms(CsDepthOffset).OcsToDcs;
+				Matrix4D ocsToDcs = context.GetRelativeCoordSystem(CsDepthOffset).OcsToDcs;
 				drawer.DrawLine(ocsToDcs.TransformTo2D(_segment.Start), ocsToDcs.TransformTo2D(_segment.End));
 			}
 
@@ -592,7 +592,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 			/// <param name="byZoomExtents">Whether to include only what we want included as bounds for zoom extents.</param>
 			public override void GetWorldBounds(DrawableDrawContext context, Bounds3D worldBounds, bool byZoomExtents)
 			{
-				Matrix4D ocsToDcs = context.GetTransforms(CsDepthOffset).OcsToDcs;
+				Matrix4D ocsToDcs = context.GetRelativeCoordSystem(CsDepthOffset).OcsToDcs;
 				worldBounds.Update(ocsToDcs.Transform(_segment.Start));
 				worldBounds.Update(ocsToDcs.Transform(_segment.End));
 			}

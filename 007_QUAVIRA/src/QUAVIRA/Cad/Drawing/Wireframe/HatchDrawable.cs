@@ -66,7 +66,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 		public override InsideTestResult Clip(DrawableDrawContext drawContext, out IDrawable clippedDrawable)
 		{
 			// Without a clipper there is no clip volume, so the hatch is drawn whole.
-			IClipper3D clipper = drawContext.clippingState?.clipper;
+			IClipper3D clipper = drawContext.ContextState?.Clipper;
 			if (clipper == null)
 			{
 				// No clipper - entirely inside clip volume.
@@ -86,7 +86,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 					path.Origin, new List<HatchLoop>(path.Loops.Count),
 					path.DashRepeatCount,
 					path.LineRepeatCount);
-				Matrix4D transformation = drawContext.clippingState.OcsToContextCs *
+				Matrix4D transformation = drawContext.ContextState.OcsToContextCs *
 										  hatchToParentTransformation;
 				foreach (HatchLoop polygon in path.Loops)
 				{

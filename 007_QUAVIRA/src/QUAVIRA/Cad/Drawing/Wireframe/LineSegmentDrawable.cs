@@ -91,9 +91,9 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
             else
             {
                 // Use temp array to avoid allocation.
-                drawContext.PointList[ 0 ] = Start;
-                drawContext.PointList[ 1 ] = End;
-                drawContext.WireframeData.DrawDashedLines( drawContext, drawer2D, drawContext.PointList, false, drawContext.LineType );
+                drawContext.pointBuffer3D[ 0 ] = Start;
+                drawContext.pointBuffer3D[ 1 ] = End;
+                drawContext.PendingState.DrawPolyline( drawContext, drawer2D, drawContext.pointBuffer3D, false, drawContext.LineType );
             }
         }
 
@@ -107,13 +107,13 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
             if ( !drawContext.DrawContinuousLineType && drawContext.LineType.HasNonZeroLength( drawContext.Model ) )
             {
                 // A new array is passed here rather than the shared point list.
-                drawContext.WireframeData.GetDashedLinesWorldBounds( drawContext, worldBounds.Update, new[]{Start, End}, false, drawContext.LineType );
+                drawContext.PendingState.DrawDashedPolylinePoints( drawContext, worldBounds.Update, new[]{Start, End}, false, drawContext.LineType );
             }
 		}
 
 		public InsideTestResult Clip( DrawableDrawContext drawContext, out IDrawable clippedFigure )
 		{
-			IClipper3D clipper = drawContext.ClipData?.ClipEngine3D;
+			IClipper3D clipper = drawContext.ContextState?.Clipper;
 			if ( clipper == null )
 			{
 				clippedFigure = this;
@@ -142,7 +142,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
             {
 			    // This branch transforms the endpoints to context coordinates itself before
 			    // handing them to the clipper.
-			    Matrix4D ccs = drawContext.ClipData.OcsToContextCs;
+			    Matrix4D ccs = drawContext.ContextState.OcsToContextCs;
 				ClippedPolyline3D polyline = new ClippedPolyline3D( new Polyline3D( new[] { ccs.Transform( Start ), ccs.Transform( End ) } ) );
                 result = clipper.Clip( polyline, out ClippedPolyline3D clipped );
                 switch ( result )
@@ -156,7 +156,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
                     default:
                         // The partial result lives in context coordinates, so the context's depth
                         // offset is used in place of this drawable's offset.
-                        clippedFigure = new ClippedPolylineDrawable( clipped, drawContext.ClipData.ContextCsDepthOffset, ClippedPolylineDrawable.DefaultIndices );
+                        clippedFigure = new ClippedPolylineDrawable( clipped, drawContext.ContextState.ContextCsDepthOffset, ClippedPolylineDrawable.DefaultIndices );
                         break;
                 }
             }
@@ -205,7 +205,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
         /// </summary>
         /// <param name="drawContext">The <see cref="DrawableDrawContext"/>.</param>
         /// <returns></returns>
-        IDrawableInstance IDrawableFactory.CreateDrawableInstance( DrawableDrawContext drawContext )
+        IDrawableInstance IDrawableFactory.CreateInstance( DrawableDrawContext drawContext )
         {
             // The factory hands out a wrapper that serves bounds only, with this instance as its
             // source.

@@ -9,7 +9,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 	/// <summary>
 	/// A drawable for a polyline 2D with a constant elevation transformed in OCS.
 	/// </summary>
-	internal class LinetypeDrawable : IDrawable, IDrawableWithOptionalBounds, GroupDrawable, IInstanceSource
+	internal class LinetypeDrawable : IDrawable, IDrawableWithOptionalBounds, GroupDrawable, IDrawableFactory
 	{
 		private LinetypeDrawable()
 		{
@@ -94,7 +94,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 
 		public InsideTestResult Clip(DrawableDrawContext context, out IDrawable result)
 		{
-			if (context.adug?.adub == null)
+			if (context.ContextState?.Clipper == null)
 			{
 				result = this;
 				return InsideTestResult.Inside;
@@ -206,13 +206,13 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 		/// No pre-transform is pushed here, unlike Draw; the group instance applies the transform
 		/// later through ApplyBounds and Draw.
 		/// </summary>
-		IDrawableInstance IInstanceSource.CreateInstance2(DrawableDrawContext context)
+		IDrawableInstance IDrawableFactory.CreateInstance(DrawableDrawContext context)
 		{
 			EnsureDrawable(context);
 
 			IDrawable activeDrawable = GetActiveDrawable(context);
 
-			return new EmptyDrawableInstance.GroupInstance(this, ((IInstanceSource)activeDrawable).CreateInstance2(context));
+			return new EmptyDrawableInstance.GroupInstance(this, ((IDrawableFactory)activeDrawable).CreateInstance(context));
 		}
 
 		void GroupDrawable.ApplyBounds(DrawableDrawContext context, IDrawableInstance instance)

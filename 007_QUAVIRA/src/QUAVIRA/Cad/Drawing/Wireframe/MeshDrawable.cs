@@ -157,7 +157,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 		/// </summary>
 		public override InsideTestResult Clip(DrawableDrawContext info, out IDrawable clippedDrawable)
 		{
-			IClipper3D clipper = info.ContextCs?.Clipper;
+			IClipper3D clipper = info.ContextState?.Clipper;
 			if (clipper == null)
 			{
 				clippedDrawable = this;
@@ -167,13 +167,13 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 			List<Point3D> newPoints = new List<Point3D>(points.Count * 2);
 			// The capacity of points.Count * 2 leaves room for the intersection points appended
 			// while clipping.
-			if (csDepthOffset == info.ContextCs.ContextCsDepthOffset)
+			if (csDepthOffset == info.ContextState.ContextCsDepthOffset)
 			{
 				newPoints.AddRange(points);
 			}
 			else
 			{
-				Matrix4D matrix = info.ContextCs.GetOcsToContextCs(csDepthOffset);
+				Matrix4D matrix = info.ContextState.GetOcsToContextCs(csDepthOffset);
 				newPoints = new List<Point3D>(points.Count);
 				int count = points.Count;
 				for (int i = 0; i < count; i++)
@@ -220,7 +220,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 				// drawable shares meshBase, so the per-face and per-edge data still applies.
 				List<Point3D> adjustedPoints = adjustClippedPoints(newPoints, newFaces);
 				var mesh = new MeshDrawable(meshBase) { 
-					csDepthOffset = info.ContextCs.ContextCsDepthOffset, faces = newFaces, 
+					csDepthOffset = info.ContextState.ContextCsDepthOffset, faces = newFaces, 
 					points = adjustedPoints };
 				clippedDrawable = mesh;
 				insideTestResult = InsideTestResult.Intersecting;
@@ -454,8 +454,8 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 		/// </summary>
 		public override void Draw(DrawableDrawContext info, IDrawer2D drawer2D)
 		{
-			Matrix4D ocsToDcs = info.getContextCs(csDepthOffset).OcsToDcs;
-			IList<Point2D> points2D = info.GetVertex2DList();
+			Matrix4D ocsToDcs = info.GetRelativeCoordSystem(csDepthOffset).OcsToDcs;
+			IList<Point2D> points2D = info.GetPoints2DBuffer();
 			int count = points.Count;
 			for (int i = 0; i < count; i++)
 			{
@@ -477,8 +477,8 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 		public override void GetWorldBounds(
 			DrawableDrawContext info, Bounds3D worldBounds, bool recursive)
 		{
-			Matrix4D ocsToDcs = info.getContextCs(csDepthOffset).OcsToDcs;
-			IList<Point3D> transformedPoints = info.getTransformedPointList();
+			Matrix4D ocsToDcs = info.GetRelativeCoordSystem(csDepthOffset).OcsToDcs;
+			IList<Point3D> transformedPoints = info.GetPoints3DBuffer();
 			int count = points.Count;
 			for (int i = 0; i < count; i++)
 			{

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using QUAVIRA.Math;
 using QUAVIRA.Math.Geometry;
 using QUAVIRA.Cad.Drawing;
-using WW.Collections.Generic;
+using QUAVIRA.Collections.Generic;
 
 #nullable disable
 namespace QUAVIRA.Cad.Drawing.Wireframe
@@ -391,7 +391,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
       PathShape.ClipState state = new PathShape.ClipState();
       state.shape = this;
       state.drawContext = context;
-      state.clipper = state.drawContext.adug?.adub;
+      state.clipper = state.drawContext.ContextState?.Clipper;
       // Without a clipper everything counts as inside and the shape is returned unchanged.
       if (state.clipper == null)
       {
@@ -405,14 +405,14 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
       }
       else
       {
-        state.outputList = new DrawableList(state.drawContext.adug.ContextCsDepthOffset);
+        state.outputList = new DrawableList(state.drawContext.ContextState.ContextCsDepthOffset);
         // allInside starts true and is cleared by any cut or rejected part.
         state.allInside = true;
         // anyClipped is passed on as the "all outside" flag. It starts true and is cleared as soon
         // as any piece is added to outputList. It only stays true when nothing survived.
         state.anyClipped = true;
-        state.ocsToContext = state.drawContext.adug.OcsToContextCs;
-        state.depthOffset = state.drawContext.adug.ContextCsDepthOffset;
+        state.ocsToContext = state.drawContext.ContextState.OcsToContextCs;
+        state.depthOffset = state.drawContext.ContextState.ContextCsDepthOffset;
         if (this.isFilled)
         {
           PathShape.PolygonClipBuffer polygonBuffer = new PathShape.PolygonClipBuffer();
@@ -820,7 +820,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
         PathShape.ExtrudedPathShape.ExtrudedClipState state = new PathShape.ExtrudedPathShape.ExtrudedClipState();
         state.shape = this;
         state.drawContext = context;
-        state.clipper = state.drawContext.adug?.adub;
+        state.clipper = state.drawContext.ContextState?.Clipper;
         if (state.clipper == null)
         {
           result = (IDrawable) this;
@@ -831,11 +831,11 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
           // The result is not checked here. Bounds are still computed so ResolveFlattenEpsilon has
           // shapeBounds when the epsilon is relative.
           this.EnsureBounds(state.drawContext);
-          state.depthOffset = state.drawContext.adug.ContextCsDepthOffset;
+          state.depthOffset = state.drawContext.ContextState.ContextCsDepthOffset;
           state.outputList = new DrawableList(state.depthOffset);
           state.allInside = true;
           state.anyClipped = true;
-          state.ocsToContext = state.drawContext.adug.OcsToContextCs;
+          state.ocsToContext = state.drawContext.ContextState.OcsToContextCs;
           // The offset is in context coordinates because the clip paths are rendered through
           // ocsToContext.
           state.extrusionOffset = state.ocsToContext.Transform(this.extrusion);
@@ -867,7 +867,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
             clipBuffer.clipState = state;
             clipBuffer.points = (IList<Point3D>) null;
             // yat takes the context depth offset. Its result is what adum.ygw uses in this buffer.
-            clipBuffer.coordSystem = clipBuffer.clipState.drawContext.GetRelativeCoordSystem(clipBuffer.clipState.drawContext.adug.ContextCsDepthOffset);
+            clipBuffer.coordSystem = clipBuffer.clipState.drawContext.GetRelativeCoordSystem(clipBuffer.clipState.drawContext.ContextState.ContextCsDepthOffset);
             this.path.Render(clipBuffer.clipState.ocsToContext, this.ResolveFlattenEpsilon(clipBuffer.clipState.drawContext.Config.RelativeShapeFlattenEpsilon, this.shapeBounds), false, new Action(clipBuffer.FlushPoints), new Action(clipBuffer.FlushClosedPoints), new Action(clipBuffer.FlushPointsSecondary), new Action<Vector4D>(clipBuffer.AddPoint), 0);
           }
           InsideTestResult testResult;
@@ -1026,7 +1026,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
           if (this.currentPoints != null)
           {
             bool drawPlain;
-            this.state.drawContext.adum.ygv(this.state.drawContext, this.state.drawer, this.currentPoints, false, this.state.owner.extrusion, this.state.drawContext.LineType, out drawPlain);
+            this.state.drawContext.PendingState.DrawPolylineMeasured(this.state.drawContext, this.state.drawer, this.currentPoints, false, this.state.owner.extrusion, this.state.drawContext.LineType, out drawPlain);
             if (drawPlain)
               this.state.owner.DrawExtrudedPolyline(this.state.drawContext, this.state.drawer, this.state.ocsToDcs, this.state.extrusionMatrix, this.currentPoints, false);
           }
@@ -1040,7 +1040,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
         internal void FinishLineStrip()
         {
           bool drawPlain;
-          this.state.drawContext.adum.ygv(this.state.drawContext, this.state.drawer, this.currentPoints, true, this.state.owner.extrusion, this.state.drawContext.LineType, out drawPlain);
+          this.state.drawContext.PendingState.DrawPolylineMeasured(this.state.drawContext, this.state.drawer, this.currentPoints, true, this.state.owner.extrusion, this.state.drawContext.LineType, out drawPlain);
           if (drawPlain)
             this.state.owner.DrawExtrudedPolyline(this.state.drawContext, this.state.drawer, this.state.ocsToDcs, this.state.extrusionMatrix, this.currentPoints, true);
           this.currentPoints = (IList<Point3D>) null;
@@ -1054,7 +1054,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
           if (this.currentPoints != null)
           {
             bool drawPlain;
-            this.state.drawContext.adum.ygv(this.state.drawContext, this.state.drawer, this.currentPoints, false, this.state.owner.extrusion, this.state.drawContext.LineType, out drawPlain);
+            this.state.drawContext.PendingState.DrawPolylineMeasured(this.state.drawContext, this.state.drawer, this.currentPoints, false, this.state.owner.extrusion, this.state.drawContext.LineType, out drawPlain);
             if (drawPlain)
               this.state.owner.DrawExtrudedPolyline(this.state.drawContext, this.state.drawer, this.state.ocsToDcs, this.state.extrusionMatrix, this.currentPoints, false);
           }
@@ -1303,12 +1303,12 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
             if (basePolygons.Count > 0)
             {
               this.clipState.anyClipped = false;
-              this.clipState.outputList.Add((IDrawable) new PolygonSetDrawable((IList<IList<Point3D>>) basePolygons, this.clipState.drawContext.adug.ContextCsDepthOffset, this.clipState.shape.isFilled, this.clipState.shape.fillMode));
+              this.clipState.outputList.Add((IDrawable) new PolygonSetDrawable((IList<IList<Point3D>>) basePolygons, this.clipState.drawContext.ContextState.ContextCsDepthOffset, this.clipState.shape.isFilled, this.clipState.shape.fillMode));
             }
             if (offsetPolygons.Count > 0)
             {
               this.clipState.anyClipped = false;
-              this.clipState.outputList.Add((IDrawable) new PolygonSetDrawable((IList<IList<Point3D>>) offsetPolygons, this.clipState.drawContext.adug.ContextCsDepthOffset, this.clipState.shape.isFilled, this.clipState.shape.fillMode));
+              this.clipState.outputList.Add((IDrawable) new PolygonSetDrawable((IList<IList<Point3D>>) offsetPolygons, this.clipState.drawContext.ContextState.ContextCsDepthOffset, this.clipState.shape.isFilled, this.clipState.shape.fillMode));
             }
           }
           this.closedLine = (Polyline3D) null;
@@ -1334,12 +1334,12 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
             if (basePolygons.Count > 0)
             {
               this.clipState.anyClipped = false;
-              this.clipState.outputList.Add((IDrawable) new PolygonSetDrawable((IList<IList<Point3D>>) basePolygons, this.clipState.drawContext.adug.ContextCsDepthOffset, this.clipState.shape.isFilled, this.clipState.shape.fillMode));
+              this.clipState.outputList.Add((IDrawable) new PolygonSetDrawable((IList<IList<Point3D>>) basePolygons, this.clipState.drawContext.ContextState.ContextCsDepthOffset, this.clipState.shape.isFilled, this.clipState.shape.fillMode));
             }
             if (offsetPolygons.Count > 0)
             {
               this.clipState.anyClipped = false;
-              this.clipState.outputList.Add((IDrawable) new PolygonSetDrawable((IList<IList<Point3D>>) offsetPolygons, this.clipState.drawContext.adug.ContextCsDepthOffset, this.clipState.shape.isFilled, this.clipState.shape.fillMode));
+              this.clipState.outputList.Add((IDrawable) new PolygonSetDrawable((IList<IList<Point3D>>) offsetPolygons, this.clipState.drawContext.ContextState.ContextCsDepthOffset, this.clipState.shape.isFilled, this.clipState.shape.fillMode));
             }
             this.polylinesA.Clear();
             this.polylinesB.Clear();
@@ -1376,7 +1376,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
           if (this.points != null)
           {
             bool addPlain;
-            this.clipState.drawContext.adum.ygw(this.clipState.drawContext, this.clipState.polylineAddCallback ?? (this.clipState.polylineAddCallback = new Action<PolylineSet>(this.clipState.ClipFilledPath)), this.clipState.drawContext.adug, this.coordSystem, this.points, false, this.clipState.extrusionOffset, this.clipState.drawContext.LineType, out addPlain);
+            this.clipState.drawContext.PendingState.DrawPolylineToShapes(this.clipState.drawContext, this.clipState.polylineAddCallback ?? (this.clipState.polylineAddCallback = new Action<PolylineSet>(this.clipState.ClipFilledPath)), this.clipState.drawContext.ContextState, this.coordSystem, this.points, false, this.clipState.extrusionOffset, this.clipState.drawContext.LineType, out addPlain);
             if (addPlain)
               PathShape.ExtrudedPathShape.ClipPolylineInto(new Polyline3D(false, this.points), this.clipState.clipper, this.clipState.depthOffset, this.clipState.outputList, ref this.clipState.allInside, ref this.clipState.anyClipped);
           }
@@ -1389,7 +1389,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
         internal void FlushClosedPoints()
         {
           bool addPlain;
-          this.clipState.drawContext.adum.ygw(this.clipState.drawContext, this.clipState.filledPathCallback ?? (this.clipState.filledPathCallback = new Action<PolylineSet>(this.clipState.ClipFilledPathSecondary)), this.clipState.drawContext.adug, this.coordSystem, this.points, true, this.clipState.extrusionOffset, this.clipState.drawContext.LineType, out addPlain);
+          this.clipState.drawContext.PendingState.DrawPolylineToShapes(this.clipState.drawContext, this.clipState.filledPathCallback ?? (this.clipState.filledPathCallback = new Action<PolylineSet>(this.clipState.ClipFilledPathSecondary)), this.clipState.drawContext.ContextState, this.coordSystem, this.points, true, this.clipState.extrusionOffset, this.clipState.drawContext.LineType, out addPlain);
           if (addPlain)
             PathShape.ExtrudedPathShape.ClipPolylineInto(new Polyline3D(true, this.points), this.clipState.clipper, this.clipState.depthOffset, this.clipState.outputList, ref this.clipState.allInside, ref this.clipState.anyClipped);
           this.points = (IList<Point3D>) null;
@@ -1403,7 +1403,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
           if (this.points != null)
           {
             bool addPlain;
-            this.clipState.drawContext.adum.ygw(this.clipState.drawContext, this.clipState.filledPathAddCallbackSecondary ?? (this.clipState.filledPathAddCallbackSecondary = new Action<PolylineSet>(this.clipState.ClipFilledPathTertiary)), this.clipState.drawContext.adug, this.coordSystem, this.points, false, this.clipState.extrusionOffset, this.clipState.drawContext.LineType, out addPlain);
+            this.clipState.drawContext.PendingState.DrawPolylineToShapes(this.clipState.drawContext, this.clipState.filledPathAddCallbackSecondary ?? (this.clipState.filledPathAddCallbackSecondary = new Action<PolylineSet>(this.clipState.ClipFilledPathTertiary)), this.clipState.drawContext.ContextState, this.coordSystem, this.points, false, this.clipState.extrusionOffset, this.clipState.drawContext.LineType, out addPlain);
             if (addPlain)
               PathShape.ExtrudedPathShape.ClipPolylineInto(new Polyline3D(false, this.points), this.clipState.clipper, this.clipState.depthOffset, this.clipState.outputList, ref this.clipState.allInside, ref this.clipState.anyClipped);
           }
@@ -1705,21 +1705,21 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
       internal void FlushOpenAndRestart()
       {
         if (this.points != null && this.points.Count > 0)
-          this.state.drawContext.adum.ygu(this.state.drawContext, this.state.drawer, this.points, false, this.state.drawContext.LineType);
+          this.state.drawContext.PendingState.DrawPolyline(this.state.drawContext, this.state.drawer, this.points, false, this.state.drawContext.LineType);
         this.points = this.state.drawContext.GetPoints3DBuffer();
       }
 
       internal void FlushClosedPath()
       {
         if (this.points != null && this.points.Count > 0)
-          this.state.drawContext.adum.ygu(this.state.drawContext, this.state.drawer, this.points, true, this.state.drawContext.LineType);
+          this.state.drawContext.PendingState.DrawPolyline(this.state.drawContext, this.state.drawer, this.points, true, this.state.drawContext.LineType);
         this.points = (IList<Point3D>) null;
       }
 
       internal void FlushOpenPath()
       {
         if (this.points != null && this.points.Count > 0)
-          this.state.drawContext.adum.ygu(this.state.drawContext, this.state.drawer, this.points, false, this.state.drawContext.LineType);
+          this.state.drawContext.PendingState.DrawPolyline(this.state.drawContext, this.state.drawer, this.points, false, this.state.drawContext.LineType);
         this.points = (IList<Point3D>) null;
       }
 
@@ -1801,7 +1801,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
           if (polygons.Count > 0)
           {
             this.clipState.anyClipped = false;
-            this.clipState.outputList.Add((IDrawable) new PolygonSetDrawable((IList<IList<Point3D>>) polygons, this.clipState.drawContext.adug.ContextCsDepthOffset, this.clipState.shape.isFilled, this.clipState.shape.fillMode));
+            this.clipState.outputList.Add((IDrawable) new PolygonSetDrawable((IList<IList<Point3D>>) polygons, this.clipState.drawContext.ContextState.ContextCsDepthOffset, this.clipState.shape.isFilled, this.clipState.shape.fillMode));
           }
         }
         this.currentPolyline = (Polyline3D) null;
@@ -1821,7 +1821,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
           if (polygons.Count > 0)
           {
             this.clipState.anyClipped = false;
-            this.clipState.outputList.Add((IDrawable) new PolygonSetDrawable((IList<IList<Point3D>>) polygons, this.clipState.drawContext.adug.ContextCsDepthOffset, this.clipState.shape.isFilled, this.clipState.shape.fillMode));
+            this.clipState.outputList.Add((IDrawable) new PolygonSetDrawable((IList<IList<Point3D>>) polygons, this.clipState.drawContext.ContextState.ContextCsDepthOffset, this.clipState.shape.isFilled, this.clipState.shape.fillMode));
           }
           this.polylines.Clear();
         }

@@ -78,7 +78,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 			if (info.DrawContinuousLineType)
 			{
 				Matrix4D ocsToDcs = info.CurrentCoordSystem.OcsToDcs;
-				IList<Point2D> points2D = info.GetVertex2DList();
+				IList<Point2D> points2D = info.GetPoints2DBuffer();
 				int count = polyline.Count;
 				for (int i = 0; i < count; i++)
 				{
@@ -88,7 +88,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 			}
 			else
 			{
-				info.lineTypeDrawer.draw(
+				info.PendingState.DrawPolyline(
 					info, drawer2D, polyline, polyline.Closed, info.LineType);
 			}
 		}
@@ -110,7 +110,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 			}
 			if (!info.DrawContinuousLineType && info.LineType.hasDefinition(info.Model))
 			{
-				info.lineTypeDrawer.forEachPoint(
+				info.PendingState.DrawDashedPolylinePoints(
 					info, new Action<Point3D>(boundsCollector.AddPoint), polyline, polyline.Closed,
 					info.LineType);
 			}
@@ -125,14 +125,14 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 			DrawableDrawContext info, out IDrawable clippedDrawable)
 		{
 			ClipState clipState = new ClipState();
-			clipState.clipper = info.ContextCs?.Clipper;
+			clipState.clipper = info.ContextState?.Clipper;
 			if (clipState.clipper == null)
 			{
 				clippedDrawable = this;
 				return InsideTestResult.Inside;
 			}
 			var clippedPolyline = clipState.clipper.Clip(
-				new ClippedPolyline3D(polyline.GetTransformed(info.ContextCs.OcsToContextCs)),
+				new ClippedPolyline3D(polyline.GetTransformed(info.ContextState.OcsToContextCs)),
 				out ClippedPolyline3D tmpClippedPolyLine);
 			switch (clippedPolyline)
 			{
@@ -144,7 +144,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 				break;
 			default:
 				clippedDrawable = new ClippedPolylineDrawable(
-					tmpClippedPolyLine, info.ContextCs.ContextCsDepthOffset, null);
+					tmpClippedPolyLine, info.ContextState.ContextCsDepthOffset, null);
 				break;
 			}
 			// Counters must be reset before the pattern walk. currentRun counts consecutive parts
@@ -156,8 +156,8 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 				clipState.clippedParts = new List<PolylineSet>();
 				clipState.clipIndices = new List<int>();
 				clipState.currentRun = 0;
-				info.lineTypeDrawer.forEachPolylineSet(
-					info, new Action<PolylineSet, int>(clipState.CollectClippedPart), info.ContextCs,
+				info.PendingState.DrawDashedPolylineShapes(
+					info, new Action<PolylineSet, int>(clipState.CollectClippedPart), info.ContextState,
 					info.CurrentCoordSystem, polyline, polyline.Closed, info.LineType);
 				// Flush the last open run, which the per-part callbacks only record when the sign
 				// flips.
@@ -204,7 +204,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 						clippedPolyline = InsideTestResult.Intersecting;
 					}
 					((ClippedPolylineDrawable)clippedDrawable).PatternIndices = clipState.clipIndices;
-					int csDepthOffset = info.ContextCs.ContextCsDepthOffset;
+					int csDepthOffset = info.ContextState.ContextCsDepthOffset;
 					var drawableList = new DrawableList(csDepthOffset);
 					drawableList.Add(clippedDrawable);
 					foreach (PolylineSet part in clipState.clippedParts)

@@ -122,14 +122,14 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 
         public override InsideTestResult Clip( DrawableDrawContext drawContext, out IDrawable clippedFigure )
         {
-            IClipper3D clipper = drawContext.ClipData?.ClipEngine3D;
+            IClipper3D clipper = drawContext.ContextState?.Clipper;
             if ( clipper == null )
             {
                 clippedFigure = this;
                 return InsideTestResult.Inside;
             }
 
-            Matrix4D imageToClipCs = drawContext.ClipData.OcsToContextCs * _imageToOcs;
+            Matrix4D imageToClipCs = drawContext.ContextState.OcsToContextCs * _imageToOcs;
             InsideTestResult overall = InsideTestResult.Inside;
             bool fully = true;
             // Sized for one result polygon per clip polygon, though a clip polygon can yield

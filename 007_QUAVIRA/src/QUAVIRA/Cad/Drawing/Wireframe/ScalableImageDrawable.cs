@@ -74,13 +74,13 @@ internal class ScalableImageDrawable : DrawableBase
 	/// </summary>
 	public override InsideTestResult Clip(DrawableDrawContext context, out IDrawable newDrawable)
 	{
-		var clipper = context.RenderState?.Clipper;
+		var clipper = context.ContextState?.Clipper;
 		if (clipper == null)
 		{
 			newDrawable = this;
 			return InsideTestResult.Inside;
 		}
-		var transform = context.RenderState.OcsToContextCs * ocsToWcs;
+		var transform = context.ContextState.OcsToContextCs * ocsToWcs;
 		var result = InsideTestResult.Inside;
 		bool oneHundredPercentInside = true;
 		var clippedClipBoundaries = new List<Polygon2D>(polygons?.Count ?? 1);

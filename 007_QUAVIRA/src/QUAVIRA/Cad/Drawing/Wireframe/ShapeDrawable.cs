@@ -58,7 +58,7 @@ internal class ShapeDrawable
 		var shapeTransform = transform * Transform;
 		var jacket = PolylineSet.CreateFromShape(context, shape, shapeTransform);
 		// Send lines individually to output.
-		jacket.ClipPolylines(context.RenderState.Clipper, polylineAction, ref bPolylineStarted, ref bAnyVisible);
+		jacket.ClipPolylines(context.ContextState.Clipper, polylineAction, ref bPolylineStarted, ref bAnyVisible);
 	}
 
 	public void RenderClippedOffset(DrawableDrawContext context, Matrix4D transform, Vector3D offsetVector, IClipper3D clipper, Action<PolylineSet> lineAction, ref bool bPolylineStarted, ref bool bAnyVisible)
@@ -66,7 +66,7 @@ internal class ShapeDrawable
 		var shapeTransform = transform * Transform;
 		var jacket = PolylineSet.CreateFromShape(context, shape, shapeTransform);
 		// Send lines individually to output.
-		jacket.ClipOffsetPolylines(context.RenderState.Clipper, offsetVector, lineAction, ref bPolylineStarted, ref bAnyVisible);
+		jacket.ClipOffsetPolylines(context.ContextState.Clipper, offsetVector, lineAction, ref bPolylineStarted, ref bAnyVisible);
 	}
 
 	/// <summary>
@@ -96,7 +96,7 @@ internal class ShapeDrawable
 			position =>
 			{
 				polyline.Add(position.ToPoint2D());
-			}, context.CachedShapeContext);
+			}, context.pointBuffer2D);
 			FillMode fillMode = default;
 			if (shape.Shape is GeneralShape2D generalShape)
 				fillMode = generalShape.FillMode;
@@ -128,7 +128,7 @@ internal class ShapeDrawable
 			{
 				var point2D = position.ToPoint2D();
 				edges.Add(point2D);
-			}, context.CachedShapeContext);
+			}, context.pointBuffer2D);
 			if (edges.Count > 0)
 			{
 				drawer.DrawLines(edges, false);
@@ -171,7 +171,7 @@ internal class ShapeDrawable
 				// Both lists grow together so index i refers to the same shape point at both
 				// depths.
 				polylineZ.Add((position + zVector).ToPoint2D());
-			}, context.CachedShapeContext);
+			}, context.pointBuffer2D);
 			FillMode fillMode = default;
 			if (shape.Shape is GeneralShape2D generalShape)
 				fillMode = generalShape.FillMode;
@@ -205,7 +205,7 @@ internal class ShapeDrawable
 			{
 				edges.Add(position.ToPoint2D());
 				edgesZ.Add((position + zVector).ToPoint2D());
-			}, context.CachedShapeContext);
+			}, context.pointBuffer2D);
 			if (edges.Count > 0)
 			{
 				DrawExtrudedLines(drawer, edges, edgesZ, false);

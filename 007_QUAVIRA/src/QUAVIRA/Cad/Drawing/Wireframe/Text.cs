@@ -165,7 +165,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
     public InsideTestResult Clip(DrawableDrawContext drawContext, out IDrawable clipped)
     {
       InsideTestResult result;
-      IClipper3D clipper = drawContext.ClipShapes?.ClipCs;
+      IClipper3D clipper = drawContext.ContextState?.Clipper;
       if (clipper == null)
       {
         clipped = this;
@@ -278,7 +278,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 
     public override InsideTestResult Clip(DrawableDrawContext drawContext, out IDrawable clipped)
     {
-      IClipper3D clipper = drawContext.ClipShapes?.ClipCs;
+      IClipper3D clipper = drawContext.ContextState?.Clipper;
       if (clipper == null)
       {
         clipped = this;
@@ -286,15 +286,15 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
       }
       bool allInside = true;
       bool allOutside = true;
-      int depthOffset = drawContext.ClipShapes.ContextCsDepthOffset;
+      int depthOffset = drawContext.ContextState.ContextCsDepthOffset;
       DrawableList drawables = new DrawableList(depthOffset);
       Polyline3D polyline = new Polyline3D();
-      bool isAlreadyCorrectCs = (CsDepthOffset == drawContext.ClipShapes.ContextCsDepthOffset);
+      bool isAlreadyCorrectCs = (CsDepthOffset == drawContext.ContextState.ContextCsDepthOffset);
       // When the drawable is already in the clip context coordinate system the stored points are
       // used directly; otherwise they are transformed into a shared scratch list from the draw
       // context.
-      IList<Point3D> contextPoints = isAlreadyCorrectCs ? points : drawContext.Get3DPointList();
-      Matrix4D ocsToCCs = drawContext.ClipShapes.OcsToContextCs;
+      IList<Point3D> contextPoints = isAlreadyCorrectCs ? points : drawContext.GetPoints3DBuffer();
+      Matrix4D ocsToCCs = drawContext.ContextState.OcsToContextCs;
       if (!isAlreadyCorrectCs)
       {
         foreach (Point3D point in points)
@@ -347,7 +347,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
     public override void Draw(DrawableDrawContext dc, IDrawer2D drawer)
     {
       Matrix4D ocsToDcs = dc.CurrentCoordSystem.OcsToDcs;
-      IList<Point2D> points2D = dc.Get2DPointList();
+      IList<Point2D> points2D = dc.GetPoints2DBuffer();
       for (int i = 0, n = points.Count; i < n; i++)
         points2D.Add(ocsToDcs.TransformTo2D(points[i]));
       foreach (PolylineLoop loop in loops)
@@ -380,7 +380,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
     public override void GetWorldBounds(DrawableDrawContext dc, Bounds3D b, bool isSingleEntity)
     {
       Matrix4D ocsToDcs = dc.CurrentCoordSystem.OcsToDcs;
-      IList<Point3D> points3D = dc.Get3DPointList();
+      IList<Point3D> points3D = dc.GetPoints3DBuffer();
       for (int i = this.points.Count, j = 0; j < i; j++)
         points3D.Add(ocsToDcs.Transform(this.points[j]));
       foreach (var loop in loops)
@@ -515,8 +515,8 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 
     public override void Draw(DrawableDrawContext context, IDrawer2D drawer)
     {
-      Matrix4D matrix = context.GetCoordSystem(csDepthOffset).OcsToDcs;
-      IList<Point2D> points2D = context.Get2DPointList();
+      Matrix4D matrix = context.GetRelativeCoordSystem(csDepthOffset).OcsToDcs;
+      IList<Point2D> points2D = context.GetPoints2DBuffer();
       for (int i = points.Count, j = 0; j < i; j++)
         points2D.Add(matrix.TransformTo2D(points[j]));
       // The projected outline is filled, not stroked.
@@ -525,14 +525,14 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 
     public override void GetWorldBounds(DrawableDrawContext context, Bounds3D wb, bool isSingleEntity)
     {
-      Matrix4D matrix = context.GetCoordSystem(csDepthOffset).OcsToDcs;
+      Matrix4D matrix = context.GetRelativeCoordSystem(csDepthOffset).OcsToDcs;
       for (int i = points.Count, j = 0; j < i; j++)
         wb.Update(matrix.Transform(points[j]));
     }
 
     public override InsideTestResult Clip(DrawableDrawContext drawContext, out IDrawable clipped)
     {
-      IClipper3D clipper = drawContext.ClipShapes?.ClipCs;
+      IClipper3D clipper = drawContext.ContextState?.Clipper;
       if (clipper == null)
       {
         clipped = this;
@@ -542,9 +542,9 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
       IList<Point3D> polygon = points;
       // A polygon stored in a different coordinate system is wrapped with a transform into the
       // clip context system before clipping.
-      if (csDepthOffset != drawContext.ClipShapes.ContextCsDepthOffset)
+      if (csDepthOffset != drawContext.ContextState.ContextCsDepthOffset)
       {
-        Matrix4D matrix = drawContext.ClipShapes.GetOcsToContextCs(csDepthOffset);
+        Matrix4D matrix = drawContext.ContextState.GetOcsToContextCs(csDepthOffset);
         polygon = new Polygon3D(matrix, points);
       }
       var clippedShapes = clipper.ClipPolygon(polygon, out isClipped);
@@ -563,7 +563,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
       }
       else
       {
-        DrawableList drawables = new DrawableList(drawContext.ClipShapes.ContextCsDepthOffset);
+        DrawableList drawables = new DrawableList(drawContext.ContextState.ContextCsDepthOffset);
         clipped = drawables;
         foreach (var shape in clippedShapes)
         {
@@ -572,7 +572,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
           // Each piece gets its bounds calculated up front and takes the context depth offset,
           // because its points are now in the context coordinate system.
           drawables.Add(
-            new PolygonDrawable(shape, drawContext.ClipShapes.ContextCsDepthOffset, wb));
+            new PolygonDrawable(shape, drawContext.ContextState.ContextCsDepthOffset, wb));
         }
         result = InsideTestResult.Partial;
       }
@@ -635,7 +635,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 
     public override InsideTestResult Clip(DrawableDrawContext drawContext, out IDrawable clipped)
     {
-      IClipper3D clipper = drawContext.ClipShapes?.ClipCs;
+      IClipper3D clipper = drawContext.ContextState?.Clipper;
       if (clipper == null)
       {
         clipped = this;
@@ -645,13 +645,13 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
       // m and n here are the allInside and allOutside flags shared by every row and column
       // polyline, not grid indices.
       m = n = true;
-      int depthOffset = drawContext.ClipShapes.ContextCsDepthOffset;
+      int depthOffset = drawContext.ContextState.ContextCsDepthOffset;
       DrawableList drawables = new DrawableList(depthOffset);
       Polyline3D polyline = new Polyline3D();
-      bool isAlreadyCorrectCs = (CsDepthOffset == drawContext.ClipShapes.ContextCsDepthOffset);
+      bool isAlreadyCorrectCs = (CsDepthOffset == drawContext.ContextState.ContextCsDepthOffset);
       // The transform is applied only when CsDepthOffset differs from the context offset; since
       // CsDepthOffset is always 0, that happens whenever the context offset is not 0.
-      Matrix4D ocsToCCs = drawContext.ClipShapes.OcsToContextCs;
+      Matrix4D ocsToCCs = drawContext.ContextState.OcsToContextCs;
       int iCount = points.GetLength(0);
       int jCount = points.GetLength(1);
       for (int i = 0; i < iCount; i++)
@@ -686,7 +686,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
     public override void Draw(DrawableDrawContext dc, IDrawer2D drawer)
     {
       Matrix4D ocsToDcs = dc.CurrentCoordSystem.OcsToDcs;
-      IList<Point2D> points2D = dc.Get2DPointList();
+      IList<Point2D> points2D = dc.GetPoints2DBuffer();
       int mCount = points.GetLength(0);
       int nCount = points.GetLength(1);
       for (int m = 0; m < mCount; m++)
@@ -832,7 +832,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 
     public override void Draw(DrawableDrawContext context, IDrawer2D drawer)
     {
-      Matrix4D ocsToDcs = context.GetCoordSystem(csDepthOffset).OcsToDcs;
+      Matrix4D ocsToDcs = context.GetRelativeCoordSystem(csDepthOffset).OcsToDcs;
       QuickList<IList<Point2D>> lists = new QuickList<IList<Point2D>>();
       for (int j = contours.Count, j1 = 0; j1 < j; j1++)
       {
@@ -849,7 +849,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 
     public override void GetWorldBounds(DrawableDrawContext context, Bounds3D b, bool isSingleEntity)
     {
-      Matrix4D ocsToDcs = context.GetCoordSystem(csDepthOffset).OcsToDcs;
+      Matrix4D ocsToDcs = context.GetRelativeCoordSystem(csDepthOffset).OcsToDcs;
       for (int j = contours.Count, j1 = 0; j1 < j; j1++)
       {
         var points = contours[j1];
@@ -859,7 +859,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 
     public override InsideTestResult Clip(DrawableDrawContext drawContext, out IDrawable clipped)
     {
-      IClipper3D clipper = drawContext.ClipShapes?.ClipCs;
+      IClipper3D clipper = drawContext.ContextState?.Clipper;
       if (clipper == null)
       {
         clipped = this;
@@ -868,9 +868,9 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
       bool isClipped;
       List<IList<Point3D>> shapes = new List<IList<Point3D>>();
       bool isFullyInsideAll = true;
-      bool isAlreadyCorrectCs = (csDepthOffset == drawContext.ClipShapes.ContextCsDepthOffset);
+      bool isAlreadyCorrectCs = (csDepthOffset == drawContext.ContextState.ContextCsDepthOffset);
       Matrix4D ocsToCCs = isAlreadyCorrectCs ?
-        Matrix4D.Identity : drawContext.ClipShapes.GetOcsToContextCs(csDepthOffset);
+        Matrix4D.Identity : drawContext.ContextState.GetOcsToContextCs(csDepthOffset);
       foreach (var points in contours)
       {
         IList<Point3D> polygon = points;
@@ -901,7 +901,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
       {
         // The clipped set keeps the closed flag and fill mode but is rebuilt in the context
         // coordinate system, and its bounds are computed again on demand.
-        clipped = new PolygonSetDrawable(shapes, drawContext.ClipShapes.ContextCsDepthOffset,
+        clipped = new PolygonSetDrawable(shapes, drawContext.ContextState.ContextCsDepthOffset,
           closed, this.fillMode);
         result = InsideTestResult.Partial;
       }

@@ -201,15 +201,15 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 		{
 			// Unlike the spline, only a missing ClippingState is checked here; the clipper itself
 			// is left to each segment.
-			if (drawContext.ClippingState == null)
+			if (drawContext.ContextState == null)
 			{
 				clippedDrawable = this;
 				return InsideTestResult.Inside;
 			}
-			Matrix4D matrix = drawContext.ClippingState.OcsToContextCs;
+			Matrix4D matrix = drawContext.ContextState.OcsToContextCs;
 			List<WireframeEntity> clippedSegments = new List<WireframeEntity>();
 			DrawableList toBeAddedDrawables = new DrawableList(
-				drawContext.ClippingState.ContextCsDepthOffset);
+				drawContext.ContextState.ContextCsDepthOffset);
 			bool atLeastInside = true;
 			bool atLeastOutside = true;
 			int count = segments.Count;
@@ -272,7 +272,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 			return DrawableBase.TestBounds(drawContext, this, ref isSimple);
 		}
 
-		IDrawableInstance IDrawableFactory.NewInstance(DrawableDrawContext drawContext)
+		IDrawableInstance IDrawableFactory.CreateInstance(DrawableDrawContext drawContext)
 		{
 			return new EmptyDrawableInstance.BoundsWrapperInstance(this);
 		}

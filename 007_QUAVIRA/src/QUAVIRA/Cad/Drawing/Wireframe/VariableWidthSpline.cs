@@ -109,7 +109,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 		{
 			// With no active clipper the whole drawable counts as inside and is returned
 			// unchanged.
-			IClipper3D clipper = drawContext.ClippingState?.CurrentClipper;
+			IClipper3D clipper = drawContext.ContextState?.Clipper;
 			if (clipper == null)
 			{
 				clippedDrawable = this;
@@ -119,7 +119,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 			// SelectInsideResult then decides between inside, outside and boundary crossing.
 			bool atLeastInside = true;
 			bool atLeastOutside = true;
-			int contextCsDepthOffset = drawContext.ClippingState.ContextCsDepthOffset;
+			int contextCsDepthOffset = drawContext.ContextState.ContextCsDepthOffset;
 			DrawableList toBeAddedDrawables = new DrawableList(contextCsDepthOffset);
 			BSplineCurve2D polyOrSplineCurve = GetPolyOrSplineCurve(drawContext);
 			BSplineCurve2D clampedCurve =
@@ -128,7 +128,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 			IList<Point2D> centerLine = clampedCurve.ControlPoints;
 			double startWidth, endWidth;
 			GetPrinceStartAndEndWidth(out startWidth, out endWidth);
-			Matrix4D ocsToContextCs = drawContext.ClippingState.OcsToContextCs * transform;
+			Matrix4D ocsToContextCs = drawContext.ContextState.OcsToContextCs * transform;
 			if (drawContext.DrawContinuousLineType)
 			{
 				DrawClippedContinuous(drawContext, clipper,
@@ -147,7 +147,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 						Vector3D.ZAxis);
 				int count = centerLine.Count;
 				int lastPointIndex = count - 1;
-				drawContext.LinetypeManager.DrawDashedPolyline2D(
+				drawContext.PendingState.DrawDashedPolyline2D(
 					drawContext, (leftLine, rightLine) =>
 					{
 						List<Point3D> clippedPolyline = new List<Point3D>(leftLine.Count * 2);
@@ -260,10 +260,10 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 				int count = centerLine.Count;
 				int lastPointIndex = count - 1;
 
-				drawContext.LinetypeManager.DrawDashedPolyline2D(
+				drawContext.PendingState.DrawDashedPolyline2D(
 					drawContext, (left, right) =>
 					{
-						IList<Point2D> polygon = drawContext.GetPointBuffer();
+						IList<Point2D> polygon = drawContext.GetPoints2DBuffer();
 						for (int i = 0; i < left.Count; i++)
 							polygon.Add(transformationMatrix.Transform(left[i]));
 						for (int i = right.Count - 1; i >= 0; i--)
@@ -304,7 +304,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 			QuickList<Point2D> leftLine = new QuickList<Point2D>();
 			QuickList<Point2D> rightLine = new QuickList<Point2D>();
 			GetPrinceLines(centerLine, startWidth, endWidth, leftLine, rightLine);
-			IList<Point2D> polygon = drawContext.GetPointBuffer();
+			IList<Point2D> polygon = drawContext.GetPoints2DBuffer();
 			int count = leftLine.Count;
 			for (int i = 0; i < count; i++)
 			{
@@ -542,7 +542,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 			return DrawableBase.TestBounds(drawContext, this, ref isSimple);
 		}
 
-		IDrawableInstance IDrawableFactory.NewInstance(DrawableDrawContext drawContext)
+		IDrawableInstance IDrawableFactory.CreateInstance(DrawableDrawContext drawContext)
 		{
 			return new EmptyDrawableInstance.BoundsWrapperInstance(this);
 		}

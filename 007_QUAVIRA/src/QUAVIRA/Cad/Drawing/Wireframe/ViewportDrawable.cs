@@ -9,7 +9,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 	/// <summary>
 	/// An entity drawable that sets up its own view port during drawing.
 	/// </summary>
-	internal class ViewportDrawable : EntityDrawable, GroupDrawable, IDrawable, IDrawableWithOptionalBounds, IInstanceSource
+	internal class ViewportDrawable : EntityDrawable, GroupDrawable, IDrawable, IDrawableWithOptionalBounds, IDrawableFactory
 	{
 		public ViewportDrawable(DxfViewport viewport) : base(viewport)
 		{
@@ -132,13 +132,13 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 			}
 		}
 
-		IDrawableInstance IInstanceSource.CreateInstance2(DrawableDrawContext context)
+		IDrawableInstance IDrawableFactory.CreateInstance(DrawableDrawContext context)
 		{
 			// The viewport must be current while child instances are built, then it is put back.
 			DxfViewport previousViewport = context.Viewport;
 			context.SetViewport((DxfViewport)Entity);
 			var instance =
-				new EmptyDrawableInstance.ViewportInstance(this, ((IInstanceSource)Drawable).CreateInstance2(context));
+				new EmptyDrawableInstance.ViewportInstance(this, ((IDrawableFactory)Drawable).CreateInstance(context));
 			context.SetViewport(previousViewport);
 			return instance;
 		}

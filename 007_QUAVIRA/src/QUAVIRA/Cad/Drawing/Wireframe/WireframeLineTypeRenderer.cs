@@ -5,7 +5,7 @@ using QUAVIRA.Cad.Base;
 using QUAVIRA.Cad.Model.Tables;
 using QUAVIRA.Cad.Model;
 using QUAVIRA.Cad.Model.Entities;
-using WW.Collections.Generic;
+using QUAVIRA.Collections.Generic;
 using QUAVIRA.Math;
 using QUAVIRA.Math.Geometry;
 
@@ -265,9 +265,9 @@ internal class WireframeLineTypeRenderer
     private static Matrix3D GetElementTransform(DrawableDrawContext context, DxfLineType.Element element, double lineTypeScale)
     {
         var x = element.GetShapeInsertionTransformation(lineTypeScale);
-        var activeViewport = context.Layout != null && context.Layout.PaperSpace && context.ActiveViewport != null
+        var activeViewport = context.Layout != null && context.Layout.PaperSpace && context.Viewport != null
                           && context.Layout.PaperSpaceLinetypeScalingEnabled
-                             ? context.ActiveViewport
+                             ? context.Viewport
                              : null;
         if (activeViewport != null)
         {
@@ -293,7 +293,7 @@ internal class WireframeLineTypeRenderer
             if (elementShape != null)
             {
                 var shape2DTransform = GetElementTransform(context, location, angle, element, entityCS);
-                var fillableShape = context.GetOrCalcMesh(elementShape);
+                var fillableShape = context.GetRefinedShape(elementShape);
                 addShape(new ShapeDrawable(fillableShape, shape2DTransform), shapeDefNo);
             }
         }
@@ -395,7 +395,7 @@ internal class WireframeLineTypeRenderer
             ucsTotalLength = CalcShapesAndLengthsLegacy(context, ocsPolyline, closed, entityCS, ucsLengths);
             return;
         }
-        bool lengthIn2D = context.ActiveViewport != null;
+        bool lengthIn2D = context.Viewport != null;
         ucsTotalLength = CalcShapesAndLengthsWeightsWCS(lengthIn2D, ucsPolyline, ucsLengths, noOfPoints, noOfLines);
     }
 
@@ -410,7 +410,7 @@ internal class WireframeLineTypeRenderer
         int noOfLines = closed ? ocsPolyline.Count : ocsPolyline.Count - 1;
         double totalLength = 0;
         Matrix4D ocsToWcs = entityCS.OcsToWcs.Matrix;
-        DxfViewport? viewport = context.ActiveViewport;
+        DxfViewport? viewport = context.Viewport;
         // Perspective viewports with a line type not rendered in model space are measured on the
         // LCS projection. Each length is multiplied by the perspective factor of the view-space
         // vector and by the viewport scale. Other cases use plain WCS lengths.
@@ -505,7 +505,7 @@ internal class WireframeLineTypeRenderer
     private double CalcLengths(DrawableDrawContext context, IList<Point2D> ocsPolyline, bool closed, CoordSystem entityCS)
     {
         double totalLength;
-        if (context.UseLcs)
+        if (context.IsPaperSpaceLinetypeScaled)
         {
             totalLength = CalcLcsLengths(ocsPolyline, closed, entityCS.OcsToLcs.Matrix, dashLengths);
         }
@@ -557,7 +557,7 @@ internal class WireframeLineTypeRenderer
     private double CalcLengths(DrawableDrawContext context, IList<Point3D> ocsPolyline, bool closed, CoordSystem entityCS)
     {
         double totalLength;
-        if (context.UseLcs)
+        if (context.IsPaperSpaceLinetypeScaled)
         {
             totalLength = CalcLcsLengths(ocsPolyline, closed, entityCS.OcsToLcs.Matrix, dashLengths);
         }
@@ -631,7 +631,7 @@ internal class WireframeLineTypeRenderer
     /// </summary>
     private static void ConvertOcsPointsToUcsPoints(DrawableDrawContext context, IList<Point3D> ocsPoints, Matrix4D transform, IList<Point2D> ucsPoints)
     {
-        if (context.ActiveViewport != null && context.ActiveViewport.PerspectiveMode)
+        if (context.Viewport != null && context.Viewport.PerspectiveMode)
         {
             foreach (Point3D point in ocsPoints)
                 ucsPoints.Add(transform.TransformTo2D(point));
@@ -645,7 +645,7 @@ internal class WireframeLineTypeRenderer
 
     private static void ConvertOcsPointsToUcsPoints(DrawableDrawContext context, IList<Point3D> ocsPoints, Matrix4D transform, IList<Point3D> ucsPoints)
     {
-        if (context.ActiveViewport != null && context.ActiveViewport.PerspectiveMode)
+        if (context.Viewport != null && context.Viewport.PerspectiveMode)
         {
             foreach (Point3D point in ocsPoints)
                 ucsPoints.Add((Point3D)transform.TransformTo2D(point));
@@ -731,7 +731,7 @@ internal class WireframeLineTypeRenderer
     /// </summary>
     private static bool NeedsSpecialConversion(DrawableDrawContext context)
     {
-        return context.ActiveViewport != null && (context.ActiveViewport.PerspectiveMode && context.Layout.PaperSpaceLinetypeScalingEnabled || context.LineType == null || !context.LineType.IsRenderedInModelSpace(context.Model));
+        return context.Viewport != null && (context.Viewport.PerspectiveMode && context.Layout.PaperSpaceLinetypeScalingEnabled || context.LineType == null || !context.LineType.IsRenderedInModelSpace(context.Model));
     }
 
     /// <summary>
@@ -2235,7 +2235,7 @@ internal class WireframeLineTypeRenderer
         if (lineTypeTotalLength == 0 || repetitions > context.Config.MaxLineTypeRepeatCount)
         {
             Matrix4D ocsToDcs = context.CurrentCoordSystem.OcsToDcs;
-            IList<Point2D> dcsPolyline = context.GetTempPoint2DList();
+            IList<Point2D> dcsPolyline = context.GetPoints2DBuffer();
             for (int i = 0, count = ocsPolyline.Count; i < count; i++)
             {
                 dcsPolyline.Add(ocsToDcs.TransformTo2D(ocsPolyline[i]));
@@ -2372,7 +2372,7 @@ internal class WireframeLineTypeRenderer
         if (lineTypeTotalLength == 0 || repetitions > context.Config.MaxLineTypeRepeatCount)
         {
             Matrix4D ocsToDcs = context.CurrentCoordSystem.OcsToDcs;
-            IList<Point2D> dcsPolyline = context.GetTempPoint2DList();
+            IList<Point2D> dcsPolyline = context.GetPoints2DBuffer();
             for (int i = 0, count = ocsPolyline.Count; i < count; i++)
             {
                 dcsPolyline.Add(ocsToDcs.TransformTo2D(ocsPolyline[i]));
@@ -2867,7 +2867,7 @@ internal class WireframeLineTypeRenderer
         CalcShapesAndLengthsPerspectiveProjection(context, polyline, entityCS, out _, dashVectors, dashLengths, out double totalLength);
         Matrix4D ocsToWcs = entityCS.OcsToWcs.Matrix;
         Matrix4D lcsToDcs = context.LcsToDcs;
-        Matrix4D wcsToDcs = lcsToDcs * context.WcsToLcs.Matrix;
+        Matrix4D wcsToDcs = lcsToDcs * context.transform.Matrix;
         GetTypeShapesAndLengths(context, lineType, out double[] elementLengths, out double lineTypeTotalLength);
         CalculateRepetitionInfo(totalLength, elementLengths, lineTypeTotalLength, closed, out double repetitions, out int elementIndex, out double element, out double remaining);
         if (repetitions > context.Config.MaxLineTypeRepeatCount)
@@ -3328,7 +3328,7 @@ internal class WireframeLineTypeRenderer
         CalculateRepetitionInfo(totalLength, elementLengths, lineTypeTotalLength, closed, out double repetitions, out int elementIndex, out double element, out double remaining);
         if (repetitions > context.Config.MaxLineTypeRepeatCount)
         {
-            IList<Point2D> dcsPolyline = context.GetTempPoint2DList();
+            IList<Point2D> dcsPolyline = context.GetPoints2DBuffer();
             Matrix4D ocsToDcs = context.CurrentCoordSystem.OcsToDcs;
             for (int i = 0; i < ocsPolyline.Count; i++)
             {

@@ -129,7 +129,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 		/// <returns>Whether the drawable was inside, outside or crossed the clipping planes.</returns>
 		public override InsideTestResult Clip(DrawableDrawContext context, out IDrawable clippedDrawable)
 		{
-			IClipper3D? clipper = context.CsInfo?.Clipper;
+			IClipper3D? clipper = context.ContextState?.Clipper;
 			if (clipper == null)
 			{
 				clippedDrawable = this;
@@ -142,13 +142,13 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 			// When the mesh already lives at the context CS depth its vertices are copied
 			// unchanged; otherwise each one is moved into the context CS so the clipper sees all
 			// points in one system.
-			if (CsDepthOffset == context.CsInfo!.ContextCsDepthOffset)
+			if (CsDepthOffset == context.ContextState!.ContextCsDepthOffset)
 			{
 				vertices.AddRange(_vertices);
 			}
 			else
 			{
-				Matrix4D ocsToContextCs = context.CsInfo.GetOcsToContextCs(CsDepthOffset);
+				Matrix4D ocsToContextCs = context.ContextState.GetOcsToContextCs(CsDepthOffset);
 				// This replaces the list allocated above. Any extra room for vertices added while
 				// clipping grows on demand.
 				vertices = new List<Point3D>(_vertices.Count);
@@ -280,7 +280,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 
 			WireframeMesh clipped = new WireframeMesh()
 			                        {
-				                        _csDepthOffset = context.CsInfo!.ContextCsDepthOffset,
+				                        _csDepthOffset = context.ContextState!.ContextCsDepthOffset,
 			                        };
 			clipped._vertices.Capacity = usedCount;
 			for (int i = 0; i < used.Length; i++)
@@ -307,10 +307,10 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 		/// <param name="drawer">The drawer to draw to.</param>
 		public override void Draw(DrawableDrawContext context, IDrawer2D drawer)
 		{
-			Matrix4D ocsToDcs = context.GetTransforms(CsDepthOffset).OcsToDcs;
+			Matrix4D ocsToDcs = context.GetRelativeCoordSystem(CsDepthOffset).OcsToDcs;
 			// Index i of the work list must match _vertices[i] for the edge lookups below. This
 			// assumes the list handed out by the context starts empty.
-			IList<Point2D> vertices = context.GetWorkVertices();
+			IList<Point2D> vertices = context.GetPoints2DBuffer();
 			int count = _vertices.Count;
 			for (int i = 0; i < count; i++)
 			{
@@ -331,8 +331,8 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 		/// <param name="byZoomExtents">Whether to include only what we want included as bounds for zoom extents.</param>
 		public override void GetWorldBounds(DrawableDrawContext context, Bounds3D worldBounds, bool byZoomExtents)
 		{
-			Matrix4D ocsToDcs = context.GetTransforms(CsDepthOffset).OcsToDcs;
-			IList<Point3D> vertices = context.GetWorkVertices3D();
+			Matrix4D ocsToDcs = context.GetRelativeCoordSystem(CsDepthOffset).OcsToDcs;
+			IList<Point3D> vertices = context.GetPoints3DBuffer();
 			int count = _vertices.Count;
 			for (int i = 0; i < count; i++)
 			{

@@ -93,7 +93,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 						currentPolyline = null;
 					},
 					(QUAVIRA.Math.Vector4D vertex) => { currentPolyline.Add((QUAVIRA.Math.Point3D)vertex); },
-					context.xzw);
+					context.pointBuffer2D);
 				// The last subpath may end without a close callback; without this step its
 				// vertices would be lost.
 				if (currentPolyline != null && currentPolyline.Count > 0)
@@ -123,7 +123,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 						currentPolyline = null;
 					},
 					(QUAVIRA.Math.Vector4D vertex) => { currentPolyline.Add((QUAVIRA.Math.Point3D)vertex); },
-					context.xzw);
+					context.pointBuffer2D);
 				if (currentPolyline != null && currentPolyline.Count > 0)
 				{
 					owner.Polylines.Add(currentPolyline);
@@ -309,7 +309,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 	/// <summary>
 	/// A drawable wrapper that makes sure its child is drawn with continuous line type.
 	/// </summary>
-	internal class ContinuousLineDrawable : IDrawable, IDrawableWithOptionalBounds, IInstanceSource
+	internal class ContinuousLineDrawable : IDrawable, IDrawableWithOptionalBounds, IDrawableFactory
 	{
 		private IDrawable drawable;
 		private QUAVIRA.Math.Geometry.IBounds3D bounds;
@@ -377,7 +377,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 			drawable.GetWorldBounds(context, bounds, includeAll);
 		}
 
-		IDrawableInstance IInstanceSource.CreateInstance2(DrawableDrawContext context)
+		IDrawableInstance IDrawableFactory.CreateInstance(DrawableDrawContext context)
 		{
 			return new EmptyDrawableInstance.BoundsWrapperInstance(this);
 		}
@@ -393,7 +393,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 	/// <summary>
 	/// A multiline text as a drawable.
 	/// </summary>
-	internal class TextChunkDrawable : DrawableBase, IInstanceSource, GroupDrawable, IDrawable, IDrawableWithOptionalBounds
+	internal class TextChunkDrawable : DrawableBase, IDrawableFactory, GroupDrawable, IDrawable, IDrawableWithOptionalBounds
 	{
 		private QUAVIRA.Cad.Model.Text.TextChunk textChunk;
 		private QUAVIRA.Math.Matrix4D transform;
@@ -497,7 +497,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 		public override QUAVIRA.Math.Geometry.InsideTestResult Clip(DrawableDrawContext context,
 			out IDrawable result)
 		{
-			if (context.adug?.adub == null)
+			if (context.ContextState?.Clipper == null)
 			{
 				result = this;
 				return QUAVIRA.Math.Geometry.InsideTestResult.Inside;
@@ -539,9 +539,9 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 			}
 		}
 
-		IDrawableInstance IInstanceSource.CreateInstance2(DrawableDrawContext context)
+		IDrawableInstance IDrawableFactory.CreateInstance(DrawableDrawContext context)
 		{
-			return new EmptyDrawableInstance.GroupInstance(this, ((IInstanceSource)drawables).CreateInstance2(context));
+			return new EmptyDrawableInstance.GroupInstance(this, ((IDrawableFactory)drawables).CreateInstance(context));
 		}
 
 		public void ApplyBounds(DrawableDrawContext context, IDrawableInstance instance)
@@ -584,7 +584,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 	/// <summary>
 	/// A drawable that transforms its wrapped drawable by a matrix.
 	/// </summary>
-	internal class TransformedDrawable : IDrawable, IDrawableWithOptionalBounds, GroupDrawable, IInstanceSource
+	internal class TransformedDrawable : IDrawable, IDrawableWithOptionalBounds, GroupDrawable, IDrawableFactory
 	{
 		/// <summary>
 		/// The transform that is applied.
@@ -685,9 +685,9 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 			return testResult;
 		}
 
-		IDrawableInstance IInstanceSource.CreateInstance2(DrawableDrawContext context)
+		IDrawableInstance IDrawableFactory.CreateInstance(DrawableDrawContext context)
 		{
-			return new EmptyDrawableInstance.GroupInstance(this, ((IInstanceSource)child).CreateInstance2(context));
+			return new EmptyDrawableInstance.GroupInstance(this, ((IDrawableFactory)child).CreateInstance(context));
 		}
 
 		public IDrawable BoundsDrawable { get { return this; } }

@@ -9,6 +9,7 @@ using QUAVIRA.Drawing;
 using QUAVIRA.Math;
 using QUAVIRA.Math.Geometry;
 using FillMode = QUAVIRA.Math.Geometry.FillMode;
+using Region = System.Drawing.Region;
 
 namespace QUAVIRA.Cad.Drawing.Wireframe.Gdi
 {

@@ -1,0 +1,183 @@
+using System.Collections.Generic;
+using QUAVIRA.Cad.Drawing;
+using QUAVIRA.Math;
+using QUAVIRA.Math.Geometry;
+
+namespace QUAVIRA.Cad.Base
+{
+	/// <summary>
+	/// Transforms that entities and the drawing code share: the entity coordinate system of a
+	/// normal, and polylines taken through a transformer or a transform.
+	/// </summary>
+	public static class DxfUtil
+	{
+		/// <summary>
+		/// The transform from the object coordinate system of <paramref name="zAxis"/> to world
+		/// coordinates, by the arbitrary axis rule of the DXF format: the X axis is world Y cross
+		/// the normal when the normal lies near the world Z axis (both X and Y components below
+		/// 1/64), else world Z cross the normal.
+		/// </summary>
+		public static Matrix4D GetToWCSTransform( Vector3D zAxis )
+		{
+			Vector3D z = zAxis.GetUnit();
+			const double limit = 1.0 / 64.0;
+			Vector3D x = System.Math.Abs( z.X ) < limit && System.Math.Abs( z.Y ) < limit
+				? Vector3D.CrossProduct( Vector3D.YAxis, z ).GetUnit()
+				: Vector3D.CrossProduct( Vector3D.ZAxis, z ).GetUnit();
+			Vector3D y = Vector3D.CrossProduct( z, x ).GetUnit();
+			return new Matrix4D(
+				x.X, y.X, z.X, 0,
+				x.Y, y.Y, z.Y, 0,
+				x.Z, y.Z, z.Z, 0,
+				0, 0, 0, 1 );
+		}
+
+		/// <summary>
+		/// The parts of <paramref name="polylines"/> that <paramref name="transformer"/> keeps,
+		/// transformed.
+		/// </summary>
+		public static IList<Polyline4D> TransformAndClip( IList<Polyline2D> polylines, bool filled, IClippingTransformer transformer )
+		{
+			List<Polyline4D> result = new List<Polyline4D>( polylines.Count );
+			foreach ( Polyline2D polyline in polylines )
+				result.AddRange( transformer.Transform( new Polyline3D( polyline ), filled ) );
+			return result;
+		}
+
+		/// <summary>
+		/// The parts of <paramref name="polyline"/> that <paramref name="transformer"/> keeps,
+		/// transformed.
+		/// </summary>
+		public static IList<Polyline4D> GetTransformedPolylines4D( Polyline3D polyline, bool filled, IClippingTransformer transformer )
+		{
+			return transformer.Transform( polyline, filled );
+		}
+
+		/// <summary>
+		/// <paramref name="polyline"/> transformed by <paramref name="transform"/>.
+		/// </summary>
+		public static Polyline4D TransformPolylineTo4D( IList<Point3D> polyline, Matrix4D transform )
+		{
+			Polyline4D result = new Polyline4D( polyline.Count, IsClosed( polyline ) );
+			foreach ( Point3D point in polyline )
+				result.Add( transform.TransformTo4D( point ) );
+			return result;
+		}
+
+		/// <summary>
+		/// The closed polyline of <paramref name="polygon"/> transformed by
+		/// <paramref name="transform"/>.
+		/// </summary>
+		public static Polyline4D TransformPolygonTo4D( IList<Point2D> polygon, Matrix4D transform )
+		{
+			Polyline4D result = new Polyline4D( polygon.Count, true );
+			foreach ( Point2D point in polygon )
+				result.Add( transform.TransformTo4D( point ) );
+			return result;
+		}
+
+		/// <summary>
+		/// <paramref name="polyline"/> taken to 4D by <paramref name="transform"/>.
+		/// </summary>
+		public static Polyline4D aage( Polyline3D polyline, Matrix4D transform )
+		{
+			return TransformPolylineTo4D( polyline, transform );
+		}
+
+		/// <summary>
+		/// The bounds of the corners of <paramref name="bounds"/> transformed by
+		/// <paramref name="transform"/>.
+		/// </summary>
+		public static Bounds3D aafw( Bounds3D bounds, Matrix4D transform )
+		{
+			Bounds3D result = new Bounds3D();
+			if ( bounds.Initialized )
+			{
+				Point3D c1 = bounds.Corner1, c2 = bounds.Corner2;
+				for ( int i = 0; i < 8; i++ )
+					result.Update( transform.Transform( new Point3D( ( i & 1 ) == 0 ? c1.X : c2.X, ( i & 2 ) == 0 ? c1.Y : c2.Y, ( i & 4 ) == 0 ? c1.Z : c2.Z ) ) );
+			}
+			return result;
+		}
+
+		/// <summary>
+		/// The points of <paramref name="polygon"/> placed in 3D by <paramref name="transform"/>.
+		/// </summary>
+		public static IList<Point3D> aagg( IList<Point2D> polygon, Matrix4D transform )
+		{
+			Polyline3D result = new Polyline3D( polygon.Count, true );
+			foreach ( Point2D point in polygon )
+				result.Add( transform.TransformTo3D( point ) );
+			return result;
+		}
+
+		/// <summary>
+		/// The points of <paramref name="polyline"/> placed in 3D by <paramref name="transform"/>.
+		/// </summary>
+		public static Polyline3D aagi( Polyline2D polyline, Matrix4D transform )
+		{
+			Polyline3D result = new Polyline3D( polyline.Count, polyline.Closed );
+			foreach ( Point2D point in polyline )
+				result.Add( transform.TransformTo3D( point ) );
+			return result;
+		}
+
+		/// <summary>
+		/// <paramref name="segment"/> taken to the output by <paramref name="transform"/>.
+		/// </summary>
+		internal static Segment4D aagt( Segment3D segment, DrawingEntity transform )
+		{
+			return new Segment4D( transform.ToVector4D( segment.Start ), transform.ToVector4D( segment.End ) );
+		}
+
+		/// <summary>
+		/// <paramref name="polyline"/> taken to the output by <paramref name="transform"/>.
+		/// </summary>
+		internal static Polyline4D aagp( Polyline3D polyline, DrawingEntity transform )
+		{
+			Polyline4D result = new Polyline4D( polyline.Count, polyline.Closed );
+			foreach ( Point3D point in polyline )
+				result.Add( transform.ToVector4D( point ) );
+			return result;
+		}
+
+		/// <summary>
+		/// The positions of <paramref name="polyline"/> taken to the output by
+		/// <paramref name="transform"/>.
+		/// </summary>
+		internal static Polyline4D aagq( Polyline2D2N polyline, DrawingEntity transform )
+		{
+			Polyline4D result = new Polyline4D( polyline.Count, polyline.Closed );
+			foreach ( Point2D2N point in polyline )
+				result.Add( transform.ToVector4D( point.Position ) );
+			return result;
+		}
+
+		/// <summary>
+		/// <paramref name="polyline"/> taken to the output by <paramref name="transform"/>.
+		/// </summary>
+		internal static Polyline4D ToPolyline4D( this IList<Point2D> polyline, DrawingEntity transform )
+		{
+			Polyline4D result = new Polyline4D( polyline.Count, IsClosed( polyline ) );
+			foreach ( Point2D point in polyline )
+				result.Add( transform.ToVector4D( point ) );
+			return result;
+		}
+
+		/// <summary>
+		/// Each of <paramref name="polylines"/> taken to the output by <paramref name="transform"/>.
+		/// </summary>
+		internal static IList<Polyline4D> ToPolyline4Ds( this IList<Polyline2D> polylines, DrawingEntity transform )
+		{
+			List<Polyline4D> result = new List<Polyline4D>( polylines.Count );
+			foreach ( Polyline2D polyline in polylines )
+				result.Add( polyline.ToPolyline4D( transform ) );
+			return result;
+		}
+
+		private static bool IsClosed<T>( IList<T> points )
+		{
+			return points is Polyline<T> polyline && polyline.Closed;
+		}
+	}
+}
