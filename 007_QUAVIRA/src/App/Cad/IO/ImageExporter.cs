@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Drawing;
+using Color = System.Drawing.Color;
 using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
 using System.IO;

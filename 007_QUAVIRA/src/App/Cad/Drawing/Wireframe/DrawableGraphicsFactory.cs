@@ -120,7 +120,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 		{
 			if ( !hasColor_ || color != color_ )
 			{
-				drawables_.Add( new ColorSetter( Color.CreateFromRgb( color.R, color.G, color.B ) ) );
+				drawables_.Add( new ColorSetter( Color.CreateFromRgb( color.Argb & 0xFFFFFF ) ) );
 				color_ = color;
 				hasColor_ = true;
 			}
