@@ -105,7 +105,7 @@ namespace QUAVIRA.Cad.Drawing
 			if (overlap)
 			{
 				_bothSidesCount++;
-				return InsideTestResult.BothSidesInsideOrOutside;
+				return InsideTestResult.BothSides;
 			}
 			_outsideCount++;
 			return InsideTestResult.Outside;
@@ -138,7 +138,7 @@ namespace QUAVIRA.Cad.Drawing
 				return InsideTestResult.Outside;
 			}
 			_insideOrBothSidesCount++;
-			return InsideTestResult.BothSidesInsideOrOutside;
+			return InsideTestResult.BothSides;
 		}
 
 		private static readonly IntervalD UnitIntervalD = new IntervalD(0d, 1d);

@@ -149,7 +149,7 @@ namespace QUAVIRA.Cad.Drawing
                     shape.Transform(m_matrix);
                     return shape;
                 case InsideTestResult.Outside:
-                case InsideTestResult.Empty:
+                case InsideTestResult.None:
                     return NullShape4D.Instance;
                 default:
                     // Partly inside shapes are flattened to polylines with the max step error,

@@ -152,7 +152,7 @@ namespace QUAVIRA.Cad.Drawing
 			// a mixed result rather than Inside.
 			if (worldBounds.Overlaps(this.bounds)) {
 				// The bounds overlap the shape's bounds, so no decision can be made here.
-				return InsideTestResult.BothInsideAndOutside;
+				return InsideTestResult.BothSides;
 			}
 			if (!invert) {
 				// No overlap, so the bounds lie outside the shape.

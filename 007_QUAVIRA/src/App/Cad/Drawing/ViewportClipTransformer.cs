@@ -139,9 +139,6 @@ namespace QUAVIRA.Cad.Drawing
 					shape.Transform(this.windowMatrix);
 					return shape;
 				case InsideTestResult.Outside:
-				// A missed intersection is treated the same as lying wholly outside, and the shape
-				// is dropped.
-				case InsideTestResult.MissedIntersection:
 					return NullShape4D.Instance;
 				default:
 					// Get shape's outline.

@@ -87,11 +87,11 @@ internal class ViewportClipper : IClipper3D
 		boundsFromCornerPoints.Update( inverseTransform.TransformTo2D( new Point3D( max.X, min.Y, max.Z ) ) );
 		boundsFromCornerPoints.Update( inverseTransform.TransformTo2D( new Point3D( max.X, max.Y, min.Z ) ) );
 		boundsFromCornerPoints.Update( inverseTransform.TransformTo2D( max ) );
-		if( boundsFromCornerPoints.Overlaps( polygonBounds ) ) return InsideTestResult.SomeIntersection;
+		if( boundsFromCornerPoints.Overlaps( polygonBounds ) ) return InsideTestResult.BothSides;
 		// Bounds lying entirely outside the polygon rectangle are discarded when clipping keeps
 		// the inside, and kept whole otherwise.
-		if( !clipInside ) return InsideTestResult.NoIntersection; // The bounds are fully clipped.
-		return InsideTestResult.FullyInside;
+		if( !clipInside ) return InsideTestResult.Outside; // The bounds are fully clipped.
+		return InsideTestResult.Inside;
 	}
 
 	public void ApplyTransform( Matrix4D matrix )
@@ -317,16 +317,16 @@ internal class ViewportClipper : IClipper3D
 		if( ( ( List<Point3D> )( polyline ) ).Count == 0 )
 		{
 			polylineParts = EmptyPolylines;
-			return InsideTestResult.NoIntersection;
+			return InsideTestResult.Outside;
 		}
 		polylineBuffer[ 0 ] = polyline;
 		bool clipped;
 		polylineParts = clipper3D.Clip(polylineBuffer, out clipped);
 		// When the clipper reports no clipping, the polyline lies fully inside and is returned
 		// unchanged.
-		if( !clipped ) return InsideTestResult.FullyInside;
-		if( polylineParts.Count != 0 ) return InsideTestResult.SomeIntersection;
-		return InsideTestResult.NoIntersection;
+		if( !clipped ) return InsideTestResult.Inside;
+		if( polylineParts.Count != 0 ) return InsideTestResult.BothSides;
+		return InsideTestResult.Outside;
 	}
 
 	public InsideTestResult Clip( ClippedPolyline3D polyline, out ClippedPolyline3D clippedPolyline )
@@ -336,7 +336,7 @@ internal class ViewportClipper : IClipper3D
 		if( ( ( List<Point3D> )polyline.Polyline ).Count == 0 || polyline.IsClipped )
 		{
 			clippedPolyline = polyline;
-			return InsideTestResult.NoIntersection;
+			return InsideTestResult.Outside;
 		}
 		// The polyline is moved into clip space for clipping, and the first result is transformed
 		// back to world space afterwards.
@@ -347,15 +347,15 @@ internal class ViewportClipper : IClipper3D
 		{
 			clippedPolyline = list[ 0 ];
 			clippedPolyline.Polyline.Transform( transform );
-			if( clippedPolyline.IsClipped ) return InsideTestResult.NoIntersection;
+			if( clippedPolyline.IsClipped ) return InsideTestResult.Outside;
 		}
 		else
 		{
 			clippedPolyline = null;
-			return InsideTestResult.NoIntersection;
+			return InsideTestResult.Outside;
 		}
-		if( !clipped ) return InsideTestResult.FullyInside;
-		return InsideTestResult.SomeIntersection;
+		if( !clipped ) return InsideTestResult.Inside;
+		return InsideTestResult.BothSides;
 	}
 
 	#endregion

@@ -52,7 +52,7 @@ namespace QUAVIRA.Cad.Drawing
 			// that only touches the unit square at an edge or corner counts as outside.
 			if (clippedPointCount > 2)
 			{
-				return InsideTestResult.Intersect;
+				return InsideTestResult.BothSides;
 			}
 			return InsideTestResult.Outside;
 		}
@@ -69,7 +69,7 @@ namespace QUAVIRA.Cad.Drawing
 			}
 			// Both axis ranges overlap the unit interval, but that does not prove the segment
 			// itself crosses the area, so this is a conservative visible result.
-			return InsideTestResult.Intersect;
+			return InsideTestResult.BothSides;
 		}
 
 		private static bool IsOutsideUnitRange(double start, double end)

@@ -111,7 +111,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
         {
           case InsideTestResult.Inside: allInvisible = false; break;
           case InsideTestResult.Outside: allVisible = false; break;
-          case InsideTestResult.Intersects: allVisible = allInvisible = false; break;
+          case InsideTestResult.BothSides: allVisible = allInvisible = false; break;
         }
         // Every clipped child is kept in the original order, including those reported outside.
         drawableList.Add(clippedChild);
@@ -120,7 +120,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
       // An empty list, or one where no child reported a position, gives None. No child outside or
       // intersecting gives Inside and returns this list unchanged. All reporting children outside
       // gives Outside and the shared empty drawable. Any mix returns the new list.
-      InsideTestResult result = InsideTestResult.Intersects;
+      InsideTestResult result = InsideTestResult.BothSides;
       if (allVisible)
       {
         if (allInvisible)

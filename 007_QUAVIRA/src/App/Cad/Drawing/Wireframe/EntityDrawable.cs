@@ -162,7 +162,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe {
                     case InsideTestResult.Outside:
                         clippedDrawable = EmptyDrawable.Empty;
                         break;
-                    case InsideTestResult.Intersects:
+                    case InsideTestResult.BothSides:
                         clippedDrawable = CreateNew(clippedInner);
                         break;
                 }

@@ -161,8 +161,8 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 				drawable = new ClipResultDrawable(drawContext.ContextState.ClipSquareClipper, this, clippedDrawable, result);
 				// The substitute is already partial, so being fully inside the outer scope still
 				// counts as partial drawing.
-				if (m_insideTestResult == InsideTestResult.CombinedDrawParts && result == InsideTestResult.Inside)
-					result = InsideTestResult.CombinedDrawParts;
+				if (m_insideTestResult == InsideTestResult.BothSides && result == InsideTestResult.Inside)
+					result = InsideTestResult.BothSides;
 			}
 			return result;
 		}

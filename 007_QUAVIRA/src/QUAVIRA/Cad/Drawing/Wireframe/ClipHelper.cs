@@ -53,7 +53,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 				case InsideTestResult.Outside:
 					wasDrawn = false;
 					break;
-				case InsideTestResult.CombinedDrawParts:
+				case InsideTestResult.BothSides:
 					wasDrawn = false;
 					undrawnLineTypeElements = false;
 					foreach (Polyline3D clippedPolyline in clippedPolylines)
@@ -82,7 +82,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 			}
 			else
 			{
-				result = InsideTestResult.CombinedDrawParts;
+				result = InsideTestResult.BothSides;
 				drawable = clipped;
 			}
 			return result;
@@ -104,7 +104,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 			}
 			else
 			{
-				result = InsideTestResult.CombinedDrawParts;
+				result = InsideTestResult.BothSides;
 			}
 			return result;
 		}

@@ -330,12 +330,12 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
           {
             // The core line was clipped away but its shapes remain, so it is rebuilt from the
             // unclipped vertices to carry the new dividers.
-            result = InsideTestResult.Intersects;
+            result = InsideTestResult.BothSides;
             // Core lines are partially visible now.
             clippedDrawable = new ClippedPolylineDrawable(
               new ClippedPolyline3D(m_polyline.Polyline, true), newLineTypeShapeDividers);
           }
-          else if (result == InsideTestResult.Intersects)
+          else if (result == InsideTestResult.BothSides)
           {
             // Not sure core line still exists, but set dividers on it.
             ((ClippedPolylineDrawable)clippedDrawable).LineTypeShapeRangeLengths =
@@ -349,11 +349,11 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
           if (result == InsideTestResult.Inside)
           {
             // Reported as intersecting so the caller does not treat the drawable as unchanged.
-            result = InsideTestResult.Intersects;
+            result = InsideTestResult.BothSides;
           }
           // Existing core lines were partially visible so created clipped line
           // type drawable with new dividers.
-          if (result == InsideTestResult.Intersects)
+          if (result == InsideTestResult.BothSides)
           {
             ((ClippedPolylineDrawable)clippedDrawable).LineTypeShapeRangeLengths =
               newLineTypeShapeDividers;
@@ -369,13 +369,13 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
             clippedDrawable = new ClippedPolylineDrawable(
               new ClippedPolyline3D(m_polyline.Polyline, true), newLineTypeShapeDividers);
             // The caller must see a change, because the returned drawable is new.
-            result = InsideTestResult.Intersects;
+            result = InsideTestResult.BothSides;
           }
           if (result == InsideTestResult.Inside)
           {
             // Any shape cut by the clipper makes the result partial even if the core line was
             // inside.
-            result = InsideTestResult.Intersects;
+            result = InsideTestResult.BothSides;
           }
           // At this point clippedDrawable is a clipped line drawable, but
           // its line type divider information needs to be updated.
@@ -516,7 +516,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
       InsideTestResult clipResult = clipper.Clip(new ClippedPolyline3D(polyline3D), out clipped);
       // Only a crossing strip contributes pieces. A strip fully inside adds none and leaves
       // keepShape unchanged.
-      if (clipResult == InsideTestResult.Intersects)
+      if (clipResult == InsideTestResult.BothSides)
       {
         foreach (Polyline3D partialPolyline in clipped.ToPolylines())
         {
@@ -529,7 +529,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
         case InsideTestResult.Inside:
           fullyOutside = false;
           break;
-        case InsideTestResult.Intersects:
+        case InsideTestResult.BothSides:
           fullyInside = false;
           fullyOutside = false;
           break;

@@ -130,7 +130,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 				switch (m_polyline.PointTypes[i % polycount] & PointTypeMask)
 				{
 					// A lone clipped point ends the open run and is drawn as a dot.
-					case ClipPointType.ClippedPointIsAt:
+					case ClipPointType.Dot:
 						if (points.Count > 0)
 						{
 							// The run is drawn as closed only when the whole polyline was inside
@@ -141,13 +141,13 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 
 						drawer.DrawDot(ocsToDcs.TransformTo2D(point));
 						break;
-					case ClipPointType.StartedBefore:
+					case ClipPointType.Line:
 						points.Add(ocsToDcs.TransformTo2D(point));
 						break;
-					case ClipPointType.Default:
+					case ClipPointType.None:
 					// These end an open run by adding their point. Without an open run they draw
 					// nothing.
-					case ClipPointType.EndsAfter:
+					case ClipPointType.Move:
 						if (points.Count > 0)
 						{
 							points.Add(ocsToDcs.TransformTo2D(point));
@@ -251,10 +251,10 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 					{
 						// Turned into partial drawing so the caller keeps the whole polyline for
 						// the pattern sequencer instead of dropping it.
-						clipResult = InsideTestResult.CombinedDrawParts;
+						clipResult = InsideTestResult.BothSides;
 						drawable = new ClippedPolylineDrawable(new ClippedPolyline3D(m_polyline.Polyline, true), m_csDepthOffset, clipPolylineContext.runIndices);
 					}
-					else if (clipResult == InsideTestResult.CombinedDrawParts)
+					else if (clipResult == InsideTestResult.BothSides)
 					{
 						((ClippedPolylineDrawable)drawable).m_polylineColors = clipPolylineContext.runIndices;
 					}
@@ -267,9 +267,9 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 					{
 						// When the clip was Inside, drawable is this instance, so the cast below
 						// replaces this instance's own pattern indices.
-						clipResult = InsideTestResult.CombinedDrawParts;
+						clipResult = InsideTestResult.BothSides;
 					}
-					if (clipResult == InsideTestResult.CombinedDrawParts)
+					if (clipResult == InsideTestResult.BothSides)
 					{
 						((ClippedPolylineDrawable)drawable).m_polylineColors = clipPolylineContext.runIndices;
 					}
@@ -281,11 +281,11 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 					if (clipResult == InsideTestResult.Outside)
 					{
 						drawable = new ClippedPolylineDrawable(new ClippedPolyline3D(m_polyline.Polyline, true), m_csDepthOffset, clipPolylineContext.runIndices);
-						clipResult = InsideTestResult.CombinedDrawParts;
+						clipResult = InsideTestResult.BothSides;
 					}
 					if (clipResult == InsideTestResult.Inside)
 					{
-						clipResult = InsideTestResult.CombinedDrawParts;
+						clipResult = InsideTestResult.BothSides;
 					}
 					((ClippedPolylineDrawable)drawable).m_polylineColors = clipPolylineContext.runIndices;
 					int csDepth = drawContext.ContextState.ContextCsDepthOffset;

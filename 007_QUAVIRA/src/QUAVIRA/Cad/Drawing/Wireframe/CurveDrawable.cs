@@ -293,7 +293,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
           ClippedPolyline3D clippedPolyline3D;
           switch (clipper.Clip(new ClippedPolyline3D(current3), out clippedPolyline3D))
           {
-            case InsideTestResult.Intersect:
+            case InsideTestResult.BothSides:
               flag2 = false;
               flag = false;
               drawableList.Add(new ClippedPolylineDrawable(clippedPolyline3D));
@@ -323,7 +323,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
         return InsideTestResult.Outside;
       }
       clippedDrawable = drawableList;
-      return InsideTestResult.Intersect;
+      return InsideTestResult.BothSides;
     }
     private Curve4D curve;
     private bool fill;

@@ -79,7 +79,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
             {
                 // Starts as CombinedDrawParts, so the cases that skip the test never set
                 // hasInside.
-                InsideTestResult testResult = InsideTestResult.CombinedDrawParts;
+                InsideTestResult testResult = InsideTestResult.BothSides;
                 // Uses the depth offset of the bounds drawable so the bounds are tested in the
                 // coordinate system they were computed in.
                 ITransform4D ocsToViewClipCs = drawContext.GetRelativeCoordSystem(drawable.BoundsDrawable.CsDepthOffset).OcsToViewClipCs;

@@ -211,7 +211,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
          private void UpdateProperties( DrawableDrawContext context )
          {
             DxfEntity entity = entityDrawable.Entity;
-            draw = entity.IsDrawable( context, entity.visible );
+            draw = entity.IsDrawable( context, entity.Visible );
             dxfColor = context.GetPlotColor( entity );
             dxfLineWeight = context.GetLineWeight( entity );
             layer = entity.GetLayer( context );

@@ -118,7 +118,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 					clippedDrawable = EmptyDrawable.Empty;
 					break;
 
-				case InsideTestResult.Crossing:
+				case InsideTestResult.BothSides:
 					int csDepthOffset = context.ContextState!.ContextCsDepthOffset;
 					// With a single piece the result is a point, segment or polyline rather than a
 					// list of one. The null-forgiving operator assumes the clipper never returns

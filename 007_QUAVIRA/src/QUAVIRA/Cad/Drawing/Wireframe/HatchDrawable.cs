@@ -130,7 +130,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 			else
 			{
 				clippedDrawable = exposedHatcPath;
-				result = InsideTestResult.Intersecting;
+				result = InsideTestResult.BothSides;
 			}
 			return result;
 		}

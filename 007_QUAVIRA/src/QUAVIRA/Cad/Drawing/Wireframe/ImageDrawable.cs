@@ -225,7 +225,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
         m_borderDrawable.Clip(context, clipper, out clippedBorderDrawable);
         clippedDrawable = new ImageDrawable(m_image, newClipRegion, m_transform,
           clippedBorderDrawable);
-        clipResult = InsideTestResult.Intersects;
+        clipResult = InsideTestResult.BothSides;
       }
       return clipResult;
     }

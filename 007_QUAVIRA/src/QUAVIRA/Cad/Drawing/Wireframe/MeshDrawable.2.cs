@@ -204,7 +204,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 					case InsideTestResult.Outside:
 						allInside = false;
 						break;
-					case InsideTestResult.Intersect:
+					case InsideTestResult.BothSides:
 						foreach (Polyline3D line in polylineResult)
 						{
 							// Do a poor one-at-a-time version for now.
@@ -312,7 +312,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 				{
 					meshDrawable.edges.Add(new Edge(vertexRenumberTable[clippedEdge.V0], vertexRenumberTable[clippedEdge.V1]));
 				}
-				insideTestResult = InsideTestResult.Intersect;
+				insideTestResult = InsideTestResult.BothSides;
 				clippedDrawable = meshDrawable;
 			}
 

@@ -223,7 +223,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 					csDepthOffset = info.ContextState.ContextCsDepthOffset, faces = newFaces, 
 					points = adjustedPoints };
 				clippedDrawable = mesh;
-				insideTestResult = InsideTestResult.Intersecting;
+				insideTestResult = InsideTestResult.BothSides;
 			}
 			return insideTestResult;
 		}
@@ -324,7 +324,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 						edgeGroups.Add(key, new VertexPair[0]);
 						fullyInside = false;
 						continue;
-					case InsideTestResult.Intersecting:
+					case InsideTestResult.BothSides:
 						break;
 					default:
 						continue;

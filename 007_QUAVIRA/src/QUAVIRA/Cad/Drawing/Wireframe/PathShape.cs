@@ -396,12 +396,12 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
       if (state.clipper == null)
       {
         result = (IDrawable) this;
-        return InsideTestResult.InsideClipVolume;
+        return InsideTestResult.Inside;
       }
       else if (this.EnsureBounds(state.drawContext) == null)
       {
         result = (IDrawable) this;
-        return InsideTestResult.InsideClipVolume;
+        return InsideTestResult.Inside;
       }
       else
       {
@@ -436,17 +436,17 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
         // though pieces were also written to outputList.
         if (state.allInside)
         {
-          testResult = InsideTestResult.InsideClipVolume;
+          testResult = InsideTestResult.Inside;
           result = (IDrawable) this;
         }
         else if (state.anyClipped)
         {
-          testResult = InsideTestResult.OutsideClipVolume;
+          testResult = InsideTestResult.Outside;
           result = (IDrawable) EmptyDrawable.Empty;
         }
         else
         {
-          testResult = InsideTestResult.PartiallyInsideClipVolume;
+          testResult = InsideTestResult.BothSides;
           result = (IDrawable) state.outputList;
         }
         return testResult;
@@ -683,7 +683,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
         bool canFill = this.isFilled;
         if (this.isFilled)
         {
-          Vector3D direction = context.CurrentCoordSystem.OcsToDcs.Transform(context.CurrentEntity.__nddbbb6e3dcf507ff32652006());
+          Vector3D direction = context.CurrentCoordSystem.OcsToDcs.Transform(context.CurrentEntity.GetNormal());
           if (!MathUtil.AreApproxEqual(direction.X, 0.0) || !MathUtil.AreApproxEqual(direction.Y, 0.0))
             canFill = false;
         }
@@ -824,7 +824,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
         if (state.clipper == null)
         {
           result = (IDrawable) this;
-          return InsideTestResult.InsideClipVolume;
+          return InsideTestResult.Inside;
         }
         else
         {
@@ -873,17 +873,17 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
           InsideTestResult testResult;
           if (state.allInside)
           {
-            testResult = InsideTestResult.InsideClipVolume;
+            testResult = InsideTestResult.Inside;
             result = (IDrawable) this;
           }
           else if (state.anyClipped)
           {
-            testResult = InsideTestResult.OutsideClipVolume;
+            testResult = InsideTestResult.Outside;
             result = (IDrawable) EmptyDrawable.Empty;
           }
           else
           {
-            testResult = InsideTestResult.PartiallyInsideClipVolume;
+            testResult = InsideTestResult.BothSides;
             result = (IDrawable) state.outputList;
           }
           return testResult;
@@ -923,17 +923,17 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
         IList<Polyline3D> clippedPolylines;
         switch (clipper.Clip(polyline, out clippedPolylines))
         {
-          case InsideTestResult.InsideClipVolume:
+          case InsideTestResult.Inside:
             GeometryDrawable.AddDrawable(output, depthOffset, polyline);
             allOutside = false;
             break;
-          case InsideTestResult.PartiallyInsideClipVolume:
+          case InsideTestResult.BothSides:
             foreach (Polyline3D clippedPolyline in (IEnumerable<Polyline3D>) clippedPolylines)
               GeometryDrawable.AddDrawable(output, depthOffset, clippedPolyline);
             allInside = false;
             allOutside = false;
             break;
-          case InsideTestResult.OutsideClipVolume:
+          case InsideTestResult.Outside:
             allInside = false;
             break;
         }
@@ -1880,16 +1880,16 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
             IDrawable clipped;
             switch (drawable.Clip(this.clipState.drawContext, out clipped))
             {
-              case InsideTestResult.InsideClipVolume:
+              case InsideTestResult.Inside:
                 this.clipState.outputList.Add((IDrawable) drawable);
                 this.clipState.anyClipped = false;
                 continue;
-              case InsideTestResult.PartiallyInsideClipVolume:
+              case InsideTestResult.BothSides:
                 this.clipState.allInside = false;
                 this.clipState.anyClipped = false;
                 this.clipState.outputList.Add(clipped);
                 continue;
-              case InsideTestResult.OutsideClipVolume:
+              case InsideTestResult.Outside:
                 this.clipState.allInside = false;
                 continue;
               default:

@@ -172,12 +172,12 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 				{
 					if (clippedPolyline == InsideTestResult.Outside)
 					{
-						clippedPolyline = InsideTestResult.Intersecting;
+						clippedPolyline = InsideTestResult.BothSides;
 						clippedDrawable = new ClippedPolylineDrawable(
 							new ClippedPolyline3D(polyline, true), CsDepthOffset,
 							ClippedPolylineDrawable.DefaultIndices);
 					}
-					else if (clippedPolyline == InsideTestResult.Intersecting)
+					else if (clippedPolyline == InsideTestResult.BothSides)
 					{
 						((ClippedPolylineDrawable)clippedDrawable).PatternIndices =
 							ClippedPolylineDrawable.DefaultIndices;
@@ -187,7 +187,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 				{
 					if (clippedPolyline == InsideTestResult.Inside)
 					{
-						clippedPolyline = InsideTestResult.Intersecting;
+						clippedPolyline = InsideTestResult.BothSides;
 					}
 				}
 				else
@@ -197,11 +197,11 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 					// pattern parts are drawn alongside it in the context CS depth.
 					if (clippedPolyline == InsideTestResult.Outside)
 					{
-						clippedPolyline = InsideTestResult.Intersecting;
+						clippedPolyline = InsideTestResult.BothSides;
 					}
 					if (clippedPolyline == InsideTestResult.Inside)
 					{
-						clippedPolyline = InsideTestResult.Intersecting;
+						clippedPolyline = InsideTestResult.BothSides;
 					}
 					((ClippedPolylineDrawable)clippedDrawable).PatternIndices = clipState.clipIndices;
 					int csDepthOffset = info.ContextState.ContextCsDepthOffset;
@@ -293,7 +293,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 			ClippedPolyline3D clippedLines;
 			var insideTest = drawableClipper.Clip(
 				new ClippedPolyline3D(line), out clippedLines);
-			if (insideTest == InsideTestResult.Intersecting)
+			if (insideTest == InsideTestResult.BothSides)
 			{
 				foreach (Polyline3D clippedLine in clippedLines.ToPolylines())
 				{
@@ -305,7 +305,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 			case InsideTestResult.Inside:
 				allInside = false;
 				break;
-			case InsideTestResult.Intersecting:
+			case InsideTestResult.BothSides:
 				allOutside = false;
 				allInside = false;
 				break;

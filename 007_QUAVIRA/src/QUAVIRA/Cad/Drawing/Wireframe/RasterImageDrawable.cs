@@ -211,7 +211,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
                 // keeps the clipped frame for drawing and for its bounds.
                 _imageFrameDrawable.Clip( drawContext, out IDrawable clippedImageFrameDrawable );
                 clippedFigure = new RasterImageDrawable( _image, clippedClipRectangles, _imageToOcs, clippedImageFrameDrawable ); 
-                overall = InsideTestResult.Partial;
+                overall = InsideTestResult.BothSides;
             }
 
             return overall;

@@ -120,7 +120,7 @@ internal class ScalableImageDrawable : DrawableBase
 			frameDrawable.Clip(context, out var clippedFrame);
 			// Keeps the original pixel size and transform; only the boundaries and frame change.
 			newDrawable = new ScalableImageDrawable(bitmapProvider, size, clippedClipBoundaries, ocsToWcs, clippedFrame);
-			result = InsideTestResult.Crossing;
+			result = InsideTestResult.BothSides;
 		}
 		return result;
 	}

@@ -169,7 +169,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
       if (clipper == null)
       {
         clipped = this;
-        result = InsideTestResult.FullyInside;
+        result = InsideTestResult.Inside;
       }
       else
       {
@@ -180,12 +180,12 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
         if (clipper.IsInside(point))
         {
           clipped = this;
-          result = InsideTestResult.FullyInside;
+          result = InsideTestResult.Inside;
         }
         else
         {
           clipped = EmptyDrawable.Empty;
-          result = InsideTestResult.FullyOutside;
+          result = InsideTestResult.Outside;
         }
       }
       return result;
@@ -206,7 +206,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
       // The square test runs only when hasToClip is not already set and a clip square exists; only
       // a point fully outside the square fails the test.
       return hasToClip || context.ClipSquare == null ||
-             context.ClipSquare.ClipTest(v) != InsideTestResult.FullyOutside;
+             context.ClipSquare.ClipTest(v) != InsideTestResult.Outside;
     }
 
     #endregion
@@ -282,7 +282,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
       if (clipper == null)
       {
         clipped = this;
-        return InsideTestResult.FullyInside;
+        return InsideTestResult.Inside;
       }
       bool allInside = true;
       bool allOutside = true;
@@ -536,7 +536,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
       if (clipper == null)
       {
         clipped = this;
-        return InsideTestResult.FullyInside;
+        return InsideTestResult.Inside;
       }
       bool isClipped;
       IList<Point3D> polygon = points;
@@ -554,12 +554,12 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
       if (!isClipped)
       {
         clipped = this;
-        result = InsideTestResult.FullyInside;
+        result = InsideTestResult.Inside;
       }
       else if (clippedShapes.Count == 0)
       {
         clipped = EmptyDrawable.Empty;
-        result = InsideTestResult.FullyOutside;
+        result = InsideTestResult.Outside;
       }
       else
       {
@@ -574,7 +574,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
           drawables.Add(
             new PolygonDrawable(shape, drawContext.ContextState.ContextCsDepthOffset, wb));
         }
-        result = InsideTestResult.Partial;
+        result = InsideTestResult.BothSides;
       }
       return result;
     }
@@ -639,7 +639,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
       if (clipper == null)
       {
         clipped = this;
-        return InsideTestResult.FullyInside;
+        return InsideTestResult.Inside;
       }
       bool m, n;
       // m and n here are the allInside and allOutside flags shared by every row and column
@@ -863,7 +863,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
       if (clipper == null)
       {
         clipped = this;
-        return InsideTestResult.FullyInside;
+        return InsideTestResult.Inside;
       }
       bool isClipped;
       List<IList<Point3D>> shapes = new List<IList<Point3D>>();
@@ -890,12 +890,12 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
       if (isFullyInsideAll)
       {
         clipped = this;
-        result = InsideTestResult.FullyInside;
+        result = InsideTestResult.Inside;
       }
       else if (shapes.Count == 0)
       {
         clipped = EmptyDrawable.Empty;
-        result = InsideTestResult.FullyOutside;
+        result = InsideTestResult.Outside;
       }
       else
       {
@@ -903,7 +903,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
         // coordinate system, and its bounds are computed again on demand.
         clipped = new PolygonSetDrawable(shapes, drawContext.ContextState.ContextCsDepthOffset,
           closed, this.fillMode);
-        result = InsideTestResult.Partial;
+        result = InsideTestResult.BothSides;
       }
       return result;
     }

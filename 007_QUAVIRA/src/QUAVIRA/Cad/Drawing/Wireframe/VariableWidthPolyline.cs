@@ -258,7 +258,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 				toBeAddedDrawables.Add(clippedPolyLine);
 			}
 			clippedDrawable = toBeAddedDrawables;
-			return InsideTestResult.BoundaryCrossing;
+			return InsideTestResult.BothSides;
 		}
 
 		#endregion

@@ -38,13 +38,13 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 		/// <value>
 		/// The bounds.
 		/// </value>
-		public QUAVIRA.Math.Geometry.IBounds3D Bounds
+		public QUAVIRA.Math.IBounds3D Bounds
 		{
 			get { return bounds; }
 			set { bounds = value; }
 		}
 
-		QUAVIRA.Math.Geometry.IBounds3D bounds;
+		QUAVIRA.Math.IBounds3D bounds;
 
 		public IDrawable GetOrCreateDrawable(DrawableDrawContext context, VariableWidthPolyline polyline)
 		{
@@ -109,7 +109,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 				case QUAVIRA.Math.Geometry.InsideTestResult.Inside:
 					insideEntities.Add(this);
 					break;
-				case QUAVIRA.Math.Geometry.InsideTestResult.Intersects:
+				case QUAVIRA.Math.Geometry.InsideTestResult.BothSides:
 					clippedDrawables.Add(clipped);
 					break;
 			}
@@ -219,7 +219,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 					output.Add(new GeometryDrawable.SegmentDrawable(depthOffset, segment[0], segment[1]));
 					allOutside = false;
 					break;
-				case InsideTestResult.Intersects:
+				case InsideTestResult.BothSides:
 					foreach (var clippedSegment in clippedSegments)
 					{
 						output.Add(GeometryDrawable.CreateDrawable(depthOffset, clippedSegment));
@@ -227,7 +227,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 					allInside = false;
 					allOutside = false;
 					break;
-				case InsideTestResult.Disjoint:
+				case InsideTestResult.Outside:
 					allInside = false;
 					break;
 			}
@@ -248,7 +248,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 					output.Add(new GeometryDrawable.SegmentDrawable(depthOffset, segment[0], segment[1]));
 					allOutside = false;
 					break;
-				case InsideTestResult.Intersects:
+				case InsideTestResult.BothSides:
 					foreach (var clippedSegment in clippedSegments)
 					{
 						output.Add(GeometryDrawable.CreateDrawable(depthOffset, clippedSegment));
@@ -256,7 +256,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 					allInside = false;
 					allOutside = false;
 					break;
-				case InsideTestResult.Disjoint:
+				case InsideTestResult.Outside:
 					allInside = false;
 					break;
 			}
@@ -662,7 +662,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 						// is fully inside.
 						if (isClipped && clippedPolys.Count == 0)
 						{
-							return InsideTestResult.Disjoint;
+							return InsideTestResult.Outside;
 						}
 						else
 						{
@@ -738,7 +738,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 								case InsideTestResult.Inside:
 									insideEntities.Add(this);
 									break;
-								case InsideTestResult.Intersects:
+								case InsideTestResult.BothSides:
 									// Partial pieces are handed over only for Intersects. A fully
 									// inside arc is kept as this entity and redrawn later, and a
 									// Disjoint arc adds nothing.
@@ -767,7 +767,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 					}
 					else
 					{
-						return InsideTestResult.Intersects;
+						return InsideTestResult.BothSides;
 					}
 				}
 			}
@@ -982,7 +982,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 						// outside the view volume.
 						if (isClipped && clippedPolys.Count == 0)
 						{
-							return InsideTestResult.Disjoint;
+							return InsideTestResult.Outside;
 						}
 						else
 						{
@@ -1057,7 +1057,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 								case InsideTestResult.Inside:
 									insideEntities.Add(this);
 									break;
-								case InsideTestResult.Intersects:
+								case InsideTestResult.BothSides:
 									clippedDrawables.AddRange(output);
 									break;
 							}
@@ -1081,7 +1081,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 					}
 					else
 					{
-						return InsideTestResult.Intersects;
+						return InsideTestResult.BothSides;
 					}
 				}
 			}

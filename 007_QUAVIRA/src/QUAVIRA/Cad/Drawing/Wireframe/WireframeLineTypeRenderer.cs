@@ -745,7 +745,7 @@ internal class WireframeLineTypeRenderer
         for (var i = 2; i < noOfPoints; ++i)
         {
             var pt = polyline.PointTypes[startValue];
-            if ((pt & ClipPointType.Output) == 0)
+            if ((pt & ClipPointType.IsClipIntersection) == 0)
                 break;
             --startValue;
             if (startValue < 0)
@@ -767,7 +767,7 @@ internal class WireframeLineTypeRenderer
         for (var i = 2; i < noOfPoints; ++i)
         {
             var pt = polyline.PointTypes[next];
-            if ((pt & ClipPointType.Output) == 0)
+            if ((pt & ClipPointType.IsClipIntersection) == 0)
                 break;
             ++next;
             if (next >= polyline.PointTypes.Count)
@@ -2536,7 +2536,7 @@ internal class WireframeLineTypeRenderer
                 Point2D start = ocsToDcs.TransformTo2D(polyline.Polyline[0]);
                 // The Output flag is masked off so that only the inside or outside state decides
                 // visibility.
-                bool visible = (polyline.PointTypes[0] & ~ClipPointType.Output) != ClipPointType.Outside;
+                bool visible = (polyline.PointTypes[0] & ~ClipPointType.IsClipIntersection) != ClipPointType.Move;
                 int passes = closed ? 2 : 1;
                 int segmentIndex = 0;
                 for (int pass = 0; pass < passes; pass++)
@@ -2630,7 +2630,7 @@ internal class WireframeLineTypeRenderer
                                 }
                             }
                             start = end;
-                            visible = (pointType & ~ClipPointType.Output) != ClipPointType.Outside;
+                            visible = (pointType & ~ClipPointType.IsClipIntersection) != ClipPointType.Move;
                             if (remaining <= 0)
                             {
                                 elementIndex++;
@@ -2718,7 +2718,7 @@ internal class WireframeLineTypeRenderer
             if (pointCount > 0)
             {
                 Vector4D start = ocsToDcs.TransformTo4D(polyline.Polyline[0]);
-                bool visible = (polyline.PointTypes[0] & ~ClipPointType.Output) != ClipPointType.Outside;
+                bool visible = (polyline.PointTypes[0] & ~ClipPointType.IsClipIntersection) != ClipPointType.Move;
                 int passes = closed ? 2 : 1;
                 int segmentIndex = 0;
                 for (int pass = 0; pass < passes; pass++)
@@ -2804,7 +2804,7 @@ internal class WireframeLineTypeRenderer
                                 }
                             }
                             start = end;
-                            visible = (pointType & ~ClipPointType.Output) != ClipPointType.Outside;
+                            visible = (pointType & ~ClipPointType.IsClipIntersection) != ClipPointType.Move;
                             if (remaining <= 0)
                             {
                                 elementIndex++;
@@ -2889,7 +2889,7 @@ internal class WireframeLineTypeRenderer
             {
                 Point3D startWcs = ocsToWcs.Transform(polyline.Polyline[0]);
                 Vector4D start = wcsToDcs.TransformTo4D(startWcs);
-                bool visible = (polyline.PointTypes[0] & ~ClipPointType.Output) != ClipPointType.Outside;
+                bool visible = (polyline.PointTypes[0] & ~ClipPointType.IsClipIntersection) != ClipPointType.Move;
                 int passes = closed ? 2 : 1;
                 int segmentIndex = 0;
                 for (int pass = 0; pass < passes; pass++)
@@ -2997,7 +2997,7 @@ internal class WireframeLineTypeRenderer
                             }
                             startWcs = endWcs;
                             start = end;
-                            visible = (pointType & ~ClipPointType.Output) != ClipPointType.Outside;
+                            visible = (pointType & ~ClipPointType.IsClipIntersection) != ClipPointType.Move;
                             if (remaining <= 0)
                             {
                                 elementIndex++;

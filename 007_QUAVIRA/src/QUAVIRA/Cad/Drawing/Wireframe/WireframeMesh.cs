@@ -189,7 +189,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 						// Segment was outside. Not added to the list, so removed from result.
 						allSegmentsInside = false;
 						break;
-					case InsideTestResult.Crossing:
+					case InsideTestResult.BothSides:
 						// The segment crosses one or two segment boundaries. They will just be returned as separate
 						// line segments.
 						foreach (Polyline3D? clippedLine in clippedLines)
@@ -297,7 +297,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 			}
 
 			clippedDrawable = clipped;
-			return InsideTestResult.Crossing;
+			return InsideTestResult.BothSides;
 		}
 
 		/// <summary>

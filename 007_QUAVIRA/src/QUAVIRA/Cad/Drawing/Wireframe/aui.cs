@@ -287,7 +287,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 				allOutside = false;
 				break;
 				case
-					QUAVIRA.Math.Geometry.InsideTestResult.Intersecting:
+					QUAVIRA.Math.Geometry.InsideTestResult.BothSides:
 				foreach (QUAVIRA.Math.Geometry.Polyline3D piece in pieces)
 				{
 					target.Polylines.Add(piece);
@@ -312,7 +312,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 	internal class ContinuousLineDrawable : IDrawable, IDrawableWithOptionalBounds, IDrawableFactory
 	{
 		private IDrawable drawable;
-		private QUAVIRA.Math.Geometry.IBounds3D bounds;
+		private QUAVIRA.Math.IBounds3D bounds;
 
 		public ContinuousLineDrawable(IDrawable drawable)
 		{
@@ -321,7 +321,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 
 		public int CsDepthOffset { get { return 0; } }
 
-		public QUAVIRA.Math.Geometry.IBounds3D GetBounds(DrawableDrawContext context, out bool isFinal)
+		public QUAVIRA.Math.IBounds3D GetBounds(DrawableDrawContext context, out bool isFinal)
 		{
 			// The bounds are cached on the first call and reported as final whatever the child
 			// reports.
@@ -383,7 +383,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 		}
 
 		public IDrawable BoundsDrawable { get { return this; } }
-		public QUAVIRA.Math.Geometry.IBounds3D Bounds { get { return bounds; } }
+		public QUAVIRA.Math.IBounds3D Bounds { get { return bounds; } }
 		public bool ClipTest(DrawableDrawContext context, ref bool result)
 		{
 			return DrawableBase.TestBounds(context, this, ref result);
@@ -442,8 +442,8 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 			textChunk.Draw(drawer, transform, offset);
 		}
 
-		public override QUAVIRA.Math.Geometry.IBounds3D Bounds { get { return bounds; } }
-		private QUAVIRA.Math.Geometry.IBounds3D bounds;
+		public override QUAVIRA.Math.IBounds3D Bounds { get { return bounds; } }
+		private QUAVIRA.Math.IBounds3D bounds;
 
 		public override bool ClipTest(DrawableDrawContext context,
 			ref bool result)
@@ -451,7 +451,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 			return DrawableBase.TestBounds(context, this, ref result);
 		}
 
-		public override QUAVIRA.Math.Geometry.IBounds3D GetBounds(DrawableDrawContext context, out bool isFinal)
+		public override QUAVIRA.Math.IBounds3D GetBounds(DrawableDrawContext context, out bool isFinal)
 		{
 			isFinal = false;
 			if (bounds == null)
@@ -639,7 +639,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 		/// There are no bounds of its own; bounds come through the world-bounds path and instances
 		/// under the transform.
 		/// </summary>
-		public QUAVIRA.Math.Geometry.IBounds3D GetBounds(DrawableDrawContext context, out bool isFinal)
+		public QUAVIRA.Math.IBounds3D GetBounds(DrawableDrawContext context, out bool isFinal)
 		{
 			isFinal = true;
 			return null;
@@ -691,7 +691,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 		}
 
 		public IDrawable BoundsDrawable { get { return this; } }
-		public QUAVIRA.Math.Geometry.IBounds3D Bounds { get { return null; } }
+		public QUAVIRA.Math.IBounds3D Bounds { get { return null; } }
 		void GroupDrawable.ApplyBounds(DrawableDrawContext context, IDrawableInstance instance)
 		{
 			context.SetPreTransform(transform, isIdentity);
