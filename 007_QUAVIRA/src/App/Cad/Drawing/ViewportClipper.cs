@@ -178,7 +178,7 @@ internal class ViewportClipper : IClipper3D
 					Point3D end = transform.TransformTo3D( ( ( List<Point2D> ) polyline2D )[ 1 ] );
 					// Each clipped span becomes two opposing planes through its end points, which
 					// keeps only the slab of the 3D polygon between them.
-					BlinnClipper3D blinnClipper3D = new(new BlinnClipper3D.ClipPlane[]
+					BlinnClipper3D blinnClipper3D = new((ICollection<BlinnClipper3D.ClipPlane>)new BlinnClipper3D.ClipPlane[]
 					{
 						new(-clipDirection, start),
 						new(clipDirection, end)
@@ -271,7 +271,7 @@ internal class ViewportClipper : IClipper3D
 					{
 						Point3D start = transform.TransformTo3D( ( ( List<Point2D> ) polyline2D )[ 0 ] );
 						Point3D end = transform.TransformTo3D( ( ( List<Point2D> ) polyline2D )[ 1 ] );
-						BlinnClipper3D blinnClipper3D = new(new BlinnClipper3D.ClipPlane[]
+						BlinnClipper3D blinnClipper3D = new((ICollection<BlinnClipper3D.ClipPlane>)new BlinnClipper3D.ClipPlane[]
 						{
 							new(-clipDirection, start),
 							new(clipDirection, end)
@@ -310,6 +310,18 @@ internal class ViewportClipper : IClipper3D
 		}
 		else fullyClipped = true;
 		return state.Result;
+	}
+
+	/// <summary>
+	/// Clips <paramref name="segment"/> as a polyline of two points.
+	/// </summary>
+	public IList<Segment3D> Clip( Segment3D segment )
+	{
+		Clip( new Polyline3D( segment.Start, segment.End ), out IList<Polyline3D> parts );
+		List<Segment3D> result = new List<Segment3D>();
+		foreach( Polyline3D part in parts )
+			for( int i = 1; i < part.Count; i++ ) result.Add( new Segment3D( part[ i - 1 ], part[ i ] ) );
+		return result;
 	}
 
 	public InsideTestResult Clip( Polyline3D polyline, out IList<Polyline3D> polylineParts )

@@ -39,6 +39,18 @@ namespace QUAVIRA.Cad.Drawing
 		{
 		}
 
+		/// <summary>
+		/// Clips <paramref name="segment"/> as a polyline of two points.
+		/// </summary>
+		public IList<Segment3D> Clip(Segment3D segment)
+		{
+			Clip(new Polyline3D(segment.Start, segment.End), out IList<Polyline3D> parts);
+			List<Segment3D> result = new List<Segment3D>();
+			foreach (Polyline3D part in parts)
+				for (int i = 1; i < part.Count; i++) result.Add(new Segment3D(part[i - 1], part[i]));
+			return result;
+		}
+
 		public InsideTestResult Clip(Polyline3D polyline, out IList<Polyline3D> clippedPolylines)
 		{
 			Polyline3D input = polyline.GetTransformed(clipMatrix);
