@@ -9,6 +9,20 @@ using QUAVIRA.Math.Geometry;
 
 namespace QUAVIRA.Cad.Model
 {
+	public partial class DxfModel
+	{
+		/// <summary>
+		/// The drawables of the model space entities, in their order.
+		/// </summary>
+		public IDrawable Draw( Wireframe context, Drawing.Wireframe.DrawableStore drawableStore )
+		{
+			Drawing.Wireframe.DrawableList drawables = new Drawing.Wireframe.DrawableList();
+			foreach ( DxfEntity entity in Entities )
+				drawables.Add( entity.Draw( context, drawableStore ) );
+			return drawables;
+		}
+	}
+
 	#region File tail
 
 	/// <summary>
