@@ -215,6 +215,40 @@ namespace QUAVIRA.Cad.Model.Objects
 		}
 
 		/// <summary>
+		/// The drawables of the entities of the layout, in their order.
+		/// </summary>
+		public Drawing.IDrawable Draw( Drawing.DrawContext.Wireframe context, Drawing.Wireframe.DrawableStore drawableStore )
+		{
+			Drawing.Wireframe.DrawableList drawables = new Drawing.Wireframe.DrawableList();
+			if ( Entities != null )
+			{
+				foreach ( DxfEntity entity in Entities )
+					drawables.Add( entity.Draw( context, drawableStore ) );
+			}
+			return drawables;
+		}
+
+		/// <summary>
+		/// The area of the layout that is plotted: its limits.
+		/// </summary>
+		public Bounds3D GetPlotAreaBounds()
+		{
+			Bounds3D bounds = new Bounds3D();
+			bounds.Update( new Point3D( limits_.X1, limits_.Y1, 0 ) );
+			bounds.Update( new Point3D( limits_.X2, limits_.Y2, 0 ) );
+			return bounds;
+		}
+
+		/// <summary>
+		/// The length in layout units (the paper's millimetres or inches) of one line weight unit,
+		/// a hundredth of a millimetre.
+		/// </summary>
+		public double GetLineWeightUnitsToLayoutUnits()
+		{
+			return PlotPaperUnits == PlotPaperUnits.Inches ? 0.01 / 25.4 : 0.01;
+		}
+
+		/// <summary>
 		/// Copies the layout properties of <paramref name="from"/>; its block and viewports are
 		/// cloned.
 		/// </summary>
