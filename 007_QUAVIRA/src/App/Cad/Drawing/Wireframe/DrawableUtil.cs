@@ -41,7 +41,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe {
             }
             // A null store means nothing is cached. On a cache hit no draw context is created and
             // nothing is redrawn.
-            if (drawableStore != null && drawableStore.BlockToDrawable.TryGetValue(model.BlockModelSpace, out IDrawable result)) {
+            if (drawableStore != null && drawableStore.BlockToDrawable.TryGetValue(model.ModelSpaceBlock, out IDrawable result)) {
                 // The cache stores whatever was built, clipped or not, for the model space block.
                 return (DrawableList)result;
             }
@@ -58,7 +58,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe {
                     result = drawable;
                 }
                 if (drawableStore != null) {
-                    drawableStore.BlockToDrawable[model.BlockModelSpace] = result;
+                    drawableStore.BlockToDrawable[model.ModelSpaceBlock] = result;
                 }
                 return result;
             }
