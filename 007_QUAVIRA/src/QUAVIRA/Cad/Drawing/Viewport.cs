@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using QUAVIRA.Math;
 using QUAVIRA.Math.Geometry;
-using QUAVIRA.Math.Geometry.BlinnClipper2D;
+using static QUAVIRA.Math.Geometry.BlinnClipper2D;
 
 namespace QUAVIRA.Cad.Drawing
 {

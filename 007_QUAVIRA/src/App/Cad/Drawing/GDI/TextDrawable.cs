@@ -102,7 +102,7 @@ namespace QUAVIRA.Cad.Drawing.GDI
 		/// <param name="drawArgs">The raster context to draw with.</param>
 		public void Render(RasterContext drawArgs)
 		{
-			Draw((GdiRenderState) drawArgs);
+			Render((GdiRenderState) drawArgs);
 		}
 
 		/// <summary>

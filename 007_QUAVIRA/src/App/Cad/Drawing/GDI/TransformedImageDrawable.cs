@@ -134,7 +134,7 @@ namespace QUAVIRA.Cad.Drawing.GDI
 		public void Render(RasterContext drawArgs)
 		{
 			// This cast throws unless the raster context is in fact a GdiRenderState.
-			Draw((GdiRenderState) drawArgs);
+			Render((GdiRenderState) drawArgs);
 		}
 
 		/// <summary>
