@@ -120,6 +120,14 @@ namespace QUAVIRA.Math
         /// <summary>
         /// A 2D point is the 3D point in the plane z = 0.
         /// </summary>
+        /// <summary>
+        /// The vector from the origin to the point.
+        /// </summary>
+        public Vector2D ToVector2D()
+        {
+            return new Vector2D(X, Y);
+        }
+
         public static explicit operator System.Drawing.PointF(Point2D p)
         {
             return new System.Drawing.PointF((float)p.X, (float)p.Y);
