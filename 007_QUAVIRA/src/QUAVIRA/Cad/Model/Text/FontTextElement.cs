@@ -5,7 +5,6 @@ using System.Drawing.Drawing2D;
 using QUAVIRA.Math;
 using QUAVIRA.Math.Geometry;
 using QUAVIRA.Cad.Drawing;
-using Region = System.Drawing.Region;
 
 namespace QUAVIRA.Cad.Model.Text
 {
