@@ -229,7 +229,7 @@ namespace QUAVIRA.Cad.IO.Dwg {
 				cellStyle.PropertyOverrideFlags = (TableCellStylePropertyFlags)GeometryReader.ReadVariableInt32();
 				cellStyle.DataFlags = (TableCellStylePropertyFlags)GeometryReader.ReadVariableInt32();
 				cellStyle.SetBackColor(GeometryReader.ReadCmColor());
-				if (cellStyle.BackColor != Model.Color.None)
+				if (cellStyle.BackColor != QUAVIRA.Cad.Model.Color.None)
 					cellStyle.IsBackColorEnabled = true;
 				cellStyle.SetContentLayoutFlags((TableCellContentLayoutFlags)GeometryReader.ReadVariableInt32());
 				this.ReadCellContentFormat(cellStyleBuilder, cellStyle);

@@ -344,7 +344,7 @@ namespace QUAVIRA.Cad.Model.Entities
         {
             DxfClass dxfClass = dxfModel.Classes.GetClassWithDxfName(StringLookup.GetString(37867));
             if (dxfClass == null)
-                dxfClass = dxfModel.Classes.bvt(StringLookup.GetString(37845), StringLookup.GetString(37867), StringLookup.GetString(37851), DwgVersion.Dwg1032, 197, ProxyFlags.EraseAllowed | ProxyFlags.DisablesProxyWarningDialog);
+                dxfClass = dxfModel.Classes.AddClass(StringLookup.GetString(37845), StringLookup.GetString(37867), StringLookup.GetString(37851), DwgVersion.Dwg1032, 197, ProxyFlags.EraseAllowed | ProxyFlags.DisablesProxyWarningDialog);
             return dxfClass;
         }
 

@@ -207,7 +207,7 @@ public class DxfSun : DxfObject
 
 	internal override DxfClass EnsureDxfClass(DxfModel model)
 	{
-		return model.Classes.GetClassWithDxfName(StringLookup.GetString(10219)) ?? model.Classes.bvv(StringLookup.GetString(10199), StringLookup.GetString(10219), StringLookup.GetString(10207), DwgVersion.Dwg1032, 4, ProxyFlags.EraseAllowed | ProxyFlags.CloningAllowed | ProxyFlags.DisablesProxyWarningDialog);
+		return model.Classes.GetClassWithDxfName(StringLookup.GetString(10219)) ?? model.Classes.AddClass(StringLookup.GetString(10199), StringLookup.GetString(10219), StringLookup.GetString(10207), DwgVersion.Dwg1032, 4, ProxyFlags.EraseAllowed | ProxyFlags.CloningAllowed | ProxyFlags.DisablesProxyWarningDialog);
 	}
 
 	internal override void ReadDxfData(DxfReader reader, HandledObjectBuilder builder)
