@@ -10,6 +10,11 @@ namespace QUAVIRA.Cad.Base
 	public class CaseInsensitiveStringComparer : IEqualityComparer<string>, IComparer<string>
 	{
 		/// <summary>
+		/// A shared instance.
+		/// </summary>
+		public static readonly CaseInsensitiveStringComparer Instance = new CaseInsensitiveStringComparer();
+
+		/// <summary>
 		/// Tells whether two strings are equal ignoring case.
 		/// </summary>
 		public bool Equals( string x, string y )

@@ -508,7 +508,7 @@ namespace QUAVIRA.Cad.Model.DataStorage
             // The data map's Id is taken here, but its table entry is added only after its large
             // streams have added their own chunk entries. The Id and the entry's position can
             // therefore differ when any stream is split.
-            dataMap.Storage.Id = _startAddress;
+            dataMap.Storage.PreviewAddress = _startAddress;
             foreach ( KeyValuePair<DataStorageKey, StreamMap> codepage in _output.Streams )
             {
                foreach ( KeyValuePair<ulong, List<Stream>> page in codepage.Value )
@@ -558,7 +558,7 @@ namespace QUAVIRA.Cad.Model.DataStorage
                   Flags = index, 
                   RecordEnd = sectionSize
                };
-               section.Storage.Id = _startAddress;
+               section.Storage.PreviewAddress = _startAddress;
                // The page payload is a view on the source stream from RecordEnd for PayloadSize
                // bytes. The offset is cast to int, so it must stay below 2 GB.
                section.Payload = new StreamSegment( dataStream, (int) section.RecordEnd, (int) section.PayloadSize );
@@ -570,7 +570,7 @@ namespace QUAVIRA.Cad.Model.DataStorage
                } );
                AddHeaderMapEntry( new StoredObject.SegmentTable.SegmentHeader {
                   Address = preCalcSize, 
-                  Size = section.Storage.Size
+                  Size = section.Storage.SectionPageAddress
                } );
                ++index;
                sectionSize += multiSectionHeaderStream.PageSize;
@@ -583,7 +583,7 @@ namespace QUAVIRA.Cad.Model.DataStorage
             WriteSection( w, _resulterUp );
             // The Id is assigned inside WriteSection, so the header index can only be copied after
             // that call.
-            _recordReader.ObjectMapSectionIndex = _resulterUp.Storage.Id;
+            _recordReader.ObjectMapSectionIndex = _resulterUp.Storage.PreviewAddress;
          }
 
          private void WriteObjMapPages( DwgBinaryStream w )
@@ -597,13 +597,13 @@ namespace QUAVIRA.Cad.Model.DataStorage
          private void WriteObjects( DwgBinaryStream w )
          {
             WriteSection( w, _freeSpaceQuery );
-            _recordReader.ObjectIdSectionIndex = _freeSpaceQuery.Storage.Id;
+            _recordReader.ObjectIdSectionIndex = _freeSpaceQuery.Storage.PreviewAddress;
          }
 
          private void WriteSystem( DwgBinaryStream w )
          {
             WriteSection( w, _descender );
-            _recordReader.ClassSectionIndex = _descender.Storage.Id;
+            _recordReader.ClassSectionIndex = _descender.Storage.PreviewAddress;
          }
 
          private void WriteHeaderMap( DwgBinaryStream w )
@@ -613,7 +613,7 @@ namespace QUAVIRA.Cad.Model.DataStorage
             // against 128. For example, 5 entries give 5*12+48 = 108 bytes before padding.
             int sectionLength = _headerNumError.SegmentHeaders.Count * 12 + 48;
             uint sectionLengthWithCRC = (uint) sectionLength + StoredObject.PaddingFor( (uint) sectionLength, 128 );
-            _headerNumError.Storage.Id = 1;
+            _headerNumError.Storage.PreviewAddress = 1;
             // This entry is the second placeholder added in Write. It is filled in only now
             // because the table's own position and size are known only here.
             _headerNumError.SegmentHeaders[1].Address = (ulong) sectionStart;
@@ -632,12 +632,12 @@ namespace QUAVIRA.Cad.Model.DataStorage
          private void WriteSection( DwgBinaryStream w, StoredObject sec )
          {
             long sectionStart = w.Position - _positionColumn;
-            sec.Storage.Id = _startAddress;
+            sec.Storage.PreviewAddress = _startAddress;
             sec.WriteRecord( this );
             AddHeaderMapEntry( new StoredObject.SegmentTable.SegmentHeader
             {
                Address = (ulong) sectionStart, 
-               Size = sec.Storage.Size
+               Size = sec.Storage.SectionPageAddress
             } );
             OnObjectWritten( new RecordEventArgs( sec ) );
          }
@@ -818,7 +818,7 @@ namespace QUAVIRA.Cad.Model.DataStorage
          plater.WriteValue( 90, (int) _startValue );
          foreach ( DxfPayloadStorage code in _codesLabel )
          {
-            code.WriteRecords( plater );
+            code.WriteToDxf( plater );
          }
       }
 

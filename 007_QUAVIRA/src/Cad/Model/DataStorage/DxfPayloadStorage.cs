@@ -15,11 +15,11 @@ namespace QUAVIRA.Cad.Model.DataStorage
         {
         }
 
-        protected override bool DxfProcessValueHandler(DxfReader reader)
+        protected override bool TryReadGroup(DxfReader reader)
         {
             // The base record handles its own groups first; only groups it leaves go through the
             // value kind switch.
-            bool handled = base.DxfProcessValueHandler(reader);
+            bool handled = base.TryReadGroup(reader);
 
             if (!handled)
             {
@@ -96,9 +96,9 @@ namespace QUAVIRA.Cad.Model.DataStorage
             return handled;
         }
 
-        public override void DxfWrite(DxfWriter writer)
+        public override void WriteToDxf(DxfWriter writer)
         {
-            base.DxfWrite(writer);
+            base.WriteToDxf(writer);
 
             switch (Flags)
             {

@@ -487,7 +487,7 @@ namespace QUAVIRA.Cad.Model.DataStorage
 					}
 				}
 
-				public Stream CreateStream(DocumentData.DwgModelSerializer serializer)
+				public override Stream ReadStream(DocumentData.DwgModelSerializer serializer)
 				{
 					PagedMemoryStream pagedMemoryStream = new PagedMemoryStream((long)((int)this.dataSize));
 					foreach (StoredObject.ObjectTable.LargeObjectData.ChunkReference chunk in this.chunks)
@@ -505,7 +505,7 @@ namespace QUAVIRA.Cad.Model.DataStorage
 					return pagedMemoryStream;
 				}
 
-				public void ReadHeader(DwgBinaryStream stream, uint recordSize)
+				public override void ReadHeader(DwgBinaryStream stream, uint recordSize)
 				{
 					this.dataSize = stream.ReadUInt64();
 					this.pageCount = stream.ReadUInt32();
@@ -523,7 +523,7 @@ namespace QUAVIRA.Cad.Model.DataStorage
 					}
 				}
 
-				public void WriteData(DwgBinaryStream stream)
+				public override void WriteData(DwgBinaryStream stream)
 				{
 					stream.WriteUInt32(3138415537U);
 					stream.WriteUInt64(this.dataSize);
@@ -1338,8 +1338,8 @@ namespace QUAVIRA.Cad.Model.DataStorage
 			{
 				base.ReadFields(serializer);
 				DwgBinaryStream stream = serializer.DwgStream;
-				this.segmentHeaders.Capacity = StoredObject.CapacityFor(stream, (long)serializer.Header.SegmentCount, 12);
-				for (int i = 0; i < serializer.Header.SegmentCount; i++)
+				this.segmentHeaders.Capacity = StoredObject.CapacityFor(stream, (long)serializer.Header.PageCount, 12);
+				for (int i = 0; i < serializer.Header.PageCount; i++)
 				{
 					StoredObject.SegmentTable.SegmentHeader header = new StoredObject.SegmentTable.SegmentHeader();
 					header.ReadFrom(stream);

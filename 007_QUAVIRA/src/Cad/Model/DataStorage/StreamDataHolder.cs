@@ -30,19 +30,19 @@ namespace QUAVIRA.Cad.Model.DataStorage
             return String.Format("Data: {0} bytes", _data == null ? 0 : _data.Length);
         }
 
-        public Stream GetInStream(DocumentData.DwgModelSerializer serializer)
+        public override Stream ReadStream(DocumentData.DwgModelSerializer serializer)
         {
             return _data;
         }
 
-        public void ReadPagedStream(DwgBinaryStream stream, uint size)
+        public override void ReadHeader(DwgBinaryStream stream, uint size)
         {
             // Wraps the next size bytes of the source stream in a paged stream instead of reading
             // them into one array.
             _data = new PagedMemoryStream(stream.BaseStream, size);
         }
 
-        public void DwgWriteBinaryData(DwgBinaryStream stream)
+        public override void WriteData(DwgBinaryStream stream)
         {
             // Writes the length as a 32-bit prefix before the bytes, so the data must not be
             // longer than uint can hold.

@@ -44,6 +44,20 @@ namespace QUAVIRA.Cad.Model
 		}
 
 		/// <summary>
+		/// The keys of the items, in their order; a key that several items share is repeated.
+		/// </summary>
+		public IEnumerable<TKey> Keys
+		{
+			get
+			{
+				foreach ( TItem item in this )
+				{
+					yield return GetKeyForItem( item );
+				}
+			}
+		}
+
+		/// <summary>
 		/// Finds the first item with the key.
 		/// </summary>
 		public bool TryGetValue( TKey key, out TItem item )

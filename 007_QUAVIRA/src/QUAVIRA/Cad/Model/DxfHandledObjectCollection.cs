@@ -57,6 +57,28 @@ namespace QUAVIRA.Cad.Model
 			}
 		}
 
+		/// <summary>
+		/// Adds the object a reference points at, once it is known; a null reference adds
+		/// nothing.
+		/// </summary>
+		public void AddReference( DxfObjectReference reference )
+		{
+			T item = reference == null ? null : reference.Value as T;
+			if ( item != null )
+			{
+				Add( item );
+			}
+		}
+
+		/// <summary>
+		/// The readers' name for <see cref="AddReference"/>, called when a read reference is
+		/// resolved.
+		/// </summary>
+		public void AddResolved( DxfObjectReference reference )
+		{
+			AddReference( reference );
+		}
+
 		protected override void OnAdded( int index, T item )
 		{
 			SetOwner( item );

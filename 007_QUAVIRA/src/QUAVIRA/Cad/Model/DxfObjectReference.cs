@@ -6,7 +6,7 @@ namespace QUAVIRA.Cad.Model
 	/// share it. While a drawing is read, a reference may stand for a handle only, until the
 	/// object with that handle is known.
 	/// </summary>
-	public class DxfObjectReference
+	public partial class DxfObjectReference
 	{
 		/// <summary>
 		/// The reference to no object.

@@ -129,6 +129,11 @@ namespace QUAVIRA.Collections.Generic
 			return items_.IndexOf( item );
 		}
 
+		public T[] ToArray()
+		{
+			return items_.ToArray();
+		}
+
 		public void CopyTo( T[] array, int arrayIndex )
 		{
 			items_.CopyTo( array, arrayIndex );

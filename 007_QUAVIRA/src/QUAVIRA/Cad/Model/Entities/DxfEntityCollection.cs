@@ -49,6 +49,15 @@ public class DxfEntityCollection : ActiveDxfHandledObjectCollection<DxfEntity>
 	}
 
 	/// <summary>
+	/// The DXF reader's name for <see cref="ActiveList{T}.Add"/>, used when it puts an entity it
+	/// read into its block.
+	/// </summary>
+	internal void AddInternal(DxfEntity entity)
+	{
+		Add(entity);
+	}
+
+	/// <summary>
 	/// Adds the specified items to the end of this collection.
 	/// </summary>
 	/// <param name="entities">

@@ -49,6 +49,14 @@ namespace QUAVIRA.Cad.Model.Objects
 			return model.Header.ObjectsEnabled;
 		}
 
+		/// <summary>
+		/// Called by the DXF writer after it wrote the object; objects that need to know override
+		/// it.
+		/// </summary>
+		internal virtual void OnWritten( QUAVIRA.Cad.IO.DxfWriter writer )
+		{
+		}
+
 		protected DxfObject()
 		{
 		}
