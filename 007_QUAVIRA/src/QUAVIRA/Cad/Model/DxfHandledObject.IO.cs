@@ -85,7 +85,8 @@ namespace QUAVIRA.Cad.Model
 		/// </summary>
 		internal virtual short GetObjectTypeCode( DxfWriter2 writer ) => GetTypeCode( writer );
 		internal virtual short GetTypeCode( DxfWriter2 writer ) => GetClassTypeCode( writer );
-		internal virtual short GetClassTypeCode( DxfWriter2 writer ) => 0;
+		internal virtual short GetClassTypeCode( DxfWriter2 writer ) => GetDwgTypeCode( writer );
+		internal virtual short GetDwgTypeCode( DxfWriter2 writer ) => 0;
 
 		/// <summary>
 		/// Registers the objects this object refers to with the writer, so that they are written

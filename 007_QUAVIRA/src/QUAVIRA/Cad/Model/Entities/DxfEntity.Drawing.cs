@@ -155,7 +155,16 @@ namespace QUAVIRA.Cad.Model.Entities
 		/// </summary>
 		public bool IsVisible( DrawContext drawContext, DxfLayer layer )
 		{
-			return visible_ && shouldBeDrawn( drawContext, GetLayer( drawContext ) ?? layer, true );
+			return IsVisibleInContext( drawContext, false );
+		}
+
+		/// <summary>
+		/// True when the entity is shown in the context: it is visible and its layer is on and,
+		/// unless <paramref name="ignoreFreezing"/>, not frozen.
+		/// </summary>
+		internal virtual bool IsVisibleInContext( DrawContext drawContext, bool ignoreFreezing )
+		{
+			return visible_ && shouldBeDrawn( drawContext, GetLayer( drawContext ), !ignoreFreezing );
 		}
 
 		/// <summary>
