@@ -174,7 +174,7 @@ internal partial class DwgEntityWriter : IEntityVisitor, IObjectVisitor, DxfHatc
 		case GroupValueType.Handle:
 		{
 			// A null handle object is written as an empty string, not an error.
-			string s = ((value.Value == null) ? string.Empty : ((DxfHandledObject)value.Value).HandleAsString);
+			string s = ((value.Value == null) ? string.Empty : ((DxfHandledObject)value.Value).HandleString);
 			WriteString(stream, s);
 			break;
 		}
