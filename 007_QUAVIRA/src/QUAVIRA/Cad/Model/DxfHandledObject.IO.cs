@@ -10,7 +10,7 @@ namespace QUAVIRA.Cad.Model
 	/// objects override them, some under other names (ReadDxfData, GetOrAddClass, ...). Each
 	/// called member hands on to those other names, so that an override under any of them runs.
 	/// </summary>
-	public abstract partial class DxfHandledObject
+	public partial class DxfHandledObject
 	{
 		/// <summary>
 		/// Creates the builder that resolves the references read for this object.

@@ -11,7 +11,7 @@ namespace QUAVIRA.Cad.Model
 	/// extension dictionary, the persistent reactors and the extended data, and clones through a
 	/// <see cref="CloneContext"/>.
 	/// </summary>
-	public abstract partial class DxfHandledObject : IDxfHandledObject, IGraphCloneable, IGraphNode
+	public partial class DxfHandledObject : IDxfHandledObject, IGraphCloneable, IGraphNode
 	{
 		private ulong handle_;
 		private DxfObjectReference reference_;
@@ -21,7 +21,10 @@ namespace QUAVIRA.Cad.Model
 		private List<DxfHandledObject> persistentReactors_;
 		private DxfExtendedDataCollection extendedDataCollection_;
 
-		protected DxfHandledObject()
+		/// <summary>
+		/// A handled object of no more specific kind, such as a table's control object.
+		/// </summary>
+		public DxfHandledObject()
 		{
 		}
 
@@ -254,9 +257,20 @@ namespace QUAVIRA.Cad.Model
 		}
 
 		/// <summary>
-		/// Creates a deep copy of this object through the clone context.
+		/// Creates a deep copy of this object through the clone context; each kind of object
+		/// makes a copy of its own kind.
 		/// </summary>
-		public abstract IGraphCloneable Clone( CloneContext cloneContext );
+		public virtual IGraphCloneable Clone( CloneContext cloneContext )
+		{
+			DxfHandledObject clone = (DxfHandledObject)cloneContext.GetExistingClone( this );
+			if ( clone == null )
+			{
+				clone = new DxfHandledObject();
+				cloneContext.RegisterClone( this, clone );
+				clone.CopyFrom( this, cloneContext );
+			}
+			return clone;
+		}
 
 		/// <summary>
 		/// Copies the given object into this one. The handle stays: a clone gets its own when it
