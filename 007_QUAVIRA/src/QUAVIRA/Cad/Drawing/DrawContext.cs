@@ -143,8 +143,9 @@ namespace QUAVIRA.Cad.Drawing
 		}
 
 		/// <summary>
-		/// The colour <paramref name="entity"/> is drawn with, after its plot style; an indexed
-		/// colour equal to the background is swapped for a contrasting one.
+		/// The colour <paramref name="entity"/> is drawn with: the colour of its plot style (by
+		/// the configuration's plot style provider, which may correct a colour equal to the
+		/// background), with the entity's transparency.
 		/// </summary>
 		public ArgbColor GetPlotColor( DxfEntity entity )
 		{
@@ -153,21 +154,18 @@ namespace QUAVIRA.Cad.Drawing
 
 		/// <summary>
 		/// The colour a part of <paramref name="entity"/> drawn in <paramref name="color"/> gets.
-		/// With <paramref name="correctForBackgroundColor"/> false, an indexed colour equal to the
-		/// background is kept as it is.
+		/// With <paramref name="usePlotStyleProvider"/> false the configuration's plot style
+		/// provider is passed by, so a colour equal to the background is kept as it is.
 		/// </summary>
-		public ArgbColor GetPlotColor( DxfEntity entity, Color color, bool correctForBackgroundColor )
+		public ArgbColor GetPlotColor( DxfEntity entity, Color color, bool usePlotStyleProvider )
 		{
-			return GetPlotColor( entity, new FixedColorPropertyOwner( entity, color ), correctForBackgroundColor );
+			return GetPlotColor( entity, new FixedColorPropertyOwner( entity, color ), usePlotStyleProvider );
 		}
 
-		private ArgbColor GetPlotColor( DxfEntity entity, IPlotPropertyOwner owner, bool correctForBackgroundColor )
+		private ArgbColor GetPlotColor( DxfEntity entity, IPlotPropertyOwner owner, bool usePlotStyleProvider )
 		{
-			IPlotStyle plotStyle = correctForBackgroundColor
-				? new CorrectIndexedBackgroundPlotStyleProvider( config_.BackColor ).GetPlotStyle( owner, this )
-				: new DefaultPlotStyle( owner, this );
-			ArgbColor argbColor = plotStyle.Color.ToArgbColor( config_.IndexedColors );
-			return ArgbColor.FromArgb( entity.GetAlpha( this ), argbColor.R, argbColor.G, argbColor.B );
+			ArgbColor argbColor = GetPlotStyle( owner, usePlotStyleProvider ).Color.ToArgbColor( config_.IndexedColors );
+			return new ArgbColor( entity.GetAlpha( this ), argbColor.R, argbColor.G, argbColor.B );
 		}
 
 		/// <summary>
@@ -175,7 +173,13 @@ namespace QUAVIRA.Cad.Drawing
 		/// </summary>
 		public short GetLineWeight( DxfEntity entity )
 		{
-			return new DefaultPlotStyle( entity, this ).LineWeight;
+			return GetPlotStyle( entity, true ).LineWeight;
+		}
+
+		private IPlotStyle GetPlotStyle( IPlotPropertyOwner owner, bool usePlotStyleProvider )
+		{
+			PlotStyleProvider provider = config_.PlotStyleProvider;
+			return usePlotStyleProvider && provider != null ? provider( owner, this ) : new DefaultPlotStyle( owner, this );
 		}
 
 		/// <summary>
@@ -348,10 +352,20 @@ namespace QUAVIRA.Cad.Drawing
 			/// The transform from the coordinates of the entities being drawn to the output, with
 			/// its line type scaler.
 			/// </summary>
-			internal EntityTransform GetSurfaceTransformer()
+			internal DrawingEntity GetSurfaceTransformer()
 			{
 				return new EntityTransform( Transform );
 			}
+
+			/// <summary>
+			/// The triangulations of the characters drawn so far.
+			/// </summary>
+			public CharTriangulationCache CharTriangulationCache
+			{
+				get { return charTriangulationCache_; }
+			}
+
+			private readonly CharTriangulationCache charTriangulationCache_ = new CharTriangulationCache();
 
 			/// <summary>
 			/// Draws model space in model coordinates.

@@ -74,6 +74,25 @@ namespace QUAVIRA.Cad.Drawing.Wireframe {
         }
 
         /// <summary>
+        /// Has no bounds of its own to test, so it is always drawn; the entity's visibility is
+        /// tested in <see cref="Draw"/>.
+        /// </summary>
+        public bool ClipTest(DrawableDrawContext drawContext, ref bool hasInside) {
+            return true;
+        }
+
+        /// <summary>
+        /// Draws the drawable of a visible entity with the entity as the current one.
+        /// </summary>
+        public virtual void Draw(DrawableDrawContext drawContext, IDrawer2D drawer) {
+            DxfEntity prevEntity = drawContext.SetCurrentEntity(entity);
+            if (entity.IsVisible(drawContext, entity.Layer)) {
+                DrawAfterVisibilityTest(drawContext, drawer);
+            }
+            drawContext.CurrentEntity = prevEntity;
+        }
+
+        /// <summary>
         /// Called after having performed the visibility test.
         /// </summary>
         /// <param name="drawContext">The drawable draw context.</param>
@@ -131,7 +150,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe {
                 // Set to get potentially global line type.
                 drawContext.LineType = entity.GetLineType(drawContext);
                 // The inner result decides the wrapper. None and Inside keep this instance,
-                // Outside becomes the shared empty drawable and Intersects wraps the clipped inner
+                // Outside becomes the shared empty drawable and BothSides wraps the clipped inner
                 // drawable for the same entity. The entity's styles and line type are active
                 // during the inner clip, so line-type patterns are clipped as they will be drawn.
                 r = drawable.Clip(drawContext, out IDrawable clippedInner);
@@ -143,7 +162,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe {
                     case InsideTestResult.Outside:
                         clippedDrawable = EmptyDrawable.Empty;
                         break;
-                    case InsideTestResult.Intersects:
+                    case InsideTestResult.BothSides:
                         clippedDrawable = CreateNew(clippedInner);
                         break;
                 }

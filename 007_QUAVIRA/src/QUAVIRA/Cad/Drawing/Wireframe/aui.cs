@@ -93,7 +93,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 						currentPolyline = null;
 					},
 					(QUAVIRA.Math.Vector4D vertex) => { currentPolyline.Add((QUAVIRA.Math.Point3D)vertex); },
-					context.xzw);
+					context.pointBuffer2D);
 				// The last subpath may end without a close callback; without this step its
 				// vertices would be lost.
 				if (currentPolyline != null && currentPolyline.Count > 0)
@@ -123,7 +123,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 						currentPolyline = null;
 					},
 					(QUAVIRA.Math.Vector4D vertex) => { currentPolyline.Add((QUAVIRA.Math.Point3D)vertex); },
-					context.xzw);
+					context.pointBuffer2D);
 				if (currentPolyline != null && currentPolyline.Count > 0)
 				{
 					owner.Polylines.Add(currentPolyline);
@@ -287,7 +287,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 				allOutside = false;
 				break;
 				case
-					QUAVIRA.Math.Geometry.InsideTestResult.Intersecting:
+					QUAVIRA.Math.Geometry.InsideTestResult.BothSides:
 				foreach (QUAVIRA.Math.Geometry.Polyline3D piece in pieces)
 				{
 					target.Polylines.Add(piece);
@@ -309,10 +309,10 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 	/// <summary>
 	/// A drawable wrapper that makes sure its child is drawn with continuous line type.
 	/// </summary>
-	internal class ContinuousLineDrawable : IDrawable, IDrawableWithOptionalBounds, IInstanceSource
+	internal class ContinuousLineDrawable : IDrawable, IDrawableWithOptionalBounds, IDrawableFactory
 	{
 		private IDrawable drawable;
-		private QUAVIRA.Math.Geometry.IBounds3D bounds;
+		private QUAVIRA.Math.IBounds3D bounds;
 
 		public ContinuousLineDrawable(IDrawable drawable)
 		{
@@ -321,7 +321,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 
 		public int CsDepthOffset { get { return 0; } }
 
-		public QUAVIRA.Math.Geometry.IBounds3D GetBounds(DrawableDrawContext context, out bool isFinal)
+		public QUAVIRA.Math.IBounds3D GetBounds(DrawableDrawContext context, out bool isFinal)
 		{
 			// The bounds are cached on the first call and reported as final whatever the child
 			// reports.
@@ -377,13 +377,13 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 			drawable.GetWorldBounds(context, bounds, includeAll);
 		}
 
-		IDrawableInstance IInstanceSource.CreateInstance2(DrawableDrawContext context)
+		IDrawableInstance IDrawableFactory.CreateInstance(DrawableDrawContext context)
 		{
 			return new EmptyDrawableInstance.BoundsWrapperInstance(this);
 		}
 
 		public IDrawable BoundsDrawable { get { return this; } }
-		public QUAVIRA.Math.Geometry.IBounds3D Bounds { get { return bounds; } }
+		public QUAVIRA.Math.IBounds3D Bounds { get { return bounds; } }
 		public bool ClipTest(DrawableDrawContext context, ref bool result)
 		{
 			return DrawableBase.TestBounds(context, this, ref result);
@@ -393,7 +393,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 	/// <summary>
 	/// A multiline text as a drawable.
 	/// </summary>
-	internal class TextChunkDrawable : DrawableBase, IInstanceSource, GroupDrawable, IDrawable, IDrawableWithOptionalBounds
+	internal class TextChunkDrawable : DrawableBase, IDrawableFactory, GroupDrawable, IDrawable, IDrawableWithOptionalBounds
 	{
 		private QUAVIRA.Cad.Model.Text.TextChunk textChunk;
 		private QUAVIRA.Math.Matrix4D transform;
@@ -442,8 +442,8 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 			textChunk.Draw(drawer, transform, offset);
 		}
 
-		public override QUAVIRA.Math.Geometry.IBounds3D Bounds { get { return bounds; } }
-		private QUAVIRA.Math.Geometry.IBounds3D bounds;
+		public override QUAVIRA.Math.IBounds3D Bounds { get { return bounds; } }
+		private QUAVIRA.Math.IBounds3D bounds;
 
 		public override bool ClipTest(DrawableDrawContext context,
 			ref bool result)
@@ -451,7 +451,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 			return DrawableBase.TestBounds(context, this, ref result);
 		}
 
-		public override QUAVIRA.Math.Geometry.IBounds3D GetBounds(DrawableDrawContext context, out bool isFinal)
+		public override QUAVIRA.Math.IBounds3D GetBounds(DrawableDrawContext context, out bool isFinal)
 		{
 			isFinal = false;
 			if (bounds == null)
@@ -497,7 +497,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 		public override QUAVIRA.Math.Geometry.InsideTestResult Clip(DrawableDrawContext context,
 			out IDrawable result)
 		{
-			if (context.adug?.adub == null)
+			if (context.ContextState?.Clipper == null)
 			{
 				result = this;
 				return QUAVIRA.Math.Geometry.InsideTestResult.Inside;
@@ -539,9 +539,9 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 			}
 		}
 
-		IDrawableInstance IInstanceSource.CreateInstance2(DrawableDrawContext context)
+		IDrawableInstance IDrawableFactory.CreateInstance(DrawableDrawContext context)
 		{
-			return new EmptyDrawableInstance.GroupInstance(this, ((IInstanceSource)drawables).CreateInstance2(context));
+			return new EmptyDrawableInstance.GroupInstance(this, ((IDrawableFactory)drawables).CreateInstance(context));
 		}
 
 		public void ApplyBounds(DrawableDrawContext context, IDrawableInstance instance)
@@ -584,7 +584,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 	/// <summary>
 	/// A drawable that transforms its wrapped drawable by a matrix.
 	/// </summary>
-	internal class TransformedDrawable : IDrawable, IDrawableWithOptionalBounds, GroupDrawable, IInstanceSource
+	internal class TransformedDrawable : IDrawable, IDrawableWithOptionalBounds, GroupDrawable, IDrawableFactory
 	{
 		/// <summary>
 		/// The transform that is applied.
@@ -639,7 +639,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 		/// There are no bounds of its own; bounds come through the world-bounds path and instances
 		/// under the transform.
 		/// </summary>
-		public QUAVIRA.Math.Geometry.IBounds3D GetBounds(DrawableDrawContext context, out bool isFinal)
+		public QUAVIRA.Math.IBounds3D GetBounds(DrawableDrawContext context, out bool isFinal)
 		{
 			isFinal = true;
 			return null;
@@ -685,13 +685,13 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 			return testResult;
 		}
 
-		IDrawableInstance IInstanceSource.CreateInstance2(DrawableDrawContext context)
+		IDrawableInstance IDrawableFactory.CreateInstance(DrawableDrawContext context)
 		{
-			return new EmptyDrawableInstance.GroupInstance(this, ((IInstanceSource)child).CreateInstance2(context));
+			return new EmptyDrawableInstance.GroupInstance(this, ((IDrawableFactory)child).CreateInstance(context));
 		}
 
 		public IDrawable BoundsDrawable { get { return this; } }
-		public QUAVIRA.Math.Geometry.IBounds3D Bounds { get { return null; } }
+		public QUAVIRA.Math.IBounds3D Bounds { get { return null; } }
 		void GroupDrawable.ApplyBounds(DrawableDrawContext context, IDrawableInstance instance)
 		{
 			context.SetPreTransform(transform, isIdentity);
