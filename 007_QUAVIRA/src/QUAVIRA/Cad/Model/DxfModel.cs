@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
-using System.IO;
-using System.Text;
 using QUAVIRA.Cad.Base;
 using QUAVIRA.Cad.Model.Entities;
 using QUAVIRA.Cad.Model.Objects;
@@ -974,37 +972,6 @@ namespace QUAVIRA.Cad.Model
 				}
 			}
 		}
-
-		/// <summary>
-		/// The SHX font of the name, read once from the drawing's folder or the current folder
-		/// (".shx" added when the name has no extension); null when there is no such file.
-		/// </summary>
-		public ShxFile GetShxFile( string name, Encoding encoding )
-		{
-			ShxFile shxFile;
-			if ( string.IsNullOrEmpty( name ) )
-			{
-				return null;
-			}
-			if ( shxFiles_.TryGetValue( name, out shxFile ) )
-			{
-				return shxFile;
-			}
-			string fileName = Path.HasExtension( name ) ? name : name + ".shx";
-			string folder = string.IsNullOrEmpty( filename_ ) ? null : Path.GetDirectoryName( filename_ );
-			foreach ( string path in new[] { fileName, folder == null ? null : Path.Combine( folder, Path.GetFileName( fileName ) ) } )
-			{
-				if ( path != null && File.Exists( path ) )
-				{
-					shxFile = ShxFile.Load( path, encoding ?? Encoding.Default );
-					break;
-				}
-			}
-			shxFiles_[name] = shxFile;
-			return shxFile;
-		}
-
-		private readonly Dictionary<string, ShxFile> shxFiles_ = new Dictionary<string, ShxFile>( StringComparer.OrdinalIgnoreCase );
 
 		/// <summary>
 		/// Adds the layer "0", the line types ByBlock, ByLayer and Continuous, and the text style
