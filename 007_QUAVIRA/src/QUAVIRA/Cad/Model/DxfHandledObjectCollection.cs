@@ -8,7 +8,7 @@ namespace QUAVIRA.Cad.Model
 	/// </summary>
 	public class DxfHandledObjectCollection<T> : ActiveList<T> where T : DxfHandledObject
 	{
-		private DxfObjectReference owner_;
+		private readonly DxfObjectReference owner_;
 
 		/// <summary>
 		/// An empty collection.
@@ -43,40 +43,6 @@ namespace QUAVIRA.Cad.Model
 		public DxfObjectReference Owner
 		{
 			get { return owner_; }
-		}
-
-		/// <summary>
-		/// Sets the owner of the collection and of the objects it holds.
-		/// </summary>
-		internal void SetOwner( DxfHandledObject owner )
-		{
-			owner_ = DxfObjectReference.GetReference( owner );
-			foreach ( T item in this )
-			{
-				SetOwner( item );
-			}
-		}
-
-		/// <summary>
-		/// Adds the object a reference points at, once it is known; a null reference adds
-		/// nothing.
-		/// </summary>
-		public void AddReference( DxfObjectReference reference )
-		{
-			T item = reference == null ? null : reference.Value as T;
-			if ( item != null )
-			{
-				Add( item );
-			}
-		}
-
-		/// <summary>
-		/// The readers' name for <see cref="AddReference"/>, called when a read reference is
-		/// resolved.
-		/// </summary>
-		public void AddResolved( DxfObjectReference reference )
-		{
-			AddReference( reference );
 		}
 
 		protected override void OnAdded( int index, T item )

@@ -89,7 +89,7 @@ namespace QUAVIRA.Cad.Model
 		public bool Validate( ValidationContext context, out DxfMessage[] messages )
 		{
 			List<DxfMessage> found = new List<DxfMessage>();
-			foreach ( DxfEntity entity in entities_ )
+			foreach ( DxfEntity entity in Entities )
 			{
 				if ( entity.Layer != null && !layers_.Contains( entity.Layer ) )
 				{

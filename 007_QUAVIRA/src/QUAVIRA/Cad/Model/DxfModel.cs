@@ -28,6 +28,7 @@ namespace QUAVIRA.Cad.Model
 		private readonly DxfHeader header_;
 		private readonly Dictionary<ulong, DxfHandledObject> handledObjects_ = new Dictionary<ulong, DxfHandledObject>();
 		private readonly DxfEntityCollection entities_;
+		private DxfEntityCollection listenedEntities_;
 		private readonly DxfBlockCollection blocks_ = new DxfBlockCollection();
 		private readonly DxfAnonymousBlockCollection anonymousBlocks_ = new DxfAnonymousBlockCollection();
 		private readonly TableRecordCollection<DxfLayer> layers_ = new TableRecordCollection<DxfLayer>();
@@ -81,7 +82,7 @@ namespace QUAVIRA.Cad.Model
 			header_ = new DxfHeader( this );
 			header_.AcadVersion = version;
 			entities_ = new DxfEntityCollection();
-			ListenTo( entities_ );
+			ListenToEntities( entities_ );
 			ListenTo( layers_ );
 			ListenTo( lineTypes_ );
 			ListenTo( textStyles_ );
@@ -103,6 +104,7 @@ namespace QUAVIRA.Cad.Model
 				CreateDefaultTables();
 				InitializeBlocks( false );
 				CreateDefaultObjects( false );
+				UpdateObjectReferences();
 			}
 		}
 
@@ -115,11 +117,12 @@ namespace QUAVIRA.Cad.Model
 		}
 
 		/// <summary>
-		/// The entities of model space.
+		/// The entities of model space: those of the model space block (before a read model has
+		/// its blocks, a list whose entities go to the block when it is made).
 		/// </summary>
 		public DxfEntityCollection Entities
 		{
-			get { return entities_; }
+			get { return modelSpaceBlock_ == null ? entities_ : modelSpaceBlock_.Entities; }
 		}
 
 		/// <summary>
@@ -417,7 +420,12 @@ namespace QUAVIRA.Cad.Model
 				anonymousBlocks_.Add( block );
 			}
 			modelSpaceBlock_ = block;
-			entities_.SetOwner( block );
+			if ( entities_.Count > 0 )
+			{
+				block.Entities.AddRange( entities_.ToArray() );
+				entities_.Clear();
+			}
+			ListenToEntities( block.Entities );
 			if ( replaceExisting || !anonymousBlocks_.TryGetValue( PaperSpaceBlockName, out block ) )
 			{
 				block = new DxfBlock( PaperSpaceBlockName );
@@ -963,7 +971,7 @@ namespace QUAVIRA.Cad.Model
 		/// </summary>
 		public void Repair( IList<DxfMessage> messages )
 		{
-			foreach ( DxfEntity entity in entities_ )
+			foreach ( DxfEntity entity in Entities )
 			{
 				if ( entity.Layer == null )
 				{
@@ -993,6 +1001,28 @@ namespace QUAVIRA.Cad.Model
 			defaultDimensionStyle_ = new DxfDimensionStyle( this );
 			defaultDimensionStyle_.Name = "Standard";
 			dimensionStyles_.Add( defaultDimensionStyle_ );
+		}
+
+		/// <summary>
+		/// Gives the entities added to model space their handles; only the model space list is
+		/// listened to.
+		/// </summary>
+		private void ListenToEntities( DxfEntityCollection entities )
+		{
+			if ( listenedEntities_ != entities )
+			{
+				if ( listenedEntities_ != null )
+				{
+					listenedEntities_.Added -= OnEntityAdded;
+				}
+				entities.Added += OnEntityAdded;
+				listenedEntities_ = entities;
+			}
+		}
+
+		private void OnEntityAdded( object sender, int index, DxfEntity entity )
+		{
+			OnHandledObjectAdded( entity );
 		}
 
 		private void ListenTo<T>( ActiveDxfHandledObjectCollection<T> collection ) where T : DxfHandledObject
