@@ -22,10 +22,10 @@ namespace QUAVIRA.Cad.Model
 			}
 			global::QUAVIRA.Cad.Model.Tables.DxfBlock result = (global::QUAVIRA.Cad.Model.Tables.DxfBlock) context.GetExistingClone((IGraphCloneable) block);
 			string name = block.Name;
-			// The target is only searched by name for a non-forced clone of a block whose abok
-			// flag is clear; when abok is set or the clone is forced, only an earlier clone from
+			// The target is only searched by name for a non-forced clone of a block whose IsAnonymous
+			// flag is clear; when IsAnonymous is set or the clone is forced, only an earlier clone from
 			// this context is reused.
-			if (result == null && !block.abok && !forceClone)
+			if (result == null && !block.IsAnonymous && !forceClone)
 			{
 				context.TargetModel.Blocks.TryGetValue(name, out result);
 				// With renaming on, a same-named block in another model does not count as a match:
@@ -54,9 +54,9 @@ namespace QUAVIRA.Cad.Model
 						if (onNameClash != null)
 						{
 							// The clash check looks in the anonymous-block set when the clone's
-							// abok flag is set and in the named blocks otherwise; the callback
+							// IsAnonymous flag is set and in the named blocks otherwise; the callback
 							// runs before the clone is added to the target model.
-							if (clone.abok)
+							if (clone.IsAnonymous)
 							{
 								if (context.TargetModel.AnonymousBlocks.Contains(name))
 								{
@@ -724,7 +724,7 @@ namespace QUAVIRA.Cad.Model
 						QUAVIRA.Cad.Model.Objects.DxfDictionary sourceDictionary = (QUAVIRA.Cad.Model.Objects.DxfDictionary) context.SourceModel.DictionaryRoot.GetValueByName(dictionaryName);
 						if (sourceDictionary != null)
 						{
-							entryName = sourceDictionary.fln((QUAVIRA.Cad.Model.Objects.DxfObject) source);
+							entryName = sourceDictionary.GetEntryName((QUAVIRA.Cad.Model.Objects.DxfObject) source);
 							if (!string.IsNullOrEmpty(entryName))
 							{
 								lookupName = entryName;
@@ -784,7 +784,7 @@ namespace QUAVIRA.Cad.Model
 				}
 				else
 				{
-					entryName = sourceDictionary.fln((QUAVIRA.Cad.Model.Objects.DxfObject) source);
+					entryName = sourceDictionary.GetEntryName((QUAVIRA.Cad.Model.Objects.DxfObject) source);
 					QUAVIRA.Cad.Model.Objects.DxfDictionary targetDictionary = (QUAVIRA.Cad.Model.Objects.DxfDictionary) context.TargetModel.DictionaryRoot.GetValueByName(dictionaryName);
 					if (targetDictionary == null)
 					{

@@ -37,7 +37,7 @@ namespace QUAVIRA.Cad.IO.Builders {
 		public void Resolve(DxfReaderBase reader) {
 			// An empty or unknown id name leaves the extended data unlinked.
 			if (!string.IsNullOrEmpty(appIdName) && reader.Model.AppIds.TryGetValue(appIdName, out var appId)) {
-				extendedDataCollection.bwv(extendedData, appId);
+				extendedDataCollection.SetAppId(extendedData, appId);
 			}
 		}
 	}
