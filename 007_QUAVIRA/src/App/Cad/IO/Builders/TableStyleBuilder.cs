@@ -112,7 +112,7 @@ namespace QUAVIRA.Cad.IO.Builders
                {
                   cellStyle.Name = StringLookup.GetString(90042);
                }
-               this.tableStyle.gij(cellStyle);
+               this.tableStyle.DataCellStyle = cellStyle;
             }
             if (this.tableStyle.TitleCellStyle == null && this.cellStyles.Count > 1)
             {
@@ -121,7 +121,7 @@ namespace QUAVIRA.Cad.IO.Builders
                {
                   cellStyle.Name = StringLookup.GetString(90020);
                }
-               this.tableStyle.gil(cellStyle);
+               this.tableStyle.TitleCellStyle = cellStyle;
             }
             if (this.tableStyle.HeaderCellStyle == null && this.cellStyles.Count > 2)
             {
@@ -130,7 +130,7 @@ namespace QUAVIRA.Cad.IO.Builders
                {
                   cellStyle.Name = StringLookup.GetString(90029);
                }
-               this.tableStyle.gik(cellStyle);
+               this.tableStyle.HeaderCellStyle = cellStyle;
             }
             // Every style except the table cell style is added by name; one with the same name as
             // an existing style takes its place at the same index.

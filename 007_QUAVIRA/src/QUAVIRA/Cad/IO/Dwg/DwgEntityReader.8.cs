@@ -46,8 +46,8 @@ internal partial class DwgEntityReader
 			// place of the fixed layout.
 			tableStyle.FormatVersion = GeometryReader.ReadRawByte();
 			tableStyle.Description = GeometryReader.ReadVariableText();
-			tableStyle.UnknownValue1 = GeometryReader.ReadBitLong();
-			tableStyle.UnknownValue2 = GeometryReader.ReadBitLong();
+			tableStyle.InitialRowHeight = GeometryReader.ReadBitLong();
+			tableStyle.InitialColumnWidth = GeometryReader.ReadBitLong();
 			ReadHandleReference();
 			CellStyleBuilder tableCellStyleBuilder = new CellStyleBuilder(tableStyle.TableCellStyle);
 			builder.AddCellStyle(tableCellStyleBuilder);

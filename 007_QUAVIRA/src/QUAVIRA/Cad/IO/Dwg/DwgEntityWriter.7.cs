@@ -428,7 +428,7 @@ internal partial class DwgEntityWriter : IEntityVisitor, IObjectVisitor, DxfHatc
 	{
 		fieldList.WriteReferences(this, false);
 		writer.WriteBitLong(fieldList.Fields.Count);
-		writer.WriteBit(fieldList.IsIndexingRequired);
+		writer.WriteBit(fieldList.IsCacheable);
 		foreach (DxfHandledObject field in fieldList.Fields)
 		{
 			writer.WriteHardPointerReference(field);
@@ -445,7 +445,7 @@ internal partial class DwgEntityWriter : IEntityVisitor, IObjectVisitor, DxfHatc
 	public virtual void Visit(DxfIdBuffer idBuffer)
 	{
 		idBuffer.WriteReferences(this, false);
-		writer.WriteByte(idBuffer.RefCount);
+		writer.WriteByte(idBuffer.ClassVersion);
 		writer.WriteBitLong(idBuffer.HandledObjects.Count);
 		foreach (DxfHandledObject handledObject in idBuffer.HandledObjects)
 		{
@@ -495,10 +495,10 @@ internal partial class DwgEntityWriter : IEntityVisitor, IObjectVisitor, DxfHatc
 		}
 		else
 		{
-			writer.WriteByte(entity.defaultFlags);
+			writer.WriteByte(entity.FormatVersion);
 			writer.WriteString(entity.Description);
-			writer.WriteBitLong(entity.initialRowHeight);
-			writer.WriteBitLong(entity.initialColumnWidth);
+			writer.WriteBitLong(entity.InitialRowHeight);
+			writer.WriteBitLong(entity.InitialColumnWidth);
 			writer.WriteHardOwnershipReference(null);
 			WriteTableCellStyle(entity.TableCellStyle, true);
 			// The count includes the title, header and data styles only when they are not already

@@ -78,6 +78,6 @@ public class DxfImage : DxfRasterImage
     internal static void EnsureImageDependencies( DxfModel model )
     {
         FindOrAddImageClass( model );
-        DxfMaterial.__EnsureMandatoryClasses( model );
+        DxfMaterial.EnsureMandatoryClasses( model );
     }
 }

@@ -15,6 +15,19 @@ namespace QUAVIRA.Cad.Model.Objects {
             }
         }
 
+        /// <summary>
+        /// Gets or sets whether the list may be cached (the flag after the field count in a DWG
+        /// file).
+        /// </summary>
+        public bool IsCacheable {
+            get {
+                return isCacheable;
+            }
+            set {
+                isCacheable = value;
+            }
+        }
+
         internal bool IsActive {
             get {
                 return isEmbedded;
@@ -97,6 +110,7 @@ namespace QUAVIRA.Cad.Model.Objects {
                 fields.AddRange(deepCopies);
             }
             isEmbedded = source.isEmbedded;
+            isCacheable = source.isCacheable;
         }
 
         internal override DxfClass GetOrCreateDxfClass(DxfModel model) {
@@ -108,5 +122,6 @@ namespace QUAVIRA.Cad.Model.Objects {
         private DxfHandledObjectCollection<DxfField> fields =
             new DxfHandledObjectCollection<DxfField>((DxfObjectReference)null);
         private bool isEmbedded;
+        private bool isCacheable;
     }
 }

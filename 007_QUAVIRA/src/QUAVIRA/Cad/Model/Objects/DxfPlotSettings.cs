@@ -1,5 +1,6 @@
 using QUAVIRA.Cad.Model;
 using QUAVIRA.Math;
+using QUAVIRA.Math.Geometry;
 
 namespace QUAVIRA.Cad.Model.Objects
 {
