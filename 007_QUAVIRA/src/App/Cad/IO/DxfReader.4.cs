@@ -364,10 +364,10 @@ namespace QUAVIRA.Cad.IO
 						documentBuilder.AddReferenceResolver((ulong) tagReader.Value, reference => vport.SunDefinition = reference);
 						break;
 					default:
-						// TryReadGroup advances the reader itself when it takes a group, so the
+						// TryReadCommonGroup advances the reader itself when it takes a group, so the
 						// loop continues without a second AdvanceToken. Otherwise that group would
 						// be skipped unread.
-						if (vport.TryReadGroup(this, builder))
+						if (vport.TryReadCommonGroup(this, builder))
 							continue;
 						break;
 				}
@@ -716,7 +716,7 @@ namespace QUAVIRA.Cad.IO
 					dimensionStyle.ExtensionLineWeight = tagReader.ShortValue;
 					break;
 				default:
-					return dimensionStyle.TryReadGroup(this, builder);
+					return dimensionStyle.TryReadCommonGroup(this, builder);
 			}
 			AdvanceTokenRaw();
 			return true;
@@ -766,9 +766,9 @@ namespace QUAVIRA.Cad.IO
 						block.ScaleUniformly = (byte) tagReader.Value != 0;
 						break;
 					default:
-						// A true result from TryReadGroup means the reader already advanced, so
+						// A true result from TryReadCommonGroup means the reader already advanced, so
 						// AdvanceToken is skipped.
-						flag = block.TryReadGroup(this, blockBuilder);
+						flag = block.TryReadCommonGroup(this, blockBuilder);
 						break;
 				}
 				if (!flag)
@@ -809,7 +809,7 @@ namespace QUAVIRA.Cad.IO
 						appId.StandardFlags = (StandardFlags) (short) tagReader.Value;
 						break;
 					default:
-						if (appId.TryReadGroup(this, builder))
+						if (appId.TryReadCommonGroup(this, builder))
 							continue;
 						break;
 				}
@@ -998,7 +998,7 @@ namespace QUAVIRA.Cad.IO
 					builder.BlockFlags = (BlockFlags?) (short) tagReader.Value;
 					break;
 				default:
-					return blockBegin.TryReadGroup(this, builder);
+					return TryReadCommonGroup(builder);
 			}
 			AdvanceToken();
 			return true;

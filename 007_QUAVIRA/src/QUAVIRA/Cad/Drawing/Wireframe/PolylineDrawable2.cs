@@ -108,7 +108,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 			{
 				boundsCollector.bounds.Update(ocsToDcs.Transform(polyline[i]));
 			}
-			if (!info.DrawContinuousLineType && info.LineType.hasDefinition(info.Model))
+			if (!info.DrawContinuousLineType && info.LineType.HasNonZeroLength(info.Model))
 			{
 				info.lineTypeDrawer.forEachPoint(
 					info, new Action<Point3D>(boundsCollector.AddPoint), polyline, polyline.Closed,
@@ -149,7 +149,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 			}
 			// Counters must be reset before the pattern walk. currentRun counts consecutive parts
 			// with the same clip state: positive for unclipped runs, negative for clipped runs.
-			if (!info.DrawContinuousLineType && info.LineType.hasDefinition(info.Model))
+			if (!info.DrawContinuousLineType && info.LineType.HasNonZeroLength(info.Model))
 			{
 				clipState.allOutside = true;
 				clipState.allInside = true;

@@ -365,7 +365,7 @@ internal class DwgWriter2
                 {
                     List<QUAVIRA.Drawing.IFontFileLoader> fileLoaders = new List<QUAVIRA.Drawing.IFontFileLoader>();
                     FontFileLocator.AddDirectoryFontLoaders(this.model.Filename, fileLoaders);
-                    QUAVIRA.Drawing.IFontFileLoader fontFileLoader = DxfTextStyle.fdv(fileLoaders, fileDependency.FullFilename, FontLoadHolder.FontLoadAction ?? (FontLoadHolder.FontLoadAction = new Action<QUAVIRA.Drawing.IFontFileLoader, string, bool>(FontLoadHolder.Instance.HandleFontLoad)));
+                    QUAVIRA.Drawing.IFontFileLoader fontFileLoader = DxfTextStyle.FindFontLoader(fileLoaders, fileDependency.FullFilename, FontLoadHolder.FontLoadAction ?? (FontLoadHolder.FontLoadAction = new Action<QUAVIRA.Drawing.IFontFileLoader, string, bool>(FontLoadHolder.Instance.HandleFontLoad)));
                     if (fontFileLoader != null)
                     {
                         QUAVIRA.Drawing.FileInfo fileInfo = fontFileLoader.GetFileInfo(fileDependency.FullFilename);

@@ -1,7 +1,7 @@
 using QUAVIRA.Cad.Model;
-using QUAVIRA.Cad.Model.Entities;
+using QUAVIRA.Cad.Model.Tables;
 
-namespace QUAVIRA.Cad.Model.Tables
+namespace QUAVIRA.Cad.Model.Entities
 {
 	/// <summary>
 	/// The BLOCK entity that opens a block definition in a file.

@@ -1,4 +1,7 @@
+using System;
+using System.Collections.Generic;
 using QUAVIRA.Cad.Model;
+using QUAVIRA.Drawing;
 
 namespace QUAVIRA.Cad.Model.Tables
 {
@@ -126,6 +129,24 @@ namespace QUAVIRA.Cad.Model.Tables
 				clone.CopyFrom( this, cloneContext );
 			}
 			return clone;
+		}
+
+		/// <summary>
+		/// Returns the first of the loaders that finds the font file, or null; the callback
+		/// learns which loader found it, or that none did.
+		/// </summary>
+		internal static IFontFileLoader FindFontLoader( IList<IFontFileLoader> loaders, string filename, Action<IFontFileLoader, string, bool> onLoad )
+		{
+			foreach ( IFontFileLoader loader in loaders )
+			{
+				if ( loader.GetFileInfo( filename ) != null )
+				{
+					onLoad( loader, filename, true );
+					return loader;
+				}
+			}
+			onLoad( null, filename, false );
+			return null;
 		}
 
 		/// <summary>
