@@ -482,24 +482,24 @@ namespace QUAVIRA.Cad.Model.Objects {
 			DwgBitReader bitReader = reader.CurrentStream;
 			// Fields carry no tags in the bit stream, so this order must match WriteDwg field for
 			// field.
-			sectionTypeFlags = (SectionTypeFlags)bitReader.ReadBitLongSigned();
-			sectionGeometryFlags = (SectionGeometryFlags)bitReader.ReadBitLongSigned();
-			int value = bitReader.ReadBitLongSigned();
+			sectionTypeFlags = (SectionTypeFlags)bitReader.ReadBitLong();
+			sectionGeometryFlags = (SectionGeometryFlags)bitReader.ReadBitLong();
+			int value = bitReader.ReadBitLong();
 			SetDisplayFlags(value);
-			color = bitReader.ReadCmColor();
-			layerName = bitReader.ReadTextUnicode();
-			lineTypeName = bitReader.ReadTextUnicode();
+			color = bitReader.ReadColor();
+			layerName = bitReader.ReadTextString();
+			lineTypeName = bitReader.ReadTextString();
 			lineTypeScale = bitReader.ReadBitDouble();
-			plotStyleName = bitReader.ReadTextUnicode();
+			plotStyleName = bitReader.ReadTextString();
 			// Line weight is stored as a bit long and narrowed back to short here. WriteDwg widens
 			// it the same way.
-			lineWeight = (short)bitReader.ReadBitLongSigned();
-			faceTransparency = bitReader.ReadBitShortSigned();
-			edgeTransparency = bitReader.ReadBitShortSigned();
+			lineWeight = (short)bitReader.ReadBitLong();
+			faceTransparency = bitReader.ReadBitShort();
+			edgeTransparency = bitReader.ReadBitShort();
 			// Going through ushort lets enum values above 32767 travel as negative shorts. For
 			// example, 40000 is stored as -25536 and read back as 40000.
-			hatchPatternType = (HatchPatternType)(ushort)bitReader.ReadBitShortSigned();
-			hatchPatternName = bitReader.ReadTextUnicode();
+			hatchPatternType = (HatchPatternType)(ushort)bitReader.ReadBitShort();
+			hatchPatternName = bitReader.ReadTextString();
 			hatchAngleDegrees = bitReader.ReadBitDouble();
 			hatchScale = bitReader.ReadBitDouble();
 			hatchSpacing = bitReader.ReadBitDouble();
@@ -509,19 +509,19 @@ namespace QUAVIRA.Cad.Model.Objects {
 			DwgEntityWriter writer	// The DWG writer.
 		) {
 			DwgBitWriter bitWriter = writer.RecordWriter;
-			bitWriter.WriteBitLongSigned((int)sectionTypeFlags);
-			bitWriter.WriteBitLongSigned((int)sectionGeometryFlags);
-			bitWriter.WriteBitLongSigned(GetDisplayFlags());
+			bitWriter.WriteBitLong((int)sectionTypeFlags);
+			bitWriter.WriteBitLong((int)sectionGeometryFlags);
+			bitWriter.WriteBitLong(GetDisplayFlags());
 			bitWriter.WriteCmColor(color);
-			bitWriter.WriteTextUnicode(layerName);
-			bitWriter.WriteTextUnicode(lineTypeName);
+			bitWriter.WriteString(layerName);
+			bitWriter.WriteString(lineTypeName);
 			bitWriter.WriteBitDouble(lineTypeScale);
-			bitWriter.WriteTextUnicode(plotStyleName);
-			bitWriter.WriteBitLongSigned(lineWeight);
-			bitWriter.WriteBitShortSigned(faceTransparency);
-			bitWriter.WriteBitShortSigned(edgeTransparency);
-			bitWriter.WriteBitShortSigned((short)(ushort)hatchPatternType);
-			bitWriter.WriteTextUnicode(hatchPatternName);
+			bitWriter.WriteString(plotStyleName);
+			bitWriter.WriteBitLong(lineWeight);
+			bitWriter.WriteBitShort(faceTransparency);
+			bitWriter.WriteBitShort(edgeTransparency);
+			bitWriter.WriteBitShort((short)(ushort)hatchPatternType);
+			bitWriter.WriteString(hatchPatternName);
 			bitWriter.WriteBitDouble(hatchAngleDegrees);
 			bitWriter.WriteBitDouble(hatchScale);
 			bitWriter.WriteBitDouble(hatchSpacing);
@@ -820,23 +820,23 @@ namespace QUAVIRA.Cad.Model.Objects {
 			DwgBitReader bitReader = reader.CurrentStream;
 			// DWG fields carry no group codes. This order must match WriteDwg exactly, or every
 			// later field is read from the wrong bits.
-			sectionTypeFlags = (SectionTypeFlags)bitReader.ReadBitLongSigned();
-			sectionGenerationFlags = (SectionGenerationFlags)bitReader.ReadBitLongSigned();
+			sectionTypeFlags = (SectionTypeFlags)bitReader.ReadBitLong();
+			sectionGenerationFlags = (SectionGenerationFlags)bitReader.ReadBitLong();
 			{
 				// A zero or negative count reads no handles.
-				int count = bitReader.ReadBitLongSigned();
+				int count = bitReader.ReadBitLong();
 				for (int i = 0; i < count; i++) {
-					reader.Context.AddCallbackToResolveHardReference(bitReader.ReadHandle(true), AddDwgSourceObject);
+					reader.Context.AddCallbackToResolveHardReference(bitReader.ReadHandleReference(true), AddDwgSourceObject);
 				}
 			}
 			// The DWG record always holds a destination block handle at this point, so the field
 			// order stays fixed whether or not a block is set.
-			reader.Context.AddCallbackToResolveHardReference(bitReader.ReadHandle(true), SetDwgDestinationBlock);
-			destinationFileName = bitReader.ReadTextUnicode();
+			reader.Context.AddCallbackToResolveHardReference(bitReader.ReadHandleReference(true), SetDwgDestinationBlock);
+			destinationFileName = bitReader.ReadTextString();
 			{
 				// Each nested settings block is read from the same stream straight after the file
 				// name, in the order WriteDwg wrote them.
-				int count = bitReader.ReadBitLongSigned();
+				int count = bitReader.ReadBitLong();
 				for (int i = 0; i < count; i++) {
 					SectionGeometrySettings sectionGeometrySettings = new SectionGeometrySettings();
 					sectionGeometrySettings.ReadDwg(reader);
@@ -849,16 +849,16 @@ namespace QUAVIRA.Cad.Model.Objects {
 			DwgEntityWriter writer	// The DWG writer.
 		) {
 			DwgBitWriter bitWriter = writer.RecordWriter;
-			bitWriter.WriteBitLongSigned((int)sectionTypeFlags);
-			bitWriter.WriteBitLongSigned((int)sectionGenerationFlags);
-			bitWriter.WriteBitLongSigned(sourceObjects.Count);
+			bitWriter.WriteBitLong((int)sectionTypeFlags);
+			bitWriter.WriteBitLong((int)sectionGenerationFlags);
+			bitWriter.WriteBitLong(sourceObjects.Count);
 			foreach (DxfHandledObject sourceObject in sourceObjects) {
-				bitWriter.WriteHandle(sourceObject);
+				bitWriter.WriteHardPointerReference(sourceObject);
 			}
 			// Written even when Value is null, because ReadDwg always reads a handle here.
-			bitWriter.WriteHandle((DxfHandledObject)destinationBlock.Value);
-			bitWriter.WriteTextUnicode(destinationFileName);
-			bitWriter.WriteBitLongSigned(sectionGeometrySettingsList.Count);
+			bitWriter.WriteHardPointerReference((DxfHandledObject)destinationBlock.Value);
+			bitWriter.WriteString(destinationFileName);
+			bitWriter.WriteBitLong(sectionGeometrySettingsList.Count);
 			foreach (SectionGeometrySettings sectionGeometrySettings in sectionGeometrySettingsList) {
 				sectionGeometrySettings.WriteDwg(writer);
 			}
@@ -1200,13 +1200,13 @@ namespace QUAVIRA.Cad.Model.Objects.Internal {
 			DwgBitReader bitReader = reader.CurrentStream;
 			// The bit stream holds these fields without tags, so they must be read in this fixed
 			// order.
-			position = bitReader.ReadBitDoubleWithDefault3D();
-			direction = bitReader.ReadBitDoubleWithDefault3D();
+			position = bitReader.ReadVector3D();
+			direction = bitReader.ReadVector3D();
 			lowerBound = bitReader.ReadBitDouble();
 			upperBound = bitReader.ReadBitDouble();
 			softness = bitReader.ReadBitDouble();
 			opacity = bitReader.ReadBitDouble();
-			mode = bitReader.ReadBitLongSigned();
+			mode = bitReader.ReadBitLong();
 		}
 
 		internal void ReadDxf(

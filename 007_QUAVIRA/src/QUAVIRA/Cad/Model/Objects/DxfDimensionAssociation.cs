@@ -282,7 +282,7 @@ namespace QUAVIRA.Cad.Model.Objects {
 			int flags = reader.CurrentStream.ReadBitShort();
 			this.fnc = (AssociativityFlags) (short) flags;
 			this.fnd = reader.CurrentStream.ReadBit();
-			this.fne = (RotatedDimensionType) reader.CurrentStream.ReadRawChar();
+			this.fne = (RotatedDimensionType) reader.CurrentStream.ReadRawByte();
 			reader.Context.ResolvePointer( reader.ReadHandleReference(), SetDwgDimensionReference );
 			for ( int i = 0; i < 4; i++ ) {
 				// Point references are stored by flag bit rather than packed, so slot i means the
@@ -300,8 +300,8 @@ namespace QUAVIRA.Cad.Model.Objects {
 			base.WriteReferences( writer, writeEed );
 			writer.RecordWriter.WriteBitShort( (short) this.fnc );
 			writer.RecordWriter.WriteBit( this.fnd );
-			writer.RecordWriter.WriteRawChar( (byte) this.fne );
-			writer.RecordWriter.WriteHardOwner( this.Dimension );
+			writer.RecordWriter.WriteByte( (byte) this.fne );
+			writer.RecordWriter.WriteHardOwnershipReference( this.Dimension );
 			for ( int i = 0; i < 4; i++ ) {
 				// Only flagged slots are written, and a flagged slot must hold a point reference,
 				// or WriteDwg is called on null. The DXF writer instead writes every non-null slot

@@ -22,16 +22,16 @@ namespace QUAVIRA.Cad.Model.Objects
         /// </summary>
         internal void ReadPath( DwgEntityReader reader, HandledObjectBuilder builder )
         {
-            int nrRefs = reader.CurrentStream.ReadBLongInt();
+            int nrRefs = reader.CurrentStream.ReadBitLong();
             if ( nrRefs > 0 ) {
                 for ( int i = 0; i < nrRefs; i++ )
                     reader.Context.ResolveReference( reader.ReadHandleReference(), ( DxfObjectReference obj ) =>
                     {
                         Subentities.Add( obj );
                     } );
-                SubentType = (SubentType)reader.CurrentStream.ReadBLongInt();
-                GraphicsSystemMarker = reader.CurrentStream.ReadBLongInt();
-                int nrXrefs = reader.CurrentStream.ReadBLongInt();
+                SubentType = (SubentType)reader.CurrentStream.ReadBitLong();
+                GraphicsSystemMarker = reader.CurrentStream.ReadBitLong();
+                int nrXrefs = reader.CurrentStream.ReadBitLong();
                 for ( int i = 0; i < nrXrefs; i++ ) {
                     Xrefs.Add( reader.CurrentStream.ReadString() );
                 }
@@ -43,14 +43,14 @@ namespace QUAVIRA.Cad.Model.Objects
             // The field order here must stay in step with ReadPath. A count of zero ends the
             // record, so with no references the type, marker and xrefs are not written and are
             // lost on a round trip.
-            writer.RecordWriter.WriteBLongInt( Subentities.Count );
+            writer.RecordWriter.WriteBitLong( Subentities.Count );
             if ( Subentities.Count > 0 ) {
                 foreach ( DxfObjectReference subentity in Subentities ) {
-                    writer.RecordWriter.WriteHandleReference( (DxfHandledObject)subentity.Value );
+                    writer.RecordWriter.WriteSoftPointerReference( subentity.Value );
                 }
-                writer.RecordWriter.WriteBLongInt( (int)SubentType );
-                writer.RecordWriter.WriteBLongInt( GraphicsSystemMarker );
-                writer.RecordWriter.WriteBLongInt( Xrefs.Count );
+                writer.RecordWriter.WriteBitLong( (int)SubentType );
+                writer.RecordWriter.WriteBitLong( GraphicsSystemMarker );
+                writer.RecordWriter.WriteBitLong( Xrefs.Count );
                 foreach ( string xref in Xrefs ) {
                     writer.RecordWriter.WriteString( xref );
                 }

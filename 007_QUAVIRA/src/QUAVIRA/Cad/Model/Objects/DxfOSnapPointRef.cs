@@ -254,7 +254,7 @@ namespace QUAVIRA.Cad.Model.Objects
 			this.osnapType = (OsnapType)reader.CurrentStream.ReadByte();
 			mainEntityPath.ReadPath( reader, builder );
 			this.nearOsnapGeometryParameter = reader.CurrentStream.ReadBitDouble();
-			this.osnapPoint = reader.CurrentStream.Read3BitDoubles();
+			this.osnapPoint = reader.CurrentStream.ReadPoint3D();
 			// The binary form carries an intersection path only for these two snap types, so this
 			// check must match the writer.
 			if ( osnapType == OsnapType.Intersection || osnapType == OsnapType.ApparentIntersection )
@@ -274,11 +274,11 @@ namespace QUAVIRA.Cad.Model.Objects
 		{
 			// The reader starts at the type byte, so this name is expected to be consumed before
 			// ReadDwg is called.
-			writer.RecordWriter.WriteTextUnicode( "OSNAPPOINTREF" );
+			writer.RecordWriter.WriteString( "OSNAPPOINTREF" );
 			writer.RecordWriter.WriteByte( (byte)osnapType );
 			mainEntityPath.WritePath( writer );
 			writer.RecordWriter.WriteBitDouble( nearOsnapGeometryParameter );
-			writer.RecordWriter.Write3BitDoubles( osnapPoint );
+			writer.RecordWriter.WriteBitPoint3D( osnapPoint );
 			// The reader decides by snap type and not by null, so an intersection path on any
 			// other type would throw the binary stream out of step.
 			if ( intersectionObjectPath != null )

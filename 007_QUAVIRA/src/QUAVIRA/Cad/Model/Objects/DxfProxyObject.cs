@@ -616,7 +616,7 @@ namespace QUAVIRA.Cad.Model.Objects
                 proxyGraphics.WriteData(proxyGraphicsStream, fileWriter.Model);
                 // The length is a raw long before Dxf24 and a bit long long from Dxf24 on.
                 if (fileWriter.Version < DxfVersion.Dxf24)
-                    dwgSectionWriter.WriteRawLong((int)proxyGraphicsStream.Length);
+                    dwgSectionWriter.WriteRawInt32((int)proxyGraphicsStream.Length);
                 else
                     dwgSectionWriter.WriteBitLongLong(proxyGraphicsStream.Length);
                 proxyGraphicsStream.Position = 0;

@@ -150,11 +150,11 @@ namespace QUAVIRA.Cad.Model.Objects {
 			base.ReadDwgSection( reader, builderResolverAndRegistry );
 			DwgBitReader bitReader = reader.CurrentStream;
 			// DWG field order must match WriteReferences: flag, count, then one handle per entity.
-			isFullUpdateRequired_ = bitReader.ReadBool();
+			isFullUpdateRequired_ = bitReader.ReadBit();
 			int sectionEntityCount = bitReader.ReadBitLong();
 			for ( int i = 0; i < sectionEntityCount; i++ ) {
 				reader.Context.ResolveReference(
-					bitReader.ReadHandle( true ),
+					bitReader.ReadHandleReference( true ),
 					new Action<DxfObjectReference>( OnDwgSectionEntityResolved )
 				);
 			}
@@ -163,10 +163,10 @@ namespace QUAVIRA.Cad.Model.Objects {
 		internal override void WriteReferences( DwgEntityWriter writer, bool prepareHandles ) {
 			base.WriteReferences( writer, prepareHandles );
 			DwgBitWriter rawWriter = writer.RecordWriter;
-			rawWriter.WriteBool( isFullUpdateRequired_ );
+			rawWriter.WriteBit( isFullUpdateRequired_ );
 			rawWriter.WriteBitLong( sectionGeometry_.Count );
 			foreach ( Entities.DxfEntity sectionEntity in sectionGeometry_ ) {
-				rawWriter.WriteHandle( sectionEntity );
+				rawWriter.WriteSoftPointerReference( sectionEntity );
 			}
 		}
 

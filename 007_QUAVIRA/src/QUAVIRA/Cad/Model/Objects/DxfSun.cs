@@ -239,7 +239,7 @@ public class DxfSun : DxfObject
 		// Resets the date to a base value so that code 91 (day) and code 92 (milliseconds) can
 		// arrive in either order and still combine into one moment.
 		dateTime = new DateTime(1, 1, 1);
-		while (!reader.ppw(AcClass))
+		while (!reader.TryMatchString(AcClass))
 		{
 			if (!ReadSunGroup(reader, builder))
 			{
@@ -336,32 +336,32 @@ public class DxfSun : DxfObject
 		DwgBitReader stream = reader.CurrentStream;
 		// These fields must be read in exactly the order WriteReferences writes them; the binary
 		// stream has no tags to tell one field from another.
-		version = stream.__n251ae311124a85ad3f275e5f();
-		isOn = stream.__neefe88bc224c114c7f95d5e9();
-		color = stream.__n6e457cfb0df62463a3cd084a();
-		intensity = stream.__nb4d18634d8e5f16b46d01143();
-		castShadows = stream.__neefe88bc224c114c7f95d5e9();
-		dateTime = stream.__n30c3185ea1a1cf4601c9e0d3();
-		daylightSavingTime = stream.__neefe88bc224c114c7f95d5e9();
-		shadowParameters.ShadowType = (LightShadowType)(byte)stream.__nacfed174ab0c127d2c66675f();
-		shadowParameters.ShadowMapSize = (ushort)stream.__nacfed174ab0c127d2c66675f();
-		shadowParameters.ShadowMapSoftness = stream.__n8afcc246c8a905005796ada6();
+		version = stream.ReadBitLong();
+		isOn = stream.ReadBit();
+		color = stream.ReadColor();
+		intensity = stream.ReadBitDouble();
+		castShadows = stream.ReadBit();
+		dateTime = stream.ReadDateTime();
+		daylightSavingTime = stream.ReadBit();
+		shadowParameters.ShadowType = (LightShadowType)(byte)stream.ReadBitShort();
+		shadowParameters.ShadowMapSize = (ushort)stream.ReadBitShort();
+		shadowParameters.ShadowMapSoftness = stream.ReadRawByte();
 	}
 
 	internal override void WriteReferences(DwgEntityWriter writer, bool flag)
 	{
 		base.WriteReferences(writer, flag);
 		DwgBitWriter recordWriter = writer.RecordWriter;
-		recordWriter.__n2ab15f537629581d7dcbfac8(version);
-		recordWriter.__n2f485ecfcaf45d88f873a621(isOn);
-		recordWriter.__n210aaa217f3b2ada43e54edb(color);
-		recordWriter.__n78fb432bf34dd79d90cad7b0(intensity);
-		recordWriter.__n2f485ecfcaf45d88f873a621(castShadows);
-		recordWriter.__n5d01b8d711eaf27ef5992f08(dateTime);
-		recordWriter.__n2f485ecfcaf45d88f873a621(daylightSavingTime);
-		recordWriter.__n1dcc335e4b99a1406363cb87((byte)shadowParameters.ShadowType);
-		recordWriter.__n1dcc335e4b99a1406363cb87((short)shadowParameters.ShadowMapSize);
-		recordWriter.__nc59582f9267722e5fe04187e(shadowParameters.ShadowMapSoftness);
+		recordWriter.WriteBitLong(version);
+		recordWriter.WriteBit(isOn);
+		recordWriter.WriteCmColor(color);
+		recordWriter.WriteBitDouble(intensity);
+		recordWriter.WriteBit(castShadows);
+		recordWriter.WriteDateTime(dateTime);
+		recordWriter.WriteBit(daylightSavingTime);
+		recordWriter.WriteBitShort((byte)shadowParameters.ShadowType);
+		recordWriter.WriteBitShort((short)shadowParameters.ShadowMapSize);
+		recordWriter.WriteByte(shadowParameters.ShadowMapSoftness);
 	}
 
 	internal override void ReadExtensionData(DxfModel model, DxfReaderBase reader)

@@ -114,16 +114,16 @@ namespace QUAVIRA.Cad.Model.Objects {
 			base.ReadDwgData( reader, builder );
 			DwgBitReader dataReader = reader.CurrentStream;
 			// The filename is read before the name, the same order WriteReferences writes them in.
-			filename = dataReader.ReadVariableText();
-			name = dataReader.ReadVariableText();
+			filename = dataReader.ReadTextString();
+			name = dataReader.ReadTextString();
 		}
 
 		internal override void WriteReferences( DwgEntityWriter writer, bool forUndo ) {
 			base.WriteReferences( writer, forUndo );
 			DwgBitWriter dataWriter = writer.RecordWriter;
 			// Written as filename then name, in the order ReadDwgData reads them back.
-			dataWriter.WriteVariableText( filename );
-			dataWriter.WriteVariableText( name );
+			dataWriter.WriteString( filename );
+			dataWriter.WriteString( name );
 		}
 
 		#endregion

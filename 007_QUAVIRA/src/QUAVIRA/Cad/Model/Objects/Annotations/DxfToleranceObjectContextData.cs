@@ -116,7 +116,7 @@ namespace QUAVIRA.Cad.Model.Objects.Annotations
             DwgBitWriter stream = writer.RecordWriter;
             // Binary order is base fields, insertion point, then X axis; ReadDwgFields reads in
             // the same order.
-            stream.WritePoint3D(m_insertionPoint);
+            stream.WriteBitPoint3D(m_insertionPoint);
             stream.WriteVector3D(m_xAxis);
         }
 

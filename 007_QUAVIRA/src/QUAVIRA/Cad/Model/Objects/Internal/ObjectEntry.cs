@@ -85,14 +85,14 @@ namespace QUAVIRA.Cad.Model.Objects.Internal {
 
         internal void ReadFromDwg(DwgEntityReader reader) {
             DwgBitReader stream = reader.CurrentStream;
-            flags = stream.__n251ae311124a85ad3f275e5f();
-            offset = stream.__nb4d18634d8e5f16b46d01143();
-            width = stream.__nb4d18634d8e5f16b46d01143();
+            flags = stream.ReadBitLong();
+            offset = stream.ReadBitDouble();
+            width = stream.ReadBitDouble();
             // The owner may resolve later, through the callback, so owner stays unset until the
             // reference is delivered.
             reader.ReadObjectReference(SetOwnerFromDwg);
             // The count comes from the stream. Zero or a negative value reads no segments.
-            int count = stream.__n251ae311124a85ad3f275e5f();
+            int count = stream.ReadBitLong();
             for (int i = 0; i < count; i++) {
                 CellExtensionData segment = new CellExtensionData();
                 segments.Add(segment);
@@ -107,7 +107,7 @@ namespace QUAVIRA.Cad.Model.Objects.Internal {
         internal void ReadFromDxf(DxfReader reader) {
             // Reading stops at the marker string or after the segment group. Anything else is
             // skipped one group at a time.
-            while (!reader.ppw(StringLookup.GetString(24128))) {
+            while (!reader.TryMatchString(StringLookup.GetString(24128))) {
                 if (!ReadGroup(reader, out var done)) {
                     reader.AdvanceToken();
                 }
