@@ -74,13 +74,13 @@ internal class ScalableImageDrawable : DrawableBase
 	/// </summary>
 	public override InsideTestResult Clip(DrawableDrawContext context, out IDrawable newDrawable)
 	{
-		var clipper = context.RenderState?.Clipper;
+		var clipper = context.ContextState?.Clipper;
 		if (clipper == null)
 		{
 			newDrawable = this;
 			return InsideTestResult.Inside;
 		}
-		var transform = context.RenderState.OcsToContextCs * ocsToWcs;
+		var transform = context.ContextState.OcsToContextCs * ocsToWcs;
 		var result = InsideTestResult.Inside;
 		bool oneHundredPercentInside = true;
 		var clippedClipBoundaries = new List<Polygon2D>(polygons?.Count ?? 1);
@@ -120,7 +120,7 @@ internal class ScalableImageDrawable : DrawableBase
 			frameDrawable.Clip(context, out var clippedFrame);
 			// Keeps the original pixel size and transform; only the boundaries and frame change.
 			newDrawable = new ScalableImageDrawable(bitmapProvider, size, clippedClipBoundaries, ocsToWcs, clippedFrame);
-			result = InsideTestResult.Crossing;
+			result = InsideTestResult.BothSides;
 		}
 		return result;
 	}
