@@ -52,7 +52,7 @@ namespace QUAVIRA.Cad.Model.Tables {
         header.StandardFlags = StandardFlags.IsReferenced;
         // A header is marked on only while its viewport is not disabled.
         header.IsEnabled = !vp.Disabled;
-        vp.lud( header );
+        vp.ViewportEntityHeader = header;
         // Only the header of the layout's first viewport gets a name; all later ones are left
         // empty.
         header.Name = i == 0 ? StringLookup.GetString( 13425 ) : string.Empty;

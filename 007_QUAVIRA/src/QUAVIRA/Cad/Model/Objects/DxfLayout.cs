@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using QUAVIRA.Cad.Drawing;
-using QUAVIRA.Cad.Drawing.Wireframe;
 using QUAVIRA.Cad.Model;
 using QUAVIRA.Cad.Model.Entities;
 using QUAVIRA.Cad.Model.Tables;
@@ -195,55 +193,6 @@ namespace QUAVIRA.Cad.Model.Objects
 				return;
 			foreach ( DxfEntity entity in entities )
 				entity.SetOwnerObjectSoftReference( OwnerBlock );
-		}
-
-		/// <summary>
-		/// Creates the drawables of the layout's own entities in the draw context.
-		/// </summary>
-		public IDrawable Draw( DrawContext.Wireframe drawContext, DrawableStore drawableStore )
-		{
-			DrawableList drawables = new DrawableList();
-			DxfEntityCollection entities = Entities;
-			if ( entities != null )
-			{
-				foreach ( DxfEntity entity in entities )
-					drawables.Add( entity.Draw( drawContext, drawableStore ) );
-			}
-			return drawables;
-		}
-
-		/// <summary>
-		/// Returns the size in layout units of a line weight unit (1/100 mm): paper space is
-		/// measured in the plot paper units.
-		/// </summary>
-		public double GetLineWeightUnitsToLayoutUnits()
-		{
-			return PlotPaperUnits == PlotPaperUnits.Inches ? 0.01 / 25.4 : 0.01;
-		}
-
-		/// <summary>
-		/// Returns the area of the paper in paper space coordinates: the plot paper size, turned
-		/// with the plot rotation, in the plot paper units, with its printable area's lower left
-		/// corner at the origin.
-		/// </summary>
-		public Bounds3D GetPlotAreaBounds()
-		{
-			double factor = PlotPaperUnits == PlotPaperUnits.Inches ? 1 / 25.4 : 1;
-			double width = PlotPaperSize.X;
-			double height = PlotPaperSize.Y;
-			double left = UnprintableMarginLeft;
-			double bottom = UnprintableMarginBottom;
-			if ( PlotRotation == PlotRotation.QuarterCounterClockwise || PlotRotation == PlotRotation.QuarterClockwise )
-			{
-				width = PlotPaperSize.Y;
-				height = PlotPaperSize.X;
-				left = UnprintableMarginBottom;
-				bottom = UnprintableMarginLeft;
-			}
-			Bounds3D bounds = new Bounds3D();
-			bounds.Update( -left * factor, -bottom * factor, 0 );
-			bounds.Update( ( width - left ) * factor, ( height - bottom ) * factor, 0 );
-			return bounds;
 		}
 
 		/// <summary>Returns "LAYOUT".</summary>
