@@ -921,7 +921,7 @@ public partial class DxfReader : IDisposable
             case 70:
                 // The invisible edge flags are passed through iah rather than assigned to a
                 // property.
-                face.iah((InvisibleEdgeFlags)(short)tagReader.Value);
+                face.SetInvisibleEdgeFlags((InvisibleEdgeFlags)(short)tagReader.Value);
                 break;
             default:
                 return TryReadCommonGroup(builder);

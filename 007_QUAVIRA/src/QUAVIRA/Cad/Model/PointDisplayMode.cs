@@ -10,4 +10,10 @@ public enum PointDisplayMode : short
   None,
   PlusSign,
   XSign,
+  /// <summary>A short vertical line upward from the point.</summary>
+  VerticalLine,
+  /// <summary>A circle around the symbol (added to one of the above).</summary>
+  Circle = 32,
+  /// <summary>A square around the symbol (added to one of the above).</summary>
+  Square = 64,
 }

@@ -58,6 +58,7 @@ namespace QUAVIRA.Cad.Model.Entities
 			Dxf3DFace other = (Dxf3DFace)from;
 			points_.Clear();
 			points_.AddRange( other.points_ );
+			invisibleEdgeFlags_ = other.invisibleEdgeFlags_;
 		}
 
 		readonly List<Point3D> points_ = new List<Point3D>();

@@ -229,12 +229,13 @@ namespace QUAVIRA.Cad.Model.Entities
 			hatchStyle_ = other.hatchStyle_;
 			isDouble_ = other.isDouble_;
 			name_ = other.name_;
-			pattern_ = other.pattern_;
+			pattern_ = other.pattern_?.Clone();
 			pixelSize_ = other.pixelSize_;
 			scale_ = other.scale_;
 			zAxis_ = other.zAxis_;
 			boundaryPaths_.Clear();
-			boundaryPaths_.AddRange( other.boundaryPaths_ );
+			foreach ( BoundaryPath path in other.boundaryPaths_ )
+				boundaryPaths_.Add( path.Clone() );
 			seedPoints_.Clear();
 			seedPoints_.AddRange( other.seedPoints_ );
 		}
@@ -250,7 +251,7 @@ namespace QUAVIRA.Cad.Model.Entities
 		string name_;
 		DxfPattern pattern_;
 		double pixelSize_;
-		double scale_;
+		double scale_ = 1;
 		readonly List<Point2D> seedPoints_ = new List<Point2D>();
 		Vector3D zAxis_ = Vector3D.ZAxis;
 	}

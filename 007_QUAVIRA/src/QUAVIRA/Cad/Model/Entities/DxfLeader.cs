@@ -226,7 +226,7 @@ namespace QUAVIRA.Cad.Model.Entities
 		Color byBlockColor_;
 		LeaderCreationType creationType_;
 		DxfDimensionStyle dimensionStyle_;
-		DxfDimensionStyleOverrides dimensionStyleOverrides_;
+		DxfDimensionStyleOverrides dimensionStyleOverrides_ = new DxfDimensionStyleOverrides();
 		bool hasHookLine_;
 		HookLineDirection hookLineDirection_;
 		Vector3D horizontalDirection_ = Vector3D.XAxis;

@@ -66,15 +66,6 @@ namespace QUAVIRA.Cad.Model.Entities
 		}
 
 		/// <summary>
-		/// Gets or sets the closed.
-		/// </summary>
-		public bool Closed
-		{
-			get => closed_;
-			set => closed_ = value;
-		}
-
-		/// <summary>
 		/// Gets or sets the constant width.
 		/// </summary>
 		public double ConstantWidth
@@ -167,7 +158,6 @@ namespace QUAVIRA.Cad.Model.Entities
 		{
 			base.CopyFrom( from, cloneContext );
 			DxfLwPolyline other = (DxfLwPolyline)from;
-			closed_ = other.closed_;
 			constantWidth_ = other.constantWidth_;
 			elevation_ = other.elevation_;
 			rawFlags_ = other.rawFlags_;
@@ -177,7 +167,6 @@ namespace QUAVIRA.Cad.Model.Entities
 			vertices_.AddRange( other.vertices_ );
 		}
 
-		bool closed_;
 		double constantWidth_;
 		double elevation_;
 		PolylineFlags rawFlags_;

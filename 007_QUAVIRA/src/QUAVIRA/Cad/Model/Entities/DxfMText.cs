@@ -171,15 +171,6 @@ namespace QUAVIRA.Cad.Model.Entities
 		}
 
 		/// <summary>
-		/// Gets or sets the transform.
-		/// </summary>
-		public Matrix4D Transform
-		{
-			get => transform_;
-			set => transform_ = value;
-		}
-
-		/// <summary>
 		/// Gets or sets the version.
 		/// </summary>
 		public short Version
@@ -264,31 +255,29 @@ namespace QUAVIRA.Cad.Model.Entities
 			registeredApplication_ = other.registeredApplication_;
 			style_ = other.style_;
 			text_ = other.text_;
-			transform_ = other.transform_;
 			version_ = other.version_;
 			xAxis_ = other.xAxis_;
 			zAxis_ = other.zAxis_;
 		}
 
-		AttachmentPoint attachmentPoint_;
+		AttachmentPoint attachmentPoint_ = AttachmentPoint.TopLeft;
 		BackgroundFillFlags backgroundFillFlags_;
 		BackgroundFillInfo backgroundFillInfo_;
 		double boxHeight_;
 		double boxWidth_;
 		ColumnsData columnsData_;
 		bool defaultFlag_;
-		DrawingDirection drawingDirection_;
+		DrawingDirection drawingDirection_ = DrawingDirection.LeftToRight;
 		double height_;
 		Point3D insertionPoint_;
 		bool isAnnotative_;
-		double lineSpacingFactor_;
-		LineSpacingStyle lineSpacingStyle_;
+		double lineSpacingFactor_ = 1;
+		LineSpacingStyle lineSpacingStyle_ = LineSpacingStyle.AtLeast;
 		double referenceRectangleHeight_;
 		double referenceRectangleWidth_;
 		DxfHandledObject registeredApplication_;
 		DxfTextStyle style_;
 		string text_;
-		Matrix4D transform_;
 		short version_;
 		Vector3D xAxis_ = Vector3D.XAxis;
 		Vector3D zAxis_ = Vector3D.ZAxis;

@@ -63,7 +63,7 @@ namespace QUAVIRA.Cad.Model.Entities
 		{
 			base.CopyFrom( from, cloneContext );
 			DxfPolyfaceMesh other = (DxfPolyfaceMesh)from;
-			vertices_ = other.vertices_;
+			CopyVertices( vertices_, other.vertices_, cloneContext );
 			faces_.Clear();
 			faces_.AddRange( other.faces_ );
 		}

@@ -73,7 +73,7 @@ namespace QUAVIRA.Cad.Model.Entities
 			DxfPolygonMesh other = (DxfPolygonMesh)from;
 			mVertexCount_ = other.mVertexCount_;
 			nVertexCount_ = other.nVertexCount_;
-			vertices_ = other.vertices_;
+			CopyVertices( vertices_, other.vertices_, cloneContext );
 		}
 
 		ushort mVertexCount_;

@@ -106,8 +106,8 @@ namespace QUAVIRA.Cad.Model.Entities
 		{
 			base.CopyFrom( from, cloneContext );
 			DxfPolygonSplineMesh other = (DxfPolygonSplineMesh)from;
-			approximationPoints_ = other.approximationPoints_;
-			controlPoints_ = other.controlPoints_;
+			CopyVertices( approximationPoints_, other.approximationPoints_, cloneContext );
+			CopyVertices( controlPoints_, other.controlPoints_, cloneContext );
 			mControlPointCount_ = other.mControlPointCount_;
 			nControlPointCount_ = other.nControlPointCount_;
 			smoothSurfaceMDensity_ = other.smoothSurfaceMDensity_;

@@ -53,7 +53,7 @@ namespace QUAVIRA.Cad.Model.Entities
 		{
 			base.CopyFrom( from, cloneContext );
 			DxfPolyline3D other = (DxfPolyline3D)from;
-			vertices_ = other.vertices_;
+			CopyVertices( vertices_, other.vertices_, cloneContext );
 		}
 
 		readonly DxfVertex3DCollection vertices_ = new DxfVertex3DCollection();

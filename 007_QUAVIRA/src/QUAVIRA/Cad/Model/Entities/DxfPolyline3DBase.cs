@@ -6,24 +6,12 @@ namespace QUAVIRA.Cad.Model.Entities
 	public abstract partial class DxfPolyline3DBase : DxfPolylineBase
 	{
 		/// <summary>
-		/// Gets or sets the closed.
+		/// Whether the last vertex joins the first (the closed flag of <see cref="DxfPolylineBase.Flags"/>).
 		/// </summary>
 		public bool Closed
 		{
-			get => closed_;
-			set => closed_ = value;
+			get => ( Flags & PolylineFlags.Closed ) != 0;
+			set => Flags = value ? Flags | PolylineFlags.Closed : Flags & ~PolylineFlags.Closed;
 		}
-
-		/// <summary>
-		/// Copies the data of <paramref name="from"/> to this one.
-		/// </summary>
-		public override void CopyFrom( DxfHandledObject from, CloneContext cloneContext )
-		{
-			base.CopyFrom( from, cloneContext );
-			DxfPolyline3DBase other = (DxfPolyline3DBase)from;
-			closed_ = other.closed_;
-		}
-
-		bool closed_;
 	}
 }

@@ -70,8 +70,8 @@ namespace QUAVIRA.Cad.Model.Entities
 		{
 			base.CopyFrom( from, cloneContext );
 			DxfPolyline3DSpline other = (DxfPolyline3DSpline)from;
-			approximationPoints_ = other.approximationPoints_;
-			controlPoints_ = other.controlPoints_;
+			CopyVertices( approximationPoints_, other.approximationPoints_, cloneContext );
+			CopyVertices( controlPoints_, other.controlPoints_, cloneContext );
 			splineType_ = other.splineType_;
 		}
 

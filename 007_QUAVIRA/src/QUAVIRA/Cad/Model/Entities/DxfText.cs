@@ -31,7 +31,7 @@ namespace QUAVIRA.Cad.Model.Entities
 		/// </summary>
 		public string DisplayText
 		{
-			get => displayText_;
+			get => displayText_ ?? text_;
 			set => displayText_ = value;
 		}
 
@@ -202,7 +202,7 @@ namespace QUAVIRA.Cad.Model.Entities
 		TextGenerationFlags textGenerationFlags_;
 		double thickness_;
 		TextVerticalAlignment verticalAlignment_;
-		double widthFactor_;
+		double widthFactor_ = 1;
 		Vector3D zAxis_ = Vector3D.ZAxis;
 	}
 }

@@ -1324,12 +1324,12 @@ namespace QUAVIRA.Cad.Model.Entities
                 Vector3D outerEndTangent = transform.Transform(outerPoints[fragmentCount] - outerEndNear).GetUnit();
                 if (inner)
                 {
-                    BSplineCurve3D innerCurve = DxfSpline.kro(KnotParameterization.Chord, innerPoints, innerStartTangent, innerEndTangent);
+                    BSplineCurve3D innerCurve = DxfSpline.InterpolateFitPoints(KnotParameterization.Chord, innerPoints, innerStartTangent, innerEndTangent);
                     AddBSpline(path, innerCurve.ControlPoints, innerCurve.Knots);
                 }
                 if (outer)
                 {
-                    BSplineCurve3D outerCurve = DxfSpline.kro(KnotParameterization.Chord, outerPoints, outerStartTangent, outerEndTangent);
+                    BSplineCurve3D outerCurve = DxfSpline.InterpolateFitPoints(KnotParameterization.Chord, outerPoints, outerStartTangent, outerEndTangent);
                     AddBSpline(outerPath, outerCurve.ControlPoints, outerCurve.Knots);
                 }
 
@@ -1493,7 +1493,7 @@ namespace QUAVIRA.Cad.Model.Entities
                 Vector3D endArcVectorSecond = secondNormals[^1] - headConvex;
                 var endTangentNormalSecond = endArcVectorSecond.GetUnit();
 
-                BSplineCurve3D tangentPiFirst = DxfSpline.kro(
+                BSplineCurve3D tangentPiFirst = DxfSpline.InterpolateFitPoints(
                     KnotParameterization.Chord,
                     firstNormals,
                     startTangentNormalFirst,
@@ -1501,7 +1501,7 @@ namespace QUAVIRA.Cad.Model.Entities
                 polyPath.MoveTo((Vector4D)tangentPiFirst.ControlPoints[0]);
                 WidePolylinePathWriter.AddBSpline(polyPath, tangentPiFirst.ControlPoints, tangentPiFirst.Knots);
 
-                BSplineCurve3D tangentPiSecond = DxfSpline.kro(
+                BSplineCurve3D tangentPiSecond = DxfSpline.InterpolateFitPoints(
                     KnotParameterization.Chord,
                     secondNormals,
                     headTangentNormalSecond,
