@@ -456,10 +456,10 @@ public partial class DxfReader : IDisposable
         switch (tagReader.GroupCode)
         {
             case 2:
-                baseAttrib.iec((string)tagReader.Value);
+                baseAttrib.TagString = (string)tagReader.Value;
                 break;
             case 70:
-                baseAttrib.abut = (AttributeFlags)(short)tagReader.Value;
+                baseAttrib.AttributeFlags = (AttributeFlags)(short)tagReader.Value;
                 break;
             case 74:
                 baseAttrib.VerticalAlignment = (TextVerticalAlignment)(short)tagReader.Value;

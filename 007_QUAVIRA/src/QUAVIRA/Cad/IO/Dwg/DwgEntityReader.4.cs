@@ -563,7 +563,7 @@ namespace QUAVIRA.Cad.IO.Dwg
 					}
 					binder.TargetAttribute.TagString = GeometryReader.ReadString();
 					GeometryReader.ReadBitShort();
-					binder.TargetAttribute.RawFlags = (AttributeFlags)GeometryReader.ReadRawByte();
+					binder.TargetAttribute.AttributeFlags = (AttributeFlags)GeometryReader.ReadRawByte();
 					binder.TargetAttribute.LockPosition = GeometryReader.ReadBit();
 				}
 			}
@@ -576,7 +576,7 @@ namespace QUAVIRA.Cad.IO.Dwg
 					binder.TargetAttribute.TagString = stringReader.ReadString();
 				}
 				GeometryReader.ReadBitShort();
-				binder.TargetAttribute.RawFlags = (AttributeFlags)GeometryReader.ReadRawByte();
+				binder.TargetAttribute.AttributeFlags = (AttributeFlags)GeometryReader.ReadRawByte();
 				if (context.IsVersion21OrLater)
 				{
 					binder.TargetAttribute.LockPosition = GeometryReader.ReadBit();

@@ -49,11 +49,6 @@ namespace QUAVIRA.Cad.Model.Entities
 		}
 
 		/// <summary>
-		/// The number of columns the text flows into (at least one).
-		/// </summary>
-		internal int ColumnCount => columnsData_ == null || columnsData_.Columns.Count == 0 ? 1 : columnsData_.Columns.Count;
-
-		/// <summary>
 		/// The text style: the text's own, else the model's default.
 		/// </summary>
 		internal DxfTextStyle GetStyle( DxfModel model )

@@ -334,7 +334,7 @@ namespace QUAVIRA.Cad.Model.Text
             p = p + new Vector2D(0, -format.SpaceAfter);
 
             if (bh.ColumnsData != null && bh.ColumnsData.ColumnType != ColumnType.NoColumns && lines.Count > 0) {
-                int columnCount = bh.MText.ColumnCount;
+                int columnCount = bh.ColumnsData.Columns.Count;
                 // There is nothing to do when already in the last column.
                 if (bh.ColumnIndex < columnCount - 1) {
                     if (isFlowing) {
