@@ -1,3 +1,4 @@
+using QUAVIRA.Cad.Base;
 using QUAVIRA.Math;
 
 namespace QUAVIRA.Cad.Model.Entities

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using QUAVIRA.Actions;
+using QUAVIRA.Cad.Base;
 using QUAVIRA.Cad.Drawing;
 using QUAVIRA.Math;
 using QUAVIRA.Math.Geometry;

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using QUAVIRA.Actions;
+using QUAVIRA.Cad.Base;
 using QUAVIRA.Cad.Drawing;
 using QUAVIRA.Cad.Model.Tables;
 using QUAVIRA.Cad.Model.Text;
@@ -49,30 +50,11 @@ namespace QUAVIRA.Cad.Model.Entities
 		}
 
 		/// <summary>
-		/// The text style: the text's own, else the model's default.
-		/// </summary>
-		internal DxfTextStyle GetStyle( DxfModel model )
-		{
-			return style_ ?? model?.DefaultTextStyle;
-		}
-
-		/// <summary>
-		/// The text style the text is written with (<see cref="GetStyle"/>).
+		/// The text style the text is written with: its own, else the model's default.
 		/// </summary>
 		internal DxfTextStyle GetEffectiveTextStyle( DxfModel model )
 		{
 			return GetStyle( model );
-		}
-
-		/// <summary>
-		/// The layout of the text into the reference rectangle's width, fields resolved by
-		/// <paramref name="evaluator"/>.
-		/// </summary>
-		internal LayoutContext CreateLayoutContext( ITokenParser evaluator, WhiteSpaceHandlingFlags flags )
-		{
-			LayoutContext context = new LayoutContext( referenceRectangleWidth_, flags, this );
-			context.Resolver = evaluator;
-			return context;
 		}
 
 		/// <summary>

@@ -1,4 +1,5 @@
 using QUAVIRA.Actions;
+using QUAVIRA.Cad.Base;
 using QUAVIRA.Cad.Drawing;
 using QUAVIRA.Math;
 using QUAVIRA.Math.Geometry;

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using QUAVIRA.Actions;
+using QUAVIRA.Cad.Actions;
 using QUAVIRA.Cad.Drawing;
 using QUAVIRA.Math;
 using QUAVIRA.Math.Geometry;
@@ -97,6 +98,60 @@ namespace QUAVIRA.Cad.Model.Entities
 			TransformWithUndo( matrix, undoGroup, out transform );
 			foreach ( DxfVertex2D vertex in vertices_ )
 				vertex.TransformMe( config, transform, undoGroup );
+		}
+
+		/// <summary>
+		/// The vertices, in world coordinates, as control points.
+		/// </summary>
+		public override IControlPointCollection InteractionControlPoints => new VertexControlPoints( this );
+
+		/// <summary>
+		/// The vertices of a polyline as control points: positions carried between the
+		/// polyline's coordinate system and world coordinates; vertices can be added and removed.
+		/// </summary>
+		class VertexControlPoints : IControlPointCollection
+		{
+			public VertexControlPoints( DxfPolyline2D polyline )
+			{
+				polyline_ = polyline;
+			}
+
+			public int Count => polyline_.vertices_.Count;
+
+			public bool IsCountFixed => false;
+
+			public Point3D Get( int index )
+			{
+				return polyline_.Transform.TransformTo3D( polyline_.vertices_[index].Position );
+			}
+
+			public void Set( int index, Point3D controlPoint )
+			{
+				polyline_.vertices_[index].Position = polyline_.Transform.GetInverse().TransformTo2D( controlPoint );
+			}
+
+			public string GetDescription( int index )
+			{
+				return Strings.DefaultControlPointDescription;
+			}
+
+			public PointDisplayType GetDisplayType( int index )
+			{
+				return PointDisplayType.Default;
+			}
+
+			public void Insert( int index )
+			{
+				Point2D position = polyline_.vertices_.Count == 0 ? Point2D.Zero : polyline_.vertices_[System.Math.Min( index, polyline_.vertices_.Count - 1 )].Position;
+				polyline_.vertices_.Insert( index, new DxfVertex2D( position ) );
+			}
+
+			public void RemoveAt( int index )
+			{
+				polyline_.vertices_.RemoveAt( index );
+			}
+
+			readonly DxfPolyline2D polyline_;
 		}
 	}
 }

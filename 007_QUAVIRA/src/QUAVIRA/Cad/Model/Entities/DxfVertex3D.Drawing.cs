@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using QUAVIRA.Actions;
 using QUAVIRA.Math;
+using QUAVIRA.Math.Geometry;
 
 namespace QUAVIRA.Cad.Model.Entities
 {
