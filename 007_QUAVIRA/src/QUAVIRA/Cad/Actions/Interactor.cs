@@ -7,25 +7,6 @@ using QUAVIRA.Windows.Forms;
 namespace QUAVIRA.Cad.Actions
 {
 	/// <summary>
-	/// Event data naming an entity.
-	/// </summary>
-	public class EntityEventArgs : EventArgs
-	{
-		/// <summary>
-		/// Constructor.
-		/// </summary>
-		public EntityEventArgs( DxfEntity entity )
-		{
-			Entity = entity;
-		}
-
-		/// <summary>
-		/// The entity.
-		/// </summary>
-		public DxfEntity Entity { get; }
-	}
-
-	/// <summary>
 	/// Creates or edits an entity with the mouse, through its control points.
 	/// </summary>
 	public abstract class Interactor
@@ -157,17 +138,5 @@ namespace QUAVIRA.Cad.Actions
 		readonly DxfEntity entity_;
 		int controlPointIndex_;
 		bool isActive_;
-	}
-
-	/// <summary>
-	/// The texts the interactors show.
-	/// </summary>
-	internal static class Strings
-	{
-		/// <summary>Label of the field a length is typed in.</summary>
-		internal const string LengthFieldLabel = "Length";
-
-		/// <summary>Description of a control point.</summary>
-		internal const string DefaultControlPointDescription = "Point";
 	}
 }

@@ -1,7 +1,8 @@
 namespace QUAVIRA.Cad.Model
 {
 	/// <summary>
-	/// How a transformation treats what hangs on the transformed entity.
+	/// Options of an entity transformation (<c>DxfEntity.TransformMe</c>); the defaults transform
+	/// the entity as it is.
 	/// </summary>
 	public class TransformConfig
 	{

@@ -164,10 +164,10 @@ namespace QUAVIRA.Cad.Model.Entities
 			/// </summary>
 			internal void DxfReadEdgesProperties( int count, DxfReader reader )
 			{
-				for ( int i = 0; i < count && reader.CurrentGroup.Code == 72; ++i )
+				for ( int i = 0; i < count && reader.CurrentToken.GroupCode == 72; ++i )
 				{
-					int type = (short)reader.CurrentGroup.Value;
-					reader.MoveNext();
+					int type = (short)reader.CurrentToken.Value;
+					reader.AdvanceToken();
 					Edge edge;
 					switch ( type )
 					{
@@ -184,8 +184,8 @@ namespace QUAVIRA.Cad.Model.Entities
 							edge = new SplineEdge();
 							break;
 					}
-					while ( reader.CurrentGroup.Code != 72 && edge.ReadGroup( reader.CurrentGroup.Code, reader.CurrentGroup.Value ) )
-						reader.MoveNext();
+					while ( reader.CurrentToken.GroupCode != 72 && edge.ReadGroup( reader.CurrentToken.GroupCode, reader.CurrentToken.Value ) )
+						reader.AdvanceToken();
 					edges_.Add( edge );
 				}
 			}
@@ -774,8 +774,8 @@ namespace QUAVIRA.Cad.Model.Entities
 					bool reading = true;
 					while ( reading )
 					{
-						object value = reader.CurrentGroup.Value;
-						switch ( reader.CurrentGroup.Code )
+						object value = reader.CurrentToken.Value;
+						switch ( reader.CurrentToken.GroupCode )
 						{
 							case 72:
 							case 93:
@@ -796,7 +796,7 @@ namespace QUAVIRA.Cad.Model.Entities
 								reading = false;
 								continue;
 						}
-						reader.MoveNext();
+						reader.AdvanceToken();
 					}
 				}
 

@@ -35,8 +35,8 @@ namespace QUAVIRA.Cad.Model.Entities
 			Line line = null;
 			while ( true )
 			{
-				object value = reader.CurrentGroup.Value;
-				switch ( reader.CurrentGroup.Code )
+				object value = reader.CurrentToken.Value;
+				switch ( reader.CurrentToken.GroupCode )
 				{
 					case 53:
 						if ( lines_.Count == count )
@@ -65,7 +65,7 @@ namespace QUAVIRA.Cad.Model.Entities
 					default:
 						return;
 				}
-				reader.MoveNext();
+				reader.AdvanceToken();
 			}
 		}
 

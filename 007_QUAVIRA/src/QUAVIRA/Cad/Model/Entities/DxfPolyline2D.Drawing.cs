@@ -132,7 +132,7 @@ namespace QUAVIRA.Cad.Model.Entities
 
 			public string GetDescription( int index )
 			{
-				return Strings.DefaultControlPointDescription;
+				return CreateInteractor.DefaultControlPoint.Instance.Description;
 			}
 
 			public PointDisplayType GetDisplayType( int index )

@@ -304,6 +304,5 @@ namespace QUAVIRA.Cad.Model.Entities
 				polygon.Add( transform.TransformTo2D( point ) );
 			return new Polygon2D[] { polygon };
 		}
-		}
 	}
 }

@@ -919,10 +919,10 @@ namespace QUAVIRA.Cad.Model.Entities
             {
                 // A mitre is used only when both edge pairs intersect. If either one fails, both
                 // corners are dropped and flat ends are used instead.
-                leftCorner = DxfUtil.aagx(lastQuad.LeftEdgeLine, nextQuad.LeftEdgeLine);
+                leftCorner = DxfUtil.GetIntersection(lastQuad.LeftEdgeLine, nextQuad.LeftEdgeLine);
                 if (leftCorner.HasValue)
                 {
-                    rightCorner = DxfUtil.aagx(lastQuad.RightEdgeLine, nextQuad.RightEdgeLine);
+                    rightCorner = DxfUtil.GetIntersection(lastQuad.RightEdgeLine, nextQuad.RightEdgeLine);
                     if (!rightCorner.HasValue)
                     {
                         leftCorner = null;
