@@ -179,5 +179,86 @@ namespace QUAVIRA.Cad.Base
 		{
 			return points is Polyline<T> polyline && polyline.Closed;
 		}
+
+		/// <summary>
+		/// The point where two lines cross; null when they are parallel.
+		/// </summary>
+		internal static Point2D? GetIntersection( Line2D a, Line2D b )
+		{
+			double denominator = a.Direction.X * b.Direction.Y - a.Direction.Y * b.Direction.X;
+			if ( System.Math.Abs( denominator ) <= 1e-12 * a.Direction.GetLength() * b.Direction.GetLength() )
+				return null;
+			Vector2D offset = b.Origin - a.Origin;
+			double t = ( offset.X * b.Direction.Y - offset.Y * b.Direction.X ) / denominator;
+			return a.Origin + t * a.Direction;
+		}
+
+		/// <summary>
+		/// Adds to <paramref name="polylineSets"/> <paramref name="polylines"/> and their copy
+		/// moved by <paramref name="thickness"/> along <paramref name="zAxis"/>, and to
+		/// <paramref name="extrusionLines"/> the line from each point to its copy.
+		/// </summary>
+		internal static void Extrude( IList<Polyline3D> polylines, double thickness, Vector3D zAxis,
+			IList<IList<Polyline3D>> polylineSets, IList<Polyline3D> extrusionLines )
+		{
+			Vector3D extrusion = thickness * zAxis;
+			List<Polyline3D> top = new List<Polyline3D>( polylines.Count );
+			foreach ( Polyline3D polyline in polylines )
+			{
+				Polyline3D copy = new Polyline3D( polyline.Count, polyline.Closed );
+				foreach ( Point3D point in polyline )
+				{
+					copy.Add( point + extrusion );
+					extrusionLines.Add( new Polyline3D( point, point + extrusion ) );
+				}
+				top.Add( copy );
+			}
+			polylineSets.Add( polylines );
+			polylineSets.Add( top );
+		}
+
+		/// <summary>
+		/// Adds <paramref name="polylines"/> (with their normals, which are left out) placed in 3D
+		/// by <paramref name="transform"/> to <paramref name="result"/>: those whose flag in
+		/// <paramref name="selection"/> equals <paramref name="selected"/>, or all when there
+		/// are no flags.
+		/// </summary>
+		internal static void GetPolylines3D( IList<Polyline2D2N> polylines, IList<bool> selection, Matrix4D transform,
+			IList<Polyline3D> result, bool selected )
+		{
+			for ( int i = 0; i < polylines.Count; ++i )
+			{
+				if ( selection != null && selection[i] != selected )
+					continue;
+				Polyline2D2N polyline = polylines[i];
+				Polyline3D polyline3D = new Polyline3D( polyline.Count, polyline.Closed );
+				foreach ( Point2D2N point in polyline )
+					polyline3D.Add( transform.TransformTo3D( point.Position ) );
+				result.Add( polyline3D );
+			}
+		}
+
+		/// <summary>
+		/// Adds the polylines of a group placed in 3D by <paramref name="transform"/> to
+		/// <paramref name="polylines"/>, then those that divide it, with a flag each in
+		/// <paramref name="isDividing"/>; the dividing ones are left out unless
+		/// <paramref name="includeDividing"/> is set.
+		/// </summary>
+		internal static void GetDividedPolylines3D( IList<Polyline2D> group, IList<Polyline2D> dividingGroup, Matrix4D transform,
+			IList<Polyline3D> polylines, IList<bool> isDividing, bool includeDividing )
+		{
+			foreach ( Polyline2D polyline in group )
+			{
+				polylines.Add( aagi( polyline, transform ) );
+				isDividing.Add( false );
+			}
+			if ( !includeDividing || dividingGroup == null )
+				return;
+			foreach ( Polyline2D polyline in dividingGroup )
+			{
+				polylines.Add( aagi( polyline, transform ) );
+				isDividing.Add( true );
+			}
+		}
 	}
 }
