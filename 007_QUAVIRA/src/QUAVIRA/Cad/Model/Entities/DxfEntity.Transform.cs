@@ -1,3 +1,4 @@
+using QUAVIRA.Actions;
 using QUAVIRA.Math;
 
 namespace QUAVIRA.Cad.Model.Entities
