@@ -1488,9 +1488,9 @@ namespace QUAVIRA.Cad.Model.Entities
                 var startTangentNormalFirst = startArcVectorFirst.GetUnit();
                 Vector3D startArcVectorSecond = headStepSecond - secondNormals[0];
                 var headTangentNormalSecond = startArcVectorSecond.GetUnit();
-                Vector3D endArcVectorFirst = firstNormals[^1] - startConvex;
+                Vector3D endArcVectorFirst = firstNormals[firstNormals.Count - 1] - startConvex;
                 var endTangentNormalFirst = endArcVectorFirst.GetUnit();
-                Vector3D endArcVectorSecond = secondNormals[^1] - headConvex;
+                Vector3D endArcVectorSecond = secondNormals[secondNormals.Count - 1] - headConvex;
                 var endTangentNormalSecond = endArcVectorSecond.GetUnit();
 
                 BSplineCurve3D tangentPiFirst = DxfSpline.InterpolateFitPoints(
