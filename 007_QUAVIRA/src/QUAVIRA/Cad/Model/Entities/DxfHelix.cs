@@ -439,13 +439,13 @@ namespace QUAVIRA.Cad.Model.Entities
 					if ( value == StringLookup.GetString( 36929 ) )
 						ReadAcDbHelix( reader, builder );
 					else if ( value == StringLookup.GetString( 36919 ) )
-						ReadEntitySubclass( reader, (EntityBuilder)builder );
+						reader.ReadSubEntity( (EntityBuilder)builder );
 					else if ( value == StringLookup.GetString( 36924 ) )
 						reader.ReadSubEntity( (EntityBuilder)builder );
 					else
 						reader.Read();
 				}
-				else if ( !ReadDxfDataAndInitControl( reader, builder ) )
+				else if ( !ReadCommonGroup( reader, builder ) )
 					reader.Read();
 			}
 		}
@@ -521,7 +521,7 @@ namespace QUAVIRA.Cad.Model.Entities
 				default:
 					// Codes that are not helix codes are handed to the common handler, which
 					// reports whether it consumed the group.
-					return ReadDxfDataAndInitControl( reader, builder );
+					return ReadCommonGroup( reader, builder );
 			}
 			reader.Read();
 			return true;

@@ -536,28 +536,28 @@ namespace QUAVIRA.Cad.Model.Entities
             // fields.
             base.ReadDwgData(reader, context);
             DwgBitReader stream = reader.CurrentStream;
-            version = stream.__n251ae311124a85ad3f275e5f();
-            lightType = (LightType)stream.__nacfed174ab0c127d2c66675f();
-            isOn = stream.__neefe88bc224c114c7f95d5e9();
-            lightColor = stream.__n6e457cfb0df62463a3cd084a();
-            isPlottable = stream.__neefe88bc224c114c7f95d5e9();
-            intensity = stream.__nb4d18634d8e5f16b46d01143();
-            position = stream.__nd480a6d254d3fe2689ecf184();
+            version = stream.ReadBitLong();
+            lightType = (LightType)stream.ReadBitShort();
+            isOn = stream.ReadBit();
+            lightColor = stream.ReadColor();
+            isPlottable = stream.ReadBit();
+            intensity = stream.ReadBitDouble();
+            position = stream.ReadPoint3D();
             // The stream always holds a target point, so Target is never null after this step. The
             // extension record may clear it later.
-            target = new Point3D?(stream.__nd480a6d254d3fe2689ecf184());
-            attenuationType = (AttenuationType)stream.__nacfed174ab0c127d2c66675f();
-            useAttenuationLimits = stream.__neefe88bc224c114c7f95d5e9();
-            attenuationStartLimit = stream.__nb4d18634d8e5f16b46d01143();
-            attenuationEndLimit = stream.__nb4d18634d8e5f16b46d01143();
+            target = new Point3D?(stream.ReadPoint3D());
+            attenuationType = (AttenuationType)stream.ReadBitShort();
+            useAttenuationLimits = stream.ReadBit();
+            attenuationStartLimit = stream.ReadBitDouble();
+            attenuationEndLimit = stream.ReadBitDouble();
             // Unlike DXF, the DWG stream holds these angles as they are kept in memory, with no
             // degree conversion.
-            hotspotAngle = stream.__nb4d18634d8e5f16b46d01143();
-            falloffAngle = stream.__nb4d18634d8e5f16b46d01143();
-            shadowParameters.CastShadows = stream.__neefe88bc224c114c7f95d5e9();
-            shadowParameters.ShadowType = (LightShadowType)(byte)stream.__nacfed174ab0c127d2c66675f();
-            shadowParameters.ShadowMapSize = (ushort)stream.__nacfed174ab0c127d2c66675f();
-            shadowParameters.ShadowMapSoftness = stream.__n8afcc246c8a905005796ada6();
+            hotspotAngle = stream.ReadBitDouble();
+            falloffAngle = stream.ReadBitDouble();
+            shadowParameters.CastShadows = stream.ReadBit();
+            shadowParameters.ShadowType = (LightShadowType)(byte)stream.ReadBitShort();
+            shadowParameters.ShadowMapSize = (ushort)stream.ReadBitShort();
+            shadowParameters.ShadowMapSoftness = stream.ReadByte();
         }
 
         internal override void WriteDwgData(
@@ -568,27 +568,27 @@ namespace QUAVIRA.Cad.Model.Entities
             DwgBitWriter recordWriter = writer.RecordWriter;
             // The DWG field order must match ReadDwgData exactly, since the bit stream has no
             // group codes to realign on.
-            recordWriter.__n2ab15f537629581d7dcbfac8(Version);
-            recordWriter.__n9bea45f96f53c17e89326cc0(Name);
-            recordWriter.__n1dcc335e4b99a1406363cb87((short)LightType);
-            recordWriter.__n2f485ecfcaf45d88f873a621(IsOn);
-            recordWriter.__n210aaa217f3b2ada43e54edb(LightColor);
-            recordWriter.__n2f485ecfcaf45d88f873a621(IsPlottable);
-            recordWriter.__n78fb432bf34dd79d90cad7b0(intensity);
-            recordWriter.__n2d9f148119183ee05de7dffb(Position);
+            recordWriter.WriteBitLong(Version);
+            recordWriter.WriteString(Name);
+            recordWriter.WriteBitShort((short)LightType);
+            recordWriter.WriteBit(IsOn);
+            recordWriter.WriteColor(LightColor);
+            recordWriter.WriteBit(IsPlottable);
+            recordWriter.WriteBitDouble(intensity);
+            recordWriter.WriteBitPoint3D(Position);
             // As in the DXF writer, a missing target is written as the position. The DWG reader
             // always sets a target, so only the extension record can make it null again.
-            recordWriter.__n2d9f148119183ee05de7dffb(target.GetValueOrDefault(Position));
-            recordWriter.__n1dcc335e4b99a1406363cb87((short)attenuationType);
-            recordWriter.__n2f485ecfcaf45d88f873a621(UseAttenuationLimits);
-            recordWriter.__n78fb432bf34dd79d90cad7b0(AttenuationStartLimit);
-            recordWriter.__n78fb432bf34dd79d90cad7b0(AttenuationEndLimit);
-            recordWriter.__n78fb432bf34dd79d90cad7b0(HotspotAngle);
-            recordWriter.__n78fb432bf34dd79d90cad7b0(FalloffAngle);
-            recordWriter.__n2f485ecfcaf45d88f873a621(ShadowParameters.CastShadows);
-            recordWriter.__n1dcc335e4b99a1406363cb87((byte)ShadowParameters.ShadowType);
-            recordWriter.__n1dcc335e4b99a1406363cb87((short)ShadowParameters.ShadowMapSize);
-            recordWriter.__nc59582f9267722e5fe04187e(ShadowParameters.ShadowMapSoftness);
+            recordWriter.WriteBitPoint3D(target.GetValueOrDefault(Position));
+            recordWriter.WriteBitShort((short)attenuationType);
+            recordWriter.WriteBit(UseAttenuationLimits);
+            recordWriter.WriteBitDouble(AttenuationStartLimit);
+            recordWriter.WriteBitDouble(AttenuationEndLimit);
+            recordWriter.WriteBitDouble(HotspotAngle);
+            recordWriter.WriteBitDouble(FalloffAngle);
+            recordWriter.WriteBit(ShadowParameters.CastShadows);
+            recordWriter.WriteBitShort((byte)ShadowParameters.ShadowType);
+            recordWriter.WriteBitShort((short)ShadowParameters.ShadowMapSize);
+            recordWriter.WriteByte(ShadowParameters.ShadowMapSoftness);
         }
         /// <summary>
         /// Loads the extended data.

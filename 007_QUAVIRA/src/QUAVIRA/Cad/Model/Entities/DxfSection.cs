@@ -222,7 +222,7 @@ namespace QUAVIRA.Cad.Model.Entities
 							break;
 					}
 				}
-				else if (!TryReadGroup(a, b))
+				else if (!ReadCommonGroup(a, b))
 				{
 					a.ReadNext();
 				}
@@ -343,7 +343,7 @@ namespace QUAVIRA.Cad.Model.Entities
 				default:
 					// Unknown codes go to the shared handler, which reads on by itself. Returning
 					// here avoids a second ReadNext.
-					return TryReadGroup(a, b);
+					return ReadCommonGroup(a, b);
 				// The 92 and 93 counts are skipped on read. Each 11 or 12 group adds one point, so
 				// the lists end up as long as the groups present.
 				case 92:

@@ -300,7 +300,7 @@ public abstract class DxfUnderlayReference : DxfEntity
                     reader.Skip();
                 }
             }
-            else if (!ReadDxfCommonCode(reader, builder))
+            else if (!ReadCommonGroup(reader, builder))
             {
                 reader.Skip();
             }
@@ -382,7 +382,7 @@ public abstract class DxfUnderlayReference : DxfEntity
                     break;
                 }
             default:
-                return ReadDxfCommonCode(reader, builder);
+                return ReadCommonGroup(reader, builder);
         }
         if (!result)
         {

@@ -188,14 +188,14 @@ namespace QUAVIRA.Cad.Model.Entities
             DwgBitReader bitReader = reader.CurrentStream;
             // The native record has no tags, so values are read purely by position: the four
             // doubles then the two flags, in this exact order.
-            draftAngle = bitReader.__nb4d18634d8e5f16b46d01143();
-            draftStartDistance = bitReader.__nb4d18634d8e5f16b46d01143();
-            draftEndDistance = bitReader.__nb4d18634d8e5f16b46d01143();
-            twistAngle = bitReader.__nb4d18634d8e5f16b46d01143();
+            draftAngle = bitReader.ReadBitDouble();
+            draftStartDistance = bitReader.ReadBitDouble();
+            draftEndDistance = bitReader.ReadBitDouble();
+            twistAngle = bitReader.ReadBitDouble();
             // Twist is read after both distances here, unlike the code order of the exchange
             // format; WriteDwg must keep this same sequence or every later field shifts.
-            isSolid = bitReader.__neefe88bc224c114c7f95d5e9();
-            isCloseToAxis = bitReader.__neefe88bc224c114c7f95d5e9();
+            isSolid = bitReader.ReadBit();
+            isCloseToAxis = bitReader.ReadBit();
         }
 
         internal void WriteDwg(DwgEntityWriter writer)
@@ -203,12 +203,12 @@ namespace QUAVIRA.Cad.Model.Entities
             DwgBitWriter bitWriter = writer.RecordWriter;
             // Order must match ReadDwg field for field; angles are written in radians as held,
             // with no degree conversion in this format.
-            bitWriter.__n78fb432bf34dd79d90cad7b0(draftAngle);
-            bitWriter.__n78fb432bf34dd79d90cad7b0(draftStartDistance);
-            bitWriter.__n78fb432bf34dd79d90cad7b0(draftEndDistance);
-            bitWriter.__n78fb432bf34dd79d90cad7b0(twistAngle);
-            bitWriter.__n2f485ecfcaf45d88f873a621(isSolid);
-            bitWriter.__n2f485ecfcaf45d88f873a621(isCloseToAxis);
+            bitWriter.WriteBitDouble(draftAngle);
+            bitWriter.WriteBitDouble(draftStartDistance);
+            bitWriter.WriteBitDouble(draftEndDistance);
+            bitWriter.WriteBitDouble(twistAngle);
+            bitWriter.WriteBit(isSolid);
+            bitWriter.WriteBit(isCloseToAxis);
         }
 
         internal class IntPair

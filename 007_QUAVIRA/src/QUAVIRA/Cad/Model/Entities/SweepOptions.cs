@@ -535,7 +535,7 @@ namespace QUAVIRA.Cad.Model.Entities
             _basePointSet = bitReader.ReadBit();
             // The twist reference vector sits between the base point flag and the two computed
             // flags in the stream, not at the end as in DXF.
-            _twistReferenceVector = bitReader.Read3BitDouble();
+            _twistReferenceVector = bitReader.ReadVector3D();
             _sweepEntityTransformComputed = bitReader.ReadBit();
             _pathEntityTransformComputed = bitReader.ReadBit();
             _sweepEntityTransform = DwgPrimitiveCodec.ReadMatrix4D(bitReader);
@@ -560,7 +560,7 @@ namespace QUAVIRA.Cad.Model.Entities
             bitWriter.WriteBit(_align);
             bitWriter.WriteBit(_bank);
             bitWriter.WriteBit(_basePointSet);
-            bitWriter.Write3BitDouble(_twistReferenceVector);
+            bitWriter.WriteVector3D(_twistReferenceVector);
             bitWriter.WriteBit(_sweepEntityTransformComputed);
             bitWriter.WriteBit(_pathEntityTransformComputed);
             DwgPrimitiveCodec.WriteMatrix4D(bitWriter, _sweepEntityTransform);
