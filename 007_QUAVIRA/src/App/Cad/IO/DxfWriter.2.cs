@@ -21,7 +21,7 @@ public partial class DxfWriter {
 			WriteValue(75, (object)(short)polyline.SplineType);
 		}
 
-		polyline.WriteAdditionalData(this);
+		polyline.WriteCustomData(this);
 
 		// An empty control point list writes no control vertices at all. The fit points are still
 		// written.
@@ -72,7 +72,7 @@ public partial class DxfWriter {
 		}
 
 		WriteExtrusionIfNotDefault(polyline.ZAxis);
-		polyline.WriteAdditionalData(this);
+		polyline.WriteCustomData(this);
 
 		foreach (QUAVIRA.Cad.Model.Entities.DxfVertex2D vertex in polyline.Vertices) {
 			WriteVertex2D(vertex, vertex.InternalFlags);
@@ -112,7 +112,7 @@ public partial class DxfWriter {
 		}
 
 		WriteExtrusionIfNotDefault(polyline.ZAxis);
-		polyline.WriteAdditionalData(this);
+		polyline.WriteCustomData(this);
 
 		if (polyline.ControlPoints.Count > 0) {
 			QUAVIRA.Cad.Model.Entities.DxfVertex2D firstControlPoint = polyline.ControlPoints[0];
@@ -152,7 +152,7 @@ public partial class DxfWriter {
 			WriteValue(72, (object)(short)mesh.NVertexCount);
 		}
 
-		mesh.WriteAdditionalData(this);
+		mesh.WriteCustomData(this);
 
 		foreach (QUAVIRA.Cad.Model.Entities.DxfVertex3D vertex in mesh.Vertices) {
 			WriteMeshVertex(vertex, QUAVIRA.Cad.Model.Entities.VertexFlags.PolygonMeshVertex);
@@ -192,7 +192,7 @@ public partial class DxfWriter {
 			WriteValue(75, (object)(short)mesh.SplineType);
 		}
 
-		mesh.WriteAdditionalData(this);
+		mesh.WriteCustomData(this);
 		bool hasControlPoints = mesh.ControlPoints.Count > 0;
 
 		if (hasControlPoints) {
@@ -242,7 +242,7 @@ public partial class DxfWriter {
 			WriteValue(72, (object)(short)mesh.Faces.Count);
 		}
 
-		mesh.WriteAdditionalData(this);
+		mesh.WriteCustomData(this);
 		System.Collections.Generic.IList<QUAVIRA.Cad.Model.Entities.DxfVertex3D> vertices = mesh.Vertices;
 		int vertexIndex = 0;
 

@@ -110,7 +110,7 @@ internal class PolyfaceMeshLinks : EntityBuilder
 		{
 			DxfSequenceEnd seqEnd = context.GetHandledObject<DxfSequenceEnd>(sequenceEndHandle);
 			if (seqEnd != null)
-				((DxfPolylineBase)polyMesh).SequenceEnd = seqEnd;
+				((DxfPolylineBase)polyMesh).SeqEnd = seqEnd;
 		}
 	}
 
@@ -581,7 +581,7 @@ internal class Polyline2DLinks : EntityBuilder
 		{
 			DxfSequenceEnd seqEnd = context.GetHandledObject<DxfSequenceEnd>(sequenceEndHandle);
 			if (seqEnd != null)
-				poly2DBase.SequenceEnd = seqEnd;
+				poly2DBase.SeqEnd = seqEnd;
 		}
 	}
 
@@ -722,7 +722,7 @@ internal class Polyline3DLinks : EntityBuilder
 		{
 			DxfSequenceEnd seqEnd = context.GetHandledObject<DxfSequenceEnd>(sequenceEndHandle);
 			if (seqEnd != null)
-				poly3DBase.SequenceEnd = seqEnd;
+				poly3DBase.SeqEnd = seqEnd;
 		}
 	}
 

@@ -647,7 +647,7 @@ namespace QUAVIRA.Cad.IO.Builders
             {
                 DxfSequenceEnd seqend = builder.GetHandledObject<DxfSequenceEnd>(seqendHandle);
                 if (seqend != null)
-                    insert.Seqend = seqend;
+                    insert.SeqEnd = seqend;
             }
         }
     }

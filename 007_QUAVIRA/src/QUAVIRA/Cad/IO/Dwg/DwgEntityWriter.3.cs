@@ -760,7 +760,7 @@ internal partial class DwgEntityWriter :
       }
       nextEntity = null;
       WriteAttribute( (DxfAttribute)attribute );
-      WriteSequenceEnd( insert.SeqendAttributeCollection );
+      WriteSequenceEnd( insert.SeqEnd );
       previousEntity = savedPrevious;
       nextEntity = savedNext;
       SetCurrentObject( null );
@@ -839,7 +839,7 @@ internal partial class DwgEntityWriter :
                writer.WriteHardOwner( insertBase.Attributes[i] );
             }
          }
-         writer.WriteHardOwner( insertBase.SeqendAttributeCollection );
+         writer.WriteHardOwner( insertBase.SeqEnd );
       }
    }
 

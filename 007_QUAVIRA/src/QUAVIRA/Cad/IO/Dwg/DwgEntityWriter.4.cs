@@ -136,7 +136,7 @@ namespace QUAVIRA.Cad.IO.Dwg
 
     public void Visit(DxfMLeader entity)
     {
-      entity.WriteEntityData(this, false);
+      entity.WriteDwgData(this, false);
       WriteObjectRecord(entity);
     }
 

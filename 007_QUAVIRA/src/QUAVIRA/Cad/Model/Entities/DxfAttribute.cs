@@ -60,5 +60,15 @@ namespace QUAVIRA.Cad.Model.Entities
 		}
 
 		Point3D? attributeAlignmentPoint_;
+
+		/// <summary>
+		/// Makes the first of the attribute's scale-specific context data the default one.
+		/// </summary>
+		internal void SetDefaultAsAnnotative()
+		{
+			QUAVIRA.Cad.Model.Objects.DxfDictionary dictionary = QUAVIRA.Cad.Model.Objects.Annotations.DxfAnnotationScaleObjectContextData.GetScaleSpecificContextDataDictionary( this, false );
+			if ( dictionary != null && dictionary.Entries.Count > 0 )
+				( (QUAVIRA.Cad.Model.Objects.Annotations.DxfAnnotationScaleObjectContextData)dictionary.Entries[0].Value ).IsDefault = true;
+		}
 	}
 }

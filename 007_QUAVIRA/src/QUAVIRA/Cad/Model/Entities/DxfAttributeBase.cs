@@ -8,11 +8,11 @@ namespace QUAVIRA.Cad.Model.Entities
 	public abstract partial class DxfAttributeBase : DxfText
 	{
 		/// <summary>
-		/// Extended data of a multiline attribute.
+		/// The extended data written (with the registered application) after the multiline
+		/// text of an annotative attribute in a DWG file. None is known to this library, so
+		/// the data is empty.
 		/// </summary>
-		public partial class MtextExtendedData
-		{
-		}
+		internal static readonly byte[] MtextExtendedData = new byte[0];
 
 		/// <summary>
 		/// Gets or sets the attribute flags.

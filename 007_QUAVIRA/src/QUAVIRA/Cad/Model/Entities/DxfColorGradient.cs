@@ -13,6 +13,11 @@ namespace QUAVIRA.Cad.Model.Entities {
 		#region Construction
 
 		/// <summary>
+		/// A gradient that is off and has no colours, written where a hatch has none.
+		/// </summary>
+		public static readonly DxfColorGradient Empty = new DxfColorGradient();
+
+		/// <summary>
 		/// Creates an empty DxfColorGradient.
 		/// </summary>
 		public DxfColorGradient() {

@@ -14,5 +14,14 @@ namespace QUAVIRA.Cad.Model.Entities
 		{
 			return reader.TryReadCommonGroup( (EntityBuilder)builder );
 		}
+
+		/// <summary>
+		/// Writes DXF groups of the entity that follow its standard ones (before any entities
+		/// that belong to it, such as attributes or vertices); an entity has none unless a
+		/// derived class writes some.
+		/// </summary>
+		internal virtual void WriteCustomData( DxfWriter writer )
+		{
+		}
 	}
 }

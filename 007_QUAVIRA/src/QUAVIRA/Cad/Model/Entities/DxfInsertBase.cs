@@ -17,6 +17,15 @@ namespace QUAVIRA.Cad.Model.Entities
 		}
 
 		/// <summary>
+		/// The entity that ends the attributes that follow the reference in a file.
+		/// </summary>
+		public DxfSequenceEnd SeqEnd
+		{
+			get => seqEnd_;
+			set => seqEnd_ = value;
+		}
+
+		/// <summary>
 		/// Gets or sets the block.
 		/// </summary>
 		public DxfBlock Block
@@ -81,5 +90,7 @@ namespace QUAVIRA.Cad.Model.Entities
 		double rotation_;
 		Vector3D scaleFactor_ = new Vector3D( 1, 1, 1 );
 		Vector3D zAxis_ = Vector3D.ZAxis;
+
+		DxfSequenceEnd seqEnd_;
 	}
 }

@@ -33,6 +33,15 @@ namespace QUAVIRA.Cad.Model.Entities
 		}
 
 		/// <summary>
+		/// Constructor taking the colour and the end points in the XY plane.
+		/// </summary>
+		public DxfLine( EntityColor color, Point2D start, Point2D end )
+			: this( start, end )
+		{
+			Color = color;
+		}
+
+		/// <summary>
 		/// The line, and with a thickness the copy moved along <see cref="ZAxis"/> and the lines
 		/// joining the two.
 		/// </summary>

@@ -17,10 +17,20 @@ namespace QUAVIRA.Cad.Model.Entities
 		/// <summary>
 		/// Gets or sets the sequence end.
 		/// </summary>
-		public DxfSequenceEnd SequenceEnd
+		public DxfSequenceEnd SeqEnd
 		{
 			get => sequenceEnd_;
 			set => sequenceEnd_ = value;
+		}
+
+		/// <summary>
+		/// Whether the line type runs on across the vertices (the Plinegen flag of
+		/// <see cref="Flags"/>).
+		/// </summary>
+		public bool Plinegen
+		{
+			get => ( flags_ & PolylineFlags.Plinegen ) != 0;
+			set => flags_ = value ? flags_ | PolylineFlags.Plinegen : flags_ & ~PolylineFlags.Plinegen;
 		}
 
 		/// <summary>

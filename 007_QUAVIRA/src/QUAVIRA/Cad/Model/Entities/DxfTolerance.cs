@@ -9,6 +9,21 @@ namespace QUAVIRA.Cad.Model.Entities
 	public partial class DxfTolerance : DxfEntity
 	{
 		/// <summary>
+		/// Constructor.
+		/// </summary>
+		public DxfTolerance()
+		{
+		}
+
+		/// <summary>
+		/// Constructor taking the model, whose current dimension style the tolerance takes.
+		/// </summary>
+		public DxfTolerance( DxfModel model )
+		{
+			dimensionStyle_ = model.CurrentDimensionStyle;
+		}
+
+		/// <summary>
 		/// Gets or sets the dimension style.
 		/// </summary>
 		public DxfDimensionStyle DimensionStyle

@@ -27,5 +27,16 @@ namespace QUAVIRA.Cad.Model.Objects.Annotations
 			}
 			return clone;
 		}
+
+		/// <summary>
+		/// The context data of the attribute's multiline text, for a multiline attribute.
+		/// </summary>
+		public DxfMTextObjectContextData Mtext
+		{
+			get => mtext_;
+			set => mtext_ = value;
+		}
+
+		DxfMTextObjectContextData mtext_;
 	}
 }
