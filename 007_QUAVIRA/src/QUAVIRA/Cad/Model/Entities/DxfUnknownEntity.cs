@@ -10,8 +10,18 @@ namespace QUAVIRA.Cad.Model.Entities
 		/// </summary>
 		public override void Accept( IEntityVisitor visitor )
 		{
-			visitor.Visit( this );
+			// The visitors have no case for an entity whose type this library doesn't know.
 		}
+
+		/// <summary>
+		/// The type name of the entity's class as the file gave it.
+		/// </summary>
+		public override string EntityType => Class == null ? string.Empty : Class.DxfName;
+
+		/// <summary>
+		/// The subclass name of the entity's class as the file gave it.
+		/// </summary>
+		public override string AcClass => Class == null ? string.Empty : Class.CPlusPlusClassName;
 
 		/// <summary>
 		/// Creates a deep copy of this entity.

@@ -8,6 +8,16 @@ namespace QUAVIRA.Cad.Model.Objects
 	public partial class DxfCellStyleMap : DxfObject
 	{
 		/// <summary>
+		/// The object type name.
+		/// </summary>
+		public override string ObjectType => "CELLSTYLEMAP";
+
+		/// <summary>
+		/// The subclass marker.
+		/// </summary>
+		public override string AcClass => "AcDbCellStyleMap";
+
+		/// <summary>
 		/// Gets the cell styles.
 		/// </summary>
 		public List<DxfTableCellStyle> CellStyles

@@ -9,6 +9,16 @@ namespace QUAVIRA.Cad.Model.Objects
 	public partial class DxfFormattedTableData : DxfLinkedTableData
 	{
 		/// <summary>
+		/// The object type name.
+		/// </summary>
+		public override string ObjectType => "FORMATTEDTABLEDATA";
+
+		/// <summary>
+		/// The subclass marker.
+		/// </summary>
+		public override string AcClass => "AcDbFormattedTableData";
+
+		/// <summary>
 		/// Gets or sets the cell style overrides.
 		/// </summary>
 		public DxfTableCellStyle CellStyleOverrides

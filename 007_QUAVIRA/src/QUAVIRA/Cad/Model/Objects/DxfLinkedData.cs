@@ -6,6 +6,16 @@ namespace QUAVIRA.Cad.Model.Objects
 	public partial class DxfLinkedData : DxfObject
 	{
 		/// <summary>
+		/// The object type name.
+		/// </summary>
+		public override string ObjectType => "LINKEDDATA";
+
+		/// <summary>
+		/// The subclass marker.
+		/// </summary>
+		public override string AcClass => "AcDbLinkedData";
+
+		/// <summary>
 		/// Gets or sets the description.
 		/// </summary>
 		public string Description

@@ -9,6 +9,16 @@ namespace QUAVIRA.Cad.Model.Objects
 	public partial class DxfLinkedTableData : DxfLinkedData
 	{
 		/// <summary>
+		/// The object type name.
+		/// </summary>
+		public override string ObjectType => "LINKEDTABLEDATA";
+
+		/// <summary>
+		/// The subclass marker.
+		/// </summary>
+		public override string AcClass => "AcDbLinkedTableData";
+
+		/// <summary>
 		/// Gets the columns.
 		/// </summary>
 		public List<DxfTableColumn> Columns

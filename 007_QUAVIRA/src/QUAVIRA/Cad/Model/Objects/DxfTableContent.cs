@@ -6,6 +6,16 @@ namespace QUAVIRA.Cad.Model.Objects
 	public partial class DxfTableContent : DxfFormattedTableData
 	{
 		/// <summary>
+		/// The object type name.
+		/// </summary>
+		public override string ObjectType => "TABLECONTENT";
+
+		/// <summary>
+		/// The subclass marker.
+		/// </summary>
+		public override string AcClass => "AcDbTableContent";
+
+		/// <summary>
 		/// Gets or sets the column count.
 		/// </summary>
 		public int ColumnCount

@@ -6,6 +6,16 @@ namespace QUAVIRA.Cad.Model.Objects
 	public partial class DxfTableGeometry : DxfObject
 	{
 		/// <summary>
+		/// The object type name.
+		/// </summary>
+		public override string ObjectType => "TABLEGEOMETRY";
+
+		/// <summary>
+		/// The subclass marker.
+		/// </summary>
+		public override string AcClass => "AcDbTableGeometry";
+
+		/// <summary>
 		/// Lets <paramref name="visitor"/> visit this object.
 		/// </summary>
 		public override void Accept( IObjectVisitor visitor )

@@ -6,6 +6,16 @@ namespace QUAVIRA.Cad.Model.Objects.Annotations
 	public partial class DxfBlockReferenceObjectContextData : DxfAnnotationScaleObjectContextData
 	{
 		/// <summary>
+		/// The object type name.
+		/// </summary>
+		public override string ObjectType => "ACDB_BLKREFOBJECTCONTEXTDATA_CLASS";
+
+		/// <summary>
+		/// The subclass marker.
+		/// </summary>
+		public override string AcClass => "AcDbBlkrefObjectContextData";
+
+		/// <summary>
 		/// Lets <paramref name="visitor"/> visit this object.
 		/// </summary>
 		public override void Accept( IObjectVisitor visitor )

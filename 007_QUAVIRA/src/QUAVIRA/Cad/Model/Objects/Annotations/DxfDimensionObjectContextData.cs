@@ -11,6 +11,16 @@ namespace QUAVIRA.Cad.Model.Objects.Annotations
 		public partial class Aligned : DxfDimensionObjectContextData
 		{
 			/// <summary>
+			/// The object type name.
+			/// </summary>
+			public override string ObjectType => "ACDB_ALDIMOBJECTCONTEXTDATA_CLASS";
+
+			/// <summary>
+			/// The subclass marker.
+			/// </summary>
+			public override string AcClass => "AcDbAlignedDimensionObjectContextData";
+
+			/// <summary>
 			/// Lets <paramref name="visitor"/> visit this object.
 			/// </summary>
 			public override void Accept( IObjectVisitor visitor )
@@ -39,6 +49,16 @@ namespace QUAVIRA.Cad.Model.Objects.Annotations
 		/// </summary>
 		public partial class Angular : DxfDimensionObjectContextData
 		{
+			/// <summary>
+			/// The object type name.
+			/// </summary>
+			public override string ObjectType => "ACDB_ANGDIMOBJECTCONTEXTDATA_CLASS";
+
+			/// <summary>
+			/// The subclass marker.
+			/// </summary>
+			public override string AcClass => "AcDbAngularDimensionObjectContextData";
+
 			/// <summary>
 			/// Lets <paramref name="visitor"/> visit this object.
 			/// </summary>
@@ -69,6 +89,16 @@ namespace QUAVIRA.Cad.Model.Objects.Annotations
 		public partial class Diametric : DxfDimensionObjectContextData
 		{
 			/// <summary>
+			/// The object type name.
+			/// </summary>
+			public override string ObjectType => "ACDB_DMDIMOBJECTCONTEXTDATA_CLASS";
+
+			/// <summary>
+			/// The subclass marker.
+			/// </summary>
+			public override string AcClass => "AcDbDiametricDimensionObjectContextData";
+
+			/// <summary>
 			/// Lets <paramref name="visitor"/> visit this object.
 			/// </summary>
 			public override void Accept( IObjectVisitor visitor )
@@ -98,6 +128,16 @@ namespace QUAVIRA.Cad.Model.Objects.Annotations
 		public partial class Ordinate : DxfDimensionObjectContextData
 		{
 			/// <summary>
+			/// The object type name.
+			/// </summary>
+			public override string ObjectType => "ACDB_ORDDIMOBJECTCONTEXTDATA_CLASS";
+
+			/// <summary>
+			/// The subclass marker.
+			/// </summary>
+			public override string AcClass => "AcDbOrdinateDimensionObjectContextData";
+
+			/// <summary>
 			/// Lets <paramref name="visitor"/> visit this object.
 			/// </summary>
 			public override void Accept( IObjectVisitor visitor )
@@ -126,6 +166,16 @@ namespace QUAVIRA.Cad.Model.Objects.Annotations
 		/// </summary>
 		public partial class Radial : DxfDimensionObjectContextData
 		{
+			/// <summary>
+			/// The object type name.
+			/// </summary>
+			public override string ObjectType => "ACDB_RADIMOBJECTCONTEXTDATA_CLASS";
+
+			/// <summary>
+			/// The subclass marker.
+			/// </summary>
+			public override string AcClass => "AcDbRadialDimensionObjectContextData";
+
 			/// <summary>
 			/// Lets <paramref name="visitor"/> visit this object.
 			/// </summary>

@@ -6,6 +6,16 @@ namespace QUAVIRA.Cad.Model.Objects.Annotations
 	public partial class DxfMTextObjectContextData : DxfAnnotationScaleObjectContextData
 	{
 		/// <summary>
+		/// The object type name.
+		/// </summary>
+		public override string ObjectType => "ACDB_MTEXTOBJECTCONTEXTDATA_CLASS";
+
+		/// <summary>
+		/// The subclass marker.
+		/// </summary>
+		public override string AcClass => "AcDbMTextObjectContextData";
+
+		/// <summary>
 		/// Lets <paramref name="visitor"/> visit this object.
 		/// </summary>
 		public override void Accept( IObjectVisitor visitor )

@@ -35,6 +35,7 @@ namespace QUAVIRA.Cad.Model.Objects.DynamicBlock
 		public DxfHandledObjectCollection<DxfHandledObject> AttachedEntities
 		{
 			get => attachedEntities_;
+			set => attachedEntities_ = value;
 		}
 
 		/// <summary>
@@ -58,7 +59,7 @@ namespace QUAVIRA.Cad.Model.Objects.DynamicBlock
 		}
 
 		DxfEvalGraph.GraphNodeId[] attachedElements_;
-		readonly DxfHandledObjectCollection<DxfHandledObject> attachedEntities_ = new DxfHandledObjectCollection<DxfHandledObject>( (DxfObjectReference)null );
+		DxfHandledObjectCollection<DxfHandledObject> attachedEntities_ = new DxfHandledObjectCollection<DxfHandledObject>( (DxfObjectReference)null );
 		Point3D position_;
 	}
 }

@@ -103,6 +103,7 @@ namespace QUAVIRA.Cad.Model.Objects.DynamicBlock
 		public DxfHandledObjectCollection<DxfHandledObject> RotateSelection
 		{
 			get => rotateSelection_;
+			set => rotateSelection_ = value;
 		}
 
 		/// <summary>
@@ -175,7 +176,7 @@ namespace QUAVIRA.Cad.Model.Objects.DynamicBlock
 		double angleOffset_;
 		double distanceCoefficient_;
 		Point2D[] frame_;
-		readonly DxfHandledObjectCollection<DxfHandledObject> rotateSelection_ = new DxfHandledObjectCollection<DxfHandledObject>( (DxfObjectReference)null );
+		DxfHandledObjectCollection<DxfHandledObject> rotateSelection_ = new DxfHandledObjectCollection<DxfHandledObject>( (DxfObjectReference)null );
 		DxfEvalGraph.GraphNodeId[] selectionSet2_;
 		DxfBlockPolarStretchAction.StretchEntity[] stretchEntities_;
 		DxfBlockPolarStretchAction.StretchNode[] stretchNodes_;

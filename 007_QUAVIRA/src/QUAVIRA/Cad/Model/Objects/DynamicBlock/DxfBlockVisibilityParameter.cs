@@ -20,6 +20,7 @@ namespace QUAVIRA.Cad.Model.Objects.DynamicBlock
 		public DxfHandledObjectCollection<DxfHandledObject> HandleSet
 		{
 			get => handleSet_;
+			set => handleSet_ = value;
 		}
 
 		/// <summary>
@@ -96,7 +97,7 @@ namespace QUAVIRA.Cad.Model.Objects.DynamicBlock
 		}
 
 		string description_;
-		readonly DxfHandledObjectCollection<DxfHandledObject> handleSet_ = new DxfHandledObjectCollection<DxfHandledObject>( (DxfObjectReference)null );
+		DxfHandledObjectCollection<DxfHandledObject> handleSet_ = new DxfHandledObjectCollection<DxfHandledObject>( (DxfObjectReference)null );
 		string labelText_;
 		bool unknownFlag_;
 		bool unknownFlag2_;

@@ -30,7 +30,7 @@ namespace QUAVIRA.Cad.Model.Objects.DynamicBlock
 			/// <summary>
 			/// Gets or sets the expression.
 			/// </summary>
-			public DxfEvalGraphExpression Expression
+			public DxfObject Expression
 			{
 				get => expression_;
 				set => expression_ = value;
@@ -81,7 +81,7 @@ namespace QUAVIRA.Cad.Model.Objects.DynamicBlock
 				set => lastOutgoingEdge_ = value;
 			}
 
-			DxfEvalGraphExpression expression_;
+			DxfObject expression_;
 			int firstIncomingEdge_;
 			int firstOutgoingEdge_;
 			DxfEvalGraph.GraphNodeId id_;

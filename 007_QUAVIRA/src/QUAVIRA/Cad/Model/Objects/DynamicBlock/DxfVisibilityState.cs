@@ -22,6 +22,7 @@ namespace QUAVIRA.Cad.Model.Objects.DynamicBlock
 		public List<DxfHandledObject> SelectionSet1
 		{
 			get => selectionSet1_;
+			set => selectionSet1_ = value;
 		}
 
 		/// <summary>
@@ -30,10 +31,11 @@ namespace QUAVIRA.Cad.Model.Objects.DynamicBlock
 		public List<DxfHandledObject> SelectionSet2
 		{
 			get => selectionSet2_;
+			set => selectionSet2_ = value;
 		}
 
 		string name_;
-		readonly List<DxfHandledObject> selectionSet1_ = new List<DxfHandledObject>();
-		readonly List<DxfHandledObject> selectionSet2_ = new List<DxfHandledObject>();
+		List<DxfHandledObject> selectionSet1_ = new List<DxfHandledObject>();
+		List<DxfHandledObject> selectionSet2_ = new List<DxfHandledObject>();
 	}
 }

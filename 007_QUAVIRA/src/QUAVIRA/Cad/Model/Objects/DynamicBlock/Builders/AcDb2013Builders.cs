@@ -649,6 +649,12 @@ namespace QUAVIRA.Cad.Model.Objects.DynamicBlock.Builders
 	{
 		private ulong[] nodeExpressionHandles;
 
+		/// <summary>
+		/// The parameter whose graph this is, when the graph is read as part of it; its
+		/// references are then resolved with the parameter's.
+		/// </summary>
+		public DxfBlockParameter BlockParameter { get; set; }
+
 		public ulong[] NodeExpressionHandles
 		{
 			get
