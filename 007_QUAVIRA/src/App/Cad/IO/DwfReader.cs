@@ -1033,7 +1033,7 @@ namespace QUAVIRA.Cad.IO
 			var path = new DxfBlock(CreateBlockName("Path_vbp", pathId));
 			model.Blocks.Add(path);
 			Point2D point2D = TransformPoint(streamReader.ReadIntPoint());
-			path.BasePoint = (Vector3D)(Point3D)point2D;
+			path.BasePoint = (Point3D)point2D;
 			var colorCount = streamReader.ReadUInt32();
 			blockInstances[pathId] = new DwfBlockInstance(pathId, path, colorCount);
 			IList<DxfEntity> oldEntities = entities;

@@ -1025,7 +1025,7 @@ namespace QUAVIRA.Cad.IO
         {
             // A new links object is built for every group so that deferred callbacks (348, 361)
             // capture this viewport.
-            ViewportLinks links = new ViewportLinks();
+            ViewportBinder links = new ViewportBinder();
             links.Viewport = viewport;
             Point3D point3;
             Point2D point2;
@@ -1274,7 +1274,7 @@ namespace QUAVIRA.Cad.IO
                     // not a UCS, leaves the current Ucs unchanged without any message.
                     if (handle != 0ul)
                     {
-                        DxfUcs ucs = GetObjectByHandle<DxfUcs>(handle);
+                        DxfUcs ucs = FindHandledObject2<DxfUcs>(handle);
                         if (ucs != null)
                         {
                             viewport.Ucs = ucs;
@@ -1312,10 +1312,10 @@ namespace QUAVIRA.Cad.IO
                 case 348:
                     // Visual style and sun are resolved after the whole document is read, through
                     // callbacks on the links object captured for this viewport.
-                    documentBuilder.AddReferenceResolution((ulong)tagReader.Value, links.SetVisualStyle);
+                    documentBuilder.AddReferenceResolution((ulong)tagReader.Value, links.AssignVisualStyle);
                     break;
                 case 361:
-                    documentBuilder.AddReferenceResolution((ulong)tagReader.Value, links.SetSun);
+                    documentBuilder.AddReferenceResolution((ulong)tagReader.Value, links.AssignSun);
                     break;
                 default:
                     return TryReadCommonGroup(builder);

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Collections.Generic;
 using QUAVIRA.Cad.Base;
 using QUAVIRA.Cad.Model;
 using QUAVIRA.Cad.Model.Entities;

@@ -12,7 +12,6 @@ using QUAVIRA.Cad.Model;
 using QUAVIRA.Cad.Model.Entities;
 using QUAVIRA.Cad.Model.InventorDrawing;
 using QUAVIRA.Cad.Model.Objects;
-using QUAVIRA.Cad.Model.RasterImages;
 using QUAVIRA.Collections;
 using QUAVIRA.IO;
 using QUAVIRA.Math;

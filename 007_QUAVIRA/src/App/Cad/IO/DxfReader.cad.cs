@@ -6,11 +6,9 @@ using QUAVIRA;
 using QUAVIRA.Cad.Base;
 using QUAVIRA.Cad.IO.Builders;
 using QUAVIRA.Cad.Model;
-using QUAVIRA.Cad.Model.DgnReferences;
 using QUAVIRA.Cad.Model.Entities;
 using QUAVIRA.Cad.Model.InventorDrawing;
 using QUAVIRA.Cad.Model.Objects;
-using QUAVIRA.Cad.Model.Sheets;
 using QUAVIRA.Cad.Model.Tables;
 using QUAVIRA.IO;
 using QUAVIRA.Math;
@@ -604,9 +602,9 @@ namespace QUAVIRA.Cad.IO
             // Unexpected tags are only reported as warnings, and reading continues; the file line
             // number is added to help find the tag.
             var message = new DxfMessage(DxfStatus.DxfDiscardedUnexpectedGroupCode, Severity.Warning,
-                StringTable.DxfUnexpectedGroupCode, tagReader.GroupCode);
-            message.Parameters.Add(StringTable.DxfUnexpectedGroupCodeValue, tagReader.Value);
-            message.Parameters.Add(StringTable.DxfFileLineNumber, context.Location);
+                Strings.DxfUnexpectedGroupCode, tagReader.GroupCode);
+            message.Parameters.Add(Strings.DxfUnexpectedGroupCodeValue, tagReader.Value);
+            message.Parameters.Add(Strings.DxfFileLineNumber, context.Location);
             messages.Add(message);
         }
         

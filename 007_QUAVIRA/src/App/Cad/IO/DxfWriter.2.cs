@@ -8,7 +8,7 @@ public partial class DxfWriter {
 	/// treats as the curve.
 	/// </summary>
 	private void WritePolyline3DSpline(QUAVIRA.Cad.Model.Entities.DxfPolyline3DSpline polyline) {
-		WriteCommonEntityData(polyline);
+		WriteEntityCommon(polyline);
 		WriteSubclassMarker(global::StringLookup.GetString(103433));
 		WriteValue(66, (object)(short)1);
 		// Bits 8 (3D polyline) and 4 (spline-fit) are always set on top of the stored flags, so a
@@ -50,7 +50,7 @@ public partial class DxfWriter {
 	/// own stored flags.
 	/// </summary>
 	private void WritePolyline2D(QUAVIRA.Cad.Model.Entities.DxfPolyline2D polyline) {
-		WriteCommonEntityData(polyline);
+		WriteEntityCommon(polyline);
 		WriteSubclassMarker(global::StringLookup.GetString(103930));
 		WriteValue(66, (object)(short)1);
 		WriteValue(70, (object)(short)polyline.Flags);
@@ -87,7 +87,7 @@ public partial class DxfWriter {
 	/// spline bit.
 	/// </summary>
 	private void WritePolyline2DSpline(QUAVIRA.Cad.Model.Entities.DxfPolyline2DSpline polyline) {
-		WriteCommonEntityData(polyline);
+		WriteEntityCommon(polyline);
 		WriteSubclassMarker(global::StringLookup.GetString(103915));
 		WriteValue(66, (object)(short)1);
 		WriteValue(70, (object)(short)polyline.Flags);
@@ -136,7 +136,7 @@ public partial class DxfWriter {
 	/// vertex list is split into rows.
 	/// </summary>
 	private void WritePolygonMesh(QUAVIRA.Cad.Model.Entities.DxfPolygonMesh mesh) {
-		WriteCommonEntityData(mesh);
+		WriteEntityCommon(mesh);
 		WriteSubclassMarker(global::StringLookup.GetString(103900));
 		WriteValue(66, (object)(short)1);
 		// Bit 16 marks a polygon mesh and is always forced on.
@@ -166,7 +166,7 @@ public partial class DxfWriter {
 	/// remaining-controls order as the spline polylines.
 	/// </summary>
 	private void WritePolygonSplineMesh(QUAVIRA.Cad.Model.Entities.DxfPolygonSplineMesh mesh) {
-		WriteCommonEntityData(mesh);
+		WriteEntityCommon(mesh);
 		WriteSubclassMarker(global::StringLookup.GetString(103884));
 		WriteValue(66, (object)(short)1);
 		// The value 20 is 16 (polygon mesh) plus 4 (spline-fit), combined with the stored flags.
@@ -226,7 +226,7 @@ public partial class DxfWriter {
 	/// Faces refer to vertices by position, so the vertices must come first.
 	/// </summary>
 	private void WritePolyfaceMesh(QUAVIRA.Cad.Model.Entities.DxfPolyfaceMesh mesh) {
-		WriteCommonEntityData(mesh);
+		WriteEntityCommon(mesh);
 		WriteSubclassMarker(global::StringLookup.GetString(103868));
 		WriteValue(66, (object)(short)1);
 		// Bit 64 marks a polyface mesh. Stored flags are not written for this type.
@@ -267,7 +267,7 @@ public partial class DxfWriter {
 	/// add their own bits.
 	/// </summary>
 	private void WriteVertex2D(QUAVIRA.Cad.Model.Entities.DxfVertex2D vertex, QUAVIRA.Cad.Model.Entities.VertexFlags flags) {
-		WriteCommonEntityData(vertex);
+		WriteEntityCommon(vertex);
 		WriteSubclassMarker(global::StringLookup.GetString(103851));
 		WriteSubclassMarker(global::StringLookup.GetString(103824));
 		WritePoint2D(10, vertex.Position);
@@ -295,7 +295,7 @@ public partial class DxfWriter {
 	}
 
 	private void WriteSplineVertex(QUAVIRA.Cad.Model.Entities.DxfVertex3D vertex, QUAVIRA.Cad.Model.Entities.VertexFlags flags) {
-		WriteCommonEntityData(vertex);
+		WriteEntityCommon(vertex);
 		WriteSubclassMarker(global::StringLookup.GetString(103811));
 		WriteSubclassMarker(global::StringLookup.GetString(103816));
 		WritePoint3D(10, vertex.Position);
@@ -303,7 +303,7 @@ public partial class DxfWriter {
 	}
 
 	private void WriteMeshVertex(QUAVIRA.Cad.Model.Entities.DxfVertex3D vertex, QUAVIRA.Cad.Model.Entities.VertexFlags flags) {
-		WriteCommonEntityData(vertex);
+		WriteEntityCommon(vertex);
 		WriteSubclassMarker(global::StringLookup.GetString(103779));
 		WriteSubclassMarker(global::StringLookup.GetString(103784));
 		WritePoint3D(10, vertex.Position);
@@ -314,7 +314,7 @@ public partial class DxfWriter {
 	/// Polyface position vertices always carry flags 192, which is 128 plus 64.
 	/// </summary>
 	private void WritePolyfaceVertex(QUAVIRA.Cad.Model.Entities.DxfVertex3D vertex) {
-		WriteCommonEntityData(vertex);
+		WriteEntityCommon(vertex);
 		WriteSubclassMarker(global::StringLookup.GetString(103746));
 		WriteSubclassMarker(global::StringLookup.GetString(103735));
 		WritePoint3D(10, vertex.Position);
@@ -326,7 +326,7 @@ public partial class DxfWriter {
 	/// as zero.
 	/// </summary>
 	private void WritePolyfaceFace(QUAVIRA.Cad.Model.Entities.DxfMeshFace face, System.Collections.Generic.IList<QUAVIRA.Cad.Model.Entities.DxfVertex3D> vertices) {
-		WriteCommonEntityData(face);
+		WriteEntityCommon(face);
 		WriteSubclassMarker(global::StringLookup.GetString(103712));
 		WriteVector3D(10, QUAVIRA.Math.Vector3D.Zero);
 		// A flag of 128 without 64 marks the record as a face rather than a position vertex.
@@ -359,7 +359,7 @@ public partial class DxfWriter {
 	}
 
 	private void WriteShape(QUAVIRA.Cad.Model.Entities.DxfShape shape) {
-		WriteCommonEntityData(shape);
+		WriteEntityCommon(shape);
 		WriteSubclassMarker(global::StringLookup.GetString(103695));
 
 		if (shape.Thickness != 0.0) {
@@ -399,7 +399,7 @@ public partial class DxfWriter {
 	}
 
 	private void WriteSolid(QUAVIRA.Cad.Model.Entities.DxfSolid solid) {
-		WriteCommonEntityData(solid);
+		WriteEntityCommon(solid);
 		WriteSubclassMarker(global::StringLookup.GetString(104181));
 
 		// Each point goes to consecutive codes starting at 10. For example, the third point is
@@ -424,7 +424,7 @@ public partial class DxfWriter {
 		bool writeVerticalAlignment,
 		System.Nullable<QUAVIRA.Math.Point3D> alignmentPointOverride
 	) {
-		WriteCommonEntityData(text);
+		WriteEntityCommon(text);
 		WriteSubclassMarker(global::StringLookup.GetString(104187));
 
 		if (text.Thickness != 0.0) {
@@ -491,7 +491,7 @@ public partial class DxfWriter {
 			return;
 		}
 
-		WriteCommonEntityData(mtext);
+		WriteEntityCommon(mtext);
 		WriteSubclassMarker(global::StringLookup.GetString(104162));
 		WriteMTextContent(mtext);
 	}
@@ -621,7 +621,7 @@ public partial class DxfWriter {
 			return;
 		}
 
-		WriteCommonEntityData(hatch);
+		WriteEntityCommon(hatch);
 		WriteSubclassMarker(global::StringLookup.GetString(104098));
 		// Only the elevation is meaningful in the point, so X and Y are always zero.
 		WriteValue(10, (object)0.0);
@@ -711,7 +711,7 @@ public partial class DxfWriter {
 	/// This writes only the basic viewport fields, without view, UCS or lighting data.
 	/// </summary>
 	private void WriteViewportBasic(QUAVIRA.Cad.Model.Entities.DxfViewport viewport) {
-		WriteCommonEntityData(viewport);
+		WriteEntityCommon(viewport);
 		WriteSubclassMarker(global::StringLookup.GetString(104104));
 		WritePoint3D(10, viewport.Center);
 		WriteValue(40, (object)viewport.Size.X);
@@ -721,7 +721,7 @@ public partial class DxfWriter {
 	}
 
 	private void WriteViewport(QUAVIRA.Cad.Model.Entities.DxfViewport viewport) {
-		WriteCommonEntityData(viewport);
+		WriteEntityCommon(viewport);
 		WriteSubclassMarker(global::StringLookup.GetString(104091));
 		WritePoint3D(10, viewport.Center);
 		WriteValue(40, (object)viewport.Size.X);
@@ -815,7 +815,7 @@ public partial class DxfWriter {
 			return;
 		}
 
-		WriteCommonEntityData(tolerance);
+		WriteEntityCommon(tolerance);
 		WriteSubclassMarker(global::StringLookup.GetString(104048));
 
 		// The style name is written only when overrides and a style are both present.

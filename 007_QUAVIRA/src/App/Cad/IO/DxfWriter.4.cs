@@ -87,7 +87,7 @@ namespace QUAVIRA.Cad.IO
             // when the orthographic type is None, and 346 otherwise.
             if ( ucs != null && ucs.Handle != 0 )
             {
-                if ( layout.UcsOrthographicType == DxfOrthographicType.None )
+                if ( layout.UcsOrthographicType == OrthographicType.None )
                     WriteObjectReference( 345, ucs );
                 else
                     WriteObjectReference( 346, ucs );
@@ -170,7 +170,7 @@ namespace QUAVIRA.Cad.IO
                 // Referencing an object also schedules it for output, so following a reference
                 // pulls its target into the file.
                 if ( handledObject is DxfObject o )
-                    AddObjectToWriteIfNotTable( o );
+                    QueueObject( o );
             }
         }
 
@@ -190,13 +190,13 @@ namespace QUAVIRA.Cad.IO
             {
                 WriteValue( groupCode, handledObject.Handle );
                 if ( handledObject is DxfObject o )
-                    AddObjectToWriteIfNotTable( o );
+                    QueueObject( o );
             }
         }
 
-        internal void WriteTag( GroupValue gv ) => tagWriter.Write( gv );
+        internal void WriteTag( GroupValue gv ) => tagWriter.WriteGroup( gv );
 
-        internal void WriteTagAt( int groupCode, GroupValue gv ) => tagWriter.Write( groupCode, gv );
+        internal void WriteTagAt( int groupCode, GroupValue gv ) => tagWriter.WriteGroup( groupCode, gv );
 
         internal void WriteValue( int groupCode, object val ) => WriteTag( new GroupValue( groupCode, val ) );
 
@@ -218,12 +218,12 @@ namespace QUAVIRA.Cad.IO
             if ( DxfGroupCodeTable.GetValueType( groupCode ) == GroupValueType.Int32 )
             {
                 gv = new GroupValue( groupCode, (int) val );
-                tagWriter.Write( gv );
+                tagWriter.WriteGroup( gv );
             }
             else
             {
                 gv = new GroupValue( groupCode, val );
-                tagWriter.WriteInt16( gv );
+                tagWriter.WriteDouble( gv );
             }
         }
 
@@ -237,19 +237,19 @@ namespace QUAVIRA.Cad.IO
             if ( DxfGroupCodeTable.GetValueType( groupCode ) == GroupValueType.Int32 )
             {
                 gv = new GroupValue( groupCode, (int) val );
-                tagWriter.Write( gv );
+                tagWriter.WriteGroup( gv );
             }
             else
             {
                 gv = new GroupValue( groupCode, val );
-                tagWriter.WriteInt16Variant( gv );
+                tagWriter.WriteInteger( gv );
             }
         }
 
         internal void WriteBoolAsInt16( int groupCode, bool val ) => WriteInt16( groupCode, val ? (short) 1 : (short) 0 );
 
         internal void WriteBoolAsByte( int groupCode, bool val ) =>
-            tagWriter.Write( new GroupValue( groupCode, (byte) ( val ? 1 : 0 ) ) );
+            tagWriter.WriteGroup( new GroupValue( groupCode, (byte) ( val ? 1 : 0 ) ) );
 
         internal void WriteString( int groupCode, string val ) => tagWriter.WriteString( new GroupValue( groupCode, val ) );
 
@@ -522,7 +522,7 @@ namespace QUAVIRA.Cad.IO
         void WriteEvalGraph( DxfEvalGraph dxfEvalGraph ) => WriteEvalGraphBody( dxfEvalGraph );
 
         void WriteAlignmentParameter( DxfBlockAlignmentParameter dxfBlockAlignmentParameter ) =>
-            WriteAlignmentParameterBody( dxfBlockAlignmentParameter );
+            WriteAlignmentParameter2( dxfBlockAlignmentParameter );
 
         void WriteFlipParameter( DxfBlockFlipParameter dxfBlockFlipParameter ) =>
             WriteFlipParameterBody( dxfBlockFlipParameter );
@@ -537,10 +537,10 @@ namespace QUAVIRA.Cad.IO
             WriteRotationParameterBody( dxfBlockRotationParameter );
 
         void WriteXYParameter( DxfBlockXYParameter dxfBlockXyParameter ) =>
-            WriteXYParameterBody( dxfBlockXyParameter );
+            WriteXYParameter2( dxfBlockXyParameter );
 
         void WriteBasePointParameter( DxfBlockBasePointParameter dxfBlockBasePointParameter ) =>
-            WriteBasePointParameterBody( dxfBlockBasePointParameter );
+            WriteBasePointParameter2( dxfBlockBasePointParameter );
 
         void WriteLookUpParameter( DxfBlockLookUpParameter dxfBlockLookupParameter ) =>
             WriteLookUpParameterBody( dxfBlockLookupParameter );
@@ -552,7 +552,7 @@ namespace QUAVIRA.Cad.IO
             WritePropertiesTableBody( dxfBlockPropertiesTable );
 
         void WriteArrayAction( DxfBlockArrayAction dxfBlockArrayAction ) =>
-            WriteArrayActionBody( dxfBlockArrayAction );
+            WriteArrayAction2( dxfBlockArrayAction );
 
         void WriteFlipAction( DxfBlockFlipAction dxfBlockFlipAction ) =>
             WriteFlipActionBody( dxfBlockFlipAction );
@@ -625,7 +625,7 @@ namespace QUAVIRA.Cad.IO
 
         void WritePointParameterBody( DxfBlockPointParameter dxfBlockPointParameter )
         {
-            WriteParameterCore( dxfBlockPointParameter );
+            WriteSinglePointParameter( dxfBlockPointParameter );
             WriteValue( 100, StringLookup.GetString( 101591 ) );
             WriteValue( 303, dxfBlockPointParameter.LabelText );
             WriteValue( 304, dxfBlockPointParameter.Description );
@@ -634,7 +634,7 @@ namespace QUAVIRA.Cad.IO
 
         void WriteUserParameterBody( DxfBlockUserParameter dxfBlockUserParameter )
         {
-            WriteParameterCore( dxfBlockUserParameter );
+            WriteSinglePointParameter( dxfBlockUserParameter );
             WriteValue( 100, StringLookup.GetString( 101583 ) );
             // The Int16 value is widened to int for code 90.
             WriteValue( 90, (int) dxfBlockUserParameter.UnknownInt16 );
@@ -646,7 +646,7 @@ namespace QUAVIRA.Cad.IO
 
         void WriteVisibilityParameterBody( DxfBlockVisibilityParameter dxfBlockVisibilityParameter )
         {
-            WriteParameterCore( dxfBlockVisibilityParameter );
+            WriteSinglePointParameter( dxfBlockVisibilityParameter );
             WriteValue( 100, StringLookup.GetString( 101531 ) );
             // Flags are written as bytes 0 or 1 at 281. The second flag is written as an int at
             // 91.
@@ -691,8 +691,8 @@ namespace QUAVIRA.Cad.IO
             WriteValue( 301, columnDef.ConnectionPoint.ConnectionString );
             WriteValue( 90, columnDef.ConnectionPoint.ConnectionPointId.Id );
             // The true argument is passed for both values, as elsewhere in this file.
-            WriteDynamicBlockValue( columnDef.UnknownValue1, true );
-            WriteDynamicBlockValue( columnDef.DefaultDoNotMatchValue, true );
+            WriteXRecordValue( columnDef.UnknownValue1, true );
+            WriteXRecordValue( columnDef.DefaultDoNotMatchValue, true );
             WriteValue( 290, columnDef.UnknownFlag1 );
             WriteValue( 291, columnDef.UnknownFlag2 );
             WriteValue( 292, columnDef.UnknownFlag3 );
@@ -704,7 +704,7 @@ namespace QUAVIRA.Cad.IO
 
         void WritePropertiesTableBody( DxfBlockPropertiesTable dxfBlockPropertiesTable )
         {
-            WriteParameterCore( dxfBlockPropertiesTable );
+            WriteSinglePointParameter( dxfBlockPropertiesTable );
             WriteValue( 100, StringLookup.GetString( 101502 ) );
             WriteValue( 90, dxfBlockPropertiesTable.NodeId.Id );
             WriteValue( 300, dxfBlockPropertiesTable.TableName );
@@ -723,7 +723,7 @@ namespace QUAVIRA.Cad.IO
             {
                 WriteValue( 90, dxfBlockPropertiesTable.DataNodeId[ j ] );
                 for ( int i = 0; i < colCount; i++ )
-                    WriteDynamicBlockValue( dxfBlockPropertiesTable.Data[ i ][ j ], true );
+                    WriteXRecordValue( dxfBlockPropertiesTable.Data[ i ][ j ], true );
             }
 
             WriteValue( 93, dxfBlockPropertiesTable.Unknown1 );
@@ -774,7 +774,7 @@ namespace QUAVIRA.Cad.IO
 
         void WriteStretchActionBody( DxfBlockStretchAction dxfBlockStretchAction )
         {
-            WriteActionBase( dxfBlockStretchAction );
+            WriteAction( dxfBlockStretchAction );
             WriteValue( 100, StringLookup.GetString( 101461 ) );
             // Stretch-type actions use the interleaved id/string layout. Scale and flip actions
             // use the grouped layout.
@@ -813,7 +813,7 @@ namespace QUAVIRA.Cad.IO
 
         void WriteScaleActionBody( DxfBlockScaleAction dxfBlockScaleAction )
         {
-            WriteActionWithBasePoint( dxfBlockScaleAction );
+            WriteBasePointAction( dxfBlockScaleAction );
             WriteValue( 100, StringLookup.GetString( 101454 ) );
             WriteConnectionPoints( dxfBlockScaleAction.ActionConnections, 94, 303 );
         }
@@ -839,7 +839,7 @@ namespace QUAVIRA.Cad.IO
 
         void WriteRotationParameterBody( DxfBlockRotationParameter dxfBlockRotationParameter )
         {
-            WriteTwoPointParameterCore( dxfBlockRotationParameter );
+            WriteTwoPointsParameter( dxfBlockRotationParameter );
             WriteValue( 100, StringLookup.GetString( 101433 ) );
             WriteValue( 305, dxfBlockRotationParameter.LabelText );
             WriteValue( 306, dxfBlockRotationParameter.Description );
@@ -850,14 +850,14 @@ namespace QUAVIRA.Cad.IO
 
         void WriteRotateActionBody( DxfBlockRotateAction dxfBlockRotateAction )
         {
-            WriteActionWithBasePoint( dxfBlockRotateAction );
+            WriteBasePointAction( dxfBlockRotateAction );
             WriteValue( 100, StringLookup.GetString( 101406 ) );
             WriteConnectionPoint( dxfBlockRotateAction.ActionConnection, 94, 303 );
         }
 
         void WritePolarStretchActionBody( DxfBlockPolarStretchAction action )
         {
-            WriteActionBase( action );
+            WriteAction( action );
             WriteValue( 100, StringLookup.GetString( 101878 ) );
             WriteConnectionPointsEx( action.ActionConnections, 92, 301, true );
 
@@ -911,7 +911,7 @@ namespace QUAVIRA.Cad.IO
 
         void WritePolarParameterBody( DxfBlockPolarParameter dxfBlockPolarPar )
         {
-            WriteTwoPointParameterCore( dxfBlockPolarPar );
+            WriteTwoPointsParameter( dxfBlockPolarPar );
             WriteValue( 100, StringLookup.GetString( 101866 ) );
             WriteValue( 305, dxfBlockPolarPar.LabelText );
             WriteValue( 306, dxfBlockPolarPar.Description );
@@ -934,7 +934,7 @@ namespace QUAVIRA.Cad.IO
 
         void WriteMoveActionBody( DxfBlockMoveAction dxfBlockMoveAction )
         {
-            WriteActionBase( dxfBlockMoveAction );
+            WriteAction( dxfBlockMoveAction );
             WriteValue( 100, StringLookup.GetString( 101823 ) );
             WriteConnectionPointsEx( dxfBlockMoveAction.ActionConnections, 92, 301, true );
             WriteAngleOffsetAction( dxfBlockMoveAction );
@@ -942,7 +942,7 @@ namespace QUAVIRA.Cad.IO
 
         void WriteLookUpParameterBody( DxfBlockLookUpParameter dxfBlockLookupPar )
         {
-            WriteParameterCore( dxfBlockLookupPar );
+            WriteSinglePointParameter( dxfBlockLookupPar );
             WriteValue( 100, StringLookup.GetString( 101803 ) );
             WriteValue( 303, dxfBlockLookupPar.LabelText );
             WriteValue( 304, dxfBlockLookupPar.Description );
@@ -951,7 +951,7 @@ namespace QUAVIRA.Cad.IO
 
         void WriteLookupActionBody( DxfBlockLookupAction dxfBlockLookupAction )
         {
-            WriteActionBase( dxfBlockLookupAction );
+            WriteAction( dxfBlockLookupAction );
             WriteValue( 100, StringLookup.GetString( 101762 ) );
             WriteValue( 92, dxfBlockLookupAction.NumberOfRows );
             WriteValue( 93, dxfBlockLookupAction.NumberOfColumns );
@@ -979,7 +979,7 @@ namespace QUAVIRA.Cad.IO
 
         void WriteLinearParameterBody( DxfBlockLinearParameter dxfBlockLinearPar )
         {
-            WriteTwoPointParameterCore( dxfBlockLinearPar );
+            WriteTwoPointsParameter( dxfBlockLinearPar );
             WriteValue( 100, StringLookup.GetString( 101756 ) );
             WriteValue( 305, dxfBlockLinearPar.LabelText );
             WriteValue( 306, dxfBlockLinearPar.Description );
@@ -989,7 +989,7 @@ namespace QUAVIRA.Cad.IO
 
         void WriteFlipParameterBody( DxfBlockFlipParameter dxfBlockFlipParameter )
         {
-            WriteTwoPointParameterCore( dxfBlockFlipParameter );
+            WriteTwoPointsParameter( dxfBlockFlipParameter );
             WriteValue( 100, StringLookup.GetString( 101715 ) );
             WriteValue( 305, dxfBlockFlipParameter.LabelText );
             WriteValue( 306, dxfBlockFlipParameter.Description );
@@ -1002,7 +1002,7 @@ namespace QUAVIRA.Cad.IO
 
         void WriteFlipActionBody( DxfBlockFlipAction dxfBlockFlipAction )
         {
-            WriteActionBase( dxfBlockFlipAction );
+            WriteAction( dxfBlockFlipAction );
             WriteValue( 100, StringLookup.GetString( 101708 ) );
             WriteConnectionPoints( dxfBlockFlipAction.ActionConnections, 92, 301 );
         }

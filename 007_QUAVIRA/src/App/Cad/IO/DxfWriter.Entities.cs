@@ -23,7 +23,7 @@ namespace QUAVIRA.Cad.IO
       /// </summary>
       private void WriteDimensionBase(DxfDimension dim, short type, Point3D defPoint)
       {
-         WriteCommonEntityData(dim);
+         WriteEntityCommon(dim);
          WriteSubclassMarker("AcDbDimension");
          if (dim.Block != null)
             WriteValue(2, ResolveVersionName(dim.Block.Name));
@@ -145,7 +145,7 @@ namespace QUAVIRA.Cad.IO
             CountUnsupportedObject(ellipse.EntityType);
          else
          {
-            WriteCommonEntityData(ellipse);
+            WriteEntityCommon(ellipse);
             WriteSubclassMarker("AcDbEllipse");
             WritePoint3D(10, ellipse.Center);
             WriteVector3D(11, ellipse.MajorAxisEndPoint);
@@ -158,7 +158,7 @@ namespace QUAVIRA.Cad.IO
 
       private void Write3DFace(Dxf3DFace threeDFace)
       {
-         WriteCommonEntityData(threeDFace);
+         WriteEntityCommon(threeDFace);
          WriteSubclassMarker("AcDb3dFace");
          IList<Point3D> points = threeDFace.Points;
          for (int i = 0; i < points.Count; i++)
@@ -175,7 +175,7 @@ namespace QUAVIRA.Cad.IO
       {
          if (model.Header.CustomAutocad2007Variables)
          {
-            WriteCommonEntityData(image);
+            WriteEntityCommon(image);
             WriteSubclassMarker(image.AcClass);
             WriteValue(90, image.ClassVersion);
             WritePoint3D(10, image.InsertionPoint);
@@ -211,7 +211,7 @@ namespace QUAVIRA.Cad.IO
       {
          if (model.Header.CustomAutocad2010Variables)
          {
-            WriteCommonEntityData(wipeout);
+            WriteEntityCommon(wipeout);
             WriteSubclassMarker(wipeout.AcClass);
             WriteValue(90, wipeout.ClassVersion);
             WritePoint3D(10, wipeout.InsertionPoint);
@@ -247,7 +247,7 @@ namespace QUAVIRA.Cad.IO
 
       private void WriteInsert(DxfInsert insert)
       {
-         WriteCommonEntityData(insert);
+         WriteEntityCommon(insert);
          if (model.Header.CustomAutocad2000Variables)
          {
             if (insert.RowCount > 1 || insert.ColumnCount > 1)
@@ -307,7 +307,7 @@ namespace QUAVIRA.Cad.IO
             CountUnsupportedObject(leader.EntityType);
          else
          {
-            WriteCommonEntityData(leader);
+            WriteEntityCommon(leader);
             WriteSubclassMarker("AcDbLeader");
             if (leader.DimensionStyleOverrides != null && leader.DimensionStyle != null)
                WriteValue(3, leader.DimensionStyle.Name);
@@ -339,7 +339,7 @@ namespace QUAVIRA.Cad.IO
 
       private void WriteLine(DxfLine line)
       {
-         WriteCommonEntityData(line);
+         WriteEntityCommon(line);
          WriteSubclassMarker("AcDbLine");
          WritePoint3D(10, line.Start);
          WritePoint3D(11, line.End);
@@ -354,7 +354,7 @@ namespace QUAVIRA.Cad.IO
             CountUnsupportedObject(ray.EntityType);
          else
          {
-            WriteCommonEntityData(ray);
+            WriteEntityCommon(ray);
             WriteSubclassMarker("AcDbRay");
             WritePoint3D(10, ray.StartPoint);
             WriteVector3D(11, ray.Direction);
@@ -367,7 +367,7 @@ namespace QUAVIRA.Cad.IO
             CountUnsupportedObject(solid.EntityType);
          else
          {
-            WriteCommonEntityData(solid);
+            WriteEntityCommon(solid);
             WriteModelerGeometry(solid);
             // The history reference and the second subclass marker exist only in versions newer
             // than Dxf18.
@@ -415,7 +415,7 @@ namespace QUAVIRA.Cad.IO
             CountUnsupportedObject(region.EntityType);
          else
          {
-            WriteCommonEntityData(region);
+            WriteEntityCommon(region);
             WriteModelerGeometry(region);
          }
       }
@@ -426,7 +426,7 @@ namespace QUAVIRA.Cad.IO
             CountUnsupportedObject(body.EntityType);
          else
          {
-            WriteCommonEntityData(body);
+            WriteEntityCommon(body);
             WriteSubclassMarker("AcDbBody");
             WriteValue(70, (short)body.AcisFormatIntegrationVersion);
             if (body.IsSab)
@@ -546,7 +546,7 @@ namespace QUAVIRA.Cad.IO
             CountUnsupportedObject(xLine.EntityType);
          else
          {
-            WriteCommonEntityData(xLine);
+            WriteEntityCommon(xLine);
             WriteSubclassMarker("AcDbXline");
             WritePoint3D(10, xLine.StartPoint);
             WriteVector3D(11, xLine.Direction);
@@ -559,7 +559,7 @@ namespace QUAVIRA.Cad.IO
             CountUnsupportedObject(ole.EntityType);
          else
          {
-            WriteCommonEntityData(ole);
+            WriteEntityCommon(ole);
             WriteSubclassMarker("AcDbOle2Frame");
             WriteValue(70, (short)ole.OleDataVersion);
             WriteValue(3, ole.UserType);
@@ -592,7 +592,7 @@ namespace QUAVIRA.Cad.IO
             CountUnsupportedObject(mLine.EntityType);
          else
          {
-            WriteCommonEntityData(mLine);
+            WriteEntityCommon(mLine);
             WriteSubclassMarker("AcDbMline");
             WriteValue(2, mLine.Style.Name);
             WriteObjectReference(340, mLine.Style);
@@ -641,7 +641,7 @@ namespace QUAVIRA.Cad.IO
          if (!DxfTable.CanWriteToTarget(model))
             return;
 
-         WriteCommonEntityData(table);
+         WriteEntityCommon(table);
          WriteSubclassMarker("AcDbBlockReference");
          if (table.Block != null)
             WriteValue(2, ResolveVersionName(table.Block.Name));
@@ -910,7 +910,7 @@ namespace QUAVIRA.Cad.IO
 
       private void WritePoint(DxfPoint point)
       {
-         WriteCommonEntityData(point);
+         WriteEntityCommon(point);
          WriteSubclassMarker("AcDbPoint");
          WritePoint3D(10, point.Position);
          if (point.Thickness != 0)
@@ -926,7 +926,7 @@ namespace QUAVIRA.Cad.IO
             CountUnsupportedObject(polyline.EntityType);
          else
          {
-            WriteCommonEntityData(polyline);
+            WriteEntityCommon(polyline);
             WriteSubclassMarker("AcDbPolyline");
             if (polyline.Thickness != 0)
                WriteValue(39, polyline.Thickness);
@@ -968,7 +968,7 @@ namespace QUAVIRA.Cad.IO
 
       private void WritePolyline3D(DxfPolyline3D polyline3D)
       {
-         WriteCommonEntityData(polyline3D);
+         WriteEntityCommon(polyline3D);
          WriteSubclassMarker("AcDbPolyline");
          WriteValue(66, (short)1);
          // Bit 8 marks the polyline as 3D. It is OR-ed in regardless of the stored flags.

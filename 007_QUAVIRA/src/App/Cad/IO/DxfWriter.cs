@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Text;
 using QUAVIRA.Cad.Base;
 using QUAVIRA.Cad.Model;
@@ -6,6 +8,7 @@ using QUAVIRA.Cad.Model.Entities;
 using QUAVIRA.Cad.Model.Objects;
 using QUAVIRA.Cad.Model.Tables;
 using QUAVIRA.Math;
+using QUAVIRA.Text;
 using DxfBlock = QUAVIRA.Cad.Model.Tables.DxfBlock;
 using DxfLayer = QUAVIRA.Cad.Model.Tables.DxfLayer;
 using DxfLayout = QUAVIRA.Cad.Model.Objects.DxfLayout;
@@ -20,6 +23,144 @@ namespace QUAVIRA.Cad.IO
 {
 	public partial class DxfWriter
 	{
+		#region Construction and writing
+
+		private readonly DxfModel model;
+		private readonly DxfVersion version;
+		private readonly TagWriter tagWriter;
+		private readonly ExtendedDataVisitor options;
+		/// <summary>
+		/// The objects queued so far; each object is written once, from the OBJECTS section.
+		/// </summary>
+		private readonly HashSet<DxfObject> writtenObjects = new HashSet<DxfObject>();
+		private readonly Queue<DxfObject> objectQueue = new Queue<DxfObject>();
+		private readonly Dictionary<string, UnsupportedObject> unsupportedObjects = new Dictionary<string, UnsupportedObject>();
+		private DxfBlock currentBlock;
+		private bool inPaperSpace;
+
+		/// <summary>
+		/// Prepares writing <paramref name="model"/> as a text DXF file to <paramref name="stream"/>,
+		/// in the version its header names. Files of version 2007 on are UTF-8.
+		/// </summary>
+		public DxfWriter( Stream stream, DxfModel model )
+		{
+			this.model = model;
+			version = model.Header.AcadVersion;
+			Encoding encoding = version >= DxfVersion.Dxf21 ? new UTF8Encoding( false ) : Encodings.Default;
+			tagWriter = new TextGroupWriter( new StreamWriter( stream, encoding ) );
+			options = new ExtendedDataVisitor( this );
+		}
+
+		/// <summary>
+		/// Writes <paramref name="model"/> to the file <paramref name="filename"/> as text DXF.
+		/// </summary>
+		public static void Write( string filename, DxfModel model )
+		{
+			using ( Stream stream = File.Create( filename ) )
+			{
+				Write( stream, model );
+			}
+		}
+
+		/// <summary>
+		/// Writes <paramref name="model"/> to <paramref name="stream"/> as text DXF; the stream is
+		/// flushed and left open.
+		/// </summary>
+		public static void Write( Stream stream, DxfModel model )
+		{
+			new DxfWriter( stream, model ).Write();
+		}
+
+		/// <summary>
+		/// Writes the sections in file order: header, classes, tables, blocks, entities, then the
+		/// objects that the written records refer to (from version 13 on), and the end of file.
+		/// </summary>
+		public void Write()
+		{
+			WriteHeader();
+			if ( version >= DxfVersion.Dxf13 )
+			{
+				WriteClasses();
+			}
+			WriteTables();
+			WriteBlocks();
+			WriteEntities();
+			if ( version >= DxfVersion.Dxf13 )
+			{
+				if ( model.DictionaryRoot != null )
+				{
+					QueueObject( model.DictionaryRoot );
+				}
+				WriteObjectsSection();
+			}
+			if ( version >= DxfVersion.Dxf27 )
+			{
+				WriteDataStorage();
+			}
+			WriteTag( CommonGroupValues.ZeroCodeValue21 );
+			tagWriter.Flush();
+		}
+
+		/// <summary>
+		/// The model being written.
+		/// </summary>
+		public DxfModel Model
+		{
+			get { return model; }
+		}
+
+		/// <summary>
+		/// The version written.
+		/// </summary>
+		public DxfVersion Version
+		{
+			get { return version; }
+		}
+
+		/// <summary>
+		/// The header section: the version ($ACADVER) and the next free handle ($HANDSEED).
+		/// </summary>
+		private void WriteHeader()
+		{
+			WriteTag( CommonGroupValues.ZeroCodeValue01 );
+			WriteTag( CommonGroupValues.TwoCodeValue01 );
+			WriteValue( 9, "$ACADVER" );
+			WriteValue( 1, GetAcadVersionName( version ) );
+			WriteNamedULong( "$HANDSEED", 5, model.Header.HandleSeed );
+			WriteTag( CommonGroupValues.ZeroCodeValue02 );
+		}
+
+		/// <summary>
+		/// The $ACADVER name of a version ("AC1015" for version 15, AutoCAD 2000).
+		/// </summary>
+		private static string GetAcadVersionName( DxfVersion dxfVersion )
+		{
+			switch ( dxfVersion )
+			{
+				case DxfVersion.Dxf12: return "AC1009";
+				case DxfVersion.Dxf13: return "AC1012";
+				case DxfVersion.Dxf14: return "AC1014";
+				case DxfVersion.Dxf18: return "AC1018";
+				case DxfVersion.Dxf21: return "AC1021";
+				case DxfVersion.Dxf24: return "AC1024";
+				case DxfVersion.Dxf27: return "AC1027";
+				case DxfVersion.Dxf32: return "AC1032";
+				default: return "AC1015";
+			}
+		}
+
+		private static short ToInt16( bool value )
+		{
+			return value ? (short)1 : (short)0;
+		}
+
+		private static byte ToByte( bool value )
+		{
+			return value ? (byte)1 : (byte)0;
+		}
+
+		#endregion
+
 		/// <summary>
 		/// Header variable entries are a group 9 carrying the variable name followed by the value
 		/// groups; the point form always writes 10/20/30, including a zero Z.
@@ -350,7 +491,7 @@ namespace QUAVIRA.Cad.IO
 				WriteValue(146, ucs.Elevation);
 				// Only non-zero relative origins are written, each as a 71 type followed by its 13
 				// vector.
-				foreach (OrthographicType orthoType in OrthographicTypes.Values)
+				foreach (OrthographicType orthoType in Enum.GetValues(typeof(OrthographicType)))
 				{
 					Vector3D vector = ucs.GetRelativeOrigin(orthoType);
 					if (vector != Vector3D.Zero)
@@ -904,7 +1045,7 @@ namespace QUAVIRA.Cad.IO
 			{
 				WriteValue(71, (short) 1);
 			}
-			WriteVector3D(10, block.BasePoint);
+			WritePoint3D(10, block.BasePoint);
 
 			// The resolved name is written twice, in group 2 and in group 3.
 			WriteValue(3, ResolveVersionName(blockName));

@@ -1,4 +1,5 @@
 using System;
+using QUAVIRA.Cad.Model;
 using System.IO;
 using QUAVIRA.Cad.Base;
 

@@ -43,7 +43,7 @@ namespace QUAVIRA.Cad.IO
                   DxfEvalGraph graph = (DxfEvalGraph)o;
                   WriteEvalGraph(graph);
                   foreach (DxfEvalGraph.GraphNode node in graph.Nodes)
-                     QueueExpression(node.Expression);
+                     QueueObject(node.Expression);
                   break;
                case DxfObjectCode.PointParameter: WritePointParameter((DxfBlockPointParameter)o); break;
                case DxfObjectCode.UserParameter: WriteUserParameter((DxfBlockUserParameter)o); break;
@@ -65,24 +65,24 @@ namespace QUAVIRA.Cad.IO
                case DxfObjectCode.MoveAction: WriteMoveAction((DxfBlockMoveAction)o); break;
                case DxfObjectCode.PolarStretchAction: WritePolarStretchAction((DxfBlockPolarStretchAction)o); break;
                case DxfObjectCode.StretchAction: WriteStretchAction((DxfBlockStretchAction)o); break;
-               case DxfObjectCode.AlignmentGrip: WriteBlockAlignmentGrip((DxfBlockAlignmentGrip)o); break;
-               case DxfObjectCode.FlipGrip: WriteBlockFlipGrip((DxfBlockFlipGrip)o); break;
-               case DxfObjectCode.RepresentationData: WriteBlockRepresentationData((DxfBlockRepresentationData)o); break;
-               case DxfObjectCode.ConstructionPurgePrevent: WriteBlockPurgePreventer((DxfBlockPurgePreventer)o); break;
-               case DxfObjectCode.LinearGrip: WriteBlockLinearGrip((DxfBlockLinearGrip)o); break;
-               case DxfObjectCode.LookUpGrip: WriteBlockLookupGrip((DxfBlockLookupGrip)o); break;
-               case DxfObjectCode.PolarGrip: WriteBlockPolarGrip((DxfBlockPolarGrip)o); break;
-               case DxfObjectCode.PropertiesTableGrip: WriteBlockPropertiesTableGrip((DxfBlockPropertiesTableGrip)o); break;
-               case DxfObjectCode.RotationGrip: WriteBlockRotationGrip((DxfBlockRotationGrip)o); break;
-               case DxfObjectCode.VisibilityGrip: WriteBlockVisibilityGrip((DxfBlockVisibilityGrip)o); break;
-               case DxfObjectCode.XYGrip: WriteBlockXYGrip((DxfBlockXYGrip)o); break;
-               case DxfObjectCode.BlockGripExpression: WriteBlockGripExpression((DxfBlockGripExpression)o); break;
+               case DxfObjectCode.AlignmentGrip: WriteAlignmentGrip((DxfBlockAlignmentGrip)o); break;
+               case DxfObjectCode.FlipGrip: WriteFlipGrip((DxfBlockFlipGrip)o); break;
+               case DxfObjectCode.RepresentationData: WriteRepresentationData((DxfBlockRepresentationData)o); break;
+               case DxfObjectCode.ConstructionPurgePrevent: WritePurgePreventer((DxfBlockPurgePreventer)o); break;
+               case DxfObjectCode.LinearGrip: WriteLinearGrip((DxfBlockLinearGrip)o); break;
+               case DxfObjectCode.LookUpGrip: WriteLookupGrip((DxfBlockLookupGrip)o); break;
+               case DxfObjectCode.PolarGrip: WritePolarGrip((DxfBlockPolarGrip)o); break;
+               case DxfObjectCode.PropertiesTableGrip: WritePropertiesTableGrip((DxfBlockPropertiesTableGrip)o); break;
+               case DxfObjectCode.RotationGrip: WriteRotationGrip((DxfBlockRotationGrip)o); break;
+               case DxfObjectCode.VisibilityGrip: WriteVisibilityGrip((DxfBlockVisibilityGrip)o); break;
+               case DxfObjectCode.XYGrip: WriteXYGrip((DxfBlockXYGrip)o); break;
+               case DxfObjectCode.BlockGripExpression: WriteGripExpression((DxfBlockGripExpression)o); break;
                case DxfObjectCode.EvalProxyNode: WriteDynamicBlockProxyNode((DxfDynamicBlockProxyNode)o); break;
-               // Types without a dedicated writer get only their 0 code; the handle and the rest
-               // of the object come from the object's own WriteReferences.
+               // Types without a dedicated writer get only their 0 code here; the handle and the
+               // rest of the object come from the object's own WriteDxf.
                default:
                   WriteValue(0, o.ObjectType);
-                  o.WriteReferences(this);
+                  o.WriteDxf(this);
                   break;
             }
             // OnWritten runs after every branch, including the Color and XRecord cases that may
@@ -478,7 +478,7 @@ namespace QUAVIRA.Cad.IO
       {
          // Assigning the handle first means an object reached here without one gets one now;
          // objects still left at handle zero write nothing at all, not even the code 5 entry.
-         config.AssignHandle(obj);
+         model.AssignHandle(obj);
          if (IsSubclassWriteEnabled && obj.Handle != 0)
          {
             WriteObjectReference(code, obj);

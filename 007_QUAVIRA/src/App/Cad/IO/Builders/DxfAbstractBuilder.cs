@@ -45,7 +45,7 @@ internal class PolyfaceMeshLinks : EntityBuilder
 	}
 
 	/// <inheritdoc/>
-	public override void ResolveReferences(ReadContext context)
+	public override void ResolveReferences(DxfReaderBase context)
 	{
 		base.ResolveReferences(context);
 		DxfPolyfaceMesh polyMesh = (DxfPolyfaceMesh)Entity;
@@ -129,7 +129,7 @@ internal class PolyfaceMeshLinks : EntityBuilder
 	/// Non-face builders are skipped. Faces are added to Faces only after all four index slots have
 	/// been checked, and a zero slot means the corner is absent.
 	/// </summary>
-	private void AddFaceOrRepairMissingVertexIndex(ReadContext context, DxfPolyfaceMesh polyfaceMesh, EntityBuilder builder)
+	private void AddFaceOrRepairMissingVertexIndex(DxfReaderBase context, DxfPolyfaceMesh polyfaceMesh, EntityBuilder builder)
 	{
 		MeshFaceBuilder faceVertex = builder as MeshFaceBuilder;
 		if (faceVertex != null)
@@ -199,7 +199,7 @@ internal class PolyfaceMeshLinks : EntityBuilder
 	/// <param name="context">Read context.</param>
 	/// <param name="polyfaceMesh">The polyface mesh to which the vertex index is not valid.</param>
 	/// <param name="missingVertexIndex">Signed 1-based vertex index.</param>
-	private void RepairMissingPolyfaceVertex(ReadContext context, DxfPolyfaceMesh polyfaceMesh, int missingVertexIndex)
+	private void RepairMissingPolyfaceVertex(DxfReaderBase context, DxfPolyfaceMesh polyfaceMesh, int missingVertexIndex)
 	{
 		// Only a block owner has its content builder asked to exclude the mesh. A mesh owned by
 		// anything else stays where it is.
@@ -294,7 +294,7 @@ internal class PolygonMeshLinks : EntityBuilder
 	}
 
 	/// <inheritdoc/>
-	public override void ResolveReferences(ReadContext context)
+	public override void ResolveReferences(DxfReaderBase context)
 	{
 		base.ResolveReferences(context);
 		DxfPolygonMeshBase entity = (DxfPolygonMeshBase)Entity;
@@ -511,7 +511,7 @@ internal class Polyline2DLinks : EntityBuilder
 	}
 
 	/// <inheritdoc/>
-	public override void ResolveReferences(ReadContext context)
+	public override void ResolveReferences(DxfReaderBase context)
 	{
 		base.ResolveReferences(context);
 		DxfPolyline2DBase poly2DBase = (DxfPolyline2DBase)Entity;
@@ -585,7 +585,7 @@ internal class Polyline2DLinks : EntityBuilder
 		}
 	}
 
-	private static void AddVertex(ReadContext context, DxfPolyline2D poly2D, EntityBuilder vEntity)
+	private static void AddVertex(DxfReaderBase context, DxfPolyline2D poly2D, EntityBuilder vEntity)
 	{
 		// Objects of the wrong type produce a warning and are dropped, and the polyline is kept.
 		// This builder must not be null, because it is dereferenced here.
@@ -662,7 +662,7 @@ internal class Polyline3DLinks : EntityBuilder
 	}
 
 	/// <inheritdoc/>
-	public override void ResolveReferences(ReadContext context)
+	public override void ResolveReferences(DxfReaderBase context)
 	{
 		base.ResolveReferences(context);
 		DxfPolyline3DBase poly3DBase = (DxfPolyline3DBase)Entity;
@@ -730,7 +730,7 @@ internal class Polyline3DLinks : EntityBuilder
 	/// A null builder is skipped. A builder that is not a VertexBuilder triggers
 	/// WarnWrongVertexType, and the walk then continues with the next vertex.
 	/// </summary>
-	private void AddVertex(ReadContext context, DxfPolyline3D poly3D, EntityBuilder vEntity)
+	private void AddVertex(DxfReaderBase context, DxfPolyline3D poly3D, EntityBuilder vEntity)
 	{
 		if (vEntity != null)
 		{
@@ -745,7 +745,7 @@ internal class Polyline3DLinks : EntityBuilder
 		}
 	}
 
-	private void AddVertex(ReadContext context, DxfPolyline3DSpline poly3DSpline, EntityBuilder vEntity)
+	private void AddVertex(DxfReaderBase context, DxfPolyline3DSpline poly3DSpline, EntityBuilder vEntity)
 	{
 		if (vEntity != null)
 		{
@@ -768,7 +768,7 @@ internal class Polyline3DLinks : EntityBuilder
 		}
 	}
 
-	private void WarnWrongVertexType(ReadContext context, DxfPolyline3DBase poly3DBase, EntityBuilder vEntity)
+	private void WarnWrongVertexType(DxfReaderBase context, DxfPolyline3DBase poly3DBase, EntityBuilder vEntity)
 	{
 		// When the builder holds no entity, the literal "null" is reported as the actual type
 		// name.
@@ -881,7 +881,7 @@ internal class ShapeLinks : EntityBuilder
 	}
 
 	/// <inheritdoc/>
-	public override void ResolveReferences(ReadContext context)
+	public override void ResolveReferences(DxfReaderBase context)
 	{
 		base.ResolveReferences(context);
 		DxfShape shape = (DxfShape)HandledObject;
@@ -981,7 +981,7 @@ internal class TextStyleLinks : HandledObjectBuilder
 	}
 
 	/// <inheritdoc/>
-	public override void ResolveReferences(ReadContext context)
+	public override void ResolveReferences(DxfReaderBase context)
 	{
 		base.ResolveReferences(context);
 		int index = 0;
@@ -994,7 +994,7 @@ internal class TextStyleLinks : HandledObjectBuilder
 		}
 	}
 
-	private void AddTextStyle(ReadContext context, ulong textStyleHandle, int textStyleIndex)
+	private void AddTextStyle(DxfReaderBase context, ulong textStyleHandle, int textStyleIndex)
 	{
 		DxfModel model = context.Model;
 		DxfHandledObject textStyleObject = context.FindObjectByHandle(textStyleHandle);
@@ -1077,7 +1077,7 @@ internal class SortEntsTableLinks : ObjectBuilder
 	}
 
 	/// <inheritdoc/>
-	public override void ResolveReferences(ReadContext context)
+	public override void ResolveReferences(DxfReaderBase context)
 	{
 		base.ResolveReferences(context);
 		DxfSortEntsTable ents = (DxfSortEntsTable)HandledObject;
@@ -1160,7 +1160,7 @@ internal class TableLinks : InsertBuilder
 	}
 
 	/// <inheritdoc/>
-	public override void ResolveReferences(ReadContext context)
+	public override void ResolveReferences(DxfReaderBase context)
 	{
 		base.ResolveReferences(context);
 		// Cell builders are resolved after the insert base resolves its own references.

@@ -380,11 +380,11 @@ namespace QUAVIRA.Cad.IO.Builders
                 foreach (ulong objectHandle in objectHandles)
                 {
                     DxfEntity dxfEntity = builder.GetHandledObject<DxfEntity>(objectHandle);
-                    // When the mode is Fail, entities that were built as DxfUnknownEntity are left
-                    // out. With any other mode they are kept.
+                    // When unknown entities are ignored, entities that were built as
+                    // DxfUnknownEntity are left out. With any other mode they are kept.
                     if (dxfEntity != null &&
                             (builder.ReadConfig.ReadUnknownEntityHandling !=
-                                DxfUnknownEntityHandling.Fail || !(dxfEntity is DxfUnknownEntity)))
+                                ReadUnknownEntityHandling.Ignore || !(dxfEntity is DxfUnknownEntity)))
                         boundaryPath.BoundaryObjects.Add(dxfEntity);
                 }
             }

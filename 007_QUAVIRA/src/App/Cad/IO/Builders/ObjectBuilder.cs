@@ -137,7 +137,7 @@ namespace QUAVIRA.Cad.IO.Builders
                     // Drop members that have been built as unknown entities when the
                     // configuration doesn't keep unknown entities.
                     if (builder.ReadConfig.ReadUnknownEntityHandling !=
-                            DxfUnknownEntityHandling.Fail || !(member is DxfUnknownEntity))
+                            ReadUnknownEntityHandling.Ignore || !(member is DxfUnknownEntity))
                         dxfGroup.Members.Add(member);
                 }
             }

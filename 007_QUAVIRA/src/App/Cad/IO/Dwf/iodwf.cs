@@ -1466,7 +1466,7 @@ namespace QUAVIRA.Cad.IO.Builders
       /// Runs only when both the data and a non-zero handle are set; the handle must name an
       /// application id object, and failures are logged as messages rather than thrown.
       /// </summary>
-      public void ResolveReferences( ReadContext context )
+      public void ResolveReferences( DxfReaderBase context )
       {
          if ( extendedData != null && handle != 0 )
          {
@@ -1532,7 +1532,7 @@ namespace QUAVIRA.Cad.IO.Builders
       /// The base is resolved first so the block and its handled object are in place before the
       /// name is applied.
       /// </summary>
-      public override void ResolveReferences( ReadContext context )
+      public override void ResolveReferences( DxfReaderBase context )
       {
          base.ResolveReferences( context );
 

@@ -228,7 +228,7 @@ namespace QUAVIRA.Cad.IO.Builders
             return;
          }
          // Unknown entities are dropped only when the read configuration says to ignore them.
-         if (reader.ReadConfig.ReadUnknownEntityHandling != UnknownEntityHandling.Ignore || !(entity is DxfUnknownEntity))
+         if (reader.ReadConfig.ReadUnknownEntityHandling != ReadUnknownEntityHandling.Ignore || !(entity is DxfUnknownEntity))
             block.Entities.Add(entity);
       }
    }

@@ -1,4 +1,3 @@
-using System.Buffers;
 
 using QUAVIRA.Cad.IO;
 using QUAVIRA.Cad.Model;
