@@ -5,7 +5,7 @@ namespace QUAVIRA.Cad.Model.Objects.DynamicBlock
 	/// <summary>
 	/// Block properties table of a dynamic block.
 	/// </summary>
-	public partial class DxfBlockPropertiesTable : DxfBlockElement
+	public partial class DxfBlockPropertiesTable : DxfBlockSinglePointParameter
 	{
 		/// <summary>
 		/// Gets or sets the column information.

@@ -3,7 +3,7 @@ namespace QUAVIRA.Cad.Model.Objects.DynamicBlock
 	/// <summary>
 	/// Rotate action of a dynamic block.
 	/// </summary>
-	public partial class DxfBlockRotateAction : DxfBlockAction
+	public partial class DxfBlockRotateAction : DxfBlockBasePointAction
 	{
 		/// <summary>
 		/// Gets or sets the action connection.

@@ -3,7 +3,7 @@ namespace QUAVIRA.Cad.Model.Objects.DynamicBlock
 	/// <summary>
 	/// Scale action of a dynamic block.
 	/// </summary>
-	public partial class DxfBlockScaleAction : DxfBlockAction
+	public partial class DxfBlockScaleAction : DxfBlockBasePointAction
 	{
 		/// <summary>
 		/// Gets or sets the action connections.

@@ -5,7 +5,7 @@ namespace QUAVIRA.Cad.Model.Objects.DynamicBlock
 	/// <summary>
 	/// User parameter of a dynamic block.
 	/// </summary>
-	public partial class DxfBlockUserParameter : DxfBlockElement
+	public partial class DxfBlockUserParameter : DxfBlockSinglePointParameter
 	{
 		/// <summary>
 		/// Gets or sets the unknown.
