@@ -1,4 +1,5 @@
 using System;
+using QUAVIRA.Cad.IO.Dwg;
 using System.Collections.Generic;
 using QUAVIRA.Cad.Model;
 using QUAVIRA.Cad.Model.Entities;

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using QUAVIRA.Cad.IO.Builders;
 using QUAVIRA.Math;
+using QUAVIRA.Math.Geometry;
 using QUAVIRA.Cad.Model;
 using QUAVIRA.Cad.Model.Objects;
 using QUAVIRA.Cad.Model.Objects.Annotations;

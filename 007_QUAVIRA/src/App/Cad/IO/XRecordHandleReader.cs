@@ -12,7 +12,7 @@ namespace QUAVIRA.Cad.IO
 
 		private int position;
 
-		public string Status
+		public string Location
 		{
 			get
 			{
@@ -41,7 +41,7 @@ namespace QUAVIRA.Cad.IO
 		/// Once the list is used up, every further call returns the default value instead of
 		/// failing.
 		/// </summary>
-		public GroupValue NextHandle(DxfReader reader)
+		public GroupValue ReadGroup(DxfReader reader)
 		{
 			if (this.position < this.values.Count)
 			{
@@ -50,15 +50,15 @@ namespace QUAVIRA.Cad.IO
 			return this.defaultValue;
 		}
 
-		public GroupValue ReadHandle(DxfReader reader)
+		public GroupValue ReadGroupRaw(DxfReader reader)
 		{
-			return NextHandle(reader);
+			return ReadGroup(reader);
 		}
 
 		/// <summary>
 		/// The code argument is ignored; values come back strictly in stored order.
 		/// </summary>
-		public GroupValue NextHandle(DxfReader reader, int code)
+		public GroupValue ReadGroup(DxfReader reader, int code)
 		{
 			if (this.position < this.values.Count)
 			{
@@ -67,7 +67,7 @@ namespace QUAVIRA.Cad.IO
 			return this.defaultValue;
 		}
 
-		public void Reset(bool force)
+		public void Close(bool force)
 		{
 			// Moves the position to the end rather than the start, so later reads only yield the
 			// default value.

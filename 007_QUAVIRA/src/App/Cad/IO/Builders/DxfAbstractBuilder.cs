@@ -472,6 +472,12 @@ internal class PolygonMeshEntity : QUAVIRA.Cad.Model.Entities.DxfPolygonMeshBase
 	{
 		throw new Exception("not implemented");
 	}
+
+	/// <inheritdoc/>
+	public override IGraphCloneable Clone(CloneContext cloneContext)
+	{
+		throw new Exception("not implemented");
+	}
 }
 
 /// <summary>Resolves the references of 2D polylines.</summary>
@@ -859,6 +865,12 @@ internal class PolylineEntity : QUAVIRA.Cad.Model.Entities.DxfPolylineBase
 
 	/// <inheritdoc/>
 	public override void Accept(QUAVIRA.Cad.Model.Entities.IEntityVisitor visitor)
+	{
+		throw new Exception("not implemented");
+	}
+
+	/// <inheritdoc/>
+	public override IGraphCloneable Clone(CloneContext cloneContext)
 	{
 		throw new Exception("not implemented");
 	}

@@ -85,8 +85,8 @@ namespace QUAVIRA.Cad.IO.Builders
          base.ResolveReferences(context);
          DxfViewport viewport = (DxfViewport)this.Entity;
          // This call runs only for files from DXF2004 to DXF2010 inclusive.
-         if (context.Version >= DxfAcadVersion.DXF2004 &&
-             context.Version <= DxfAcadVersion.DXF2010)
+         if (context.Version >= DxfVersion.AutoCad2004 &&
+             context.Version <= DxfVersion.AutoCad2010)
          {
             viewport.lut(context.Model);
          }
