@@ -31,6 +31,24 @@ namespace QUAVIRA.Cad.IO.Dwg
 			return DateTime.MinValue.AddDays( days );
 		}
 
+		/// <summary>
+		/// The date of a Julian date as DXF header variables store it: the day number, and the
+		/// part of the day as the fraction.
+		/// </summary>
+		public static DateTime ToDateTime( double julianDate )
+		{
+			int day = (int)System.Math.Floor( julianDate );
+			return GetDateFromJulianDayNumber( day ).AddMilliseconds( System.Math.Round( ( julianDate - day ) * 86400000.0 ) );
+		}
+
+		/// <summary>
+		/// A duration stored in days (with the fraction of a day).
+		/// </summary>
+		public static TimeSpan ToTimeSpan( double days )
+		{
+			return TimeSpan.FromDays( days );
+		}
+
 		public static void GetDateComponents( DateTime date, out int julianDayNumber, out int millisecondsIntoDay )
 		{
 			julianDayNumber = FirstDay + ( date.Date - DateTime.MinValue ).Days;
