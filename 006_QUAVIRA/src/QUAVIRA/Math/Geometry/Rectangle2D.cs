@@ -27,6 +27,22 @@ namespace QUAVIRA.Math.Geometry
         }
 
         /// <summary>
+        /// The corner (X1, Y1).
+        /// </summary>
+        public Point2D Corner1
+        {
+            get { return new Point2D(X1, Y1); }
+        }
+
+        /// <summary>
+        /// The corner (X2, Y2).
+        /// </summary>
+        public Point2D Corner2
+        {
+            get { return new Point2D(X2, Y2); }
+        }
+
+        /// <summary>
         /// Whether the point lies in the rectangle or on its border, whichever way its corners
         /// run.
         /// </summary>
