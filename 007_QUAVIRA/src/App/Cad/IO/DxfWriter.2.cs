@@ -845,7 +845,7 @@ public partial class DxfWriter {
 		WriteTag(CommonGroupValues.ZeroCodeValue02);
 	}
 
-	private void QueueObject(QUAVIRA.Cad.Model.Objects.DxfObject dxfObject) {
+	internal void QueueObject(QUAVIRA.Cad.Model.Objects.DxfObject dxfObject) {
 		// Each object is queued at most once, and objects not enabled for the header's version are
 		// never queued.
 		if (dxfObject.IsEnabledInHeader(model) && !writtenObjects.Contains(dxfObject)) {
