@@ -660,11 +660,11 @@ namespace QUAVIRA.Cad.Model.DataStorage
             LightOut = new DocumentData( false );
             _output = LightOut;
 
-            while ( binder.CurrentGroup != CommonGroupValues.ZeroCodeValue02 && binder.CurrentGroup != GroupValue.Sentinel )
+            while ( binder.CurrentToken != CommonGroupValues.ZeroCodeValue02 && binder.CurrentToken != GroupValue.Sentinel )
             {
-               if ( binder.CurrentGroup.GroupCode == 0 )
+               if ( binder.CurrentToken.GroupCode == 0 )
                {
-                  string name = (string) binder.CurrentGroup.Value;
+                  string name = (string) binder.CurrentToken.Value;
                   if ( name == StringLookup.GetString( 43602 ) )
                   {
                      DxfTable2 databaseObject = new DxfTable2();
@@ -691,12 +691,12 @@ namespace QUAVIRA.Cad.Model.DataStorage
                   }
                   else
                   {
-                     binder.ReadNext();
+                     binder.AdvanceToken();
                   }
                }
                else
                {
-                  binder.ReadNext();
+                  binder.AdvanceToken();
                }
             }
          }
@@ -772,15 +772,15 @@ namespace QUAVIRA.Cad.Model.DataStorage
       /// </summary>
       public void ReadFrom( DxfReader vellum )
       {
-         if ( vellum.CurrentGroup.GroupCode != 0 )
-            throw new Exception( StringLookup.GetString( 43532 ) + vellum.CurrentGroup.GroupCode + StringLookup.GetString( 44005 ) );
-         if ( vellum.CurrentGroup.Value as string != StringLookup.GetString( 44003 ) )
-            throw new Exception( StringLookup.GetString( 44008 ) + vellum.CurrentGroup.Value + StringLookup.GetString( 44005 ) );
-         vellum.ReadNext();
-         while ( vellum.CurrentGroup.GroupCode != 0 && vellum.CurrentGroup.GroupCode != 101 &&
-                 vellum.CurrentGroup != GroupValue.Sentinel )
+         if ( vellum.CurrentToken.GroupCode != 0 )
+            throw new Exception( StringLookup.GetString( 43532 ) + vellum.CurrentToken.GroupCode + StringLookup.GetString( 44005 ) );
+         if ( vellum.CurrentToken.Value as string != StringLookup.GetString( 44003 ) )
+            throw new Exception( StringLookup.GetString( 44008 ) + vellum.CurrentToken.Value + StringLookup.GetString( 44005 ) );
+         vellum.AdvanceToken();
+         while ( vellum.CurrentToken.GroupCode != 0 && vellum.CurrentToken.GroupCode != 101 &&
+                 vellum.CurrentToken != GroupValue.Sentinel )
          {
-            switch ( vellum.CurrentGroup.GroupCode )
+            switch ( vellum.CurrentToken.GroupCode )
             {
                case 2:
                {
@@ -795,13 +795,13 @@ namespace QUAVIRA.Cad.Model.DataStorage
                {
                   // The value is read as int and reinterpreted as uint, so negative values wrap
                   // around. WriteTo casts it back, so the bits survive a round trip.
-                  _startValue = (uint) (int) vellum.CurrentGroup.Value;
-                  vellum.ReadNext();
+                  _startValue = (uint) (int) vellum.CurrentToken.Value;
+                  vellum.AdvanceToken();
                   break;
                }
                default:
                {
-                  vellum.ReadNext();
+                  vellum.AdvanceToken();
                   break;
                }
             }

@@ -221,15 +221,15 @@ internal class DwgRecord : IDumpable
 
 	public void ReadFromDxf(DxfReader reader)
 	{
-		GroupValue group = reader.CurrentGroup;
+		GroupValue group = reader.CurrentToken;
 		if (group.GroupCode != 2)
 		{
 			throw new System.Exception();
 		}
 		text = (string)group.Value;
-		reader.ReadNext();
-		group = reader.CurrentGroup;
-		while (group.GroupCode != 0 && group.GroupCode != 2 && group.GroupCode != 101 && reader.CurrentGroup != GroupValue.Sentinel)
+		reader.AdvanceToken();
+		group = reader.CurrentToken;
+		while (group.GroupCode != 0 && group.GroupCode != 2 && group.GroupCode != 101 && reader.CurrentToken != GroupValue.Sentinel)
 		{
 			switch (group.GroupCode)
 			{
@@ -240,8 +240,8 @@ internal class DwgRecord : IDumpable
 				typeCode = (byte)group.Value;
 				break;
 			}
-			reader.ReadNext();
-			group = reader.CurrentGroup;
+			reader.AdvanceToken();
+			group = reader.CurrentToken;
 		}
 	}
 

@@ -40,43 +40,43 @@ namespace QUAVIRA.Cad.Model.DataStorage
                     case ValueKind.UInt32:
                     case ValueKind.Single:
                     case ValueKind.Double:
-                        Owner = new GroupValue(reader.Group.GroupCode, reader.Group.Value);
-                        reader.ReadNextGroup();
+                        Owner = new GroupValue(reader.CurrentToken.GroupCode, reader.CurrentToken.Value);
+                        reader.AdvanceToken();
                         break;
 
                     case ValueKind.Handle:
                         // Group code 161 already carries a handle value; other codes give the
                         // handle as a string that must be parsed.
-                        if (reader.Group.GroupCode == 161)
+                        if (reader.CurrentToken.GroupCode == 161)
                         {
-                            Owner = new GroupValue(reader.Group.GroupCode, reader.Group.Value);
+                            Owner = new GroupValue(reader.CurrentToken.GroupCode, reader.CurrentToken.Value);
                         }
                         else
                         {
-                            Owner = new GroupValue(reader.Group.GroupCode, DxfHandledObject.Parse(reader.Group.StringValue));
+                            Owner = new GroupValue(reader.CurrentToken.GroupCode, DxfHandledObject.Parse(reader.CurrentToken.StringValue));
                         }
-                        reader.ReadNextGroup();
+                        reader.AdvanceToken();
                         break;
 
                     case ValueKind.Stream:
                         {
                             // The first group gives the total byte count, used only to size the
                             // stream; the data follows in as many group 310 chunks as there are.
-                            int size = (int)reader.Group.Value;
-                            reader.ReadNextGroup();
+                            int size = (int)reader.CurrentToken.Value;
+                            reader.AdvanceToken();
                             PagedMemoryStream stream = null;
-                            while (reader.Group.GroupCode == 310)
+                            while (reader.CurrentToken.GroupCode == 310)
                             {
                                 // The stream and owner value are created only when the first chunk
                                 // appears, so a record with no chunks leaves Owner unset.
                                 if (stream == null)
                                 {
                                     stream = new PagedMemoryStream(size);
-                                    Owner = new GroupValue(reader.Group.GroupCode, stream);
+                                    Owner = new GroupValue(reader.CurrentToken.GroupCode, stream);
                                 }
-                                byte[] chunk = (byte[])reader.Group.Value;
+                                byte[] chunk = (byte[])reader.CurrentToken.Value;
                                 stream.Write(chunk, 0, chunk.Length);
-                                reader.ReadNextGroup();
+                                reader.AdvanceToken();
                             }
                             if (stream != null)
                             {

@@ -50,26 +50,26 @@ internal class DxfRecord : IDumpable
 
 	public void ReadRecords(DxfReader reader)
 	{
-		if (reader.CurrentGroup.GroupCode != 2)
+		if (reader.CurrentToken.GroupCode != 2)
 		{
 			throw new Exception(StringLookup.GetString(41465));
 		}
 		if (!TryReadGroup(reader))
 		{
-			reader.ReadNext();
+			reader.AdvanceToken();
 		}
-		while (reader.CurrentGroup.GroupCode != 0 && reader.CurrentGroup.GroupCode != 2 && reader.CurrentGroup.GroupCode != 101 && reader.CurrentGroup != GroupValue.Sentinel)
+		while (reader.CurrentToken.GroupCode != 0 && reader.CurrentToken.GroupCode != 2 && reader.CurrentToken.GroupCode != 101 && reader.CurrentToken != GroupValue.Sentinel)
 		{
 			if (!TryReadGroup(reader))
 			{
-				reader.ReadNext();
+				reader.AdvanceToken();
 			}
 		}
 	}
 
 	protected virtual bool TryReadGroup(DxfReader reader)
 	{
-		GroupValue group = reader.CurrentGroup;
+		GroupValue group = reader.CurrentToken;
 		bool handled = true;
 		switch (group.GroupCode)
 		{
@@ -85,7 +85,7 @@ internal class DxfRecord : IDumpable
 		}
 		if (handled)
 		{
-			reader.ReadNext();
+			reader.AdvanceToken();
 		}
 		return handled;
 	}

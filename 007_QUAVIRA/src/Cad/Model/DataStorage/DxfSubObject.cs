@@ -64,14 +64,14 @@ internal class DxfSubObject : IDumpable
 
 	public void ReadFromDxf(DxfReader reader)
 	{
-		GroupValue group = reader.CurrentGroup;
+		GroupValue group = reader.CurrentToken;
 		if (group.GroupCode != 101 || (string)group.Value != StringLookup.GetString(41239))
 		{
 			throw new Exception();
 		}
-		reader.ReadNext();
-		group = reader.CurrentGroup;
-		while (group.GroupCode != 0 && group.GroupCode != 2 && group.GroupCode != 101 && reader.CurrentGroup != GroupValue.Sentinel)
+		reader.AdvanceToken();
+		group = reader.CurrentToken;
+		while (group.GroupCode != 0 && group.GroupCode != 2 && group.GroupCode != 101 && reader.CurrentToken != GroupValue.Sentinel)
 		{
 			switch (group.GroupCode)
 			{
@@ -82,8 +82,8 @@ internal class DxfSubObject : IDumpable
 				label = (string)group.Value;
 				break;
 			}
-			reader.ReadNext();
-			group = reader.CurrentGroup;
+			reader.AdvanceToken();
+			group = reader.CurrentToken;
 		}
 	}
 

@@ -108,22 +108,22 @@ internal class DxfTable2 : IDumpable
 
 	public void ReadFromDxf(DxfReader reader)
 	{
-		if (reader.CurrentGroup.GroupCode != 0 || reader.CurrentGroup.Value as string != StringLookup.GetString(41364))
+		if (reader.CurrentToken.GroupCode != 0 || reader.CurrentToken.Value as string != StringLookup.GetString(41364))
 		{
 			throw new Exception(StringLookup.GetString(41369));
 		}
-		reader.ReadNext();
-		while (reader.CurrentGroup.GroupCode != 0 && reader.CurrentGroup.GroupCode != 2 && reader.CurrentGroup != GroupValue.Sentinel)
+		reader.AdvanceToken();
+		while (reader.CurrentToken.GroupCode != 0 && reader.CurrentToken.GroupCode != 2 && reader.CurrentToken != GroupValue.Sentinel)
 		{
-			switch (reader.CurrentGroup.GroupCode)
+			switch (reader.CurrentToken.GroupCode)
 			{
 			case 90:
-				flags = (uint)(int)reader.CurrentGroup.Value;
-				reader.ReadNext();
+				flags = (uint)(int)reader.CurrentToken.Value;
+				reader.AdvanceToken();
 				break;
 			case 1:
-				TableName = (string)reader.CurrentGroup.Value;
-				reader.ReadNext();
+				TableName = (string)reader.CurrentToken.Value;
+				reader.AdvanceToken();
 				break;
 			case 2:
 			{
@@ -140,7 +140,7 @@ internal class DxfTable2 : IDumpable
 				break;
 			}
 			default:
-				reader.ReadNext();
+				reader.AdvanceToken();
 				break;
 			}
 		}

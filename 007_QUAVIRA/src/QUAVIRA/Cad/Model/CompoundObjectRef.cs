@@ -121,7 +121,7 @@ namespace QUAVIRA.Cad.Model
 					}
 					else
 					{
-						reader.ReadObjectReference(delegate (DxfObjectReference objectReference)
+						reader.ReadHandleWithAction(delegate (DxfObjectReference objectReference)
 						{
 							item.Owner = objectReference.Value;
 						});
@@ -179,7 +179,7 @@ namespace QUAVIRA.Cad.Model
 					}
 					else
 					{
-						reader.ReadObjectReference(330, delegate (DxfObjectReference objectReference)
+						reader.ReadHandleWithAction(330, delegate (DxfObjectReference objectReference)
 						{
 							item.Owner = objectReference.Value;
 						});

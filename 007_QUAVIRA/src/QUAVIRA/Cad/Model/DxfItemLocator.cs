@@ -117,9 +117,9 @@ namespace QUAVIRA.Cad.Model
 		{
 			// All three values share group code 90, so only their position tells them apart: the
 			// first is the item, the second the row, the third the level.
-			_itemIndex = reader.ReadInteger(90);
-			_rowIndex = reader.ReadInteger(90);
-			_levelIndex = reader.ReadInteger(90);
+			_itemIndex = reader.ReadInt(90);
+			_rowIndex = reader.ReadInt(90);
+			_levelIndex = reader.ReadInt(90);
 		}
 
 		internal void WriteToDxf(DxfWriter writer)

@@ -133,7 +133,7 @@ namespace QUAVIRA.Cad.Model {
 
 			public ulong Handle { get; set; }
 
-			public void Resolve(DxfReaderBase reader) {
+			public void ResolveReferences(DxfReaderBase reader) {
 				// This must run after every object of the drawing has been read; until then a
 				// handle may not map to an object yet.
 				DxfHandledObject h = reader.FindObjectByHandle(Handle);

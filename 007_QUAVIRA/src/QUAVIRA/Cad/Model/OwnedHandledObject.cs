@@ -70,13 +70,13 @@ namespace QUAVIRA.Cad.Model
 				Handle = reader.ReadHandleReference();
 				// The reference is assigned through a callback, so ownerReference may only be set
 				// once the reader resolves it.
-				reader.ReadObjectReference(
+				reader.ReadHandleWithAction(
 				    (reference) => ownerReference = reference);
 				return;
 			}
 			if ((ownerFlags & OwnerFlags.Owned) != 0)
 			{
-				reader.ReadObjectReference(
+				reader.ReadHandleWithAction(
 				(reference) => ownerReference = reference);
 			}
 		}
@@ -115,13 +115,13 @@ namespace QUAVIRA.Cad.Model
 			if ((ownerFlags & OwnerFlags.External) != 0)
 			{
 				Handle = reader.ReadHandle(320);
-				reader.ReadObjectReference(341,
+				reader.ReadHandleWithAction(341,
 					(reference) => ownerReference = reference);
 				return;
 			}
 			if ((ownerFlags & OwnerFlags.Owned) != 0)
 			{
-				reader.ReadObjectReference(332,
+				reader.ReadHandleWithAction(332,
 					(reference) => ownerReference = reference);
 			}
 		}
@@ -172,11 +172,11 @@ namespace QUAVIRA.Cad.Model
 			switch (kind)
 			{
 				case 0:
-					reader.ReadObjectReference(
+					reader.ReadHandleWithAction(
 						(reference) => ownerReference = reference);
 					return;
 				case 1:
-					reader.ReadObjectReference(
+					reader.ReadHandleWithAction(
 						(reference) => ownerReference = reference);
 					string handleText = stream.ReadString();
 					Handle = DxfHandledObject.Parse(handleText);
@@ -202,14 +202,14 @@ namespace QUAVIRA.Cad.Model
 		{
 			// A value of 1 in group 71 selects the form that also carries a handle in group 301;
 			// otherwise only group 331 is read.
-			if (reader.ReadInt16(71) == 1)
+			if (reader.ReadShort(71) == 1)
 			{
-				reader.ReadObjectReference(341,
+				reader.ReadHandleWithAction(341,
 					(reference) => ownerReference = reference);
 				Handle = reader.ReadHandle(301);
 				return;
 			}
-			reader.ReadObjectReference(331, (reference) => ownerReference = reference);
+			reader.ReadHandleWithAction(331, (reference) => ownerReference = reference);
 		}
 
 		public virtual IGraphCloneable Clone(CloneContext context)

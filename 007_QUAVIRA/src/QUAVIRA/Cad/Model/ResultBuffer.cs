@@ -278,9 +278,9 @@ namespace QUAVIRA.Cad.Model
 
         internal virtual void ReadDxfValue(DxfReader dxfReader)
         {
-            dxfReader.ExpectValue();
+            dxfReader.AdvanceToken();
             // The group code read from the text format becomes the result type.
-            resultType = (short)dxfReader.ReadCode.Code;
+            resultType = (short)dxfReader.CurrentToken.GroupCode;
             GroupValueType groupValueType = ResultTypeGroupValueType;
             switch (groupValueType)
             {
@@ -291,15 +291,15 @@ namespace QUAVIRA.Cad.Model
                     // A point is spread over three group codes: the X code, then the X code plus
                     // 10 and plus 20 for Y and Z. For code 10 that is 10, 20 and 30.
                     var p = new Point3D(
-                        (double)dxfReader.ReadCode.Value,
-                        dxfReader.ReadAsFPP((short)(resultType + 10)),
-                        dxfReader.ReadAsFPP((short)(resultType + 20)));
+                        (double)dxfReader.CurrentToken.Value,
+                        dxfReader.ReadDouble((short)(resultType + 10)),
+                        dxfReader.ReadDouble((short)(resultType + 20)));
                     value = p;
                     break;
                 default:
                     // Every other type keeps the value as the text reader produced it, without
                     // converting it to the type the binary writer casts to.
-                    value = dxfReader.ReadCode.Value;
+                    value = dxfReader.CurrentToken.Value;
                     break;
             }
         }

@@ -99,10 +99,10 @@ namespace QUAVIRA.Cad.Model
         internal void ReadDxfFields(DxfReader dxfReader)
         {
             // Type and index share group code 90 and are told apart only by their order.
-            subentType = (SubentType)dxfReader.ReadAsInt16(90);
-            index = dxfReader.ReadAsInt32(90);
-            if (dxfReader.CheckCode(290))
-                subEntityClassName = dxfReader.ReadAsString(1);
+            subentType = (SubentType)dxfReader.ReadShort(90);
+            index = dxfReader.ReadInt(90);
+            if (dxfReader.CurrentToken.GroupCode == 290)
+                subEntityClassName = dxfReader.ReadString(1);
         }
 
         internal void WriteDxfFields(DxfWriter dxfWriter)

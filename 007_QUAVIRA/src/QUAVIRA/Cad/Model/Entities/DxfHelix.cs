@@ -431,11 +431,11 @@ namespace QUAVIRA.Cad.Model.Entities
 		{
 			// Reading continues until group code 0, which starts the next entity. Each subclass
 			// marker (code 100) is routed to its own reader.
-			while ( reader.CurrentGroup.Code != 0 )
+			while ( reader.CurrentToken.GroupCode != 0 )
 			{
-				if ( reader.CurrentGroup.Code == 100 )
+				if ( reader.CurrentToken.GroupCode == 100 )
 				{
-					string value = (string)reader.CurrentGroup.Value;
+					string value = (string)reader.CurrentToken.Value;
 					if ( value == StringLookup.GetString( 36929 ) )
 						ReadAcDbHelix( reader, builder );
 					else if ( value == StringLookup.GetString( 36919 ) )
@@ -452,71 +452,71 @@ namespace QUAVIRA.Cad.Model.Entities
 
 		void ReadAcDbHelix( DxfReader reader, HandledObjectBuilder builder )
 		{
-			reader.VerifySubclass( AcClass );
+			reader.ExpectString( AcClass );
 			reader.Read();
 
 			// The loop reads helix groups until the subclass ends. Unknown codes fall back to the
 			// shared handler or are skipped, so that the reader always advances.
-			while ( !reader.IsSubclassEnd( AcClass ) )
+			while ( !reader.TryMatchString( AcClass ) )
 				if ( !ReadSubclassData( reader, builder ) )
 					reader.Read();
 		}
 
 		bool ReadSubclassData( DxfReader reader, HandledObjectBuilder builder )
 		{
-			switch ( reader.CurrentGroup.Code )
+			switch ( reader.CurrentToken.GroupCode )
 			{
 				case 90:
-					majorReleaseNumber_ = (int)reader.CurrentGroup.Value;
+					majorReleaseNumber_ = (int)reader.CurrentToken.Value;
 					break;
 				case 91:
-					maintenanceReleaseNumber_ = (int)reader.CurrentGroup.Value;
+					maintenanceReleaseNumber_ = (int)reader.CurrentToken.Value;
 					break;
 				case 10:
 					// Point and vector coordinates arrive as separate X, Y and Z groups (codes
 					// 10/20/30 and so on). Each group replaces one component and keeps the others.
-					axisBasePoint_ = new Point3D( (double)reader.CurrentGroup.Value, axisBasePoint_.Y, axisBasePoint_.Z );
+					axisBasePoint_ = new Point3D( (double)reader.CurrentToken.Value, axisBasePoint_.Y, axisBasePoint_.Z );
 					break;
 				case 20:
-					axisBasePoint_ = new Point3D( axisBasePoint_.X, (double)reader.CurrentGroup.Value, axisBasePoint_.Z );
+					axisBasePoint_ = new Point3D( axisBasePoint_.X, (double)reader.CurrentToken.Value, axisBasePoint_.Z );
 					break;
 				case 30:
-					axisBasePoint_ = new Point3D( axisBasePoint_.X, axisBasePoint_.Y, (double)reader.CurrentGroup.Value );
+					axisBasePoint_ = new Point3D( axisBasePoint_.X, axisBasePoint_.Y, (double)reader.CurrentToken.Value );
 					break;
 				case 11:
-					startPoint_ = new Point3D( (double)reader.CurrentGroup.Value, startPoint_.Y, startPoint_.Z );
+					startPoint_ = new Point3D( (double)reader.CurrentToken.Value, startPoint_.Y, startPoint_.Z );
 					break;
 				case 21:
-					startPoint_ = new Point3D( startPoint_.X, (double)reader.CurrentGroup.Value, startPoint_.Z );
+					startPoint_ = new Point3D( startPoint_.X, (double)reader.CurrentToken.Value, startPoint_.Z );
 					break;
 				case 31:
-					startPoint_ = new Point3D( startPoint_.X, startPoint_.Y, (double)reader.CurrentGroup.Value );
+					startPoint_ = new Point3D( startPoint_.X, startPoint_.Y, (double)reader.CurrentToken.Value );
 					break;
 				case 12:
-					axisVector_ = new Vector3D( (double)reader.CurrentGroup.Value, axisVector_.Y, axisVector_.Z );
+					axisVector_ = new Vector3D( (double)reader.CurrentToken.Value, axisVector_.Y, axisVector_.Z );
 					break;
 				case 22:
-					axisVector_ = new Vector3D( axisVector_.X, (double)reader.CurrentGroup.Value, axisVector_.Z );
+					axisVector_ = new Vector3D( axisVector_.X, (double)reader.CurrentToken.Value, axisVector_.Z );
 					break;
 				case 32:
-					axisVector_ = new Vector3D( axisVector_.X, axisVector_.Y, (double)reader.CurrentGroup.Value );
+					axisVector_ = new Vector3D( axisVector_.X, axisVector_.Y, (double)reader.CurrentToken.Value );
 					break;
 				case 40:
-					radius_ = (double)reader.CurrentGroup.Value;
+					radius_ = (double)reader.CurrentToken.Value;
 					break;
 				case 41:
-					turnCount_ = (double)reader.CurrentGroup.Value;
+					turnCount_ = (double)reader.CurrentToken.Value;
 					break;
 				case 42:
-					turnHeight_ = (double)reader.CurrentGroup.Value;
+					turnHeight_ = (double)reader.CurrentToken.Value;
 					break;
 				case 290:
-					isCounterClockwise_ = ( bool )reader.CurrentGroup.Value;
+					isCounterClockwise_ = ( bool )reader.CurrentToken.Value;
 					break;
 				case 280:
 					// The value is read as a byte before the cast to the enum, matching the byte
 					// written with group 280.
-					constrainType_ = ( HelixConstrainType ) ( byte )reader.CurrentGroup.Value;
+					constrainType_ = ( HelixConstrainType ) ( byte )reader.CurrentToken.Value;
 					break;
 				default:
 					// Codes that are not helix codes are handed to the common handler, which
@@ -530,7 +530,7 @@ namespace QUAVIRA.Cad.Model.Entities
 		internal override void WriteDxfData( DxfWriter writer )
 		{
 			// Older DXF targets skip the entity entirely and only count it as unsupported.
-			if ( !writer.DxfContext.Header.SupportsAcad2007Entities )
+			if ( !writer.Model.Header.SupportsAcad2007Entities )
 			{
 				writer.CountUnsupportedObject( EntityType );
 				return;

@@ -354,9 +354,9 @@ namespace QUAVIRA.Cad.Model.Entities
         {
             // Reads until group code 0, which starts the next entity. Marker 100 selects which
             // subclass reader takes over, and other codes go to the common handler or are skipped.
-            while (reader.acok.acrg != 0)
+            while (reader.CurrentToken.GroupCode != 0)
             {
-                int code = reader.acok.acrg;
+                int code = reader.CurrentToken.GroupCode;
                 if (code != 100)
                 {
                     if (!bxs(reader, context))
@@ -364,7 +364,7 @@ namespace QUAVIRA.Cad.Model.Entities
                 }
                 else
                 {
-                    string str = (string)reader.acok.acrh;
+                    string str = (string)reader.CurrentToken.Value;
                     if (!(str == StringLookup.GetString(37827)))
                     {
                         if (!(str == StringLookup.GetString(37833)))
@@ -382,9 +382,9 @@ namespace QUAVIRA.Cad.Model.Entities
         {
             // Consumes the subclass marker, then reads groups until the next subclass marker or
             // the end of the entity.
-            reader.ppv(AcClass);
+            reader.ExpectString(AcClass);
             reader.AdvanceToken();
-            while (!reader.ppw(AcClass))
+            while (!reader.TryMatchString(AcClass))
             {
                 if (!ReadLightProperty(reader, context))
                     reader.AdvanceToken();
@@ -394,95 +394,95 @@ namespace QUAVIRA.Cad.Model.Entities
         private bool ReadLightProperty(DxfReader reader, HandledObjectBuilder context)
         {
             bool flag = false;
-            int code = reader.acok.acrg;
+            int code = reader.CurrentToken.GroupCode;
             switch (code)
             {
                 case 1:
-                    name = (string)reader.acok.acrh;
+                    name = (string)reader.CurrentToken.Value;
                     break;
                 case 10:
                     // Each coordinate arrives as its own group (10/20/30 for the position,
                     // 11/21/31 for the target). Only one component is replaced at a time, so the
                     // groups may come in any order and keep the others.
-                    position = new Point3D((double)reader.acok.acrh, position.Y, position.Z);
+                    position = new Point3D((double)reader.CurrentToken.Value, position.Y, position.Z);
                     break;
                 case 11:
                     // Target is nullable. The first target component starts from the zero point,
                     // so a file that gives only 11 and 21 ends with Z = 0.
                     Point3D point3D1 = target.HasValue ? target.Value : Point3D.Zero;
-                    target = new Point3D?(new Point3D((double)reader.acok.acrh, point3D1.Y, point3D1.Z));
+                    target = new Point3D?(new Point3D((double)reader.CurrentToken.Value, point3D1.Y, point3D1.Z));
                     break;
                 case 20:
-                    position = new Point3D(position.X, (double)reader.acok.acrh, position.Z);
+                    position = new Point3D(position.X, (double)reader.CurrentToken.Value, position.Z);
                     break;
                 case 21:
                     Point3D point3D2 = target.HasValue ? target.Value : Point3D.Zero;
-                    target = new Point3D?(new Point3D(point3D2.X, (double)reader.acok.acrh, point3D2.Z));
+                    target = new Point3D?(new Point3D(point3D2.X, (double)reader.CurrentToken.Value, point3D2.Z));
                     break;
                 case 30:
-                    position = new Point3D(position.X, position.Y, (double)reader.acok.acrh);
+                    position = new Point3D(position.X, position.Y, (double)reader.CurrentToken.Value);
                     break;
                 case 31:
                     Point3D point3D3 = target.HasValue ? target.Value : Point3D.Zero;
-                    target = new Point3D?(new Point3D(point3D3.X, point3D3.Y, (double)reader.acok.acrh));
+                    target = new Point3D?(new Point3D(point3D3.X, point3D3.Y, (double)reader.CurrentToken.Value));
                     break;
                 case 40:
-                    intensity = (double)reader.acok.acrh;
+                    intensity = (double)reader.CurrentToken.Value;
                     break;
                 case 42:
-                    AttenuationEndLimit = (double)reader.acok.acrh;
+                    AttenuationEndLimit = (double)reader.CurrentToken.Value;
                     break;
                 case 41:
-                    AttenuationStartLimit = (double)reader.acok.acrh;
+                    AttenuationStartLimit = (double)reader.CurrentToken.Value;
                     break;
                 case 50:
                     // DXF stores the spot angles in degrees, while the fields hold radians. For
                     // example, 45 read here becomes π/4, about 0.785.
-                    hotspotAngle = (Math.PI / 180) * (double)reader.acok.acrh;
+                    hotspotAngle = (Math.PI / 180) * (double)reader.CurrentToken.Value;
                     break;
                 case 51:
-                    falloffAngle = (Math.PI / 180) * (double)reader.acok.acrh;
+                    falloffAngle = (Math.PI / 180) * (double)reader.CurrentToken.Value;
                     break;
                 case 63:
                     // Both an indexed colour (63) and a true colour (421) may appear. Whichever
                     // group comes last decides the colour.
-                    lightColor = Color.CreateFromColorIndex((short)reader.acok.acrh);
+                    lightColor = Color.CreateFromColorIndex((short)reader.CurrentToken.Value);
                     break;
                 case 70:
-                    lightType = (LightType)(short)reader.acok.acrh;
+                    lightType = (LightType)(short)reader.CurrentToken.Value;
                     break;
                 case 72:
-                    attenuationType = (AttenuationType)(short)reader.acok.acrh;
+                    attenuationType = (AttenuationType)(short)reader.CurrentToken.Value;
                     break;
                 case 73:
                     // The value is read as a short, then narrowed to a byte before the enum cast.
                     // Values above 255 wrap.
-                    shadowParameters.ShadowType = (LightShadowType)(byte)(short)reader.acok.acrh;
+                    shadowParameters.ShadowType = (LightShadowType)(byte)(short)reader.CurrentToken.Value;
                     break;
                 case 90:
-                    version = (int)reader.acok.acrh;
+                    version = (int)reader.CurrentToken.Value;
                     break;
                 case 91:
                     // ShadowMapSize is a ushort, so an int above 65535 wraps rather than failing.
-                    shadowParameters.ShadowMapSize = (ushort)(int)reader.acok.acrh;
+                    shadowParameters.ShadowMapSize = (ushort)(int)reader.CurrentToken.Value;
                     break;
                 case 280:
-                    shadowParameters.ShadowMapSoftness = (byte)reader.acok.acrh;
+                    shadowParameters.ShadowMapSoftness = (byte)reader.CurrentToken.Value;
                     break;
                 case 290:
-                    isOn = (bool)reader.acok.acrh;
+                    isOn = (bool)reader.CurrentToken.Value;
                     break;
                 case 291:
-                    isPlottable = (bool)reader.acok.acrh;
+                    isPlottable = (bool)reader.CurrentToken.Value;
                     break;
                 case 292:
-                    useAttenuationLimits = (bool)reader.acok.acrh;
+                    useAttenuationLimits = (bool)reader.CurrentToken.Value;
                     break;
                 case 293:
-                    shadowParameters.CastShadows = (bool)reader.acok.acrh;
+                    shadowParameters.CastShadows = (bool)reader.CurrentToken.Value;
                     break;
                 case 421:
-                    lightColor = Color.CreateFromRgb((int)reader.acok.acrh);
+                    lightColor = Color.CreateFromRgb((int)reader.CurrentToken.Value);
                     break;
                 default:
                     // Unknown group codes go to the shared entity handler. Its result tells the

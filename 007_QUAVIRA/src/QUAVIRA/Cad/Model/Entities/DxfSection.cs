@@ -202,11 +202,11 @@ namespace QUAVIRA.Cad.Model.Entities
 		{
 			// Group code 0 starts the next record, so reading stops there and leaves that group
 			// unread.
-			while (a.CurrentGroup.Code != 0)
+			while (a.CurrentToken.GroupCode != 0)
 			{
-				if (a.CurrentGroup.Code == 100)
+				if (a.CurrentToken.GroupCode == 100)
 				{
-					switch ((string)a.CurrentGroup.Value)
+					switch ((string)a.CurrentToken.Value)
 					{
 						case "AcDbDxfSection":
 							ReadSectionSubclass(a, b);
@@ -217,127 +217,127 @@ namespace QUAVIRA.Cad.Model.Entities
 
 							break;
 						default:
-							a.ReadNext();
+							a.AdvanceToken();
 
 							break;
 					}
 				}
 				else if (!TryReadGroup(a, b))
 				{
-					a.ReadNext();
+					a.AdvanceToken();
 				}
 			}
 		}
 
 		private void ReadSectionSubclass(QUAVIRA.Cad.IO.DxfReader a, QUAVIRA.Cad.IO.Builders.HandledObjectBuilder b)
 		{
-			a.ExpectSubclass(this.AcClass);
-			a.ReadNext();
-			while (!a.IsEndOfSubclass(this.AcClass))
+			a.ExpectString(this.AcClass);
+			a.AdvanceToken();
+			while (!a.TryMatchString(this.AcClass))
 			{
 				if (!ReadSectionGroup(a, b))
 				{
-					a.ReadNext();
+					a.AdvanceToken();
 				}
 			}
 		}
 
 		private bool ReadSectionGroup(QUAVIRA.Cad.IO.DxfReader a, QUAVIRA.Cad.IO.Builders.HandledObjectBuilder b)
 		{
-			switch (a.CurrentGroup.Code)
+			switch (a.CurrentToken.GroupCode)
 			{
 				case 90:
-					SectionState = (SectionState)((int)a.CurrentGroup.Value);
+					SectionState = (SectionState)((int)a.CurrentToken.Value);
 
 					break;
 				case 91:
-					SectionFlags = (SectionFlags)((int)a.CurrentGroup.Value);
+					SectionFlags = (SectionFlags)((int)a.CurrentToken.Value);
 
 					break;
 				case 1:
-					this.Name = (string)a.CurrentGroup.Value;
+					this.Name = (string)a.CurrentToken.Value;
 
 					break;
 				case 10:
 					// Components are written straight into the field and the field is not reset
 					// first. A missing group keeps the value already held, which on a fresh entity
 					// is the Z axis.
-					verticalDirection.X = (double)a.CurrentGroup.Value;
+					verticalDirection.X = (double)a.CurrentToken.Value;
 
 					break;
 				case 20:
-					verticalDirection.Y = (double)a.CurrentGroup.Value;
+					verticalDirection.Y = (double)a.CurrentToken.Value;
 
 					break;
 				case 30:
-					verticalDirection.Z = (double)a.CurrentGroup.Value;
+					verticalDirection.Z = (double)a.CurrentToken.Value;
 
 					break;
 				case 40:
-					topHeight = (double)a.CurrentGroup.Value;
+					topHeight = (double)a.CurrentToken.Value;
 
 					break;
 				case 41:
-					bottomHeight = (double)a.CurrentGroup.Value;
+					bottomHeight = (double)a.CurrentToken.Value;
 
 					break;
 				case 70:
-					IndicatorTransparency = (short)a.CurrentGroup.Value;
+					IndicatorTransparency = (short)a.CurrentToken.Value;
 
 					break;
 				case 62:
-					IndicatorColor = Color.CreateFromColorIndex((short)a.CurrentGroup.Value);
+					IndicatorColor = Color.CreateFromColorIndex((short)a.CurrentToken.Value);
 
 					break;
 				case 420:
-					int rgb = (int)a.CurrentGroup.Value;
+					int rgb = (int)a.CurrentToken.Value;
 					IndicatorColor = Color.CreateFromRgb(rgb);
 
 					break;
 				case 11:
-					Vertices.Add(new Point3D((double)a.CurrentGroup.Value, 0, 0));
+					Vertices.Add(new Point3D((double)a.CurrentToken.Value, 0, 0));
 
 					break;
 				case 21:
-					a.CheckPreviousCode(11);
+					a.ExpectGroupCode((short)11);
 					// Points arrive one coordinate per group. The last point is copied out,
 					// changed and stored back, so the new Y lands in the list. An empty list would
 					// make this index throw, and CheckPreviousCode guards the 11-before-21 order.
 					QUAVIRA.Math.Point3D v1 = Vertices[Vertices.Count - 1];
-					v1.Y = (double)a.CurrentGroup.Value;
+					v1.Y = (double)a.CurrentToken.Value;
 					Vertices[Vertices.Count - 1] = v1;
 
 					break;
 				case 31:
-					a.CheckPreviousCode(21);
+					a.ExpectGroupCode((short)21);
 					// Same pattern for Z. It requires the 21 group to come directly before.
 					QUAVIRA.Math.Point3D v2 = Vertices[Vertices.Count - 1];
-					v2.Z = (double)a.CurrentGroup.Value;
+					v2.Z = (double)a.CurrentToken.Value;
 					Vertices[Vertices.Count - 1] = v2;
 
 					break;
 				case 12:
-					this.BackLineVertices.Add(new Point3D((double)a.CurrentGroup.Value, 0, 0));
+					this.BackLineVertices.Add(new Point3D((double)a.CurrentToken.Value, 0, 0));
 
 					break;
 				case 22:
-					a.CheckPreviousCode(12);
+					a.ExpectGroupCode((short)12);
 					QUAVIRA.Math.Point3D v3 = BackLineVertices[BackLineVertices.Count - 1];
-					v3.Y = (double)a.CurrentGroup.Value;
+					v3.Y = (double)a.CurrentToken.Value;
 					BackLineVertices[BackLineVertices.Count - 1] = v3;
 
 					break;
 				case 32:
-					a.CheckPreviousCode(22);
+					a.ExpectGroupCode((short)22);
 					QUAVIRA.Math.Point3D v4 = BackLineVertices[BackLineVertices.Count - 1];
-					v4.Z = (double)a.CurrentGroup.Value;
+					v4.Z = (double)a.CurrentToken.Value;
 					BackLineVertices[BackLineVertices.Count - 1] = v4;
 
 					break;
 				case 360:
 					// The settings object may not be read yet, so the handle is resolved later and
 					// the callback stores the reference.
-					a.Context.ResolveReference((ulong)a.CurrentGroup.Value, OnDxfSectionSettingsResolved);
+					a.Builder.AddReferenceResolution((ulong)a.CurrentToken.Value, OnDxfSectionSettingsResolved);
 
 					break;
 				default:
@@ -351,7 +351,7 @@ namespace QUAVIRA.Cad.Model.Entities
 					break;
 			}
 
-			a.ReadNext();
+			a.AdvanceToken();
 			return true;
 		}
 
@@ -390,7 +390,7 @@ namespace QUAVIRA.Cad.Model.Entities
 			if (this.SectionSettings != null)
 			{
 				a.WriteValue(360, this.SectionSettings.Handle);
-				a.EnqueueObject(this.SectionSettings);
+				a.QueueObject(this.SectionSettings);
 			}
 		}
 
@@ -405,7 +405,7 @@ namespace QUAVIRA.Cad.Model.Entities
 			this.VerticalDirection = reader.ReadVector3D();
 			TopHeight = reader.ReadDouble();
 			BottomHeight = reader.ReadDouble();
-			IndicatorTransparency = reader.ReadInt16();
+			IndicatorTransparency = reader.ReadShort();
 			IndicatorColor = reader.ReadColor();
 			int num_vertices = reader.ReadInt32();
 			// A count of zero or below reads no points.
@@ -422,7 +422,7 @@ namespace QUAVIRA.Cad.Model.Entities
 
 			// Every field is read in exactly the order WriteDwg writes it. Changing either side
 			// alone shifts all later fields.
-			a.Context.ResolveReference(reader.ReadHandle(true), OnDwgSectionSettingsResolved);
+			a.Builder.AddReferenceResolution(reader.ReadHandle(true), OnDwgSectionSettingsResolved);
 		}
 
 		private void OnDwgSectionSettingsResolved(DxfObjectReference a)
@@ -458,7 +458,7 @@ namespace QUAVIRA.Cad.Model.Entities
 			// The handle is written even when there are no settings, so the DWG record layout
 			// never changes.
 			writer.WriteHandleReference(SectionSettings);
-			a.EnqueueObject(SectionSettings);
+			a.QueueObject(SectionSettings);
 		}
 	}
 }

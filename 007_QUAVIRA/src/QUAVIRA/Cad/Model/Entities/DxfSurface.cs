@@ -96,11 +96,11 @@ public class DxfSurface : DxfModelerGeometry
 		StringBuilder satText = new StringBuilder(65536);
 		// Subclass markers route each section to its own reader. Unknown markers and unhandled
 		// groups are skipped one group at a time, so the loop always advances.
-		while (reader.CurrentGroup.GroupCode != 0)
+		while (reader.CurrentToken.GroupCode != 0)
 		{
-			if (reader.CurrentGroup.GroupCode == 100)
+			if (reader.CurrentToken.GroupCode == 100)
 			{
-				string subclassMarker = (string)reader.CurrentGroup.Value;
+				string subclassMarker = (string)reader.CurrentToken.Value;
 				if (subclassMarker == StringLookup.GetString(47762))
 				{
 					reader.ReadModelerGeometry((EntityBuilder)builder, this, satText);
@@ -115,12 +115,12 @@ public class DxfSurface : DxfModelerGeometry
 				}
 				else
 				{
-					reader.ReadNext();
+					reader.AdvanceToken();
 				}
 			}
 			else if (!ReadCommonGroup(reader, builder))
 			{
-				reader.ReadNext();
+				reader.AdvanceToken();
 			}
 		}
 		// Runs even when no geometry section was found, leaving SatText as an empty string.
@@ -129,33 +129,33 @@ public class DxfSurface : DxfModelerGeometry
 
 	internal void ReadSubsection(DxfReader reader, HandledObjectBuilder builder)
 	{
-		reader.EnterSubclass(StringLookup.GetString(47719));
-		reader.ReadNext();
-		while (!reader.IsEndOfSubclass(StringLookup.GetString(47719)))
+		reader.ExpectString(StringLookup.GetString(47719));
+		reader.AdvanceToken();
+		while (!reader.TryMatchString(StringLookup.GetString(47719)))
 		{
 			if (!ReadSubsectionGroup(reader, builder))
 			{
-				reader.ReadNext();
+				reader.AdvanceToken();
 			}
 		}
 	}
 
 	private bool ReadSubsectionGroup(DxfReader reader, HandledObjectBuilder builder)
 	{
-		switch (reader.CurrentGroup.GroupCode)
+		switch (reader.CurrentToken.GroupCode)
 		{
 		case 71:
 			// DXF stores isoline counts as signed 16-bit values. The cast reinterprets the bits,
 			// so -1 becomes 65535, and writing casts back the same way.
-			isolineCountU = (ushort)(short)reader.CurrentGroup.Value;
+			isolineCountU = (ushort)(short)reader.CurrentToken.Value;
 			break;
 		case 72:
-			isolineCountV = (ushort)(short)reader.CurrentGroup.Value;
+			isolineCountV = (ushort)(short)reader.CurrentToken.Value;
 			break;
 		default:
 			return ReadCommonGroup(reader, builder);
 		}
-		reader.ReadNext();
+		reader.AdvanceToken();
 		return true;
 	}
 
@@ -410,11 +410,11 @@ public class DxfSurface : DxfModelerGeometry
 		internal override void ReadDxf(DxfReader reader, HandledObjectBuilder builder)
 		{
 			StringBuilder satText = new StringBuilder(65536);
-			while (reader.CurrentGroup.GroupCode != 0)
+			while (reader.CurrentToken.GroupCode != 0)
 			{
-				if (reader.CurrentGroup.GroupCode == 100)
+				if (reader.CurrentToken.GroupCode == 100)
 				{
-					string subclassMarker = (string)reader.CurrentGroup.Value;
+					string subclassMarker = (string)reader.CurrentToken.Value;
 					if (subclassMarker == StringLookup.GetString(34377))
 					{
 						reader.ReadModelerGeometry((EntityBuilder)builder, this, satText);
@@ -433,12 +433,12 @@ public class DxfSurface : DxfModelerGeometry
 					}
 					else
 					{
-						reader.ReadNext();
+						reader.AdvanceToken();
 					}
 				}
 				else if (!ReadCommonGroup(reader, builder))
 				{
-					reader.ReadNext();
+					reader.AdvanceToken();
 				}
 			}
 			SatText = satText.ToString();
@@ -446,26 +446,26 @@ public class DxfSurface : DxfModelerGeometry
 
 		private void ReadRevolvedSubsection(DxfReader reader, RevolvedBuilder builder)
 		{
-			reader.EnterSubclass(StringLookup.GetString(34812));
-			reader.ReadNext();
-			while (!reader.IsEndOfSubclass(StringLookup.GetString(34812)))
+			reader.ExpectString(StringLookup.GetString(34812));
+			reader.AdvanceToken();
+			while (!reader.TryMatchString(StringLookup.GetString(34812)))
 			{
 				// The code is captured before the group is consumed, so the next group can tell
 				// whether it directly follows a 90. lastGroupCode is updated even for unhandled
 				// groups, and any unrelated group in between resets the pairing.
-				int dxfCode = reader.CurrentGroup.GroupCode;
+				int dxfCode = reader.CurrentToken.GroupCode;
 				bool handled = ReadRevolvedGroup(reader, builder);
 				builder.lastGroupCode = dxfCode;
 				if (!handled)
 				{
-					reader.ReadNext();
+					reader.AdvanceToken();
 				}
 			}
 		}
 
 		private bool ReadRevolvedGroup(DxfReader reader, RevolvedBuilder builder)
 		{
-			switch (reader.CurrentGroup.GroupCode)
+			switch (reader.CurrentToken.GroupCode)
 			{
 			case 90:
 				// A second consecutive 90 is the bit size of the revolve entity opened by the
@@ -473,43 +473,43 @@ public class DxfSurface : DxfModelerGeometry
 				// still 90.
 				if (builder.lastGroupCode == 90)
 				{
-					builder.currentSubEntity.DataSizeInBits = (int)reader.CurrentGroup.Value;
+					builder.currentSubEntity.DataSizeInBits = (int)reader.CurrentToken.Value;
 					break;
 				}
 				AcisSubEntity acisSubEntity = (builder.currentSubEntity = new AcisSubEntity
 				{
-					DwgObjectType = (int)reader.CurrentGroup.Value
+					DwgObjectType = (int)reader.CurrentToken.Value
 				});
 				revolveEntity = acisSubEntity;
 				break;
 			case 310:
 				// Binary chunks are appended to whichever sub-entity the latest 90 opened. A 310
 				// before any 90 has no current sub-entity to append to.
-				builder.currentSubEntity.AppendBinaryData((byte[])reader.CurrentGroup.Value);
+				builder.currentSubEntity.AppendBinaryData((byte[])reader.CurrentToken.Value);
 				break;
 			case 10:
-				axisPoint = new QUAVIRA.Math.Point3D((double)reader.CurrentGroup.Value, axisPoint.Y, axisPoint.Z);
+				axisPoint = new QUAVIRA.Math.Point3D((double)reader.CurrentToken.Value, axisPoint.Y, axisPoint.Z);
 				break;
 			case 20:
-				axisPoint = new QUAVIRA.Math.Point3D(axisPoint.X, (double)reader.CurrentGroup.Value, axisPoint.Z);
+				axisPoint = new QUAVIRA.Math.Point3D(axisPoint.X, (double)reader.CurrentToken.Value, axisPoint.Z);
 				break;
 			case 30:
-				axisPoint = new QUAVIRA.Math.Point3D(axisPoint.X, axisPoint.Y, (double)reader.CurrentGroup.Value);
+				axisPoint = new QUAVIRA.Math.Point3D(axisPoint.X, axisPoint.Y, (double)reader.CurrentToken.Value);
 				break;
 			case 11:
-				axisVector = new QUAVIRA.Math.Vector3D((double)reader.CurrentGroup.Value, axisVector.Y, axisVector.Z);
+				axisVector = new QUAVIRA.Math.Vector3D((double)reader.CurrentToken.Value, axisVector.Y, axisVector.Z);
 				break;
 			case 21:
-				axisVector = new QUAVIRA.Math.Vector3D(axisVector.X, (double)reader.CurrentGroup.Value, axisVector.Z);
+				axisVector = new QUAVIRA.Math.Vector3D(axisVector.X, (double)reader.CurrentToken.Value, axisVector.Z);
 				break;
 			case 31:
-				axisVector = new QUAVIRA.Math.Vector3D(axisVector.X, axisVector.Y, (double)reader.CurrentGroup.Value);
+				axisVector = new QUAVIRA.Math.Vector3D(axisVector.X, axisVector.Y, (double)reader.CurrentToken.Value);
 				break;
 			case 40:
-				revolveAngle = (double)reader.CurrentGroup.Value;
+				revolveAngle = (double)reader.CurrentToken.Value;
 				break;
 			case 41:
-				startAngle = (double)reader.CurrentGroup.Value;
+				startAngle = (double)reader.CurrentToken.Value;
 				break;
 			case 42:
 			{
@@ -521,7 +521,7 @@ public class DxfSurface : DxfModelerGeometry
 				int column = builder.matrixCellCount % 4;
 				if (row < 4)
 				{
-					revolveEntityTransform[row, column] = (double)reader.CurrentGroup.Value;
+					revolveEntityTransform[row, column] = (double)reader.CurrentToken.Value;
 				}
 				builder.matrixCellCount++;
 				break;
@@ -533,7 +533,7 @@ public class DxfSurface : DxfModelerGeometry
 				}
 				break;
 			}
-			reader.ReadNext();
+			reader.AdvanceToken();
 			return true;
 		}
 
@@ -701,11 +701,11 @@ public class DxfSurface : DxfModelerGeometry
 		internal override void ReadDxf(DxfReader reader, HandledObjectBuilder builder)
 		{
 			StringBuilder satText = new StringBuilder(65536);
-			while (reader.CurrentGroup.GroupCode != 0)
+			while (reader.CurrentToken.GroupCode != 0)
 			{
-				if (reader.CurrentGroup.GroupCode == 100)
+				if (reader.CurrentToken.GroupCode == 100)
 				{
-					string subclassMarker = (string)reader.CurrentGroup.Value;
+					string subclassMarker = (string)reader.CurrentToken.Value;
 					if (subclassMarker == StringLookup.GetString(47623))
 					{
 						reader.ReadModelerGeometry((EntityBuilder)builder, this, satText);
@@ -724,12 +724,12 @@ public class DxfSurface : DxfModelerGeometry
 					}
 					else
 					{
-						reader.ReadNext();
+						reader.AdvanceToken();
 					}
 				}
 				else if (!ReadCommonGroup(reader, builder))
 				{
-					reader.ReadNext();
+					reader.AdvanceToken();
 				}
 			}
 			SatText = satText.ToString();
@@ -737,49 +737,49 @@ public class DxfSurface : DxfModelerGeometry
 
 		private void ReadExtrudedSubsection(DxfReader reader, ExtrudedBuilder builder)
 		{
-			reader.EnterSubclass(StringLookup.GetString(48039));
-			reader.ReadNext();
-			while (!reader.IsEndOfSubclass(StringLookup.GetString(48039)))
+			reader.ExpectString(StringLookup.GetString(48039));
+			reader.AdvanceToken();
+			while (!reader.TryMatchString(StringLookup.GetString(48039)))
 			{
-				int dxfCode = reader.CurrentGroup.GroupCode;
+				int dxfCode = reader.CurrentToken.GroupCode;
 				bool handled = ReadExtrudedGroup(reader, builder);
 				builder.lastGroupCode = dxfCode;
 				if (!handled)
 				{
-					reader.ReadNext();
+					reader.AdvanceToken();
 				}
 			}
 		}
 
 		private bool ReadExtrudedGroup(DxfReader reader, ExtrudedBuilder builder)
 		{
-			switch (reader.CurrentGroup.GroupCode)
+			switch (reader.CurrentToken.GroupCode)
 			{
 			case 90:
 				// As in the revolved reader, a 90 directly after a 90 sets the bit size of the
 				// extruded entity rather than replacing it.
 				if (builder.lastGroupCode == 90)
 				{
-					builder.currentSubEntity.DataSizeInBits = (int)reader.CurrentGroup.Value;
+					builder.currentSubEntity.DataSizeInBits = (int)reader.CurrentToken.Value;
 					break;
 				}
 				AcisSubEntity acisSubEntity = (builder.currentSubEntity = new AcisSubEntity
 				{
-					DwgObjectType = (int)reader.CurrentGroup.Value
+					DwgObjectType = (int)reader.CurrentToken.Value
 				});
 				extrudedEntity = acisSubEntity;
 				break;
 			case 310:
-				builder.currentSubEntity.AppendBinaryData((byte[])reader.CurrentGroup.Value);
+				builder.currentSubEntity.AppendBinaryData((byte[])reader.CurrentToken.Value);
 				break;
 			case 10:
-				sweepVector = new QUAVIRA.Math.Vector3D((double)reader.CurrentGroup.Value, sweepVector.Y, sweepVector.Z);
+				sweepVector = new QUAVIRA.Math.Vector3D((double)reader.CurrentToken.Value, sweepVector.Y, sweepVector.Z);
 				break;
 			case 20:
-				sweepVector = new QUAVIRA.Math.Vector3D(sweepVector.X, (double)reader.CurrentGroup.Value, sweepVector.Z);
+				sweepVector = new QUAVIRA.Math.Vector3D(sweepVector.X, (double)reader.CurrentToken.Value, sweepVector.Z);
 				break;
 			case 30:
-				sweepVector = new QUAVIRA.Math.Vector3D(sweepVector.X, sweepVector.Y, (double)reader.CurrentGroup.Value);
+				sweepVector = new QUAVIRA.Math.Vector3D(sweepVector.X, sweepVector.Y, (double)reader.CurrentToken.Value);
 				break;
 			case 40:
 			{
@@ -790,7 +790,7 @@ public class DxfSurface : DxfModelerGeometry
 				int column = builder.matrixCellCount % 4;
 				if (row < 4)
 				{
-					extrudedEntityTransform[row, column] = (double)reader.CurrentGroup.Value;
+					extrudedEntityTransform[row, column] = (double)reader.CurrentToken.Value;
 				}
 				builder.matrixCellCount++;
 				break;
@@ -802,7 +802,7 @@ public class DxfSurface : DxfModelerGeometry
 				}
 				break;
 			}
-			reader.ReadNext();
+			reader.AdvanceToken();
 			return true;
 		}
 
@@ -983,11 +983,11 @@ public class DxfSurface : DxfModelerGeometry
 		internal override void ReadDxf(DxfReader reader, HandledObjectBuilder builder)
 		{
 			StringBuilder satText = new StringBuilder(65536);
-			while (reader.CurrentGroup.GroupCode != 0)
+			while (reader.CurrentToken.GroupCode != 0)
 			{
-				if (reader.CurrentGroup.GroupCode == 100)
+				if (reader.CurrentToken.GroupCode == 100)
 				{
-					string subclassMarker = (string)reader.CurrentGroup.Value;
+					string subclassMarker = (string)reader.CurrentToken.Value;
 					if (subclassMarker == StringLookup.GetString(34577))
 					{
 						reader.ReadModelerGeometry((EntityBuilder)builder, this, satText);
@@ -1006,12 +1006,12 @@ public class DxfSurface : DxfModelerGeometry
 					}
 					else
 					{
-						reader.ReadNext();
+						reader.AdvanceToken();
 					}
 				}
 				else if (!ReadCommonGroup(reader, builder))
 				{
-					reader.ReadNext();
+					reader.AdvanceToken();
 				}
 			}
 			SatText = satText.ToString();
@@ -1019,23 +1019,23 @@ public class DxfSurface : DxfModelerGeometry
 
 		private void ReadSweptSubsection(DxfReader reader, SweptBuilder builder)
 		{
-			reader.EnterSubclass(StringLookup.GetString(47282));
-			reader.ReadNext();
-			while (!reader.IsEndOfSubclass(StringLookup.GetString(47282)))
+			reader.ExpectString(StringLookup.GetString(47282));
+			reader.AdvanceToken();
+			while (!reader.TryMatchString(StringLookup.GetString(47282)))
 			{
-				int dxfCode = reader.CurrentGroup.GroupCode;
+				int dxfCode = reader.CurrentToken.GroupCode;
 				bool handled = ReadSweptGroup(reader, builder);
 				builder.lastGroupCode = dxfCode;
 				if (!handled)
 				{
-					reader.ReadNext();
+					reader.AdvanceToken();
 				}
 			}
 		}
 
 		private bool ReadSweptGroup(DxfReader reader, SweptBuilder builder)
 		{
-			switch (reader.CurrentGroup.GroupCode)
+			switch (reader.CurrentToken.GroupCode)
 			{
 			case 90:
 				// A 90 right after a 90 or 91 is the bit size of the sweep or path sub-entity just
@@ -1043,13 +1043,13 @@ public class DxfSurface : DxfModelerGeometry
 				// entity, so the order of groups in the file decides which field a 90 fills.
 				if (builder.lastGroupCode == 90 || builder.lastGroupCode == 91)
 				{
-					builder.currentSubEntity.DataSizeInBits = (int)reader.CurrentGroup.Value;
+					builder.currentSubEntity.DataSizeInBits = (int)reader.CurrentToken.Value;
 				}
 				else
 				{
 					AcisSubEntity acisSubEntity = (builder.currentSubEntity = new AcisSubEntity
 					{
-						DwgObjectType = (int)reader.CurrentGroup.Value
+						DwgObjectType = (int)reader.CurrentToken.Value
 					});
 					sweepEntity = acisSubEntity;
 				}
@@ -1058,13 +1058,13 @@ public class DxfSurface : DxfModelerGeometry
 			{
 				AcisSubEntity acisSubEntity2 = (builder.currentSubEntity = new AcisSubEntity
 				{
-					DwgObjectType = (int)reader.CurrentGroup.Value
+					DwgObjectType = (int)reader.CurrentToken.Value
 				});
 				pathEntity = acisSubEntity2;
 				break;
 			}
 			case 310:
-				builder.currentSubEntity.AppendBinaryData((byte[])reader.CurrentGroup.Value);
+				builder.currentSubEntity.AppendBinaryData((byte[])reader.CurrentToken.Value);
 				break;
 			case 40:
 			{
@@ -1074,7 +1074,7 @@ public class DxfSurface : DxfModelerGeometry
 				int column = builder.sweepCellCount % 4;
 				if (row < 4)
 				{
-					sweepEntityTransform[row, column] = (double)reader.CurrentGroup.Value;
+					sweepEntityTransform[row, column] = (double)reader.CurrentToken.Value;
 				}
 				builder.sweepCellCount++;
 				break;
@@ -1085,7 +1085,7 @@ public class DxfSurface : DxfModelerGeometry
 				int column = builder.pathCellCount % 4;
 				if (row < 4)
 				{
-					pathEntityTransform[row, column] = (double)reader.CurrentGroup.Value;
+					pathEntityTransform[row, column] = (double)reader.CurrentToken.Value;
 				}
 				builder.pathCellCount++;
 				break;
@@ -1097,7 +1097,7 @@ public class DxfSurface : DxfModelerGeometry
 				}
 				break;
 			}
-			reader.ReadNext();
+			reader.AdvanceToken();
 			return true;
 		}
 
@@ -1286,11 +1286,11 @@ public class DxfSurface : DxfModelerGeometry
 		internal override void ReadDxf(DxfReader reader, HandledObjectBuilder builder)
 		{
 			StringBuilder satText = new StringBuilder(65536);
-			while (reader.CurrentGroup.GroupCode != 0)
+			while (reader.CurrentToken.GroupCode != 0)
 			{
-				if (reader.CurrentGroup.GroupCode == 100)
+				if (reader.CurrentToken.GroupCode == 100)
 				{
-					string subclassMarker = (string)reader.CurrentGroup.Value;
+					string subclassMarker = (string)reader.CurrentToken.Value;
 					if (subclassMarker == StringLookup.GetString(47925))
 					{
 						reader.ReadModelerGeometry((EntityBuilder)builder, this, satText);
@@ -1309,12 +1309,12 @@ public class DxfSurface : DxfModelerGeometry
 					}
 					else
 					{
-						reader.ReadNext();
+						reader.AdvanceToken();
 					}
 				}
 				else if (!ReadCommonGroup(reader, builder))
 				{
-					reader.ReadNext();
+					reader.AdvanceToken();
 				}
 			}
 			SatText = satText.ToString();
@@ -1322,23 +1322,23 @@ public class DxfSurface : DxfModelerGeometry
 
 		private void ReadLoftedSubsection(DxfReader reader, LoftedBuilder builder)
 		{
-			reader.EnterSubclass(StringLookup.GetString(47880));
-			reader.ReadNext();
-			while (!reader.IsEndOfSubclass(StringLookup.GetString(47880)))
+			reader.ExpectString(StringLookup.GetString(47880));
+			reader.AdvanceToken();
+			while (!reader.TryMatchString(StringLookup.GetString(47880)))
 			{
-				int dxfCode = reader.CurrentGroup.GroupCode;
+				int dxfCode = reader.CurrentToken.GroupCode;
 				bool handled = ReadLoftedGroup(reader, builder);
 				builder.lastGroupCode = dxfCode;
 				if (!handled)
 				{
-					reader.ReadNext();
+					reader.AdvanceToken();
 				}
 			}
 		}
 
 		private bool ReadLoftedGroup(DxfReader reader, LoftedBuilder builder)
 		{
-			switch (reader.CurrentGroup.GroupCode)
+			switch (reader.CurrentToken.GroupCode)
 			{
 			case 40:
 			{
@@ -1348,7 +1348,7 @@ public class DxfSurface : DxfModelerGeometry
 				int column = builder.matrixCellCount % 4;
 				if (row < 4)
 				{
-					loftEntityTransform[row, column] = (double)reader.CurrentGroup.Value;
+					loftEntityTransform[row, column] = (double)reader.CurrentToken.Value;
 				}
 				builder.matrixCellCount++;
 				break;
@@ -1363,13 +1363,13 @@ public class DxfSurface : DxfModelerGeometry
 				case 90:
 				case 91:
 				case 92:
-					builder.currentSubEntity.DataSizeInBits = (int)reader.CurrentGroup.Value;
+					builder.currentSubEntity.DataSizeInBits = (int)reader.CurrentToken.Value;
 					break;
 				default:
 				{
 					AcisSubEntity acisSubEntity = new AcisSubEntity
 					{
-						DwgObjectType = (int)reader.CurrentGroup.Value
+						DwgObjectType = (int)reader.CurrentToken.Value
 					};
 					builder.currentSubEntity = acisSubEntity;
 					crossSectionEntities.Add(builder.currentSubEntity);
@@ -1381,7 +1381,7 @@ public class DxfSurface : DxfModelerGeometry
 				// Each 91 opens a new guide, and a following 90 supplies its bit size.
 				builder.currentSubEntity = new AcisSubEntity
 				{
-					DwgObjectType = (int)reader.CurrentGroup.Value
+					DwgObjectType = (int)reader.CurrentToken.Value
 				};
 				guideEntities.Add(builder.currentSubEntity);
 				break;
@@ -1389,7 +1389,7 @@ public class DxfSurface : DxfModelerGeometry
 			{
 				AcisSubEntity acisSubEntity2 = (builder.currentSubEntity = new AcisSubEntity
 				{
-					DwgObjectType = (int)reader.CurrentGroup.Value
+					DwgObjectType = (int)reader.CurrentToken.Value
 				});
 				pathEntity = acisSubEntity2;
 				break;
@@ -1397,7 +1397,7 @@ public class DxfSurface : DxfModelerGeometry
 			case 310:
 				// Chunks go to the most recently opened cross section, guide or path, so a 310
 				// must follow the 90/91/92 that owns it.
-				builder.currentSubEntity.AppendBinaryData((byte[])reader.CurrentGroup.Value);
+				builder.currentSubEntity.AppendBinaryData((byte[])reader.CurrentToken.Value);
 				break;
 			default:
 				if (!loftOptions.TryReadDxfValue(reader, builder))
@@ -1406,7 +1406,7 @@ public class DxfSurface : DxfModelerGeometry
 				}
 				break;
 			}
-			reader.ReadNext();
+			reader.AdvanceToken();
 			return true;
 		}
 

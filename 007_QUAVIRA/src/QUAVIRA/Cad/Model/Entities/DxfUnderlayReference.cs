@@ -282,11 +282,11 @@ public abstract class DxfUnderlayReference : DxfEntity
 
     internal override void ReadDxfData(DxfReader reader, HandledObjectBuilder builder)
     {
-        while (reader.CurrentGroup.Code != 0)
+        while (reader.CurrentToken.GroupCode != 0)
         {
-            if (reader.CurrentGroup.Code == 100)
+            if (reader.CurrentToken.GroupCode == 100)
             {
-                string subclassMarker = (string)reader.CurrentGroup.Value;
+                string subclassMarker = (string)reader.CurrentToken.Value;
                 if (subclassMarker == StringLookup.GetString(45538))
                 {
                     ReadXDataHelper(reader, builder);
@@ -297,25 +297,25 @@ public abstract class DxfUnderlayReference : DxfEntity
                 }
                 else
                 {
-                    reader.Skip();
+                    reader.AdvanceToken();
                 }
             }
             else if (!ReadDxfCommonCode(reader, builder))
             {
-                reader.Skip();
+                reader.AdvanceToken();
             }
         }
     }
 
     private void ReadXDataHelper(DxfReader reader, HandledObjectBuilder builder)
     {
-        reader.EnterSection(StringLookup.GetString(45505));
-        reader.Skip();
-        while (!reader.IsEndOfSection(StringLookup.GetString(45505)))
+        reader.ExpectString(StringLookup.GetString(45505));
+        reader.AdvanceToken();
+        while (!reader.TryMatchString(StringLookup.GetString(45505)))
         {
             if (!ReadXDataCode(reader, builder))
             {
-                reader.Skip();
+                reader.AdvanceToken();
             }
         }
     }
@@ -323,61 +323,61 @@ public abstract class DxfUnderlayReference : DxfEntity
     private bool ReadXDataCode(DxfReader reader, HandledObjectBuilder builder)
     {
         bool result = false;
-        switch (reader.CurrentGroup.Code)
+        switch (reader.CurrentToken.GroupCode)
         {
             case 340:
-                reader.Document.AddReference((ulong)reader.CurrentGroup.Value, delegate (DxfObjectReference r)
+                reader.Builder.AddReferenceResolution((ulong)reader.CurrentToken.Value, delegate (DxfObjectReference r)
                 {
                     underlayDefinition = r;
                 });
                 break;
             case 10:
-                insertionPoint.X = (double)reader.CurrentGroup.Value;
+                insertionPoint.X = (double)reader.CurrentToken.Value;
                 break;
             case 20:
-                insertionPoint.Y = (double)reader.CurrentGroup.Value;
+                insertionPoint.Y = (double)reader.CurrentToken.Value;
                 break;
             case 30:
-                insertionPoint.Z = (double)reader.CurrentGroup.Value;
+                insertionPoint.Z = (double)reader.CurrentToken.Value;
                 break;
             case 41:
-                scaleFactor.X = (double)reader.CurrentGroup.Value;
+                scaleFactor.X = (double)reader.CurrentToken.Value;
                 break;
             case 42:
-                scaleFactor.Y = (double)reader.CurrentGroup.Value;
+                scaleFactor.Y = (double)reader.CurrentToken.Value;
                 break;
             case 43:
-                scaleFactor.Z = (double)reader.CurrentGroup.Value;
+                scaleFactor.Z = (double)reader.CurrentToken.Value;
                 break;
             case 50:
-                rotation = 0.017453292519943295 * (double)reader.CurrentGroup.Value;
+                rotation = 0.017453292519943295 * (double)reader.CurrentToken.Value;
                 break;
             case 210:
-                normal.X = (double)reader.CurrentGroup.Value;
+                normal.X = (double)reader.CurrentToken.Value;
                 break;
             case 220:
-                normal.Y = (double)reader.CurrentGroup.Value;
+                normal.Y = (double)reader.CurrentToken.Value;
                 break;
             case 230:
-                normal.Z = (double)reader.CurrentGroup.Value;
+                normal.Z = (double)reader.CurrentToken.Value;
                 break;
             case 280:
-                flags = (UnderlayFlags)(byte)reader.CurrentGroup.Value;
+                flags = (UnderlayFlags)(byte)reader.CurrentToken.Value;
                 break;
             case 281:
-                contrast = (byte)reader.CurrentGroup.Value;
+                contrast = (byte)reader.CurrentToken.Value;
                 break;
             case 282:
-                fade = (byte)reader.CurrentGroup.Value;
+                fade = (byte)reader.CurrentToken.Value;
                 break;
             case 11:
-                clipPolygon.Add(new Point2D((double)reader.CurrentGroup.Value, 0.0));
+                clipPolygon.Add(new Point2D((double)reader.CurrentToken.Value, 0.0));
                 break;
             case 21:
                 {
                     int index = clipPolygon.Count - 1;
                     Point2D value = clipPolygon[index];
-                    value.Y = (double)reader.CurrentGroup.Value;
+                    value.Y = (double)reader.CurrentToken.Value;
                     clipPolygon[index] = value;
                     break;
                 }
@@ -386,7 +386,7 @@ public abstract class DxfUnderlayReference : DxfEntity
         }
         if (!result)
         {
-            reader.Skip();
+            reader.AdvanceToken();
         }
         return true;
     }

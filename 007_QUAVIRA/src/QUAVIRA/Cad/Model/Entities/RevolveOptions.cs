@@ -139,31 +139,31 @@ namespace QUAVIRA.Cad.Model.Entities
         /// </summary>
         internal bool TryReadDxfValue(DxfReader reader, HandledObjectBuilder builder)
         {
-            switch (reader.acok.acrg)
+            switch (reader.CurrentToken.GroupCode)
             {
                 case 43:
                     // Exchange files carry this angle in degrees while the property holds radians;
                     // the factor is pi/180, so a stored 90 becomes about 1.5708.
-                    draftAngle = 0.017453292519943295 * (double)reader.acok.acrh;
+                    draftAngle = 0.017453292519943295 * (double)reader.CurrentToken.Value;
                     break;
                 case 44:
-                    draftStartDistance = (double)reader.acok.acrh;
+                    draftStartDistance = (double)reader.CurrentToken.Value;
                     break;
                 case 45:
-                    draftEndDistance = (double)reader.acok.acrh;
+                    draftEndDistance = (double)reader.CurrentToken.Value;
                     break;
                 case 46:
                     // Same degree-to-radian conversion as the draft angle; the two distances in
                     // between are stored unconverted.
-                    twistAngle = 0.017453292519943295 * (double)reader.acok.acrh;
+                    twistAngle = 0.017453292519943295 * (double)reader.CurrentToken.Value;
                     break;
                 case 290:
                     // The cast assumes the reader has already parsed codes 290 and 291 as
                     // booleans; any other boxed type would throw here.
-                    isSolid = (bool)reader.acok.acrh;
+                    isSolid = (bool)reader.CurrentToken.Value;
                     break;
                 case 291:
-                    isCloseToAxis = (bool)reader.acok.acrh;
+                    isCloseToAxis = (bool)reader.CurrentToken.Value;
                     break;
                 default:
                     return false;

@@ -394,27 +394,27 @@ namespace QUAVIRA.Cad.Model.Entities
         /// </summary>
         internal bool ReadDxfGroup(DxfReader reader, HandledObjectBuilder builder, MatrixCursor cursor)
         {
-            switch (reader.Group.GroupCode)
+            switch (reader.CurrentToken.GroupCode)
             {
                 case 42:
                     // Converts degrees to radians; for example a DXF value of 90 becomes about
                     // 1.5708.
-                    _draftAngle = DegreesToRadians * (double)reader.Group.Value;
+                    _draftAngle = DegreesToRadians * (double)reader.CurrentToken.Value;
                     break;
                 case 43:
-                    _draftStartDistance = (double)reader.Group.Value;
+                    _draftStartDistance = (double)reader.CurrentToken.Value;
                     break;
                 case 44:
-                    _draftEndDistance = (double)reader.Group.Value;
+                    _draftEndDistance = (double)reader.CurrentToken.Value;
                     break;
                 case 45:
-                    _twistAngle = DegreesToRadians * (double)reader.Group.Value;
+                    _twistAngle = DegreesToRadians * (double)reader.CurrentToken.Value;
                     break;
                 case 48:
-                    _scaleFactor = (double)reader.Group.Value;
+                    _scaleFactor = (double)reader.CurrentToken.Value;
                     break;
                 case 49:
-                    _alignAngle = DegreesToRadians * (double)reader.Group.Value;
+                    _alignAngle = DegreesToRadians * (double)reader.CurrentToken.Value;
                     break;
                 // Matrix elements arrive as a run of repeated group 46 values in row-major order,
                 // so the cursor counts how many have been seen: index 5 maps to row 1, column 1.
@@ -424,7 +424,7 @@ namespace QUAVIRA.Cad.Model.Entities
                     // Values past the sixteenth are still counted but dropped, so a file with
                     // extra entries does not index outside the 4x4 matrix.
                     if (i < 4)
-                        _sweepEntityTransform[i, j] = (double)reader.Group.Value;
+                        _sweepEntityTransform[i, j] = (double)reader.CurrentToken.Value;
                     cursor.SweepEntityIndex++;
                     break;
                 // Same row-major counting as group 46, kept in its own counter so the two matrices
@@ -433,46 +433,46 @@ namespace QUAVIRA.Cad.Model.Entities
                     i = cursor.PathEntityIndex / 4;
                     j = cursor.PathEntityIndex % 4;
                     if (i < 4)
-                        _pathEntityTransform[i, j] = (double)reader.Group.Value;
+                        _pathEntityTransform[i, j] = (double)reader.CurrentToken.Value;
                     cursor.PathEntityIndex++;
                     break;
                 case 290:
-                    _isSolid = (bool)reader.Group.Value;
+                    _isSolid = (bool)reader.CurrentToken.Value;
                     break;
                 case 70:
-                    _sweepAlignment = (SweepAlignment)(short)reader.Group.Value;
+                    _sweepAlignment = (SweepAlignment)(short)reader.CurrentToken.Value;
                     break;
                 case 71:
-                    _miter = (Miter)(short)reader.Group.Value;
+                    _miter = (Miter)(short)reader.CurrentToken.Value;
                     break;
                 case 292:
-                    _align = (bool)reader.Group.Value;
+                    _align = (bool)reader.CurrentToken.Value;
                     break;
                 case 293:
-                    _bank = (bool)reader.Group.Value;
+                    _bank = (bool)reader.CurrentToken.Value;
                     break;
                 case 294:
-                    _basePointSet = (bool)reader.Group.Value;
+                    _basePointSet = (bool)reader.CurrentToken.Value;
                     break;
                 case 295:
-                    _sweepEntityTransformComputed = (bool)reader.Group.Value;
+                    _sweepEntityTransformComputed = (bool)reader.CurrentToken.Value;
                     break;
                 case 296:
-                    _pathEntityTransformComputed = (bool)reader.Group.Value;
+                    _pathEntityTransformComputed = (bool)reader.CurrentToken.Value;
                     break;
                 // The twist reference vector arrives as three separate groups (11, 21, 31), each
                 // replacing one component and keeping the other two from what was read so far.
                 case 11:
-                    _twistReferenceVector = new Vector3D((double)reader.Group.Value, _twistReferenceVector.Y,
+                    _twistReferenceVector = new Vector3D((double)reader.CurrentToken.Value, _twistReferenceVector.Y,
                                                          _twistReferenceVector.Z);
                     break;
                 case 21:
-                    _twistReferenceVector = new Vector3D(_twistReferenceVector.X, (double)reader.Group.Value,
+                    _twistReferenceVector = new Vector3D(_twistReferenceVector.X, (double)reader.CurrentToken.Value,
                                                          _twistReferenceVector.Z);
                     break;
                 case 31:
                     _twistReferenceVector = new Vector3D(_twistReferenceVector.X, _twistReferenceVector.Y,
-                                                         (double)reader.Group.Value);
+                                                         (double)reader.CurrentToken.Value);
                     break;
                 // Unknown codes leave every field untouched.
                 default:

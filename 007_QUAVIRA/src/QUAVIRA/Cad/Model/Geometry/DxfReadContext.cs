@@ -26,32 +26,32 @@ namespace QUAVIRA.Cad.Model.Geometry {
     /// <since>2008</since>
     public bool ReadBool() {
       // Booleans are stored as 16-bit integers; any nonzero value counts as true.
-      return reader.GetInt16(70) != 0;
+      return reader.ReadShort(70) != 0;
     }
     /// <since>2008</since>
     public double ReadDouble() {
-      return reader.GetDouble(40);
+      return reader.ReadDouble(40);
     }
     /// <since>2008</since>
     public short ReadInt16() {
-      return reader.GetInt16(70);
+      return reader.ReadShort(70);
     }
     /// <since>2008</since>
     public int ReadInt32() {
-      return reader.GetInt32(90);
+      return reader.ReadInt(90);
     }
     /// <since>2008</since>
     public string ReadString() {
-      return reader.GetString(1);
+      return reader.ReadString(1);
     }
     /// <since>2008</since>
     public Point3D ReadPoint3D() {
-      return reader.GetPoint3D(10);
+      return reader.ReadPoint3D(10);
     }
     /// <since>2008</since>
     public Vector3D ReadVector3D() {
       // Vectors share group code 10 with points, so the two are told apart only by read order.
-      return reader.GetVector3D(10);
+      return reader.ReadVector3D(10);
     }
   }
 }

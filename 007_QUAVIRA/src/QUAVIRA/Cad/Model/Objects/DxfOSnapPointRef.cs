@@ -97,10 +97,10 @@ namespace QUAVIRA.Cad.Model.Objects
 		{
 			// Group code 0 starts the next object and code 1 starts a nested record, so either one
 			// ends this record's entries.
-			while ( reader.DxfCode.Code != 1 && reader.DxfCode.Code != 0 )
+			while ( reader.CurrentToken.GroupCode != 1 && reader.CurrentToken.GroupCode != 0 )
 			{
 				if ( !ReadDxfValue( reader, builder ) )
-					reader.MoveNext();
+					reader.AdvanceToken();
 			}
 		}
 
@@ -110,41 +110,41 @@ namespace QUAVIRA.Cad.Model.Objects
 		private bool ReadDxfValue( DxfReader reader, HandledObjectBuilder builder )
 		{
 			bool handled = false;
-			switch ( reader.DxfCode.Code )
+			switch ( reader.CurrentToken.GroupCode )
 			{
 				case 72:
-					osnapType = (OsnapType)(short)reader.DxfCode.Value;
+					osnapType = (OsnapType)(short)reader.CurrentToken.Value;
 					break;
 				case 331:
 					// The handle may point at an object not yet read, so the reference is added
 					// once the handles are resolved, and the order of main path entities follows
 					// fix-up order.
-					reader.DxfObjectManager.AddObjectHandleFixUp( (ulong)reader.DxfCode.Value,
+					reader.Builder.AddReferenceResolution( (ulong)reader.CurrentToken.Value,
 						delegate( DxfObjectReference r )
 						{ this.mainEntityPath.Subentities.Add( r ); } );
 					break;
 				case 73:
-					this.mainEntityPath.SubentType = (SubentType)(short)reader.DxfCode.Value;
+					this.mainEntityPath.SubentType = (SubentType)(short)reader.CurrentToken.Value;
 					break;
 				case 91:
-					this.mainEntityPath.GraphicsSystemMarker = (int)reader.DxfCode.Value;
+					this.mainEntityPath.GraphicsSystemMarker = (int)reader.CurrentToken.Value;
 					break;
 				case 301:
-					this.mainEntityPath.Xrefs.Add( reader.DxfCode.StringValue );
+					this.mainEntityPath.Xrefs.Add( reader.CurrentToken.StringValue );
 					break;
 				case 40:
-					this.nearOsnapGeometryParameter = (double)reader.DxfCode.Value;
+					this.nearOsnapGeometryParameter = (double)reader.CurrentToken.Value;
 					break;
 				case 10:
 					// The point arrives as three separate codes; each keeps the other two
 					// coordinates, so codes 10, 20 and 30 can come in any order.
-					osnapPoint = new QUAVIRA.Math.Point3D( (double)reader.DxfCode.Value, osnapPoint.Y, osnapPoint.Z );
+					osnapPoint = new QUAVIRA.Math.Point3D( (double)reader.CurrentToken.Value, osnapPoint.Y, osnapPoint.Z );
 					break;
 				case 20:
-					osnapPoint = new QUAVIRA.Math.Point3D( osnapPoint.X, (double)reader.DxfCode.Value, osnapPoint.Z );
+					osnapPoint = new QUAVIRA.Math.Point3D( osnapPoint.X, (double)reader.CurrentToken.Value, osnapPoint.Z );
 					break;
 				case 30:
-					osnapPoint = new QUAVIRA.Math.Point3D( osnapPoint.X, osnapPoint.Y, (double)reader.DxfCode.Value );
+					osnapPoint = new QUAVIRA.Math.Point3D( osnapPoint.X, osnapPoint.Y, (double)reader.CurrentToken.Value );
 					break;
 				case 332:
 					// The intersection path exists only when one of its codes appears, so a record
@@ -152,7 +152,7 @@ namespace QUAVIRA.Cad.Model.Objects
 					if ( this.intersectionObjectPath == null )
 						this.intersectionObjectPath = new DxfFullSubentityPath();
 
-					reader.DxfObjectManager.AddObjectHandleFixUp( (ulong)reader.DxfCode.Value,
+					reader.Builder.AddReferenceResolution( (ulong)reader.CurrentToken.Value,
 					delegate( DxfObjectReference r )
 					{ this.intersectionObjectPath.Subentities.Add( r ); } );
 					break;
@@ -160,34 +160,34 @@ namespace QUAVIRA.Cad.Model.Objects
 					if ( this.intersectionObjectPath == null )
 						this.intersectionObjectPath = new DxfFullSubentityPath();
 
-					this.intersectionObjectPath.SubentType = (SubentType)(short)reader.DxfCode.Value;
+					this.intersectionObjectPath.SubentType = (SubentType)(short)reader.CurrentToken.Value;
 					break;
 				case 92:
 					if ( this.intersectionObjectPath == null )
 						this.intersectionObjectPath = new DxfFullSubentityPath();
 
-					this.intersectionObjectPath.GraphicsSystemMarker = (int)reader.DxfCode.Value;
+					this.intersectionObjectPath.GraphicsSystemMarker = (int)reader.CurrentToken.Value;
 					break;
 				case 302:
 					if ( this.intersectionObjectPath == null )
 						this.intersectionObjectPath = new DxfFullSubentityPath();
 
-					this.intersectionObjectPath.Xrefs.Add( reader.DxfCode.StringValue );
+					this.intersectionObjectPath.Xrefs.Add( reader.CurrentToken.StringValue );
 					break;
 				case 75:
 					// A nonzero 75 means a nested reference follows; it must open with code 1
 					// "OSNAPPOINTREF", or reading throws.
-					if ( (short)reader.DxfCode.Value != 0 )
+					if ( (short)reader.CurrentToken.Value != 0 )
 					{
-						reader.MoveNext();
-						if ( reader.DxfCode.Code == 1 )
+						reader.AdvanceToken();
+						if ( reader.CurrentToken.GroupCode == 1 )
 						{
-							if ( string.Equals( (string)reader.DxfCode.Value, "OSNAPPOINTREF", StringComparison.InvariantCultureIgnoreCase ) )
+							if ( string.Equals( (string)reader.CurrentToken.Value, "OSNAPPOINTREF", StringComparison.InvariantCultureIgnoreCase ) )
 							{
 								// Skip the marker so the nested ReadEntries starts on its first
 								// data code; it stops at the next code 0 or 1 and leaves that code
 								// unread.
-								reader.MoveNext();
+								reader.AdvanceToken();
 								this.lastPointRef = new DxfOSnapPointRef();
 								this.lastPointRef.ReadEntries( reader, builder );
 								// Marks the nested read as done so the code it stopped on is not
@@ -196,14 +196,14 @@ namespace QUAVIRA.Cad.Model.Objects
 							}
 						}
 						if ( !handled )
-							throw new Exception( "Bad OSNAPPOINTREF, unexpected value: " + reader.DxfCode.Code + ", " + reader.DxfCode.Value );
+							throw new Exception( "Bad OSNAPPOINTREF, unexpected value: " + reader.CurrentToken.GroupCode + ", " + reader.CurrentToken.Value );
 					}
 					break;
 				default:
 					break;
 			}
 			if ( !handled )
-				reader.MoveNext();
+				reader.AdvanceToken();
 			return true;
 		}
 

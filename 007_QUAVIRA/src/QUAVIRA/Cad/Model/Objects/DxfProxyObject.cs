@@ -965,7 +965,7 @@ namespace QUAVIRA.Cad.Model.Objects
                 fileWriter.WriteValue(91, (int)originalCustomObjectClass.ClassNumber);
                 // Version fields appear only after Dxf15, or in Dxf15 when AcadVersion is above 2.
                 if ((short)fileWriter.Version > (short)DxfVersion.Dxf15 || fileWriter.Version == DxfVersion.Dxf15
-                    && fileWriter.AcadVersion > 2)
+                    && fileWriter.Version > 2)
                 {
                     if ((short)fileWriter.Version > (short)DxfVersion.Dxf27)
                     {

@@ -75,12 +75,12 @@ namespace QUAVIRA.Cad.Model.Objects {
 		internal override void ReadDxfSettings( DxfReader reader, HandledObjectBuilder builderResolverAndRegistry ) {
 			// Group code 0 ends the object; any code other than a subclass marker at this level
 			// throws.
-			while ( reader.AcCodeValuePair.Code != 0 ) {
-				if ( reader.AcCodeValuePair.Code == 100 ) {
-					if ( (string)reader.AcCodeValuePair.Value == StringLookup.GetString( 9516 ) ) {
+			while ( reader.CurrentToken.GroupCode != 0 ) {
+				if ( reader.CurrentToken.GroupCode == 100 ) {
+					if ( (string)reader.CurrentToken.Value == StringLookup.GetString( 9516 ) ) {
 						ReadAcDbSectionSettings( reader, builderResolverAndRegistry );
 					} else {
-						reader.ReadNextMandatoryAcCodeValuePair();
+						reader.AdvanceToken();
 					}
 				} else {
 					throw new DxfException( StringLookup.GetString( 9496 ) );
@@ -89,26 +89,26 @@ namespace QUAVIRA.Cad.Model.Objects {
 		}
 
 		private void ReadAcDbSectionSettings( DxfReader reader, HandledObjectBuilder builderResolverAndRegistry ) {
-			reader.ExpectSubclassMarker( AcClass );
-			reader.ReadNextMandatoryAcCodeValuePair();
-			while ( !reader.IsAcClassClosed( AcClass ) ) {
+			reader.ExpectString( AcClass );
+			reader.AdvanceToken();
+			while ( !reader.TryMatchString( AcClass ) ) {
 				if ( !HandleAcDbSectionSettingsAcCodeValuePair( reader, builderResolverAndRegistry ) ) {
-					reader.ReadNextMandatoryAcCodeValuePair();
+					reader.AdvanceToken();
 				}
 			}
 		}
 
 		private bool HandleAcDbSectionSettingsAcCodeValuePair( DxfReader reader, HandledObjectBuilder builderResolverAndRegistry ) {
 			bool read = false;
-			switch ( reader.AcCodeValuePair.Code ) {
+			switch ( reader.CurrentToken.GroupCode ) {
 				case 90:
 					// The stored integer is cast straight to the flags enum without range checks.
-					sectionTypeFlags_ = (SectionTypeFlags)(int)reader.AcCodeValuePair.Value;
+					sectionTypeFlags_ = (SectionTypeFlags)(int)reader.CurrentToken.Value;
 					break;
 				// A code 1 string marks the start of one per-type settings block; any other string
 				// value throws and stops the read.
 				case 1:
-					string s = (string)reader.AcCodeValuePair.Value;
+					string s = (string)reader.CurrentToken.Value;
 					if ( s == StringLookup.GetString( 9982 ) ) {
 						SectionTypeSettings settings = new SectionTypeSettings();
 						sectionTypeSettingsList_.Add( settings );
@@ -128,7 +128,7 @@ namespace QUAVIRA.Cad.Model.Objects {
 					return HandlePropertyDxfCode( reader, builderResolverAndRegistry );
 			}
 			if ( !read ) {
-				reader.ReadNextMandatoryAcCodeValuePair();
+				reader.AdvanceToken();
 			}
 			return true;
 		}

@@ -214,11 +214,11 @@ public class DxfSun : DxfObject
 	{
 		// Only subclass markers (group 100) are accepted up to the next group 0. Any other code
 		// raises an error, and unknown markers are skipped.
-		while (reader.acok.acrg != 0)
+		while (reader.CurrentToken.GroupCode != 0)
 		{
-			if (reader.acok.acrg == 100)
+			if (reader.CurrentToken.GroupCode == 100)
 			{
-				if ((string)reader.acok.acrh == StringLookup.GetString(10183))
+				if ((string)reader.CurrentToken.Value == StringLookup.GetString(10183))
 				{
 					ReadSunData(reader, builder);
 				}
@@ -234,12 +234,12 @@ public class DxfSun : DxfObject
 
 	private void ReadSunData(DxfReader reader, HandledObjectBuilder builder)
 	{
-		reader.ppv(AcClass);
+		reader.ExpectString(AcClass);
 		reader.AdvanceToken();
 		// Resets the date to a base value so that code 91 (day) and code 92 (milliseconds) can
 		// arrive in either order and still combine into one moment.
 		dateTime = new DateTime(1, 1, 1);
-		while (!reader.ppw(AcClass))
+		while (!reader.TryMatchString(AcClass))
 		{
 			if (!ReadSunGroup(reader, builder))
 			{
@@ -251,50 +251,50 @@ public class DxfSun : DxfObject
 	private bool ReadSunGroup(DxfReader reader, HandledObjectBuilder builder)
 	{
 		bool flag = false;
-		switch (reader.acok.acrg)
+		switch (reader.CurrentToken.GroupCode)
 		{
 		case 90:
-			version = (int)reader.acok.acrh;
+			version = (int)reader.CurrentToken.Value;
 			break;
 		case 290:
-			isOn = (bool)reader.acok.acrh;
+			isOn = (bool)reader.CurrentToken.Value;
 			break;
 		case 63:
-			color = Color.CreateFromColorIndex((short)reader.acok.acrh);
+			color = Color.CreateFromColorIndex((short)reader.CurrentToken.Value);
 			break;
 		case 421:
 		{
-			int num = (int)reader.acok.acrh;
+			int num = (int)reader.CurrentToken.Value;
 			color = Color.CreateFromRgb(num);
 			break;
 		}
 		case 40:
-			intensity = (double)reader.acok.acrh;
+			intensity = (double)reader.CurrentToken.Value;
 			break;
 		case 291:
-			castShadows = (bool)reader.acok.acrh;
+			castShadows = (bool)reader.CurrentToken.Value;
 			break;
 		case 91:
 			// Keeps any time of day already added by code 92 and moves it onto the new date, so
 			// the result does not depend on whether 91 or 92 came first.
-			dateTime = DateTimeConverter.bgg((int)reader.acok.acrh).AddSeconds(dateTime.TimeOfDay.TotalSeconds);
+			dateTime = DateTimeConverter.bgg((int)reader.CurrentToken.Value).AddSeconds(dateTime.TimeOfDay.TotalSeconds);
 			break;
 		case 92:
 			// Adds the milliseconds onto whatever date is already held, so a second code 92 in the
 			// same record would add to the first rather than replace it.
-			dateTime = dateTime.AddMilliseconds((int)reader.acok.acrh);
+			dateTime = dateTime.AddMilliseconds((int)reader.CurrentToken.Value);
 			break;
 		case 292:
-			daylightSavingTime = (bool)reader.acok.acrh;
+			daylightSavingTime = (bool)reader.CurrentToken.Value;
 			break;
 		case 70:
-			shadowParameters.ShadowType = (LightShadowType)(byte)(short)reader.acok.acrh;
+			shadowParameters.ShadowType = (LightShadowType)(byte)(short)reader.CurrentToken.Value;
 			break;
 		case 71:
-			shadowParameters.ShadowMapSize = (ushort)(short)reader.acok.acrh;
+			shadowParameters.ShadowMapSize = (ushort)(short)reader.CurrentToken.Value;
 			break;
 		case 280:
-			shadowParameters.ShadowMapSoftness = (byte)reader.acok.acrh;
+			shadowParameters.ShadowMapSoftness = (byte)reader.CurrentToken.Value;
 			break;
 		default:
 			return bxs(reader, builder);

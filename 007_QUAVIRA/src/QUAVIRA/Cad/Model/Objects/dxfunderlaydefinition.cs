@@ -51,12 +51,12 @@ namespace QUAVIRA.Cad.Model.Objects {
 		internal override void ReadDxfData( DxfReader reader, HandledObjectBuilder builder ) {
 			// Every group before the next code 0 must be a subclass marker (code 100); any other
 			// code throws. Markers other than AcDbUnderlayDefinition are skipped.
-			while ( reader.Code != 0 ) {
-				if ( reader.Code == 100 ) {
-					if ( (string) reader.Value == "AcDbUnderlayDefinition" ) {
+			while ( reader.CurrentToken.GroupCode != 0 ) {
+				if ( reader.CurrentToken.GroupCode == 100 ) {
+					if ( (string) reader.CurrentToken.Value == "AcDbUnderlayDefinition" ) {
 						ReadObjectData( reader, builder );
 					} else {
-						reader.ReadNext();
+						reader.AdvanceToken();
 					}
 				} else {
 					throw new DxfException( "Expected code 100 but found: " );
@@ -67,26 +67,26 @@ namespace QUAVIRA.Cad.Model.Objects {
 		private void ReadObjectData( DxfReader reader, HandledObjectBuilder builder ) {
 			// The data has to open with the "Embedded Object" marker, and reading goes on until
 			// that marker turns up again.
-			reader.CheckCodeValue( "Embedded Object" );
-			reader.ReadNext();
+			reader.ExpectString( "Embedded Object" );
+			reader.AdvanceToken();
 
-			while ( !reader.CheckCodeValueNoThrow( "Embedded Object" ) ) {
+			while ( !reader.TryMatchString( "Embedded Object" ) ) {
 				if ( !ReadLocalizedData( reader, builder ) ) {
 					// Codes that neither this class nor the common object data read are skipped
 					// one group at a time, so the loop always moves forward.
-					reader.ReadNext();
+					reader.AdvanceToken();
 				}
 			}
 		}
 
 		private bool ReadLocalizedData( DxfReader reader, HandledObjectBuilder builder ) {
 			bool read = false;
-			switch ( reader.Code ) {
+			switch ( reader.CurrentToken.GroupCode ) {
 				case 1:
-					filename = (string) reader.Value;
+					filename = (string) reader.CurrentToken.Value;
 					break;
 				case 2:
-					name = (string) reader.Value;
+					name = (string) reader.CurrentToken.Value;
 					break;
 				default:
 					// Codes other than 1 and 2 go to the common object reader, whose result tells
@@ -96,7 +96,7 @@ namespace QUAVIRA.Cad.Model.Objects {
 			// read is never set in this method, so after a filename or name has been taken the
 			// reader always steps past that group.
 			if ( !read ) {
-				reader.ReadNext();
+				reader.AdvanceToken();
 			}
 			return true;
 		}

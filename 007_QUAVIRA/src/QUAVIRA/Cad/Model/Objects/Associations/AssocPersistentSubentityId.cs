@@ -101,7 +101,7 @@ public abstract partial class AssocPersistentSubentityId {
     /// </summary>
     internal static AssocPersistentSubentityId Create( IO.DxfReader reader )
     {
-        string className = reader.ReadStringValue( 1 );
+        string className = reader.ReadString( 1 );
         AssocPersistentSubentityId result = CreateInstance( className );
         result.Read( reader );
         return result;
@@ -115,7 +115,7 @@ public abstract partial class AssocPersistentSubentityId {
     /// </summary>
     internal virtual void Write( IO.DxfWriter writer )
     {
-        writer.WriteNameValue( 1, SubentityIdClassName );
+        writer.WriteValue( 1, SubentityIdClassName );
     }
 
     /// <summary>
@@ -199,13 +199,13 @@ public abstract partial class AssocPersistentSubentityId {
         internal override void Read( IO.DxfReader reader )
         {
             base.Read( reader );
-            _isStart = reader.ReadBooleanValue( 290 );
+            _isStart = reader.ReadBool( 290 );
         }
 
         internal override void Write( IO.DxfWriter writer )
         {
             base.Write( writer );
-            writer.WriteNameValue( 290, _isStart );
+            writer.WriteValue( 290, _isStart );
         }
     }
 
@@ -261,19 +261,19 @@ public abstract partial class AssocPersistentSubentityId {
             base.Read( reader );
             // All three values read with group 90 in turn, so their order in the text output
             // decides which field gets which value.
-            _unknown_90 = (short)reader.ReadInt16Value( 90 );
-            _unknown_90_2 = (int)reader.ReadInt16Value( 90 );
-            _unknown_90_3 = (int)reader.ReadInt16Value( 90 );
-            _unknown_290 = reader.ReadBooleanValue( 290 );
+            _unknown_90 = (short)reader.ReadInt( 90 );
+            _unknown_90_2 = (int)reader.ReadInt( 90 );
+            _unknown_90_3 = (int)reader.ReadInt( 90 );
+            _unknown_290 = reader.ReadBool( 290 );
         }
 
         internal override void Write( IO.DxfWriter writer )
         {
             base.Write( writer );
-            writer.WriteNameValue( 90, _unknown_90 );
-            writer.WriteNameValue( 90, _unknown_90_2 );
-            writer.WriteNameValue( 90, _unknown_90_3 );
-            writer.WriteNameValue( 290, _unknown_290 );
+            writer.WriteValue( 90, _unknown_90 );
+            writer.WriteValue( 90, _unknown_90_2 );
+            writer.WriteValue( 90, _unknown_90_3 );
+            writer.WriteValue( 290, _unknown_290 );
         }
     }
 }

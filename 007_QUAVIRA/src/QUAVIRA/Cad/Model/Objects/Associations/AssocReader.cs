@@ -84,15 +84,15 @@ namespace QUAVIRA.Cad.Model.Objects.Associations {
 		}
 
 		public uint ReadCount() {
-			return (uint)_dxfReader.GetAsInt(90);
+			return (uint)_dxfReader.ReadInt(90);
 		}
 
 		public uint ReadId() {
-			return (uint)_dxfReader.GetAsInt(90);
+			return (uint)_dxfReader.ReadInt(90);
 		}
 
 		public double ReadDouble() {
-			return _dxfReader.GetAsDouble(40);
+			return _dxfReader.ReadDouble(40);
 		}
 
 		public SubentNamingRecord ReadSubent() {

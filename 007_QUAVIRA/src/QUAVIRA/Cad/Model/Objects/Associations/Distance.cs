@@ -78,7 +78,7 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 				if (directionType == DirectionType.PerpendicularToLine
 					|| this.directionType == DirectionType.ParallelToLine)
 				{
-					uint linegraphnodeseqend = r.ReadHandleRef(90);
+					uint linegraphnodeseqend = r.ReadUInt(90);
 					// The reference is resolved through the graph now; ConstrainedLineGraphNodeId
 					// is not set by this read.
 					this.constrainedLine = g.GetRef<GraphNode>(r.ExternalObjects, b, linegraphnodeseqend);

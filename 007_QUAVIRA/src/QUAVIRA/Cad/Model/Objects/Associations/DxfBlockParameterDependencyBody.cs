@@ -36,11 +36,11 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 		{
 			// Loops until group code 0, which starts the next object; every group in between must
 			// belong to a subclass section opened by a 100 marker.
-			while (r.CurrentCode != 0)
+			while (r.CurrentToken.GroupCode != 0)
 			{
-				if (r.CurrentCode == 100)
+				if (r.CurrentToken.GroupCode == 100)
 				{
-					String subclassMarker = (String)r.CurrentObject;
+					String subclassMarker = (String)r.CurrentToken.Value;
 					switch (subclassMarker)
 					{
 						// Base subclass sections are handled here too, so one override reads the
@@ -57,7 +57,7 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 						// Unrecognised subclass sections are skipped instead of rejected, so extra
 						// data does not stop the read.
 						default:
-							r.SkipObject();
+							r.AdvanceToken();
 							break;
 					}
 				}
@@ -77,11 +77,11 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 
 		internal void ReadBlockParameterDependencyBodyData(DxfReader r, DxfObjectBuilder b)
 		{
-			r.AssertCurrentSubclassMarker(AcClassName);
+			r.ExpectString(AcClassName);
 			// Group 90 must come first after the marker; the rest of the section is skipped, so
 			// further groups are dropped and not written back.
 			this.unknown = r.ReadInt(90);
-			r.SkipObject();
+			r.AdvanceToken();
 		}
 
 		///<inheritdoc/>

@@ -25,11 +25,11 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 		{
 			// Same loop as the derived body: it runs to group code 0 and accepts only subclass
 			// markers at each step.
-			while (r.CurrentCode != 0)
+			while (r.CurrentToken.GroupCode != 0)
 			{
-				if (r.CurrentCode == 100)
+				if (r.CurrentToken.GroupCode == 100)
 				{
-					String subclassMarker = (String)r.CurrentObject;
+					String subclassMarker = (String)r.CurrentToken.Value;
 					switch (subclassMarker)
 					{
 						case DxfAssocDependencyBody.AcClassName:
@@ -40,7 +40,7 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 							break;
 
 						default:
-							r.SkipObject();
+							r.AdvanceToken();
 							break;
 					}
 				}
@@ -58,13 +58,13 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 
 		internal void ReadImpAssocDimDependencyBodyBaseData(DxfReader r, DxfObjectBuilder b)
 		{
-			r.AssertCurrentSubclassMarker(AcClassName);
+			r.ExpectString(AcClassName);
 			// Reads group 90 then group 1 in that order; the writer emits them in the same order
 			// so a round trip keeps them.
 			this.unknown1 = r.ReadInt(90);
 			this.unknown2 = r.ReadText(1);
 			// Anything after these two groups in the section is discarded.
-			r.SkipObject();
+			r.AdvanceToken();
 		}
 
 		///<inheritdoc/>

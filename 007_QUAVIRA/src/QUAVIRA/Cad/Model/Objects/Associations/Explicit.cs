@@ -44,8 +44,8 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 				base.__nb50c70715eb4c08cb9cacfe3(r, b, g);
 				// Both references use group 340, so the value dependency must always come before
 				// the dimension dependency.
-				r.ReadObject(340, (obj) => valueDependency = obj);
-				r.ReadObject(340, (obj) => dimensionDependency = obj);
+				r.ReadHandleWithAction(340, (obj) => valueDependency = obj);
+				r.ReadHandleWithAction(340, (obj) => dimensionDependency = obj);
 			}
 
 			///<inheritdoc/>

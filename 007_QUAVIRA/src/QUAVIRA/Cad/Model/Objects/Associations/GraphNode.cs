@@ -75,7 +75,7 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 		///<inheritdoc/>
 		internal virtual void __nb50c70715eb4c08cb9cacfe3(DxfReader r, DxfObjectBuilder b, Graph.NodeReader g)
 		{
-			uint id90 = r.ReadHandleRef(90);
+			uint id90 = r.ReadUInt(90);
 			// Each node repeats its own id at the start; a mismatch stops the read with an
 			// exception instead of a logged message.
 			if (this.id != id90)
@@ -83,7 +83,7 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 			int numberConnections = r.ReadInt(90);
 			for (int i = 0; i < numberConnections; ++i)
 			{
-				uint idConnection = r.ReadHandleRef(90);
+				uint idConnection = r.ReadUInt(90);
 				// Unresolved connections are dropped, so after reading the list can be shorter
 				// than the count in the file.
 				var node = g.GetRef<GraphNode>(r.ExternalObjects, b, idConnection);

@@ -90,7 +90,7 @@ namespace QUAVIRA.Cad.Model.Objects.Internal {
             width = stream.__nb4d18634d8e5f16b46d01143();
             // The owner may resolve later, through the callback, so owner stays unset until the
             // reference is delivered.
-            reader.ReadObjectReference(SetOwnerFromDwg);
+            reader.ReadHandleWithAction(SetOwnerFromDwg);
             // The count comes from the stream. Zero or a negative value reads no segments.
             int count = stream.__n251ae311124a85ad3f275e5f();
             for (int i = 0; i < count; i++) {
@@ -107,7 +107,7 @@ namespace QUAVIRA.Cad.Model.Objects.Internal {
         internal void ReadFromDxf(DxfReader reader) {
             // Reading stops at the marker string or after the segment group. Anything else is
             // skipped one group at a time.
-            while (!reader.ppw(StringLookup.GetString(24128))) {
+            while (!reader.TryMatchString(StringLookup.GetString(24128))) {
                 if (!ReadGroup(reader, out var done)) {
                     reader.AdvanceToken();
                 }
@@ -119,23 +119,23 @@ namespace QUAVIRA.Cad.Model.Objects.Internal {
 
         private bool ReadGroup(DxfReader reader, out bool done) {
             done = false;
-            switch (reader.acok.acrg) {
+            switch (reader.CurrentToken.GroupCode) {
                 case 93:
-                    flags = (int)reader.acok.acrh;
+                    flags = (int)reader.CurrentToken.Value;
                     break;
                 case 40:
-                    offset = (double)reader.acok.acrh;
+                    offset = (double)reader.CurrentToken.Value;
                     break;
                 case 41:
-                    width = (double)reader.acok.acrh;
+                    width = (double)reader.CurrentToken.Value;
                     break;
                 case 330:
-                    reader.acog.ruf((ulong)reader.acok.acrh, SetOwnerFromDxf);
+                    reader.Builder.AddReferenceResolution((ulong)reader.CurrentToken.Value, SetOwnerFromDxf);
                     break;
                 // Group 94 carries the segment count and must come last. The segments that follow
                 // are read here, and then the loop ends.
                 case 94: {
-                    int count = (int)reader.acok.acrh;
+                    int count = (int)reader.CurrentToken.Value;
                     reader.AdvanceToken();
                     for (int i = 0; i < count; i++) {
                         CellExtensionData segment = new CellExtensionData();
