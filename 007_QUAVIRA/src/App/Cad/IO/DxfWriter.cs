@@ -1071,7 +1071,7 @@ namespace QUAVIRA.Cad.IO
 						// The same SabFlagVisitor is reused, so ShouldBeWritten must be read right
 						// after each Accept.
 						entity.Accept(visitor);
-						if (visitor.ShouldBeWritten)
+						if (visitor.IsSupported)
 						{
 							entity.Accept(ev);
 						}
@@ -1089,7 +1089,7 @@ namespace QUAVIRA.Cad.IO
 					if (entity.ShouldWrite(model))
 					{
 						entity.Accept(visitor);
-						if (visitor.ShouldBeWritten)
+						if (visitor.IsSupported)
 						{
 							entity.Accept(ev);
 						}
@@ -1137,7 +1137,7 @@ namespace QUAVIRA.Cad.IO
 			foreach (DxfEntity entity in model.Entities)
 			{
 				entity.Accept(visitor);
-				if (visitor.ShouldBeWritten)
+				if (visitor.IsSupported)
 				{
 					entity.Accept(ev);
 				}
@@ -1155,7 +1155,7 @@ namespace QUAVIRA.Cad.IO
 					foreach (DxfEntity entity in layout.Entities)
 					{
 						entity.Accept(visitor);
-						if (visitor.ShouldBeWritten)
+						if (visitor.IsSupported)
 						{
 							entity.Accept(ev);
 						}
