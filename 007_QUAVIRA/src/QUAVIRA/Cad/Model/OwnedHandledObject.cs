@@ -183,12 +183,12 @@ namespace QUAVIRA.Cad.Model
 					return;
 				case 2:
 					ulong ownerHandle = DxfHandledObject.Parse(stream.ReadString());
-					reader.Context.ResolveHandle(ownerHandle,
+					reader.Context.AddReferenceResolution(ownerHandle,
 						(reference) => ownerReference = reference);
 					return;
 				case 3:
 					ulong externalOwnerHandle = DxfHandledObject.Parse(stream.ReadString());
-					reader.Context.ResolveHandle(externalOwnerHandle,
+					reader.Context.AddReferenceResolution(externalOwnerHandle,
 						(reference) => ownerReference = reference);
 					string externalHandleText = stream.ReadString();
 					Handle = DxfHandledObject.Parse(externalHandleText);

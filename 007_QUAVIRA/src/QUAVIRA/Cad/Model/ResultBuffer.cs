@@ -143,7 +143,7 @@ namespace QUAVIRA.Cad.Model
                     // The handle is stored as text and its object may not be loaded yet, so the
                     // value is filled in later through the reference callback.
                     string handle = br.ReadVariableText();
-                    dr.Context.AddReference(
+                    dr.Context.AddReferenceResolution(
                         DxfHandledObject.Parse(handle),
                         SetResultBufferValue
                     );

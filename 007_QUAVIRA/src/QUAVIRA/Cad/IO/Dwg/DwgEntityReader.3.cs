@@ -25,9 +25,9 @@ namespace QUAVIRA.Cad.IO.Dwg
 		private void WalkEntityChain(ulong firstHandle, ulong lastHandle)
 		{
 			for (
-				EntityBuilder entityBuilder = (EntityBuilder)GetObjectByHandle(firstHandle).Builder.SourceBuilder;
+				EntityBuilder entityBuilder = (EntityBuilder)GetObjectByHandle(firstHandle).Builder.Builder;
 				entityBuilder.Entity.Handle != lastHandle;
-				entityBuilder = (EntityBuilder)GetObjectByHandle(entityBuilder.GetOwnerHandleOrDefault()).Builder.SourceBuilder
+				entityBuilder = (EntityBuilder)GetObjectByHandle(entityBuilder.GetOwnerHandleOrDefault()).Builder.Builder
 			)
 			{
 			}
@@ -37,7 +37,7 @@ namespace QUAVIRA.Cad.IO.Dwg
 		{
 			if (objectMap.TryGetValue(handle, out currentEntry))
 			{
-				if (currentEntry.Builder == null || currentEntry.Builder.SourceBuilder == null)
+				if (currentEntry.Builder == null || currentEntry.Builder.Builder == null)
 				{
 					ClearStreams();
 					mainReader.Position = currentEntry.Offset;

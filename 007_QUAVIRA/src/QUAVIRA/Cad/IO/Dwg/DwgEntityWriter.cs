@@ -159,7 +159,7 @@ namespace QUAVIRA.Cad.IO.Dwg
         /// </summary>
         internal void RegisterHandle(DxfHandledObject a)
         {
-            this.context.Config.AssignHandle(a);
+            this.context.Model.AssignHandle(a);
             try {
                 this.handleMap.Add(a.Handle, a);
             } catch (ArgumentException) {

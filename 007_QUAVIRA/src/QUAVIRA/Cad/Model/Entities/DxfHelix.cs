@@ -416,7 +416,7 @@ namespace QUAVIRA.Cad.Model.Entities
 
 		internal override short GetObjectTypeCode( DxfWriter2 writer )
 		{
-			return writer.HandleRegistry.GetEntityTypeCode( this );
+			return writer.HandleRegistry.GetClassNumber( this );
 		}
 
 		internal override DxfClass GetOrAddClass( DxfModel model )

@@ -427,7 +427,7 @@ public abstract class DxfUnderlayReference : DxfEntity
     {
         base.ReadDwgData(reader, builder);
         DwgBitReader acdsRecordStream = reader.CurrentStream;
-        reader.Context.AddReference(acdsRecordStream.ReadHandle(true), delegate (DxfObjectReference r)
+        reader.Context.AddReferenceResolution(acdsRecordStream.ReadHandle(true), delegate (DxfObjectReference r)
         {
             underlayDefinition = r;
         });

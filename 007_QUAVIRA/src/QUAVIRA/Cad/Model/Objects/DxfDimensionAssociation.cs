@@ -215,7 +215,7 @@ namespace QUAVIRA.Cad.Model.Objects {
 				case 330:
 					// The handle is resolved after loading through a callback, so the target may
 					// be read later than this object.
-					reader.Builder.ResolvePointer( (ulong) reader.CurrentToken.Value.Value, SetDimensionReference );
+					reader.Builder.AddReferenceResolution( (ulong) reader.CurrentToken.Value.Value, SetDimensionReference );
 					break;
 				case 90:
 					// The int read for group 90 is narrowed to short before the enum cast, so only
@@ -283,7 +283,7 @@ namespace QUAVIRA.Cad.Model.Objects {
 			this.fnc = (AssociativityFlags) (short) flags;
 			this.fnd = reader.CurrentStream.ReadBit();
 			this.fne = (RotatedDimensionType) reader.CurrentStream.ReadRawChar();
-			reader.Context.ResolvePointer( reader.ReadHandleReference(), SetDwgDimensionReference );
+			reader.Context.AddReferenceResolution( reader.ReadHandleReference(), SetDwgDimensionReference );
 			for ( int i = 0; i < 4; i++ ) {
 				// Point references are stored by flag bit rather than packed, so slot i means the
 				// same thing whether the data came from DXF or DWG.

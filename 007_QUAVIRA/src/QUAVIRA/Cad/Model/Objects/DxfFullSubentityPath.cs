@@ -25,7 +25,7 @@ namespace QUAVIRA.Cad.Model.Objects
             int nrRefs = reader.CurrentStream.ReadBLongInt();
             if ( nrRefs > 0 ) {
                 for ( int i = 0; i < nrRefs; i++ )
-                    reader.Context.ResolveReference( reader.ReadHandleReference(), ( DxfObjectReference obj ) =>
+                    reader.Context.AddReferenceResolution( reader.ReadHandleReference(), ( DxfObjectReference obj ) =>
                     {
                         Subentities.Add( obj );
                     } );

@@ -153,7 +153,7 @@ namespace QUAVIRA.Cad.Model.Objects {
 			isFullUpdateRequired_ = bitReader.ReadBool();
 			int sectionEntityCount = bitReader.ReadBitLong();
 			for ( int i = 0; i < sectionEntityCount; i++ ) {
-				reader.Context.ResolveReference(
+				reader.Context.AddReferenceResolution(
 					bitReader.ReadHandle( true ),
 					new Action<DxfObjectReference>( OnDwgSectionEntityResolved )
 				);
