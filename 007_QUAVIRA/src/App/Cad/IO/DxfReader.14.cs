@@ -878,7 +878,7 @@ namespace QUAVIRA.Cad.IO
          /// </summary>
          internal void SetAcadMaintenanceVersion(DxfHeader header, DxfReaderBase reader, object value)
          {
-            header.AcadMaintenanceVersion = Convert.ToInt32(value);
+            header.AcadMaintenanceVersion = (short)Convert.ToInt32(value);
          }
 
          internal void SetAcadVersion(DxfHeader header, DxfReaderBase reader, object value)

@@ -361,7 +361,7 @@ namespace QUAVIRA.Cad.IO
 						vport.AmbientColor = vport.AmbientColor.SetColorName((string) tagReader.Value);
 						break;
 					case 361:
-						documentBuilder.AddReferenceResolution((ulong) tagReader.Value, reference => vport.SunDefinition = reference);
+						documentBuilder.AddReferenceResolution((ulong) tagReader.Value, reference => vport.SunDefinition = (DxfSun)reference.Value);
 						break;
 					default:
 						// TryReadGroup advances the reader itself when it takes a group, so the

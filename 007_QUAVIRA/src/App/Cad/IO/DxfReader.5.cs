@@ -504,7 +504,7 @@ namespace QUAVIRA.Cad.IO
 						builder.CurrentCellBuilder.AddAttribute().DefinitionHandle = (UInt64)tagReader.Value;
 						break;
 					case 300:
-						builder.CurrentCellBuilder.CurrentAttribute.Text.Value = (string)tagReader.Value;
+						builder.CurrentCellBuilder.CurrentAttribute.Attribute.Value = (string)tagReader.Value;
 						break;
 					case 301:
 						{

@@ -669,7 +669,7 @@ public partial class DxfReader : IDisposable
 
                 // The value must hold exactly one '$' and split into two parts. Any other shape
                 // leaves the color unchanged.
-                string[] array = ((string)tagReader.Value).Split('$', StringSplitOptions.None);
+                string[] array = ((string)tagReader.Value).Split(new[] { '$' }, StringSplitOptions.None);
                 if (array != null && array.Length == 2)
                 {
                     // The new color keeps the existing color's abea value, so a 63 or 421 tag read

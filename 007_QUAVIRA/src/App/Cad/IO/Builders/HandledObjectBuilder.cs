@@ -798,7 +798,7 @@ namespace QUAVIRA.Cad.IO.Builders
             {
                 DxfHandledObject active = builder.FindObjectByHandle(activeViewPortHandle);
                 if (active != null)
-                    dxfLayout.LastActiveViewport = active;
+                    dxfLayout.LastActiveViewport = active as DxfViewport;
             }
             if (ucsHandle != 0)
             {
