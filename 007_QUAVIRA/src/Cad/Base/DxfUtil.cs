@@ -12,6 +12,61 @@ namespace QUAVIRA.Cad.Base
 	public static class DxfUtil
 	{
 		/// <summary>
+		/// The $ACADVER names of the versions a DXF file names ("AC1015" is version 15, AutoCAD
+		/// 2000).
+		/// </summary>
+		private static readonly KeyValuePair<string, QUAVIRA.Cad.Model.DxfVersion>[] acadVersionNames =
+		{
+			new KeyValuePair<string, QUAVIRA.Cad.Model.DxfVersion>( "AC1009", QUAVIRA.Cad.Model.DxfVersion.Dxf12 ),
+			new KeyValuePair<string, QUAVIRA.Cad.Model.DxfVersion>( "AC1012", QUAVIRA.Cad.Model.DxfVersion.Dxf13 ),
+			new KeyValuePair<string, QUAVIRA.Cad.Model.DxfVersion>( "AC1014", QUAVIRA.Cad.Model.DxfVersion.Dxf14 ),
+			new KeyValuePair<string, QUAVIRA.Cad.Model.DxfVersion>( "AC1015", QUAVIRA.Cad.Model.DxfVersion.Dxf15 ),
+			new KeyValuePair<string, QUAVIRA.Cad.Model.DxfVersion>( "AC1018", QUAVIRA.Cad.Model.DxfVersion.Dxf18 ),
+			new KeyValuePair<string, QUAVIRA.Cad.Model.DxfVersion>( "AC1021", QUAVIRA.Cad.Model.DxfVersion.Dxf21 ),
+			new KeyValuePair<string, QUAVIRA.Cad.Model.DxfVersion>( "AC1024", QUAVIRA.Cad.Model.DxfVersion.Dxf24 ),
+			new KeyValuePair<string, QUAVIRA.Cad.Model.DxfVersion>( "AC1027", QUAVIRA.Cad.Model.DxfVersion.Dxf27 ),
+			new KeyValuePair<string, QUAVIRA.Cad.Model.DxfVersion>( "AC1032", QUAVIRA.Cad.Model.DxfVersion.Dxf32 ),
+		};
+
+		/// <summary>
+		/// The version of a $ACADVER name, or Unknown.
+		/// </summary>
+		public static QUAVIRA.Cad.Model.DxfVersion ParseVersion( string acadVersionName )
+		{
+			foreach ( KeyValuePair<string, QUAVIRA.Cad.Model.DxfVersion> pair in acadVersionNames )
+			{
+				if ( pair.Key == acadVersionName )
+				{
+					return pair.Value;
+				}
+			}
+			return QUAVIRA.Cad.Model.DxfVersion.Unknown;
+		}
+
+		/// <summary>
+		/// The $ACADVER name of a version; versions without their own name write as version 15.
+		/// </summary>
+		public static string GetAcadVersionName( QUAVIRA.Cad.Model.DxfVersion version )
+		{
+			foreach ( KeyValuePair<string, QUAVIRA.Cad.Model.DxfVersion> pair in acadVersionNames )
+			{
+				if ( pair.Value == version )
+				{
+					return pair.Key;
+				}
+			}
+			return "AC1015";
+		}
+
+		/// <summary>
+		/// Opens a file for reading, sharing it with other readers.
+		/// </summary>
+		public static System.IO.Stream OpenFileRead( string filename )
+		{
+			return new System.IO.FileStream( filename, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.Read );
+		}
+
+		/// <summary>
 		/// The transform from the object coordinate system of <paramref name="zAxis"/> to world
 		/// coordinates, by the arbitrary axis rule of the DXF format: the X axis is world Y cross
 		/// the normal when the normal lies near the world Z axis (both X and Y components below
