@@ -125,28 +125,9 @@ namespace QUAVIRA.Cad.IO
 			WriteTag( CommonGroupValues.ZeroCodeValue01 );
 			WriteTag( CommonGroupValues.TwoCodeValue01 );
 			WriteValue( 9, "$ACADVER" );
-			WriteValue( 1, GetAcadVersionName( version ) );
+			WriteValue( 1, DxfUtil.GetAcadVersionName( version ) );
 			WriteNamedULong( "$HANDSEED", 5, model.Header.HandleSeed );
 			WriteTag( CommonGroupValues.ZeroCodeValue02 );
-		}
-
-		/// <summary>
-		/// The $ACADVER name of a version ("AC1015" for version 15, AutoCAD 2000).
-		/// </summary>
-		private static string GetAcadVersionName( DxfVersion dxfVersion )
-		{
-			switch ( dxfVersion )
-			{
-				case DxfVersion.Dxf12: return "AC1009";
-				case DxfVersion.Dxf13: return "AC1012";
-				case DxfVersion.Dxf14: return "AC1014";
-				case DxfVersion.Dxf18: return "AC1018";
-				case DxfVersion.Dxf21: return "AC1021";
-				case DxfVersion.Dxf24: return "AC1024";
-				case DxfVersion.Dxf27: return "AC1027";
-				case DxfVersion.Dxf32: return "AC1032";
-				default: return "AC1015";
-			}
 		}
 
 		private static short ToInt16( bool value )
