@@ -1147,7 +1147,7 @@ this.AdvanceToken();
 			}
 			if ( code == 280 && xrecord.Values.Count == 0 )
 			{
-				xrecord.DuplicateRecordCloningFlag = (DuplicateRecordCloning)(byte)tagReader.Value;
+				xrecord.DuplicateRecordCloningFlag = (DuplicateRecordCloningFlag)(byte)tagReader.Value;
 				AdvanceToken();
 				continue;
 			}
