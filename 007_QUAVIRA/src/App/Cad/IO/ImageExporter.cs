@@ -131,6 +131,7 @@ namespace QUAVIRA.Cad.IO
 
 		private static Bitmap CreateAutoSizedBitmap( DxfModel model, DxfLayout layout, ICollection<DxfViewport> viewports, Matrix4D transform, GraphicsConfig graphicsConfig, SmoothingMode smoothingMode, Size size )
 		{
+			layout = layout ?? model.ModelLayout;
 			IDrawable drawable = CreateDrawable( model, layout, viewports, graphicsConfig, transform );
 			DrawableDrawContext drawContext = new DrawableDrawContext( model, layout, graphicsConfig );
 			drawContext.SetTransforms( Matrix4D.Identity, Matrix4D.Identity, false );

@@ -160,11 +160,13 @@ namespace QUAVIRA.Cad.Drawing
 		}
 
 		/// <summary>
-		/// The line weight <paramref name="entity"/> is drawn with, after its plot style.
+		/// The line weight <paramref name="entity"/> is drawn with, after its plot style; the
+		/// standard weight (and one left by layer or block) is 0, the default pen.
 		/// </summary>
 		public short GetLineWeight( DxfEntity entity )
 		{
-			return GetPlotStyle( entity, true ).LineWeight;
+			short lineWeight = GetPlotStyle( entity, true ).LineWeight;
+			return lineWeight < 0 ? (short)0 : lineWeight;
 		}
 
 		private IPlotStyle GetPlotStyle( IPlotPropertyOwner owner, bool usePlotStyleProvider )
