@@ -24,8 +24,15 @@ namespace QUAVIRA.Math
             Z = z;
         }
 
+        public Vector3D(Vector2D v, double z)
+        {
+            X = v.X;
+            Y = v.Y;
+            Z = z;
+        }
+
         /// <summary>
-        /// X, Y or Z for 0, 1 or 2.
+        /// X, Y or Z by index 0, 1 or 2.
         /// </summary>
         public double this[int index]
         {

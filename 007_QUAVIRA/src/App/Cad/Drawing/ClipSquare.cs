@@ -124,7 +124,7 @@ namespace QUAVIRA.Cad.Drawing
 		public InsideTestResult ClipTest(Point2D p0, Point2D p1)
 		{
 			// A segment is rejected only when both ends lie past the same edge on one axis. Any
-			// other segment, whether wholly inside or not, is reported as BothSidesInsideOrOutside
+			// other segment, whether wholly inside or not, is reported as BothSides
 			// and counted in _insideOrBothSidesCount.
 			_testCount++;
 			if (ClipLine(p0.X, p1.X, 0d, UnitIntervalD))

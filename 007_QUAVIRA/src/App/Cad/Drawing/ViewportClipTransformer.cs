@@ -124,7 +124,7 @@ namespace QUAVIRA.Cad.Drawing
 		{
             Polyline4D p4D = DxfUtil.aage(polyline, clipMatrix);
             bool complete;
-            return ModelSpaceClippingTransformer.TransformPolylines(this.clipper.Clip(p4D, hasArea /* filled */, out complete), this.windowMatrix);
+            return DxfUtil.aafy(this.clipper.Clip(p4D, hasArea /* filled */, out complete), this.windowMatrix);
 		}
 
 		public IShape4D Transform(IShape4D shape)
@@ -139,6 +139,9 @@ namespace QUAVIRA.Cad.Drawing
 					shape.Transform(this.windowMatrix);
 					return shape;
 				case InsideTestResult.Outside:
+				// A missed intersection is treated the same as lying wholly outside, and the shape
+				// is dropped.
+				case InsideTestResult.None:
 					return NullShape4D.Instance;
 				default:
 					// Get shape's outline.
@@ -156,7 +159,7 @@ namespace QUAVIRA.Cad.Drawing
                         // falls back to the clipped polylines.
                         if (clippedPolylines.Count != 1 || polylineComplete)
                             polylinesAreFine = false;
-                        transformedPolylines.AddRange(ModelSpaceClippingTransformer.TransformPolylines(clippedPolylines, windowMatrix));
+                        transformedPolylines.AddRange(DxfUtil.aafy(clippedPolylines, windowMatrix));
 					}
 					if (polylinesAreFine)
 					{

@@ -192,7 +192,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 				}
 				else
 				{
-					// Mixed pattern parts: the result is always Intersecting. The run lengths
+					// Mixed pattern parts: the result is always BothSides. The run lengths
 					// steer which pattern parts the clipped polyline draws, and the clipped
 					// pattern parts are drawn alongside it in the context CS depth.
 					if (clippedPolyline == InsideTestResult.Outside)

@@ -91,7 +91,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 		/// </param>
 		/// <returns>
 		/// Whether the primitive was totally inside (<c>Inside</c>), partially inside
-		/// (<c>Intersects</c>), or totally outside (<c>Disjoint</c>) of the clip volume.
+		/// (<c>BothSides</c>), or totally outside (<c>Outside</c>) of the clip volume.
 		/// </returns>
 		protected InsideTestResult ClipAndCollect(DrawableDrawContext context, VariableWidthPolyline polyline, IList<WireframeEntity> insideEntities, DrawableList clippedDrawables)
 		{
@@ -177,7 +177,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 			bool isClipped;
 			// The polygon is built in clip space through the matrix, so points must be in OCS.
 			QUAVIRA.Math.Geometry.Polygon3D polygon = new QUAVIRA.Math.Geometry.Polygon3D(matrix, points);
-			int depthOffset = context.ContextState.ContextCsDepthOffset;
+			int depthOffset = context.adug.ContextCsDepthOffset;
 			var clippedPolygons = clipper.ClipPolygon(polygon, out isClipped);
 			// When isClipped is true but no polygons come back, the polygon lies fully outside.
 			// allInside is cleared, and allOutside is left as it was.
@@ -209,7 +209,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 			// Both ends go through the same matrix, so start and end must be OCS points of the
 			// same face.
 			var segment = new Polyline3D(new Point3D[] { matrix.TransformTo3D(start), matrix.TransformTo3D(end) });
-			int depthOffset = context.ContextState.ContextCsDepthOffset;
+			int depthOffset = context.adug.ContextCsDepthOffset;
 			var result = clipper.Clip(segment, out var clippedSegments);
 			switch (result)
 			{
@@ -240,7 +240,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 		{
 			// The ends are already in clip space, so no transform is applied here.
 			var segment = new Polyline3D(new Point3D[] { start, end });
-			int depthOffset = context.ContextState.ContextCsDepthOffset;
+			int depthOffset = context.adug.ContextCsDepthOffset;
 			var result = clipper.Clip(segment, out var clippedSegments);
 			switch (result)
 			{
@@ -545,7 +545,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 						{
 							shape.Draw(context, drawer);
 						};
-						context.PendingState.DrawDashedArc(context, fillLines, drawSegment, drawShape, Center, StartAngle, EndAngle, false, Radius, StartWidth, EndWidth, context.LineType, out draw);
+						context.adum.yjh(context, fillLines, drawSegment, drawShape, Center, StartAngle, EndAngle, false, Radius, StartWidth, EndWidth, context.LineType, out draw);
 					}
 					else
 					{
@@ -564,7 +564,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 						{
 							shape.DrawWithOffset(context, polyline.Thickness, drawer);
 						};
-						context.PendingState.DrawDashedArc(context, fillLines, drawSegment, drawShape, Center, StartAngle, EndAngle, false, Radius, StartWidth, EndWidth, context.LineType, out draw);
+						context.adum.yjh(context, fillLines, drawSegment, drawShape, Center, StartAngle, EndAngle, false, Radius, StartWidth, EndWidth, context.LineType, out draw);
 					}
 					// When draw is true after yjh, the outline is also drawn from the fallback
 					// path with a continuous line.
@@ -632,7 +632,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 
 			public override QUAVIRA.Math.Geometry.InsideTestResult ClipToFrustum(VariableWidthPolyline polyline, DrawableDrawContext context, QUAVIRA.Math.Matrix4D matrix, IList<WireframeEntity> insideEntities, DrawableList clippedDrawables)
 			{
-				var clipper = context.ContextState.Clipper;
+				var clipper = context.adug.adub;
 
 				if (Radius != 0)
 				{
@@ -680,7 +680,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 						// Arc bounding box is even partially inside.
 						var allInside = true;
 						var allOutside = true;
-						var depthOffset = context.ContextState.ContextCsDepthOffset;
+						var depthOffset = context.adug.ContextCsDepthOffset;
 						var output = new DrawableList(depthOffset);
 						InsideTestResult r;
 						bool draw;
@@ -698,7 +698,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 							{
 								shape.RenderClipped(context, matrix, clipper, item => output.Add(item.ToDrawable(depthOffset)), ref allInside, ref allOutside);
 							};
-							context.PendingState.DrawDashedArc(context, clipPolygon, clipSegment, clipShape, Center, StartAngle, EndAngle, false, Radius, StartWidth, EndWidth, context.LineType, out draw);
+							context.adum.yjh(context, clipPolygon, clipSegment, clipShape, Center, StartAngle, EndAngle, false, Radius, StartWidth, EndWidth, context.LineType, out draw);
 						}
 						else
 						{
@@ -722,7 +722,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 							{
 								CollectFilledItems(context, clipper, depthOffset, matrix, worldExtrusion, shape, ref allInside, ref allOutside, output);
 							};
-							context.PendingState.DrawDashedArc(context, clipPolygon, clipSegment, clipShape, Center, StartAngle, EndAngle, false, Radius, StartWidth, EndWidth, context.LineType, out draw);
+							context.adum.yjh(context, clipPolygon, clipSegment, clipShape, Center, StartAngle, EndAngle, false, Radius, StartWidth, EndWidth, context.LineType, out draw);
 						}
 						// When draw is true, the collected pieces are discarded and the cached
 						// path is clipped as a whole instead.
@@ -739,7 +739,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 									insideEntities.Add(this);
 									break;
 								case InsideTestResult.BothSides:
-									// Partial pieces are handed over only for Intersects. A fully
+									// Partial pieces are handed over only for BothSides. A fully
 									// inside arc is kept as this entity and redrawn later, and a
 									// Disjoint arc adds nothing.
 									clippedDrawables.AddRange(output);
@@ -759,7 +759,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 				else
 				{
 					// A zero-radius arc is tested as its center point only. If the point is
-					// outside, Intersects is returned but nothing is added to either list.
+					// outside, BothSides is returned but nothing is added to either list.
 					if (clipper.IsInside(matrix.TransformTo3D(Center)))
 					{
 						insideEntities.Add(this);
@@ -901,7 +901,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 						};
 						// yje calls the delegates with OCS geometry for the band between the two
 						// points and sets draw when the fallback path is also needed.
-						context.PendingState.DrawDashedLine2D(context, fillLines, drawSegment, drawShape, startPoint, endPoint, StartWidth, EndWidth, context.LineType, out draw);
+						context.adum.yje(context, fillLines, drawSegment, drawShape, startPoint, endPoint, StartWidth, EndWidth, context.LineType, out draw);
 					}
 					else
 					{
@@ -918,7 +918,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 						{
 							shape.DrawWithOffset(context, polyline.Thickness, drawer);
 						};
-						context.PendingState.DrawDashedLine2D(context, fillLines, drawSegment, drawShape, startPoint, endPoint, StartWidth, EndWidth, context.LineType, out draw);
+						context.adum.yje(context, fillLines, drawSegment, drawShape, startPoint, endPoint, StartWidth, EndWidth, context.LineType, out draw);
 					}
 					if (draw)
 					{
@@ -957,7 +957,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 
 			public override QUAVIRA.Math.Geometry.InsideTestResult ClipToFrustum(VariableWidthPolyline polyline, DrawableDrawContext context, QUAVIRA.Math.Matrix4D matrix, IList<WireframeEntity> insideEntities, DrawableList clippedDrawables)
 			{
-				var clipper = context.ContextState.Clipper;
+				var clipper = context.adug.adub;
 				if (startPoint != endPoint)
 				{
 					var direction = endPoint - startPoint;
@@ -1001,7 +1001,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 
 						var allInside = true;
 						var allOutside = true;
-						var depthOffset = context.ContextState.ContextCsDepthOffset;
+						var depthOffset = context.adug.ContextCsDepthOffset;
 						var output = new DrawableList(depthOffset);
 						InsideTestResult r;
 						bool draw;
@@ -1019,7 +1019,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 							{
 								shape.RenderClipped(context, matrix, clipper, item => output.Add(item.ToDrawable(depthOffset)), ref allInside, ref allOutside);
 							};
-							context.PendingState.DrawDashedLine2D(context, clipPolygon, clipSegment, clipShape, startPoint, endPoint, StartWidth, EndWidth, context.LineType, out draw);
+							context.adum.yje(context, clipPolygon, clipSegment, clipShape, startPoint, endPoint, StartWidth, EndWidth, context.LineType, out draw);
 						}
 						else
 						{
@@ -1042,7 +1042,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 								CollectFilledItems(context, clipper, depthOffset, matrix, worldExtrusion, shape, ref allInside, ref allOutside, output);
 							};
 
-							context.PendingState.DrawDashedLine2D(context, clipPolygon, clipSegment, clipShape, startPoint, endPoint, StartWidth, EndWidth, context.LineType, out draw);
+							context.adum.yje(context, clipPolygon, clipSegment, clipShape, startPoint, endPoint, StartWidth, EndWidth, context.LineType, out draw);
 						}
 						if (draw)
 						{
@@ -1073,7 +1073,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 				else
 				{
 					// A zero-length line is tested by its start point only. If the point is
-					// outside, Intersects is returned with nothing added.
+					// outside, BothSides is returned with nothing added.
 					if (clipper.IsInside(matrix.TransformTo3D(startPoint)))
 					{
 						insideEntities.Add(this);

@@ -735,7 +735,7 @@ internal class WireframeLineTypeRenderer
     }
 
     /// <summary>
-    /// Walks backward from index over points flagged Output to the real start of the original
+    /// Walks backward from index over points flagged IsClipIntersection (made by the clipper) to the real start of the original
     /// segment, wrapping to the last point. At most noOfPoints-2 steps are taken, so a fully
     /// flagged ring cannot loop forever.
     /// </summary>
@@ -2534,7 +2534,7 @@ internal class WireframeLineTypeRenderer
             if (pointCount > 0)
             {
                 Point2D start = ocsToDcs.TransformTo2D(polyline.Polyline[0]);
-                // The Output flag is masked off so that only the inside or outside state decides
+                // The IsClipIntersection flag is masked off so that only the inside or outside state decides
                 // visibility.
                 bool visible = (polyline.PointTypes[0] & ~ClipPointType.IsClipIntersection) != ClipPointType.Move;
                 int passes = closed ? 2 : 1;
