@@ -141,7 +141,7 @@ namespace QUAVIRA.Cad.Drawing
 			return InsideTestResult.BothSides;
 		}
 
-		private static readonly IntervalD UnitIntervalD = new IntervalD(0d, 1d);
+		private static readonly IntervalD UnitIntervalD = new IntervalD(0d, false, 1d, false);
 
 		/// <summary>
 		/// Returns true only when the segment's extent on one axis lies wholly beyond one end of

@@ -392,7 +392,7 @@ namespace QUAVIRA.Cad.Drawing
             if (polyline.Count == 1)
             {
                 Point2D2N point0 = polyline[0];
-                Vector4D r0 = transformation.TransformVector3D(point0.Position);
+                Vector4D r0 = transformation.ToVector4D(point0.Position);
                 // A single point with thickness becomes a vertical segment of that thickness.
                 graphicsFactory.CreateSegment(r0, r0 + offset);
             }
@@ -405,8 +405,8 @@ namespace QUAVIRA.Cad.Drawing
                 {
                     Point2D2N point0 = polyline[0];
                     Point2D2N point1 = polyline[1];
-                    Vector4D r0 = transformation.TransformVector3D(point0.Position);
-                    Vector4D r1 = transformation.TransformVector3D(point1.Position);
+                    Vector4D r0 = transformation.ToVector4D(point0.Position);
+                    Vector4D r1 = transformation.ToVector4D(point1.Position);
                     Vector4D t0 = r0 + offset;
                     Vector4D t1 = r1 + offset;
                     // The quad strip takes one bottom row, one top row and one normal per edge
@@ -425,8 +425,8 @@ namespace QUAVIRA.Cad.Drawing
                 {
                     Point2D2N point0 = polyline[0];
                     Point2D2N point1 = polyline[1];
-                    Vector4D r0 = transformation.TransformVector3D(point0.Position);
-                    Vector4D r1 = transformation.TransformVector3D(point1.Position);
+                    Vector4D r0 = transformation.ToVector4D(point0.Position);
+                    Vector4D r1 = transformation.ToVector4D(point1.Position);
                     Vector4D t0 = r0 + offset;
                     Vector4D t1 = r1 + offset;
                     // Unfilled, a two-point polyline becomes one closed outline: r0, r1, t1, t0.
@@ -512,13 +512,13 @@ namespace QUAVIRA.Cad.Drawing
                 // thickness segment remains.
                 if (point0.Position == otherPoint0.Position)
                 {
-                    r0 = transformation.TransformVector3D((Point3D)point0.Position);
+                    r0 = transformation.ToVector4D((Point3D)point0.Position);
                     graphicsFactory.CreateSegment(r0, r0 + offset);
                 }
                 else
                 {
-                    r0 = transformation.TransformVector3D(point0.Position);
-                    r1 = transformation.TransformVector3D(otherPoint0.Position);
+                    r0 = transformation.ToVector4D(point0.Position);
+                    r1 = transformation.ToVector4D(otherPoint0.Position);
                     r2 = r1 + offset;
                     Vector4D r3 = r0 + offset;
                     // The order is both bottoms, then both tops in reverse, so the four corners go
@@ -545,10 +545,10 @@ namespace QUAVIRA.Cad.Drawing
                 Point2D2N otherPoint1 = otherPolyline[1];
                 // The 2D positions get z = 0 before they are transformed. The top layer is then
                 // the bottom plus the thickness offset.
-                r0 = transformation.TransformVector3D(new Point3D(point0.Position, 0.0));
-                r1 = transformation.TransformVector3D(new Point3D(point1.Position, 0.0));
-                r2 = transformation.TransformVector3D(new Point3D(otherPoint0.Position, 0.0));
-                Vector4D r3 = transformation.TransformVector3D(new Point3D(otherPoint1.Position, 0.0));
+                r0 = transformation.ToVector4D(new Point3D(point0.Position, 0.0));
+                r1 = transformation.ToVector4D(new Point3D(point1.Position, 0.0));
+                r2 = transformation.ToVector4D(new Point3D(otherPoint0.Position, 0.0));
+                Vector4D r3 = transformation.ToVector4D(new Point3D(otherPoint1.Position, 0.0));
                 Vector4D r4 = r0 + offset;
                 Vector4D r5 = r1 + offset;
                 Vector4D r6 = r2 + offset;
@@ -804,12 +804,12 @@ namespace QUAVIRA.Cad.Drawing
                 otherPoint0 = otherPolyline[0];
                 if (point0.Position == otherPoint0.Position)
                 {
-                    graphicsFactory.CreatePoint(transformation.TransformVector3D(point0.Position));
+                    graphicsFactory.CreatePoint(transformation.ToVector4D(point0.Position));
                 }
                 else
                 {
-                    graphicsFactory.CreateSegment(transformation.TransformVector3D(point0.Position),
-                        transformation.TransformVector3D(otherPoint0.Position));
+                    graphicsFactory.CreateSegment(transformation.ToVector4D(point0.Position),
+                        transformation.ToVector4D(otherPoint0.Position));
                 }
             }
             else if (polyline.Count == 2)
@@ -825,10 +825,10 @@ namespace QUAVIRA.Cad.Drawing
                 // closed outline does not cross itself.
                 Vector4D[] array = new Vector4D[]
                 {
-                    transformation.TransformVector3D(point0.Position),
-                    transformation.TransformVector3D(point1.Position),
-                    transformation.TransformVector3D(otherPoint1.Position),
-                    transformation.TransformVector3D(otherPoint0.Position)
+                    transformation.ToVector4D(point0.Position),
+                    transformation.ToVector4D(point1.Position),
+                    transformation.ToVector4D(otherPoint1.Position),
+                    transformation.ToVector4D(otherPoint0.Position)
                 };
                 if (filled)
                 {

@@ -124,7 +124,7 @@ namespace QUAVIRA.Cad.Drawing
 		{
             Polyline4D p4D = DxfUtil.aage(polyline, clipMatrix);
             bool complete;
-            return DxfUtil.aafy(this.clipper.Clip(p4D, hasArea /* filled */, out complete), this.windowMatrix);
+            return ModelSpaceClippingTransformer.TransformPolylines(this.clipper.Clip(p4D, hasArea /* filled */, out complete), this.windowMatrix);
 		}
 
 		public IShape4D Transform(IShape4D shape)
@@ -159,7 +159,7 @@ namespace QUAVIRA.Cad.Drawing
                         // falls back to the clipped polylines.
                         if (clippedPolylines.Count != 1 || polylineComplete)
                             polylinesAreFine = false;
-                        transformedPolylines.AddRange(DxfUtil.aafy(clippedPolylines, windowMatrix));
+                        transformedPolylines.AddRange(ModelSpaceClippingTransformer.TransformPolylines(clippedPolylines, windowMatrix));
 					}
 					if (polylinesAreFine)
 					{

@@ -178,7 +178,7 @@ internal class ViewportClipper : IClipper3D
 					Point3D end = transform.TransformTo3D( ( ( List<Point2D> ) polyline2D )[ 1 ] );
 					// Each clipped span becomes two opposing planes through its end points, which
 					// keeps only the slab of the 3D polygon between them.
-					BlinnClipper3D blinnClipper3D = new((ICollection<BlinnClipper3D.ClipPlane>)new BlinnClipper3D.ClipPlane[]
+					BlinnClipper3D blinnClipper3D = new(new BlinnClipper3D.ClipPlane[]
 					{
 						new(-clipDirection, start),
 						new(clipDirection, end)
@@ -271,7 +271,7 @@ internal class ViewportClipper : IClipper3D
 					{
 						Point3D start = transform.TransformTo3D( ( ( List<Point2D> ) polyline2D )[ 0 ] );
 						Point3D end = transform.TransformTo3D( ( ( List<Point2D> ) polyline2D )[ 1 ] );
-						BlinnClipper3D blinnClipper3D = new((ICollection<BlinnClipper3D.ClipPlane>)new BlinnClipper3D.ClipPlane[]
+						BlinnClipper3D blinnClipper3D = new(new BlinnClipper3D.ClipPlane[]
 						{
 							new(-clipDirection, start),
 							new(clipDirection, end)

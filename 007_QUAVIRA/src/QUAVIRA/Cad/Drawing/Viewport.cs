@@ -7,7 +7,7 @@ namespace QUAVIRA.Cad.Drawing
 {
 	public class Viewport
 	{
-		private static readonly IntervalD unitInterval = new IntervalD(0d, 1d);
+		private static readonly IntervalD unitInterval = new IntervalD(0d, false, 1d, false);
 
 		private PolygonClipper polygonClipper;
 

@@ -177,7 +177,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 			bool isClipped;
 			// The polygon is built in clip space through the matrix, so points must be in OCS.
 			QUAVIRA.Math.Geometry.Polygon3D polygon = new QUAVIRA.Math.Geometry.Polygon3D(matrix, points);
-			int depthOffset = context.adug.ContextCsDepthOffset;
+			int depthOffset = context.ContextState.ContextCsDepthOffset;
 			var clippedPolygons = clipper.ClipPolygon(polygon, out isClipped);
 			// When isClipped is true but no polygons come back, the polygon lies fully outside.
 			// allInside is cleared, and allOutside is left as it was.
@@ -209,7 +209,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 			// Both ends go through the same matrix, so start and end must be OCS points of the
 			// same face.
 			var segment = new Polyline3D(new Point3D[] { matrix.TransformTo3D(start), matrix.TransformTo3D(end) });
-			int depthOffset = context.adug.ContextCsDepthOffset;
+			int depthOffset = context.ContextState.ContextCsDepthOffset;
 			var result = clipper.Clip(segment, out var clippedSegments);
 			switch (result)
 			{
@@ -240,7 +240,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 		{
 			// The ends are already in clip space, so no transform is applied here.
 			var segment = new Polyline3D(new Point3D[] { start, end });
-			int depthOffset = context.adug.ContextCsDepthOffset;
+			int depthOffset = context.ContextState.ContextCsDepthOffset;
 			var result = clipper.Clip(segment, out var clippedSegments);
 			switch (result)
 			{
@@ -545,7 +545,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 						{
 							shape.Draw(context, drawer);
 						};
-						context.adum.yjh(context, fillLines, drawSegment, drawShape, Center, StartAngle, EndAngle, false, Radius, StartWidth, EndWidth, context.LineType, out draw);
+						context.PendingState.DrawDashedArc(context, fillLines, drawSegment, drawShape, Center, StartAngle, EndAngle, false, Radius, StartWidth, EndWidth, context.LineType, out draw);
 					}
 					else
 					{
@@ -564,7 +564,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 						{
 							shape.DrawWithOffset(context, polyline.Thickness, drawer);
 						};
-						context.adum.yjh(context, fillLines, drawSegment, drawShape, Center, StartAngle, EndAngle, false, Radius, StartWidth, EndWidth, context.LineType, out draw);
+						context.PendingState.DrawDashedArc(context, fillLines, drawSegment, drawShape, Center, StartAngle, EndAngle, false, Radius, StartWidth, EndWidth, context.LineType, out draw);
 					}
 					// When draw is true after yjh, the outline is also drawn from the fallback
 					// path with a continuous line.
@@ -632,7 +632,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 
 			public override QUAVIRA.Math.Geometry.InsideTestResult ClipToFrustum(VariableWidthPolyline polyline, DrawableDrawContext context, QUAVIRA.Math.Matrix4D matrix, IList<WireframeEntity> insideEntities, DrawableList clippedDrawables)
 			{
-				var clipper = context.adug.adub;
+				var clipper = context.ContextState.Clipper;
 
 				if (Radius != 0)
 				{
@@ -680,7 +680,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 						// Arc bounding box is even partially inside.
 						var allInside = true;
 						var allOutside = true;
-						var depthOffset = context.adug.ContextCsDepthOffset;
+						var depthOffset = context.ContextState.ContextCsDepthOffset;
 						var output = new DrawableList(depthOffset);
 						InsideTestResult r;
 						bool draw;
@@ -698,7 +698,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 							{
 								shape.RenderClipped(context, matrix, clipper, item => output.Add(item.ToDrawable(depthOffset)), ref allInside, ref allOutside);
 							};
-							context.adum.yjh(context, clipPolygon, clipSegment, clipShape, Center, StartAngle, EndAngle, false, Radius, StartWidth, EndWidth, context.LineType, out draw);
+							context.PendingState.DrawDashedArc(context, clipPolygon, clipSegment, clipShape, Center, StartAngle, EndAngle, false, Radius, StartWidth, EndWidth, context.LineType, out draw);
 						}
 						else
 						{
@@ -722,7 +722,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 							{
 								CollectFilledItems(context, clipper, depthOffset, matrix, worldExtrusion, shape, ref allInside, ref allOutside, output);
 							};
-							context.adum.yjh(context, clipPolygon, clipSegment, clipShape, Center, StartAngle, EndAngle, false, Radius, StartWidth, EndWidth, context.LineType, out draw);
+							context.PendingState.DrawDashedArc(context, clipPolygon, clipSegment, clipShape, Center, StartAngle, EndAngle, false, Radius, StartWidth, EndWidth, context.LineType, out draw);
 						}
 						// When draw is true, the collected pieces are discarded and the cached
 						// path is clipped as a whole instead.
@@ -901,7 +901,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 						};
 						// yje calls the delegates with OCS geometry for the band between the two
 						// points and sets draw when the fallback path is also needed.
-						context.adum.yje(context, fillLines, drawSegment, drawShape, startPoint, endPoint, StartWidth, EndWidth, context.LineType, out draw);
+						context.PendingState.DrawDashedLine2D(context, fillLines, drawSegment, drawShape, startPoint, endPoint, StartWidth, EndWidth, context.LineType, out draw);
 					}
 					else
 					{
@@ -918,7 +918,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 						{
 							shape.DrawWithOffset(context, polyline.Thickness, drawer);
 						};
-						context.adum.yje(context, fillLines, drawSegment, drawShape, startPoint, endPoint, StartWidth, EndWidth, context.LineType, out draw);
+						context.PendingState.DrawDashedLine2D(context, fillLines, drawSegment, drawShape, startPoint, endPoint, StartWidth, EndWidth, context.LineType, out draw);
 					}
 					if (draw)
 					{
@@ -957,7 +957,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 
 			public override QUAVIRA.Math.Geometry.InsideTestResult ClipToFrustum(VariableWidthPolyline polyline, DrawableDrawContext context, QUAVIRA.Math.Matrix4D matrix, IList<WireframeEntity> insideEntities, DrawableList clippedDrawables)
 			{
-				var clipper = context.adug.adub;
+				var clipper = context.ContextState.Clipper;
 				if (startPoint != endPoint)
 				{
 					var direction = endPoint - startPoint;
@@ -1001,7 +1001,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 
 						var allInside = true;
 						var allOutside = true;
-						var depthOffset = context.adug.ContextCsDepthOffset;
+						var depthOffset = context.ContextState.ContextCsDepthOffset;
 						var output = new DrawableList(depthOffset);
 						InsideTestResult r;
 						bool draw;
@@ -1019,7 +1019,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 							{
 								shape.RenderClipped(context, matrix, clipper, item => output.Add(item.ToDrawable(depthOffset)), ref allInside, ref allOutside);
 							};
-							context.adum.yje(context, clipPolygon, clipSegment, clipShape, startPoint, endPoint, StartWidth, EndWidth, context.LineType, out draw);
+							context.PendingState.DrawDashedLine2D(context, clipPolygon, clipSegment, clipShape, startPoint, endPoint, StartWidth, EndWidth, context.LineType, out draw);
 						}
 						else
 						{
@@ -1042,7 +1042,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 								CollectFilledItems(context, clipper, depthOffset, matrix, worldExtrusion, shape, ref allInside, ref allOutside, output);
 							};
 
-							context.adum.yje(context, clipPolygon, clipSegment, clipShape, startPoint, endPoint, StartWidth, EndWidth, context.LineType, out draw);
+							context.PendingState.DrawDashedLine2D(context, clipPolygon, clipSegment, clipShape, startPoint, endPoint, StartWidth, EndWidth, context.LineType, out draw);
 						}
 						if (draw)
 						{
