@@ -178,6 +178,22 @@ namespace QUAVIRA.Cad.Drawing
 			return lineWeight < 0 ? (short)0 : lineWeight;
 		}
 
+		/// <summary>
+		/// The line type <paramref name="lineType"/> stands for in this context: by layer the line
+		/// type of the layer of <paramref name="entity"/>, by block the block reference's; any other
+		/// is itself.
+		/// </summary>
+		public DxfLineType GetLineType( DxfEntity entity, DxfLineType lineType )
+		{
+			if ( lineType == null )
+				return null;
+			if ( string.Equals( lineType.Name, "ByLayer", StringComparison.OrdinalIgnoreCase ) )
+				return entity?.GetLayer( this )?.LineType ?? lineType;
+			if ( string.Equals( lineType.Name, "ByBlock", StringComparison.OrdinalIgnoreCase ) )
+				return blockContext_ != null ? blockContext_.GetLineType( parent_ ) : lineType;
+			return lineType;
+		}
+
 		private IPlotStyle GetPlotStyle( IPlotPropertyOwner owner, bool usePlotStyleProvider )
 		{
 			PlotStyleProvider provider = config_.PlotStyleProvider;
