@@ -179,7 +179,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
         {
             // Only a coordinate system that captured a state changes the clip context. Restoring
             // pops an entry from that context's list, so call this once per coordinate system, and
-            // only while ClipSquareContext is set.
+            // only while ContextState is set.
             if (csContextState != null)
             {
                 csContextState.RestoreState(drawContext.ContextState);
