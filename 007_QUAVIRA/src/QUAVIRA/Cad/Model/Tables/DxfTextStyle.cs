@@ -144,5 +144,22 @@ namespace QUAVIRA.Cad.Model.Tables
 			fontFilename_ = style.fontFilename_;
 			shxBigFontFilename_ = style.shxBigFontFilename_;
 		}
+
+		/// <summary>
+		/// The first of <paramref name="loaders"/> that finds the font file
+		/// <paramref name="filename"/>, or null; <paramref name="onLoad"/> hears which one found it.
+		/// </summary>
+		public static QUAVIRA.Drawing.IFontFileLoader FindFontLoader( System.Collections.Generic.List<QUAVIRA.Drawing.IFontFileLoader> loaders, string filename, System.Action<QUAVIRA.Drawing.IFontFileLoader, string, bool> onLoad )
+		{
+			foreach ( QUAVIRA.Drawing.IFontFileLoader loader in loaders )
+			{
+				if ( loader.GetFileInfo( filename ) != null )
+				{
+					onLoad( loader, filename, false );
+					return loader;
+				}
+			}
+			return null;
+		}
 	}
 }
