@@ -1,3 +1,5 @@
+using System;
+
 namespace QUAVIRA.Cad.Model
 {
 	/// <summary>
@@ -17,5 +19,15 @@ namespace QUAVIRA.Cad.Model
 		public int Days => days_;
 
 		public int Milliseconds => milliseconds_;
+
+		public static implicit operator TimeSpan( DxfTimeSpan value )
+		{
+			return TimeSpan.FromDays( value.days_ ) + TimeSpan.FromMilliseconds( value.milliseconds_ );
+		}
+
+		public static implicit operator DxfTimeSpan( TimeSpan value )
+		{
+			return new DxfTimeSpan( value.Days, (int)( value - TimeSpan.FromDays( value.Days ) ).TotalMilliseconds );
+		}
 	}
 }

@@ -24,7 +24,7 @@ namespace QUAVIRA.Cad.IO.Dwg
 			this.length = length;
 			// The start is captured here, so seeks are relative to where the reader stood when
 			// this stream was made.
-			startBitPosition = reader.GetPositionInBits();
+			startBitPosition = reader.GetBitPosition();
 		}
 
 		public bool TryReadByte(out byte value)
@@ -76,7 +76,7 @@ namespace QUAVIRA.Cad.IO.Dwg
 			set
 			{
 				position = (int)value;
-				reader.SetPositionInBits(startBitPosition + (position << 3));
+				reader.SetPosition(startBitPosition + (position << 3));
 			}
 		}
 
@@ -105,7 +105,7 @@ namespace QUAVIRA.Cad.IO.Dwg
 					position = (int)(length - offset);
 					break;
 			}
-			reader.SetPositionInBits(startBitPosition + (position << 3));
+			reader.SetPosition(startBitPosition + (position << 3));
 			return position;
 		}
 

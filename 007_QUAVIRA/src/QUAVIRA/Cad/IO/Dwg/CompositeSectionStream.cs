@@ -197,6 +197,8 @@ internal class CompositeSectionStream : DwgBitReader {
 
     public uint ReadRawUInt32() => this.primary.ReadRawUInt32();
 
+    public ulong ReadRawUInt64() => this.primary.ReadRawUInt64();
+
     public short ReadRawShort() => this.primary.ReadRawShort();
 
     public ulong ReadUInt64() => this.primary.ReadUInt64();

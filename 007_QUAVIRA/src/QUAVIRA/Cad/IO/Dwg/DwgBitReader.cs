@@ -102,11 +102,17 @@ namespace QUAVIRA.Cad.IO.Dwg
 
 		short ReadRawShort();
 
+		/// <summary>
+		/// An object's type: a short that versions from 2010 on store in a mode of two bits, a bit
+		/// short before.
+		/// </summary>
 		short ReadRawInt16();
 
 		int ReadRawInt32();
 
 		uint ReadRawUInt32();
+
+		ulong ReadRawUInt64();
 
 		double ReadRawDouble();
 

@@ -23,6 +23,26 @@ namespace QUAVIRA.Cad.IO.Dwg
 		/// </summary>
 		Encoding Encoding { get; }
 
+		/// <summary>
+		/// The writer of the object data: the writer itself, or the main stream of a container.
+		/// </summary>
+		DwgFilerBase MainWriter { get; }
+
+		/// <summary>
+		/// The writer of the texts, which versions from 2007 on keep in a stream of their own.
+		/// </summary>
+		DwgFilerBase DataWriter { get; }
+
+		/// <summary>
+		/// The writer of the handle references, which objects from R13 on keep after their data.
+		/// </summary>
+		DwgFilerBase HandleWriter { get; }
+
+		/// <summary>
+		/// Empties the streams, to write the next object from their start.
+		/// </summary>
+		void Reset();
+
 		void WriteBit( bool value );
 
 		void WriteByte( byte value );
@@ -30,6 +50,11 @@ namespace QUAVIRA.Cad.IO.Dwg
 		void WriteBytes( byte[] data );
 
 		void WriteBytes( byte[] data, int offset, int count );
+
+		/// <summary>
+		/// Two bits, the high one first.
+		/// </summary>
+		void WriteBitCode( byte code );
 
 		void WriteBitShort( short value );
 
@@ -45,7 +70,15 @@ namespace QUAVIRA.Cad.IO.Dwg
 
 		void WriteBitDouble( double value );
 
+		void WriteBitDoubleWithDefault( double value, double defaultValue );
+
 		void WriteBitThickness( double value );
+
+		/// <summary>
+		/// An extrusion direction, which versions from 2000 on store as one bit when it is the Z
+		/// axis.
+		/// </summary>
+		void WriteVector3DDefault( Vector3D value );
 
 		void WriteVector3D( Vector3D value );
 
@@ -56,6 +89,8 @@ namespace QUAVIRA.Cad.IO.Dwg
 		void WriteBitPoint2D( Point2D value );
 
 		void WriteBitPoint3D( Point3D value );
+
+		void WriteBitPoint3DWithDefault( Point3D value, Point3D defaultValue );
 
 		void WriteRawShort( short value );
 
@@ -121,7 +156,8 @@ namespace QUAVIRA.Cad.IO.Dwg
 		long WriteLongPlaceholder();
 
 		/// <summary>
-		/// Writes what is pending of the last byte.
+		/// Writes what is pending of the last byte; a container also writes the size it reserved
+		/// and appends the texts and handles of the object.
 		/// </summary>
 		void Flush();
 	}

@@ -32,7 +32,7 @@ namespace QUAVIRA.Cad.IO.Dwg
       }
       else
       {
-        actionBuilder.ScaleType = (DxfBlockAction.ScaleTypeXY)GeometryReader.ReadRawChar();
+        actionBuilder.ScaleType = (DxfBlockAction.ScaleTypeXY)GeometryReader.ReadRawByte();
       }
     }
 
@@ -44,7 +44,7 @@ namespace QUAVIRA.Cad.IO.Dwg
       action.NumberOfColumns = GeometryReader.ReadBitLong();
       string[] text = new string[action.NumberOfRows * action.NumberOfColumns];
       for (int i = 0; i < text.Length; i++)
-        text[i] = GeometryReader.ReadVariableText();
+        text[i] = GeometryReader.ReadString();
       action.Text = text;
       DxfLookupActionInformation[] cellInformation = new DxfLookupActionInformation[action.NumberOfColumns];
       for (int i = 0; i < cellInformation.Length; i++)
@@ -61,9 +61,9 @@ namespace QUAVIRA.Cad.IO.Dwg
         ResourceType = GeometryReader.ReadBitLong(),
         Type = GeometryReader.ReadBitLong(),
         PropertyType = GeometryReader.ReadBit(),
-        Unmatched = GeometryReader.ReadVariableText(),
+        Unmatched = GeometryReader.ReadString(),
         AllowEditing = GeometryReader.ReadBit(),
-        ConnectionText = GeometryReader.ReadVariableText(),
+        ConnectionText = GeometryReader.ReadString(),
       };
     }
 
@@ -92,9 +92,9 @@ namespace QUAVIRA.Cad.IO.Dwg
     {
       ReadTwoPointsParameter(parameterBuilder);
       DxfBlockRotationParameter parameter = (DxfBlockRotationParameter)parameterBuilder.AsObject;
-      parameter.StartPoint = GeometryReader.ReadTwoRawDoubles();
-      parameter.LabelText = GeometryReader.ReadVariableText();
-      parameter.Description = GeometryReader.ReadVariableText();
+      parameter.StartPoint = GeometryReader.ReadRawPoint2D();
+      parameter.LabelText = GeometryReader.ReadString();
+      parameter.Description = GeometryReader.ReadString();
       parameter.LabelOffset = GeometryReader.ReadBitDouble();
       parameter.Angle = ReadParameterValueSet();
     }
@@ -103,10 +103,10 @@ namespace QUAVIRA.Cad.IO.Dwg
     {
       ReadTwoPointsParameter(parameterBuilder);
       DxfBlockXYParameter parameter = (DxfBlockXYParameter)parameterBuilder.AsObject;
-      parameter.LabelTextY = GeometryReader.ReadVariableText();
-      parameter.LabelTextX = GeometryReader.ReadVariableText();
-      parameter.DescriptionY = GeometryReader.ReadVariableText();
-      parameter.DescriptionX = GeometryReader.ReadVariableText();
+      parameter.LabelTextY = GeometryReader.ReadString();
+      parameter.LabelTextX = GeometryReader.ReadString();
+      parameter.DescriptionY = GeometryReader.ReadString();
+      parameter.DescriptionX = GeometryReader.ReadString();
       parameter.LabelOffsetX = GeometryReader.ReadBitDouble();
       parameter.LabelOffsetY = GeometryReader.ReadBitDouble();
       parameter.ParameterValueSetX = ReadParameterValueSet();
@@ -117,8 +117,8 @@ namespace QUAVIRA.Cad.IO.Dwg
     {
       ReadTwoPointsParameter(parameterBuilder);
       DxfBlockLinearParameter parameter = (DxfBlockLinearParameter)parameterBuilder.AsObject;
-      parameter.LabelText = GeometryReader.ReadVariableText();
-      parameter.Description = GeometryReader.ReadVariableText();
+      parameter.LabelText = GeometryReader.ReadString();
+      parameter.Description = GeometryReader.ReadString();
       parameter.LabelOffset = GeometryReader.ReadBitDouble();
       parameter.Distance = ReadParameterValueSet();
     }
@@ -127,11 +127,11 @@ namespace QUAVIRA.Cad.IO.Dwg
     {
       ReadTwoPointsParameter(parameterBuilder);
       DxfBlockFlipParameter parameter = (DxfBlockFlipParameter)parameterBuilder.AsObject;
-      parameter.LabelText = GeometryReader.ReadVariableText();
-      parameter.Description = GeometryReader.ReadVariableText();
-      parameter.NotFlippedState = GeometryReader.ReadVariableText();
-      parameter.FlippedState = GeometryReader.ReadVariableText();
-      parameter.LabelPosition = GeometryReader.ReadTwoRawDoubles();
+      parameter.LabelText = GeometryReader.ReadString();
+      parameter.Description = GeometryReader.ReadString();
+      parameter.NotFlippedState = GeometryReader.ReadString();
+      parameter.FlippedState = GeometryReader.ReadString();
+      parameter.LabelPosition = GeometryReader.ReadRawPoint2D();
       parameter.Connection = ReadConnectionPoint();
     }
 
@@ -144,7 +144,7 @@ namespace QUAVIRA.Cad.IO.Dwg
       DxfBlockGrip grip = (DxfBlockGrip)gripBuilder.AsObject;
       grip.GripExpression1 = new DxfEvalGraph.GraphNodeId(GeometryReader.ReadBitLong());
       grip.GripExpression2 = new DxfEvalGraph.GraphNodeId(GeometryReader.ReadBitLong());
-      grip.Position = GeometryReader.ReadTwoRawDoubles();
+      grip.Position = GeometryReader.ReadRawPoint2D();
       grip.CyclingFlag = GeometryReader.ReadBit();
       grip.CyclingWeight = GeometryReader.ReadBitLong();
     }
@@ -203,11 +203,11 @@ namespace QUAVIRA.Cad.IO.Dwg
       DynamicBlockBuilder dynamicBlockBuilder = builder as DynamicBlockBuilder;
       if (dynamicBlockBuilder != null)
       {
-        dynamicBlockBuilder.BlockHandle = GeometryReader.ReadHandle(true);
+        dynamicBlockBuilder.BlockHandle = GeometryReader.ReadHandleReference(true);
       }
       else
       {
-        GeometryReader.ReadHandle(true);
+        GeometryReader.ReadHandleReference(true);
       }
     }
 
@@ -227,36 +227,36 @@ namespace QUAVIRA.Cad.IO.Dwg
       ReadSinglePointParameter(builder);
       DxfBlockLookUpParameter lookupParameter = (DxfBlockLookUpParameter)builder.AsObject;
       lookupParameter.ActionId = new DxfEvalGraph.GraphNodeId(GeometryReader.ReadBitLong());
-      lookupParameter.LabelText = GeometryReader.ReadVariableText();
-      lookupParameter.Description = GeometryReader.ReadVariableText();
+      lookupParameter.LabelText = GeometryReader.ReadString();
+      lookupParameter.Description = GeometryReader.ReadString();
     }
 
     private void ReadPointParameter(ObjectBuilder builder)
     {
       ReadSinglePointParameter(builder);
       DxfBlockPointParameter pointParameterCore = (DxfBlockPointParameter)builder.AsObject;
-      pointParameterCore.LabelText = GeometryReader.ReadVariableText();
-      pointParameterCore.Description = GeometryReader.ReadVariableText();
-      pointParameterCore.LabelPosition = GeometryReader.ReadTwoRawDoubles();
+      pointParameterCore.LabelText = GeometryReader.ReadString();
+      pointParameterCore.Description = GeometryReader.ReadString();
+      pointParameterCore.LabelPosition = GeometryReader.ReadRawPoint2D();
     }
 
     private DxfVisibilityState ReadVisibilityState(ref ulong[] hardPointerIdArray, ref ulong[] softPointerIdArray)
     {
       DxfVisibilityState state = new DxfVisibilityState();
-      state.Name = GeometryReader.ReadVariableText();
+      state.Name = GeometryReader.ReadString();
     
       int arraySize = GeometryReader.ReadBitLong();
       hardPointerIdArray = new ulong[arraySize];
       for (int i = 0; i < arraySize; i++)
       {
-        hardPointerIdArray[i] = GeometryReader.ReadHandle(true);
+        hardPointerIdArray[i] = GeometryReader.ReadHandleReference(true);
       }
     
       arraySize = GeometryReader.ReadBitLong();
       softPointerIdArray = new ulong[arraySize];
       for (int i = 0; i < arraySize; i++)
       {
-        softPointerIdArray[i] = GeometryReader.ReadHandle(true);
+        softPointerIdArray[i] = GeometryReader.ReadHandleReference(true);
       }
       return state;
     }
@@ -267,15 +267,15 @@ namespace QUAVIRA.Cad.IO.Dwg
       DxfBlockVisibilityParameter visibilityParameterCore = (DxfBlockVisibilityParameter)((ObjectBuilder)builder).AsObject;
 
       visibilityParameterCore.UnknownFlag = GeometryReader.ReadBit();
-      visibilityParameterCore.LabelText = GeometryReader.ReadVariableText();
-      visibilityParameterCore.Description = GeometryReader.ReadVariableText();
+      visibilityParameterCore.LabelText = GeometryReader.ReadString();
+      visibilityParameterCore.Description = GeometryReader.ReadString();
       visibilityParameterCore.UnknownFlag2 = GeometryReader.ReadBit();
       
       int count = GeometryReader.ReadBitLong();
       ulong[] hardPointers = new ulong[count];
       for (int i = 0; i < count; i++)
       {
-        hardPointers[i] = GeometryReader.ReadHandle(true);
+        hardPointers[i] = GeometryReader.ReadHandleReference(true);
       }
 
       count = GeometryReader.ReadBitLong();
@@ -302,9 +302,9 @@ namespace QUAVIRA.Cad.IO.Dwg
       columnDefinition.Parameter = null;
       columnDefinition.UnknownInt1 = GeometryReader.ReadBitShort();
       columnDefinition.UnknownInt2 = GeometryReader.ReadBitShort();
-      columnDefinition.UnknownString1 = GeometryReader.ReadVariableText();
+      columnDefinition.UnknownString1 = GeometryReader.ReadString();
      
-      columnDefinition.ConnectionPoint.ConnectionString = GeometryReader.ReadVariableText();
+      columnDefinition.ConnectionPoint.ConnectionString = GeometryReader.ReadString();
       columnDefinition.ConnectionPoint.ConnectionPointId = new DxfEvalGraph.GraphNodeId(GeometryReader.ReadBitLong());
     
       columnDefinition.UnknownValue1 = ReadXRecordValue(true);
@@ -316,7 +316,7 @@ namespace QUAVIRA.Cad.IO.Dwg
       columnDefinition.UnknownFlag4 = GeometryReader.ReadBit();
       columnDefinition.UnknownFlag5 = GeometryReader.ReadBit();
     
-      columnDefinition.UnknownString2 = GeometryReader.ReadVariableText();
+      columnDefinition.UnknownString2 = GeometryReader.ReadString();
 
       userInputPropertyHandler = ReadHandleReference();
       columnDefinition.UnknownObject1 = null;
@@ -332,8 +332,8 @@ namespace QUAVIRA.Cad.IO.Dwg
       DxfBlockPropertiesTable propertiesTableCore = (DxfBlockPropertiesTable)builder.AsObject;
 
       propertiesTableCore.NodeId = new DxfEvalGraph.GraphNodeId(GeometryReader.ReadBitLong());
-      propertiesTableCore.TableName = GeometryReader.ReadVariableText();
-      propertiesTableCore.DescriptionString = GeometryReader.ReadVariableText();
+      propertiesTableCore.TableName = GeometryReader.ReadString();
+      propertiesTableCore.DescriptionString = GeometryReader.ReadString();
     
       int dimension = GeometryReader.ReadBitLong();
       propertiesTableCore.ColumnInformation = new DxfBlockPropertiesTableColumnDefinition[dimension];

@@ -10,6 +10,8 @@ internal partial class DwgEntityReader
 {
 	private sealed partial class AttributeAppIdBinder
 	{
+		public DxfAttributeBase TargetAttribute;
+
 		/// <summary>
 		/// Runs after all objects are loaded, so the referenced application object exists by then;
 		/// the cast throws InvalidCastException if the reference resolves to anything other than a
@@ -40,6 +42,44 @@ internal partial class DwgEntityReader
 		internal void SetSun(DxfObjectReference obj_ref)
 		{
 			this.Viewport.Sun = (DxfSun)obj_ref.Value;
+		}
+	}
+
+	/// <summary>
+	/// The viewport table record being read, whose visual style and sun are set once their handles
+	/// resolve.
+	/// </summary>
+	private sealed class VPortContext
+	{
+		public DxfVPort vPort;
+
+		internal void SetVisualStyle(DxfObjectReference obj_ref)
+		{
+			this.vPort.VisualStyle = (DxfVisualStyle)obj_ref.Value;
+		}
+
+		internal void SetSun(DxfObjectReference obj_ref)
+		{
+			this.vPort.Sun = (DxfSun)obj_ref.Value;
+		}
+	}
+
+	/// <summary>
+	/// The view table record being read, whose visual style and sun are set once their handles
+	/// resolve.
+	/// </summary>
+	private sealed class ViewReadState
+	{
+		public DxfView view;
+
+		internal void SetVisualStyle(DxfObjectReference obj_ref)
+		{
+			this.view.VisualStyle = (DxfVisualStyle)obj_ref.Value;
+		}
+
+		internal void SetSun(DxfObjectReference obj_ref)
+		{
+			this.view.Sun = (DxfSun)obj_ref.Value;
 		}
 	}
 

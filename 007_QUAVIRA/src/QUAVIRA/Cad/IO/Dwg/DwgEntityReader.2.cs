@@ -98,17 +98,17 @@ namespace QUAVIRA.Cad.IO.Dwg
 			// further down, so files that declare it as a custom class are still handled.
 			this.fixedTypeHandlers.Add(77, new ObjectReader(this.ReadObject<DxfLwPolyline>));
 			this.fixedTypeHandlers.Add(78, new ObjectReader(this.ReadHatch));
-			// The XRecord reader for type 79 is registered only when context.acuo is set. When it
-			// is not set, type 79 has no fixed handler, and an XRecord is only reached through the
+			// The XRecord reader for type 79 is registered only from version 15 on. In
+			// earlier versions type 79 has no fixed handler, and an XRecord is only reached through the
 			// class-name match further down.
-			if (this.context.acuo)
+			if (this.context.IsVersion15OrLater)
 			{
 				this.fixedTypeHandlers.Add(79, new ObjectReader(this.ReadXRecord));
 			}
-			// Types 80 and 82 depend on context.acup in the same way. When the flag is clear, the
+			// Types 80 and 82 are fixed from version 15 on too. Before, the
 			// class-name branches for ReadPlaceHolder and ReadLayout below are the only path to
 			// those readers.
-			if (this.context.acup)
+			if (this.context.IsVersion15OrLater)
 			{
 				this.fixedTypeHandlers.Add(80, new ObjectReader(this.ReadPlaceHolder));
 				this.fixedTypeHandlers.Add(82, new ObjectReader(this.ReadLayout));

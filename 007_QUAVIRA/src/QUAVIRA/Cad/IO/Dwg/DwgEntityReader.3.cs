@@ -168,7 +168,7 @@ namespace QUAVIRA.Cad.IO.Dwg
 
 			if (!context.IsVersion15OrLater)
 			{
-				plotStyleBinder.Entity.Visible = (bitReader.ReadShort() & 1) == 0;
+				plotStyleBinder.Entity.Visible = (bitReader.ReadBitShort() & 1) == 0;
 				return;
 			}
 
@@ -200,7 +200,7 @@ namespace QUAVIRA.Cad.IO.Dwg
 					ReadHandleReference();
 			}
 
-			plotStyleBinder.Entity.Visible = (bitReader.ReadShort() & 1) == 0;
+			plotStyleBinder.Entity.Visible = (bitReader.ReadBitShort() & 1) == 0;
 			byte lineWeightIndex = bitReader.ReadRawByte();
 			plotStyleBinder.Entity.LineWeight = DwgUtilities.FromLineWeightIndex(lineWeightIndex);
 		}
@@ -303,7 +303,7 @@ namespace QUAVIRA.Cad.IO.Dwg
 		{
 			while (true)
 			{
-				short size = bitReader.ReadShort();
+				short size = bitReader.ReadBitShort();
 				if (size == 0)
 				{
 					break;
@@ -492,7 +492,7 @@ namespace QUAVIRA.Cad.IO.Dwg
 			}
 			if (context.IsVersion21OrLater)
 			{
-				dxfBlock.BlockUnits = (DrawingUnits)bitReader.ReadShort();
+				dxfBlock.BlockUnits = (DrawingUnits)bitReader.ReadBitShort();
 				dxfBlock.Explodable = bitReader.ReadBit();
 				dxfBlock.ScaleUniformly = bitReader.ReadRawByte() != 0;
 			}
@@ -558,7 +558,7 @@ namespace QUAVIRA.Cad.IO.Dwg
 		private void SkipLegacyFlag()
 		{
 			if (!context.IsVersion21OrLater)
-				bitReader.ReadShort();
+				bitReader.ReadBitShort();
 		}
 
 		private void ReadLayerTable()
@@ -587,7 +587,7 @@ namespace QUAVIRA.Cad.IO.Dwg
 		{
 			if (context.IsVersion21OrLater)
 			{
-				short flags = bitReader.ReadShort();
+				short flags = bitReader.ReadBitShort();
 				tableRecord.IsExternallyDependent = ((flags & 0x100) != 0);
 			}
 			else
@@ -635,13 +635,13 @@ namespace QUAVIRA.Cad.IO.Dwg
 				DxfLineType.Element element = new DxfLineType.Element();
 				dxfLineType.Elements.Add(element);
 				element.Length = bitReader.ReadDouble();
-				short shapeOrTextIndex = bitReader.ReadShort();
+				short shapeOrTextIndex = bitReader.ReadBitShort();
 				textIndices[i] = shapeOrTextIndex;
 				element.Offset = new Vector2D(bitReader.ReadRawDouble(), element.Offset.Y);
 				element.Offset = new Vector2D(element.Offset.X, bitReader.ReadRawDouble());
 				element.Scale = bitReader.ReadDouble();
 				element.Rotation = bitReader.ReadDouble();
-				element.ElementType = (DxfLineType.ElementType)bitReader.ReadShort();
+				element.ElementType = (DxfLineType.ElementType)bitReader.ReadBitShort();
 				if (element.IsText)
 				{
 					hasText = true;
@@ -685,7 +685,7 @@ namespace QUAVIRA.Cad.IO.Dwg
 					{
 						if (textAreaData[i] == 0)
 						{
-							string text = GeometryReader.Encoding.GetString(textAreaData, start, i - start);
+							string text = GeometryReader.TextEncoding.GetString(textAreaData, start, i - start);
 							element.Text = text;
 							break;
 						}
@@ -781,7 +781,7 @@ namespace QUAVIRA.Cad.IO.Dwg
 					to.view.Ucs.XAxis = bitReader.ReadVector3D();
 					to.view.Ucs.YAxis = bitReader.ReadVector3D();
 					to.view.Ucs.Elevation = bitReader.ReadDouble();
-					to.view.UcsOrthographicType = (OrthographicType)bitReader.ReadShort();
+					to.view.UcsOrthographicType = (OrthographicType)bitReader.ReadBitShort();
 				}
 			}
 			if (context.IsVersion21OrLater)
@@ -830,8 +830,8 @@ namespace QUAVIRA.Cad.IO.Dwg
 			if (context.IsVersion15OrLater)
 			{
 				dxfUcs.Elevation = bitReader.ReadDouble();
-				bitReader.ReadShort();
-				bitReader.ReadShort();
+				bitReader.ReadBitShort();
+				bitReader.ReadBitShort();
 			}
 			ReadHandleReference();
 			if (context.IsVersion15OrLater)

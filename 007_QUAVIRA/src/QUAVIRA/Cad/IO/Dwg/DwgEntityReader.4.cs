@@ -30,8 +30,8 @@ namespace QUAVIRA.Cad.IO.Dwg
 			// infinity or NaN, because no check is made.
 			vportContext.vPort.AspectRatio = bitReader.ReadBitDouble() / vportContext.vPort.Height;
 			vportContext.vPort.Center = bitReader.ReadRawPoint2D();
-			vportContext.vPort.Target = bitReader.ReadBitPoint3D();
-			vportContext.vPort.Direction = bitReader.ReadBitVector3D();
+			vportContext.vPort.Target = bitReader.ReadPoint3D();
+			vportContext.vPort.Direction = bitReader.ReadVector3D();
 			vportContext.vPort.TwistAngle = bitReader.ReadBitDouble();
 			vportContext.vPort.LensLength = bitReader.ReadBitDouble();
 			vportContext.vPort.FrontClippingPlane = bitReader.ReadBitDouble();
@@ -75,9 +75,9 @@ namespace QUAVIRA.Cad.IO.Dwg
 			{
 				bitReader.ReadBit();
 				vportContext.vPort.UcsPerViewport = bitReader.ReadBit();
-				vportContext.vPort.Ucs.Origin = bitReader.ReadBitPoint3D();
-				vportContext.vPort.Ucs.XAxis = bitReader.ReadBitVector3D();
-				vportContext.vPort.Ucs.YAxis = bitReader.ReadBitVector3D();
+				vportContext.vPort.Ucs.Origin = bitReader.ReadPoint3D();
+				vportContext.vPort.Ucs.XAxis = bitReader.ReadVector3D();
+				vportContext.vPort.Ucs.YAxis = bitReader.ReadVector3D();
 				vportContext.vPort.Ucs.Elevation = bitReader.ReadBitDouble();
 				vportContext.vPort.UcsOrthographicType = (OrthographicType)bitReader.ReadBitShort();
 			}
@@ -198,7 +198,7 @@ namespace QUAVIRA.Cad.IO.Dwg
 				dxfDimensionStyle.TextHorizontalAlignment = (DimensionTextHorizontalAlignment)bitReader.ReadRawByte();
 				// This byte is read only to advance the stream.
 				bitReader.ReadRawByte();
-				dxfDimensionStyle.CursorUpdate = (CursorUpdate)bitReader.ReadRawChar();
+				dxfDimensionStyle.CursorUpdate = (CursorUpdate)bitReader.ReadRawByte();
 				dxfDimensionStyle.ToleranceZeroHandling = (ZeroHandling)bitReader.ReadRawByte();
 				dxfDimensionStyle.AlternateUnitZeroHandling = (ZeroHandling)bitReader.ReadRawByte();
 				dxfDimensionStyle.AlternateUnitToleranceZeroHandling = (ZeroHandling)bitReader.ReadRawByte();
@@ -235,9 +235,9 @@ namespace QUAVIRA.Cad.IO.Dwg
 				item.SecondArrowBlockName = stringReader.ReadString();
 				// Versions 12 to 14 store color indices, while later versions store full colors
 				// through GeometryReader.
-				dxfDimensionStyle.DimensionLineColor = bitReader.ReadColorIndex();
-				dxfDimensionStyle.ExtensionLineColor = bitReader.ReadColorIndex();
-				dxfDimensionStyle.TextColor = bitReader.ReadColorIndex();
+				dxfDimensionStyle.DimensionLineColor = bitReader.ReadColor();
+				dxfDimensionStyle.ExtensionLineColor = bitReader.ReadColor();
+				dxfDimensionStyle.TextColor = bitReader.ReadColor();
 			}
 			if (context.IsVersion15OrLater)
 			{
@@ -314,7 +314,7 @@ namespace QUAVIRA.Cad.IO.Dwg
 				dxfDimensionStyle.ToleranceZeroHandling = (ZeroHandling)bitReader.ReadBitShort();
 				dxfDimensionStyle.AlternateUnitZeroHandling = (ZeroHandling)bitReader.ReadBitShort();
 				dxfDimensionStyle.AlternateUnitToleranceZeroHandling = (ZeroHandling)bitReader.ReadBitShort();
-				dxfDimensionStyle.CursorUpdate = (CursorUpdate)bitReader.ReadRawChar();
+				dxfDimensionStyle.CursorUpdate = (CursorUpdate)bitReader.ReadRawByte();
 				// This short is read only to advance the stream.
 				bitReader.ReadBitShort();
 			}
@@ -415,7 +415,7 @@ namespace QUAVIRA.Cad.IO.Dwg
 				// (1, 2) give (1, 2, 5).
 				dxfText.AlignmentPoint1 = (Point3D)bitReader.ReadRawPoint2D() + new Vector3D(0.0, 0.0, num);
 				dxfText.AlignmentPoint2 = new Point3D?((Point3D)bitReader.ReadRawPoint2D() + new Vector3D(0.0, 0.0, num));
-				dxfText.ZAxis = bitReader.ReadBitVector3D();
+				dxfText.ZAxis = bitReader.ReadVector3D();
 				dxfText.Thickness = bitReader.ReadBitDouble();
 				dxfText.ObliqueAngle = bitReader.ReadBitDouble();
 				dxfText.Rotation = bitReader.ReadBitDouble();
@@ -443,11 +443,11 @@ namespace QUAVIRA.Cad.IO.Dwg
 				{
 					// The second point's coordinates are stored as defaults relative to the first
 					// point's coordinates.
-					double x = bitReader.ReadDefaultDouble(dxfText.AlignmentPoint1.X);
-					double y = bitReader.ReadDefaultDouble(dxfText.AlignmentPoint1.Y);
+					double x = bitReader.ReadDoubleWithDefault(dxfText.AlignmentPoint1.X);
+					double y = bitReader.ReadDoubleWithDefault(dxfText.AlignmentPoint1.Y);
 					dxfText.AlignmentPoint2 = new Point3D?(new Point3D(x, y, num));
 				}
-				dxfText.ZAxis = bitReader.ReadExtrusion();
+				dxfText.ZAxis = bitReader.ReadNormal();
 				dxfText.Thickness = bitReader.ReadThickness();
 				if ((dataFlags & 4) == 0)
 				{
@@ -614,10 +614,10 @@ namespace QUAVIRA.Cad.IO.Dwg
 			EntityBuilder builder = new EntityBuilder(dxfCircle);
 			context.EntityBuilders.Add(builder);
 			ReadEntity(builder);
-			dxfCircle.Center = bitReader.ReadBitPoint3D();
+			dxfCircle.Center = bitReader.ReadPoint3D();
 			dxfCircle.Radius = bitReader.ReadBitDouble();
 			dxfCircle.Thickness = bitReader.ReadThickness();
-			dxfCircle.ZAxis = bitReader.ReadExtrusion();
+			dxfCircle.ZAxis = bitReader.ReadNormal();
 		}
 
 		/// <summary>

@@ -35,7 +35,7 @@ internal partial class DwgEntityReader
 				{
 					// Quality is stored as a raw byte after the OLE data and exists only after
 					// version 14.
-					dxfOle.Quality = (DxfOle.QualityType)bitReader.ReadRawChar();
+					dxfOle.Quality = (DxfOle.QualityType)bitReader.ReadRawByte();
 				}
 				context.EntityBuilders.Add(builder);
 			}
@@ -55,7 +55,7 @@ internal partial class DwgEntityReader
 		// to the builder, not the entity.
 		context.StyleBuilders.Add(blockBeginBuilder);
 		ReadEntity(blockBeginBuilder);
-		blockBeginBuilder.BlockName = stringReader.ReadVariableText();
+		blockBeginBuilder.BlockName = stringReader.ReadString();
 	}
 
 	private void ReadBlockEnd()
@@ -90,10 +90,10 @@ internal partial class DwgEntityReader
 	{
 		DxfInsertBase dxfInsertBase = (DxfInsertBase)(((EntityBuilder)builder).Entity);
 		ReadEntity(builder);
-		dxfInsertBase.InsertionPoint = bitReader.ReadBitPoint3D();
+		dxfInsertBase.InsertionPoint = bitReader.ReadPoint3D();
 		if (context.IsVersion12To14)
 		{
-			dxfInsertBase.ScaleFactor = bitReader.ReadBitVector3D();
+			dxfInsertBase.ScaleFactor = bitReader.ReadVector3D();
 		}
 		if (context.IsVersion15OrLater)
 		{
@@ -106,16 +106,16 @@ internal partial class DwgEntityReader
 			case 0:
 			{
 				double num = bitReader.ReadRawDouble();
-				double num2 = bitReader.ReadBitDoubleWithDefault(num);
-				double num3 = bitReader.ReadBitDoubleWithDefault(num);
+				double num2 = bitReader.ReadDoubleWithDefault(num);
+				double num3 = bitReader.ReadDoubleWithDefault(num);
 				dxfInsertBase.ScaleFactor = new Vector3D(num, num2, num3);
 				break;
 			}
 			case 1:
 			{
 				double num4 = 1.0;
-				double num5 = bitReader.ReadBitDoubleWithDefault(num4);
-				double num6 = bitReader.ReadBitDoubleWithDefault(num4);
+				double num5 = bitReader.ReadDoubleWithDefault(num4);
+				double num6 = bitReader.ReadDoubleWithDefault(num4);
 				dxfInsertBase.ScaleFactor = new Vector3D(num4, num5, num6);
 				break;
 			}
@@ -131,7 +131,7 @@ internal partial class DwgEntityReader
 			}
 		}
 		dxfInsertBase.Rotation = bitReader.ReadBitDouble();
-		dxfInsertBase.ZAxis = bitReader.ReadBitVector3D();
+		dxfInsertBase.ZAxis = bitReader.ReadVector3D();
 		hasAttributes = bitReader.ReadBit();
 		attributeCount = 0;
 		if (context.IsVersion18OrLater && hasAttributes)
@@ -189,8 +189,8 @@ internal partial class DwgEntityReader
 		EntityBuilder builder = new EntityBuilder(dxfVertex2D);
 		context.EntityBuilders.Add(builder);
 		ReadEntity(builder);
-		dxfVertex2D.InternalFlags = (VertexFlags)bitReader.ReadRawChar();
-		Point3D point3D = bitReader.ReadBitPoint3D();
+		dxfVertex2D.InternalFlags = (VertexFlags)bitReader.ReadRawByte();
+		Point3D point3D = bitReader.ReadPoint3D();
 		dxfVertex2D.Position = new Point2D(point3D.X, point3D.Y);
 		double num = bitReader.ReadBitDouble();
 		// A negative first width means one width serves both ends, and no end width is stored. For
@@ -220,8 +220,8 @@ internal partial class DwgEntityReader
 		VertexBuilder builder = new VertexBuilder(dxfVertex3D);
 		context.EntityBuilders.Add(builder);
 		ReadEntity(builder);
-		builder.Flags = (VertexFlags)bitReader.ReadRawChar();
-		dxfVertex3D.Position = bitReader.ReadBitPoint3D();
+		builder.Flags = (VertexFlags)bitReader.ReadRawByte();
+		dxfVertex3D.Position = bitReader.ReadPoint3D();
 	}
 
 	private void ReadMeshFace()
@@ -268,9 +268,9 @@ internal partial class DwgEntityReader
 		}
 		dxfPolyline2DBase.DefaultStartWidth = bitReader.ReadBitDouble();
 		dxfPolyline2DBase.DefaultEndWidth = bitReader.ReadBitDouble();
-		dxfPolyline2DBase.Thickness = bitReader.ReadBitThickness();
+		dxfPolyline2DBase.Thickness = bitReader.ReadThickness();
 		dxfPolyline2DBase.Elevation = bitReader.ReadBitDouble();
-		dxfPolyline2DBase.ZAxis = bitReader.ReadBitExtrusion();
+		dxfPolyline2DBase.ZAxis = bitReader.ReadNormal();
 		int num = 0;
 		if (context.IsVersion18OrLater)
 		{
@@ -300,7 +300,7 @@ internal partial class DwgEntityReader
 		Polyline3DLinks links = new Polyline3DLinks(polylineEntity);
 		context.EntityBuilders.Add(links);
 		ReadEntityBase(links, false);
-		byte splineFlags = bitReader.ReadRawChar();
+		byte splineFlags = bitReader.ReadRawByte();
 		// Bit 1 selects a quadratic spline and bit 2 a cubic one. If both bits are set, quadratic
 		// wins because it is tested first.
 		bool flag = (splineFlags & 1) != 0;
@@ -330,7 +330,7 @@ internal partial class DwgEntityReader
 			dxfPolyline3DBase = dxfPolyline3D;
 		}
 		// A second flag byte follows, and only its bit 1 is used, to mark the polyline closed.
-		if ((bitReader.ReadRawChar() & 1) != 0)
+		if ((bitReader.ReadRawByte() & 1) != 0)
 		{
 			dxfPolyline3DBase.Closed = true;
 		}
@@ -361,10 +361,10 @@ internal partial class DwgEntityReader
 		EntityBuilder builder = new EntityBuilder(dxfArc);
 		context.EntityBuilders.Add(builder);
 		ReadEntity(builder);
-		dxfArc.Center = bitReader.ReadBitPoint3D();
+		dxfArc.Center = bitReader.ReadPoint3D();
 		dxfArc.Radius = bitReader.ReadBitDouble();
-		dxfArc.Thickness = bitReader.ReadBitThickness();
-		dxfArc.ZAxis = bitReader.ReadBitExtrusion();
+		dxfArc.Thickness = bitReader.ReadThickness();
+		dxfArc.ZAxis = bitReader.ReadNormal();
 		dxfArc.StartAngle = bitReader.ReadBitDouble();
 		dxfArc.EndAngle = bitReader.ReadBitDouble();
 	}
@@ -377,8 +377,8 @@ internal partial class DwgEntityReader
 		ReadEntity(builder);
 		if (context.IsVersion12To14)
 		{
-			dxfLine.Start = bitReader.ReadBitPoint3D();
-			dxfLine.End = bitReader.ReadBitPoint3D();
+			dxfLine.Start = bitReader.ReadPoint3D();
+			dxfLine.End = bitReader.ReadPoint3D();
 		}
 		if (context.IsVersion15OrLater)
 		{
@@ -387,21 +387,21 @@ internal partial class DwgEntityReader
 			// nothing.
 			bool flag = bitReader.ReadBit();
 			double x = bitReader.ReadRawDouble();
-			double x2 = bitReader.ReadBitDoubleWithDefault(x);
+			double x2 = bitReader.ReadDoubleWithDefault(x);
 			double y = bitReader.ReadRawDouble();
-			double y2 = bitReader.ReadBitDoubleWithDefault(y);
+			double y2 = bitReader.ReadDoubleWithDefault(y);
 			double z = 0.0;
 			double z2 = 0.0;
 			if (!flag)
 			{
 				z = bitReader.ReadRawDouble();
-				z2 = bitReader.ReadBitDoubleWithDefault(z);
+				z2 = bitReader.ReadDoubleWithDefault(z);
 			}
 			dxfLine.Start = new Point3D(x, y, z);
 			dxfLine.End = new Point3D(x2, y2, z2);
 		}
-		dxfLine.Thickness = bitReader.ReadBitThickness();
-		dxfLine.ZAxis = bitReader.ReadBitExtrusion();
+		dxfLine.Thickness = bitReader.ReadThickness();
+		dxfLine.ZAxis = bitReader.ReadNormal();
 	}
 
 	private void ReadOrdinateDimension()
@@ -410,10 +410,10 @@ internal partial class DwgEntityReader
 		DimensionBuilder builder = new DimensionBuilder(ordinate);
 		context.EntityBuilders.Add(builder);
 		ReadDimensionCommon(builder);
-		ordinate.UcsOrigin = bitReader.ReadBitPoint3D();
-		ordinate.FeaturePosition = bitReader.ReadBitPoint3D();
-		ordinate.LeaderEndPoint = bitReader.ReadBitPoint3D();
-		byte b = bitReader.ReadRawChar();
+		ordinate.UcsOrigin = bitReader.ReadPoint3D();
+		ordinate.FeaturePosition = bitReader.ReadPoint3D();
+		ordinate.LeaderEndPoint = bitReader.ReadPoint3D();
+		byte b = bitReader.ReadRawByte();
 		ordinate.ShowX = (b & 1) != 0;
 		ReadDimensionText(builder);
 		ReadDimensionDefPoints(builder);
@@ -427,21 +427,21 @@ internal partial class DwgEntityReader
 		ReadEntity(builder);
 		if ((short)context.Version > 21)
 		{
-			dxfDimension.DimensionVersion = bitReader.ReadRawChar();
+			dxfDimension.DimensionVersion = bitReader.ReadRawByte();
 		}
-		dxfDimension.ZAxis = bitReader.ReadBitVector3D();
+		dxfDimension.ZAxis = bitReader.ReadVector3D();
 		Point2D point2D = bitReader.ReadRawPoint2D();
 		// This one elevation supplies Z for both the text middle point and the insertion point.
 		double d = bitReader.ReadBitDouble();
 		dxfDimension.TextMiddlePoint = new Point3D(point2D.X, point2D.Y, d);
-		byte b = bitReader.ReadRawChar();
+		byte b = bitReader.ReadRawByte();
 		// A clear bit 0 means the stored text middle point is used.
 		dxfDimension.UseTextMiddlePoint = (b & 1) == 0;
 		// Before version 21, the text is read here. From version 21, it is read later by
 		// ReadDimensionText, after the kind-specific points.
 		if (!context.IsVersion21OrLater)
 		{
-			dxfDimension.Text = stringReader.ReadVariableText();
+			dxfDimension.Text = stringReader.ReadString();
 		}
 		dxfDimension.SetTextRotation(bitReader.ReadBitDouble());
 		dxfDimension.HorizontalDirection = bitReader.ReadBitDouble();
@@ -472,7 +472,7 @@ internal partial class DwgEntityReader
 	{
 		if (context.IsVersion21OrLater)
 		{
-			((DxfDimension)(((HandledObjectBuilder)builder).HandledObject)).Text = stringReader.ReadVariableText();
+			((DxfDimension)(((HandledObjectBuilder)builder).HandledObject)).Text = stringReader.ReadString();
 		}
 	}
 
@@ -510,9 +510,9 @@ internal partial class DwgEntityReader
 	{
 		DxfDimension.Aligned aligned = (DxfDimension.Aligned)(((HandledObjectBuilder)builder).HandledObject);
 		ReadDimensionCommon(builder);
-		aligned.ExtensionLine1StartPoint = bitReader.ReadBitPoint3D();
-		aligned.ExtensionLine2StartPoint = bitReader.ReadBitPoint3D();
-		aligned.DimensionLineLocation = bitReader.ReadBitPoint3D();
+		aligned.ExtensionLine1StartPoint = bitReader.ReadPoint3D();
+		aligned.ExtensionLine2StartPoint = bitReader.ReadPoint3D();
+		aligned.DimensionLineLocation = bitReader.ReadPoint3D();
 		aligned.ObliqueAngle = bitReader.ReadBitDouble();
 	}
 
@@ -522,10 +522,10 @@ internal partial class DwgEntityReader
 		DimensionBuilder builder = new DimensionBuilder(angular3Point);
 		context.EntityBuilders.Add(builder);
 		ReadDimensionCommon(builder);
-		angular3Point.DimensionLineArcPoint = bitReader.ReadBitPoint3D();
-		angular3Point.ExtensionLine1StartPoint = bitReader.ReadBitPoint3D();
-		angular3Point.ExtensionLine2StartPoint = bitReader.ReadBitPoint3D();
-		angular3Point.AngleVertex = bitReader.ReadBitPoint3D();
+		angular3Point.DimensionLineArcPoint = bitReader.ReadPoint3D();
+		angular3Point.ExtensionLine1StartPoint = bitReader.ReadPoint3D();
+		angular3Point.ExtensionLine2StartPoint = bitReader.ReadPoint3D();
+		angular3Point.AngleVertex = bitReader.ReadPoint3D();
 		ReadDimensionText(builder);
 		ReadDimensionDefPoints(builder);
 	}
@@ -540,10 +540,10 @@ internal partial class DwgEntityReader
 		// The arc point is stored as 2D, and its Z is taken from the text middle point read by
 		// ReadDimensionCommon.
 		angular4Point.DimensionLineArcPoint = new Point3D(point2D.X, point2D.Y, angular4Point.TextMiddlePoint.Z);
-		angular4Point.ExtensionLine1StartPoint = bitReader.ReadBitPoint3D();
-		angular4Point.ExtensionLine1EndPoint = bitReader.ReadBitPoint3D();
-		angular4Point.ExtensionLine2StartPoint = bitReader.ReadBitPoint3D();
-		angular4Point.ExtensionLine2EndPoint = bitReader.ReadBitPoint3D();
+		angular4Point.ExtensionLine1StartPoint = bitReader.ReadPoint3D();
+		angular4Point.ExtensionLine1EndPoint = bitReader.ReadPoint3D();
+		angular4Point.ExtensionLine2StartPoint = bitReader.ReadPoint3D();
+		angular4Point.ExtensionLine2EndPoint = bitReader.ReadPoint3D();
 		ReadDimensionText(builder);
 		ReadDimensionDefPoints(builder);
 	}
@@ -554,8 +554,8 @@ internal partial class DwgEntityReader
 		DimensionBuilder builder = new DimensionBuilder(radial);
 		context.EntityBuilders.Add(builder);
 		ReadDimensionCommon(builder);
-		radial.Center = bitReader.ReadBitPoint3D();
-		radial.ArcLineIntersectionPoint = bitReader.ReadBitPoint3D();
+		radial.Center = bitReader.ReadPoint3D();
+		radial.ArcLineIntersectionPoint = bitReader.ReadPoint3D();
 		radial.LeaderLength = bitReader.ReadBitDouble();
 		ReadDimensionText(builder);
 		ReadDimensionDefPoints(builder);
@@ -567,8 +567,8 @@ internal partial class DwgEntityReader
 		DimensionBuilder builder = new DimensionBuilder(diametric);
 		context.EntityBuilders.Add(builder);
 		ReadDimensionCommon(builder);
-		diametric.ArcLineIntersectionPoint1 = bitReader.ReadBitPoint3D();
-		diametric.ArcLineIntersectionPoint2 = bitReader.ReadBitPoint3D();
+		diametric.ArcLineIntersectionPoint1 = bitReader.ReadPoint3D();
+		diametric.ArcLineIntersectionPoint2 = bitReader.ReadPoint3D();
 		diametric.LeaderLength = bitReader.ReadBitDouble();
 		ReadDimensionText(builder);
 		ReadDimensionDefPoints(builder);
@@ -580,16 +580,16 @@ internal partial class DwgEntityReader
 		DimensionBuilder builder = new DimensionBuilder(arc);
 		context.EntityBuilders.Add(builder);
 		ReadDimensionCommon(builder);
-		arc.DimensionLineArcPoint = bitReader.ReadBitPoint3D();
-		arc.ExtensionLine1StartPoint = bitReader.ReadBitPoint3D();
-		arc.ExtensionLine2StartPoint = bitReader.ReadBitPoint3D();
-		arc.Center = bitReader.ReadBitPoint3D();
+		arc.DimensionLineArcPoint = bitReader.ReadPoint3D();
+		arc.ExtensionLine1StartPoint = bitReader.ReadPoint3D();
+		arc.ExtensionLine2StartPoint = bitReader.ReadPoint3D();
+		arc.Center = bitReader.ReadPoint3D();
 		arc.IsPartial = bitReader.ReadBit();
 		arc.StartAngle = bitReader.ReadBitDouble();
 		arc.EndAngle = bitReader.ReadBitDouble();
 		arc.HasLeader = bitReader.ReadBit();
-		arc.LeaderPoint1 = bitReader.ReadBitPoint3D();
-		arc.LeaderPoint2 = bitReader.ReadBitPoint3D();
+		arc.LeaderPoint1 = bitReader.ReadPoint3D();
+		arc.LeaderPoint2 = bitReader.ReadPoint3D();
 		ReadDimensionText(builder);
 		ReadDimensionDefPoints(builder);
 	}
@@ -600,9 +600,9 @@ internal partial class DwgEntityReader
 		EntityBuilder item = new EntityBuilder(dxfPoint);
 		context.EntityBuilders.Add(item);
 		ReadEntity(item);
-		dxfPoint.Position = bitReader.ReadBitPoint3D();
-		dxfPoint.Thickness = bitReader.ReadBitThickness();
-		dxfPoint.ZAxis = bitReader.ReadBitExtrusion();
+		dxfPoint.Position = bitReader.ReadPoint3D();
+		dxfPoint.Thickness = bitReader.ReadThickness();
+		dxfPoint.ZAxis = bitReader.ReadNormal();
 		dxfPoint.XAxisAngle = bitReader.ReadBitDouble();
 	}
 
@@ -614,10 +614,10 @@ internal partial class DwgEntityReader
 		ReadEntity(builder);
 		if (context.IsVersion12To14)
 		{
-			dxf3DFace.Points.Add(bitReader.ReadBitPoint3D());
-			dxf3DFace.Points.Add(bitReader.ReadBitPoint3D());
-			dxf3DFace.Points.Add(bitReader.ReadBitPoint3D());
-			dxf3DFace.Points.Add(bitReader.ReadBitPoint3D());
+			dxf3DFace.Points.Add(bitReader.ReadPoint3D());
+			dxf3DFace.Points.Add(bitReader.ReadPoint3D());
+			dxf3DFace.Points.Add(bitReader.ReadPoint3D());
+			dxf3DFace.Points.Add(bitReader.ReadPoint3D());
 			dxf3DFace.SetInvisibleEdgeFlags((InvisibleEdgeFlags)bitReader.ReadBitShort());
 		}
 		if (context.IsVersion15OrLater)
@@ -741,7 +741,7 @@ internal partial class DwgEntityReader
 		ShapeLinks links = new ShapeLinks(dxfShape);
 		context.EntityBuilders.Add(links);
 		ReadEntity(links);
-		dxfShape.InsertionPoint = bitReader.ReadBitPoint3D();
+		dxfShape.InsertionPoint = bitReader.ReadPoint3D();
 		dxfShape.ScaleFactor = bitReader.ReadBitDouble();
 		dxfShape.Rotation = bitReader.ReadBitDouble();
 		dxfShape.RelativeXScaleFactor = bitReader.ReadBitDouble();
@@ -750,7 +750,7 @@ internal partial class DwgEntityReader
 		dxfShape.SetShapeNumber((ushort)bitReader.ReadBitShort());
 		// Shapes read the extrusion with ReadExtrusionVector, unlike the ReadBitExtrusion used
 		// elsewhere; the stream layout differs.
-		dxfShape.ZAxis = bitReader.ReadExtrusionVector();
+		dxfShape.ZAxis = bitReader.ReadNormal();
 		links.TextStyleHandle = ReadHandleReference();
 	}
 
@@ -760,7 +760,7 @@ internal partial class DwgEntityReader
 		EntityBuilder builder = new EntityBuilder(dxfSolid);
 		context.EntityBuilders.Add(builder);
 		ReadEntity(builder);
-		dxfSolid.Thickness = bitReader.ReadBitThickness();
+		dxfSolid.Thickness = bitReader.ReadThickness();
 		// One elevation is stored for all four corners, and each corner adds only raw X and Y.
 		double z = bitReader.ReadBitDouble();
 		Point2D point2D = bitReader.ReadRawPoint2D();
@@ -771,6 +771,6 @@ internal partial class DwgEntityReader
 		dxfSolid.Points.Add(new Point3D(point2D3.X, point2D3.Y, z));
 		Point2D point2D4 = bitReader.ReadRawPoint2D();
 		dxfSolid.Points.Add(new Point3D(point2D4.X, point2D4.Y, z));
-		dxfSolid.ZAxis = bitReader.ReadBitExtrusion();
+		dxfSolid.ZAxis = bitReader.ReadNormal();
 	}
 }

@@ -239,7 +239,7 @@ namespace QUAVIRA.Cad.IO.Dwg
 		{
 			this.GeometryReader.ReadBit();
 			short num = this.GeometryReader.ReadBitShort();
-			long num2 = this.GeometryReader.GetPosition();
+			long num2 = this.GeometryReader.GetBitPosition();
 			Stream stream;
 			switch (num)
 			{
@@ -248,7 +248,7 @@ namespace QUAVIRA.Cad.IO.Dwg
 				break;
 			case 2:
 			{
-				long num3 = this.bitReader.GetPosition();
+				long num3 = this.bitReader.GetBitPosition();
 				long num4 = (long)this.DataSize - num3;
 				int num5 = (int)(num4 >> 3);
 				stream = new BitReaderStream(this.bitReader, num5);
@@ -312,7 +312,7 @@ namespace QUAVIRA.Cad.IO.Dwg
 		{
 			if (this.context.Version > DxfVersion.Dxf21)
 			{
-				silhouette.ViewportId = this.GeometryReader.ReadBitLongLong();
+				silhouette.ViewportId = this.GeometryReader.ReadInt64();
 			}
 			else
 			{

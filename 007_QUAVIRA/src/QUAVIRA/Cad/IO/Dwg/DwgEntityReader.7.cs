@@ -15,7 +15,7 @@ namespace QUAVIRA.Cad.IO.Dwg
         {
             if (GeometryReader.ReadBoolean())
             {
-                int options = GeometryReader.ReadBitLongSigned();
+                int options = GeometryReader.ReadBitLong();
                 if ((options & 0x1) != 0)
                 {
                     entity.SuppressTitle = GeometryReader.ReadBoolean();
@@ -43,17 +43,17 @@ namespace QUAVIRA.Cad.IO.Dwg
 
                 if ((options & 0x20) != 0)
                 {
-                    entity.TitleCellOverrides.ContentColor = GeometryReader.ReadCadColor();
+                    entity.TitleCellOverrides.ContentColor = GeometryReader.ReadColorFrom();
                 }
 
                 if ((options & 0x40) != 0)
                 {
-                    entity.HeaderCellOverrides.ContentColor = GeometryReader.ReadCadColor();
+                    entity.HeaderCellOverrides.ContentColor = GeometryReader.ReadColorFrom();
                 }
 
                 if ((options & 0x80) != 0)
                 {
-                    entity.DataCellOverrides.ContentColor = GeometryReader.ReadCadColor();
+                    entity.DataCellOverrides.ContentColor = GeometryReader.ReadColorFrom();
                 }
 
                 if ((options & 0x100) != 0)
@@ -73,16 +73,16 @@ namespace QUAVIRA.Cad.IO.Dwg
 
                 if ((options & 0x800) != 0)
                 {
-                    entity.TitleCellOverrides.BackgroundColor = GeometryReader.ReadCadColor();
+                    entity.TitleCellOverrides.BackgroundColor = GeometryReader.ReadColorFrom();
                 }
 
                 if ((options & 0x1000) != 0)
                 {
-                    entity.HeaderCellOverrides.BackgroundColor = GeometryReader.ReadCadColor();
+                    entity.HeaderCellOverrides.BackgroundColor = GeometryReader.ReadColorFrom();
                 }
                 if ((options & 0x2000) != 0)
                 {
-                    entity.DataCellOverrides.BackgroundColor = GeometryReader.ReadCadColor();
+                    entity.DataCellOverrides.BackgroundColor = GeometryReader.ReadColorFrom();
                 }
                 if ((options & 0x4000) != 0)
                 {
@@ -146,16 +146,16 @@ namespace QUAVIRA.Cad.IO.Dwg
 
         private void ReadCellValue(FormatBuilder builder)
         {
-            builder.DataType = (ValueDataType)GeometryReader.ReadBitLongSigned();
-            builder.UnitType = (ValueUnitType)GeometryReader.ReadBitLongSigned();
-            builder.Format = GeometryReader.ReadVariableText();
+            builder.DataType = (ValueDataType)GeometryReader.ReadBitLong();
+            builder.UnitType = (ValueUnitType)GeometryReader.ReadBitLong();
+            builder.Format = GeometryReader.ReadString();
         }
 
         private void ReadBorderOverrides(TableEntity entity, TableEntityBuilder builder)
         {
             if (GeometryReader.ReadBoolean())
             {
-                int options = GeometryReader.ReadBitLongSigned();
+                int options = GeometryReader.ReadBitLong();
                 if ((options & 0x1) != 0)
                 {
                     ReadBorderColor(entity.BottomBorderOverrides);
@@ -185,14 +185,14 @@ namespace QUAVIRA.Cad.IO.Dwg
 
         private void ReadBorderColor(DxfTableBorderOverrides borders)
         {
-            borders.Color = GeometryReader.ReadCadColor();
+            borders.Color = GeometryReader.ReadColorFrom();
         }
 
         private void ReadBorderLineWeights(TableEntity entity, TableEntityBuilder builder)
         {
             if (GeometryReader.ReadBoolean())
             {
-                int options = GeometryReader.ReadBitLongSigned();
+                int options = GeometryReader.ReadBitLong();
                 if ((options & 0x1) != 0)
                 {
                     entity.BottomBorderOverrides.LineWeight = GeometryReader.ReadBitShort();
@@ -224,7 +224,7 @@ namespace QUAVIRA.Cad.IO.Dwg
         {
             if (GeometryReader.ReadBoolean())
             {
-                int options = GeometryReader.ReadBitLongSigned();
+                int options = GeometryReader.ReadBitLong();
                 if ((options & 0x1) != 0)
                 {
                     entity.BottomBorderOverrides.Visible = GeometryReader.ReadBitShort() == 0;
@@ -260,8 +260,8 @@ namespace QUAVIRA.Cad.IO.Dwg
             cellBuilder.Flags = GeometryReader.ReadByte();
             GeometryReader.ReadBoolean();
             cell.IsEnabled = GeometryReader.ReadBoolean();
-            cell.ColumnSpan = GeometryReader.ReadBitLongSigned();
-            cell.RowSpan = GeometryReader.ReadBitLongSigned();
+            cell.ColumnSpan = GeometryReader.ReadBitLong();
+            cell.RowSpan = GeometryReader.ReadBitLong();
             cell.Margin = GeometryReader.ReadBitDouble();
             if (cell.Source == CellKind.Text)
             {
@@ -269,7 +269,7 @@ namespace QUAVIRA.Cad.IO.Dwg
                 if (cellBuilder.ValueHandle == 0UL && context.Version < DxfVersion.Dxf21)
                 {
                     cell.Value.SetFormat(DxfValueFormat.Create(ValueDataType.String, ValueUnitType.None));
-                    cell.Value.SetValue(GeometryReader.ReadVariableText());
+                    cell.Value.SetValue(GeometryReader.ReadString());
                 }
             }
             else if (cell.Source == CellKind.Block)
@@ -285,14 +285,14 @@ namespace QUAVIRA.Cad.IO.Dwg
                         cellBuilder.AttachAttribute(tableAttributeLink);
                         tableAttributeLink.DefinitionHandle = ReadHandleReference();
                         GeometryReader.ReadBitShort();
-                        dxfTableAttribute.Value = GeometryReader.ReadVariableText();
+                        dxfTableAttribute.Value = GeometryReader.ReadString();
                         cell.Attributes.Add(dxfTableAttribute);
                     }
                 }
             }
             if (GeometryReader.ReadBoolean())
             {
-                int num = GeometryReader.ReadBitLongSigned();
+                int num = GeometryReader.ReadBitLong();
                 cellBuilder.State = GeometryReader.ReadByte();
                 if ((num & 0x1) != 0)
                 {
@@ -304,11 +304,11 @@ namespace QUAVIRA.Cad.IO.Dwg
                 }
                 if ((num & 0x4) != 0)
                 {
-                    cell.BackgroundColor = GeometryReader.ReadCadColor();
+                    cell.BackgroundColor = GeometryReader.ReadColorFrom();
                 }
                 if ((num & 0x8) != 0)
                 {
-                    cell.ContentColor = GeometryReader.ReadCadColor();
+                    cell.ContentColor = GeometryReader.ReadColorFrom();
                 }
                 if ((num & 0x10) != 0)
                 {
@@ -341,7 +341,7 @@ namespace QUAVIRA.Cad.IO.Dwg
             }
             if (context.IsVersion21OrLater)
             {
-                cell.OverrideFlags = GeometryReader.ReadBitLongSigned();
+                cell.OverrideFlags = GeometryReader.ReadBitLong();
                 builder.AddItem(ReadDxfValue(cell.Value));
             }
         }
@@ -350,7 +350,7 @@ namespace QUAVIRA.Cad.IO.Dwg
         {
             if ((r & 0x1) != 0)
             {
-                merges.Color = GeometryReader.ReadCadColor();
+                merges.Color = GeometryReader.ReadColorFrom();
             }
             if ((r & 0x10) != 0)
             {
@@ -373,35 +373,35 @@ namespace QUAVIRA.Cad.IO.Dwg
             ReadEntity(builder);
             if (context.IsVersion18OrLater)
             {
-                int num = bitReader.ReadBitLongSigned();
+                int num = bitReader.ReadBitLong();
                 DxfColorGradient val2 = (entity.ColorGradient = new DxfColorGradient()
                 {
                     Enabled = (num != 0),
-                    Reserved1 = bitReader.ReadBitLongSigned(),
+                    Reserved1 = bitReader.ReadBitLong(),
                     Angle = bitReader.ReadBitDouble(),
                     Shift = bitReader.ReadBitDouble(),
-                    IsSingleColorGradient = (bitReader.ReadBitLongSigned() != 0),
+                    IsSingleColorGradient = (bitReader.ReadBitLong() != 0),
                     ColorTint = bitReader.ReadBitDouble()
                 });
-                int num2 = bitReader.ReadBitLongSigned();
+                int num2 = bitReader.ReadBitLong();
                 for (int i = 0; i < num2; i++)
                 {
                     DxfGradientColor item = new DxfGradientColor
                     {
                         Value = bitReader.ReadBitDouble(),
-                        Color = GeometryReader.ReadColorValue()
+                        Color = GeometryReader.ReadTrueColor()
                     };
                     val2.GradientColors.Add(item);
                 }
-                val2.Name = stringReader.ReadVariableText();
+                val2.Name = stringReader.ReadString();
             }
             double point3D = bitReader.ReadBitDouble();
             entity.ElevationPoint = new Point3D(0, 0, point3D);
             entity.ZAxis = bitReader.ReadVector3D();
-            entity.Name = stringReader.ReadVariableText();
+            entity.Name = stringReader.ReadString();
             bool solidFill = bitReader.ReadBoolean();
             entity.Associative = bitReader.ReadBoolean();
-            int num3 = bitReader.ReadBitLongSigned();
+            int num3 = bitReader.ReadBitLong();
             bool has2DBoundaryPath = false;
             List<BoundaryPathBuilder> list = new List<BoundaryPathBuilder>();
             int num4 = 0;
@@ -416,7 +416,7 @@ namespace QUAVIRA.Cad.IO.Dwg
                 }
 
                 BoundaryPathBuilder hatchBoundaryPathBuilder = new BoundaryPathBuilder(boundaryPath);
-                hatchBoundaryPathBuilder.DeclaredCount = bitReader.ReadBitLongSigned();
+                hatchBoundaryPathBuilder.DeclaredCount = bitReader.ReadBitLong();
                 num4 += hatchBoundaryPathBuilder.DeclaredCount;
                 list.Add(hatchBoundaryPathBuilder);
                 builder.Paths.Add(hatchBoundaryPathBuilder);
@@ -435,10 +435,10 @@ namespace QUAVIRA.Cad.IO.Dwg
             {
                 entity.PixelSize = bitReader.ReadBitDouble();
             }
-            int num5 = bitReader.ReadBitLongSigned();
+            int num5 = bitReader.ReadBitLong();
             for (int j = 0; j < num5; j++)
             {
-                Point2D item2 = bitReader.ReadPoint2RawDouble();
+                Point2D item2 = bitReader.ReadRawPoint2D();
                 entity.SeedPoints.Add(item2);
             }
             BoundaryPathBuilder hatchBoundaryPathBuilder2 = null;
@@ -470,8 +470,8 @@ namespace QUAVIRA.Cad.IO.Dwg
             RasterImageBuilder builder = new RasterImageBuilder(entity);
             context.EntityBuilders.Add(builder);
             ReadEntity(builder);
-            entity.ClassVersion = bitReader.ReadBitLongSigned();
-            entity.InsertionPoint = bitReader.ReadPoint3DObject();
+            entity.ClassVersion = bitReader.ReadBitLong();
+            entity.InsertionPoint = bitReader.ReadPoint3D();
             entity.XAxis = bitReader.ReadVector3D();
             entity.YAxis = bitReader.ReadVector3D();
             entity.Size = new Size2D(bitReader.ReadRawDouble(), bitReader.ReadRawDouble());
@@ -486,15 +486,15 @@ namespace QUAVIRA.Cad.IO.Dwg
             }
             if (bitReader.ReadBitShort() == 1)
             {
-                entity.BoundaryVertices.Add(bitReader.ReadPoint2RawDouble());
-                entity.BoundaryVertices.Add(bitReader.ReadPoint2RawDouble());
+                entity.BoundaryVertices.Add(bitReader.ReadRawPoint2D());
+                entity.BoundaryVertices.Add(bitReader.ReadRawPoint2D());
             }
             else
             {
-                int num = bitReader.ReadBitLongSigned();
+                int num = bitReader.ReadBitLong();
                 for (int i = 0; i < num; i++)
                 {
-                    entity.BoundaryVertices.Add(bitReader.ReadPoint2RawDouble());
+                    entity.BoundaryVertices.Add(bitReader.ReadRawPoint2D());
                 }
             }
             builder.ImageDefHandle = ReadHandleReference();
@@ -510,8 +510,8 @@ namespace QUAVIRA.Cad.IO.Dwg
             RasterImageBuilder builder = new RasterImageBuilder(entity);
             context.EntityBuilders.Add(builder);
             ReadEntity(builder);
-            entity.ClassVersion = bitReader.ReadBitLongSigned();
-            entity.InsertionPoint = bitReader.ReadPoint3DObject();
+            entity.ClassVersion = bitReader.ReadBitLong();
+            entity.InsertionPoint = bitReader.ReadPoint3D();
             entity.XAxis = bitReader.ReadVector3D();
             entity.YAxis = bitReader.ReadVector3D();
             entity.Size = new Size2D(bitReader.ReadRawDouble(), bitReader.ReadRawDouble());
@@ -526,15 +526,15 @@ namespace QUAVIRA.Cad.IO.Dwg
             }
             if (bitReader.ReadBitShort() == 1)
             {
-                entity.BoundaryVertices.Add(bitReader.ReadPoint2RawDouble());
-                entity.BoundaryVertices.Add(bitReader.ReadPoint2RawDouble());
+                entity.BoundaryVertices.Add(bitReader.ReadRawPoint2D());
+                entity.BoundaryVertices.Add(bitReader.ReadRawPoint2D());
             }
             else
             {
-                int num = bitReader.ReadBitLongSigned();
+                int num = bitReader.ReadBitLong();
                 for (int i = 0; i < num; i++)
                 {
-                    entity.BoundaryVertices.Add(bitReader.ReadPoint2RawDouble());
+                    entity.BoundaryVertices.Add(bitReader.ReadRawPoint2D());
                 }
             }
             builder.ImageDefHandle = ReadHandleReference();
@@ -556,7 +556,7 @@ namespace QUAVIRA.Cad.IO.Dwg
         private void ReadDictionaryHeader(DxfVersion version, DxfDictionary dictionary, DictionaryBuilder builder, out int itemCount, out DictionaryEntryBuilder[] itemBuilders)
         {
             ReadNonEntityHeader(builder);
-            itemCount = bitReader.ReadBitLongSigned();
+            itemCount = bitReader.ReadBitLong();
             if (version == DxfVersion.Dxf14)
             {
                 bitReader.ReadByte();
@@ -571,7 +571,7 @@ namespace QUAVIRA.Cad.IO.Dwg
             for (int i = 0; i < itemCount; i++)
             {
                 DxfDictionaryEntry dxfDictionaryEntry = new DxfDictionaryEntry();
-                dxfDictionaryEntry.Name = stringReader.ReadVariableText();
+                dxfDictionaryEntry.Name = stringReader.ReadString();
                 DictionaryEntryBuilder dictionaryEntryBuilder = new DictionaryEntryBuilder(dictionary, dxfDictionaryEntry);
                 entryBuilders.Add(dictionaryEntryBuilder);
                 dictionary.Entries.Add(dxfDictionaryEntry);
@@ -637,11 +637,11 @@ namespace QUAVIRA.Cad.IO.Dwg
             SortEntsTableLinks sortEntsTableBuilder = new SortEntsTableLinks(new DxfSortEntsTable(), context.Messages);
             context.EntityBuilders.Add(sortEntsTableBuilder);
             ReadNonEntityHeader(sortEntsTableBuilder);
-            int num = GeometryReader.ReadBitLongSigned();
+            int num = GeometryReader.ReadBitLong();
             sortEntsTableBuilder.OwnerBlockHandle = ReadHandleReference();
             for (int i = 0; i < num; i++)
             {
-                ulong handleOrEntityReference = bitReader.ReadHandleOrEntityReference();
+                ulong handleOrEntityReference = bitReader.ReadHandle();
                 ulong value = ReadHandleReference();
                 sortEntsTableBuilder.EntityHandlePairs.Add(new Pair<ulong>(value, handleOrEntityReference));
             }
@@ -658,10 +658,10 @@ namespace QUAVIRA.Cad.IO.Dwg
             ReadFilterBase(entity, spatialFilterBuilder);
             for (int i = GeometryReader.ReadBitShort(); i > 0; i--)
             {
-                entity.ClipBoundaryPoints.Add(GeometryReader.ReadPoint2RawDouble());
+                entity.ClipBoundaryPoints.Add(GeometryReader.ReadRawPoint2D());
             }
             entity.ClipBoundaryPlaneNormal = GeometryReader.ReadVector3D();
-            entity.ClipBoundaryPlaneOrigin = GeometryReader.ReadPoint3DObject();
+            entity.ClipBoundaryPlaneOrigin = GeometryReader.ReadPoint3D();
             entity.ClipBoundaryDisplayEnabled = GeometryReader.ReadBitShort() != 0;
             if (GeometryReader.ReadBitShort() != 0)
             {
@@ -702,15 +702,15 @@ namespace QUAVIRA.Cad.IO.Dwg
             FieldBuilder fieldBuilder = new FieldBuilder(entity);
             context.EntityBuilders.Add(fieldBuilder);
             ReadNonEntityHeader(fieldBuilder);
-            entity.EvaluatorId = GeometryReader.ReadVariableText();
-            entity.FieldCode = GeometryReader.ReadVariableText();
-            int num = GeometryReader.ReadBitLongSigned();
+            entity.EvaluatorId = GeometryReader.ReadString();
+            entity.FieldCode = GeometryReader.ReadString();
+            int num = GeometryReader.ReadBitLong();
             for (int i = 0; i < num; i++)
             {
                 ulong value = ReadHandleReference();
                 fieldBuilder.AddChildFieldHandle(value);
             }
-            int num2 = GeometryReader.ReadBitLongSigned();
+            int num2 = GeometryReader.ReadBitLong();
             for (int i = 0; i < num2; i++)
             {
                 ulong value = ReadHandleReference();
@@ -718,22 +718,22 @@ namespace QUAVIRA.Cad.IO.Dwg
             }
             if (context.Version < DxfVersion.Dxf21)
             {
-                entity.FormatString = GeometryReader.ReadVariableText();
+                entity.FormatString = GeometryReader.ReadString();
             }
-            entity.EvalutationOptionFlags = (FieldEvaluationOptionFlags)GeometryReader.ReadBitLongSigned();
-            entity.FilingOptionFlags = (FilingOptionFlags)GeometryReader.ReadBitLongSigned();
-            entity.FieldStateFlags = (FieldStateFlags)GeometryReader.ReadBitLongSigned();
-            entity.EvaluationStatusFlags = (EvaluationStatusFlags)GeometryReader.ReadBitLongSigned();
-            entity.EvaluationErrorCode = GeometryReader.ReadBitLongSigned();
-            entity.EvaluationErrorMessage = GeometryReader.ReadVariableText();
+            entity.EvalutationOptionFlags = (FieldEvaluationOptionFlags)GeometryReader.ReadBitLong();
+            entity.FilingOptionFlags = (FilingOptionFlags)GeometryReader.ReadBitLong();
+            entity.FieldStateFlags = (FieldStateFlags)GeometryReader.ReadBitLong();
+            entity.EvaluationStatusFlags = (EvaluationStatusFlags)GeometryReader.ReadBitLong();
+            entity.EvaluationErrorCode = GeometryReader.ReadBitLong();
+            entity.EvaluationErrorMessage = GeometryReader.ReadString();
             fieldBuilder.Children.Add(ReadDxfValue(entity.Value));
             entity.Key = StringLookup.GetString(75272);
-            entity.ValueString = GeometryReader.ReadVariableText();
-            GeometryReader.ReadBitLongSigned();
-            int num3 = GeometryReader.ReadBitLongSigned();
+            entity.ValueString = GeometryReader.ReadString();
+            GeometryReader.ReadBitLong();
+            int num3 = GeometryReader.ReadBitLong();
             for (int i = 0; i < num3; i++)
             {
-                string key = GeometryReader.ReadVariableText();
+                string key = GeometryReader.ReadString();
                 DxfValue dxfValue = new DxfValue();
                 fieldBuilder.Children.Add(ReadDxfValue(dxfValue));
                 entity.Values.Add(key, dxfValue);
@@ -749,7 +749,7 @@ namespace QUAVIRA.Cad.IO.Dwg
             FieldListBuilder fieldListBuilder = new FieldListBuilder(entity);
             context.EntityBuilders.Add(fieldListBuilder);
             ReadNonEntityHeader(fieldListBuilder);
-            int num = GeometryReader.ReadBitLongSigned();
+            int num = GeometryReader.ReadBitLong();
             entity.IsCacheable = GeometryReader.ReadBoolean();
             for (int i = 0; i < num; i++)
             {
@@ -767,7 +767,7 @@ namespace QUAVIRA.Cad.IO.Dwg
             context.EntityBuilders.Add(idBufferBuilder);
             ReadNonEntityHeader(idBufferBuilder);
             entity.ClassVersion = GeometryReader.ReadByte();
-            int num = GeometryReader.ReadBitLongSigned();
+            int num = GeometryReader.ReadBitLong();
             for (int i = 0; i < num; i++)
             {
                 idBufferBuilder.Handles.Add(ReadHandleReference());

@@ -27,7 +27,7 @@ internal partial class DwgEntityReader
 		ReadNonEntityHeader(builder);
 		if (context.Version < DxfVersion.Dxf24)
 		{
-			tableStyle.Description = GeometryReader.ReadVariableText();
+			tableStyle.Description = GeometryReader.ReadString();
 			tableStyle.FlowDirection = (TableFlowDirection)(byte)GeometryReader.ReadBitShort();
 			tableStyle.Flags = (ushort)GeometryReader.ReadBitShort();
 			tableStyle.HorizontalCellMargin = GeometryReader.ReadBitDouble();
@@ -45,7 +45,7 @@ internal partial class DwgEntityReader
 			// Dxf24 and later store a table cell style plus a counted list of named cell styles in
 			// place of the fixed layout.
 			tableStyle.FormatVersion = GeometryReader.ReadRawByte();
-			tableStyle.Description = GeometryReader.ReadVariableText();
+			tableStyle.Description = GeometryReader.ReadString();
 			tableStyle.UnknownValue1 = GeometryReader.ReadBitLong();
 			tableStyle.UnknownValue2 = GeometryReader.ReadBitLong();
 			ReadHandleReference();
@@ -54,7 +54,7 @@ internal partial class DwgEntityReader
 			ReadCellStyle(tableCellStyleBuilder, tableStyle.TableCellStyle);
 			tableStyle.TableCellStyle.Id = GeometryReader.ReadBitLong();
 			tableStyle.TableCellStyle.CellType = (CellType)GeometryReader.ReadBitLong();
-			tableStyle.TableCellStyle.Name = GeometryReader.ReadVariableText();
+			tableStyle.TableCellStyle.Name = GeometryReader.ReadString();
 			int cellStyleCount = GeometryReader.ReadBitLong();
 			for (int i = 0; i < cellStyleCount; i++)
 			{
@@ -66,7 +66,7 @@ internal partial class DwgEntityReader
 				ReadCellStyle(cellStyleBuilder, cellStyle);
 				cellStyle.Id = GeometryReader.ReadBitLong();
 				cellStyle.CellType = (CellType)GeometryReader.ReadBitLong();
-				cellStyle.Name = GeometryReader.ReadVariableText();
+				cellStyle.Name = GeometryReader.ReadString();
 				// Cell styles are keyed by name. A later style with the same name replaces the
 				// earlier one, so the last one read wins.
 				if (tableStyle.CellStyles.TryGetValue(cellStyle.Name, out DxfTableCellStyle existingStyle))
@@ -85,8 +85,8 @@ internal partial class DwgEntityReader
 		builder.TextStyleHandle = ReadHandleReference();
 		cellStyle.SetTextHeight(GeometryReader.ReadBitDouble());
 		cellStyle.SetAlignment((CellAlignment)GeometryReader.ReadBitShort());
-		cellStyle.SetTextColor(GeometryReader.ReadEnColor());
-		cellStyle.SetBackColor(GeometryReader.ReadEnColor());
+		cellStyle.SetTextColor(GeometryReader.ReadTrueColor());
+		cellStyle.SetBackColor(GeometryReader.ReadTrueColor());
 		cellStyle.IsBackColorEnabled = GeometryReader.ReadBit();
 		ReadTableBorder(cellStyle.BorderTop);
 		ReadTableBorder(cellStyle.BorderInsideHorizontal);
@@ -99,7 +99,7 @@ internal partial class DwgEntityReader
 		{
 			builder.DataType = (ValueDataType)GeometryReader.ReadBitLong();
 			builder.UnitType = (ValueUnitType)GeometryReader.ReadBitLong();
-			builder.FormatString = GeometryReader.ReadVariableText();
+			builder.FormatString = GeometryReader.ReadString();
 		}
 	}
 
@@ -107,7 +107,7 @@ internal partial class DwgEntityReader
 	{
 		border.SetLineWeight(GeometryReader.ReadBitShort());
 		border.SetVisible(GeometryReader.ReadBit());
-		border.SetColor(GeometryReader.ReadEnColor());
+		border.SetColor(GeometryReader.ReadTrueColor());
 	}
 
     private void ReadGroup()
@@ -116,7 +116,7 @@ internal partial class DwgEntityReader
 		GroupBuilder builder = new GroupBuilder(group);
 		context.EntityBuilders.Add(builder);
 		ReadNonEntityHeader(builder);
-		group.Description = stringReader.ReadVariableText();
+		group.Description = stringReader.ReadString();
 		// This short is read only to keep alignment; only the one after it sets Selectable, which
 		// is true when it is positive.
 		bitReader.ReadBitShort();
@@ -134,8 +134,8 @@ internal partial class DwgEntityReader
 		MLineStyleBuilder builder = new MLineStyleBuilder(mlineStyle);
 		context.EntityBuilders.Add(builder);
 		ReadNonEntityHeader(builder);
-		mlineStyle.Name = stringReader.ReadVariableText();
-		mlineStyle.Description = stringReader.ReadVariableText();
+		mlineStyle.Name = stringReader.ReadString();
+		mlineStyle.Description = stringReader.ReadString();
 		// Flag bits are 1 = miters, 2 = fill, 0x10/0x20/0x40 = start caps, 0x100/0x200/0x400 = end
 		// caps. For example, 0x211 turns on miters, a square start cap and a round end cap.
 		short flags = bitReader.ReadBitShort();
@@ -147,7 +147,7 @@ internal partial class DwgEntityReader
 		mlineStyle.EndHasSquareCap = (flags & 0x100) != 0;
 		mlineStyle.EndHasRoundCap = (flags & 0x200) != 0;
 		mlineStyle.EndHasInnerArcs = (flags & 0x400) != 0;
-		mlineStyle.FillColor = GeometryReader.ReadCmColor();
+		mlineStyle.FillColor = GeometryReader.ReadColorFrom();
 		mlineStyle.StartAngle = bitReader.ReadBitDouble();
 		mlineStyle.EndAngle = bitReader.ReadBitDouble();
 		// The element count is one raw byte, so there are at most 255 elements.
@@ -155,7 +155,7 @@ internal partial class DwgEntityReader
 		for (int i = 0; i < elementCount; i++)
 		{
 			double offset = bitReader.ReadBitDouble();
-			Color color = GeometryReader.ReadCmColor();
+			Color color = GeometryReader.ReadColorFrom();
 			MLineStyleElementBuilder elementBuilder = new MLineStyleElementBuilder(offset, color);
 			// After Dxf27 each element refers to its line type by handle; earlier versions store a
 			// short index.
@@ -180,7 +180,7 @@ internal partial class DwgEntityReader
 		ReadNonEntityHeader(builder);
 		// This raw byte is read and dropped before the value text.
 		bitReader.ReadRawByte();
-		variable.Value = stringReader.ReadVariableText();
+		variable.Value = stringReader.ReadString();
 	}
 
     private void ReadImageDef()
@@ -191,7 +191,7 @@ internal partial class DwgEntityReader
 		ReadNonEntityHeader(builder);
 		imageDef.ClassVersion = bitReader.ReadBitLong();
 		imageDef.Size = new Size2D(bitReader.ReadRawDouble(), bitReader.ReadRawDouble());
-		imageDef.Filename = stringReader.ReadVariableText();
+		imageDef.Filename = stringReader.ReadString();
 		imageDef.ImageIsLoaded = bitReader.ReadBit();
 		imageDef.ResolutionUnits = (ResolutionUnits)bitReader.ReadRawByte();
 		imageDef.DefaultPixelSize = new Size2D(bitReader.ReadRawDouble(), bitReader.ReadRawDouble());
@@ -213,16 +213,16 @@ internal partial class DwgEntityReader
     private void ReadPlotSettingsBody(ObjectBuilder builder, DxfPlotSettings plotSettings)
 	{
 		ReadNonEntityHeader(builder);
-		plotSettings.PageSetupName = stringReader.ReadVariableText();
-		plotSettings.PlotConfigurationFile = stringReader.ReadVariableText();
+		plotSettings.PageSetupName = stringReader.ReadString();
+		plotSettings.PlotConfigurationFile = stringReader.ReadString();
 		plotSettings.PlotLayoutFlags = (PlotLayoutFlags)bitReader.ReadBitShort();
 		plotSettings.UnprintableMarginLeft = bitReader.ReadBitDouble();
 		plotSettings.UnprintableMarginBottom = bitReader.ReadBitDouble();
 		plotSettings.UnprintableMarginRight = bitReader.ReadBitDouble();
 		plotSettings.UnprintableMarginTop = bitReader.ReadBitDouble();
 		plotSettings.PlotPaperSize = new Size2D(bitReader.ReadBitDouble(), bitReader.ReadBitDouble());
-		plotSettings.PaperSizeName = stringReader.ReadVariableText();
-		plotSettings.PlotOrigin = bitReader.Read2BitDouble();
+		plotSettings.PaperSizeName = stringReader.ReadString();
+		plotSettings.PlotOrigin = bitReader.ReadPoint2D();
 		plotSettings.PlotPaperUnits = (PlotPaperUnits)(ushort)bitReader.ReadBitShort();
 		plotSettings.PlotRotation = (PlotRotation)(ushort)bitReader.ReadBitShort();
 		plotSettings.PlotArea = (PlotArea)(ushort)bitReader.ReadBitShort();
@@ -230,14 +230,14 @@ internal partial class DwgEntityReader
 		// The plot view name is present only for versions Dxf12 through Dxf15.
 		if (context.Version >= DxfVersion.Dxf12 && context.Version <= DxfVersion.Dxf15)
 		{
-			plotSettings.PlotViewName = stringReader.ReadVariableText();
+			plotSettings.PlotViewName = stringReader.ReadString();
 		}
 		plotSettings.CustomPrintScaleNumerator = bitReader.ReadBitDouble();
 		plotSettings.CustomPrintScaleDenominator = bitReader.ReadBitDouble();
-		plotSettings.CurrentStyleSheet = stringReader.ReadVariableText();
+		plotSettings.CurrentStyleSheet = stringReader.ReadString();
 		plotSettings.StandardScaleType = bitReader.ReadBitShort();
 		plotSettings.StandardScaleFactor = bitReader.ReadBitDouble();
-		plotSettings.PaperImageOrigin = bitReader.Read2BitDouble();
+		plotSettings.PaperImageOrigin = bitReader.ReadPoint2D();
 		if (context.IsVersion18OrLater)
 		{
 			plotSettings.ShadePlotMode = (ShadePlotMode)bitReader.ReadBitShort();
@@ -261,19 +261,19 @@ internal partial class DwgEntityReader
 		LayoutBuilder builder = new LayoutBuilder(layout);
 		context.EntityBuilders.Add(builder);
 		ReadPlotSettingsBody(builder, layout);
-		layout.Name = stringReader.ReadVariableText();
+		layout.Name = stringReader.ReadString();
 		layout.TabOrder = bitReader.ReadBitLong();
 		layout.Options = (LayoutOptions)bitReader.ReadBitShort();
-		layout.Ucs.Origin = bitReader.Read3BitDouble();
+		layout.Ucs.Origin = bitReader.ReadPoint3D();
 		// Limits are two raw 2D points, unlike the bit-coded points around them.
-		layout.Limits = new Rectangle2D(bitReader.Read2RawDouble(), bitReader.Read2RawDouble());
-		layout.InsertionBasePoint = bitReader.Read3BitDouble();
-		layout.Ucs.XAxis = bitReader.Read3BitDoubleVector();
-		layout.Ucs.YAxis = bitReader.Read3BitDoubleVector();
+		layout.Limits = new Rectangle2D(bitReader.ReadRawPoint2D(), bitReader.ReadRawPoint2D());
+		layout.InsertionBasePoint = bitReader.ReadPoint3D();
+		layout.Ucs.XAxis = bitReader.ReadVector3D();
+		layout.Ucs.YAxis = bitReader.ReadVector3D();
 		layout.Ucs.Elevation = bitReader.ReadBitDouble();
 		layout.UcsOrthographicType = (OrthographicType)(ushort)bitReader.ReadBitShort();
-		layout.MinExtents = bitReader.Read3BitDouble();
-		layout.MaxExtents = bitReader.Read3BitDouble();
+		layout.MinExtents = bitReader.ReadPoint3D();
+		layout.MaxExtents = bitReader.ReadPoint3D();
 		// The viewport count is read before the four fixed handles, but the viewport handles come
 		// after them, so the count has to be held until then.
 		int viewportCount = 0;
@@ -325,13 +325,13 @@ internal partial class DwgEntityReader
 			break;
 		case 1:
 			groupCode = 300;
-			value = GeometryReader.ReadVariableText();
+			value = GeometryReader.ReadString();
 			break;
 		case 91:
 			value = GeometryReader.ReadBitLong();
 			break;
 		case 11:
-			value = GeometryReader.Read3BitDouble();
+			value = GeometryReader.ReadPoint3D();
 			break;
 		default:
 			throw new Exception(StringLookup.GetString(75727) + groupCode);
@@ -375,7 +375,7 @@ internal partial class DwgEntityReader
 			value = ReadHandleString();
 			break;
 		case GroupValueType.Point3D:
-			value = bitReader.Read3RawDouble();
+			value = bitReader.ReadRawPoint3D();
 			break;
 		case GroupValueType.Double:
 			value = bitReader.ReadRawDouble();
@@ -395,7 +395,7 @@ internal partial class DwgEntityReader
 			value = bitReader.ReadRawShort();
 			break;
 		case GroupValueType.Int32:
-			value = bitReader.ReadRawLong();
+			value = bitReader.ReadRawInt32();
 			break;
 		case GroupValueType.Int64:
 			// The raw unsigned 64-bit value is cast to long; values above long.MaxValue come out
@@ -468,7 +468,7 @@ internal partial class DwgEntityReader
 			}
 			// Skips whatever handle references remain, up to the bit position derived from
 			// objectEnd and objectSize, so the reader ends exactly on this object's boundary.
-			for (end = objectEnd + objectSize * 8 - 7; handleReader.GetPositionInBits() < end; ReadHandleReference())
+			for (end = objectEnd + objectSize * 8 - 7; handleReader.GetBitPosition() < end; ReadHandleReference())
 			{
 			}
 		}
@@ -476,7 +476,7 @@ internal partial class DwgEntityReader
 
     private string ReadHandleString()
 	{
-		return bitReader.ReadXRecordText();
+		return bitReader.ReadCodePageString();
 	}
 
     private void ReadColor()
@@ -497,11 +497,11 @@ internal partial class DwgEntityReader
 			// and a missing one stays an empty string.
 			if ((nameFlags & 1) != 0)
 			{
-				colorName = stringReader.ReadVariableText();
+				colorName = stringReader.ReadString();
 			}
 			if ((nameFlags & 2) != 0)
 			{
-				bookName = stringReader.ReadVariableText();
+				bookName = stringReader.ReadString();
 			}
 			color.Color = Color.CreateFromData(rgbValue, bookName, colorName);
 		}
@@ -525,8 +525,8 @@ internal partial class DwgEntityReader
 
     private void ReadLinkedDataBody(ObjectBuilder builder, DxfLinkedData linkedData)
 	{
-		linkedData.Name = GeometryReader.ReadVariableText();
-		linkedData.Description = GeometryReader.ReadVariableText();
+		linkedData.Name = GeometryReader.ReadString();
+		linkedData.Description = GeometryReader.ReadString();
 	}
 
     private void ReadLinkedTableData()
@@ -548,7 +548,7 @@ internal partial class DwgEntityReader
 			ColumnBuilder columnBuilder = new ColumnBuilder(column);
 			builder.Entries.Add(columnBuilder);
 			tableData.AddColumn(column);
-			column.Name = GeometryReader.ReadVariableText();
+			column.Name = GeometryReader.ReadString();
 			column.CustomData = GeometryReader.ReadBitLong();
 			int customDataCount = GeometryReader.ReadBitLong();
 			for (int j = 0; j < customDataCount; j++)
@@ -599,7 +599,7 @@ internal partial class DwgEntityReader
 		for (int i = 0; i < fieldCount; i++)
 		{
 			// Field values are read and dropped, only so the stream stays aligned.
-			GeometryReader.ReadValue(false);
+			GeometryReader.ReadHandleReference(false);
 		}
 	}
 
@@ -652,7 +652,7 @@ internal partial class DwgEntityReader
 		TableCellBuilder cellBuilder = new TableCellBuilder(cell);
 		tableBuilder.References.Add(cellBuilder);
 		cell.StateFlags = (TableCellStateFlags)GeometryReader.ReadBitLong();
-		cell.ToolTip = GeometryReader.ReadVariableText();
+		cell.ToolTip = GeometryReader.ReadString();
 		cell.CustomData = GeometryReader.ReadBitLong();
 		int customDataCount = GeometryReader.ReadBitLong();
 		for (int i = 0; i < customDataCount; i++)
@@ -666,7 +666,7 @@ internal partial class DwgEntityReader
 		// kept.
 		if (cell.LinkedDataFlag != 0)
 		{
-			GeometryReader.ReadValue(false);
+			GeometryReader.ReadHandleReference(false);
 			GeometryReader.ReadBitLong();
 			GeometryReader.ReadBitLong();
 			GeometryReader.ReadBitLong();
@@ -702,8 +702,8 @@ internal partial class DwgEntityReader
 
     private void ReadCellExtension(CellExtensionData extension)
 	{
-		extension.DistanceToTopLeft = GeometryReader.Read3BitDoubleVector();
-		extension.DistanceToCenter = GeometryReader.Read3BitDoubleVector();
+		extension.DistanceToTopLeft = GeometryReader.ReadVector3D();
+		extension.DistanceToCenter = GeometryReader.ReadVector3D();
 		extension.ContentWidth = GeometryReader.ReadBitDouble();
 		extension.ContentHeight = GeometryReader.ReadBitDouble();
 		extension.Width = GeometryReader.ReadBitDouble();
@@ -713,7 +713,7 @@ internal partial class DwgEntityReader
 
     private void ReadTableCustomData(LinkedTableDataBuilder builder, DxfTableCustomData customData)
 	{
-		customData.Name = GeometryReader.ReadVariableText();
+		customData.Name = GeometryReader.ReadString();
 		builder.Children.Add((BuilderBase)ReadDxfValue(customData.Value));
 	}
 
@@ -743,7 +743,7 @@ internal partial class DwgEntityReader
 			TableAttributeLink attributeLink = new TableAttributeLink(attribute);
 			contentBuilder.BindAttribute(attributeLink);
 			attributeLink.DefinitionHandle = ReadHandleReference();
-			attribute.Value = GeometryReader.ReadVariableText();
+			attribute.Value = GeometryReader.ReadString();
 			// A trailing long per attribute is read and dropped.
 			GeometryReader.ReadBitLong();
 		}

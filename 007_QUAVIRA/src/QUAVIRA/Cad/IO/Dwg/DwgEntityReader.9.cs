@@ -13,15 +13,15 @@ namespace QUAVIRA.Cad.IO.Dwg {
 	internal partial class DwgEntityReader {
 
 		private void ReadCellContentFormat(ValueFormatBuilder formatBuilder, DxfContentFormat contentFormat) {
-			contentFormat.FormatPropertyOverrideFlags = (TableCellStylePropertyFlags)GeometryReader.ReadVariableInt32();
-			contentFormat.FormatPropertyFlags = (TableCellStylePropertyFlags)GeometryReader.ReadVariableInt32();
-			formatBuilder.DataType = (ValueDataType)GeometryReader.ReadVariableInt32();
-			formatBuilder.UnitType = (ValueUnitType)GeometryReader.ReadVariableInt32();
-			formatBuilder.FormatString = GeometryReader.ReadTextUnicode();
+			contentFormat.FormatPropertyOverrideFlags = (TableCellStylePropertyFlags)GeometryReader.ReadBitLong();
+			contentFormat.FormatPropertyFlags = (TableCellStylePropertyFlags)GeometryReader.ReadBitLong();
+			formatBuilder.DataType = (ValueDataType)GeometryReader.ReadBitLong();
+			formatBuilder.UnitType = (ValueUnitType)GeometryReader.ReadBitLong();
+			formatBuilder.FormatString = GeometryReader.ReadString();
 			contentFormat.SetHorizontalCellMargin(GeometryReader.ReadBitDouble());
 			contentFormat.SetVerticalCellMargin(GeometryReader.ReadBitDouble());
-			contentFormat.SetTextAlignment((CellAlignment)(short)GeometryReader.ReadVariableInt32());
-			contentFormat.SetBackgroundColor(GeometryReader.ReadCmColor());
+			contentFormat.SetTextAlignment((CellAlignment)(short)GeometryReader.ReadBitLong());
+			contentFormat.SetBackgroundColor(GeometryReader.ReadColorFrom());
 			formatBuilder.TextStyleHandle = ReadHandleReference();
 			contentFormat.SetContentRotation(GeometryReader.ReadBitDouble());
 		}
@@ -31,8 +31,8 @@ namespace QUAVIRA.Cad.IO.Dwg {
 
 			value.Tag = 0;
 			if (context.IsVersion21OrLater)
-				value.Tag = GeometryReader.ReadVariableInt32();
-			ValueDataType dataType = (ValueDataType)GeometryReader.ReadVariableInt32();
+				value.Tag = GeometryReader.ReadBitLong();
+			ValueDataType dataType = (ValueDataType)GeometryReader.ReadBitLong();
 			if (!context.IsVersion21OrLater ||
 				!value.IsEmpty) {
 				switch (dataType) {
@@ -40,7 +40,7 @@ namespace QUAVIRA.Cad.IO.Dwg {
 					case ValueDataType.ResultBuffer:
 						break;
 					case ValueDataType.Int:
-						value.SetValue(GeometryReader.ReadVariableInt32());
+						value.SetValue(GeometryReader.ReadBitLong());
 						break;
 					case ValueDataType.Double:
 						value.SetValue(GeometryReader.ReadBitDouble());
@@ -71,15 +71,15 @@ namespace QUAVIRA.Cad.IO.Dwg {
 						valueBuilder.ValueHandle = ReadHandleReference();
 						break;
 					case ValueDataType.None:
-						value.SetValue(GeometryReader.ReadVariableInt32());
+						value.SetValue(GeometryReader.ReadBitLong());
 						break;
 				}
 			}
 			if (context.IsVersion21OrLater) {
-				ValueUnitType unitType = (ValueUnitType)GeometryReader.ReadVariableInt32();
+				ValueUnitType unitType = (ValueUnitType)GeometryReader.ReadBitLong();
 				value.SetFormat(DxfValueFormat.Create(dataType, unitType));
-				value.Format.Name = GeometryReader.ReadTextUnicode();
-				value.SetValueString(GeometryReader.ReadTextUnicode());
+				value.Format.Name = GeometryReader.ReadString();
+				value.SetValueString(GeometryReader.ReadString());
 			} else {
 				value.SetFormat(DxfValueFormat.Create(dataType, ValueUnitType.None));
 			}
@@ -88,8 +88,8 @@ namespace QUAVIRA.Cad.IO.Dwg {
 
 		private string ReadStringValue() {
 			string value;
-			int length = GeometryReader.ReadVariableInt32();
-			byte[] bytes = GeometryReader.GetBytes(length);
+			int length = GeometryReader.ReadBitLong();
+			byte[] bytes = GeometryReader.ReadBytes(length);
 			if ((short)context.Version > 18) {
 				if (length / 2 > 1)
 					value = UnicodeEncoding.Unicode.GetString(bytes, 0, length - 2);
@@ -98,11 +98,11 @@ namespace QUAVIRA.Cad.IO.Dwg {
 			} else if (length > 0) {
 				if (bytes[length - 1] == 0) {
 					if (length - 1 > 0)
-						value = GeometryReader.Encoding.GetString(bytes, 0, length - 1);
+						value = GeometryReader.TextEncoding.GetString(bytes, 0, length - 1);
 					else
 						value = String.Empty;
 				} else
-					value = GeometryReader.Encoding.GetString(bytes, 0, length);
+					value = GeometryReader.TextEncoding.GetString(bytes, 0, length);
 			} else
 				value = String.Empty;
 			return value;
@@ -110,9 +110,9 @@ namespace QUAVIRA.Cad.IO.Dwg {
 
 		private DateTime? ReadDateTimeValue() {
 			DateTime? value;
-			int length = GeometryReader.ReadVariableInt32();
+			int length = GeometryReader.ReadBitLong();
 			if (length > 0) {
-				byte[] bytes = GeometryReader.GetBytes(length);
+				byte[] bytes = GeometryReader.ReadBytes(length);
 				if ((short)context.Version > 18) {
 					if (length == 16) {
 						try {
@@ -152,9 +152,9 @@ namespace QUAVIRA.Cad.IO.Dwg {
 
 		private Point2D? ReadPoint2DValue() {
 			Point2D? value = null;
-			int length = GeometryReader.ReadVariableInt32();
+			int length = GeometryReader.ReadBitLong();
 			if (length > 0) {
-				byte[] bytes = GeometryReader.GetBytes(length);
+				byte[] bytes = GeometryReader.ReadBytes(length);
 				value = new Point2D(
 					LittleEndianBitConverter.ToDouble(bytes, 0),
 					LittleEndianBitConverter.ToDouble(bytes, 8)
@@ -165,9 +165,9 @@ namespace QUAVIRA.Cad.IO.Dwg {
 
 		private Point3D? ReadPoint3DValue() {
 			Point3D? value = null;
-			int length = GeometryReader.ReadVariableInt32();
+			int length = GeometryReader.ReadBitLong();
 			if (length > 0) {
-				byte[] bytes = GeometryReader.GetBytes(length);
+				byte[] bytes = GeometryReader.ReadBytes(length);
 				value = new Point3D(
 					LittleEndianBitConverter.ToDouble(bytes, 0),
 					LittleEndianBitConverter.ToDouble(bytes, 8),
@@ -182,9 +182,9 @@ namespace QUAVIRA.Cad.IO.Dwg {
 			ObjectBuilder builder = new ObjectBuilder(geometry);
 			context.EntityBuilders.Add(builder);
 			ReadNonEntityHeader(builder);
-			int rows = GeometryReader.ReadVariableInt32();
-			int columns = GeometryReader.ReadVariableInt32();
-			GeometryReader.ReadVariableInt32();
+			int rows = GeometryReader.ReadBitLong();
+			int columns = GeometryReader.ReadBitLong();
+			GeometryReader.ReadBitLong();
 			geometry.ColumnCount = columns;
 			for (int row = 0; row < rows; row++) {
 				ObjectEntryList geometryRow = new ObjectEntryList();
@@ -203,13 +203,13 @@ namespace QUAVIRA.Cad.IO.Dwg {
 			context.EntityBuilders.Add(builder);
 			context.CellStyleBuilders.Add(cellStyleMap, builder);
 			ReadNonEntityHeader(builder);
-			int count = GeometryReader.ReadVariableInt32();
+			int count = GeometryReader.ReadBitLong();
 			for (int i = 0; i < count; i++) {
 				CellStyleBuilder cellStyleBuilder = builder.AddCellStyle();
 				ReadCellStyle(cellStyleBuilder, cellStyleBuilder.Style);
-				cellStyleBuilder.Style.Id = GeometryReader.ReadVariableInt32();
-				cellStyleBuilder.Style.CellType = (CellType)GeometryReader.ReadVariableInt32();
-				cellStyleBuilder.Style.Name = GeometryReader.ReadTextUnicode();
+				cellStyleBuilder.Style.Id = GeometryReader.ReadBitLong();
+				cellStyleBuilder.Style.CellType = (CellType)GeometryReader.ReadBitLong();
+				cellStyleBuilder.Style.Name = GeometryReader.ReadString();
 				if (cellStyleMap.CellStyles.Contains(cellStyleBuilder.Style.Name)) {
 					for (int j = 0; j < cellStyleMap.CellStyles.Count; j++) {
 						if (cellStyleMap.CellStyles[j].Name == cellStyleBuilder.Style.Name) {
@@ -223,17 +223,17 @@ namespace QUAVIRA.Cad.IO.Dwg {
 		}
 
 		private void ReadCellStyle(CellStyleBuilder cellStyleBuilder, DxfTableCellStyle cellStyle) {
-			cellStyle.Level = (CellStyleType)GeometryReader.ReadVariableInt32();
-			cellStyle.ReadFlags = GeometryReader.ReadShort();
+			cellStyle.Level = (CellStyleType)GeometryReader.ReadBitLong();
+			cellStyle.ReadFlags = GeometryReader.ReadBitShort();
 			if (cellStyle.HasData) {
-				cellStyle.PropertyOverrideFlags = (TableCellStylePropertyFlags)GeometryReader.ReadVariableInt32();
-				cellStyle.DataFlags = (TableCellStylePropertyFlags)GeometryReader.ReadVariableInt32();
-				cellStyle.SetBackColor(GeometryReader.ReadCmColor());
+				cellStyle.PropertyOverrideFlags = (TableCellStylePropertyFlags)GeometryReader.ReadBitLong();
+				cellStyle.DataFlags = (TableCellStylePropertyFlags)GeometryReader.ReadBitLong();
+				cellStyle.SetBackColor(GeometryReader.ReadColorFrom());
 				if (cellStyle.BackColor != Model.Color.None)
 					cellStyle.IsBackColorEnabled = true;
-				cellStyle.SetContentLayoutFlags((TableCellContentLayoutFlags)GeometryReader.ReadVariableInt32());
+				cellStyle.SetContentLayoutFlags((TableCellContentLayoutFlags)GeometryReader.ReadBitLong());
 				this.ReadCellContentFormat(cellStyleBuilder, cellStyle);
-				cellStyle.MarginPropertyOverrideFlags = GeometryReader.ReadShort();
+				cellStyle.MarginPropertyOverrideFlags = GeometryReader.ReadBitShort();
 				if (cellStyle.HasMarginOverrides) {
 					cellStyle.SetLeftMargin(GeometryReader.ReadBitDouble());
 					cellStyle.SetRightMargin(GeometryReader.ReadBitDouble());
@@ -242,9 +242,9 @@ namespace QUAVIRA.Cad.IO.Dwg {
 					cellStyle.SetHorizontalSpacing(GeometryReader.ReadBitDouble());
 					cellStyle.SetVerticalSpacing(GeometryReader.ReadBitDouble());
 				}
-				int useBitFlags = GeometryReader.ReadVariableInt32();
+				int useBitFlags = GeometryReader.ReadBitLong();
 				for (int i = 0; i < useBitFlags; i++) {
-					int borderIndex = GeometryReader.ReadVariableInt32();
+					int borderIndex = GeometryReader.ReadBitLong();
 					switch (borderIndex) {
 						case 1:
 							this.ReadTableBorder(cellStyleBuilder, cellStyle.BorderTop);
@@ -273,12 +273,12 @@ namespace QUAVIRA.Cad.IO.Dwg {
 			BorderBuilder tableBorderBuilder = new BorderBuilder(border);
 			cellStyleBuilder.Children.Add(tableBorderBuilder);
 			border.HasData = true;
-			border.PropertyOverrideFlags = (TableBorderPropertyFlags)GeometryReader.ReadVariableInt32();
-			border.SetType((BorderType)GeometryReader.ReadVariableInt32());
-			border.SetColor(GeometryReader.ReadCmColor());
-			border.SetWidth((short)GeometryReader.ReadVariableInt32());
+			border.PropertyOverrideFlags = (TableBorderPropertyFlags)GeometryReader.ReadBitLong();
+			border.SetType((BorderType)GeometryReader.ReadBitLong());
+			border.SetColor(GeometryReader.ReadColorFrom());
+			border.SetWidth((short)GeometryReader.ReadBitLong());
 			tableBorderBuilder.LineTypeHandle = ReadHandleReference();
-			border.SetVisible(GeometryReader.ReadVariableInt32() == 0);
+			border.SetVisible(GeometryReader.ReadBitLong() == 0);
 			border.SetSpacing(GeometryReader.ReadBitDouble());
 		}
 
@@ -293,20 +293,20 @@ namespace QUAVIRA.Cad.IO.Dwg {
 					RegisterObject(builder);
 			}
 			DxfEvalGraphExpression expression = (DxfEvalGraphExpression)builder.AsObject;
-			expression.UnknownField = GeometryReader.ReadVariableInt32();
-			expression.VersionMajor = GeometryReader.ReadVariableInt32();
-			expression.VersionMinor = GeometryReader.ReadVariableInt32();
+			expression.UnknownField = GeometryReader.ReadBitLong();
+			expression.VersionMajor = GeometryReader.ReadBitLong();
+			expression.VersionMinor = GeometryReader.ReadBitLong();
 			expression.DataValue = ReadXRecordValue(true);
-			expression.NodeId = new DxfEvalGraph.GraphNodeId(GeometryReader.ReadVariableInt32());
+			expression.NodeId = new DxfEvalGraph.GraphNodeId(GeometryReader.ReadBitLong());
 		}
 
 		private void ReadBlockElement(ObjectBuilder builder, bool readNodeHandle) {
 			ReadEvalGraphExpression(builder, readNodeHandle);
 			DxfBlockElement blockElement = (DxfBlockElement)builder.AsObject;
-			blockElement.Name = GeometryReader.ReadTextUnicode();
-			blockElement.VersionMajor = GeometryReader.ReadVariableInt32();
-			blockElement.VersionMinor = GeometryReader.ReadVariableInt32();
-			blockElement.UnknownField = GeometryReader.ReadVariableInt32();
+			blockElement.Name = GeometryReader.ReadString();
+			blockElement.VersionMajor = GeometryReader.ReadBitLong();
+			blockElement.VersionMinor = GeometryReader.ReadBitLong();
+			blockElement.UnknownField = GeometryReader.ReadBitLong();
 		}
 
 		private void ReadBlockParameter(ObjectBuilder builder, bool readNodeHandle) {
@@ -320,18 +320,18 @@ namespace QUAVIRA.Cad.IO.Dwg {
 			ReadBlockElement(builder, true);
 			DxfBlockAction blockAction = (DxfBlockAction)builder.AsObject;
 			blockAction.Position = GeometryReader.ReadPoint2D();
-			int referenceCount = GeometryReader.ReadVariableInt32();
+			int referenceCount = GeometryReader.ReadBitLong();
 			{
 				ulong[] references = new ulong[referenceCount];
 				for (int i = 0; i < referenceCount; ++i)
-					references[i] = GeometryReader.ReadObjectReference(true);
+					references[i] = GeometryReader.ReadHandleReference(true);
 				builder.AttachedHandles = references;
 			}
-			int connectionCount = GeometryReader.ReadVariableInt32();
+			int connectionCount = GeometryReader.ReadBitLong();
 			{
 				DxfEvalGraph.GraphNodeId[] connections = new DxfEvalGraph.GraphNodeId[connectionCount];
 				for (int i = 0; i < connectionCount; ++i)
-					connections[i] = new DxfEvalGraph.GraphNodeId(GeometryReader.ReadVariableInt32());
+					connections[i] = new DxfEvalGraph.GraphNodeId(GeometryReader.ReadBitLong());
 				blockAction.AttachedElements = connections;
 			}
 		}
@@ -348,11 +348,11 @@ namespace QUAVIRA.Cad.IO.Dwg {
 
 		internal DxfBlockParametersValueSet ReadParameterValueSet() {
 			DxfBlockParametersValueSet valueSet = new DxfBlockParametersValueSet();
-			valueSet.ValueSetFlags = (byte)GeometryReader.ReadVariableInt32();
+			valueSet.ValueSetFlags = (byte)GeometryReader.ReadBitLong();
 			valueSet.BoundedBelow = GeometryReader.ReadBitDouble();
 			valueSet.BoundedAbove = GeometryReader.ReadBitDouble();
 			valueSet.Increment = GeometryReader.ReadBitDouble();
-			int listCount = GeometryReader.ReadVariableInt32();
+			int listCount = GeometryReader.ReadBitLong();
 			if (listCount != 0) {
 				double[] list = new double[listCount];
 				for (int i = 0; i < listCount; i++)
@@ -366,14 +366,14 @@ namespace QUAVIRA.Cad.IO.Dwg {
 
 		private DxfConnectionPoint ReadConnectionPoint() {
 			return new DxfConnectionPoint() {
-				ConnectionPointId = new DxfEvalGraph.GraphNodeId(GeometryReader.ReadVariableInt32()),
-				ConnectionString = GeometryReader.ReadTextUnicode()
+				ConnectionPointId = new DxfEvalGraph.GraphNodeId(GeometryReader.ReadBitLong()),
+				ConnectionString = GeometryReader.ReadString()
 			};
 		}
 
 		private DxfBlockParameterPropertyInfo ReadParameterPropertyInfo() {
 			DxfBlockParameterPropertyInfo info = new DxfBlockParameterPropertyInfo();
-			short connectionCount = GeometryReader.ReadShort();
+			short connectionCount = GeometryReader.ReadBitShort();
 			info.ConnectionPoints = new DxfConnectionPoint[connectionCount];
 			for (short i = 0; i < connectionCount; ++i)
 				info.ConnectionPoints[i] = ReadConnectionPoint();
@@ -395,9 +395,9 @@ namespace QUAVIRA.Cad.IO.Dwg {
 			blockElement.Properties = propertyInfos;
 			var gripIds = new DxfEvalGraph.GraphNodeId[4];
 			for (int i = 0; i < 4; ++i)
-				gripIds[i] = new DxfEvalGraph.GraphNodeId(GeometryReader.ReadVariableInt32());
+				gripIds[i] = new DxfEvalGraph.GraphNodeId(GeometryReader.ReadBitLong());
 			blockElement.GripIds = gripIds;
-			blockElement.BasePoint = (DxfBlockTwoPointsParameter.PointType)GeometryReader.ReadShort();
+			blockElement.BasePoint = (DxfBlockTwoPointsParameter.PointType)GeometryReader.ReadBitShort();
 		}
 
 		private void ReadSinglePointParameter(ObjectBuilder builder) {
@@ -406,17 +406,17 @@ namespace QUAVIRA.Cad.IO.Dwg {
 			blockSinglePointParameter.BasePoint = GeometryReader.ReadPoint2D();
 			blockSinglePointParameter.FirstProperty = ReadParameterPropertyInfo();
 			blockSinglePointParameter.SecondProperty = ReadParameterPropertyInfo();
-			blockSinglePointParameter.GripId = new DxfEvalGraph.GraphNodeId(GeometryReader.ReadVariableInt32());
+			blockSinglePointParameter.GripId = new DxfEvalGraph.GraphNodeId(GeometryReader.ReadBitLong());
 		}
 
 		private void ReadUserParameter(UserParameterBuilder builder) {
 			ReadSinglePointParameter(builder);
 			DxfBlockUserParameter v = (DxfBlockUserParameter)builder.AsObject;
-			v.UnknownInt16 = GeometryReader.ReadShort();
-			builder.VariableHandle = GeometryReader.ReadObjectReference(false);
-			v.UnknownString = GeometryReader.ReadTextUnicode();
+			v.UnknownInt16 = GeometryReader.ReadBitShort();
+			builder.VariableHandle = GeometryReader.ReadHandleReference(false);
+			v.UnknownString = GeometryReader.ReadString();
 			v.Unknown = ReadXRecordValue(true);
-			v.ValueType = GeometryReader.ReadShort();
+			v.ValueType = GeometryReader.ReadBitShort();
 		}
 
 		private void ReadBasePointParameter(ObjectBuilder builder) {
@@ -429,10 +429,10 @@ namespace QUAVIRA.Cad.IO.Dwg {
 		private void ReadPolarParameter(ObjectBuilder builder) {
 			ReadTwoPointsParameter(builder);
 			DxfBlockPolarParameter blockElement = (DxfBlockPolarParameter)builder.AsObject;
-			blockElement.LabelText = GeometryReader.ReadTextUnicode();
-			blockElement.Description = GeometryReader.ReadTextUnicode();
-			blockElement.AngleLabelText = GeometryReader.ReadTextUnicode();
-			blockElement.AngleDescription = GeometryReader.ReadTextUnicode();
+			blockElement.LabelText = GeometryReader.ReadString();
+			blockElement.Description = GeometryReader.ReadString();
+			blockElement.AngleLabelText = GeometryReader.ReadString();
+			blockElement.AngleDescription = GeometryReader.ReadString();
 			blockElement.LabelOffset = GeometryReader.ReadBitDouble();
 			blockElement.Distance = this.ReadParameterValueSet();
 			blockElement.Angle = this.ReadParameterValueSet();
@@ -466,39 +466,39 @@ namespace QUAVIRA.Cad.IO.Dwg {
 				ReadConnectionPoint(), ReadConnectionPoint(), ReadConnectionPoint()
 			};
 
-			int pointCount = GeometryReader.ReadVariableInt32();
+			int pointCount = GeometryReader.ReadBitLong();
 			Point2D[] points = new Point2D[pointCount];
 			for (int i = 0; i < pointCount; ++i)
 				points[i] = GeometryReader.ReadRawPoint2D();
 			blockElement.Frame = points;
-			int objectReferenceCount = GeometryReader.ReadVariableInt32();
+			int objectReferenceCount = GeometryReader.ReadBitLong();
 			ulong[] objectReferences = new ulong[objectReferenceCount];
 			for (int i = 0; i < objectReferenceCount; ++i)
-				objectReferences[i] = GeometryReader.ReadObjectReference(true);
+				objectReferences[i] = GeometryReader.ReadHandleReference(true);
 			builder.RotateSelectionHandles = objectReferences;
 			blockElement.RotateSelection = null;
-			int entityCount = GeometryReader.ReadVariableInt32();
+			int entityCount = GeometryReader.ReadBitLong();
 			DxfBlockPolarStretchAction.StretchEntity[] entities = new DxfBlockPolarStretchAction.StretchEntity[entityCount];
 			ulong[] entityObjectReferences = new ulong[entityCount];
 			for (int i = 0; i < entityCount; ++i) {
-				entityObjectReferences[i] = GeometryReader.ReadObjectReference(true);
+				entityObjectReferences[i] = GeometryReader.ReadHandleReference(true);
 				entities[i].Entity = null;
-				int indexCount = GeometryReader.ReadVariableInt32();
+				int indexCount = GeometryReader.ReadBitLong();
 				entities[i].PointIndexes = new int[indexCount];
 				for (int j = 0; j < indexCount; j++)
-					entities[i].PointIndexes[j] = GeometryReader.ReadVariableInt32();
+					entities[i].PointIndexes[j] = GeometryReader.ReadBitLong();
 			}
 			blockElement.StretchEntities = entities;
 			builder.RotateSelectionHandles = objectReferences;
 			builder.StretchEntityHandles = entityObjectReferences;
-			int nodeCount = GeometryReader.ReadVariableInt32();
+			int nodeCount = GeometryReader.ReadBitLong();
 			DxfBlockPolarStretchAction.StretchNode[] nodes = new DxfBlockPolarStretchAction.StretchNode[nodeCount];
 			for (int i = 0; i < nodeCount; ++i) {
-				nodes[i].Node = new DxfEvalGraph.GraphNodeId(GeometryReader.ReadVariableInt32());
-				int indexCount = GeometryReader.ReadVariableInt32();
+				nodes[i].Node = new DxfEvalGraph.GraphNodeId(GeometryReader.ReadBitLong());
+				int indexCount = GeometryReader.ReadBitLong();
 				nodes[i].PointIndexes = new int[indexCount];
 				for (int j = 0; j < indexCount; j++)
-					nodes[i].PointIndexes[j] = GeometryReader.ReadVariableInt32();
+					nodes[i].PointIndexes[j] = GeometryReader.ReadBitLong();
 			}
 			blockElement.StretchNodes = nodes;
 			this.ReadAngleOffsetAction(blockElement, true);
@@ -511,31 +511,31 @@ namespace QUAVIRA.Cad.IO.Dwg {
 				ReadConnectionPoint(), ReadConnectionPoint()
 			};
 
-			int pointCount = GeometryReader.ReadVariableInt32();
+			int pointCount = GeometryReader.ReadBitLong();
 			Point2D[] points = new Point2D[pointCount];
 			for (int i = 0; i < pointCount; ++i)
 				points[i] = GeometryReader.ReadRawPoint2D();
 			blockElement.Frame = points;
-			int entityCount = GeometryReader.ReadVariableInt32();
+			int entityCount = GeometryReader.ReadBitLong();
 			DxfBlockPolarStretchAction.StretchEntity[] entities = new DxfBlockPolarStretchAction.StretchEntity[entityCount];
 			ulong[] entityObjectReferences = new ulong[entityCount];
 			for (int i = 0; i < entityCount; ++i) {
-				entityObjectReferences[i] = GeometryReader.ReadObjectReference(true);
-				int indexCount = GeometryReader.ReadVariableInt32();
+				entityObjectReferences[i] = GeometryReader.ReadHandleReference(true);
+				int indexCount = GeometryReader.ReadBitLong();
 				entities[i].PointIndexes = new int[indexCount];
 				for (int j = 0; j < indexCount; j++)
-					entities[i].PointIndexes[j] = GeometryReader.ReadVariableInt32();
+					entities[i].PointIndexes[j] = GeometryReader.ReadBitLong();
 			}
 			builder.StretchHandles = entityObjectReferences;
 			blockElement.StretchEntities = entities;
-			int nodeCount = GeometryReader.ReadVariableInt32();
+			int nodeCount = GeometryReader.ReadBitLong();
 			DxfBlockPolarStretchAction.StretchNode[] nodes = new DxfBlockPolarStretchAction.StretchNode[nodeCount];
 			for (int i = 0; i < nodeCount; ++i) {
-				nodes[i].Node = new DxfEvalGraph.GraphNodeId(GeometryReader.ReadVariableInt32());
-				int indexCount = GeometryReader.ReadVariableInt32();
+				nodes[i].Node = new DxfEvalGraph.GraphNodeId(GeometryReader.ReadBitLong());
+				int indexCount = GeometryReader.ReadBitLong();
 				nodes[i].PointIndexes = new int[indexCount];
 				for (int j = 0; j < indexCount; j++)
-					nodes[i].PointIndexes[j] = GeometryReader.ReadVariableInt32();
+					nodes[i].PointIndexes[j] = GeometryReader.ReadBitLong();
 			}
 			blockElement.StretchNodes = nodes;
 			this.ReadAngleOffsetAction(blockElement, false);

@@ -162,6 +162,13 @@ namespace QUAVIRA.Cad.IO.Dwg
             }
         }
 
+        /// <summary>
+        /// The preparation callback until one is set: nothing to prepare.
+        /// </summary>
+        private static void DoNothing()
+        {
+        }
+
         public Action PrepareCallback
         {
             get
@@ -369,7 +376,7 @@ namespace QUAVIRA.Cad.IO.Dwg
                     // CurrentStream and not through HandleStream.
                     handleReader = null;
                 }
-                objectEnd = bitReader.__n79fdf1cabc032d79402501d6();
+                objectEnd = bitReader.GetBitPosition();
                 objectType = bitReader.ReadRawInt16();
             }
             else

@@ -17,10 +17,10 @@ namespace QUAVIRA.Cad.IO.Dwg
       // the other table records.
       if (version < DxfVersion.AC1021)
       {
-        writer.WriteVariableText(EncodeString(ucs.Name));
+        writer.WriteString(EncodeString(ucs.Name));
       }
       WriteTableRecordHeader(ucs);
-      writer.WritePoint3D(ucs.Origin);
+      writer.WriteBitPoint3D(ucs.Origin);
       writer.WriteVector3D(ucs.XAxis);
       writer.WriteVector3D(ucs.YAxis);
       // From AC1015 on, the elevation is written followed by two zero shorts.
@@ -32,16 +32,16 @@ namespace QUAVIRA.Cad.IO.Dwg
       }
       if (version >= DxfVersion.AC1021)
       {
-        writer.WriteVariableText(ucs.Name);
+        writer.WriteString(ucs.Name);
       }
-      writer.WriteHandle(model.UcsTable);
+      writer.WriteSoftPointerReference(model.UcsTable);
       WritePersistentReactors(ucs);
       WriteExtensionDictionary(ucs.ExtensionDictionary);
-      writer.WriteHardPointerHandle(null);
+      writer.WriteHardPointerReference(null);
       if (version >= DxfVersion.AC1015)
       {
-        writer.WriteHardPointerHandle(null);
-        writer.WriteHardPointerHandle(null);
+        writer.WriteHardPointerReference(null);
+        writer.WriteHardPointerReference(null);
       }
       WriteObjectRecord(ucs);
     }
@@ -70,12 +70,12 @@ namespace QUAVIRA.Cad.IO.Dwg
       // The table writes its record count, a null handle, its extension dictionary, and then one
       // hard-ownership handle per record, in collection order. The count must match the number of
       // handles that follow.
-      writer.WriteBitLongAsInt(model.VPorts.Count);
-      writer.WriteHandle(null);
+      writer.WriteBitLong(model.VPorts.Count);
+      writer.WriteSoftPointerReference(null);
       WriteExtensionDictionary(model.VPortTable.ExtensionDictionary);
       foreach (DxfVPort vPort in model.VPorts)
       {
-        writer.WriteHandleOfType(ReferenceType.HardOwnership, vPort);
+        writer.WriteHandleReference(ReferenceType.HardOwnership, vPort);
       }
       WriteObjectRecord(model.VPortTable);
     }
@@ -85,7 +85,7 @@ namespace QUAVIRA.Cad.IO.Dwg
       WriteObject(65, vPort, false);
       if (version < DxfVersion.AC1021)
       {
-        writer.WriteVariableText(EncodeString(vPort.Name));
+        writer.WriteString(EncodeString(vPort.Name));
       }
       WriteTableRecordHeader(vPort);
       writer.WriteBitDouble(vPort.Height);
@@ -93,7 +93,7 @@ namespace QUAVIRA.Cad.IO.Dwg
       // gives 15.
       writer.WriteBitDouble(vPort.AspectRatio * vPort.Height);
       writer.WriteRawPoint2D(vPort.Center);
-      writer.WritePoint3D(vPort.Target);
+      writer.WriteBitPoint3D(vPort.Target);
       writer.WriteVector3D(vPort.Direction);
       writer.WriteBitDouble(vPort.TwistAngle);
       writer.WriteBitDouble(vPort.LensLength);
@@ -135,7 +135,7 @@ namespace QUAVIRA.Cad.IO.Dwg
       {
         writer.WriteBit(false);
         writer.WriteBit(vPort.UcsPerViewport);
-        writer.WritePoint3D(vPort.Ucs.Origin);
+        writer.WriteBitPoint3D(vPort.Ucs.Origin);
         writer.WriteVector3D(vPort.Ucs.XAxis);
         writer.WriteVector3D(vPort.Ucs.YAxis);
         writer.WriteBitDouble(vPort.Ucs.Elevation);
@@ -148,23 +148,23 @@ namespace QUAVIRA.Cad.IO.Dwg
       }
       if (version >= DxfVersion.AC1021)
       {
-        writer.WriteVariableText(vPort.Name);
+        writer.WriteString(vPort.Name);
       }
-      writer.WriteHandle(model.VPortTable);
+      writer.WriteSoftPointerReference(model.VPortTable);
       WritePersistentReactors(vPort);
       WriteExtensionDictionary(vPort.ExtensionDictionary);
-      writer.WriteHardPointerHandle(null);
+      writer.WriteHardPointerReference(null);
       if (version >= DxfVersion.AC1021)
       {
-        writer.WriteHandle(null);
-        writer.WriteHardPointerHandle(vPort.VisualStyle);
+        writer.WriteSoftPointerReference(null);
+        writer.WriteHardPointerReference(vPort.VisualStyle);
         // Visual style and sun are queued only when they are set, so a null handle never leads to
         // an enqueued object.
         if (vPort.VisualStyle != null)
         {
           EnqueueObject(vPort.VisualStyle);
         }
-        writer.WriteHardOwnerHandle(vPort.Sun);
+        writer.WriteHardOwnershipReference(vPort.Sun);
         if (vPort.Sun != null)
         {
           EnqueueObject(vPort.Sun);
@@ -176,13 +176,13 @@ namespace QUAVIRA.Cad.IO.Dwg
         // stays null. Otherwise the two slots swap, so exactly one of them is set.
         if (vPort.UcsOrthographicType == 0)
         {
-          writer.WriteHardPointerHandle(vPort.Ucs);
-          writer.WriteHardPointerHandle(null);
+          writer.WriteHardPointerReference(vPort.Ucs);
+          writer.WriteHardPointerReference(null);
         }
         else
         {
-          writer.WriteHardPointerHandle(null);
-          writer.WriteHardPointerHandle(vPort.Ucs);
+          writer.WriteHardPointerReference(null);
+          writer.WriteHardPointerReference(vPort.Ucs);
         }
       }
       WriteObjectRecord(vPort);
@@ -191,12 +191,12 @@ namespace QUAVIRA.Cad.IO.Dwg
     private void WriteAppIdTable()
     {
       WriteObject(66, model.AppIdTable, false);
-      writer.WriteBitLongAsInt(model.AppIds.Count);
-      writer.WriteHandle(null);
+      writer.WriteBitLong(model.AppIds.Count);
+      writer.WriteSoftPointerReference(null);
       WriteExtensionDictionary(model.AppIdTable.ExtensionDictionary);
       foreach (DxfAppId appId in model.AppIds)
       {
-        writer.WriteHandleOfType(ReferenceType.HardOwnership, appId);
+        writer.WriteHandleReference(ReferenceType.HardOwnership, appId);
       }
       WriteObjectRecord(model.AppIdTable);
     }
@@ -206,36 +206,36 @@ namespace QUAVIRA.Cad.IO.Dwg
       WriteObject(67, appId, false);
       if (version < DxfVersion.AC1021)
       {
-        writer.WriteVariableText(EncodeString(appId.Name));
+        writer.WriteString(EncodeString(appId.Name));
       }
       WriteTableRecordHeader(appId);
       // The app id record has a single zero byte as its only body field.
       writer.WriteByte(0);
       if (version >= DxfVersion.AC1021)
       {
-        writer.WriteVariableText(appId.Name);
+        writer.WriteString(appId.Name);
       }
-      writer.WriteHandle(model.AppIdTable);
+      writer.WriteSoftPointerReference(model.AppIdTable);
       WritePersistentReactors(appId);
       WriteExtensionDictionary(appId.ExtensionDictionary);
-      writer.WriteHardPointerHandle(null);
+      writer.WriteHardPointerReference(null);
       WriteObjectRecord(appId);
     }
 
     private void WriteDimensionStyleTable()
     {
       WriteObject(68, model.DimensionStyleTable, false);
-      writer.WriteBitLongAsInt(model.DimensionStyles.Count);
+      writer.WriteBitLong(model.DimensionStyles.Count);
       // From AC1015 on, an extra zero byte follows the count in the dimension style table.
       if (version >= DxfVersion.AC1015)
       {
         writer.WriteByte(0);
       }
-      writer.WriteHandle(null);
+      writer.WriteSoftPointerReference(null);
       WriteExtensionDictionary(model.DimensionStyleTable.ExtensionDictionary);
       foreach (DxfDimensionStyle dimStyle in model.DimensionStyles)
       {
-        writer.WriteHandleOfType(ReferenceType.HardOwnership, dimStyle);
+        writer.WriteHandleReference(ReferenceType.HardOwnership, dimStyle);
       }
       WriteObjectRecord(model.DimensionStyleTable);
     }
@@ -245,7 +245,7 @@ namespace QUAVIRA.Cad.IO.Dwg
       WriteObject(69, dimStyle, false);
       // Unlike the other table records, the dimension style name is always written encoded ahead
       // of the header, for every version.
-      writer.WriteVariableText(EncodeString(dimStyle.Name));
+      writer.WriteString(EncodeString(dimStyle.Name));
       WriteTableRecordHeader(dimStyle);
       // AC1012 to AC1014 use a single block with their own field order, bytes in place of shorts,
       // and arrow blocks given by name. From AC1015 on, the same values are spread across the
@@ -299,16 +299,16 @@ namespace QUAVIRA.Cad.IO.Dwg
         writer.WriteBitDouble(dimStyle.TextVerticalPosition);
         writer.WriteBitDouble(dimStyle.ToleranceScaleFactor);
         writer.WriteBitDouble(dimStyle.DimensionLineGap);
-        writer.WriteVariableText(dimStyle.PostFix);
-        writer.WriteVariableText(dimStyle.AlternateDimensioningSuffix);
+        writer.WriteString(dimStyle.PostFix);
+        writer.WriteString(dimStyle.AlternateDimensioningSuffix);
         // A missing arrow block is written as empty text.
-        writer.WriteVariableText(dimStyle.ArrowBlock == null
+        writer.WriteString(dimStyle.ArrowBlock == null
           ? string.Empty
           : dimStyle.ArrowBlock.Name);
-        writer.WriteVariableText(dimStyle.FirstArrowBlock == null
+        writer.WriteString(dimStyle.FirstArrowBlock == null
           ? string.Empty
           : dimStyle.FirstArrowBlock.Name);
-        writer.WriteVariableText(dimStyle.SecondArrowBlock == null
+        writer.WriteString(dimStyle.SecondArrowBlock == null
           ? string.Empty
           : dimStyle.SecondArrowBlock.Name);
         writer.WriteCmColor(dimStyle.DimensionLineColor);
@@ -317,8 +317,8 @@ namespace QUAVIRA.Cad.IO.Dwg
       }
       if (version >= DxfVersion.AC1015)
       {
-        writer.WriteVariableText(dimStyle.PostFix);
-        writer.WriteVariableText(dimStyle.AlternateDimensioningSuffix);
+        writer.WriteString(dimStyle.PostFix);
+        writer.WriteString(dimStyle.AlternateDimensioningSuffix);
         writer.WriteBitDouble(dimStyle.ScaleFactor);
         writer.WriteBitDouble(dimStyle.ArrowSize);
         writer.WriteBitDouble(dimStyle.ExtensionLineOffset);
@@ -404,9 +404,9 @@ namespace QUAVIRA.Cad.IO.Dwg
         writer.WriteBit(
           dimStyle.TextDirection == TextDirection.RightToLeft);
         writer.WriteBitDouble(dimStyle.AltMzf);
-        writer.WriteVariableText(dimStyle.AltMzs);
+        writer.WriteString(dimStyle.AltMzs);
         writer.WriteBitDouble(dimStyle.Mzf);
-        writer.WriteVariableText(dimStyle.Mzs);
+        writer.WriteString(dimStyle.Mzs);
       }
       if (version >= DxfVersion.AC1015)
       {
@@ -414,23 +414,23 @@ namespace QUAVIRA.Cad.IO.Dwg
         writer.WriteBitShort(dimStyle.ExtensionLineWeight);
       }
       writer.WriteBit(false);
-      writer.WriteHandle(model.DimensionStyleTable);
+      writer.WriteSoftPointerReference(model.DimensionStyleTable);
       WritePersistentReactors(dimStyle);
       WriteExtensionDictionary(dimStyle.ExtensionDictionary);
-      writer.WriteHardPointerHandle(null);
-      writer.WriteHardPointerHandle(dimStyle.TextStyle);
+      writer.WriteHardPointerReference(null);
+      writer.WriteHardPointerReference(dimStyle.TextStyle);
       if (version >= DxfVersion.AC1015)
       {
-        writer.WriteHardPointerHandle(dimStyle.LeaderArrowBlock);
-        writer.WriteHardPointerHandle(dimStyle.ArrowBlock);
-        writer.WriteHardPointerHandle(dimStyle.FirstArrowBlock);
-        writer.WriteHardPointerHandle(dimStyle.SecondArrowBlock);
+        writer.WriteHardPointerReference(dimStyle.LeaderArrowBlock);
+        writer.WriteHardPointerReference(dimStyle.ArrowBlock);
+        writer.WriteHardPointerReference(dimStyle.FirstArrowBlock);
+        writer.WriteHardPointerReference(dimStyle.SecondArrowBlock);
       }
       if (version >= DxfVersion.AC1021)
       {
-        writer.WriteHardPointerHandle(dimStyle.DimensionLineLineType);
-        writer.WriteHardPointerHandle(dimStyle.FirstExtensionLineLineType);
-        writer.WriteHardPointerHandle(dimStyle.SecondExtensionLineLineType);
+        writer.WriteHardPointerReference(dimStyle.DimensionLineLineType);
+        writer.WriteHardPointerReference(dimStyle.FirstExtensionLineLineType);
+        writer.WriteHardPointerReference(dimStyle.SecondExtensionLineLineType);
       }
       WriteObjectRecord(dimStyle);
     }
@@ -438,12 +438,12 @@ namespace QUAVIRA.Cad.IO.Dwg
     private void WriteViewportTable()
     {
       WriteObject(70, model.VportEntityHeaderTable, false);
-      writer.WriteBitLongAsInt(model.VportEntityHeaders.Count);
-      writer.WriteHandle(null);
+      writer.WriteBitLong(model.VportEntityHeaders.Count);
+      writer.WriteSoftPointerReference(null);
       WriteExtensionDictionary(model.VportEntityHeaderTable.ExtensionDictionary);
       foreach (DxfViewportEntityHeader h in model.VportEntityHeaders)
       {
-        writer.WriteHandleOfType(ReferenceType.HardOwnership, h);
+        writer.WriteHandleReference(ReferenceType.HardOwnership, h);
       }
       WriteObjectRecord(model.VportEntityHeaderTable);
     }
@@ -454,31 +454,31 @@ namespace QUAVIRA.Cad.IO.Dwg
       WriteObject(71, h, false);
       if (version < DxfVersion.AC1021)
       {
-        writer.WriteVariableText(h.Name);
+        writer.WriteString(h.Name);
       }
       WriteTableRecordHeader(h);
       writer.WriteBit(h.IsEnabled);
       if (version >= DxfVersion.AC1021)
       {
-        writer.WriteVariableText(h.Name);
+        writer.WriteString(h.Name);
       }
       // The owner is written as a soft pointer to the table, where other records write a plain
       // handle.
       WriteSoftPointer(h, model.VportEntityHeaderTable);
       WritePersistentReactors(h);
       WriteExtensionDictionary(h.ExtensionDictionary);
-      writer.WriteHardPointerHandle(null);
-      writer.WriteHandle(h.Viewport);
+      writer.WriteHardPointerReference(null);
+      writer.WriteSoftPointerReference(h.Viewport);
       // Each header points to the next one passed in by the caller, which lets the records be
       // chained in table order.
-      writer.WriteHardPointerHandle(nextInTable);
+      writer.WriteHardPointerReference(nextInTable);
       WriteObjectRecord(h);
     }
 
     private void WriteBlockBegin(DxfBlockBegin blockBegin)
     {
       WriteEntity(blockBegin, false);
-      writer.WriteVariableText(EncodeString(blockBegin.Block.Name));
+      writer.WriteString(EncodeString(blockBegin.Block.Name));
       WriteObjectRecord(blockBegin);
     }
 
@@ -600,7 +600,7 @@ namespace QUAVIRA.Cad.IO.Dwg
           throw new Exception("Can't write entity, DxfObject entity name is not known for " +
             entityType);
         }
-        writer.WriteObjectType(entityType);
+        writer.WriteBitShortChecked(entityType);
         // The record is ended right after the type for versions above AC1014 and below AC1024, and
         // after the graphic data for AC1012 to AC1014. This ordering decides where the record
         // boundary falls for each version.
@@ -608,7 +608,7 @@ namespace QUAVIRA.Cad.IO.Dwg
         {
           WriteRecordEnd();
         }
-        writer.WriteObjectHandle(null, entity.Handle);
+        writer.WriteHandleReference(null, entity.Handle);
         entity.WriteXData(this);
         entity.WriteGraphicData(this);
         if (version >= DxfVersion.AC1012 && version <= DxfVersion.AC1014)
@@ -616,7 +616,7 @@ namespace QUAVIRA.Cad.IO.Dwg
           WriteRecordEnd();
         }
         BlockKind blockKind = GetBlockKind();
-        writer.WriteBitPair((byte)blockKind);
+        writer.WriteBitCode((byte)blockKind);
         if (blockKind == default(BlockKind))
         {
           // An entity that takes the default block kind gets a soft pointer to its owner. The
@@ -635,8 +635,8 @@ namespace QUAVIRA.Cad.IO.Dwg
         // Inside a block that is already open, the entity is written with the default block kind
         // and a zero hard pointer instead of a registered handle and owner pointer.
         BlockKind blockKind = default(BlockKind);
-        writer.WriteBitPair((byte)blockKind);
-        writer.WriteHandleOfType(ReferenceType.HardPointer, 0UL);
+        writer.WriteBitCode((byte)blockKind);
+        writer.WriteHandleReference(ReferenceType.HardPointer, 0UL);
       }
 
       entity.WriteDwgData(this);
@@ -673,28 +673,28 @@ namespace QUAVIRA.Cad.IO.Dwg
         // so an equal but separate linetype object gets 3.
         if (HasByLayerLineType(entity))
         {
-          writer.WriteBitPair(0);
+          writer.WriteBitCode(0);
         }
         else if (object.ReferenceEquals(entity.LineType, model.ByBlockLineType))
         {
-          writer.WriteBitPair(1);
+          writer.WriteBitCode(1);
         }
         else if (object.ReferenceEquals(entity.LineType, model.ContinuousLineType))
         {
-          writer.WriteBitPair(2);
+          writer.WriteBitCode(2);
         }
         else
         {
-          writer.WriteBitPair(3);
+          writer.WriteBitCode(3);
         }
         if (version >= DxfVersion.AC1021)
         {
           // Material and plot style both use the same pair code: 0 when the value is null, 3
           // otherwise.
-          writer.WriteBitPair(entity.Material == null ? (byte)0 : (byte)3);
+          writer.WriteBitCode(entity.Material == null ? (byte)0 : (byte)3);
           writer.WriteByte(0);
         }
-        writer.WriteBitPair(entity.PlotStyle == null ? (byte)0 : (byte)3);
+        writer.WriteBitCode(entity.PlotStyle == null ? (byte)0 : (byte)3);
         if (version > DxfVersion.AC1021)
         {
           writer.WriteBit(false);

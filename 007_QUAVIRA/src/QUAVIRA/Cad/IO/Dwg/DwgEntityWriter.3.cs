@@ -28,10 +28,10 @@ internal partial class DwgEntityWriter :
          && version <= DxfVersion.Dxf14
       )
       {
-         writer.WriteHardPointer( model.GetLayer( entity ) );
+         writer.WriteHardPointerReference( model.GetLayer( entity ) );
          if ( !HasByLayerLineType( entity ) )
          {
-            writer.WriteHardPointer( entity.LineType );
+            writer.WriteHardPointerReference( entity.LineType );
          }
       }
       // Previous/next entity links exist only up to R15, and only when handles are not contiguous.
@@ -53,11 +53,11 @@ internal partial class DwgEntityWriter :
          {
             throw new Exception( "Entity has null color object." );
          }
-         writer.WriteHardPointer( entity.DxfColor );
+         writer.WriteHardPointerReference( entity.DxfColor );
       }
       if ( version >= DxfVersion.Dxf15 )
       {
-         writer.WriteHardPointer( model.GetLayer( entity ) );
+         writer.WriteHardPointerReference( model.GetLayer( entity ) );
          // By-layer, by-block and continuous linetypes are not written as handles from R15 on, so
          // the set of excluded linetypes must match the flags written elsewhere for this entity.
          if (
@@ -66,7 +66,7 @@ internal partial class DwgEntityWriter :
             (object)entity.LineType != model.ContinuousLineType
          )
          {
-            writer.WriteHardPointer( entity.LineType );
+            writer.WriteHardPointerReference( entity.LineType );
          }
          // Material handles are written only after R18, and only when a material is set.
          if (
@@ -74,11 +74,11 @@ internal partial class DwgEntityWriter :
             && entity.Material != null
          )
          {
-            writer.WriteHardPointer( entity.Material );
+            writer.WriteHardPointerReference( entity.Material );
          }
          if ( entity.PlotStyle != null )
          {
-            writer.WriteHardPointer( entity.PlotStyle );
+            writer.WriteHardPointerReference( entity.PlotStyle );
          }
       }
    }
@@ -93,7 +93,7 @@ internal partial class DwgEntityWriter :
       {
          foreach ( DxfHandledObject reactorObj in handledObject.PersistentReactors )
          {
-            writer.WriteSoftPointer( reactorObj );
+            writer.WriteSoftPointerReference( reactorObj );
          }
       }
    }
@@ -121,7 +121,7 @@ internal partial class DwgEntityWriter :
       }
       else
       {
-         writer.WriteHandle( referenceType, handledObject );
+         writer.WriteHandleReference( referenceType, handledObject );
       }
    }
 
@@ -134,7 +134,7 @@ internal partial class DwgEntityWriter :
    {
       if ( version < DxfVersion.Dxf18 || dictionary != null )
       {
-         writer.WriteHardOwner( dictionary );
+         writer.WriteHardOwnershipReference( dictionary );
       }
       if ( dictionary != null )
       {
@@ -152,12 +152,12 @@ internal partial class DwgEntityWriter :
 
    private void WriteRecordStart()
    {
-      writer.BeginRecord();
+      writer.Reset();
    }
 
    public void WriteRecordEnd()
    {
-      writer.EndRecord();
+      writer.WriteLongPlaceholder();
    }
 
    /// <summary>
@@ -181,7 +181,7 @@ internal partial class DwgEntityWriter :
          // The buffer length in bits minus the data bit length. For example, a 40-byte buffer
          // holding 300 bits gives 320 - 300 = 20.
          patchBitPosition =
-            ( entityBuffer.Length << 3 ) - writer.BitLength;
+            ( entityBuffer.Length << 3 ) - ( (Dwg2007.Dwg2007Writer)writer ).HandleOffset;
       }
       DwgPrimitiveCodec.WriteModularShort( crcStream, memoryStreamLength, recordState );
       if ( version > DxfVersion.Dxf21 )
@@ -195,7 +195,7 @@ internal partial class DwgEntityWriter :
 
    private void BeginObjectRecord()
    {
-      writer.EndObject();
+      writer.Flush();
    }
 
    /// <summary>
@@ -216,8 +216,8 @@ internal partial class DwgEntityWriter :
       }
       // Lengths from 32768 to 65535 become negative as a short, but the bit pattern holds the
       // unsigned length.
-      writer.WriteInt16( (short)dataWriter.Stream.Length );
-      writer.WriteReference( ReferenceType.HardPointerReference, extendedData.AppId.Handle );
+      writer.WriteBitShort( (short)dataWriter.Stream.Length );
+      writer.WriteHandleReference( ReferenceType.HardPointerReference, extendedData.AppId.Handle );
       writer.WriteBytes(
          dataWriter.Stream.GetBuffer(), 0, (int)dataWriter.Stream.Length
       );
@@ -229,7 +229,7 @@ internal partial class DwgEntityWriter :
    {
       if ( version < DxfVersion.Dxf21 )
       {
-         writer.WriteInt16( 0 );
+         writer.WriteBitShort( 0 );
       }
    }
 
@@ -250,18 +250,18 @@ internal partial class DwgEntityWriter :
       WriteEntity( entity, false );
       if ( version >= DxfVersion.Dxf12 && version <= DxfVersion.Dxf14 )
       {
-         writer.WritePoint3D( entity.Points[0] );
-         writer.WritePoint3D( entity.Points[1] );
-         writer.WritePoint3D( entity.Points[2] );
+         writer.WriteBitPoint3D( entity.Points[0] );
+         writer.WriteBitPoint3D( entity.Points[1] );
+         writer.WriteBitPoint3D( entity.Points[2] );
          if ( entity.Points.Count >= 4 )
          {
-            writer.WritePoint3D( entity.Points[3] );
+            writer.WriteBitPoint3D( entity.Points[3] );
          }
          else
          {
-            writer.WritePoint3D( entity.Points[0] );
+            writer.WriteBitPoint3D( entity.Points[0] );
          }
-         writer.WriteInt16( (short)entity.GetInvisibleEdgeFlags() );
+         writer.WriteBitShort( (short)entity.GetInvisibleEdgeFlags() );
       }
       if ( version >= DxfVersion.Dxf15 )
       {
@@ -279,23 +279,23 @@ internal partial class DwgEntityWriter :
             writer.WriteRawDouble( point3D.Z );
          }
          Point3D point3D2 = entity.Points[1];
-         writer.WriteDefaultPoint( point3D2, point3D );
+         writer.WriteBitPoint3DWithDefault( point3D2, point3D );
          Point3D point3D3 = entity.Points[2];
-         writer.WriteDefaultPoint( point3D3, point3D2 );
+         writer.WriteBitPoint3DWithDefault( point3D3, point3D2 );
          if ( entity.Points.Count >= 4 )
          {
             Point3D point3D4 = entity.Points[3];
-            writer.WriteDefaultPoint( point3D4, point3D3 );
+            writer.WriteBitPoint3DWithDefault( point3D4, point3D3 );
          }
          else
          {
             // For a triangle the fourth corner is the first corner, coded against the third, so a
             // reader sees a closed quad.
-            writer.WriteDefaultPoint( point3D, point3D3 );
+            writer.WriteBitPoint3DWithDefault( point3D, point3D3 );
          }
          if ( !flag )
          {
-            writer.WriteInt16( (short)invisibleEdgeFlags );
+            writer.WriteBitShort( (short)invisibleEdgeFlags );
          }
       }
       WriteObjectRecord( entity );
@@ -304,12 +304,12 @@ internal partial class DwgEntityWriter :
    public void Visit( DxfArc arc )
    {
       WriteEntity( arc, false );
-      writer.WritePoint3D( arc.Center );
-      writer.WriteDouble( arc.Radius );
-      writer.WriteThickness( arc.Thickness );
-      writer.WriteExtrusion( arc.ZAxis );
-      writer.WriteDouble( arc.StartAngle );
-      writer.WriteDouble( arc.EndAngle );
+      writer.WriteBitPoint3D( arc.Center );
+      writer.WriteBitDouble( arc.Radius );
+      writer.WriteBitThickness( arc.Thickness );
+      writer.WriteVector3DDefault( arc.ZAxis );
+      writer.WriteBitDouble( arc.StartAngle );
+      writer.WriteBitDouble( arc.EndAngle );
       WriteObjectRecord( arc );
    }
 
@@ -365,17 +365,17 @@ internal partial class DwgEntityWriter :
             // registered application. Otherwise a zero length is written.
             if ( attribute.IsAnnotative )
             {
-               writer.WriteInt16( (short)DxfAttributeBase.MtextExtendedData.Length );
+               writer.WriteBitShort( (short)DxfAttributeBase.MtextExtendedData.Length );
                writer.WriteBytes( DxfAttributeBase.MtextExtendedData );
-               writer.WriteHardPointer( attribute.RegisteredApplication );
-               writer.WriteInt16( 0 );
+               writer.WriteHardPointerReference( attribute.RegisteredApplication );
+               writer.WriteBitShort( 0 );
             }
             else
             {
-               writer.WriteInt16( 0 );
+               writer.WriteBitShort( 0 );
             }
-            writer.WriteText( attribute.TagString );
-            writer.WriteInt16( 0 );
+            writer.WriteString( attribute.TagString );
+            writer.WriteBitShort( 0 );
             writer.WriteByte( (byte)attribute.FlagsValue );
             writer.WriteBit( attribute.LockPosition );
          }
@@ -384,9 +384,9 @@ internal partial class DwgEntityWriter :
       {
          if ( version < DxfVersion.Dxf21 )
          {
-            writer.WriteText( attribute.TagString );
+            writer.WriteString( attribute.TagString );
          }
-         writer.WriteInt16( 0 );
+         writer.WriteBitShort( 0 );
          writer.WriteByte( (byte)attribute.FlagsValue );
          if ( version >= DxfVersion.Dxf21 )
          {
@@ -394,7 +394,7 @@ internal partial class DwgEntityWriter :
          }
          if ( version >= DxfVersion.Dxf21 )
          {
-            writer.WriteText( attribute.TagString );
+            writer.WriteString( attribute.TagString );
          }
       }
    }
@@ -406,17 +406,17 @@ internal partial class DwgEntityWriter :
       {
          writer.WriteByte( attributeDefinition.DefinitionVersion );
       }
-      writer.WriteText( attributeDefinition.PromptString );
+      writer.WriteString( attributeDefinition.PromptString );
       WriteObjectRecord( attributeDefinition );
    }
 
    public void Visit( DxfCircle circle )
    {
       WriteEntity( circle, false );
-      writer.WritePoint3D( circle.Center );
-      writer.WriteDouble( circle.Radius );
-      writer.WriteThickness( circle.Thickness );
-      writer.WriteExtrusion( circle.ZAxis );
+      writer.WriteBitPoint3D( circle.Center );
+      writer.WriteBitDouble( circle.Radius );
+      writer.WriteBitThickness( circle.Thickness );
+      writer.WriteVector3DDefault( circle.ZAxis );
       WriteObjectRecord( circle );
    }
 
@@ -431,10 +431,10 @@ internal partial class DwgEntityWriter :
    public void Visit( DxfDimension.Angular3Point angular3Point )
    {
       WriteDimensionBase( angular3Point );
-      writer.WritePoint3D( angular3Point.DimensionLineArcPoint );
-      writer.WritePoint3D( angular3Point.ExtensionLine1StartPoint );
-      writer.WritePoint3D( angular3Point.ExtensionLine2StartPoint );
-      writer.WritePoint3D( angular3Point.AngleVertex );
+      writer.WriteBitPoint3D( angular3Point.DimensionLineArcPoint );
+      writer.WriteBitPoint3D( angular3Point.ExtensionLine1StartPoint );
+      writer.WriteBitPoint3D( angular3Point.ExtensionLine2StartPoint );
+      writer.WriteBitPoint3D( angular3Point.AngleVertex );
       WriteDimensionText( angular3Point );
       WriteDimensionStyleAndBlock( angular3Point );
       WriteObjectRecord( angular3Point );
@@ -445,10 +445,10 @@ internal partial class DwgEntityWriter :
       WriteDimensionBase( angular4Point );
       writer.WriteRawDouble( angular4Point.DimensionLineArcPoint.X );
       writer.WriteRawDouble( angular4Point.DimensionLineArcPoint.Y );
-      writer.WritePoint3D( angular4Point.ExtensionLine1StartPoint );
-      writer.WritePoint3D( angular4Point.ExtensionLine1EndPoint );
-      writer.WritePoint3D( angular4Point.ExtensionLine2StartPoint );
-      writer.WritePoint3D( angular4Point.ExtensionLine2EndPoint );
+      writer.WriteBitPoint3D( angular4Point.ExtensionLine1StartPoint );
+      writer.WriteBitPoint3D( angular4Point.ExtensionLine1EndPoint );
+      writer.WriteBitPoint3D( angular4Point.ExtensionLine2StartPoint );
+      writer.WriteBitPoint3D( angular4Point.ExtensionLine2EndPoint );
       WriteDimensionText( angular4Point );
       WriteDimensionStyleAndBlock( angular4Point );
       WriteObjectRecord( angular4Point );
@@ -457,9 +457,9 @@ internal partial class DwgEntityWriter :
    public void Visit( DxfDimension.Diametric diametric )
    {
       WriteDimensionBase( diametric );
-      writer.WritePoint3D( diametric.ArcLineIntersectionPoint1 );
-      writer.WritePoint3D( diametric.ArcLineIntersectionPoint2 );
-      writer.WriteDouble( diametric.LeaderLength );
+      writer.WriteBitPoint3D( diametric.ArcLineIntersectionPoint1 );
+      writer.WriteBitPoint3D( diametric.ArcLineIntersectionPoint2 );
+      writer.WriteBitDouble( diametric.LeaderLength );
       WriteDimensionText( diametric );
       WriteDimensionStyleAndBlock( diametric );
       WriteObjectRecord( diametric );
@@ -468,7 +468,7 @@ internal partial class DwgEntityWriter :
    public void Visit( DxfDimension.Linear linear )
    {
       WriteAlignedDimension( linear );
-      writer.WriteDouble( linear.Rotation );
+      writer.WriteBitDouble( linear.Rotation );
       WriteDimensionText( linear );
       WriteDimensionStyleAndBlock( linear );
       WriteObjectRecord( linear );
@@ -477,9 +477,9 @@ internal partial class DwgEntityWriter :
    public void Visit( DxfDimension.Ordinate ordinate )
    {
       WriteDimensionBase( ordinate );
-      writer.WritePoint3D( ordinate.UcsOrigin );
-      writer.WritePoint3D( ordinate.FeaturePosition );
-      writer.WritePoint3D( ordinate.LeaderEndPoint );
+      writer.WriteBitPoint3D( ordinate.UcsOrigin );
+      writer.WriteBitPoint3D( ordinate.FeaturePosition );
+      writer.WriteBitPoint3D( ordinate.LeaderEndPoint );
       byte value = (byte)( ordinate.ShowX ? 1 : 0 );
       writer.WriteByte( value );
       WriteDimensionText( ordinate );
@@ -490,9 +490,9 @@ internal partial class DwgEntityWriter :
    public void Visit( DxfDimension.Radial radial )
    {
       WriteDimensionBase( radial );
-      writer.WritePoint3D( radial.Center );
-      writer.WritePoint3D( radial.ArcLineIntersectionPoint );
-      writer.WriteDouble( radial.LeaderLength );
+      writer.WriteBitPoint3D( radial.Center );
+      writer.WriteBitPoint3D( radial.ArcLineIntersectionPoint );
+      writer.WriteBitDouble( radial.LeaderLength );
       WriteDimensionText( radial );
       WriteDimensionStyleAndBlock( radial );
       WriteObjectRecord( radial );
@@ -501,16 +501,16 @@ internal partial class DwgEntityWriter :
    public void Visit( DxfDimension.Arc arcDimension )
    {
       WriteDimensionBase( arcDimension );
-      writer.WritePoint3D( arcDimension.DimensionLineArcPoint );
-      writer.WritePoint3D( arcDimension.ExtensionLine1StartPoint );
-      writer.WritePoint3D( arcDimension.ExtensionLine2StartPoint );
-      writer.WritePoint3D( arcDimension.Center );
+      writer.WriteBitPoint3D( arcDimension.DimensionLineArcPoint );
+      writer.WriteBitPoint3D( arcDimension.ExtensionLine1StartPoint );
+      writer.WriteBitPoint3D( arcDimension.ExtensionLine2StartPoint );
+      writer.WriteBitPoint3D( arcDimension.Center );
       writer.WriteBit( arcDimension.IsPartial );
-      writer.WriteDouble( arcDimension.StartAngle );
-      writer.WriteDouble( arcDimension.EndAngle );
+      writer.WriteBitDouble( arcDimension.StartAngle );
+      writer.WriteBitDouble( arcDimension.EndAngle );
       writer.WriteBit( arcDimension.HasLeader );
-      writer.WritePoint3D( arcDimension.LeaderPoint1 );
-      writer.WritePoint3D( arcDimension.LeaderPoint2 );
+      writer.WriteBitPoint3D( arcDimension.LeaderPoint1 );
+      writer.WriteBitPoint3D( arcDimension.LeaderPoint2 );
       WriteDimensionText( arcDimension );
       WriteDimensionStyleAndBlock( arcDimension );
       WriteObjectRecord( arcDimension );
@@ -523,10 +523,10 @@ internal partial class DwgEntityWriter :
    private void WriteAlignedDimension( DxfDimension.Aligned aligned )
    {
       WriteDimensionBase( aligned );
-      writer.WritePoint3D( aligned.ExtensionLine1StartPoint );
-      writer.WritePoint3D( aligned.ExtensionLine2StartPoint );
-      writer.WritePoint3D( aligned.DimensionLineLocation );
-      writer.WriteDouble( aligned.ObliqueAngle );
+      writer.WriteBitPoint3D( aligned.ExtensionLine1StartPoint );
+      writer.WriteBitPoint3D( aligned.ExtensionLine2StartPoint );
+      writer.WriteBitPoint3D( aligned.DimensionLineLocation );
+      writer.WriteBitDouble( aligned.ObliqueAngle );
    }
 
    /// <summary>
@@ -544,7 +544,7 @@ internal partial class DwgEntityWriter :
       writer.WriteVector3D( dimBase.ZAxis );
       writer.WriteRawDouble( dimBase.TextMiddlePoint.X );
       writer.WriteRawDouble( dimBase.TextMiddlePoint.Y );
-      writer.WriteDouble( dimBase.InsertionPoint.Z );
+      writer.WriteBitDouble( dimBase.InsertionPoint.Z );
       byte value = 0;
       // Bit 1 is set when the text middle point is not user-defined; bit 8 is set when style
       // overrides exist.
@@ -561,20 +561,20 @@ internal partial class DwgEntityWriter :
       // WriteDimensionText).
       if ( version < DxfVersion.Dxf21 )
       {
-         writer.WriteText( dimBase.Text );
+         writer.WriteString( dimBase.Text );
       }
-      writer.WriteDouble( dimBase.TextRotation );
-      writer.WriteDouble( dimBase.HorizontalDirection );
-      writer.WriteDouble( dimBase.InsertionScaleFactor.X );
-      writer.WriteDouble( dimBase.InsertionScaleFactor.Y );
-      writer.WriteDouble( dimBase.InsertionScaleFactor.Z );
-      writer.WriteDouble( dimBase.InsertionRotation );
+      writer.WriteBitDouble( dimBase.TextRotation );
+      writer.WriteBitDouble( dimBase.HorizontalDirection );
+      writer.WriteBitDouble( dimBase.InsertionScaleFactor.X );
+      writer.WriteBitDouble( dimBase.InsertionScaleFactor.Y );
+      writer.WriteBitDouble( dimBase.InsertionScaleFactor.Z );
+      writer.WriteBitDouble( dimBase.InsertionRotation );
       if ( version >= DxfVersion.Dxf15 )
       {
-         writer.WriteInt16( (short)dimBase.AttachmentPoint );
-         writer.WriteInt16( (short)dimBase.LineSpacingStyle );
-         writer.WriteDouble( dimBase.LineSpacingFactor );
-         writer.WriteDouble( dimBase.Measurement );
+         writer.WriteBitShort( (short)dimBase.AttachmentPoint );
+         writer.WriteBitShort( (short)dimBase.LineSpacingStyle );
+         writer.WriteBitDouble( dimBase.LineSpacingFactor );
+         writer.WriteBitDouble( dimBase.Measurement );
       }
       // Three flag bits that are always written as false from R21 on.
       if ( version >= DxfVersion.Dxf21 )
@@ -591,25 +591,25 @@ internal partial class DwgEntityWriter :
    {
       if ( version >= DxfVersion.Dxf21 )
       {
-         writer.WriteText( dimension.Text );
+         writer.WriteString( dimension.Text );
       }
    }
 
    private void WriteDimensionStyleAndBlock( DxfDimension dimension )
    {
-      writer.WriteHardPointer( dimension.DimensionStyle );
-      writer.WriteHardPointer( dimension.Block == null ? null : dimension.Block );
+      writer.WriteHardPointerReference( dimension.DimensionStyle );
+      writer.WriteHardPointerReference( dimension.Block == null ? null : dimension.Block );
    }
 
    public void Visit( DxfEllipse ellipse )
    {
       WriteEntity( ellipse, false );
-      writer.WritePoint3D( ellipse.Center );
+      writer.WriteBitPoint3D( ellipse.Center );
       writer.WriteVector3D( ellipse.MajorAxisEndPoint );
       writer.WriteVector3D( ellipse.ZAxis );
-      writer.WriteDouble( ellipse.MinorToMajorRatio );
-      writer.WriteDouble( ellipse.StartParameter );
-      writer.WriteDouble( ellipse.EndParameter );
+      writer.WriteBitDouble( ellipse.MinorToMajorRatio );
+      writer.WriteBitDouble( ellipse.StartParameter );
+      writer.WriteBitDouble( ellipse.EndParameter );
       WriteObjectRecord( ellipse );
    }
 
@@ -621,28 +621,28 @@ internal partial class DwgEntityWriter :
          // A missing gradient is written as the empty gradient, so R18+ readers always find this
          // block.
          DxfColorGradient dxfColorGradient = hatch.ColorGradient ?? DxfColorGradient.Empty;
-         writer.WriteInt32( dxfColorGradient.Enabled ? 1 : 0 );
-         writer.WriteInt32( dxfColorGradient.Reserved1 );
-         writer.WriteDouble( dxfColorGradient.Angle );
-         writer.WriteDouble( dxfColorGradient.Shift );
-         writer.WriteInt32( dxfColorGradient.IsSingleColorGradient ? 1 : 0 );
-         writer.WriteDouble( dxfColorGradient.ColorTint );
-         writer.WriteInt32( dxfColorGradient.GradientColors.Count );
+         writer.WriteBitLong( dxfColorGradient.Enabled ? 1 : 0 );
+         writer.WriteBitLong( dxfColorGradient.Reserved1 );
+         writer.WriteBitDouble( dxfColorGradient.Angle );
+         writer.WriteBitDouble( dxfColorGradient.Shift );
+         writer.WriteBitLong( dxfColorGradient.IsSingleColorGradient ? 1 : 0 );
+         writer.WriteBitDouble( dxfColorGradient.ColorTint );
+         writer.WriteBitLong( dxfColorGradient.GradientColors.Count );
          foreach ( DxfGradientColor gradientColor in dxfColorGradient.GradientColors )
          {
-            writer.WriteDouble( gradientColor.Value );
+            writer.WriteBitDouble( gradientColor.Value );
             writer.WriteCmColor( gradientColor.Color );
          }
-         writer.WriteText( dxfColorGradient.Name );
+         writer.WriteString( dxfColorGradient.Name );
       }
-      writer.WriteDouble( hatch.ElevationPoint.Z );
+      writer.WriteBitDouble( hatch.ElevationPoint.Z );
       writer.WriteVector3D( hatch.ZAxis );
-      writer.WriteText( hatch.Name );
+      writer.WriteString( hatch.Name );
       // This bit is set for solid fill, which has no pattern; pattern fields are written only when
       // a pattern exists.
       writer.WriteBit( hatch.Pattern == null );
       writer.WriteBit( hatch.Associative );
-      writer.WriteInt32( hatch.BoundaryPaths.Count );
+      writer.WriteBitLong( hatch.BoundaryPaths.Count );
       // Becomes true if any boundary path is derived. The pixel size is written only in that case.
       bool flag = false;
       for ( int i = 0; i < hatch.BoundaryPaths.Count; i++ )
@@ -653,22 +653,22 @@ internal partial class DwgEntityWriter :
             flag = true;
          }
          boundaryPath.Accept( this );
-         writer.WriteInt32( boundaryPath.BoundaryObjects.Count );
+         writer.WriteBitLong( boundaryPath.BoundaryObjects.Count );
       }
-      writer.WriteInt16( (short)hatch.HatchStyle );
-      writer.WriteInt16( (short)hatch.HatchPatternType );
+      writer.WriteBitShort( (short)hatch.HatchStyle );
+      writer.WriteBitShort( (short)hatch.HatchPatternType );
       if ( hatch.Pattern != null )
       {
-         writer.WriteDouble( hatch.HatchPatternAngle );
-         writer.WriteDouble( hatch.Scale );
+         writer.WriteBitDouble( hatch.HatchPatternAngle );
+         writer.WriteBitDouble( hatch.Scale );
          writer.WriteBit( hatch.IsDouble );
          hatch.Pattern.Write( writer );
       }
       if ( flag )
       {
-         writer.WriteDouble( hatch.PixelSize );
+         writer.WriteBitDouble( hatch.PixelSize );
       }
-      writer.WriteInt32( hatch.SeedPoints.Count );
+      writer.WriteBitLong( hatch.SeedPoints.Count );
       for ( int j = 0; j < hatch.SeedPoints.Count; j++ )
       {
          writer.WriteRawPoint2D( hatch.SeedPoints[j] );
@@ -679,7 +679,7 @@ internal partial class DwgEntityWriter :
       {
          foreach ( DxfEntity boundaryObject in boundaryPath2.BoundaryObjects )
          {
-            writer.WriteSoftPointer( boundaryObject );
+            writer.WriteSoftPointerReference( boundaryObject );
          }
       }
       WriteObjectRecord( hatch );
@@ -698,10 +698,10 @@ internal partial class DwgEntityWriter :
       // elsewhere presumably tells the reader which layout to expect.
       if ( insert.RowCount > 1 || insert.ColumnCount > 1 )
       {
-         writer.WriteInt16( (short)insert.ColumnCount );
-         writer.WriteInt16( (short)insert.RowCount );
-         writer.WriteDouble( insert.ColumnSpacing );
-         writer.WriteDouble( insert.RowSpacing );
+         writer.WriteBitShort( (short)insert.ColumnCount );
+         writer.WriteBitShort( (short)insert.RowCount );
+         writer.WriteBitDouble( insert.ColumnSpacing );
+         writer.WriteBitDouble( insert.RowSpacing );
       }
       WriteInsertBlock( insert );
       WriteObjectRecord( insert );
@@ -718,10 +718,10 @@ internal partial class DwgEntityWriter :
       if ( idBlockReference.RowCount > 1 || idBlockReference.ColumnCount > 1 )
       {
          WriteInsertBase( idBlockReference );
-         writer.WriteInt16( (short)idBlockReference.ColumnCount );
-         writer.WriteInt16( (short)idBlockReference.RowCount );
-         writer.WriteDouble( idBlockReference.ColumnSpacing );
-         writer.WriteDouble( idBlockReference.RowSpacing );
+         writer.WriteBitShort( (short)idBlockReference.ColumnCount );
+         writer.WriteBitShort( (short)idBlockReference.RowCount );
+         writer.WriteBitDouble( idBlockReference.ColumnSpacing );
+         writer.WriteBitDouble( idBlockReference.RowSpacing );
          WriteInsertBlock( idBlockReference );
       }
       else
@@ -729,7 +729,7 @@ internal partial class DwgEntityWriter :
          WriteInsertBase( idBlockReference );
          WriteInsertBlock( idBlockReference );
       }
-      writer.WriteHandle( ReferenceType.SoftPointerReference, idBlockReference.Viewport );
+      writer.WriteHandleReference( ReferenceType.SoftPointerReference, idBlockReference.Viewport );
       WriteObjectRecord( idBlockReference );
       if ( idBlockReference.Attributes.Count > 0 )
       {
@@ -769,7 +769,7 @@ internal partial class DwgEntityWriter :
    private void WriteInsertBase( DxfInsertBase insertBase )
    {
       WriteEntity( insertBase, false );
-      writer.WritePoint3D( insertBase.InsertionPoint );
+      writer.WriteBitPoint3D( insertBase.InsertionPoint );
       if ( version >= DxfVersion.Dxf12 && version <= DxfVersion.Dxf14 )
       {
          writer.WriteVector3D( insertBase.ScaleFactor );
@@ -785,61 +785,61 @@ internal partial class DwgEntityWriter :
             insertBase.ScaleFactor.Z == 1
          )
          {
-            writer.WriteBitPair( 3 );
+            writer.WriteBitCode( 3 );
          }
          else if (
             insertBase.ScaleFactor.X == insertBase.ScaleFactor.Y &&
             insertBase.ScaleFactor.X == insertBase.ScaleFactor.Z
          )
          {
-            writer.WriteBitPair( 2 );
+            writer.WriteBitCode( 2 );
             writer.WriteRawDouble( insertBase.ScaleFactor.X );
          }
          else if ( insertBase.ScaleFactor.X == 1.0 )
          {
-            writer.WriteBitPair( 1 );
-            writer.WriteDefaultDouble( insertBase.ScaleFactor.Y, 1.0 );
-            writer.WriteDefaultDouble( insertBase.ScaleFactor.Z, 1.0 );
+            writer.WriteBitCode( 1 );
+            writer.WriteBitDoubleWithDefault( insertBase.ScaleFactor.Y, 1.0 );
+            writer.WriteBitDoubleWithDefault( insertBase.ScaleFactor.Z, 1.0 );
          }
          else
          {
-            writer.WriteBitPair( 0 );
+            writer.WriteBitCode( 0 );
             writer.WriteRawDouble( insertBase.ScaleFactor.X );
-            writer.WriteDefaultDouble( insertBase.ScaleFactor.Y, insertBase.ScaleFactor.X );
-            writer.WriteDefaultDouble( insertBase.ScaleFactor.Z, insertBase.ScaleFactor.X );
+            writer.WriteBitDoubleWithDefault( insertBase.ScaleFactor.Y, insertBase.ScaleFactor.X );
+            writer.WriteBitDoubleWithDefault( insertBase.ScaleFactor.Z, insertBase.ScaleFactor.X );
          }
       }
-      writer.WriteDouble( insertBase.Rotation );
+      writer.WriteBitDouble( insertBase.Rotation );
       writer.WriteVector3D( insertBase.ZAxis );
       bool flag = insertBase.Attributes.Count > 0;
       writer.WriteBit( flag );
       // The attribute count is written only from R18 on, and only when attributes exist.
       if ( version >= DxfVersion.Dxf18 && flag )
       {
-         writer.WriteInt32( insertBase.Attributes.Count );
+         writer.WriteBitLong( insertBase.Attributes.Count );
       }
    }
 
    private void WriteInsertBlock( DxfInsertBase insertBase )
    {
-      writer.WriteHardPointer( insertBase.Block );
+      writer.WriteHardPointerReference( insertBase.Block );
       // Up to R15 only the first and last attribute are linked, and the chain does the rest. Later
       // versions own every attribute directly. Both layouts end with the sequence end as owner.
       if ( insertBase.Attributes.Count > 0 )
       {
          if ( version >= DxfVersion.Dxf12 && version <= DxfVersion.Dxf15 )
          {
-            writer.WriteSoftPointer( insertBase.Attributes[0] );
-            writer.WriteSoftPointer( insertBase.Attributes[insertBase.Attributes.Count - 1] );
+            writer.WriteSoftPointerReference( insertBase.Attributes[0] );
+            writer.WriteSoftPointerReference( insertBase.Attributes[insertBase.Attributes.Count - 1] );
          }
          else if ( version > DxfVersion.Dxf15 )
          {
             for ( int i = 0; i < insertBase.Attributes.Count; i++ )
             {
-               writer.WriteHardOwner( insertBase.Attributes[i] );
+               writer.WriteHardOwnershipReference( insertBase.Attributes[i] );
             }
          }
-         writer.WriteHardOwner( insertBase.SeqendAttributeCollection );
+         writer.WriteHardOwnershipReference( insertBase.SeqendAttributeCollection );
       }
    }
 
@@ -849,14 +849,14 @@ internal partial class DwgEntityWriter :
       // Leader fields after R14 are mostly written as zeros or false; only the leader's own
       // geometry and handles carry data.
       writer.WriteBit( false );
-      writer.WriteInt16( (short)leader.CreationType );
-      writer.WriteInt16( (short)leader.PathType );
-      writer.WriteInt32( leader.Vertices.Count );
+      writer.WriteBitShort( (short)leader.CreationType );
+      writer.WriteBitShort( (short)leader.PathType );
+      writer.WriteBitLong( leader.Vertices.Count );
       for ( int i = 0; i < leader.Vertices.Count; i++ )
       {
-         writer.WritePoint3D( leader.Vertices[i] );
+         writer.WriteBitPoint3D( leader.Vertices[i] );
       }
-      writer.WritePoint3D( leader.Origin );
+      writer.WriteBitPoint3D( leader.Origin );
       writer.WriteVector3D( leader.ZAxis );
       writer.WriteVector3D( leader.HorizontalDirection );
       writer.WriteVector3D( leader.LastVertexOffsetFromBlock );
@@ -866,40 +866,40 @@ internal partial class DwgEntityWriter :
       }
       if ( version >= DxfVersion.Dxf12 && version <= DxfVersion.Dxf14 )
       {
-         writer.WriteDouble( leader.DimensionStyleOverrides.DimensionLineGap );
+         writer.WriteBitDouble( leader.DimensionStyleOverrides.DimensionLineGap );
       }
       // Text annotation height and width exist up to R21 only.
       if ( version <= DxfVersion.Dxf21 )
       {
-         writer.WriteDouble( leader.TextAnnotationHeight );
-         writer.WriteDouble( leader.TextAnnotationWidth );
+         writer.WriteBitDouble( leader.TextAnnotationHeight );
+         writer.WriteBitDouble( leader.TextAnnotationWidth );
       }
       writer.WriteBit( leader.HookLineDirection == HookLineDirection.Same );
       writer.WriteBit( leader.ArrowHeadEnabled );
       if ( version >= DxfVersion.Dxf12 && version <= DxfVersion.Dxf14 )
       {
-         writer.WriteInt16( 0 );
+         writer.WriteBitShort( 0 );
          // R12–R14 store the arrow size already multiplied by the dimension scale. For example,
          // size 0.18 at scale 10 writes 1.8.
-         writer.WriteDouble(
+         writer.WriteBitDouble(
             leader.DimensionStyleOverrides.ArrowSize *
             leader.DimensionStyleOverrides.ScaleFactor
          );
          writer.WriteBit( false );
          writer.WriteBit( false );
-         writer.WriteInt16( 0 );
-         writer.WriteInt16( 0 );
+         writer.WriteBitShort( 0 );
+         writer.WriteBitShort( 0 );
          writer.WriteBit( false );
          writer.WriteBit( false );
       }
       if ( version >= DxfVersion.Dxf15 )
       {
-         writer.WriteInt16( 0 );
+         writer.WriteBitShort( 0 );
          writer.WriteBit( false );
          writer.WriteBit( false );
       }
-      writer.WriteHardPointer( leader.AssociatedAnnotation );
-      writer.WriteHardPointer( leader.DimensionStyle );
+      writer.WriteHardPointerReference( leader.AssociatedAnnotation );
+      writer.WriteHardPointerReference( leader.DimensionStyle );
       WriteObjectRecord( leader );
    }
 
@@ -916,25 +916,25 @@ internal partial class DwgEntityWriter :
       // each end coordinate is coded against the start.
       if ( version == DxfVersion.Dxf13 || version == DxfVersion.Dxf14 )
       {
-         writer.WritePoint3D( line.Start );
-         writer.WritePoint3D( line.End );
+         writer.WriteBitPoint3D( line.Start );
+         writer.WriteBitPoint3D( line.End );
       }
       if ( version >= DxfVersion.Dxf15 )
       {
          bool value = line.Start.Z == 0.0 && line.End.Z == 0.0;
          writer.WriteBit( value );
          writer.WriteRawDouble( line.Start.X );
-         writer.WriteDefaultDouble( line.End.X, line.Start.X );
+         writer.WriteBitDoubleWithDefault( line.End.X, line.Start.X );
          writer.WriteRawDouble( line.Start.Y );
-         writer.WriteDefaultDouble( line.End.Y, line.Start.Y );
+         writer.WriteBitDoubleWithDefault( line.End.Y, line.Start.Y );
          if ( !value )
          {
             writer.WriteRawDouble( line.Start.Z );
-            writer.WriteDefaultDouble( line.End.Z, line.Start.Z );
+            writer.WriteBitDoubleWithDefault( line.End.Z, line.Start.Z );
          }
       }
-      writer.WriteThickness( line.Thickness );
-      writer.WriteExtrusion( line.ZAxis );
+      writer.WriteBitThickness( line.Thickness );
+      writer.WriteVector3DDefault( line.ZAxis );
       WriteObjectRecord( line );
    }
 

@@ -31,10 +31,10 @@ namespace QUAVIRA.Cad.IO.Dwg
       int cornersCount = entity.Corners.Count;
       // Each face always gets exactly four corner slots; corners past the face's count are written
       // as 0, so a triangle writes its three indices followed by 0.
-      writer.WriteInt16((short)(cornersCount > 0 ? GetCornerIndex(fmentity, entity.Corners[0]) : 0));
-      writer.WriteInt16((short)(cornersCount > 1 ? GetCornerIndex(fmentity, entity.Corners[1]) : 0));
-      writer.WriteInt16((short)(cornersCount > 2 ? GetCornerIndex(fmentity, entity.Corners[2]) : 0));
-      writer.WriteInt16((short)(cornersCount > 3 ? GetCornerIndex(fmentity, entity.Corners[3]) : 0));
+      writer.WriteBitShort((short)(cornersCount > 0 ? GetCornerIndex(fmentity, entity.Corners[0]) : 0));
+      writer.WriteBitShort((short)(cornersCount > 1 ? GetCornerIndex(fmentity, entity.Corners[1]) : 0));
+      writer.WriteBitShort((short)(cornersCount > 2 ? GetCornerIndex(fmentity, entity.Corners[2]) : 0));
+      writer.WriteBitShort((short)(cornersCount > 3 ? GetCornerIndex(fmentity, entity.Corners[3]) : 0));
 
       WriteObjectRecord(entity);
 
@@ -83,10 +83,10 @@ namespace QUAVIRA.Cad.IO.Dwg
 
       //write out our Vertex information
       writer.WriteByte((byte)((int)v.Flags | (int)vertexFlags));
-      writer.WriteDouble(v.Position.X);                 // X
-      writer.WriteDouble(v.Position.Y);                 // Y
+      writer.WriteBitDouble(v.Position.X);                 // X
+      writer.WriteBitDouble(v.Position.Y);                 // Y
       // A 2D vertex always writes Z as 0, whatever the parent elevation.
-      writer.WriteDouble(0);                            // Z
+      writer.WriteBitDouble(0);                            // Z
 
       // A vertex width of exactly 0 falls back to the parent polyline's default width, so an
       // explicit zero width on a vertex cannot be written when the default is non-zero.
@@ -96,13 +96,13 @@ namespace QUAVIRA.Cad.IO.Dwg
       // and 2 become a single -2. Otherwise both widths are written, and equal widths of 0 are
       // written as 0 and 0.
       if(w1 != 0.0 && w2 == w1)
-        writer.WriteDouble(-w1);
+        writer.WriteBitDouble(-w1);
       else
       {
-        writer.WriteDouble(w1);
-        writer.WriteDouble(w2);
+        writer.WriteBitDouble(w1);
+        writer.WriteBitDouble(w2);
       }
-      writer.WriteDouble(v.Bulge);
+      writer.WriteBitDouble(v.Bulge);
 
       // The vertex id is present only in releases after Dxf21; it is written between the bulge and
       // the tangent direction.
@@ -111,7 +111,7 @@ namespace QUAVIRA.Cad.IO.Dwg
         writer.WriteBitLong(v.VertexId);
       }
 
-      writer.WriteDouble(v.TangentDirection);
+      writer.WriteBitDouble(v.TangentDirection);
       WriteObjectRecord(v);
       SetCurrentObject(null);
     }
@@ -127,7 +127,7 @@ namespace QUAVIRA.Cad.IO.Dwg
 
       //write out our Vertex information
       writer.WriteByte((byte)vertexFlags);
-      writer.WriteXyz(vertex.Position);                 // X, Y, Z
+      writer.WriteBitPoint3D(vertex.Position);                 // X, Y, Z
 
       WriteObjectRecord(vertex);
 
@@ -143,12 +143,12 @@ namespace QUAVIRA.Cad.IO.Dwg
     public void Visit(DxfMLine entity)
     {
       WriteEntity(entity, false);
-      writer.WriteDouble(entity.ScaleFactor);
+      writer.WriteBitDouble(entity.ScaleFactor);
       writer.WriteByte((byte)entity.Alignment);
-      writer.WriteXyz(entity.StartPoint);
+      writer.WriteBitPoint3D(entity.StartPoint);
       writer.WriteVector3D(entity.ZAxis);
       // The closed state is stored as a flag word: 3 when closed, 1 when open.
-      writer.WriteInt16((short)(entity.Closed ? 3 : 1));
+      writer.WriteBitShort((short)(entity.Closed ? 3 : 1));
       int elementCount = 0;
       // The element count is taken from the first segment and written once. Every segment is then
       // read with that count, so all segments must have at least as many elements as the first, or
@@ -157,25 +157,25 @@ namespace QUAVIRA.Cad.IO.Dwg
         elementCount = entity.Segments[0].Elements.Count;
       writer.WriteByte((byte)elementCount);
       int segmentCount = entity.Segments.Count;
-      writer.WriteInt16((short)segmentCount);
+      writer.WriteBitShort((short)segmentCount);
       for(int i = 0; i < segmentCount; i++)
       {
         DxfMLine.Segment segment = entity.Segments[i];
-        writer.WriteXyz(segment.Position);
+        writer.WriteBitPoint3D(segment.Position);
         writer.WriteVector3D(segment.Direction);
         writer.WriteVector3D(segment.MiterDirection);
         for(int j = 0; j < elementCount; j++)
         {
           DxfMLine.Segment.Element element = segment.Elements[j];
           int parameterCount = element.Parameters.Count;
-          writer.WriteInt16((short)parameterCount);
+          writer.WriteBitShort((short)parameterCount);
           int k;
           for(k = 0; k < parameterCount; k++)
-            writer.WriteDouble(element.Parameters[k]);
+            writer.WriteBitDouble(element.Parameters[k]);
           int afpCount = element.AreaFillParameters.Count;
-          writer.WriteInt16((short)afpCount);
+          writer.WriteBitShort((short)afpCount);
           for(k = 0; k < afpCount; k++)
-            writer.WriteDouble(element.AreaFillParameters[k]);
+            writer.WriteBitDouble(element.AreaFillParameters[k]);
         }
       }
       writer.WriteHandle(entity.Style);
@@ -192,26 +192,26 @@ namespace QUAVIRA.Cad.IO.Dwg
     private void WriteMTextBody(DxfMText entity, bool isInnerText)
     {
       WriteEntity(entity, isInnerText);
-      writer.WriteXyz(entity.InsertionPoint);
+      writer.WriteBitPoint3D(entity.InsertionPoint);
       writer.WriteVector3D(entity.ZAxis);
       writer.WriteVector3D(entity.XAxis);
-      writer.WriteDouble(entity.ReferenceRectangleWidth);
+      writer.WriteBitDouble(entity.ReferenceRectangleWidth);
       if(version >= DxfVersion.Dxf21)
-        writer.WriteDouble(entity.ReferenceRectangleHeight);
-      writer.WriteDouble(entity.Height);
-      writer.WriteInt16((short)entity.AttachmentPoint);
-      writer.WriteInt16((short)entity.DrawingDirection);
+        writer.WriteBitDouble(entity.ReferenceRectangleHeight);
+      writer.WriteBitDouble(entity.Height);
+      writer.WriteBitShort((short)entity.AttachmentPoint);
+      writer.WriteBitShort((short)entity.DrawingDirection);
       // The stored extents come from the computed text bounds, not from stored fields; height (Y)
       // is written before width (X).
       Bounds2D bounds = entity.GetBounds(model, TextDefaults.EmptyLine);
-      writer.WriteDouble(bounds.Delta.Y);
-      writer.WriteDouble(bounds.Delta.X);
-      writer.WriteText24(entity.Text);
-      writer.WriteHandle(entity.Style);
+      writer.WriteBitDouble(bounds.Delta.Y);
+      writer.WriteBitDouble(bounds.Delta.X);
+      writer.WriteString(entity.Text);
+      writer.WriteHardPointerReference(entity.Style);
       if(version >= DxfVersion.Dxf15)
       {
-        writer.WriteInt16((short)entity.LineSpacingStyle);
-        writer.WriteDouble(entity.LineSpacingFactor);
+        writer.WriteBitShort((short)entity.LineSpacingStyle);
+        writer.WriteBitDouble(entity.LineSpacingFactor);
         writer.WriteBit(false);
       }
       if(version >= DxfVersion.Dxf18)
@@ -234,7 +234,7 @@ namespace QUAVIRA.Cad.IO.Dwg
             exception.Data.Add("entity", entity);
             throw exception;
           }
-          writer.WriteDouble(entity.BackgroundFillInfo.BorderOffsetFactor);
+          writer.WriteBitDouble(entity.BackgroundFillInfo.BorderOffsetFactor);
           writer.WriteColor(entity.BackgroundFillInfo.Color);
           writer.WriteBitLong((int)entity.BackgroundFillInfo.Transparency.Data);
         }
@@ -248,29 +248,29 @@ namespace QUAVIRA.Cad.IO.Dwg
         else
         {
           writer.WriteBit(true);
-          writer.WriteInt16(entity.Version);
+          writer.WriteBitShort(entity.Version);
           writer.WriteBit(entity.DefaultFlag);
-          writer.WriteHandle(entity.RegisteredApplication);
+          writer.WriteHardPointerReference(entity.RegisteredApplication);
           writer.WriteBitLong((short)entity.AttachmentPoint);
           writer.WriteVector3D(entity.XAxis);
-          writer.WriteXyz(entity.InsertionPoint);
-          writer.WriteDouble(entity.ReferenceRectangleWidth);
-          writer.WriteDouble(entity.ReferenceRectangleHeight);
-          writer.WriteDouble(entity.BoxWidth);
-          writer.WriteDouble(entity.BoxHeight);
+          writer.WriteBitPoint3D(entity.InsertionPoint);
+          writer.WriteBitDouble(entity.ReferenceRectangleWidth);
+          writer.WriteBitDouble(entity.ReferenceRectangleHeight);
+          writer.WriteBitDouble(entity.BoxWidth);
+          writer.WriteBitDouble(entity.BoxHeight);
           ColumnsData columnsData = entity.ColumnsData;
           if(columnsData == null)
           {
             // With no columns data, only a zero column type is written, and no count or widths
             // follow.
-            writer.WriteInt16(0);
+            writer.WriteBitShort(0);
           }
           else
           {
-            writer.WriteInt16((short)columnsData.ColumnType);
+            writer.WriteBitShort((short)columnsData.ColumnType);
             writer.WriteBitLong(columnsData.Columns.Count); // number of column heights
-            writer.WriteDouble(columnsData.ColumnWidth);
-            writer.WriteDouble(columnsData.Gutter);
+            writer.WriteBitDouble(columnsData.ColumnWidth);
+            writer.WriteBitDouble(columnsData.Gutter);
             writer.WriteBit(columnsData.AutoHeight);
             writer.WriteBit(columnsData.FlowReversed);
             // Column heights are written only for dynamic columns without automatic height, but
@@ -278,7 +278,7 @@ namespace QUAVIRA.Cad.IO.Dwg
             if(!columnsData.AutoHeight && columnsData.ColumnType == ColumnType.DynamicColumns)
             {
               foreach(ColumnData columnHeight in columnsData.Columns)
-                writer.WriteDouble(columnHeight.Height);
+                writer.WriteBitDouble(columnHeight.Height);
             }
           }
         }
@@ -288,18 +288,18 @@ namespace QUAVIRA.Cad.IO.Dwg
     public void Visit(DxfPoint entity)
     {
       WriteEntity(entity, false);
-      writer.WriteXyz(entity.Position);
+      writer.WriteBitPoint3D(entity.Position);
       writer.WriteBitThickness(entity.Thickness);
-      writer.WriteBitExtrusion(entity.ZAxis);
-      writer.WriteDouble(entity.XAxisAngle);
+      writer.WriteVector3DDefault(entity.ZAxis);
+      writer.WriteBitDouble(entity.XAxisAngle);
       WriteObjectRecord(entity);
     }
 
     public void Visit(DxfPolyfaceMesh entity)
     {
       WriteEntity(entity, false);
-      writer.WriteInt16((short)entity.Vertices.Count);
-      writer.WriteInt16((short)entity.Faces.Count);
+      writer.WriteBitShort((short)entity.Vertices.Count);
+      writer.WriteBitShort((short)entity.Faces.Count);
 
       if(version >= DxfVersion.Dxf18)
       {
@@ -327,23 +327,23 @@ namespace QUAVIRA.Cad.IO.Dwg
             firstVertexOrFace = entity.Faces[0];
           lastVertexOrFace = entity.Faces[entity.Faces.Count - 1];
         }
-        writer.WriteHandleReference(firstVertexOrFace);
-        writer.WriteHandleReference(lastVertexOrFace);
+        writer.WriteSoftPointerReference(firstVertexOrFace);
+        writer.WriteSoftPointerReference(lastVertexOrFace);
       }
 
       if(version >= DxfVersion.Dxf18)
       {
         for(int i = 0; i < entity.Vertices.Count; i++)
         {
-          writer.WriteOwnedHandle(entity.Vertices[i]);
+          writer.WriteHardOwnershipReference(entity.Vertices[i]);
         }
         for(int i = 0; i < entity.Faces.Count; i++)
         {
-          writer.WriteOwnedHandle(entity.Faces[i]);
+          writer.WriteHardOwnershipReference(entity.Faces[i]);
         }
       }
       // SeqEnd is declared on DxfPolylineBase, and the cast selects that member.
-      writer.WriteOwnedHandle(((DxfPolylineBase)entity).SeqEnd);
+      writer.WriteHardOwnershipReference(((DxfPolylineBase)entity).SeqEnd);
       WriteObjectRecord(entity);
       // Sub-entities are written after the mesh's own record, because the owner record must come
       // first in the stream.
@@ -407,14 +407,14 @@ namespace QUAVIRA.Cad.IO.Dwg
     {
       WriteEntity(entity, false);
       // Adds bit 16 to the entity's flags, and the spline mesh below adds 20.
-      writer.WriteInt16((short)(16 | (int)entity.Flags));
+      writer.WriteBitShort((short)(16 | (int)entity.Flags));
       // The unused slots here are written as 0; the spline mesh writes its spline type and
       // densities in the same positions.
-      writer.WriteInt16(0);
-      writer.WriteInt16((short)entity.MVertexCount);
-      writer.WriteInt16((short)entity.NVertexCount);
-      writer.WriteInt16(0);
-      writer.WriteInt16(0);
+      writer.WriteBitShort(0);
+      writer.WriteBitShort((short)entity.MVertexCount);
+      writer.WriteBitShort((short)entity.NVertexCount);
+      writer.WriteBitShort(0);
+      writer.WriteBitShort(0);
 
       int vertexCount = entity.Vertices.Count;
       if(version >= DxfVersion.Dxf18)
@@ -432,17 +432,17 @@ namespace QUAVIRA.Cad.IO.Dwg
           firstVertex = entity.Vertices[0];
           lastVertex = entity.Vertices[entity.Vertices.Count - 1];
         }
-        writer.WriteHandleReference(firstVertex);
-        writer.WriteHandleReference(lastVertex);
+        writer.WriteSoftPointerReference(firstVertex);
+        writer.WriteSoftPointerReference(lastVertex);
       }
 
       if(version >= DxfVersion.Dxf18)
       {
         foreach(DxfVertex3D vertex in entity.Vertices)
-          writer.WriteOwnedHandle(vertex);
+          writer.WriteHardOwnershipReference(vertex);
       }
 
-      writer.WriteOwnedHandle(entity.SeqEnd);
+      writer.WriteHardOwnershipReference(entity.SeqEnd);
       WriteObjectRecord(entity);
       WritePolygonMeshVertices(entity);
     }
@@ -485,12 +485,12 @@ namespace QUAVIRA.Cad.IO.Dwg
     public void Visit(DxfPolygonSplineMesh entity)
     {
       WriteEntity(entity, false);
-      writer.WriteInt16((short)(20 | (int)entity.Flags));
-      writer.WriteInt16((short)entity.SplineType); // Spline type
-      writer.WriteInt16((short)entity.MControlPointCount);
-      writer.WriteInt16((short)entity.NControlPointCount);
-      writer.WriteInt16((short)entity.SmoothSurfaceMDensity);
-      writer.WriteInt16((short)entity.SmoothSurfaceNDensity);
+      writer.WriteBitShort((short)(20 | (int)entity.Flags));
+      writer.WriteBitShort((short)entity.SplineType); // Spline type
+      writer.WriteBitShort((short)entity.MControlPointCount);
+      writer.WriteBitShort((short)entity.NControlPointCount);
+      writer.WriteBitShort((short)entity.SmoothSurfaceMDensity);
+      writer.WriteBitShort((short)entity.SmoothSurfaceNDensity);
 
       // The count covers both lists, and the owned handles are written in the same order: control
       // points, then approximation points.
@@ -520,19 +520,19 @@ namespace QUAVIRA.Cad.IO.Dwg
             lastVertex = entity.ApproximationPoints[entity.ApproximationPoints.Count - 1];
         }
 
-        writer.WriteHandleReference(firstVertex);
-        writer.WriteHandleReference(lastVertex);
+        writer.WriteSoftPointerReference(firstVertex);
+        writer.WriteSoftPointerReference(lastVertex);
       }
 
       if(version >= DxfVersion.Dxf18)
       {
         foreach(DxfVertex3D vertex in entity.ControlPoints)
-          writer.WriteOwnedHandle(vertex);
+          writer.WriteHardOwnershipReference(vertex);
         foreach(DxfVertex3D vertex in entity.ApproximationPoints)
-          writer.WriteOwnedHandle(vertex);
+          writer.WriteHardOwnershipReference(vertex);
       }
 
-      writer.WriteOwnedHandle(entity.SeqEnd);
+      writer.WriteHardOwnershipReference(entity.SeqEnd);
       WriteObjectRecord(entity);
       WriteSplineMeshVertices(entity);
     }
@@ -635,13 +635,13 @@ namespace QUAVIRA.Cad.IO.Dwg
     public void Visit(DxfPolyline2D entity)
     {
       WriteEntity(entity, false);
-      writer.WriteInt16((short)entity.Flags);
-      writer.WriteInt16(0);
-      writer.WriteDouble(entity.DefaultStartWidth);
-      writer.WriteDouble(entity.DefaultEndWidth);
+      writer.WriteBitShort((short)entity.Flags);
+      writer.WriteBitShort(0);
+      writer.WriteBitDouble(entity.DefaultStartWidth);
+      writer.WriteBitDouble(entity.DefaultEndWidth);
       writer.WriteBitThickness(entity.Thickness);
-      writer.WriteDouble(entity.Elevation);
-      writer.WriteBitExtrusion(entity.ZAxis);
+      writer.WriteBitDouble(entity.Elevation);
+      writer.WriteVector3DDefault(entity.ZAxis);
       int vertexCount = entity.Vertices.Count;
       if(version >= DxfVersion.Dxf18)
       {
@@ -658,17 +658,17 @@ namespace QUAVIRA.Cad.IO.Dwg
           lastVertex = entity.Vertices[entity.Vertices.Count - 1];
         }
 
-        writer.WriteHandleReference(firstVertex);
-        writer.WriteHandleReference(lastVertex);
+        writer.WriteSoftPointerReference(firstVertex);
+        writer.WriteSoftPointerReference(lastVertex);
       }
       if(version >= DxfVersion.Dxf18)
       {
         for(int i = 0; i < vertexCount; i++)
         {
-          writer.WriteOwnedHandle(entity.Vertices[i]);
+          writer.WriteHardOwnershipReference(entity.Vertices[i]);
         }
       }
-      writer.WriteOwnedHandle(entity.SeqEnd);
+      writer.WriteHardOwnershipReference(entity.SeqEnd);
       WriteObjectRecord(entity);
       WritePolyline2DVertices(entity);
     }
@@ -711,13 +711,13 @@ namespace QUAVIRA.Cad.IO.Dwg
     public void Visit(DxfPolyline2DSpline entity)
     {
       WriteEntity(entity, false);
-      writer.WriteInt16((short)entity.Flags);
-      writer.WriteInt16((short)entity.SplineType);
-      writer.WriteDouble(entity.DefaultStartWidth);
-      writer.WriteDouble(entity.DefaultEndWidth);
+      writer.WriteBitShort((short)entity.Flags);
+      writer.WriteBitShort((short)entity.SplineType);
+      writer.WriteBitDouble(entity.DefaultStartWidth);
+      writer.WriteBitDouble(entity.DefaultEndWidth);
       writer.WriteBitThickness(entity.Thickness);
-      writer.WriteDouble(entity.Elevation);
-      writer.WriteBitExtrusion(entity.ZAxis);
+      writer.WriteBitDouble(entity.Elevation);
+      writer.WriteVector3DDefault(entity.ZAxis);
       int vertexCount = entity.ControlPoints.Count + entity.ApproximationPoints.Count;
       if(version >= DxfVersion.Dxf18)
       {
@@ -741,17 +741,17 @@ namespace QUAVIRA.Cad.IO.Dwg
             lastVertex = entity.ApproximationPoints[entity.ApproximationPoints.Count - 1];
         }
 
-        writer.WriteHandleReference(firstVertex);
-        writer.WriteHandleReference(lastVertex);
+        writer.WriteSoftPointerReference(firstVertex);
+        writer.WriteSoftPointerReference(lastVertex);
       }
       if(version >= DxfVersion.Dxf18)
       {
         foreach(DxfVertex2D vertex in entity.ControlPoints)
-          writer.WriteOwnedHandle(vertex);
+          writer.WriteHardOwnershipReference(vertex);
         foreach(DxfVertex2D vertex in entity.ApproximationPoints)
-          writer.WriteOwnedHandle(vertex);
+          writer.WriteHardOwnershipReference(vertex);
       }
-      writer.WriteOwnedHandle(entity.SeqEnd);
+      writer.WriteHardOwnershipReference(entity.SeqEnd);
       WriteObjectRecord(entity);
       WriteSpline2DVertices(entity);
     }
@@ -862,15 +862,15 @@ namespace QUAVIRA.Cad.IO.Dwg
           lastVertex = entity.Vertices[entity.Vertices.Count - 1];
         }
 
-        writer.WriteHandleReference(firstVertex);
-        writer.WriteHandleReference(lastVertex);
+        writer.WriteSoftPointerReference(firstVertex);
+        writer.WriteSoftPointerReference(lastVertex);
       }
       if(version >= DxfVersion.Dxf18)
       {
         foreach(DxfVertex3D vertex in entity.Vertices)
-          writer.WriteOwnedHandle(vertex);
+          writer.WriteHardOwnershipReference(vertex);
       }
-      writer.WriteOwnedHandle(entity.SeqEnd);
+      writer.WriteHardOwnershipReference(entity.SeqEnd);
       WriteObjectRecord(entity);
       WritePolyline3DVertices(entity);
     }
@@ -937,17 +937,17 @@ namespace QUAVIRA.Cad.IO.Dwg
             lastVertex = entity.ApproximationPoints[entity.ApproximationPoints.Count - 1];
         }
 
-        writer.WriteHandleReference(firstVertex);
-        writer.WriteHandleReference(lastVertex);
+        writer.WriteSoftPointerReference(firstVertex);
+        writer.WriteSoftPointerReference(lastVertex);
       }
       if(version >= DxfVersion.Dxf18)
       {
         foreach(DxfVertex3D vertex in entity.ControlPoints)
-          writer.WriteOwnedHandle(vertex);
+          writer.WriteHardOwnershipReference(vertex);
         foreach(DxfVertex3D vertex in entity.ApproximationPoints)
-          writer.WriteOwnedHandle(vertex);
+          writer.WriteHardOwnershipReference(vertex);
       }
-      writer.WriteOwnedHandle(entity.SeqEnd);
+      writer.WriteHardOwnershipReference(entity.SeqEnd);
       WriteObjectRecord(entity);
       WriteSplineVertices(entity);
     }

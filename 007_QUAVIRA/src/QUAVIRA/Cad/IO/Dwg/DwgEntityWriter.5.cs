@@ -99,9 +99,9 @@ namespace QUAVIRA.Cad.IO.Dwg {
 			writer.WriteRawDouble(entity.Size.Y);
 			writer.WriteBitShort((short)entity.ImageDisplayFlags);
 			writer.WriteBit(entity.ClippingEnabled);
-			writer.WriteRawByte(entity.Brightness);
-			writer.WriteRawByte(entity.Contrast);
-			writer.WriteRawByte(entity.Fade);
+			writer.WriteByte(entity.Brightness);
+			writer.WriteByte(entity.Contrast);
+			writer.WriteByte(entity.Fade);
 			// The clip-inside bit exists only for versions after AC1021; older files have no such
 			// field.
 			if (version > DxfVersion.AC1021)
@@ -122,9 +122,9 @@ namespace QUAVIRA.Cad.IO.Dwg {
 					writer.WriteRawPoint2D(entity.BoundaryVertices[i]);
 			}
 
-			writer.WriteHardPointer(entity.ImageDef);
+			writer.WriteHardPointerReference(entity.ImageDef);
 			// The reactor owner handle is always written as null.
-			writer.WriteHardOwner(null); // Image def. reactor.
+			writer.WriteHardOwnershipReference(null); // Image def. reactor.
 
 			WriteObjectRecord(entity);
 		}
@@ -140,9 +140,9 @@ namespace QUAVIRA.Cad.IO.Dwg {
 			writer.WriteRawDouble(entity.Size.Y);
 			writer.WriteBitShort((short)entity.ImageDisplayFlags);
 			writer.WriteBit(entity.ClippingEnabled);
-			writer.WriteRawByte(entity.Brightness);
-			writer.WriteRawByte(entity.Contrast);
-			writer.WriteRawByte(entity.Fade);
+			writer.WriteByte(entity.Brightness);
+			writer.WriteByte(entity.Contrast);
+			writer.WriteByte(entity.Fade);
 			if (version > DxfVersion.AC1021)
 				writer.WriteBit(entity.ClipMode == ClipMode.Inside);
 			// Same clip-type rule as for images: more than two boundary vertices give a polygon,
@@ -160,8 +160,8 @@ namespace QUAVIRA.Cad.IO.Dwg {
 					writer.WriteRawPoint2D(entity.BoundaryVertices[i]);
 			}
 
-			writer.WriteHardPointer(entity.ImageDef);
-			writer.WriteHardOwner(null); // Image def. reactor.
+			writer.WriteHardPointerReference(entity.ImageDef);
+			writer.WriteHardOwnershipReference(null); // Image def. reactor.
 
 			WriteObjectRecord(entity);
 		}
@@ -182,14 +182,14 @@ namespace QUAVIRA.Cad.IO.Dwg {
 			writer.WriteBitLong(BitConverter.ToInt32(guidBytes, 0));
 			writer.WriteBitShort(BitConverter.ToInt16(guidBytes, 4));
 			writer.WriteBitShort(BitConverter.ToInt16(guidBytes, 6));
-			writer.WriteRawByte(guidBytes[8]);
-			writer.WriteRawByte(guidBytes[9]);
-			writer.WriteRawByte(guidBytes[10]);
-			writer.WriteRawByte(guidBytes[11]);
-			writer.WriteRawByte(guidBytes[12]);
-			writer.WriteRawByte(guidBytes[13]);
-			writer.WriteRawByte(guidBytes[14]);
-			writer.WriteRawByte(guidBytes[15]);
+			writer.WriteByte(guidBytes[8]);
+			writer.WriteByte(guidBytes[9]);
+			writer.WriteByte(guidBytes[10]);
+			writer.WriteByte(guidBytes[11]);
+			writer.WriteByte(guidBytes[12]);
+			writer.WriteByte(guidBytes[13]);
+			writer.WriteByte(guidBytes[14]);
+			writer.WriteByte(guidBytes[15]);
 		}
 
 		internal void WriteModelerGeometry(DxfModelerGeometry entity) {
@@ -219,9 +219,9 @@ namespace QUAVIRA.Cad.IO.Dwg {
 					case 2:
 						// The SAB stream is preceded by the fixed header bytes held in
 						// DxfModelerGeometry.sabText.
-						writer.WriteRawBytes(DxfModelerGeometry.sabText);
+						writer.WriteBytes(DxfModelerGeometry.sabText);
 						byte[] sabStream = entity.SabStream.ToArray();
-						writer.WriteRawBytes(sabStream);
+						writer.WriteBytes(sabStream);
 						break;
 				}
 			}
@@ -334,7 +334,7 @@ namespace QUAVIRA.Cad.IO.Dwg {
 			writer.WriteBitDouble(entity.Thickness);
 			writer.WriteBitShort((short)entity.ShapeIndex.Value);
 			writer.WriteVector3D(entity.ZAxis);
-			writer.WriteHardPointer(entity.TextStyle);
+			writer.WriteHardPointerReference(entity.TextStyle);
 
 			WriteObjectRecord(entity);
 		}
@@ -358,7 +358,7 @@ namespace QUAVIRA.Cad.IO.Dwg {
 			Point3D p3 = entity.Points[3];
 			writer.WriteRawDouble(p3.X);
 			writer.WriteRawDouble(p3.Y);
-			writer.WriteBitExtrusion(entity.ZAxis);
+			writer.WriteVector3DDefault(entity.ZAxis);
 			WriteObjectRecord(entity);
 		}
 
@@ -373,8 +373,8 @@ namespace QUAVIRA.Cad.IO.Dwg {
 			// After AC1021 the table is stored as table content with break data; older versions
 			// use the flat per-cell layout in the else branch.
 			if (version > DxfVersion.AC1021) {
-				writer.WriteRawByte(entity.Version);
-				writer.WriteSoftPointer(null);
+				writer.WriteByte(entity.Version);
+				writer.WriteSoftPointerReference(null);
 				writer.WriteBitLong(entity.UniqueId);
 				// After AC1024 a full override flag word is written; from AC1022 to AC1024 only
 				// the title-suppressed bit is written.
@@ -409,7 +409,7 @@ namespace QUAVIRA.Cad.IO.Dwg {
 			} else {
 				TableEntity briefTable = entity.DeprecatedBriefData;
 				writer.WriteBitShort((short)briefTable.Flags);
-				writer.WriteHardPointer(briefTable.TableStyle);
+				writer.WriteHardPointerReference(briefTable.TableStyle);
 				writer.WriteBitVector3D(briefTable.HorizontalDirection);
 				writer.WriteBitLong(briefTable.ColumnCount);
 				writer.WriteBitLong(briefTable.RowCount);
@@ -433,7 +433,7 @@ namespace QUAVIRA.Cad.IO.Dwg {
 
 		private void WriteTableContent(DxfTableContent content) {
 			WriteFormattedTableData(content);
-			writer.WriteHardPointer(content.TableStyle);
+			writer.WriteHardPointerReference(content.TableStyle);
 		}
 
 		private void WriteFormattedTableData(DxfFormattedTableData tableData) {
@@ -455,7 +455,7 @@ namespace QUAVIRA.Cad.IO.Dwg {
 
 			writer.WriteBitLong(tableData.Columns.Count);
 			foreach (DxfTableColumn column in tableData.Columns) {
-				writer.WriteVariableText(column.Name);
+				writer.WriteString(column.Name);
 				writer.WriteBitLong(column.CustomData);
 				writer.WriteBitLong(column.CustomDataCollection.Count);
 				foreach (DxfTableCustomData customData in column.CustomDataCollection)
@@ -485,7 +485,7 @@ namespace QUAVIRA.Cad.IO.Dwg {
 
 		private void WriteTableCell(DxfTableCell cell) {
 			writer.WriteBitLong((int)cell.StateFlags);
-			writer.WriteVariableText(cell.ToolTip);
+			writer.WriteString(cell.ToolTip);
 			writer.WriteBitLong(cell.CustomData);
 			writer.WriteBitLong(cell.CustomDataCollection.Count);
 			foreach (DxfTableCustomData customData in cell.CustomDataCollection)
@@ -516,17 +516,17 @@ namespace QUAVIRA.Cad.IO.Dwg {
 					WriteValue(content.Value);
 					break;
 				case TableCellContentType.Field:
-					writer.WriteHardPointer(null);
+					writer.WriteHardPointerReference(null);
 					break;
 				case TableCellContentType.Block:
-					writer.WriteHardPointer(content.ValueObject);
+					writer.WriteHardPointerReference(content.ValueObject);
 					break;
 			}
 			writer.WriteBitLong(content.Attributes.Count);
 			int counter = 0;
 			foreach (DxfTableAttribute attribute in content.Attributes) {
-				writer.WriteSoftPointer(attribute.AttributeDefinition);
-				writer.WriteVariableText(attribute.Value);
+				writer.WriteSoftPointerReference(attribute.AttributeDefinition);
+				writer.WriteString(attribute.Value);
 				// Each attribute gets its position in the list as its edit-time index, so the
 				// indices run 0, 1, 2 and so on.
 				writer.WriteBitLong(counter); // Text string index during edit.
@@ -538,7 +538,7 @@ namespace QUAVIRA.Cad.IO.Dwg {
 		}
 
 		private void WriteTableCustomData(DxfTableCustomData customData) {
-			writer.WriteVariableText(customData.Name);
+			writer.WriteString(customData.Name);
 			WriteValue(customData.Value);
 		}
 
@@ -575,7 +575,7 @@ namespace QUAVIRA.Cad.IO.Dwg {
 						WritePoint3D((Point3D?)value.Value);
 						break;
 					case ValueDataType.ObjectHandle:
-						writer.WriteSoftPointer((DxfHandledObject)value.Value);
+						writer.WriteSoftPointerReference((DxfHandledObject)value.Value);
 						break;
 					case ValueDataType.None:
 						writer.WriteBitLong(0);
@@ -584,8 +584,8 @@ namespace QUAVIRA.Cad.IO.Dwg {
 			}
 			if (version > DxfVersion.AC1018) {
 				writer.WriteBitLong((int)value.Format.UnitType);
-				writer.WriteVariableText(value.Format.FormatString);
-				writer.WriteVariableText(value.GetValueString(null));
+				writer.WriteString(value.Format.FormatString);
+				writer.WriteString(value.GetValueString(null));
 			}
 		}
 
@@ -602,15 +602,15 @@ namespace QUAVIRA.Cad.IO.Dwg {
 				// UTF-16LE string. Length includes trailing 0 (2 bytes).
 				byte[] bytes = System.Text.Encoding.Unicode.GetBytes(s);
 				writer.WriteBitLong(bytes.Length + 2);
-				writer.WriteRawBytes(bytes);
-				writer.WriteRawByte(0);
-				writer.WriteRawByte(0);
+				writer.WriteBytes(bytes);
+				writer.WriteByte(0);
+				writer.WriteByte(0);
 			}
 			else {
-				byte[] bytes = writer.MixedStringEncoding.GetBytes(s);
+				byte[] bytes = writer.Encoding.GetBytes(s);
 				writer.WriteBitLong(bytes.Length + 1);
-				writer.WriteRawBytes(bytes);
-				writer.WriteRawByte(0);
+				writer.WriteBytes(bytes);
+				writer.WriteByte(0);
 			}
 		}
 
@@ -641,7 +641,7 @@ namespace QUAVIRA.Cad.IO.Dwg {
 						bytes[i] = (byte)((ms >> 56 - (i << 3)) & 0xFF);
 				}
 				writer.WriteBitLong(bytes.Length);
-				writer.WriteRawBytes(bytes);
+				writer.WriteBytes(bytes);
 			}
 			else
 				writer.WriteBitLong(0);
@@ -668,8 +668,8 @@ namespace QUAVIRA.Cad.IO.Dwg {
 		}
 
 		private void WriteLinkedData(DxfLinkedData linkData) {
-			writer.WriteVariableText(linkData.Name);
-			writer.WriteVariableText(linkData.Description);
+			writer.WriteString(linkData.Name);
+			writer.WriteString(linkData.Description);
 		}
 
 		#endregion

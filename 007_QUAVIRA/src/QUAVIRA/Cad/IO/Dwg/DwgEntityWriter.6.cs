@@ -114,11 +114,11 @@ namespace QUAVIRA.Cad.IO.Dwg
             if (table.DataCellOverrides.Alignment != null)
                 writer.WriteBitShort((Int16)table.DataCellOverrides.Alignment.Value);
             if (table.TitleCellOverrides.TextStyle != null)
-                writer.WriteHardPointer(table.TitleCellOverrides.TextStyle);
+                writer.WriteHardPointerReference(table.TitleCellOverrides.TextStyle);
             if (table.HeaderCellOverrides.TextStyle != null)
-                writer.WriteHardPointer(table.HeaderCellOverrides.TextStyle);
+                writer.WriteHardPointerReference(table.HeaderCellOverrides.TextStyle);
             if (table.DataCellOverrides.TextStyle != null)
-                writer.WriteHardPointer(table.DataCellOverrides.TextStyle);
+                writer.WriteHardPointerReference(table.DataCellOverrides.TextStyle);
             if (table.TitleCellOverrides.TextHeight != null)
                 writer.WriteBitDouble((Double)table.TitleCellOverrides.TextHeight);
             if (table.HeaderCellOverrides.TextHeight != null)
@@ -143,7 +143,7 @@ namespace QUAVIRA.Cad.IO.Dwg
         {
             writer.WriteBitLong((Int32)(valueFormat.DataType));
             writer.WriteBitLong((Int32)(valueFormat.UnitType));
-            writer.WriteVariableText(valueFormat.FormatString);
+            writer.WriteString(valueFormat.FormatString);
         }
 
         /// <summary>
@@ -281,18 +281,18 @@ namespace QUAVIRA.Cad.IO.Dwg
             // and optional attribute values.
             if (cell.Source == CellKind.Text)
             {
-                writer.WriteHardPointer(cell.ContentReference);
+                writer.WriteHardPointerReference(cell.ContentReference);
                 // Before Dxf21 the formatted text is stored inline here. From Dxf21 on it is
                 // written by WriteCellValue instead, so the two paths never both write it.
                 if (version < DxfVersion.Dxf21)
                 {
                     DxfTableCellStyle cellStyle = table.GetCellStyle(row, column);
-                    writer.WriteVariableText(cell.Value.GetValueString(cellStyle.ValueFormat));
+                    writer.WriteString(cell.Value.GetValueString(cellStyle.ValueFormat));
                 }
             }
             else
             {
-                writer.WriteHardPointer(cell.ContentReference);
+                writer.WriteHardPointerReference(cell.ContentReference);
                 writer.WriteBitDouble(cell.Scale);
                 writer.WriteBit(cell.HasAttributes);
                 if (cell.HasAttributes)
@@ -304,9 +304,9 @@ namespace QUAVIRA.Cad.IO.Dwg
                     Int16 index = 0;
                     foreach (DxfTableAttribute attribute in cell.Attributes)
                     {
-                        writer.WriteSoftPointer(attribute.AttributeDefinition);
+                        writer.WriteSoftPointerReference(attribute.AttributeDefinition);
                         writer.WriteBitShort(index);
-                        writer.WriteVariableText(attribute.Value);
+                        writer.WriteString(attribute.Value);
                         index++;
                     }
                 }
@@ -329,7 +329,7 @@ namespace QUAVIRA.Cad.IO.Dwg
                 if (cell.ContentColor != null)
                     writer.WriteColor(cell.ContentColor.Value);
                 if (cell.TextStyle != null)
-                    writer.WriteHardPointer(cell.TextStyle);
+                    writer.WriteHardPointerReference(cell.TextStyle);
                 if (cell.TextHeight != null)
                     writer.WriteBitDouble((Double)cell.TextHeight);
                 // A border's overrides are written only when that border's flag is non-zero.
@@ -461,7 +461,7 @@ namespace QUAVIRA.Cad.IO.Dwg
                         break;
                     }
                     case ValueDataType.ObjectHandle:
-                        writer.WriteSoftPointer((DxfHandledObject)(cell.Value.Value));
+                        writer.WriteSoftPointerReference((DxfHandledObject)(cell.Value.Value));
                         break;
                     case ValueDataType.None:
                         writer.WriteBitLong(Convert.ToInt32(cell.Value.Value));
@@ -475,9 +475,9 @@ namespace QUAVIRA.Cad.IO.Dwg
             if (version > DxfVersion.Dxf18)
             {
                 writer.WriteBitLong((Int32)(cell.Value.Format.UnitType));
-                writer.WriteVariableText(cell.Value.Format.FormatString);
+                writer.WriteString(cell.Value.Format.FormatString);
                 DxfTableCellStyle cellStyle = table.GetCellStyle(row, column);
-                writer.WriteVariableText(cell.Value.GetValueString(cellStyle.ValueFormat));
+                writer.WriteString(cell.Value.GetValueString(cellStyle.ValueFormat));
             }
         }
 
@@ -533,7 +533,7 @@ namespace QUAVIRA.Cad.IO.Dwg
                 writer.WriteBitDouble(text.Rotation);
                 writer.WriteBitDouble(text.Height);
                 writer.WriteBitDouble(text.WidthFactor);
-                writer.WriteVariableText(text.Text);
+                writer.WriteString(text.Text);
                 writer.WriteBitShort((Int16)(text.TextGenerationFlags));
                 writer.WriteBitShort((Int16)(text.HorizontalAlignment));
                 writer.WriteBitShort((Int16)(text.VerticalAlignment));
@@ -577,8 +577,8 @@ namespace QUAVIRA.Cad.IO.Dwg
                         writer.WriteBitDoubleWithDefault(text.AlignmentPoint2.Value.Y, text.AlignmentPoint1.Y);
                     }
                 }
-                writer.WriteExtrusion(text.ZAxis);
-                writer.WriteThickness(text.Thickness);
+                writer.WriteVector3DDefault(text.ZAxis);
+                writer.WriteBitThickness(text.Thickness);
                 if (text.ObliqueAngle != 0.0)
                     writer.WriteRawDouble(text.ObliqueAngle);
                 if (text.Rotation != 0.0)
@@ -589,7 +589,7 @@ namespace QUAVIRA.Cad.IO.Dwg
                 // From Dxf21 on the text moves to WriteTextContent, after the geometry. The text
                 // must be written exactly once per version.
                 if (version < DxfVersion.Dxf21)
-                    writer.WriteVariableText(text.Text);
+                    writer.WriteString(text.Text);
                 if (text.TextGenerationFlags != 0)
                     writer.WriteBitShort((Int16)(text.TextGenerationFlags));
                 if (text.HorizontalAlignment != 0)
@@ -603,13 +603,13 @@ namespace QUAVIRA.Cad.IO.Dwg
         {
             if (version >= DxfVersion.Dxf21)
             {
-                writer.WriteVariableText(text.Text);
+                writer.WriteString(text.Text);
             }
         }
 
         void WriteTextStyle(DxfText text)
         {
-            writer.WriteHardPointer(text.Style);
+            writer.WriteHardPointerReference(text.Style);
         }
 
         public void Visit(DxfTolerance tolerance)
@@ -623,14 +623,14 @@ namespace QUAVIRA.Cad.IO.Dwg
                 writer.WriteBitDouble(0.0);
                 writer.WriteBitDouble(0.0);
             }
-            writer.WritePoint3D(tolerance.InsertionPoint);
+            writer.WriteBitPoint3D(tolerance.InsertionPoint);
             writer.WriteVector3D(tolerance.XAxis);
             writer.WriteVector3D(tolerance.ZAxis);
             if (version < DxfVersion.Dxf21)
-                writer.WriteVariableText(tolerance.Text);
+                writer.WriteString(tolerance.Text);
             else
-                writer.WriteVariableText(tolerance.Text);
-            writer.WriteHardPointer(tolerance.DimensionStyle);
+                writer.WriteString(tolerance.Text);
+            writer.WriteHardPointerReference(tolerance.DimensionStyle);
             WriteObjectRecord(tolerance);
         }
 
@@ -654,12 +654,12 @@ namespace QUAVIRA.Cad.IO.Dwg
         public void Visit(DxfViewport viewport)
         {
             WriteEntity(viewport, false);
-            writer.WritePoint3D(viewport.Center);
+            writer.WriteBitPoint3D(viewport.Center);
             writer.WriteBitDouble(viewport.Size.X);
             writer.WriteBitDouble(viewport.Size.Y);
             if (version >= DxfVersion.Dxf15)
             {
-                writer.WritePoint3D(viewport.Target);
+                writer.WriteBitPoint3D(viewport.Target);
                 writer.WriteVector3D(viewport.Direction);
                 writer.WriteBitDouble(viewport.TwistAngle);
                 writer.WriteBitDouble(viewport.ViewHeight);
@@ -683,11 +683,11 @@ namespace QUAVIRA.Cad.IO.Dwg
                 writer.WriteBitLong((Int32)(viewport.StatusFlags));
                 // Before Dxf21 an empty string is written at this position.
                 if (version < DxfVersion.Dxf21)
-                    writer.WriteVariableText(System.String.Empty);
+                    writer.WriteString(System.String.Empty);
                 writer.WriteByte((Byte)(viewport.RenderMode));
                 writer.WriteBit(viewport.DisplayUcsIcon);
                 writer.WriteBit(viewport.UcsPerViewport);
-                writer.WritePoint3D(viewport.Ucs.Origin);
+                writer.WriteBitPoint3D(viewport.Ucs.Origin);
                 writer.WriteVector3D(viewport.Ucs.XAxis);
                 writer.WriteVector3D(viewport.Ucs.YAxis);
                 writer.WriteBitDouble(viewport.Ucs.Elevation);
@@ -701,18 +701,18 @@ namespace QUAVIRA.Cad.IO.Dwg
                 writer.WriteByte((Byte)(viewport.DefaultLightingType));
                 writer.WriteBitDouble(viewport.Brightness);
                 writer.WriteBitDouble(viewport.Constrast);
-                writer.WriteTrueColor(viewport.AmbientLightColor);
+                writer.WriteCmColor(viewport.AmbientLightColor);
             }
             if (version >= DxfVersion.Dxf21)
-                writer.WriteVariableText(System.String.Empty);
+                writer.WriteString(System.String.Empty);
             // For Dxf12 to Dxf14 the viewport entity header is written only when the owner is the
             // paper space block; any other owner gets a null pointer.
             if (version >= DxfVersion.Dxf12 && version <= DxfVersion.Dxf14)
             {
                 if (object.ReferenceEquals(viewport.OwnerObjectSoftReference, model.PaperSpaceBlock))
-                    writer.WriteHardPointer(viewport.ViewportEntityHeader);
+                    writer.WriteHardPointerReference(viewport.ViewportEntityHeader);
                 else
-                    writer.WriteHardPointer(null);
+                    writer.WriteHardPointerReference(null);
             }
             if (version >= DxfVersion.Dxf15)
             {
@@ -720,18 +720,18 @@ namespace QUAVIRA.Cad.IO.Dwg
                 {
                     // From Dxf18 on, frozen layers are soft pointers; Dxf15 uses hard pointers.
                     if (version >= DxfVersion.Dxf18)
-                        writer.WriteSoftPointer(layer);
+                        writer.WriteSoftPointerReference(layer);
                     else
-                        writer.WriteHardPointer(layer);
+                        writer.WriteHardPointerReference(layer);
                 }
-                writer.WriteHardPointer(viewport.ClippingBoundaryEntity);
+                writer.WriteHardPointerReference(viewport.ClippingBoundaryEntity);
             }
             if (version <= DxfVersion.Dxf15)
             {
                 if (object.ReferenceEquals(viewport.OwnerObjectSoftReference, model.PaperSpaceBlock))
-                    writer.WriteHardPointer(viewport.ViewportEntityHeader);
+                    writer.WriteHardPointerReference(viewport.ViewportEntityHeader);
                 else
-                    writer.WriteHardPointer(null);
+                    writer.WriteHardPointerReference(null);
             }
             if (version >= DxfVersion.Dxf15)
             {
@@ -739,22 +739,22 @@ namespace QUAVIRA.Cad.IO.Dwg
                 // second slot otherwise, with a null in the other slot.
                 if ((UInt16)(viewport.UcsOrthographicType) == 0)
                 {
-                    writer.WriteHardPointer(viewport.Ucs);
-                    writer.WriteHardPointer(null);
+                    writer.WriteHardPointerReference(viewport.Ucs);
+                    writer.WriteHardPointerReference(null);
                 }
                 else
                 {
-                    writer.WriteHardPointer(null);
-                    writer.WriteHardPointer(viewport.Ucs);
+                    writer.WriteHardPointerReference(null);
+                    writer.WriteHardPointerReference(viewport.Ucs);
                 }
             }
             // Dxf21 adds four handles; the two soft pointers are always null here.
             if (version >= DxfVersion.Dxf21)
             {
-                writer.WriteSoftPointer(null);
-                writer.WriteHardPointer(viewport.VisualStyle);
-                writer.WriteSoftPointer(null);
-                writer.WriteHardOwner(viewport.Sun);
+                writer.WriteSoftPointerReference(null);
+                writer.WriteHardPointerReference(viewport.VisualStyle);
+                writer.WriteSoftPointerReference(null);
+                writer.WriteHardOwnershipReference(viewport.Sun);
             }
             WriteObjectRecord(viewport);
         }
@@ -772,7 +772,7 @@ namespace QUAVIRA.Cad.IO.Dwg
             // A construction line is a start point and a direction with no length, so it needs no
             // other fields.
             WriteEntity(xline, false);
-            writer.WritePoint3D(xline.StartPoint);
+            writer.WriteBitPoint3D(xline.StartPoint);
             writer.WriteVector3D(xline.Direction);
             WriteObjectRecord(xline);
         }

@@ -28,15 +28,15 @@ internal partial class DwgEntityWriter : IEntityVisitor, IObjectVisitor, DxfHatc
 		ledw.WriteRawPoint3D(ole.LowerLeft);
 		ledw.WriteRawShort(ole.HimetricWidth);
 		ledw.WriteRawShort(ole.HimetricHeight);
-		ledw.WriteRawLong(0);
-		ledw.WriteRawLong(ole.OleItemVersion);
-		ledw.WriteRawLong(ole.ItemId);
-		ledw.WriteRawLong((int)ole.AdviseType);
+		ledw.WriteRawInt32(0);
+		ledw.WriteRawInt32(ole.OleItemVersion);
+		ledw.WriteRawInt32(ole.ItemId);
+		ledw.WriteRawInt32((int)ole.AdviseType);
 		ledw.WriteRawShort(ole.Moniker ? ((short)1) : ((short)0));
-		ledw.WriteRawLong((int)ole.DrawAspect);
+		ledw.WriteRawInt32((int)ole.DrawAspect);
 		// A null OleData is written as a zero length with no payload bytes.
 		int num = ((ole.OleData != null) ? ole.OleData.Length : 0);
-		ledw.WriteRawLong(num);
+		ledw.WriteRawInt32(num);
 		if (num != 0)
 		{
 			ledw.WriteBytes(ole.OleData);

@@ -16,48 +16,48 @@ namespace QUAVIRA.Cad.IO.Dwg
 		private void WritePlotSettings(DxfPlotSettings a_object)
 		{
 			a_object.WriteReferences(this, false);
-			writer.WriteTV(a_object.PageSetupName);
-			writer.WriteTV(a_object.PlotConfigurationFile);
-			writer.WriteBS((short) a_object.PlotLayoutFlags);
-			writer.WriteBD(a_object.UnprintableMarginLeft);
-			writer.WriteBD(a_object.UnprintableMarginBottom);
-			writer.WriteBD(a_object.UnprintableMarginRight);
-			writer.WriteBD(a_object.UnprintableMarginTop);
-			writer.WriteBD(a_object.PlotPaperSize.X);
-			writer.WriteBD(a_object.PlotPaperSize.Y);
-			writer.WriteTV(a_object.PaperSizeName);
-			writer.WriteRPoint(a_object.PlotOrigin);
-			writer.WriteBS((short) a_object.PlotPaperUnits);
-			writer.WriteBS((short) a_object.PlotRotation);
-			writer.WriteBS((short) a_object.PlotArea);
-			writer.WriteRPoint(a_object.PlotWindowArea.Corner1);
-			writer.WriteRPoint(a_object.PlotWindowArea.Corner2);
+			writer.WriteString(a_object.PageSetupName);
+			writer.WriteString(a_object.PlotConfigurationFile);
+			writer.WriteBitShort((short) a_object.PlotLayoutFlags);
+			writer.WriteBitDouble(a_object.UnprintableMarginLeft);
+			writer.WriteBitDouble(a_object.UnprintableMarginBottom);
+			writer.WriteBitDouble(a_object.UnprintableMarginRight);
+			writer.WriteBitDouble(a_object.UnprintableMarginTop);
+			writer.WriteBitDouble(a_object.PlotPaperSize.X);
+			writer.WriteBitDouble(a_object.PlotPaperSize.Y);
+			writer.WriteString(a_object.PaperSizeName);
+			writer.WriteRawPoint2D(a_object.PlotOrigin);
+			writer.WriteBitShort((short) a_object.PlotPaperUnits);
+			writer.WriteBitShort((short) a_object.PlotRotation);
+			writer.WriteBitShort((short) a_object.PlotArea);
+			writer.WriteRawPoint2D(a_object.PlotWindowArea.Corner1);
+			writer.WriteRawPoint2D(a_object.PlotWindowArea.Corner2);
 			// The plot view name is present only from Dxf12 through Dxf15.
 			if (version >= DxfVersion.Dxf12 &&
 			    version <= DxfVersion.Dxf15)
 			{
-				writer.WriteTV(a_object.PlotViewName);
+				writer.WriteString(a_object.PlotViewName);
 			}
 
-			writer.WriteBD(a_object.CustomPrintScaleNumerator);
-			writer.WriteBD(a_object.CustomPrintScaleDenominator);
-			writer.WriteTV(a_object.CurrentStyleSheet);
-			writer.WriteBS(a_object.StandardScaleType);
-			writer.WriteBD(a_object.StandardScaleFactor);
-			writer.WriteRPoint(a_object.PaperImageOrigin);
+			writer.WriteBitDouble(a_object.CustomPrintScaleNumerator);
+			writer.WriteBitDouble(a_object.CustomPrintScaleDenominator);
+			writer.WriteString(a_object.CurrentStyleSheet);
+			writer.WriteBitShort(a_object.StandardScaleType);
+			writer.WriteBitDouble(a_object.StandardScaleFactor);
+			writer.WriteRawPoint2D(a_object.PaperImageOrigin);
 			// The shade plot mode, resolution and custom DPI exist only from Dxf18 on.
 			if (version >= DxfVersion.Dxf18)
 			{
-				writer.WriteBS((short) a_object.ShadePlotMode);
-				writer.WriteBS((short) a_object.ShadePlotResolution);
-				writer.WriteBS(a_object.ShadePlotCustomDpi);
+				writer.WriteBitShort((short) a_object.ShadePlotMode);
+				writer.WriteBitShort((short) a_object.ShadePlotResolution);
+				writer.WriteBitShort(a_object.ShadePlotCustomDpi);
 			}
 
 			// These trailing pointers are written as null, only for the versions that have them.
 			if (version >= DxfVersion.Dxf18)
-				writer.WriteHardPointer(null);
+				writer.WriteHardPointerReference(null);
 			if (version >= DxfVersion.Dxf21)
-				writer.WriteSoftPointer(null);
+				writer.WriteSoftPointerReference(null);
 		}
 
 		#region IObjectVisitor Members
@@ -70,54 +70,54 @@ namespace QUAVIRA.Cad.IO.Dwg
 			// runs for any version.
 			if (version < DxfVersion.Dxf21)
 			{
-				writer.WriteTV(a_object.Name);
+				writer.WriteString(a_object.Name);
 			}
 
-			writer.WriteBL(a_object.TabOrder);
-			writer.WriteBS((short) a_object.Options);
-			writer.WritePoint(a_object.Ucs.Origin);
-			writer.Write2RD(a_object.Limits.Corner1);
-			writer.Write2RD(a_object.Limits.Corner2);
-			writer.WritePoint(a_object.InsertionBasePoint);
-			writer.WriteVector(a_object.Ucs.XAxis);
-			writer.WriteVector(a_object.Ucs.YAxis);
-			writer.WriteBD(a_object.Ucs.Elevation);
-			writer.WriteBS((short) a_object.UcsOrthographicType);
-			writer.WritePoint(a_object.MinExtents);
-			writer.WritePoint(a_object.MaxExtents);
+			writer.WriteBitLong(a_object.TabOrder);
+			writer.WriteBitShort((short) a_object.Options);
+			writer.WriteBitPoint3D(a_object.Ucs.Origin);
+			writer.WriteRawPoint2D(a_object.Limits.Corner1);
+			writer.WriteRawPoint2D(a_object.Limits.Corner2);
+			writer.WriteBitPoint3D(a_object.InsertionBasePoint);
+			writer.WriteBitVector3D(a_object.Ucs.XAxis);
+			writer.WriteBitVector3D(a_object.Ucs.YAxis);
+			writer.WriteBitDouble(a_object.Ucs.Elevation);
+			writer.WriteBitShort((short) a_object.UcsOrthographicType);
+			writer.WriteBitPoint3D(a_object.MinExtents);
+			writer.WriteBitPoint3D(a_object.MaxExtents);
 			if (version >= DxfVersion.Dxf18)
 			{
 				// This count must equal the number of viewport pointers written further down; both
 				// are gated on the same version so they stay in step.
-				writer.WriteBL(a_object.Viewports.Count);
+				writer.WriteBitLong(a_object.Viewports.Count);
 			}
 
 			if (version >= DxfVersion.Dxf21)
 			{
-				writer.WriteTV(a_object.Name);
+				writer.WriteString(a_object.Name);
 			}
 
-			writer.WriteSoftPointer(a_object.OwnerBlock);
-			writer.WriteSoftPointer(a_object.LastActiveViewport);
+			writer.WriteSoftPointerReference(a_object.OwnerBlock);
+			writer.WriteSoftPointerReference(a_object.LastActiveViewport);
 			// The two hard pointers form a fixed pair: with no orthographic type the UCS goes in
 			// the second slot and the first is null, otherwise the order is swapped. The reader
 			// tells them apart by position, so both pointers are always written.
 			if (a_object.UcsOrthographicType == OrthographicType.None)
 			{
-				writer.WriteHardPointer(null);
-				writer.WriteHardPointer(a_object.Ucs);
+				writer.WriteHardPointerReference(null);
+				writer.WriteHardPointerReference(a_object.Ucs);
 			}
 			else
 			{
-				writer.WriteHardPointer(a_object.Ucs);
-				writer.WriteHardPointer(null);
+				writer.WriteHardPointerReference(a_object.Ucs);
+				writer.WriteHardPointerReference(null);
 			}
 
 			if (version >= DxfVersion.Dxf18)
 			{
 				foreach (DxfViewport viewport in a_object.Viewports)
 				{
-					writer.WriteSoftPointer(viewport);
+					writer.WriteSoftPointerReference(viewport);
 				}
 			}
 
@@ -286,14 +286,14 @@ namespace QUAVIRA.Cad.IO.Dwg
 			}
 			// The count is taken after filtering, so it matches the pairs written below. Writing
 			// the raw list count would make the reader expect entries that were skipped.
-			writer.WriteBL(nonNullEntries.Count);
-			writer.WriteSoftPointer(a_table.OwnerBlock);
+			writer.WriteBitLong(nonNullEntries.Count);
+			writer.WriteSoftPointerReference(a_table.OwnerBlock);
 			foreach (DxfEntitySortWrapper wrapper in nonNullEntries)
 			{
 				// Each entry is the sort handle followed by a pointer to its entity, in that
 				// order.
 				writer.WriteHandle(null, wrapper.SortHandle);
-				writer.WriteSoftPointer(wrapper.Entity);
+				writer.WriteSoftPointerReference(wrapper.Entity);
 			}
 
 			WriteObjectRecord(a_table);
@@ -304,20 +304,20 @@ namespace QUAVIRA.Cad.IO.Dwg
 			a_object.WriteReferences(this, false);
 			// The point count is narrowed to a short, so more than 32767 boundary points would not
 			// round-trip.
-			writer.WriteBS((short) a_object.ClipBoundaryPoints.Count);
+			writer.WriteBitShort((short) a_object.ClipBoundaryPoints.Count);
 			for (int i = 0; i < a_object.ClipBoundaryPoints.Count; i++)
-				writer.Write2RD(a_object.ClipBoundaryPoints[i]);
-			writer.WriteVector(a_object.ClipBoundaryPlaneNormal);
-			writer.WritePoint(a_object.ClipBoundaryPlaneOrigin);
-			writer.WriteBS((short) (a_object.ClipBoundaryDisplayEnabled ? 1 : 0));
+				writer.WriteRawPoint2D(a_object.ClipBoundaryPoints[i]);
+			writer.WriteBitVector3D(a_object.ClipBoundaryPlaneNormal);
+			writer.WriteBitPoint3D(a_object.ClipBoundaryPlaneOrigin);
+			writer.WriteBitShort((short) (a_object.ClipBoundaryDisplayEnabled ? 1 : 0));
 			// Each clipping plane is a presence flag followed by its distance only when set, so
 			// the reader decides from the flag whether a double follows.
-			writer.WriteBS((short) (a_object.FrontClippingPlaneDistance.HasValue ? 1 : 0));
+			writer.WriteBitShort((short) (a_object.FrontClippingPlaneDistance.HasValue ? 1 : 0));
 			if (a_object.FrontClippingPlaneDistance.HasValue)
-				writer.WriteBD(a_object.FrontClippingPlaneDistance.Value);
-			writer.WriteBS((short) (a_object.BackClippingPlaneDistance.HasValue ? 1 : 0));
+				writer.WriteBitDouble(a_object.FrontClippingPlaneDistance.Value);
+			writer.WriteBitShort((short) (a_object.BackClippingPlaneDistance.HasValue ? 1 : 0));
 			if (a_object.BackClippingPlaneDistance.HasValue)
-				writer.WriteBD(a_object.BackClippingPlaneDistance.Value);
+				writer.WriteBitDouble(a_object.BackClippingPlaneDistance.Value);
 			// The inverse insertion transform must come before the boundary transform; both use
 			// the 3x4 layout of WriteTransform.
 			WriteTransform(a_object.InverseInsertionTransform);
@@ -339,7 +339,7 @@ namespace QUAVIRA.Cad.IO.Dwg
 		{
 			for (int row = 0; row < 3; row++)
 				for (int col = 0; col < 4; col++)
-					writer.WriteBD(a_matrix[row, col]);
+					writer.WriteBitDouble(a_matrix[row, col]);
 		}
 
 		public void Visit(DxfUnderlayDefinition.Dgn a_object)
@@ -444,52 +444,52 @@ namespace QUAVIRA.Cad.IO.Dwg
 		{
 			// The leading byte is the edge type code the reader switches on: 1 line, 2 arc, 3
 			// ellipse, 4 spline.
-			writer.WriteRC(1);
-			writer.Write2RD(a_edge.Start);
-			writer.Write2RD(a_edge.End);
+			writer.WriteByte(1);
+			writer.WriteRawPoint2D(a_edge.Start);
+			writer.WriteRawPoint2D(a_edge.End);
 		}
 
 		public void Visit(DxfHatch.BoundaryPath.ArcEdge a_edge)
 		{
-			writer.WriteRC(2);
-			writer.Write2RD(a_edge.Center);
-			writer.WriteBD(a_edge.Radius);
-			writer.WriteBD(a_edge.StartAngle);
-			writer.WriteBD(a_edge.EndAngle);
-			writer.WriteB(a_edge.CounterClockWise);
+			writer.WriteByte(2);
+			writer.WriteRawPoint2D(a_edge.Center);
+			writer.WriteBitDouble(a_edge.Radius);
+			writer.WriteBitDouble(a_edge.StartAngle);
+			writer.WriteBitDouble(a_edge.EndAngle);
+			writer.WriteBit(a_edge.CounterClockWise);
 		}
 
 		public void Visit(DxfHatch.BoundaryPath.EllipseEdge a_edge)
 		{
-			writer.WriteRC(3);
-			writer.Write2RD(a_edge.Center);
+			writer.WriteByte(3);
+			writer.WriteRawPoint2D(a_edge.Center);
 			// The major axis end point is written through WriteRD2, not Write2RD like the centre.
-			writer.WriteRD2(a_edge.MajorAxisEndPoint);
-			writer.WriteBD(a_edge.MinorToMajorRatio);
-			writer.WriteBD(a_edge.StartAngle);
-			writer.WriteBD(a_edge.EndAngle);
-			writer.WriteB(a_edge.CounterClockWise);
+			writer.WriteRawPoint2D(a_edge.MajorAxisEndPoint);
+			writer.WriteBitDouble(a_edge.MinorToMajorRatio);
+			writer.WriteBitDouble(a_edge.StartAngle);
+			writer.WriteBitDouble(a_edge.EndAngle);
+			writer.WriteBit(a_edge.CounterClockWise);
 		}
 
 		public void Visit(DxfHatch.BoundaryPath.SplineEdge a_edge)
 		{
-			writer.WriteRC(4);
-			writer.WriteBL(a_edge.Degree);
-			writer.WriteB(a_edge.Rational);
-			writer.WriteB(a_edge.Periodic);
+			writer.WriteByte(4);
+			writer.WriteBitLong(a_edge.Degree);
+			writer.WriteBit(a_edge.Rational);
+			writer.WriteBit(a_edge.Periodic);
 			// Both counts come before the knot and control point arrays, so the reader can size
 			// them first.
-			writer.WriteBL(a_edge.Knots.Count);
-			writer.WriteBL(a_edge.ControlPoints.Count);
+			writer.WriteBitLong(a_edge.Knots.Count);
+			writer.WriteBitLong(a_edge.ControlPoints.Count);
 			for (int i = 0; i < a_edge.Knots.Count; i++)
-				writer.WriteBD(a_edge.Knots[i]);
+				writer.WriteBitDouble(a_edge.Knots[i]);
 			// With a rational spline each control point is followed directly by its weight, so
 			// Weights needs at least as many entries as ControlPoints.
 			for (int i = 0; i < a_edge.ControlPoints.Count; i++)
 			{
-				writer.Write2RD(a_edge.ControlPoints[i]);
+				writer.WriteRawPoint2D(a_edge.ControlPoints[i]);
 				if (a_edge.Rational)
-					writer.WriteBD(a_edge.Weights[i]);
+					writer.WriteBitDouble(a_edge.Weights[i]);
 			}
 
 			// Fit point data is written only for versions after Dxf21. A missing fit data object
@@ -498,17 +498,17 @@ namespace QUAVIRA.Cad.IO.Dwg
 			{
 				if (a_edge.FitPointData == null)
 				{
-					writer.WriteBL(0);
+					writer.WriteBitLong(0);
 				}
 				else
 				{
-					writer.WriteBL(a_edge.FitPointData.FitPoints.Count);
+					writer.WriteBitLong(a_edge.FitPointData.FitPoints.Count);
 					if (a_edge.FitPointData != null && a_edge.FitPointData.FitPoints.Count > 0)
 					{
 						foreach (Point2D point in a_edge.FitPointData.FitPoints)
-							writer.Write2RD(point);
-						writer.WriteRD2(a_edge.FitPointData.StartTangent);
-						writer.WriteRD2(a_edge.FitPointData.EndTangent);
+							writer.WriteRawPoint2D(point);
+						writer.WriteRawPoint2D(a_edge.FitPointData.StartTangent);
+						writer.WriteRawPoint2D(a_edge.FitPointData.EndTangent);
 					}
 				}
 			}
@@ -521,25 +521,25 @@ namespace QUAVIRA.Cad.IO.Dwg
 		private void WriteSinglePointParameter(DxfBlockSinglePointParameter a_parameter)
 		{
 			WriteBlockParameter(a_parameter);
-			writer.WritePoint(a_parameter.BasePoint);
+			writer.WriteBitPoint3D(a_parameter.BasePoint);
 			WritePropertyInfo(a_parameter.FirstProperty);
 			WritePropertyInfo(a_parameter.SecondProperty);
-			writer.WriteBL(a_parameter.GripId.Id);
+			writer.WriteBitLong(a_parameter.GripId.Id);
 		}
 
 		internal void WriteTwoPointsParameter(DxfBlockTwoPointsParameter a_parameter)
 		{
 			WriteBlockParameter(a_parameter);
 			DxfBlockTwoPointsParameter param = a_parameter;
-			writer.WritePoint(param.FirstPoint);
-			writer.WritePoint(param.SecondPoint);
+			writer.WriteBitPoint3D(param.FirstPoint);
+			writer.WriteBitPoint3D(param.SecondPoint);
 			// A two point parameter always carries exactly four property infos and four grip ids,
 			// so both arrays need at least four elements.
 			for (int i = 0; i < 4; i++)
 				WritePropertyInfo(param.Properties[i]);
 			for (int i = 0; i < 4; i++)
-				writer.WriteBL(param.GripIds[i].Id);
-			writer.WriteBS((short) param.BasePoint);
+				writer.WriteBitLong(param.GripIds[i].Id);
+			writer.WriteBitShort((short) param.BasePoint);
 		}
 
 		private void WritePropertyInfo(DxfBlockParameterPropertyInfo a_property)
@@ -547,15 +547,15 @@ namespace QUAVIRA.Cad.IO.Dwg
 			// The count is capped to a short here, so more than 32767 connection points would not
 			// round-trip.
 			int size = DynamicBlockHelpers.CountConnectionPoints(a_property.ConnectionPoints);
-			writer.WriteBS((short) size);
+			writer.WriteBitShort((short) size);
 			for (int i = 0; i < size; ++i)
 				WriteConnectionPoint(a_property.ConnectionPoints[i]);
 		}
 
 		private void WriteConnectionPoint(DxfConnectionPoint a_connectionPoint)
 		{
-			writer.WriteBL(a_connectionPoint.ConnectionPointId.Id);
-			writer.WriteTV(a_connectionPoint.ConnectionString);
+			writer.WriteBitLong(a_connectionPoint.ConnectionPointId.Id);
+			writer.WriteString(a_connectionPoint.ConnectionString);
 		}
 
 		/// <summary>
@@ -565,48 +565,48 @@ namespace QUAVIRA.Cad.IO.Dwg
 		private void WriteBlockElement(DxfBlockElement a_element)
 		{
 			WriteEvalGraphExpression(a_element);
-			writer.WriteTV(a_element.Name);
-			writer.WriteBL(a_element.VersionMajor);
-			writer.WriteBL(a_element.VersionMinor);
-			writer.WriteBL(a_element.UnknownField);
+			writer.WriteString(a_element.Name);
+			writer.WriteBitLong(a_element.VersionMajor);
+			writer.WriteBitLong(a_element.VersionMinor);
+			writer.WriteBitLong(a_element.UnknownField);
 		}
 
 		private void WriteBlockParameter(DxfBlockParameter a_parameter)
 		{
 			WriteBlockElement(a_parameter);
-			writer.WriteB(a_parameter.ShowProperties);
-			writer.WriteB(a_parameter.ChainActions);
+			writer.WriteBit(a_parameter.ShowProperties);
+			writer.WriteBit(a_parameter.ChainActions);
 		}
 
 		private void WriteBlockAction(DxfBlockAction a_action)
 		{
 			WriteBlockElement(a_action);
-			writer.WritePoint(a_action.Position);
+			writer.WriteBitPoint3D(a_action.Position);
 
 			// Counts come from the helper rather than from the list, and the same count bounds the
 			// loop, so the written count and the number of entries always agree.
 			int count = DynamicBlockHelpers.CountHandledObjectList(a_action.AttachedEntities);
-			writer.WriteBL(count);
+			writer.WriteBitLong(count);
 			for (int i = 0; i < count; i++)
-				writer.WriteHandle(ReferenceType.None, (IDxfHandledObject) a_action.AttachedEntities[i]);
+				writer.WriteHandleReference(ReferenceType.None, (IDxfHandledObject) a_action.AttachedEntities[i]);
 
 			count = DynamicBlockHelpers.CountGraphNodeIds(a_action.AttachedElements);
-			writer.WriteBL(count);
+			writer.WriteBitLong(count);
 			for (int i = 0; i < count; i++)
-				writer.WriteBL(a_action.AttachedElements[i].Id);
+				writer.WriteBitLong(a_action.AttachedElements[i].Id);
 		}
 
 		private void WriteBasePointAction(DxfBlockBasePointAction a_action)
 		{
 			WriteBlockAction(a_action);
-			writer.WritePoint(a_action.BasePoint);
+			writer.WriteBitPoint3D(a_action.BasePoint);
 			// Both connection slots are written unconditionally, so Connections needs at least two
 			// entries.
 			WriteConnectionPoint(a_action.Connections[0]);
 			WriteConnectionPoint(a_action.Connections[1]);
 			// The flag is stored inverted, so the reader has to negate it again.
-			writer.WriteB(!a_action.IndependentFlag);
-			writer.WritePoint(a_action.Offset);
+			writer.WriteBit(!a_action.IndependentFlag);
+			writer.WriteBitPoint3D(a_action.Offset);
 		}
 
 		/// <summary>
@@ -615,28 +615,28 @@ namespace QUAVIRA.Cad.IO.Dwg
 		/// </summary>
 		private void WriteEvalGraphExpression(DxfEvalGraphExpression a_expression)
 		{
-			writer.WriteBL(a_expression.UnknownField);
-			writer.WriteBL(a_expression.VersionMajor);
-			writer.WriteBL(a_expression.VersionMinor);
+			writer.WriteBitLong(a_expression.UnknownField);
+			writer.WriteBitLong(a_expression.VersionMajor);
+			writer.WriteBitLong(a_expression.VersionMinor);
 			WriteXRecordValue(a_expression.DataValue, true);
-			writer.WriteBL(a_expression.NodeId.Id);
+			writer.WriteBitLong(a_expression.NodeId.Id);
 		}
 
 		private void WriteBasePointParameter(DxfBlockBasePointParameter a_parameter)
 		{
 			WriteSinglePointParameter(a_parameter);
-			writer.WritePoint(a_parameter.BasePoint1);
-			writer.WritePoint(a_parameter.BasePoint2);
+			writer.WriteBitPoint3D(a_parameter.BasePoint1);
+			writer.WriteBitPoint3D(a_parameter.BasePoint2);
 		}
 
 		private void WritePolarParameter(DxfBlockPolarParameter a_parameter)
 		{
 			WriteTwoPointsParameter(a_parameter);
-			writer.WriteTV(a_parameter.LabelText);
-			writer.WriteTV(a_parameter.Description);
-			writer.WriteTV(a_parameter.AngleLabelText);
-			writer.WriteTV(a_parameter.AngleDescription);
-			writer.WriteBD(a_parameter.LabelOffset);
+			writer.WriteString(a_parameter.LabelText);
+			writer.WriteString(a_parameter.Description);
+			writer.WriteString(a_parameter.AngleLabelText);
+			writer.WriteString(a_parameter.AngleDescription);
+			writer.WriteBitDouble(a_parameter.LabelOffset);
 			a_parameter.Distance.Write(writer);
 			a_parameter.Angle.Write(writer);
 		}
@@ -647,7 +647,7 @@ namespace QUAVIRA.Cad.IO.Dwg
 			WriteConnectionPoint(a_action.ActionConnections[0]);
 			WriteConnectionPoint(a_action.ActionConnections[1]);
 			WriteConnectionPoint(a_action.ActionConnections[2]);
-			writer.WriteRC((byte) a_action.ScaleType);
+			writer.WriteByte((byte) a_action.ScaleType);
 		}
 
 		private void WriteFlipAction(DxfBlockFlipAction a_action)
@@ -662,28 +662,28 @@ namespace QUAVIRA.Cad.IO.Dwg
 		private void WriteLookupAction(DxfBlockLookupAction a_action)
 		{
 			WriteBlockAction(a_action);
-			writer.WriteBL(a_action.NumberOfRows);
-			writer.WriteBL(a_action.NumberOfColumns);
+			writer.WriteBitLong(a_action.NumberOfRows);
+			writer.WriteBitLong(a_action.NumberOfColumns);
 			// No count is written ahead of the strings or the lookup entries, so the reader relies
 			// on the row and column counts above to know how many follow.
 			int size = DynamicBlockHelpers.CountStrings(a_action.Text);
 			for (int i = 0; i < size; ++i)
-				writer.WriteTV(a_action.Text[i]);
+				writer.WriteString(a_action.Text[i]);
 			size = DynamicBlockHelpers.CountLookupInfos(a_action.Information);
 			for (int i = 0; i < size; ++i)
 				WriteLookupInformation(a_action.Information[i]);
-			writer.WriteB(a_action.UnknownFlag);
+			writer.WriteBit(a_action.UnknownFlag);
 		}
 
 		private void WriteLookupInformation(DxfLookupActionInformation a_information)
 		{
-			writer.WriteBL(a_information.Id.Id);
-			writer.WriteBL(a_information.ResourceType);
-			writer.WriteBL(a_information.Type);
-			writer.WriteB(a_information.PropertyType);
-			writer.WriteTV(a_information.Unmatched);
-			writer.WriteB(a_information.AllowEditing);
-			writer.WriteTV(a_information.ConnectionText);
+			writer.WriteBitLong(a_information.Id.Id);
+			writer.WriteBitLong(a_information.ResourceType);
+			writer.WriteBitLong(a_information.Type);
+			writer.WriteBit(a_information.PropertyType);
+			writer.WriteString(a_information.Unmatched);
+			writer.WriteBit(a_information.AllowEditing);
+			writer.WriteString(a_information.ConnectionText);
 		}
 
 		private void WriteMoveAction(DxfBlockMoveAction a_action)
@@ -701,24 +701,24 @@ namespace QUAVIRA.Cad.IO.Dwg
 		/// </summary>
 		private void WriteAngleOffsetAction(DxfBlockAngleOffsetAction a_action, bool a_writeCoefficientType)
 		{
-			writer.WriteBD(a_action.DistanceCoefficient);
-			writer.WriteBD(a_action.AngleOffset);
+			writer.WriteBitDouble(a_action.DistanceCoefficient);
+			writer.WriteBitDouble(a_action.AngleOffset);
 			if (a_writeCoefficientType)
 			{
-				writer.WriteBL((byte) a_action.ScaleType);
+				writer.WriteBitLong((byte) a_action.ScaleType);
 				if (a_action.ScaleType == DxfBlockAction.ScaleTypeXY.X)
 				{
-					writer.WriteBL(a_action.Unknown1);
+					writer.WriteBitLong(a_action.Unknown1);
 				}
 				else if (a_action.ScaleType == DxfBlockAction.ScaleTypeXY.Y)
 				{
-					writer.WriteBL(a_action.Unknown1);
-					writer.WriteBL(a_action.Unknown2);
+					writer.WriteBitLong(a_action.Unknown1);
+					writer.WriteBitLong(a_action.Unknown2);
 				}
 			}
 			else
 			{
-				writer.WriteRC((byte) a_action.ScaleType);
+				writer.WriteByte((byte) a_action.ScaleType);
 			}
 		}
 
@@ -735,33 +735,33 @@ namespace QUAVIRA.Cad.IO.Dwg
 			// followed by that many items; each stretch entry also carries its own count of point
 			// indexes.
 			int size = DynamicBlockHelpers.CountPoints2D(a_action.Frame);
-			writer.WriteBL(size);
+			writer.WriteBitLong(size);
 			for (int i = 0; i < size; ++i)
-				writer.Write2RD(a_action.Frame[i]);
+				writer.WriteRawPoint2D(a_action.Frame[i]);
 			size = DynamicBlockHelpers.CountHandledObjectList(a_action.RotateSelection);
-			writer.WriteBL(size);
+			writer.WriteBitLong(size);
 			for (int i = 0; i < size; ++i)
-				writer.WriteHandle(ReferenceType.None, (IDxfHandledObject) a_action.RotateSelection[i]);
+				writer.WriteHandleReference(ReferenceType.None, (IDxfHandledObject) a_action.RotateSelection[i]);
 			size = DynamicBlockHelpers.CountStretchEntities(a_action.StretchEntities);
-			writer.WriteBL(size);
+			writer.WriteBitLong(size);
 			for (int i = 0; i < size; ++i)
 			{
-				writer.WriteHandle(ReferenceType.None, a_action.StretchEntities[i].Entity);
+				writer.WriteHandleReference(ReferenceType.None, a_action.StretchEntities[i].Entity);
 				int size2 = DynamicBlockHelpers.CountInts(a_action.StretchEntities[i].PointIndexes);
-				writer.WriteBL(size2);
+				writer.WriteBitLong(size2);
 				for (int j = 0; j < size2; ++j)
-					writer.WriteBL(a_action.StretchEntities[i].PointIndexes[j]);
+					writer.WriteBitLong(a_action.StretchEntities[i].PointIndexes[j]);
 			}
 
 			size = DynamicBlockHelpers.CountStretchNodes(a_action.StretchNodes);
-			writer.WriteBL(size);
+			writer.WriteBitLong(size);
 			for (int i = 0; i < size; ++i)
 			{
-				writer.WriteBL(a_action.StretchNodes[i].Node.Id);
+				writer.WriteBitLong(a_action.StretchNodes[i].Node.Id);
 				int size2 = DynamicBlockHelpers.CountInts(a_action.StretchNodes[i].PointIndexes);
-				writer.WriteBL(size2);
+				writer.WriteBitLong(size2);
 				for (int j = 0; j < size2; ++j)
-					writer.WriteBL(a_action.StretchNodes[i].PointIndexes[j]);
+					writer.WriteBitLong(a_action.StretchNodes[i].PointIndexes[j]);
 			}
 
 			// Stretch actions write the extended form of the scale type, unlike move actions.

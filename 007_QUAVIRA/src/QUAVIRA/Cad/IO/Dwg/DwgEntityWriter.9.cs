@@ -27,7 +27,7 @@ namespace QUAVIRA.Cad.IO.Dwg
       int frameCount = DynamicBlockHelpers.CountPoints2D(action.Frame);
       writer.WriteBitLong(frameCount);
       for (int i = 0; i < frameCount; ++i)
-        writer.WritePoint2D(action.Frame[i]);
+        writer.WriteBitPoint2D(action.Frame[i]);
       int entityCount = DynamicBlockHelpers.CountStretchEntities(action.StretchEntities);
       writer.WriteBitLong(entityCount);
       for (int i = 0; i < entityCount; ++i)
@@ -80,9 +80,9 @@ namespace QUAVIRA.Cad.IO.Dwg
       WriteTwoPointsParameter(parameter);
       // The start point sits between the two-point base data and the label fields; moving it
       // shifts every later field in the record.
-      writer.WritePoint3D(parameter.StartPoint);
-      writer.WriteVariableText(parameter.LabelText);
-      writer.WriteVariableText(parameter.Description);
+      writer.WriteBitPoint3D(parameter.StartPoint);
+      writer.WriteString(parameter.LabelText);
+      writer.WriteString(parameter.Description);
       writer.WriteBitDouble(parameter.LabelOffset);
       parameter.Angle.Write(writer);
     }
@@ -90,8 +90,8 @@ namespace QUAVIRA.Cad.IO.Dwg
     private void WriteLinearParameter(DxfBlockLinearParameter parameter)
     {
       WriteTwoPointsParameter(parameter);
-      writer.WriteVariableText(parameter.LabelText);
-      writer.WriteVariableText(parameter.Description);
+      writer.WriteString(parameter.LabelText);
+      writer.WriteString(parameter.Description);
       writer.WriteBitDouble(parameter.LabelOffset);
       parameter.Distance.Write(writer);
     }
@@ -101,10 +101,10 @@ namespace QUAVIRA.Cad.IO.Dwg
       WriteTwoPointsParameter(parameter);
       // The XY parameter writes its Y label and Y description before the X ones, but the offsets X
       // then Y; this order is part of the record layout.
-      writer.WriteVariableText(parameter.LabelTextY);
-      writer.WriteVariableText(parameter.LabelTextX);
-      writer.WriteVariableText(parameter.DescriptionY);
-      writer.WriteVariableText(parameter.DescriptionX);
+      writer.WriteString(parameter.LabelTextY);
+      writer.WriteString(parameter.LabelTextX);
+      writer.WriteString(parameter.DescriptionY);
+      writer.WriteString(parameter.DescriptionX);
       writer.WriteBitDouble(parameter.LabelOffsetX);
       writer.WriteBitDouble(parameter.LabelOffsetY);
       parameter.ParameterValueSetX.Write(writer);
@@ -114,11 +114,11 @@ namespace QUAVIRA.Cad.IO.Dwg
     private void WriteFlipParameter(DxfBlockFlipParameter parameter)
     {
       WriteTwoPointsParameter(parameter);
-      writer.WriteVariableText(parameter.LabelText);
-      writer.WriteVariableText(parameter.Description);
-      writer.WriteVariableText(parameter.NotFlippedState);
-      writer.WriteVariableText(parameter.FlippedState);
-      writer.WritePoint3D(parameter.LabelPosition);
+      writer.WriteString(parameter.LabelText);
+      writer.WriteString(parameter.Description);
+      writer.WriteString(parameter.NotFlippedState);
+      writer.WriteString(parameter.FlippedState);
+      writer.WriteBitPoint3D(parameter.LabelPosition);
       WriteConnectionPoint(parameter.Connection);
     }
 
@@ -128,7 +128,7 @@ namespace QUAVIRA.Cad.IO.Dwg
       // Expressions are referenced by their numeric id, so both grip expressions must be non-null.
       writer.WriteBitLong(grip.GripExpression1.Id);
       writer.WriteBitLong(grip.GripExpression2.Id);
-      writer.WritePoint3D(grip.Position);
+      writer.WriteBitPoint3D(grip.Position);
       writer.WriteBit(grip.CyclingFlag);
       writer.WriteBitLong(grip.CyclingWeight);
     }
@@ -190,8 +190,8 @@ namespace QUAVIRA.Cad.IO.Dwg
     {
       WriteSinglePointParameter(parameter);
       writer.WriteBitLong(parameter.ActionId.Id);
-      writer.WriteVariableText(parameter.LabelText);
-      writer.WriteVariableText(parameter.Description);
+      writer.WriteString(parameter.LabelText);
+      writer.WriteString(parameter.Description);
     }
 
     private void WriteVisibilityParameter(DxfBlockVisibilityParameter parameter)
@@ -200,8 +200,8 @@ namespace QUAVIRA.Cad.IO.Dwg
       // The two flags bracket the label and description, so their positions in the record are
       // fixed.
       writer.WriteBit(parameter.UnknownFlag);
-      writer.WriteVariableText(parameter.LabelText);
-      writer.WriteVariableText(parameter.Description);
+      writer.WriteString(parameter.LabelText);
+      writer.WriteString(parameter.Description);
       writer.WriteBit(parameter.UnknownFlag2);
       // The handle set and each visibility state are count-prefixed lists; an empty list writes a
       // count of 0 and nothing more.
@@ -221,8 +221,8 @@ namespace QUAVIRA.Cad.IO.Dwg
       writer.WriteHandleReference(ReferenceType.HardPointer, (IDxfHandledObject) column.Parameter);
       writer.WriteBitShort(column.UnknownInt1);
       writer.WriteBitShort(column.UnknownInt2);
-      writer.WriteVariableText(column.UnknownString1);
-      writer.WriteVariableText(column.ConnectionPoint.ConnectionString);
+      writer.WriteString(column.UnknownString1);
+      writer.WriteString(column.ConnectionPoint.ConnectionString);
       writer.WriteBitLong(column.ConnectionPoint.ConnectionPointId.Id);
       // Both values may be null and are then written as the -9999 marker.
       WriteXRecordValue(column.UnknownValue1, true);
@@ -232,7 +232,7 @@ namespace QUAVIRA.Cad.IO.Dwg
       writer.WriteBit(column.UnknownFlag3);
       writer.WriteBit(column.UnknownFlag4);
       writer.WriteBit(column.UnknownFlag5);
-      writer.WriteVariableText(column.UnknownString2);
+      writer.WriteString(column.UnknownString2);
       // A hard owner reference here makes the column the owner of that object.
       writer.WriteHandleReference(ReferenceType.HardOwner, (IDxfHandledObject) column.UnknownObject1);
     }
@@ -288,11 +288,11 @@ namespace QUAVIRA.Cad.IO.Dwg
           case GroupValueType.Point3D:
             RequireValue(value);
             Point3D point = (Point3D) value.Value;
-            writer.WritePoint3D(point);
+            writer.WriteBitPoint3D(point);
             break;
           case GroupValueType.String:
             RequireValue(value);
-            writer.WriteVariableText((string) value.Value);
+            writer.WriteString((string) value.Value);
             break;
           case GroupValueType.Byte:
             RequireValue(value);
@@ -323,7 +323,7 @@ namespace QUAVIRA.Cad.IO.Dwg
             break;
           case GroupValueType.HandleAsString:
             RequireValue(value);
-            writer.WriteHandleText(Convert.ToString(value.Value, CultureInfo.InvariantCulture));
+            writer.WriteString(Convert.ToString(value.Value, CultureInfo.InvariantCulture));
             break;
           case GroupValueType.ByteArray:
             RequireValue(value);
@@ -343,7 +343,7 @@ namespace QUAVIRA.Cad.IO.Dwg
             string handleText = null;
             // A null handled object is written as empty handle text rather than failing.
             handleText = (handledObject == null) ? String.Empty : handledObject.HandleString;
-            writer.WriteHandleText(handleText);
+            writer.WriteString(handleText);
             break;
           default:
             // Any value type without a branch above cannot be encoded and aborts the write.
@@ -356,8 +356,8 @@ namespace QUAVIRA.Cad.IO.Dwg
     {
       WriteSinglePointParameter(table);
       writer.WriteBitLong(table.NodeId.Id);
-      writer.WriteVariableText(table.TableName);
-      writer.WriteVariableText(table.DescriptionString);
+      writer.WriteString(table.TableName);
+      writer.WriteString(table.DescriptionString);
       // ColumnInformation has no null check, unlike DataNodeId, so it must be non-null.
       int columnCount = table.ColumnInformation.Length;
       writer.WriteBitLong(columnCount);
@@ -383,7 +383,7 @@ namespace QUAVIRA.Cad.IO.Dwg
 
     private void WriteVisibilityState(DxfVisibilityState state)
     {
-      writer.WriteVariableText(state.Name);
+      writer.WriteString(state.Name);
       // A state holds two separate soft-pointer sets, written one after the other, each with its
       // own count.
       int count1 = DynamicBlockHelpers.CountHandledObjectList(state.SelectionSet1);
@@ -399,9 +399,9 @@ namespace QUAVIRA.Cad.IO.Dwg
     private void WritePointParameter(DxfBlockPointParameter parameter)
     {
       WriteSinglePointParameter(parameter);
-      writer.WriteVariableText(parameter.LabelText);
-      writer.WriteVariableText(parameter.Description);
-      writer.WritePoint3D(parameter.LabelPosition);
+      writer.WriteString(parameter.LabelText);
+      writer.WriteString(parameter.Description);
+      writer.WriteBitPoint3D(parameter.LabelPosition);
     }
 
     private void WriteUserParameter(DxfBlockUserParameter parameter)
@@ -409,8 +409,8 @@ namespace QUAVIRA.Cad.IO.Dwg
       WriteSinglePointParameter(parameter);
       writer.WriteBitShort(parameter.UnknownInt16);
       // The variable is written through the writer's own variable encoding, not as plain text.
-      writer.WriteVariable(parameter.Variable);
-      writer.WriteVariableText(parameter.UnknownString);
+      writer.WriteSoftPointerReference(parameter.Variable);
+      writer.WriteString(parameter.UnknownString);
       WriteXRecordValue(parameter.Unknown, true);
       writer.WriteBitShort(parameter.ValueType);
     }

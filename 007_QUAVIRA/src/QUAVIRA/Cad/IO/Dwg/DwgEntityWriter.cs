@@ -196,20 +196,20 @@ namespace QUAVIRA.Cad.IO.Dwg
         /// </summary>
         internal void AppendRecordToAll(object a)
         {
-            DwgWriterBase b = (DwgWriterBase)this.writer.CrcWriter;
+            DwgWriterBase b = (DwgWriterBase)this.writer.MainWriter;
             DwgTracer c = b.Tracer;
             if (c != null) {
                 c.WriteEntry(DwgTraceKind.Record, a);
                 c.EndEntry();
-                if (this.writer.FixupWriter != null && (object)this.writer.FixupWriter != b) {
-                    DwgTracer fixupAuditWriter = ((DwgWriterBase)this.writer.FixupWriter).Tracer;
+                if (this.writer.DataWriter != null && (object)this.writer.DataWriter != b) {
+                    DwgTracer fixupAuditWriter = ((DwgWriterBase)this.writer.DataWriter).Tracer;
                     if (fixupAuditWriter != null) {
                         fixupAuditWriter.WriteEntry(DwgTraceKind.Record, a);
                         fixupAuditWriter.EndEntry();
                     }
                 }
-                if (this.writer.VirtualFixupWriter != null && (object)this.writer.VirtualFixupWriter != b) {
-                    DwgTracer virtualFixupAuditWriter = ((DwgWriterBase)this.writer.VirtualFixupWriter).Tracer;
+                if (this.writer.HandleWriter != null && (object)this.writer.HandleWriter != b) {
+                    DwgTracer virtualFixupAuditWriter = ((DwgWriterBase)this.writer.HandleWriter).Tracer;
                     if (virtualFixupAuditWriter != null) {
                         virtualFixupAuditWriter.WriteEntry(DwgTraceKind.Record, a);
                         virtualFixupAuditWriter.EndEntry();
@@ -441,7 +441,7 @@ namespace QUAVIRA.Cad.IO.Dwg
             if ((int)this.version >= 18 && !a.IsExternalReference && !a.IsXRefOverlay) {
                 this.writer.WriteBitLong(listexternalEntities.Count);
             }
-            this.writer.WriteBitVector3D(a.BasePoint);
+            this.writer.WriteBitPoint3D(a.BasePoint);
             if ((int)this.version < 21) {
                 this.writer.WriteString(a.ExternalReference);
             }
@@ -603,8 +603,8 @@ namespace QUAVIRA.Cad.IO.Dwg
                     // advances by the encoded text length plus the terminator. For example, with
                     // single-byte texts "AB" and "C" the offsets are 0 and 3, or 1 and 4 in Dxf13.
                     this.writer.WriteBitShort(num);
-                    num += (short)this.writer.CharEncoding.GetBytes(element.Text).Length;
-                    num += (short)this.writer.CharEncoding.GetBytes("\0").Length;
+                    num += (short)this.writer.Encoding.GetBytes(element.Text).Length;
+                    num += (short)this.writer.Encoding.GetBytes("\0").Length;
                 } else if (element.IsShape) {
                     this.writer.WriteBitShort(element.ShapeNumber);
                 } else {
@@ -627,9 +627,9 @@ namespace QUAVIRA.Cad.IO.Dwg
                 }
                 foreach (DxfLineType.Element element2 in a.Elements) {
                     if (element2.IsText && !string.IsNullOrEmpty(element2.Text)) {
-                        byte[] bytes = this.writer.CharEncoding.GetBytes(element2.Text);
+                        byte[] bytes = this.writer.Encoding.GetBytes(element2.Text);
                         this.writer.WriteBytes(bytes);
-                        byte[] bytes2 = this.writer.CharEncoding.GetBytes("\0");
+                        byte[] bytes2 = this.writer.Encoding.GetBytes("\0");
                         this.writer.WriteBytes(bytes2);
                         num2 += bytes.Length + bytes2.Length;
                     }
@@ -643,9 +643,9 @@ namespace QUAVIRA.Cad.IO.Dwg
                 int num3 = 0;
                 foreach (DxfLineType.Element element3 in a.Elements) {
                     if (element3.IsText && !string.IsNullOrEmpty(element3.Text)) {
-                        byte[] bytes3 = this.writer.CharEncoding.GetBytes(element3.Text);
+                        byte[] bytes3 = this.writer.Encoding.GetBytes(element3.Text);
                         this.writer.WriteBytes(bytes3);
-                        byte[] bytes4 = this.writer.CharEncoding.GetBytes("\0");
+                        byte[] bytes4 = this.writer.Encoding.GetBytes("\0");
                         this.writer.WriteBytes(bytes4);
                         num3 += bytes3.Length + bytes4.Length;
                     }

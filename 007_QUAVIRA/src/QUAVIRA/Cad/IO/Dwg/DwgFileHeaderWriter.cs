@@ -46,13 +46,13 @@ namespace QUAVIRA.Cad.IO.Dwg
 			// Version codes above 31 store the maintenance version as a long, otherwise as a
 			// short. HeaderFieldSkipper branches on the same value.
 			if ((short)dwgVersion > 31)
-				dwgWriter.WriteRawLong(model.Header.AcadMaintenanceVersion);
+				dwgWriter.WriteRawInt32(model.Header.AcadMaintenanceVersion);
 			else
 				dwgWriter.WriteRawShort((short)model.Header.AcadMaintenanceVersion);
 
-			dwgWriter.WriteRawLong(model.NumberOfSaves);
+			dwgWriter.WriteRawInt32(model.NumberOfSaves);
 
-			dwgWriter.WriteRawLong(-1);
+			dwgWriter.WriteRawInt32(-1);
 
 			// The save count is split across two shorts: up to 32767 all goes into the first. For
 			// example, 40000 gives 32767 and 7233.
@@ -61,19 +61,19 @@ namespace QUAVIRA.Cad.IO.Dwg
 			dwgWriter.WriteRawShort(wmfLength);	// WMF preview length.
 			dwgWriter.WriteRawShort(imageLength);	// Image preview length.
 
-			dwgWriter.WriteRawLong(0);
+			dwgWriter.WriteRawInt32(0);
 
 			// The version block is repeated twice more. The layout must stay in step with
 			// HeaderFieldSkipper.
 			dwgWriter.WriteRawShort((short)dwgVersion);
 			if ((short)dwgVersion > 31)
-				dwgWriter.WriteRawLong(model.Header.AcadMaintenanceVersion);
+				dwgWriter.WriteRawInt32(model.Header.AcadMaintenanceVersion);
 			else
 				dwgWriter.WriteRawShort((short)model.Header.AcadMaintenanceVersion);
 
 			dwgWriter.WriteRawShort((short)dwgVersion);
 			if ((short)dwgVersion > 31)
-				dwgWriter.WriteRawLong(model.Header.AcadMaintenanceVersion);
+				dwgWriter.WriteRawInt32(model.Header.AcadMaintenanceVersion);
 			else
 				dwgWriter.WriteRawShort((short)model.Header.AcadMaintenanceVersion);
 
@@ -84,40 +84,40 @@ namespace QUAVIRA.Cad.IO.Dwg
 
 			dwgWriter.WriteRawShort(0);
 			dwgWriter.WriteRawShort(1);
-			dwgWriter.WriteRawLong(0);
-			dwgWriter.WriteRawLong(0);
-			dwgWriter.WriteRawLong(0);
-			dwgWriter.WriteRawLong(0);
-			dwgWriter.WriteRawLong(0);
+			dwgWriter.WriteRawInt32(0);
+			dwgWriter.WriteRawInt32(0);
+			dwgWriter.WriteRawInt32(0);
+			dwgWriter.WriteRawInt32(0);
+			dwgWriter.WriteRawInt32(0);
 
 			int julianDayNumber;
 			int millisecondsIntoDay;
 			DateTimeConverter.GetDateComponents(model.Header.CreateDateTime, out julianDayNumber, out millisecondsIntoDay);
-			dwgWriter.WriteRawLong(julianDayNumber);
-			dwgWriter.WriteRawLong(millisecondsIntoDay);
+			dwgWriter.WriteRawInt32(julianDayNumber);
+			dwgWriter.WriteRawInt32(millisecondsIntoDay);
 			DateTimeConverter.GetDateComponents(model.Header.UpdateDateTime, out julianDayNumber, out millisecondsIntoDay);
-			dwgWriter.WriteRawLong(julianDayNumber);
-			dwgWriter.WriteRawLong(millisecondsIntoDay);
+			dwgWriter.WriteRawInt32(julianDayNumber);
+			dwgWriter.WriteRawInt32(millisecondsIntoDay);
 			// Handle seeds above int.MaxValue are written as -1.
 			int handSeedValue = -1;
 			if (model.Header.HandleSeed <= int.MaxValue)
 				handSeedValue = (int)model.Header.HandleSeed; 
-			dwgWriter.WriteRawLong(handSeedValue); // Handle seed
+			dwgWriter.WriteRawInt32(handSeedValue); // Handle seed
 
-			dwgWriter.WriteRawLong(0);
+			dwgWriter.WriteRawInt32(0);
 			
 			dwgWriter.WriteRawShort(0);
 			// This stores the difference of the two preview lengths computed above.
 			dwgWriter.WriteRawShort((short)(wmfLength - imageLength));
-			dwgWriter.WriteRawLong(0);
-			dwgWriter.WriteRawLong(0);
-			dwgWriter.WriteRawLong(0);
+			dwgWriter.WriteRawInt32(0);
+			dwgWriter.WriteRawInt32(0);
+			dwgWriter.WriteRawInt32(0);
 			// The save count appears a second time in the header.
-			dwgWriter.WriteRawLong(model.NumberOfSaves);
-			dwgWriter.WriteRawLong(0);
-			dwgWriter.WriteRawLong(0);
-			dwgWriter.WriteRawLong(0);
-			dwgWriter.WriteRawLong(0);
+			dwgWriter.WriteRawInt32(model.NumberOfSaves);
+			dwgWriter.WriteRawInt32(0);
+			dwgWriter.WriteRawInt32(0);
+			dwgWriter.WriteRawInt32(0);
+			dwgWriter.WriteRawInt32(0);
 		}
 	}
 }

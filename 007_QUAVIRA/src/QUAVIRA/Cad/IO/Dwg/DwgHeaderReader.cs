@@ -75,15 +75,15 @@ namespace QUAVIRA.Cad.IO.Dwg
                 dataEndPosition = startPosition + dataBitSize - 1;
                 // The string reader is a separate paged view over the same stream, placed at the
                 // last data bit. Its reads therefore do not move the position of the main reader.
-                stringReader = DwgPrimitiveReader.Create(dxfVersion, dwgReader, StreamHelpers.CreatePagedStream(currentReader.Stream, currentReader.Stream.Length, dwgReader.MemoryPageCache), false);
+                stringReader = DwgPrimitiveReader.Create(dxfVersion, dwgReader, StreamHelpers.CreatePagedStream(currentReader.BaseStream, currentReader.BaseStream.Length, dwgReader.MemoryPageCache), false);
                 stringReader.AdvancePosition(dataEndPosition);
-                disposables.Add(stringReader.Stream);
+                disposables.Add(stringReader.BaseStream);
                 // The handle reader is a second independent view that starts at the first bit
                 // after the data. It has its own position so that handle reads do not disturb
                 // value reads.
-                handleReader = DwgPrimitiveReader.Create(dxfVersion, dwgReader, StreamHelpers.CreatePagedStream(currentReader.Stream, currentReader.Stream.Length, dwgReader.MemoryPageCache), false);
+                handleReader = DwgPrimitiveReader.Create(dxfVersion, dwgReader, StreamHelpers.CreatePagedStream(currentReader.BaseStream, currentReader.BaseStream.Length, dwgReader.MemoryPageCache), false);
                 handleReader.SetPosition(dataEndPosition + 1L);
-                disposables.Add(handleReader.Stream);
+                disposables.Add(handleReader.BaseStream);
                 // From here on, every read goes through the composite built from the main, string
                 // and handle readers. Earlier versions keep all four fields aliased to one stream.
                 currentReader = new CompositeSectionStream(currentReader, stringReader, handleReader);
@@ -109,7 +109,7 @@ namespace QUAVIRA.Cad.IO.Dwg
             // branch must stay in place to keep the positions aligned.
             if (context.IsVersion12To14)
             {
-                currentReader.ReadShort();
+                currentReader.ReadBitShort();
             }
             if (dxfVersion < QUAVIRA.Cad.Model.DxfVersion.AC1018)
             {
@@ -178,28 +178,28 @@ namespace QUAVIRA.Cad.IO.Dwg
             dxfHeader.ProxyGraphics = currentReader.ReadBoolean();
             if (context.IsVersion12To14)
             {
-                currentReader.ReadShort();
+                currentReader.ReadBitShort();
             }
-            dxfHeader.SpatialIndexMaxTreeDepth = currentReader.ReadShort();
-            dxfHeader.LinearUnitFormat = (QUAVIRA.Cad.Model.LinearUnitFormat)currentReader.ReadShort();
-            dxfHeader.LinearUnitPrecision = currentReader.ReadShort();
-            dxfHeader.AngularUnit = (QUAVIRA.Cad.Model.AngularUnit)currentReader.ReadShort();
-            dxfHeader.AngularUnitPrecision = currentReader.ReadShort();
+            dxfHeader.SpatialIndexMaxTreeDepth = currentReader.ReadBitShort();
+            dxfHeader.LinearUnitFormat = (QUAVIRA.Cad.Model.LinearUnitFormat)currentReader.ReadBitShort();
+            dxfHeader.LinearUnitPrecision = currentReader.ReadBitShort();
+            dxfHeader.AngularUnit = (QUAVIRA.Cad.Model.AngularUnit)currentReader.ReadBitShort();
+            dxfHeader.AngularUnitPrecision = currentReader.ReadBitShort();
             if (context.IsVersion12To14)
             {
                 // The short is cast through ushort, so a negative raw value maps to the high-bit
                 // flags rather than a negative enum value.
-                dxfHeader.ObjectSnapMode = (QUAVIRA.Cad.Model.ObjectSnapMode)(ushort)currentReader.ReadShort();
+                dxfHeader.ObjectSnapMode = (QUAVIRA.Cad.Model.ObjectSnapMode)(ushort)currentReader.ReadBitShort();
             }
-            dxfHeader.AttributeVisibility = (QUAVIRA.Cad.Model.AttributeVisibility)currentReader.ReadShort();
+            dxfHeader.AttributeVisibility = (QUAVIRA.Cad.Model.AttributeVisibility)currentReader.ReadBitShort();
             if (context.IsVersion12To14)
             {
-                currentReader.ReadShort();
+                currentReader.ReadBitShort();
             }
-            dxfHeader.PointDisplayMode = (QUAVIRA.Cad.Model.PointDisplayMode)currentReader.ReadShort();
+            dxfHeader.PointDisplayMode = (QUAVIRA.Cad.Model.PointDisplayMode)currentReader.ReadBitShort();
             if (context.IsVersion12To14)
             {
-                currentReader.ReadShort();
+                currentReader.ReadBitShort();
             }
             if (dxfVersion >= QUAVIRA.Cad.Model.DxfVersion.AC1018)
             {
@@ -207,25 +207,25 @@ namespace QUAVIRA.Cad.IO.Dwg
                 currentReader.ReadInt32();
                 currentReader.ReadInt32();
             }
-            dxfHeader.UserShort1 = currentReader.ReadShort();
-            dxfHeader.UserShort2 = currentReader.ReadShort();
-            dxfHeader.UserShort3 = currentReader.ReadShort();
-            dxfHeader.UserShort4 = currentReader.ReadShort();
-            dxfHeader.UserShort5 = currentReader.ReadShort();
-            dxfHeader.NumberOfSplineSegments = currentReader.ReadShort();
-            dxfHeader.SurfaceDensityU = currentReader.ReadShort();
-            dxfHeader.SurfaceDensityV = currentReader.ReadShort();
-            dxfHeader.SurfaceType = currentReader.ReadShort();
-            dxfHeader.SurfaceMeshTabulationCount1 = currentReader.ReadShort();
-            dxfHeader.SurfaceMeshTabulationCount2 = currentReader.ReadShort();
-            dxfHeader.SplineType = (QUAVIRA.Cad.Model.Entities.SplineType)currentReader.ReadShort();
-            dxfHeader.ShadeEdge = (QUAVIRA.Cad.Model.ShadeEdge)currentReader.ReadShort();
-            dxfHeader.ShadeDiffuseToAmbientPercentage = currentReader.ReadShort();
-            dxfHeader.UnitMode = currentReader.ReadShort();
-            dxfHeader.MaxViewportCount = currentReader.ReadShort();
-            dxfHeader.SurfaceIsolineCount = currentReader.ReadShort();
-            dxfHeader.CurrentMultilineJustification = (QUAVIRA.Cad.Model.VerticalAlignment)currentReader.ReadShort();
-            dxfHeader.TextQuality = currentReader.ReadShort();
+            dxfHeader.UserShort1 = currentReader.ReadBitShort();
+            dxfHeader.UserShort2 = currentReader.ReadBitShort();
+            dxfHeader.UserShort3 = currentReader.ReadBitShort();
+            dxfHeader.UserShort4 = currentReader.ReadBitShort();
+            dxfHeader.UserShort5 = currentReader.ReadBitShort();
+            dxfHeader.NumberOfSplineSegments = currentReader.ReadBitShort();
+            dxfHeader.SurfaceDensityU = currentReader.ReadBitShort();
+            dxfHeader.SurfaceDensityV = currentReader.ReadBitShort();
+            dxfHeader.SurfaceType = currentReader.ReadBitShort();
+            dxfHeader.SurfaceMeshTabulationCount1 = currentReader.ReadBitShort();
+            dxfHeader.SurfaceMeshTabulationCount2 = currentReader.ReadBitShort();
+            dxfHeader.SplineType = (QUAVIRA.Cad.Model.Entities.SplineType)currentReader.ReadBitShort();
+            dxfHeader.ShadeEdge = (QUAVIRA.Cad.Model.ShadeEdge)currentReader.ReadBitShort();
+            dxfHeader.ShadeDiffuseToAmbientPercentage = currentReader.ReadBitShort();
+            dxfHeader.UnitMode = currentReader.ReadBitShort();
+            dxfHeader.MaxViewportCount = currentReader.ReadBitShort();
+            dxfHeader.SurfaceIsolineCount = currentReader.ReadBitShort();
+            dxfHeader.CurrentMultilineJustification = (QUAVIRA.Cad.Model.VerticalAlignment)currentReader.ReadBitShort();
+            dxfHeader.TextQuality = currentReader.ReadBitShort();
             dxfHeader.LineTypeScale = currentReader.ReadDouble();
             dxfHeader.TextHeightDefault = currentReader.ReadDouble();
             dxfHeader.TraceWidthDefault = currentReader.ReadDouble();
@@ -300,7 +300,7 @@ namespace QUAVIRA.Cad.IO.Dwg
                 {
                     currentReader.ReadHandleReference(false);
                 }
-                currentReader.ReadShort();
+                currentReader.ReadBitShort();
                 if (!context.IsVersion21OrLater)
                 {
                     currentReader.ReadHandleReference(false);
@@ -331,7 +331,7 @@ namespace QUAVIRA.Cad.IO.Dwg
                 {
                     currentReader.ReadHandleReference(false);
                 }
-                currentReader.ReadShort();
+                currentReader.ReadBitShort();
                 if (!context.IsVersion21OrLater)
                 {
                     currentReader.ReadHandleReference(false);
@@ -376,12 +376,12 @@ namespace QUAVIRA.Cad.IO.Dwg
                 dxfHeader.DimensionStyleOverrides.AlternateUnitZeroHandling = (QUAVIRA.Cad.Model.ZeroHandling)currentReader.ReadRawByte();
                 dxfHeader.DimensionStyleOverrides.AlternateUnitToleranceZeroHandling = (QUAVIRA.Cad.Model.ZeroHandling)currentReader.ReadRawByte();
                 dxfHeader.DimensionStyleOverrides.TextVerticalAlignment = (global::QUAVIRA.Cad.Model.Tables.DimensionTextVerticalAlignment)currentReader.ReadRawByte();
-                currentReader.ReadShort();
-                dxfHeader.DimensionStyleOverrides.AngularDimensionDecimalPlaces = currentReader.ReadShort();
-                dxfHeader.DimensionStyleOverrides.DecimalPlaces = currentReader.ReadShort();
-                dxfHeader.DimensionStyleOverrides.ToleranceDecimalPlaces = currentReader.ReadShort();
-                dxfHeader.DimensionStyleOverrides.AlternateUnitFormat = (global::QUAVIRA.Cad.Model.Tables.AlternateUnitFormat)currentReader.ReadShort();
-                dxfHeader.DimensionStyleOverrides.AlternateUnitToleranceDecimalPlaces = currentReader.ReadShort();
+                currentReader.ReadBitShort();
+                dxfHeader.DimensionStyleOverrides.AngularDimensionDecimalPlaces = currentReader.ReadBitShort();
+                dxfHeader.DimensionStyleOverrides.DecimalPlaces = currentReader.ReadBitShort();
+                dxfHeader.DimensionStyleOverrides.ToleranceDecimalPlaces = currentReader.ReadBitShort();
+                dxfHeader.DimensionStyleOverrides.AlternateUnitFormat = (global::QUAVIRA.Cad.Model.Tables.AlternateUnitFormat)currentReader.ReadBitShort();
+                dxfHeader.DimensionStyleOverrides.AlternateUnitToleranceDecimalPlaces = currentReader.ReadBitShort();
                 context.TextStyleHandle = currentReader.ReadHandleReference(false);
             }
             dxfHeader.DimensionStyleOverrides.ScaleFactor = currentReader.ReadDouble();
@@ -397,7 +397,7 @@ namespace QUAVIRA.Cad.IO.Dwg
             {
                 dxfHeader.DimensionStyleOverrides.FixedExtensionLineLength = currentReader.ReadDouble();
                 dxfHeader.DimensionStyleOverrides.JoggedRadiusDimensionTransverseSegmentAngle = currentReader.ReadDouble();
-                dxfHeader.DimensionStyleOverrides.TextBackgroundFillMode = (global::QUAVIRA.Cad.Model.Tables.DimensionTextBackgroundFillMode)currentReader.ReadShort();
+                dxfHeader.DimensionStyleOverrides.TextBackgroundFillMode = (global::QUAVIRA.Cad.Model.Tables.DimensionTextBackgroundFillMode)currentReader.ReadBitShort();
                 dxfHeader.DimensionStyleOverrides.TextBackgroundColor = currentReader.ReadColorFrom();
             }
             if (context.IsVersion15OrLater)
@@ -408,13 +408,13 @@ namespace QUAVIRA.Cad.IO.Dwg
                 dxfHeader.DimensionStyleOverrides.TextOutsideHorizontal = currentReader.ReadBit();
                 dxfHeader.DimensionStyleOverrides.SuppressFirstExtensionLine = currentReader.ReadBit();
                 dxfHeader.DimensionStyleOverrides.SuppressSecondExtensionLine = currentReader.ReadBit();
-                dxfHeader.DimensionStyleOverrides.TextVerticalAlignment = (global::QUAVIRA.Cad.Model.Tables.DimensionTextVerticalAlignment)(byte)currentReader.ReadShort();
-                dxfHeader.DimensionStyleOverrides.ZeroHandling = (QUAVIRA.Cad.Model.ZeroHandling)(byte)currentReader.ReadShort();
-                dxfHeader.DimensionStyleOverrides.AngularZeroHandling = (QUAVIRA.Cad.Model.ZeroHandling)(byte)currentReader.ReadShort();
+                dxfHeader.DimensionStyleOverrides.TextVerticalAlignment = (global::QUAVIRA.Cad.Model.Tables.DimensionTextVerticalAlignment)(byte)currentReader.ReadBitShort();
+                dxfHeader.DimensionStyleOverrides.ZeroHandling = (QUAVIRA.Cad.Model.ZeroHandling)(byte)currentReader.ReadBitShort();
+                dxfHeader.DimensionStyleOverrides.AngularZeroHandling = (QUAVIRA.Cad.Model.ZeroHandling)(byte)currentReader.ReadBitShort();
             }
             if (dxfVersion >= QUAVIRA.Cad.Model.DxfVersion.AC1021)
             {
-                dxfHeader.DimensionStyleOverrides.ArcLengthSymbolPosition = (global::QUAVIRA.Cad.Model.Tables.ArcLengthSymbolPosition)currentReader.ReadShort();
+                dxfHeader.DimensionStyleOverrides.ArcLengthSymbolPosition = (global::QUAVIRA.Cad.Model.Tables.ArcLengthSymbolPosition)currentReader.ReadBitShort();
             }
             dxfHeader.DimensionStyleOverrides.TextHeight = currentReader.ReadDouble();
             dxfHeader.DimensionStyleOverrides.CenterMarkSize = currentReader.ReadDouble();
@@ -436,7 +436,7 @@ namespace QUAVIRA.Cad.IO.Dwg
             {
                 dxfHeader.DimensionStyleOverrides.AlternateUnitRounding = currentReader.ReadDouble();
                 dxfHeader.DimensionStyleOverrides.AlternateUnitDimensioning = currentReader.ReadBit();
-                dxfHeader.DimensionStyleOverrides.AlternateUnitDecimalPlaces = currentReader.ReadShort();
+                dxfHeader.DimensionStyleOverrides.AlternateUnitDecimalPlaces = currentReader.ReadBitShort();
                 dxfHeader.DimensionStyleOverrides.TextOutsideExtensions = currentReader.ReadBit();
                 dxfHeader.DimensionStyleOverrides.SeparateArrowBlocks = currentReader.ReadBit();
                 dxfHeader.DimensionStyleOverrides.TextInsideExtensions = currentReader.ReadBit();
@@ -447,25 +447,25 @@ namespace QUAVIRA.Cad.IO.Dwg
             dxfHeader.DimensionStyleOverrides.TextColor = currentReader.ReadColorFrom();
             if (context.IsVersion15OrLater)
             {
-                dxfHeader.DimensionStyleOverrides.AngularDimensionDecimalPlaces = currentReader.ReadShort();
-                dxfHeader.DimensionStyleOverrides.DecimalPlaces = currentReader.ReadShort();
-                dxfHeader.DimensionStyleOverrides.ToleranceDecimalPlaces = currentReader.ReadShort();
-                dxfHeader.DimensionStyleOverrides.AlternateUnitFormat = (global::QUAVIRA.Cad.Model.Tables.AlternateUnitFormat)currentReader.ReadShort();
-                dxfHeader.DimensionStyleOverrides.AlternateUnitToleranceDecimalPlaces = currentReader.ReadShort();
-                dxfHeader.DimensionStyleOverrides.AngularDimensionDecimalPlaces = currentReader.ReadShort();
-                dxfHeader.DimensionStyleOverrides.FractionFormat = (QUAVIRA.Cad.Model.FractionFormat)currentReader.ReadShort();
-                dxfHeader.DimensionStyleOverrides.LinearUnitFormat = (QUAVIRA.Cad.Model.LinearUnitFormat)currentReader.ReadShort();
-                dxfHeader.DimensionStyleOverrides.DecimalSeparator = (char)currentReader.ReadShort();
-                dxfHeader.DimensionStyleOverrides.TextMovement = (global::QUAVIRA.Cad.Model.Tables.TextMovement)currentReader.ReadShort();
-                dxfHeader.DimensionStyleOverrides.TextHorizontalAlignment = (global::QUAVIRA.Cad.Model.Tables.DimensionTextHorizontalAlignment)(byte)currentReader.ReadShort();
+                dxfHeader.DimensionStyleOverrides.AngularDimensionDecimalPlaces = currentReader.ReadBitShort();
+                dxfHeader.DimensionStyleOverrides.DecimalPlaces = currentReader.ReadBitShort();
+                dxfHeader.DimensionStyleOverrides.ToleranceDecimalPlaces = currentReader.ReadBitShort();
+                dxfHeader.DimensionStyleOverrides.AlternateUnitFormat = (global::QUAVIRA.Cad.Model.Tables.AlternateUnitFormat)currentReader.ReadBitShort();
+                dxfHeader.DimensionStyleOverrides.AlternateUnitToleranceDecimalPlaces = currentReader.ReadBitShort();
+                dxfHeader.DimensionStyleOverrides.AngularDimensionDecimalPlaces = currentReader.ReadBitShort();
+                dxfHeader.DimensionStyleOverrides.FractionFormat = (QUAVIRA.Cad.Model.FractionFormat)currentReader.ReadBitShort();
+                dxfHeader.DimensionStyleOverrides.LinearUnitFormat = (QUAVIRA.Cad.Model.LinearUnitFormat)currentReader.ReadBitShort();
+                dxfHeader.DimensionStyleOverrides.DecimalSeparator = (char)currentReader.ReadBitShort();
+                dxfHeader.DimensionStyleOverrides.TextMovement = (global::QUAVIRA.Cad.Model.Tables.TextMovement)currentReader.ReadBitShort();
+                dxfHeader.DimensionStyleOverrides.TextHorizontalAlignment = (global::QUAVIRA.Cad.Model.Tables.DimensionTextHorizontalAlignment)(byte)currentReader.ReadBitShort();
                 dxfHeader.DimensionStyleOverrides.SuppressFirstDimensionLine = currentReader.ReadBit();
                 dxfHeader.DimensionStyleOverrides.SuppressSecondDimensionLine = currentReader.ReadBit();
-                dxfHeader.DimensionStyleOverrides.ToleranceAlignment = (global::QUAVIRA.Cad.Model.Tables.ToleranceAlignment)(byte)currentReader.ReadShort();
-                dxfHeader.DimensionStyleOverrides.ToleranceZeroHandling = (QUAVIRA.Cad.Model.ZeroHandling)(byte)currentReader.ReadShort();
-                dxfHeader.DimensionStyleOverrides.AlternateUnitZeroHandling = (QUAVIRA.Cad.Model.ZeroHandling)(byte)currentReader.ReadShort();
-                dxfHeader.DimensionStyleOverrides.AlternateUnitToleranceZeroHandling = (QUAVIRA.Cad.Model.ZeroHandling)(byte)currentReader.ReadShort();
+                dxfHeader.DimensionStyleOverrides.ToleranceAlignment = (global::QUAVIRA.Cad.Model.Tables.ToleranceAlignment)(byte)currentReader.ReadBitShort();
+                dxfHeader.DimensionStyleOverrides.ToleranceZeroHandling = (QUAVIRA.Cad.Model.ZeroHandling)(byte)currentReader.ReadBitShort();
+                dxfHeader.DimensionStyleOverrides.AlternateUnitZeroHandling = (QUAVIRA.Cad.Model.ZeroHandling)(byte)currentReader.ReadBitShort();
+                dxfHeader.DimensionStyleOverrides.AlternateUnitToleranceZeroHandling = (QUAVIRA.Cad.Model.ZeroHandling)(byte)currentReader.ReadBitShort();
                 dxfHeader.DimensionStyleOverrides.CursorUpdate = (global::QUAVIRA.Cad.Model.Tables.CursorUpdate)(byte)currentReader.ReadInt16();
-                currentReader.ReadShort();
+                currentReader.ReadBitShort();
             }
             if (dxfVersion >= QUAVIRA.Cad.Model.DxfVersion.AC1021)
             {
@@ -491,8 +491,8 @@ namespace QUAVIRA.Cad.IO.Dwg
 
             if (context.IsVersion15OrLater)
             {
-                dxfHeader.DimensionStyleOverrides.DimensionLineWeight = currentReader.ReadShort();
-                dxfHeader.DimensionStyleOverrides.ExtensionLineWeight = currentReader.ReadShort();
+                dxfHeader.DimensionStyleOverrides.DimensionLineWeight = currentReader.ReadBitShort();
+                dxfHeader.DimensionStyleOverrides.ExtensionLineWeight = currentReader.ReadBitShort();
             }
 
             // Before AC1021 the table control handles follow here in this fixed order. AC1012 to
@@ -521,8 +521,8 @@ namespace QUAVIRA.Cad.IO.Dwg
             {
                 // The stored value is inverted around 2. A raw 0 becomes 2, a raw 1 stays 1, and a
                 // raw 2 becomes 0.
-                dxfHeader.StackedTextAlignment = (QUAVIRA.Cad.Model.VerticalAlignment)(short)(2 - currentReader.ReadShort());
-                dxfHeader.StackedTextSizePercentage = currentReader.ReadShort();
+                dxfHeader.StackedTextAlignment = (QUAVIRA.Cad.Model.VerticalAlignment)(short)(2 - currentReader.ReadBitShort());
+                dxfHeader.StackedTextSizePercentage = currentReader.ReadBitShort();
                 if (!context.IsVersion21OrLater)
                 {
                     context.Model.SummaryInfo.HyperLinkBase = currentReader.ReadTextString();
@@ -563,8 +563,8 @@ namespace QUAVIRA.Cad.IO.Dwg
                 // A set bit 13 selects color dependent plot styles, and a clear bit selects named
                 // plot styles.
                 dxfHeader.PlotStyleMode = (lineWeightFlags & 8192) == 8192 ? QUAVIRA.Cad.Model.PlotStyleMode.ColorDependent : QUAVIRA.Cad.Model.PlotStyleMode.Named;
-                dxfHeader.InsUnits = (QUAVIRA.Cad.Model.DrawingUnits)currentReader.ReadShort();
-                dxfHeader.CurrentEntityPlotStyleType = (QUAVIRA.Cad.Model.PlotStyleType)currentReader.ReadShort();
+                dxfHeader.InsUnits = (QUAVIRA.Cad.Model.DrawingUnits)currentReader.ReadBitShort();
+                dxfHeader.CurrentEntityPlotStyleType = (QUAVIRA.Cad.Model.PlotStyleType)currentReader.ReadBitShort();
                 if (!context.IsVersion21OrLater)
                 {
                     if (dxfHeader.CurrentEntityPlotStyleType == QUAVIRA.Cad.Model.PlotStyleType.ByObjectId)
@@ -595,10 +595,10 @@ namespace QUAVIRA.Cad.IO.Dwg
                 dxfHeader.DimensionAssociativity = (QUAVIRA.Cad.Model.DimensionAssociativity)currentReader.ReadRawByte();
                 dxfHeader.HaloGapPercentage = currentReader.ReadRawByte();
                 // The obscured color is stored as a color index and converted to a color here.
-                short obscuredColorIndex = currentReader.ReadShort();
+                short obscuredColorIndex = currentReader.ReadBitShort();
                 dxfHeader.ObscuredColor = QUAVIRA.Cad.Model.Color
                     .CreateFromColorIndex(obscuredColorIndex);
-                short interfereColorIndex = currentReader.ReadShort();
+                short interfereColorIndex = currentReader.ReadBitShort();
                 dxfHeader.InterfereColor = QUAVIRA.Cad.Model.Color
                     .CreateFromColorIndex(interfereColorIndex);
                 currentReader.ReadRawByte();
@@ -635,7 +635,7 @@ namespace QUAVIRA.Cad.IO.Dwg
                 currentReader.ReadDouble();
                 currentReader.ReadDouble();
                 currentReader.ReadDouble();
-                currentReader.ReadShort();
+                currentReader.ReadBitShort();
                 currentReader.ReadRawByte();
                 currentReader.ReadDouble();
                 currentReader.ReadDouble();
@@ -741,10 +741,10 @@ namespace QUAVIRA.Cad.IO.Dwg
             {
                 try
                 {
-                    currentReader.ReadShort();
-                    currentReader.ReadShort();
-                    currentReader.ReadShort();
-                    currentReader.ReadShort();
+                    currentReader.ReadBitShort();
+                    currentReader.ReadBitShort();
+                    currentReader.ReadBitShort();
+                    currentReader.ReadBitShort();
                     if (dxfHeader
                         .AcadVersion >=
                         QUAVIRA.Cad.Model.DxfVersion.AC1018)
@@ -780,7 +780,7 @@ namespace QUAVIRA.Cad.IO.Dwg
             // at bit 8096.
             currentReader.SetPosition(startPosition + sectionSize * 8);
             // This 16-bit value after the section data is read and discarded.
-            currentReader.ReadUInt16();
+            currentReader.ReadRawShort();
             currentReader.SkipBytes(16);
             // Only the paged streams created in Read are disposed. The stream of the reader passed
             // to the constructor is left open for the caller.

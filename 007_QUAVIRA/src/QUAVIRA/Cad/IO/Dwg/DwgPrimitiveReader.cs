@@ -323,7 +323,7 @@ namespace QUAVIRA.Cad.IO.Dwg
 
 		public short ReadRawInt16()
 		{
-			return ReadRawShort();
+			return ReadModalShort();
 		}
 
 		public int ReadRawInt32()
@@ -334,6 +334,11 @@ namespace QUAVIRA.Cad.IO.Dwg
 		public uint ReadRawUInt32()
 		{
 			return (uint)ReadRawInt32();
+		}
+
+		public ulong ReadRawUInt64()
+		{
+			return LittleEndianBitConverter.ToUInt64( ReadRaw( 8 ) );
 		}
 
 		public double ReadRawDouble()

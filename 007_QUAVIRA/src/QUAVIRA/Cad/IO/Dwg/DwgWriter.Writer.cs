@@ -186,7 +186,7 @@ namespace QUAVIRA.Cad.IO.Dwg
          headerWriter.WriteBytes(Encodings.Ascii.GetBytes(model.Header.AcadVersionString), 0, 6);
          // A fixed run of bytes that completes the 25-byte prefix counted by GetObjectMapLocation.
          headerWriter.WriteBytes(new byte[] { 0, 0, 0, 0, 0, 15, 1 });
-         headerWriter.WriteRawInt(previewLocation);
+         headerWriter.WriteRawInt32(previewLocation);
          headerWriter.WriteByte(0);
          headerWriter.WriteByte(0);
          int byteCodePage = CodePageTable.GetCodePageIndex(model.Header.DrawingCodePage);
@@ -230,8 +230,8 @@ namespace QUAVIRA.Cad.IO.Dwg
       private void Write(DwgBitWriter writer, byte index, int location, int length)
       {
          writer.WriteByte(index);
-         writer.WriteRawInt(location);
-         writer.WriteRawInt(length);
+         writer.WriteRawInt32(location);
+         writer.WriteRawInt32(length);
       }
 
       private void WriteStream(System.IO.MemoryStream data)
@@ -449,7 +449,7 @@ namespace QUAVIRA.Cad.IO.Dwg
          DwgBitWriter headerWriter = DwgWriterBase.CreateContainerWriter(version, finalHeaderStream, Encodings.GetEncoding((int)model.Header.DrawingCodePage));
          headerWriter.WriteBytes(Encodings.Ascii.GetBytes(model.Header.AcadVersionString), 0, 6);
          headerWriter.WriteBytes(new byte[] { 0, 0, 0, 0, 0, 15, 1 });
-         headerWriter.WriteRawInt(previewLocation);
+         headerWriter.WriteRawInt32(previewLocation);
          // Two fixed bytes that hold the place of the two zero bytes in the PNG variant. Their
          // size stays at 2, as GetObjectMapLocation assumes.
          headerWriter.WriteByte(27);
@@ -483,8 +483,8 @@ namespace QUAVIRA.Cad.IO.Dwg
       private void Write(DwgBitWriter writer, byte index, int location, int length)
       {
          writer.WriteByte(index);
-         writer.WriteRawInt(location);
-         writer.WriteRawInt(length);
+         writer.WriteRawInt32(location);
+         writer.WriteRawInt32(length);
       }
 
       private void WriteStream(System.IO.MemoryStream data)
@@ -718,7 +718,7 @@ namespace QUAVIRA.Cad.IO.Dwg
          DwgBitWriter finalHeaderWriter = DwgWriterBase.CreateContainerWriter(version, finalHeaderStream, Encodings.GetEncoding((int)model.Header.DrawingCodePage));
          finalHeaderWriter.WriteBytes(Encodings.Ascii.GetBytes(model.Header.AcadVersionString), 0, 6);
          finalHeaderWriter.WriteBytes(new byte[] { 0, 0, 0, 0, 0, 15, 1 });
-         finalHeaderWriter.WriteRawInt(previewLocation);
+         finalHeaderWriter.WriteRawInt32(previewLocation);
          finalHeaderWriter.WriteByte(27);
          finalHeaderWriter.WriteByte(25);
          int byteCodePage = CodePageTable.GetCodePageIndex(model.Header.DrawingCodePage);
@@ -750,8 +750,8 @@ namespace QUAVIRA.Cad.IO.Dwg
       private void Write(DwgBitWriter writer, byte index, int location, int length)
       {
          writer.WriteByte(index);
-         writer.WriteRawInt(location);
-         writer.WriteRawInt(length);
+         writer.WriteRawInt32(location);
+         writer.WriteRawInt32(length);
       }
 
       private void WriteStream(System.IO.MemoryStream data)

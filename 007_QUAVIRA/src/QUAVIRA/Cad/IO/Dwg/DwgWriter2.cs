@@ -224,7 +224,7 @@ internal class DwgWriter2
       // set to 0. The field is then overwritten in place with the computed value.
       long position = crcStream.Position;
       binaryStream.WriteUInt32(0U);
-      uint crc = crcStream.adaj;
+      uint crc = crcStream.Crc;
       crcStream.Position = position;
       binaryStream.WriteUInt32(crc);
       crcStream.Flush();
@@ -327,11 +327,11 @@ internal class DwgWriter2
     /// <param name="stream"></param>
     public static void WriteAppInfoFields(AppInfo appInfo, DwgBinaryStream stream)
     {
-      stream.WriteInt16PrefixedString(appInfo.abdo);
-      stream.WriteUInt32(appInfo.abdn);
+      stream.WriteInt16PrefixedString(appInfo.Name);
+      stream.WriteUInt32(appInfo.Unknown);
       stream.WriteInt16PrefixedString(StringLookup.GetString(91387));
-      stream.WriteInt16PrefixedString(appInfo.abdv);
-      stream.WriteInt16PrefixedString(appInfo.abdr);
+      stream.WriteInt16PrefixedString(appInfo.Version);
+      stream.WriteInt16PrefixedString(appInfo.Product);
     }
 
         private void WriteFileDependencies()
@@ -365,7 +365,7 @@ internal class DwgWriter2
                 {
                     List<QUAVIRA.Drawing.IFontFileLoader> fileLoaders = new List<QUAVIRA.Drawing.IFontFileLoader>();
                     FontFileLocator.AddDirectoryFontLoaders(this.model.Filename, fileLoaders);
-                    QUAVIRA.Drawing.IFontFileLoader fontFileLoader = DxfTextStyle.fdv(fileLoaders, fileDependency.FullFilename, FontLoadHolder.FontLoadAction ?? (FontLoadHolder.FontLoadAction = new Action<QUAVIRA.Drawing.IFontFileLoader, string, bool>(FontLoadHolder.Instance.HandleFontLoad)));
+                    QUAVIRA.Drawing.IFontFileLoader fontFileLoader = DxfTextStyle.FindFontLoader(fileLoaders, fileDependency.FullFilename, FontLoadHolder.FontLoadAction ?? (FontLoadHolder.FontLoadAction = new Action<QUAVIRA.Drawing.IFontFileLoader, string, bool>(FontLoadHolder.Instance.HandleFontLoad)));
                     if (fontFileLoader != null)
                     {
                         QUAVIRA.Drawing.FileInfo fileInfo = fontFileLoader.GetFileInfo(fileDependency.FullFilename);

@@ -60,7 +60,7 @@ namespace QUAVIRA.Cad.IO.Dwg
       /// <summary>Copy of the page map context.</summary>
       private Dwg2007Header pageMapCopy = new Dwg2007Header();
       /// <summary>List of page descriptors.</summary>
-      private List<ObjectRecord> pages = new List<ObjectRecord>();
+      private List<Dwg2007.ObjectRecord> pages = new List<Dwg2007.ObjectRecord>();
       /// <summary>List of handle offsets.</summary>
       private List<HandleOffset> handleOffsets = new List<HandleOffset>();
 
@@ -740,8 +740,8 @@ namespace QUAVIRA.Cad.IO.Dwg
          layout.StreamLength = section2.DataSize;
          layout.PageSize = section2.Capacity;
          layout.CompressedLength = section2.Sequence;
-         layout.StreamOffset = (ulong) ((ObjectRecord) section2).Offset;
-         layout.TrailerOffset = (ulong) ((ObjectRecord) copy).Offset;
+         layout.StreamOffset = (ulong) ((Dwg2007.ObjectRecord) section2).Offset;
+         layout.TrailerOffset = (ulong) ((Dwg2007.ObjectRecord) copy).Offset;
       }
 
       /// <summary>
@@ -794,7 +794,7 @@ namespace QUAVIRA.Cad.IO.Dwg
       /// </summary>
       private void WritePageMap()
       {
-         ((ObjectRecord) pageMap).Size = 0u;
+         ((Dwg2007.ObjectRecord) pageMap).Size = 0u;
          ulong num = GetPageMapSize(pages.Count);
          long num2 = pages.Count + 1 + 2;
          // A map that fits in 1024 bytes reuses the two reserved pages. Otherwise the reserved
@@ -814,23 +814,23 @@ namespace QUAVIRA.Cad.IO.Dwg
             pages[1].Offset = -(num2++);
             uint num3 = (uint) (stream.Position - HeaderLength);
             Dwg2007Header item = new Dwg2007Header();
-            ((ObjectRecord) item).Offset = num2++;
-            ((ObjectRecord) item).Size = num3 - HeaderLength;
+            ((Dwg2007.ObjectRecord) item).Offset = num2++;
+            ((Dwg2007.ObjectRecord) item).Size = num3 - HeaderLength;
             pages.Add(item);
             Dwg2007Header item2 = new Dwg2007Header();
-            ((ObjectRecord) item2).Offset = num2;
-            ((ObjectRecord) item2).Size = num3 + num - HeaderLength;
+            ((Dwg2007.ObjectRecord) item2).Offset = num2;
+            ((Dwg2007.ObjectRecord) item2).Size = num3 + num - HeaderLength;
             pages.Add(item2);
          }
 
          layout.ObjectOffset = 0u;
          layout.ClassLength = (uint) pages.Count;
-         layout.MaxRecordSize = ((ObjectRecord) pageMap).Size;
+         layout.MaxRecordSize = ((Dwg2007.ObjectRecord) pageMap).Size;
          MemoryStream memoryStream = new MemoryStream();
          DwgBinaryStream writer = DwgBinaryStream.Create(memoryStream, version, encoding);
          // Each entry is two Int64 values (16 bytes), the size GetPageMapSize allows per page.
          // ObjectOffset ends up as the highest page number.
-         foreach (ObjectRecord page in pages)
+         foreach (Dwg2007.ObjectRecord page in pages)
          {
             if (page != null)
             {
@@ -846,10 +846,10 @@ namespace QUAVIRA.Cad.IO.Dwg
          EncodeSystemSection(pageMap, memoryStream, layout.SectionAlignment, num, out var encoded);
          pageMap.Position = encoded.Length;
          // The copy takes the map's values but keeps its own page number and a fixed size of 1024.
-         long offset = ((ObjectRecord) pageMapCopy).Offset;
+         long offset = ((Dwg2007.ObjectRecord) pageMapCopy).Offset;
          pageMapCopy.CopyFrom(pageMap);
-         ((ObjectRecord) pageMapCopy).Offset = offset;
-         ((ObjectRecord) pageMapCopy).Size = 1024;
+         ((Dwg2007.ObjectRecord) pageMapCopy).Offset = offset;
+         ((Dwg2007.ObjectRecord) pageMapCopy).Size = 1024;
          stream.Position = (long) layout.MaxRecordSize + HeaderLength;
          stream.Write(encoded, 0, encoded.Length);
          stream.Position = (long) layout.DataOffset + HeaderLength;
@@ -1086,7 +1086,7 @@ namespace QUAVIRA.Cad.IO.Dwg
       /// <param name="offset"></param>
       /// <param name="count"></param>
       /// <exception cref="T:System.Exception"></exception>
-      private void WritePageData(ObjectRecord page, byte[] buf, int offset, int count)
+      private void WritePageData(Dwg2007.ObjectRecord page, byte[] buf, int offset, int count)
       {
          // Every page must start on a 32-byte boundary. This holds because HeaderLength (1152) is
          // a multiple of 32 and every earlier page was padded to 32 bytes.
@@ -1213,6 +1213,27 @@ namespace QUAVIRA.Cad.IO.Dwg
          codec.ApplyErrorLocator(buffer, target);
          // Moves past the parity bytes, CodeLength − MessageLength per block.
          target += codec.CodeLength - codec.MessageLength;
+      }
+
+      /// <summary>
+      /// Encodes one message of buffer and writes the codeword's bytes blockCount bytes apart
+      /// from target on, so that the codewords of a page interleave.
+      /// </summary>
+      private unsafe void EncodeBlock(byte* target, byte* buffer, int blockCount, ReedSolomonCodec codec)
+      {
+         byte[] parity = new byte[codec.CodeLength - codec.MessageLength];
+         fixed (byte* parityStart = parity)
+         {
+            codec.ApplyErrorLocator(buffer, parityStart);
+         }
+         for (int i = 0; i < codec.MessageLength; i++)
+         {
+            target[i * blockCount] = buffer[i];
+         }
+         for (int i = 0; i < parity.Length; i++)
+         {
+            target[(codec.MessageLength + i) * blockCount] = parity[i];
+         }
       }
 
       /// <summary>

@@ -67,11 +67,11 @@ internal abstract class DwgWriterBase : DwgFilerBase, DwgBitWriter
 
 	public int CodePageIndex => codePageIndex;
 
-	public DwgFilerBase SelfFiler => this;
+	public DwgFilerBase MainWriter => this;
 
-	public DwgFilerBase SelfWriter => this;
+	public DwgFilerBase DataWriter => this;
 
-	public DwgFilerBase SelfBase => this;
+	public DwgFilerBase HandleWriter => this;
 
 	internal DwgTracer Tracer
 	{

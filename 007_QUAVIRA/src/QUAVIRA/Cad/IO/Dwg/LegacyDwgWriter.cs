@@ -122,7 +122,7 @@ namespace QUAVIRA.Cad.IO.Dwg
 				// Any color that is not by layer, by block or indexed is stored as its nearest
 				// classic index, so the exact color is lost.
 				default:
-					short colorIndex = DxfIndexedColorSet.GetColorIndex((DxfIndexedColor)DxfIndexedColorSet.AcadClassicIndexedColors, color.ToArgbColor(DxfIndexedColorSet.AcadClassicIndexedColors));
+					short colorIndex = DxfIndexedColorSet.GetColorIndex(color.ToArgbColor(DxfIndexedColorSet.AcadClassicIndexedColors));
 					WriteBitShort(colorIndex);
 					break;
 			}

@@ -31,7 +31,7 @@ namespace QUAVIRA.Cad.IO.Dwg
         dos.ReadDateTime();
       }
       dos.ReadUInt32(); // sentinel
-      byte num = dos.ReadRawByte(); // code
+      byte num = dos.ReadByte(); // code
       // The byte read just above sets how many pairs of start and size values follow; a count of 0
       // reads none.
       for (int i = 0; i < num; i++)

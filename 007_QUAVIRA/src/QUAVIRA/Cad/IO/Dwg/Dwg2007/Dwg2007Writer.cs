@@ -118,6 +118,17 @@ namespace QUAVIRA.Cad.IO.Dwg.Dwg2007
       }
 
       /// <summary>
+      /// Empties the three streams for the next object.
+      /// </summary>
+      public void Reset()
+      {
+         writeHandles = false;
+         mainWriter.Reset();
+         dataWriter.Reset();
+         handleWriter.Reset();
+      }
+
+      /// <summary>
       /// Gets the encoding used by the string data writer for 8-bit strings.
       /// </summary>
       public Encoding Encoding
@@ -213,6 +224,26 @@ namespace QUAVIRA.Cad.IO.Dwg.Dwg2007
       public void WriteVector3D(Vector3D val)
       {
          mainWriter.WriteVector3D(val);
+      }
+
+      public void WriteVector3DDefault(Vector3D val)
+      {
+         mainWriter.WriteVector3DDefault(val);
+      }
+
+      public void WriteBitCode(byte code)
+      {
+         mainWriter.WriteBitCode(code);
+      }
+
+      public void WriteBitDoubleWithDefault(double val, double defaultValue)
+      {
+         mainWriter.WriteBitDoubleWithDefault(val, defaultValue);
+      }
+
+      public void WriteBitPoint3DWithDefault(Point3D val, Point3D defaultValue)
+      {
+         mainWriter.WriteBitPoint3DWithDefault(val, defaultValue);
       }
 
       public void WriteString(string val)

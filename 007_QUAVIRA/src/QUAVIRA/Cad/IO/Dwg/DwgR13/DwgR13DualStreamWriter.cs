@@ -8,7 +8,7 @@ namespace QUAVIRA.Cad.IO.Dwg.DwgR13
 {
 	/// <summary>
 	/// Writer that routes data writes to the primary writer and handle writes to the secondary
-	/// writer, then appends the handle bytes after the data in Finish.
+	/// writer, then appends the handle bytes after the data in Flush.
 	/// </summary>
 	internal class DwgR13DualStreamWriter : DwgBitWriter
 	{
@@ -35,7 +35,7 @@ namespace QUAVIRA.Cad.IO.Dwg.DwgR13
 			}
 		}
 
-		public DwgFilerBase PrimaryWriter
+		public DwgFilerBase MainWriter
 		{
 			get
 			{
@@ -47,7 +47,7 @@ namespace QUAVIRA.Cad.IO.Dwg.DwgR13
 		/// Always the primary writer; handle calls on this class go to the secondary writer
 		/// directly instead of through this property.
 		/// </summary>
-		public DwgFilerBase ActiveWriter
+		public DwgFilerBase DataWriter
 		{
 			get
 			{
@@ -55,7 +55,7 @@ namespace QUAVIRA.Cad.IO.Dwg.DwgR13
 			}
 		}
 
-		public DwgFilerBase SecondaryWriter
+		public DwgFilerBase HandleWriter
 		{
 			get
 			{
@@ -64,7 +64,7 @@ namespace QUAVIRA.Cad.IO.Dwg.DwgR13
 		}
 
 		/// <summary>
-		/// Records where the primary writer reserved room for a size, so Finish can patch in the
+		/// Records where the primary writer reserved room for a size, so Flush can patch in the
 		/// data length once it is known.
 		/// </summary>
 		public long WriteLongPlaceholder()
@@ -76,7 +76,7 @@ namespace QUAVIRA.Cad.IO.Dwg.DwgR13
 		/// <summary>
 		/// Flushes both writers; the order does not matter because they write to separate streams.
 		/// </summary>
-		public void Flush()
+		public void FlushAll()
 		{
 			this.primaryWriter.Flush();
 			this.secondaryWriter.Flush();
@@ -102,7 +102,7 @@ namespace QUAVIRA.Cad.IO.Dwg.DwgR13
 		/// Step order matters: the data size must be read and patched before the handle bytes are
 		/// appended, or the patched size would include them.
 		/// </summary>
-		public void Finish()
+		public void Flush()
 		{
 			// Data end position before the handle stream is joined; the cast to int assumes the
 			// data part stays under 2 GB.
@@ -124,7 +124,7 @@ namespace QUAVIRA.Cad.IO.Dwg.DwgR13
 			// data, so only Length bytes are copied.
 			this.secondaryWriter.Flush();
 			((DwgWriterBase)this.primaryWriter).WriteBytes(((MemoryStream)this.secondaryWriter.BaseStream).GetBuffer(), 0, (int)this.secondaryWriter.BaseStream.Length);
-			// Second Finish on the primary writer covers the handle bytes just appended.
+			// Second flush of the primary writer covers the handle bytes just appended.
 			this.primaryWriter.Flush();
 		}
 
@@ -136,6 +136,36 @@ namespace QUAVIRA.Cad.IO.Dwg.DwgR13
 		public void WriteVector3D(Vector3D vector3D)
 		{
 			this.primaryWriter.WriteVector3D(vector3D);
+		}
+
+		public void WriteVector3DDefault(Vector3D vector3D)
+		{
+			this.primaryWriter.WriteVector3DDefault(vector3D);
+		}
+
+		public void WriteBitCode(byte code)
+		{
+			this.primaryWriter.WriteBitCode(code);
+		}
+
+		public void WriteBitDoubleWithDefault(double d, double defaultValue)
+		{
+			this.primaryWriter.WriteBitDoubleWithDefault(d, defaultValue);
+		}
+
+		public void WriteBitPoint3DWithDefault(Point3D point, Point3D defaultPoint)
+		{
+			this.primaryWriter.WriteBitPoint3DWithDefault(point, defaultPoint);
+		}
+
+		/// <summary>
+		/// Empties both streams for the next object.
+		/// </summary>
+		public void Reset()
+		{
+			this.markerSet = false;
+			this.primaryWriter.Reset();
+			this.secondaryWriter.Reset();
 		}
 
 		public void WriteBitVector3D(Vector3D vector3D)
