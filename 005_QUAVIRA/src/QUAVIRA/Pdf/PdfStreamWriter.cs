@@ -7,6 +7,7 @@ namespace QUAVIRA.Pdf
 	{
 		private readonly Stream fStream;
 		private readonly List<ObjectOffsetEntry> fEntries = new List<ObjectOffsetEntry>();
+		private long fPosition;
 
 
 		public PdfStreamWriter(Stream stream)
@@ -22,6 +23,15 @@ namespace QUAVIRA.Pdf
 		}
 
 
+		/// <summary>
+		/// The number of bytes written so far: the offset of the next object.
+		/// </summary>
+		public long Position
+		{
+			get { return this.fPosition; }
+		}
+
+
 		public bool UseFilters
 		{
 			get { return true; }
@@ -31,6 +41,7 @@ namespace QUAVIRA.Pdf
 		public void Write(byte[] buffer, int offset, int count)
 		{
 			this.fStream.Write(buffer, offset, count);
+			this.fPosition += count;
 		}
 	}
 }
