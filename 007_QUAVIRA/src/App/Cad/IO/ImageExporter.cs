@@ -144,7 +144,7 @@ namespace QUAVIRA.Cad.IO
 				GetFitTransform( bounds, size ), size.Width, size.Height );
 		}
 
-		private static IDrawable CreateDrawable( DxfModel model, DxfLayout layout, ICollection<DxfViewport> viewports, GraphicsConfig graphicsConfig, Matrix4D transform )
+		internal static IDrawable CreateDrawable( DxfModel model, DxfLayout layout, ICollection<DxfViewport> viewports, GraphicsConfig graphicsConfig, Matrix4D transform )
 		{
 			if ( layout == null || !layout.PaperSpace )
 				return DrawableUtil.CreateDrawables( null, graphicsConfig, model, transform );
