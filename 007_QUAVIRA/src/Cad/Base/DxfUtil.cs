@@ -175,6 +175,26 @@ namespace QUAVIRA.Cad.Base
 			return result;
 		}
 
+		/// <summary>
+		/// The uniform scaling that fits the box <paramref name="from1"/>-<paramref name="from2"/>
+		/// into <paramref name="to1"/>-<paramref name="to2"/> and takes
+		/// <paramref name="fromCenter"/> to <paramref name="toCenter"/>; an axis is mirrored where
+		/// the two boxes run opposite ways.
+		/// </summary>
+		public static Matrix4D GetScaleTransform( Point3D from1, Point3D from2, Point3D fromCenter, Point3D to1, Point3D to2, Point3D toCenter )
+		{
+			return Transformation4D.GetScaleTransform( from1, from2, fromCenter, to1, to2, toCenter, out _ );
+		}
+
+		/// <summary>
+		/// As <see cref="GetScaleTransform(Point3D, Point3D, Point3D, Point3D, Point3D, Point3D)"/>,
+		/// giving the scale too.
+		/// </summary>
+		public static Matrix4D GetScaleTransform( Point3D from1, Point3D from2, Point3D fromCenter, Point3D to1, Point3D to2, Point3D toCenter, out double scale )
+		{
+			return Transformation4D.GetScaleTransform( from1, from2, fromCenter, to1, to2, toCenter, out scale );
+		}
+
 		private static bool IsClosed<T>( IList<T> points )
 		{
 			return points is Polyline<T> polyline && polyline.Closed;
