@@ -42,7 +42,7 @@ namespace CadLibConv
         static void Main(string[] args)
         {
             Options options = new Options();
-            if (!CommandLine.Parser.Default.ParseArguments(args, options))
+            if (CommandLine.Parser.Default.ParseArguments(() => options, args).Tag != CommandLine.ParserResultType.Parsed)
             {
                 Console.Error.WriteLine("Command line is invalid");
                 Environment.Exit(-1);
