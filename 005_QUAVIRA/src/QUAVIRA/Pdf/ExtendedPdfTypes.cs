@@ -167,10 +167,10 @@ namespace QUAVIRA.Pdf
 		public void Write( ExtendedPdfOutput output )
 		{
 			StringBuilder sb = new StringBuilder();
-			// Parentheses make this a PDF literal string; the 'D' prefix marks it as a date
+			// Parentheses make this a PDF literal string; the "D:" prefix marks it as a date
 			// string.
 			sb.Append( '(' );
-			sb.Append( 'D' );
+			sb.Append( "D:" );
 			DateTime universalTime = mDateTime.ToUniversalTime();
 			// The offset is local time minus UTC: +02:00 local gives dif = 2h, so a date written
 			// at 14:30 local ends as "+02'00'". A Utc-kind value converts to itself and writes
