@@ -49,9 +49,9 @@ namespace QUAVIRA.Cad.IO
 		/// </summary>
 		public void Draw( DxfModel model, GraphicsConfig config, Matrix4D transform )
 		{
-			// Paper sizes are in hundredths of an inch: times 0.254 gives tenths of a millimetre.
-			double width = paperSize_.Width * 0.254;
-			double height = paperSize_.Height * 0.254;
+			// Paper sizes are in hundredths of an inch: times 2.54 gives tenths of a millimetre.
+			double width = paperSize_.Width * 2.54;
+			double height = paperSize_.Height * 2.54;
 			PageDrawer drawer = new PageDrawer( ExportCadLayersAsSvgGroups );
 			drawer.Draw( model, model.ModelLayout, null, config, transform, width, height );
 
