@@ -1,8 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Imaging;
 using System.Drawing.Printing;
 using System.IO;
+using System.Runtime.InteropServices;
 using System.Text;
+using PdfFilters;
 using QUAVIRA.Cad.Drawing;
 using QUAVIRA.Cad.Model;
 using QUAVIRA.Cad.Model.Entities;
@@ -96,17 +100,49 @@ namespace QUAVIRA.Cad.IO
 			// Paper sizes are in hundredths of an inch.
 			double width = paperSize.Width * 0.72;
 			double height = paperSize.Height * 0.72;
-			PageDrawer drawer = new PageDrawer( config.DisplayLineWeight ? lineWeightScale : 0 );
+			PageDrawer drawer = new PageDrawer( this, config.DisplayLineWeight ? lineWeightScale : 0 );
 			drawer.Draw( model, layout, viewports, config, transform, width, height );
-			string content = drawer.Content.ToString();
 
 			IndirectObject contents = NewObject();
-			WriteObject( contents, new Literal( "<< /Length " + content.Length + " >>\nstream\n" + content + "endstream" ) );
+			WriteStream( contents, new DictionaryObject(), Encoding.ASCII.GetBytes( drawer.Content.ToString() ) );
 			IndirectObject page = NewObject();
 			WriteObject( page, new DictionaryObject().Add( "Type", new PdfName( "Page" ) ).Add( "Parent", pages_.Reference )
 				.Add( "MediaBox", new Literal( "[0 0 " + VectorDrawer2D.FormatNumber( width ) + " " + VectorDrawer2D.FormatNumber( height ) + "]" ) )
-				.Add( "Resources", new Literal( "<< >>" ) ).Add( "Contents", contents.Reference ) );
+				.Add( "Resources", new DictionaryObject().Add( "XObject", drawer.Images ) ).Add( "Contents", contents.Reference ) );
 			pageList_.Add( page );
+		}
+
+		/// <summary>
+		/// Writes <paramref name="image"/> as an image object of 8 bit RGB samples, without its
+		/// transparency.
+		/// </summary>
+		private IndirectObject WriteImage( Image image )
+		{
+			byte[] samples;
+			using ( Bitmap bitmap = new Bitmap( image ) )
+			{
+				BitmapData data = bitmap.LockBits( new Rectangle( 0, 0, bitmap.Width, bitmap.Height ), ImageLockMode.ReadOnly, PixelFormat.Format32bppArgb );
+				byte[] argb = new byte[data.Stride * bitmap.Height];
+				Marshal.Copy( data.Scan0, argb, 0, argb.Length );
+				bitmap.UnlockBits( data );
+				samples = new byte[3 * bitmap.Width * bitmap.Height];
+				int i = 0;
+				for ( int y = 0; y < bitmap.Height; y++ )
+				{
+					// Each pixel is B, G, R, A in memory.
+					for ( int x = y * data.Stride, end = x + 4 * bitmap.Width; x < end; x += 4 )
+					{
+						samples[i++] = argb[x + 2];
+						samples[i++] = argb[x + 1];
+						samples[i++] = argb[x];
+					}
+				}
+			}
+			IndirectObject obj = NewObject();
+			WriteStream( obj, new DictionaryObject().Add( "Type", new PdfName( "XObject" ) ).Add( "Subtype", new PdfName( "Image" ) )
+				.Add( "Width", new Literal( image.Width.ToString() ) ).Add( "Height", new Literal( image.Height.ToString() ) )
+				.Add( "ColorSpace", new PdfName( "DeviceRGB" ) ).Add( "BitsPerComponent", new Literal( "8" ) ), samples );
+			return obj;
 		}
 
 		private IndirectObject NewObject()
@@ -124,20 +160,48 @@ namespace QUAVIRA.Cad.IO
 		}
 
 		/// <summary>
+		/// Writes a stream object of <paramref name="data"/>, compressed when the writer uses
+		/// filters, its <paramref name="dictionary"/> given the filter and the length.
+		/// </summary>
+		private void WriteStream( IndirectObject obj, DictionaryObject dictionary, byte[] data )
+		{
+			ByteBuffer buffer = new ByteBuffer( data );
+			if ( sink_.UseFilters )
+			{
+				buffer = filter_.Encode( buffer );
+				dictionary.Add( "Filter", filter_.Name );
+			}
+			dictionary.Add( "Length", new Literal( buffer.Length.ToString() ) );
+			obj.Value = dictionary;
+			sink_.Objects.Add( new ObjectOffsetEntry( obj, sink_.Position ) );
+			output_.Write( obj.Number + " " + obj.Generation + " obj\n" );
+			dictionary.Write( output_ );
+			output_.Write( "\nstream\n" );
+			sink_.Write( buffer.Data, 0, buffer.Length );
+			output_.Write( "\nendstream\nendobj\n" );
+		}
+
+		/// <summary>
 		/// Writes the page's content stream: path construction and painting operators.
 		/// </summary>
 		private class PageDrawer : VectorDrawer2D
 		{
 			/// <param name="lineWeightScale">Points a line weight unit; 0 draws every line as
 			/// thin as the device allows.</param>
-			public PageDrawer( double lineWeightScale )
+			public PageDrawer( PdfExporter exporter, double lineWeightScale )
 			{
+				exporter_ = exporter;
 				lineWeightScale_ = lineWeightScale;
 				// Round line ends and joins.
 				Content.Append( "1 J 1 j\n" );
 			}
 
 			public StringBuilder Content { get; } = new StringBuilder();
+
+			/// <summary>
+			/// The images drawn, by their names in the content.
+			/// </summary>
+			public DictionaryObject Images { get; } = new DictionaryObject();
 
 			protected override void BeginPath( bool fill, FillMode fillMode )
 			{
@@ -189,6 +253,25 @@ namespace QUAVIRA.Cad.IO
 				Content.Append( !fill_ ? "S\n" : evenOdd_ ? "f*\n" : "f\n" );
 			}
 
+			protected override void DrawBitmap( Image image, Matrix4D unitToPage, IList<IList<Point2D>> clip )
+			{
+				string name = "Im" + ++imageCount_;
+				Images.Add( name, exporter_.WriteImage( image ).Reference );
+				Content.Append( "q\n" );
+				if ( clip != null )
+				{
+					foreach ( IList<Point2D> contour in clip )
+						AddContour( contour, true );
+					Content.Append( "W n\n" );
+				}
+				Content.Append( FormatNumber( unitToPage.M00 ) ).Append( ' ' ).Append( FormatNumber( unitToPage.M10 ) ).Append( ' ' )
+					.Append( FormatNumber( unitToPage.M01 ) ).Append( ' ' ).Append( FormatNumber( unitToPage.M11 ) ).Append( ' ' )
+					.Append( FormatNumber( unitToPage.M03 ) ).Append( ' ' ).Append( FormatNumber( unitToPage.M13 ) ).Append( " cm\n/" )
+					.Append( name ).Append( " Do\nQ\n" );
+			}
+
+			private readonly PdfExporter exporter_;
+			private int imageCount_;
 			private readonly double lineWeightScale_;
 			private bool fill_;
 			private bool evenOdd_;
@@ -199,7 +282,7 @@ namespace QUAVIRA.Cad.IO
 		}
 
 		/// <summary>
-		/// A value written as it is given: numbers, arrays, strings and streams made here.
+		/// A value written as it is given: numbers, arrays and strings made here.
 		/// </summary>
 		private class Literal : IPdfObject
 		{
@@ -266,6 +349,7 @@ namespace QUAVIRA.Cad.IO
 			public Literal Reference { get; }
 		}
 
+		private readonly IFilter filter_ = new FlateFilter();
 		private readonly PdfStreamWriter sink_;
 		private readonly ExtendedPdfOutput output_;
 		private readonly IndirectObject catalog_ = new IndirectObject( 1 );

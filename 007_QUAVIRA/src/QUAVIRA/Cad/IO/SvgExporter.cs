@@ -1,4 +1,7 @@
+using System;
 using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Imaging;
 using System.Drawing.Printing;
 using System.IO;
 using System.Security;
@@ -59,7 +62,7 @@ namespace QUAVIRA.Cad.IO
 			{
 				writer.NewLine = "\n";
 				writer.WriteLine( "<?xml version=\"1.0\" encoding=\"UTF-8\" standalone=\"no\"?>" );
-				writer.WriteLine( "<svg xmlns=\"http://www.w3.org/2000/svg\" version=\"1.1\" width=\"{0}mm\" height=\"{1}mm\" viewBox=\"0 0 {2} {3}\">",
+				writer.WriteLine( "<svg xmlns=\"http://www.w3.org/2000/svg\" xmlns:xlink=\"http://www.w3.org/1999/xlink\" version=\"1.1\" width=\"{0}mm\" height=\"{1}mm\" viewBox=\"0 0 {2} {3}\">",
 					VectorDrawer2D.FormatNumber( width / 10 ), VectorDrawer2D.FormatNumber( height / 10 ),
 					VectorDrawer2D.FormatNumber( width ), VectorDrawer2D.FormatNumber( height ) );
 				if ( WriteBackgroundRectangle )
@@ -152,10 +155,54 @@ namespace QUAVIRA.Cad.IO
 					Flush();
 			}
 
+			/// <summary>
+			/// The image as PNG data in an image element, in a clipped group when clipped.
+			/// </summary>
+			protected override void DrawBitmap( Image image, Matrix4D unitToPage, IList<IList<Point2D>> clip )
+			{
+				Flush();
+				StringBuilder group = GetGroup();
+				if ( clip != null )
+				{
+					foreach ( IList<Point2D> contour in clip )
+						AddContour( contour, true );
+					data_.Length--;
+					string id = "clip" + ++clipCount_;
+					group.Append( "<clipPath id=\"" ).Append( id ).Append( "\"><path d=\"" ).Append( data_ ).Append( "\"/></clipPath>\n" )
+						.Append( "<g clip-path=\"url(#" ).Append( id ).Append( ")\">\n" );
+					data_.Clear();
+				}
+				// The image element puts the top row at Y = 0 of the unit square.
+				Matrix4D m = unitToPage * Transformation4D.Translation( 0, 1, 0 ) * Transformation4D.Scaling( 1, -1, 1 );
+				string png;
+				using ( MemoryStream stream = new MemoryStream() )
+				{
+					image.Save( stream, ImageFormat.Png );
+					png = Convert.ToBase64String( stream.GetBuffer(), 0, (int)stream.Length );
+				}
+				group.Append( "<image width=\"1\" height=\"1\" preserveAspectRatio=\"none\" transform=\"matrix(" )
+					.Append( FormatNumber( m.M00 ) ).Append( ' ' ).Append( FormatNumber( m.M10 ) ).Append( ' ' )
+					.Append( FormatNumber( m.M01 ) ).Append( ' ' ).Append( FormatNumber( m.M11 ) ).Append( ' ' )
+					.Append( FormatNumber( m.M03 ) ).Append( ' ' ).Append( FormatNumber( m.M13 ) )
+					.Append( ")\" xlink:href=\"data:image/png;base64," ).Append( png ).Append( "\"/>\n" );
+				if ( clip != null )
+					group.Append( "</g>\n" );
+			}
+
 			private void Flush()
 			{
 				if ( data_.Length == 0 )
 					return;
+				data_.Length--;
+				GetGroup().Append( "<path d=\"" ).Append( data_ ).Append( "\" " ).Append( style_ ).Append( "/>\n" );
+				data_.Clear();
+			}
+
+			/// <summary>
+			/// Where the current entity's paths go: its layer's group, or the only one.
+			/// </summary>
+			private StringBuilder GetGroup()
+			{
 				string layer = !groupByLayer_ ? "" : Entity != null && Entity.Layer != null ? Entity.Layer.Name : "0";
 				if ( !groups_.TryGetValue( layer, out StringBuilder group ) )
 				{
@@ -163,9 +210,7 @@ namespace QUAVIRA.Cad.IO
 					groups_.Add( layer, group );
 					layers_.Add( layer );
 				}
-				data_.Length--;
-				group.Append( "<path d=\"" ).Append( data_ ).Append( "\" " ).Append( style_ ).Append( "/>\n" );
-				data_.Clear();
+				return group;
 			}
 
 			private readonly bool groupByLayer_;
@@ -175,6 +220,7 @@ namespace QUAVIRA.Cad.IO
 			private readonly List<string> layers_ = new List<string>();
 			private readonly StringBuilder data_ = new StringBuilder();
 			private string style_;
+			private int clipCount_;
 		}
 
 		private readonly Stream stream_;

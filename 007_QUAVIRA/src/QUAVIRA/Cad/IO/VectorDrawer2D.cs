@@ -51,6 +51,7 @@ namespace QUAVIRA.Cad.IO
 			// As for bitmaps, the view clip coordinates are the unit square over the page.
 			Matrix4D toUnitSquare = Transformation4D.GetScaleTransform( Point3D.Zero, new Point3D( width, height, 0 ),
 				new Point3D( 0.5 * width, 0.5 * height, 0 ), Point3D.Zero, new Point3D( 1, 1, 0 ), new Point3D( 0.5, 0.5, 0 ), out _ );
+			config_ = config;
 			DrawableDrawContext drawContext = new DrawableDrawContext( model, layout, config );
 			drawContext.SetTransforms( toUnitSquare * transform, toUnitSquare.GetInverse(), false );
 			instance.Draw( drawContext, this, false );
@@ -182,18 +183,32 @@ namespace QUAVIRA.Cad.IO
 			}
 		}
 
-		/// <summary>
-		/// Raster images are not written.
-		/// </summary>
 		public void DrawImage( DxfRasterImage image, IList<Polygon2D> clipPolygons, Matrix4D transform )
 		{
+			IBitmap bitmap = image.ImageDef == null ? null : image.ImageDef.Bitmap;
+			if ( bitmap != null && bitmap.Image != null )
+				DrawBitmap( bitmap.Image, transform * Transformation4D.Scaling( bitmap.Width, bitmap.Height, 1 ), GetClipContours( clipPolygons, transform ) );
 		}
 
 		/// <summary>
-		/// Raster images are not written.
+		/// The image made with as many pixels as it is long on the page, the longer side at most
+		/// <see cref="GraphicsConfig.MaxScalableImageSize"/>.
 		/// </summary>
 		public void DrawScalableImage( IBitmapProvider bitmapProvider, Size2D size, IList<Polygon2D> clipPolygons, Matrix4D transform )
 		{
+			if ( bitmapProvider == null )
+				return;
+			double lengthFactor = System.Math.Max( transform.Transform( Vector3D.XAxis ).GetLength(), transform.Transform( Vector3D.YAxis ).GetLength() );
+			double longerSide = System.Math.Max( size.X, size.Y ) * lengthFactor;
+			if ( longerSide <= 0 )
+				return;
+			double pixelsPerUnit = lengthFactor * System.Math.Min( 1, config_.MaxScalableImageSize / longerSide );
+			System.Drawing.Size pixels = new System.Drawing.Size( System.Math.Max( 1, (int)System.Math.Round( size.X * pixelsPerUnit ) ), System.Math.Max( 1, (int)System.Math.Round( size.Y * pixelsPerUnit ) ) );
+			using ( Bitmap bitmap = bitmapProvider.CreateBitmap( pixels ) )
+			{
+				if ( bitmap != null )
+					DrawBitmap( bitmap, transform * Transformation4D.Scaling( size.X, size.Y, 1 ), GetClipContours( clipPolygons, transform ) );
+			}
 		}
 
 		/// <summary>
@@ -229,7 +244,14 @@ namespace QUAVIRA.Cad.IO
 		/// </summary>
 		protected abstract void EndPath();
 
-		private void AddContour( IList<Point2D> points, bool closed )
+		/// <summary>
+		/// Draws <paramref name="image"/> onto the parallelogram that <paramref name="unitToPage"/>
+		/// makes of the unit square, its top row at Y = 1, clipped to the contours of
+		/// <paramref name="clip"/> (in page coordinates) unless it is null.
+		/// </summary>
+		protected abstract void DrawBitmap( Image image, Matrix4D unitToPage, IList<IList<Point2D>> clip );
+
+		protected void AddContour( IList<Point2D> points, bool closed )
 		{
 			MoveTo( points[0] );
 			for ( int i = 1; i < points.Count; i++ )
@@ -247,11 +269,28 @@ namespace QUAVIRA.Cad.IO
 			return text == "-0" ? "0" : text;
 		}
 
+		private static IList<IList<Point2D>> GetClipContours( IList<Polygon2D> clipPolygons, Matrix4D transform )
+		{
+			if ( clipPolygons == null || clipPolygons.Count == 0 )
+				return null;
+			List<IList<Point2D>> contours = new List<IList<Point2D>>();
+			foreach ( Polygon2D polygon in clipPolygons )
+			{
+				List<Point2D> contour = new List<Point2D>( polygon.Count );
+				foreach ( Point2D point in polygon )
+					contour.Add( transform.TransformTo2D( point ) );
+				if ( contour.Count > 0 )
+					contours.Add( contour );
+			}
+			return contours;
+		}
+
 		private static Point2D ToPoint2D( PointF p )
 		{
 			return new Point2D( p.X, p.Y );
 		}
 
 		private int entityDepth_;
+		private GraphicsConfig config_;
 	}
 }
