@@ -123,12 +123,12 @@ namespace QUAVIRA.Cad.IO.Dwg
             {
                 dxfHeader.DimensionSave = currentReader.ReadBit();
             }
-            dxfHeader.PolylineLineTypeGeneration = (QUAVIRA.Cad.Model.PolylineLineTypeGeneration)currentReader.ReadInt16();
+            dxfHeader.PolylineLineTypeGeneration = (QUAVIRA.Cad.Model.PolylineLineTypeGeneration)(currentReader.ReadBit() ? 1 : 0);
             dxfHeader.OrthoMode = currentReader.ReadBit();
             dxfHeader.RegenerationMode = currentReader.ReadBit();
             dxfHeader.FillMode = currentReader.ReadBit();
             dxfHeader.QuickTextMode = currentReader.ReadBit();
-            dxfHeader.PaperSpaceLineTypeScaling = (QUAVIRA.Cad.Model.PaperSpaceLineTypeScaling)currentReader.ReadInt16();
+            dxfHeader.PaperSpaceLineTypeScaling = (QUAVIRA.Cad.Model.PaperSpaceLineTypeScaling)(currentReader.ReadBit() ? 1 : 0);
             if (dxfHeader.PaperSpaceLineTypeScaling ==
                 QUAVIRA.Cad.Model.PaperSpaceLineTypeScaling.Viewport)
             {
@@ -153,7 +153,7 @@ namespace QUAVIRA.Cad.IO.Dwg
             }
             dxfHeader.UserTimer = currentReader.ReadBit();
             dxfHeader.SketchPolylines = currentReader.ReadBit();
-            dxfHeader.AngularDirection = (QUAVIRA.Cad.Model.AngularDirection)currentReader.ReadInt16();
+            dxfHeader.AngularDirection = (QUAVIRA.Cad.Model.AngularDirection)(currentReader.ReadBit() ? 1 : 0);
             dxfHeader.ShowSplineControlPoints = currentReader.ReadBit();
             if (context.IsVersion12To14)
             {
@@ -175,7 +175,7 @@ namespace QUAVIRA.Cad.IO.Dwg
             }
             dxfHeader.DisplaySilhouetteCurves = currentReader.ReadBit();
             dxfHeader.CreateEllipseAsPolyline = currentReader.ReadBit();
-            dxfHeader.ProxyGraphics = currentReader.ReadBoolean();
+            dxfHeader.ProxyGraphics = currentReader.ReadBitShort() != 0;
             if (context.IsVersion12To14)
             {
                 currentReader.ReadBitShort();
@@ -370,8 +370,7 @@ namespace QUAVIRA.Cad.IO.Dwg
                 dxfHeader.DimensionStyleOverrides.ToleranceAlignment = (global::QUAVIRA.Cad.Model.Tables.ToleranceAlignment)currentReader.ReadRawByte();
                 dxfHeader.DimensionStyleOverrides.TextHorizontalAlignment = (global::QUAVIRA.Cad.Model.Tables.DimensionTextHorizontalAlignment)currentReader.ReadRawByte();
                 currentReader.ReadRawByte();
-                // The 16-bit value is truncated to its low byte before the enum cast.
-                dxfHeader.DimensionStyleOverrides.CursorUpdate = (global::QUAVIRA.Cad.Model.Tables.CursorUpdate)(byte)currentReader.ReadInt16();
+                dxfHeader.DimensionStyleOverrides.CursorUpdate = (global::QUAVIRA.Cad.Model.Tables.CursorUpdate)(currentReader.ReadBit() ? 1 : 0);
                 dxfHeader.DimensionStyleOverrides.ToleranceZeroHandling = (QUAVIRA.Cad.Model.ZeroHandling)currentReader.ReadRawByte();
                 dxfHeader.DimensionStyleOverrides.AlternateUnitZeroHandling = (QUAVIRA.Cad.Model.ZeroHandling)currentReader.ReadRawByte();
                 dxfHeader.DimensionStyleOverrides.AlternateUnitToleranceZeroHandling = (QUAVIRA.Cad.Model.ZeroHandling)currentReader.ReadRawByte();
@@ -464,7 +463,7 @@ namespace QUAVIRA.Cad.IO.Dwg
                 dxfHeader.DimensionStyleOverrides.ToleranceZeroHandling = (QUAVIRA.Cad.Model.ZeroHandling)(byte)currentReader.ReadBitShort();
                 dxfHeader.DimensionStyleOverrides.AlternateUnitZeroHandling = (QUAVIRA.Cad.Model.ZeroHandling)(byte)currentReader.ReadBitShort();
                 dxfHeader.DimensionStyleOverrides.AlternateUnitToleranceZeroHandling = (QUAVIRA.Cad.Model.ZeroHandling)(byte)currentReader.ReadBitShort();
-                dxfHeader.DimensionStyleOverrides.CursorUpdate = (global::QUAVIRA.Cad.Model.Tables.CursorUpdate)(byte)currentReader.ReadInt16();
+                dxfHeader.DimensionStyleOverrides.CursorUpdate = (global::QUAVIRA.Cad.Model.Tables.CursorUpdate)(currentReader.ReadBit() ? 1 : 0);
                 currentReader.ReadBitShort();
             }
             if (dxfVersion >= QUAVIRA.Cad.Model.DxfVersion.AC1021)
