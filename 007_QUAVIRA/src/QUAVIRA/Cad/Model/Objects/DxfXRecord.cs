@@ -89,6 +89,18 @@ namespace QUAVIRA.Cad.Model.Objects
 			{
 				Add( new DxfXRecordValue( code, value ) );
 			}
+
+			/// <summary>
+			/// Adds a colour: its index under the code, then under the code plus 358 its RGB value,
+			/// or -16777216 ("no RGB colour") when <paramref name="asRgb"/> is false or the colour
+			/// has no RGB value.
+			/// </summary>
+			public void Add( short code, Color color, bool asRgb )
+			{
+				Add( code, DxfIndexedColorSet.GetColorIndex( color ) );
+				bool hasRgb = asRgb && color.ColorType == ColorType.ByColor;
+				Add( (short)( code + 358 ), hasRgb ? color.Rgb : -16777216 );
+			}
 		}
 	}
 }

@@ -28,6 +28,7 @@ namespace QUAVIRA.Cad.Model.Tables
 		private string externalReference_;
 		private bool isExternalReferenceUnloaded_;
 		private DrawingUnits blockUnits_;
+		private bool entitiesCompleted_;
 		private bool explodable_ = true;
 		private bool scaleUniformly_;
 		private DxfObjectReference blockBeginRef_ = DxfObjectReference.Null;
@@ -214,20 +215,31 @@ namespace QUAVIRA.Cad.Model.Tables
 		public void SetEntities( DxfEntityCollection entities )
 		{
 			entities_ = entities;
+			entitiesCompleted_ = false;
 		}
 
 		/// <summary>Removes all entities from the block.</summary>
 		public void ClearEntities()
 		{
 			entities_.Clear();
+			entitiesCompleted_ = false;
 		}
 
 		/// <summary>
-		/// Ends a series of changes to the entities. The block keeps nothing derived from its
-		/// entities, so there is nothing to update.
+		/// Ends a series of changes to the entities: the block's entities are complete.
 		/// </summary>
 		public void EndEntityChanges()
 		{
+			entitiesCompleted_ = true;
+		}
+
+		/// <summary>
+		/// Gets whether the block's entities are complete: <see cref="EndEntityChanges"/> was
+		/// called since they were last set or cleared.
+		/// </summary>
+		public bool AreEntitiesAndExtentsCalculated
+		{
+			get { return entitiesCompleted_; }
 		}
 
 		/// <summary>Returns whether the block holds attribute definitions.</summary>

@@ -95,7 +95,7 @@ namespace QUAVIRA.Cad.Model.Tables
 			}
 			else
 			{
-				writer.WriteValue( 62, (short)-GetColorIndex() );
+				writer.WriteValue( 62, (short)-DxfIndexedColorSet.GetColorIndex( color_ ) );
 			}
 			writer.WriteValue( 6, LineType == null ? DxfLineType.ContinuousName : LineType.Name );
 			writer.WriteValue( 290, plotEnabled_ );
@@ -182,13 +182,6 @@ namespace QUAVIRA.Cad.Model.Tables
 				writer.WriteReference( ReferenceType.HardPointerReference, this, null );
 			writer.WriteReference( ReferenceType.HardPointerReference, this, LineType );
 			writer.WriteObjectRecord( this );
-		}
-
-		private short GetColorIndex()
-		{
-			if ( color_.ColorType == ColorType.ByColorIndex )
-				return color_.ColorIndex;
-			return DxfIndexedColorSet.GetColorIndex( color_.ToArgbColor( DxfIndexedColorSet.AcadClassicIndexedColors ) );
 		}
 	}
 }

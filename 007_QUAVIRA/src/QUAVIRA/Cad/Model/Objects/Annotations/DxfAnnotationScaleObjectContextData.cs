@@ -133,7 +133,7 @@ namespace QUAVIRA.Cad.Model.Objects.Annotations
 		internal override void ReadDxfFields( DxfReader reader, HandledObjectBuilder builder )
 		{
 			base.ReadDxfFields( reader, builder );
-			reader.ExpectSubclassMarker( ContextDataClass );
+			reader.ExpectString( ContextDataClass );
 			while ( !reader.TryMatchString( ContextDataClass ) )
 			{
 				if ( reader.CurrentToken.GroupCode == 70 )
@@ -142,14 +142,16 @@ namespace QUAVIRA.Cad.Model.Objects.Annotations
 					isDefault_ = (bool)reader.CurrentToken.Value;
 				reader.AdvanceToken();
 			}
-			reader.ExpectSubclassMarker( AnnotationScaleClass );
+			reader.ExpectString( AnnotationScaleClass );
 			while ( !reader.TryMatchString( AnnotationScaleClass ) )
 			{
 				if ( reader.CurrentToken.GroupCode == 340 )
 					reader.ReadObjectHandle( reference => scaleRef_ = reference );
 				reader.AdvanceToken();
 			}
-			reader.ExpectSubclassMarker( AcClass );
+			// The derived kind reads its own groups after its subclass marker.
+			reader.ExpectString( AcClass );
+			reader.AdvanceToken();
 		}
 
 		internal override void WriteReferences( DwgEntityWriter writer, bool handled )
@@ -174,7 +176,7 @@ namespace QUAVIRA.Cad.Model.Objects.Annotations
 			base.ReadDwgFields( reader, builder );
 			classVersion_ = reader.CurrentStream.ReadBitShort();
 			isDefault_ = reader.CurrentStream.ReadBit();
-			reader.Context.ResolvePointer( reader.ReadHandleReference(), reference => scaleRef_ = reference );
+			reader.Context.AddReferenceResolution( reader.ReadHandleReference(), reference => scaleRef_ = reference );
 		}
 	}
 }
