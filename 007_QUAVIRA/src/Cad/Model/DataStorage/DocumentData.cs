@@ -508,7 +508,7 @@ namespace QUAVIRA.Cad.Model.DataStorage
             // The data map's Id is taken here, but its table entry is added only after its large
             // streams have added their own chunk entries. The Id and the entry's position can
             // therefore differ when any stream is split.
-            dataMap.Storage.Id = _startAddress;
+            dataMap.Storage.PreviewAddress = _startAddress;
             foreach ( KeyValuePair<DataStorageKey, StreamMap> codepage in _output.Streams )
             {
                foreach ( KeyValuePair<ulong, List<Stream>> page in codepage.Value )
@@ -558,7 +558,7 @@ namespace QUAVIRA.Cad.Model.DataStorage
                   Flags = index, 
                   RecordEnd = sectionSize
                };
-               section.Storage.Id = _startAddress;
+               section.Storage.PreviewAddress = _startAddress;
                // The page payload is a view on the source stream from RecordEnd for PayloadSize
                // bytes. The offset is cast to int, so it must stay below 2 GB.
                section.Payload = new StreamSegment( dataStream, (int) section.RecordEnd, (int) section.PayloadSize );
@@ -570,7 +570,7 @@ namespace QUAVIRA.Cad.Model.DataStorage
                } );
                AddHeaderMapEntry( new StoredObject.SegmentTable.SegmentHeader {
                   Address = preCalcSize, 
-                  Size = section.Storage.Size
+                  Size = section.Storage.SectionPageAddress
                } );
                ++index;
                sectionSize += multiSectionHeaderStream.PageSize;
@@ -583,7 +583,7 @@ namespace QUAVIRA.Cad.Model.DataStorage
             WriteSection( w, _resulterUp );
             // The Id is assigned inside WriteSection, so the header index can only be copied after
             // that call.
-            _recordReader.ObjectMapSectionIndex = _resulterUp.Storage.Id;
+            _recordReader.ObjectMapSectionIndex = _resulterUp.Storage.PreviewAddress;
          }
 
          private void WriteObjMapPages( DwgBinaryStream w )
@@ -597,13 +597,13 @@ namespace QUAVIRA.Cad.Model.DataStorage
          private void WriteObjects( DwgBinaryStream w )
          {
             WriteSection( w, _freeSpaceQuery );
-            _recordReader.ObjectIdSectionIndex = _freeSpaceQuery.Storage.Id;
+            _recordReader.ObjectIdSectionIndex = _freeSpaceQuery.Storage.PreviewAddress;
          }
 
          private void WriteSystem( DwgBinaryStream w )
          {
             WriteSection( w, _descender );
-            _recordReader.ClassSectionIndex = _descender.Storage.Id;
+            _recordReader.ClassSectionIndex = _descender.Storage.PreviewAddress;
          }
 
          private void WriteHeaderMap( DwgBinaryStream w )
@@ -613,7 +613,7 @@ namespace QUAVIRA.Cad.Model.DataStorage
             // against 128. For example, 5 entries give 5*12+48 = 108 bytes before padding.
             int sectionLength = _headerNumError.SegmentHeaders.Count * 12 + 48;
             uint sectionLengthWithCRC = (uint) sectionLength + StoredObject.PaddingFor( (uint) sectionLength, 128 );
-            _headerNumError.Storage.Id = 1;
+            _headerNumError.Storage.PreviewAddress = 1;
             // This entry is the second placeholder added in Write. It is filled in only now
             // because the table's own position and size are known only here.
             _headerNumError.SegmentHeaders[1].Address = (ulong) sectionStart;
@@ -632,12 +632,12 @@ namespace QUAVIRA.Cad.Model.DataStorage
          private void WriteSection( DwgBinaryStream w, StoredObject sec )
          {
             long sectionStart = w.Position - _positionColumn;
-            sec.Storage.Id = _startAddress;
+            sec.Storage.PreviewAddress = _startAddress;
             sec.WriteRecord( this );
             AddHeaderMapEntry( new StoredObject.SegmentTable.SegmentHeader
             {
                Address = (ulong) sectionStart, 
-               Size = sec.Storage.Size
+               Size = sec.Storage.SectionPageAddress
             } );
             OnObjectWritten( new RecordEventArgs( sec ) );
          }
@@ -660,11 +660,11 @@ namespace QUAVIRA.Cad.Model.DataStorage
             LightOut = new DocumentData( false );
             _output = LightOut;
 
-            while ( binder.CurrentGroup != CommonGroupValues.ZeroCodeValue02 && binder.CurrentGroup != GroupValue.Sentinel )
+            while ( binder.CurrentToken != CommonGroupValues.ZeroCodeValue02 && binder.CurrentToken != GroupValue.Sentinel )
             {
-               if ( binder.CurrentGroup.GroupCode == 0 )
+               if ( binder.CurrentToken.GroupCode == 0 )
                {
-                  string name = (string) binder.CurrentGroup.Value;
+                  string name = (string) binder.CurrentToken.Value;
                   if ( name == StringLookup.GetString( 43602 ) )
                   {
                      DxfTable2 databaseObject = new DxfTable2();
@@ -691,12 +691,12 @@ namespace QUAVIRA.Cad.Model.DataStorage
                   }
                   else
                   {
-                     binder.ReadNext();
+                     binder.AdvanceToken();
                   }
                }
                else
                {
-                  binder.ReadNext();
+                  binder.AdvanceToken();
                }
             }
          }
@@ -772,15 +772,15 @@ namespace QUAVIRA.Cad.Model.DataStorage
       /// </summary>
       public void ReadFrom( DxfReader vellum )
       {
-         if ( vellum.CurrentGroup.GroupCode != 0 )
-            throw new Exception( StringLookup.GetString( 43532 ) + vellum.CurrentGroup.GroupCode + StringLookup.GetString( 44005 ) );
-         if ( vellum.CurrentGroup.Value as string != StringLookup.GetString( 44003 ) )
-            throw new Exception( StringLookup.GetString( 44008 ) + vellum.CurrentGroup.Value + StringLookup.GetString( 44005 ) );
-         vellum.ReadNext();
-         while ( vellum.CurrentGroup.GroupCode != 0 && vellum.CurrentGroup.GroupCode != 101 &&
-                 vellum.CurrentGroup != GroupValue.Sentinel )
+         if ( vellum.CurrentToken.GroupCode != 0 )
+            throw new Exception( StringLookup.GetString( 43532 ) + vellum.CurrentToken.GroupCode + StringLookup.GetString( 44005 ) );
+         if ( vellum.CurrentToken.Value as string != StringLookup.GetString( 44003 ) )
+            throw new Exception( StringLookup.GetString( 44008 ) + vellum.CurrentToken.Value + StringLookup.GetString( 44005 ) );
+         vellum.AdvanceToken();
+         while ( vellum.CurrentToken.GroupCode != 0 && vellum.CurrentToken.GroupCode != 101 &&
+                 vellum.CurrentToken != GroupValue.Sentinel )
          {
-            switch ( vellum.CurrentGroup.GroupCode )
+            switch ( vellum.CurrentToken.GroupCode )
             {
                case 2:
                {
@@ -795,13 +795,13 @@ namespace QUAVIRA.Cad.Model.DataStorage
                {
                   // The value is read as int and reinterpreted as uint, so negative values wrap
                   // around. WriteTo casts it back, so the bits survive a round trip.
-                  _startValue = (uint) (int) vellum.CurrentGroup.Value;
-                  vellum.ReadNext();
+                  _startValue = (uint) (int) vellum.CurrentToken.Value;
+                  vellum.AdvanceToken();
                   break;
                }
                default:
                {
-                  vellum.ReadNext();
+                  vellum.AdvanceToken();
                   break;
                }
             }
@@ -818,7 +818,7 @@ namespace QUAVIRA.Cad.Model.DataStorage
          plater.WriteValue( 90, (int) _startValue );
          foreach ( DxfPayloadStorage code in _codesLabel )
          {
-            code.WriteRecords( plater );
+            code.WriteToDxf( plater );
          }
       }
 
