@@ -253,7 +253,7 @@ namespace QUAVIRA.Cad.Model.Objects {
 					}
 					break;
 				default:
-					return ReadCommonValue( reader, builder );
+					return TryReadCommonGroup( reader, builder );
 			}
 			if ( !handled ) {
 				reader.SkipToNextPair();

@@ -1,7 +1,3 @@
-using System;
-using System.Globalization;
-using QUAVIRA.Cad.IO;
-using QUAVIRA.Cad.IO.Builders;
 using QUAVIRA.Cad.Model;
 
 namespace QUAVIRA.Cad.Model.Tables
@@ -71,43 +67,6 @@ namespace QUAVIRA.Cad.Model.Tables
 		internal void SetName( string name )
 		{
 			name_ = name;
-		}
-
-		/// <summary>
-		/// Reads a group that every record has, standing on it in a DXF file: the handle (5), the
-		/// owner (330), a subclass marker (100), the extension dictionary and reactors (102) and
-		/// the extended data of an application (1001). Returns true when the group was read and
-		/// the reader moved past it; false leaves the reader where it is.
-		/// </summary>
-		internal bool TryReadCommonGroup( DxfReader reader, HandledObjectBuilder builder )
-		{
-			GroupValue token = reader.CurrentToken;
-			switch ( token.GroupCode )
-			{
-				case 5:
-					if ( token.Value is string )
-						SetHandle( (string)token.Value );
-					else
-						SetHandle( Convert.ToUInt64( token.Value, CultureInfo.InvariantCulture ) );
-					break;
-				case 330:
-					builder.OwnerHandle = Convert.ToUInt64( token.Value, CultureInfo.InvariantCulture );
-					break;
-				case 100:
-					break;
-				case 102:
-					DxfHandledObject.ReadExtensionDictionary( reader, builder );
-					break;
-				case 1001:
-					DxfAppId appId;
-					reader.Model.AppIds.TryGetValue( (string)token.Value, out appId );
-					ExtendedDataCollection.Add( new DxfExtendedData( appId, DxfExtendedData.ValueCollection.Read( builder, reader ) ) );
-					return true;
-				default:
-					return false;
-			}
-			reader.AdvanceToken();
-			return true;
 		}
 
 		/// <summary>
