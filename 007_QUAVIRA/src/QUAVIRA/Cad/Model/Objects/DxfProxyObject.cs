@@ -841,7 +841,7 @@ namespace QUAVIRA.Cad.Model.Objects
                 default:
                     // Any other code goes to the drawing-code reader, which must advance the token
                     // itself. A false result makes the caller skip one token.
-                    return ReadDxfPostObjectTableKeywordDrawingCode(dxfReader, builder);
+                    return TryReadCommonGroup(dxfReader, builder);
             }
             dxfReader.AdvanceToken();
             return true;
