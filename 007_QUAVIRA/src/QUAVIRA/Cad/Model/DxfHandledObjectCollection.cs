@@ -64,6 +64,18 @@ namespace QUAVIRA.Cad.Model
 				item.SetOwnerObjectSoftReference( owner_.Value );
 			}
 		}
+
+		/// <summary>
+		/// Adds the object a resolved reference points at, when it is a <typeparamref name="T"/>.
+		/// </summary>
+		public void AddReference( DxfObjectReference reference )
+		{
+			T item = reference == null ? null : reference.Value as T;
+			if ( item != null )
+			{
+				Add( item );
+			}
+		}
 	}
 
 	/// <summary>

@@ -126,7 +126,7 @@ namespace QUAVIRA.Cad.Model.Objects {
 				case 90:
 					break;
 				default:
-					return HandlePropertyDxfCode( reader, builderResolverAndRegistry );
+					return TryReadCommonGroup( reader, builderResolverAndRegistry );
 			}
 			// Handled codes advance the reader here; returning true tells the caller not to
 			// advance again.
@@ -171,11 +171,11 @@ namespace QUAVIRA.Cad.Model.Objects {
 		}
 
 		private void OnDxfSectionEntityResolved( DxfObjectReference reference ) {
-			sectionGeometry_.AddResolved( reference );
+			sectionGeometry_.AddReference( reference );
 		}
 
 		private void OnDwgSectionEntityResolved( DxfObjectReference reference ) {
-			sectionGeometry_.AddResolved( reference );
+			sectionGeometry_.AddReference( reference );
 		}
 	}
 }
