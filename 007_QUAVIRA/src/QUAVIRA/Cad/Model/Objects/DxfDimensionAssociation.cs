@@ -129,7 +129,7 @@ namespace QUAVIRA.Cad.Model.Objects {
 		/// <inheritdoc />
 		internal override bool IsEnabledInHeader( DxfModel model ) {
 			// The object is enabled only for files at Ac1015 or later. Older headers leave it out.
-			return model.Header.AcadVersion >= DxfAcadVersion.Ac1015;
+			return model.Header.AcadVersion >= DxfVersion.AC1015;
 		}
 
 		/// <inheritdoc />
@@ -139,7 +139,7 @@ namespace QUAVIRA.Cad.Model.Objects {
 				clone = new DxfDimensionAssociation();
 				// The clone is registered before CopyFrom, so references that lead back to this
 				// object while copying reuse it instead of recursing without end.
-				RegisterClone( cloneContext, clone );
+				cloneContext.RegisterClone( this, clone );
 				clone.CopyFrom( this, cloneContext );
 			}
 			return clone;

@@ -116,7 +116,7 @@ namespace QUAVIRA.Cad.Model.Objects {
         internal override DxfClass GetOrCreateDxfClass(DxfModel model) {
         	// Reuses a class already registered under the prefixed DXF name and adds one only when
         	// absent, so repeated calls register it once.
-        	return model.Classes.GetClassWithDxfName(ExtensionPrefix + ObjectType) ?? model.Classes.AddClass(ApplicationName, ExtensionPrefix + ObjectType, DwgVersion.Dwg1018, 0, ProxyFlags.CloningAllowed | ProxyFlags.DisablesProxyWarningDialog);
+        	return model.Classes.GetClassWithDxfName(ObjectType) ?? model.Classes.AddClass(AcClass, ObjectType, DwgVersion.Dwg1018, 0, ProxyFlags.CloningAllowed | ProxyFlags.DisablesProxyWarningDialog);
         }
 
         private DxfHandledObjectCollection<DxfField> fields =

@@ -963,9 +963,10 @@ namespace QUAVIRA.Cad.Model.Objects
                 if (originalCustomObjectClass == null)
                     throw new Exception("A class must be passed in, to pass on the class number and application name.");
                 fileWriter.WriteValue(91, (int)originalCustomObjectClass.ClassNumber);
-                // Version fields appear only after Dxf15, or in Dxf15 when AcadVersion is above 2.
+                // Version fields appear only after Dxf15, or in Dxf15 when the maintenance version
+                // is above 2.
                 if ((short)fileWriter.Version > (short)DxfVersion.Dxf15 || fileWriter.Version == DxfVersion.Dxf15
-                    && fileWriter.Version > 2)
+                    && fileWriter.Model.Header.AcadMaintenanceVersion > 2)
                 {
                     if ((short)fileWriter.Version > (short)DxfVersion.Dxf27)
                     {

@@ -114,7 +114,7 @@ namespace QUAVIRA.Cad.Model.Objects {
 						sectionTypeSettingsList_.Add( settings );
 						// The nested reader consumes the whole block and leaves the next pair
 						// current, so read is set to skip the extra advance.
-						settings.ReadSectionTypeSettings( reader );
+						settings.ReadFrom( reader );
 						read = true;
 						break;
 					}
@@ -125,7 +125,7 @@ namespace QUAVIRA.Cad.Model.Objects {
 				default:
 					// Unknown codes go to the shared property handler, whose result decides
 					// whether the caller advances.
-					return HandlePropertyDxfCode( reader, builderResolverAndRegistry );
+					return TryReadCommonGroup( reader, builderResolverAndRegistry );
 			}
 			if ( !read ) {
 				reader.AdvanceToken();
@@ -140,7 +140,7 @@ namespace QUAVIRA.Cad.Model.Objects {
 			// Count precedes the settings blocks, matching the order the DWG path also uses.
 			writer.WriteValue( 91, sectionTypeSettingsList_.Count );
 			foreach ( SectionTypeSettings sectionTypeSetting in sectionTypeSettingsList_ ) {
-				sectionTypeSetting.WriteSectionTypeSettings( writer );
+				sectionTypeSetting.WriteDxf( writer );
 			}
 		}
 
@@ -152,7 +152,7 @@ namespace QUAVIRA.Cad.Model.Objects {
 			int sectionTypeSettingsCount = bitReader.ReadBitLong();
 			for ( int i = 0; i < sectionTypeSettingsCount; i++ ) {
 				SectionTypeSettings sectionTypeSetting = new SectionTypeSettings();
-				sectionTypeSetting.ReadSectionTypeSettings( reader );
+				sectionTypeSetting.ReadDwg( reader );
 				sectionTypeSettingsList_.Add( sectionTypeSetting );
 			}
 		}
@@ -165,7 +165,7 @@ namespace QUAVIRA.Cad.Model.Objects {
 			// SectionTypeSettings.
 			rawWriter.WriteBitLong( sectionTypeSettingsList_.Count );
 			foreach ( SectionTypeSettings sectionTypeSetting in sectionTypeSettingsList_ ) {
-				sectionTypeSetting.WriteSectionTypeSettings( writer );
+				sectionTypeSetting.WriteDwg( writer );
 			}
 		}
 	}

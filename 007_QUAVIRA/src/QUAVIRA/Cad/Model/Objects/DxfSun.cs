@@ -277,7 +277,7 @@ public class DxfSun : DxfObject
 		case 91:
 			// Keeps any time of day already added by code 92 and moves it onto the new date, so
 			// the result does not depend on whether 91 or 92 came first.
-			dateTime = DateTimeConverter.bgg((int)reader.CurrentToken.Value).AddSeconds(dateTime.TimeOfDay.TotalSeconds);
+			dateTime = DateTimeConverter.GetDateFromJulianDayNumber((int)reader.CurrentToken.Value).AddSeconds(dateTime.TimeOfDay.TotalSeconds);
 			break;
 		case 92:
 			// Adds the milliseconds onto whatever date is already held, so a second code 92 in the
@@ -297,7 +297,7 @@ public class DxfSun : DxfObject
 			shadowParameters.ShadowMapSoftness = (byte)reader.CurrentToken.Value;
 			break;
 		default:
-			return bxs(reader, builder);
+			return TryReadCommonGroup(reader, builder);
 		}
 		if (!flag)
 		{
@@ -317,7 +317,7 @@ public class DxfSun : DxfObject
 		writer.WriteValue(291, castShadows);
 		// One DateTime is split into a day number (91) and milliseconds within that day (92),
 		// which ReadSunGroup puts back together.
-		DateTimeConverter.bgc(dateTime, out var julianDay, out var milliseconds);
+		DateTimeConverter.GetDateComponents(dateTime, out var julianDay, out var milliseconds);
 		writer.WriteValue(91, julianDay);
 		writer.WriteValue(92, milliseconds);
 		writer.WriteValue(292, daylightSavingTime);

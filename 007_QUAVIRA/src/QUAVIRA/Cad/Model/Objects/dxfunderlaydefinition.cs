@@ -45,7 +45,7 @@ namespace QUAVIRA.Cad.Model.Objects {
 		internal override bool IsEnabledInHeader( DxfModel model ) {
 			// Underlay definitions are only written for files whose header version is AC1021 or
 			// later.
-			return model.Header.AcadVersion >= DxfAcadVersion.AC1021;
+			return model.Header.AcadVersion >= DxfVersion.AC1021;
 		}
 
 		internal override void ReadDxfData( DxfReader reader, HandledObjectBuilder builder ) {
@@ -91,7 +91,7 @@ namespace QUAVIRA.Cad.Model.Objects {
 				default:
 					// Codes other than 1 and 2 go to the common object reader, whose result tells
 					// the caller whether it has already moved on.
-					return ReadCommonObjectData( reader, builder );
+					return TryReadCommonGroup( reader, builder );
 			}
 			// read is never set in this method, so after a filename or name has been taken the
 			// reader always steps past that group.

@@ -90,7 +90,7 @@ namespace QUAVIRA.Cad.Model.Objects.Internal {
             width = stream.ReadBitDouble();
             // The owner may resolve later, through the callback, so owner stays unset until the
             // reference is delivered.
-            reader.ReadHandleWithAction(SetOwnerFromDwg);
+            reader.ReadObjectReference(SetOwnerFromDwg);
             // The count comes from the stream. Zero or a negative value reads no segments.
             int count = stream.ReadBitLong();
             for (int i = 0; i < count; i++) {
