@@ -12,6 +12,61 @@ namespace QUAVIRA.Cad.Base
 	public static class DxfUtil
 	{
 		/// <summary>
+		/// The $ACADVER names of the versions a DXF file names ("AC1015" is version 15, AutoCAD
+		/// 2000).
+		/// </summary>
+		private static readonly KeyValuePair<string, QUAVIRA.Cad.Model.DxfVersion>[] acadVersionNames =
+		{
+			new KeyValuePair<string, QUAVIRA.Cad.Model.DxfVersion>( "AC1009", QUAVIRA.Cad.Model.DxfVersion.Dxf12 ),
+			new KeyValuePair<string, QUAVIRA.Cad.Model.DxfVersion>( "AC1012", QUAVIRA.Cad.Model.DxfVersion.Dxf13 ),
+			new KeyValuePair<string, QUAVIRA.Cad.Model.DxfVersion>( "AC1014", QUAVIRA.Cad.Model.DxfVersion.Dxf14 ),
+			new KeyValuePair<string, QUAVIRA.Cad.Model.DxfVersion>( "AC1015", QUAVIRA.Cad.Model.DxfVersion.Dxf15 ),
+			new KeyValuePair<string, QUAVIRA.Cad.Model.DxfVersion>( "AC1018", QUAVIRA.Cad.Model.DxfVersion.Dxf18 ),
+			new KeyValuePair<string, QUAVIRA.Cad.Model.DxfVersion>( "AC1021", QUAVIRA.Cad.Model.DxfVersion.Dxf21 ),
+			new KeyValuePair<string, QUAVIRA.Cad.Model.DxfVersion>( "AC1024", QUAVIRA.Cad.Model.DxfVersion.Dxf24 ),
+			new KeyValuePair<string, QUAVIRA.Cad.Model.DxfVersion>( "AC1027", QUAVIRA.Cad.Model.DxfVersion.Dxf27 ),
+			new KeyValuePair<string, QUAVIRA.Cad.Model.DxfVersion>( "AC1032", QUAVIRA.Cad.Model.DxfVersion.Dxf32 ),
+		};
+
+		/// <summary>
+		/// The version of a $ACADVER name, or Unknown.
+		/// </summary>
+		public static QUAVIRA.Cad.Model.DxfVersion ParseVersion( string acadVersionName )
+		{
+			foreach ( KeyValuePair<string, QUAVIRA.Cad.Model.DxfVersion> pair in acadVersionNames )
+			{
+				if ( pair.Key == acadVersionName )
+				{
+					return pair.Value;
+				}
+			}
+			return QUAVIRA.Cad.Model.DxfVersion.Unknown;
+		}
+
+		/// <summary>
+		/// The $ACADVER name of a version; versions without their own name write as version 15.
+		/// </summary>
+		public static string GetAcadVersionName( QUAVIRA.Cad.Model.DxfVersion version )
+		{
+			foreach ( KeyValuePair<string, QUAVIRA.Cad.Model.DxfVersion> pair in acadVersionNames )
+			{
+				if ( pair.Value == version )
+				{
+					return pair.Key;
+				}
+			}
+			return "AC1015";
+		}
+
+		/// <summary>
+		/// Opens a file for reading, sharing it with other readers.
+		/// </summary>
+		public static System.IO.Stream OpenFileRead( string filename )
+		{
+			return new System.IO.FileStream( filename, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.Read );
+		}
+
+		/// <summary>
 		/// The transform from the object coordinate system of <paramref name="zAxis"/> to world
 		/// coordinates, by the arbitrary axis rule of the DXF format: the X axis is world Y cross
 		/// the normal when the normal lies near the world Z axis (both X and Y components below
@@ -175,9 +230,110 @@ namespace QUAVIRA.Cad.Base
 			return result;
 		}
 
+		/// <summary>
+		/// The uniform scaling that fits the box <paramref name="from1"/>-<paramref name="from2"/>
+		/// into <paramref name="to1"/>-<paramref name="to2"/> and takes
+		/// <paramref name="fromCenter"/> to <paramref name="toCenter"/>; an axis is mirrored where
+		/// the two boxes run opposite ways.
+		/// </summary>
+		public static Matrix4D GetScaleTransform( Point3D from1, Point3D from2, Point3D fromCenter, Point3D to1, Point3D to2, Point3D toCenter )
+		{
+			return Transformation4D.GetScaleTransform( from1, from2, fromCenter, to1, to2, toCenter, out _ );
+		}
+
+		/// <summary>
+		/// As <see cref="GetScaleTransform(Point3D, Point3D, Point3D, Point3D, Point3D, Point3D)"/>,
+		/// giving the scale too.
+		/// </summary>
+		public static Matrix4D GetScaleTransform( Point3D from1, Point3D from2, Point3D fromCenter, Point3D to1, Point3D to2, Point3D toCenter, out double scale )
+		{
+			return Transformation4D.GetScaleTransform( from1, from2, fromCenter, to1, to2, toCenter, out scale );
+		}
+
 		private static bool IsClosed<T>( IList<T> points )
 		{
 			return points is Polyline<T> polyline && polyline.Closed;
+		}
+
+		/// <summary>
+		/// The point where two lines cross; null when they are parallel.
+		/// </summary>
+		internal static Point2D? GetIntersection( Line2D a, Line2D b )
+		{
+			double denominator = a.Direction.X * b.Direction.Y - a.Direction.Y * b.Direction.X;
+			if ( System.Math.Abs( denominator ) <= 1e-12 * a.Direction.GetLength() * b.Direction.GetLength() )
+				return null;
+			Vector2D offset = b.Origin - a.Origin;
+			double t = ( offset.X * b.Direction.Y - offset.Y * b.Direction.X ) / denominator;
+			return a.Origin + t * a.Direction;
+		}
+
+		/// <summary>
+		/// Adds to <paramref name="polylineSets"/> <paramref name="polylines"/> and their copy
+		/// moved by <paramref name="thickness"/> along <paramref name="zAxis"/>, and to
+		/// <paramref name="extrusionLines"/> the line from each point to its copy.
+		/// </summary>
+		internal static void Extrude( IList<Polyline3D> polylines, double thickness, Vector3D zAxis,
+			IList<IList<Polyline3D>> polylineSets, IList<Polyline3D> extrusionLines )
+		{
+			Vector3D extrusion = thickness * zAxis;
+			List<Polyline3D> top = new List<Polyline3D>( polylines.Count );
+			foreach ( Polyline3D polyline in polylines )
+			{
+				Polyline3D copy = new Polyline3D( polyline.Count, polyline.Closed );
+				foreach ( Point3D point in polyline )
+				{
+					copy.Add( point + extrusion );
+					extrusionLines.Add( new Polyline3D( point, point + extrusion ) );
+				}
+				top.Add( copy );
+			}
+			polylineSets.Add( polylines );
+			polylineSets.Add( top );
+		}
+
+		/// <summary>
+		/// Adds <paramref name="polylines"/> (with their normals, which are left out) placed in 3D
+		/// by <paramref name="transform"/> to <paramref name="result"/>: those whose flag in
+		/// <paramref name="selection"/> equals <paramref name="selected"/>, or all when there
+		/// are no flags.
+		/// </summary>
+		internal static void GetPolylines3D( IList<Polyline2D2N> polylines, IList<bool> selection, Matrix4D transform,
+			IList<Polyline3D> result, bool selected )
+		{
+			for ( int i = 0; i < polylines.Count; ++i )
+			{
+				if ( selection != null && selection[i] != selected )
+					continue;
+				Polyline2D2N polyline = polylines[i];
+				Polyline3D polyline3D = new Polyline3D( polyline.Count, polyline.Closed );
+				foreach ( Point2D2N point in polyline )
+					polyline3D.Add( transform.TransformTo3D( point.Position ) );
+				result.Add( polyline3D );
+			}
+		}
+
+		/// <summary>
+		/// Adds the polylines of a group placed in 3D by <paramref name="transform"/> to
+		/// <paramref name="polylines"/>, then those that divide it, with a flag each in
+		/// <paramref name="isDividing"/>; the dividing ones are left out unless
+		/// <paramref name="includeDividing"/> is set.
+		/// </summary>
+		internal static void GetDividedPolylines3D( IList<Polyline2D> group, IList<Polyline2D> dividingGroup, Matrix4D transform,
+			IList<Polyline3D> polylines, IList<bool> isDividing, bool includeDividing )
+		{
+			foreach ( Polyline2D polyline in group )
+			{
+				polylines.Add( aagi( polyline, transform ) );
+				isDividing.Add( false );
+			}
+			if ( !includeDividing || dividingGroup == null )
+				return;
+			foreach ( Polyline2D polyline in dividingGroup )
+			{
+				polylines.Add( aagi( polyline, transform ) );
+				isDividing.Add( true );
+			}
 		}
 	}
 }

@@ -456,10 +456,10 @@ public partial class DxfReader : IDisposable
         switch (tagReader.GroupCode)
         {
             case 2:
-                baseAttrib.iec((string)tagReader.Value);
+                baseAttrib.TagString = (string)tagReader.Value;
                 break;
             case 70:
-                baseAttrib.abut = (AttributeFlags)(short)tagReader.Value;
+                baseAttrib.AttributeFlags = (AttributeFlags)(short)tagReader.Value;
                 break;
             case 74:
                 baseAttrib.VerticalAlignment = (TextVerticalAlignment)(short)tagReader.Value;
@@ -669,7 +669,7 @@ public partial class DxfReader : IDisposable
 
                 // The value must hold exactly one '$' and split into two parts. Any other shape
                 // leaves the color unchanged.
-                string[] array = ((string)tagReader.Value).Split('$', StringSplitOptions.None);
+                string[] array = ((string)tagReader.Value).Split(new[] { '$' }, StringSplitOptions.None);
                 if (array != null && array.Length == 2)
                 {
                     // The new color keeps the existing color's abea value, so a 63 or 421 tag read
@@ -921,7 +921,7 @@ public partial class DxfReader : IDisposable
             case 70:
                 // The invisible edge flags are passed through iah rather than assigned to a
                 // property.
-                face.iah((InvisibleEdgeFlags)(short)tagReader.Value);
+                face.SetInvisibleEdgeFlags((InvisibleEdgeFlags)(short)tagReader.Value);
                 break;
             default:
                 return TryReadCommonGroup(builder);

@@ -10,7 +10,7 @@ namespace QUAVIRA.Cad.Model
 	/// objects override them, some under other names (ReadDxfData, GetOrAddClass, ...). Each
 	/// called member hands on to those other names, so that an override under any of them runs.
 	/// </summary>
-	public abstract partial class DxfHandledObject
+	public partial class DxfHandledObject
 	{
 		/// <summary>
 		/// Creates the builder that resolves the references read for this object.
@@ -85,7 +85,8 @@ namespace QUAVIRA.Cad.Model
 		/// </summary>
 		internal virtual short GetObjectTypeCode( DxfWriter2 writer ) => GetTypeCode( writer );
 		internal virtual short GetTypeCode( DxfWriter2 writer ) => GetClassTypeCode( writer );
-		internal virtual short GetClassTypeCode( DxfWriter2 writer ) => 0;
+		internal virtual short GetClassTypeCode( DxfWriter2 writer ) => GetDwgTypeCode( writer );
+		internal virtual short GetDwgTypeCode( DxfWriter2 writer ) => 0;
 
 		/// <summary>
 		/// Registers the objects this object refers to with the writer, so that they are written

@@ -8,7 +8,7 @@ namespace QUAVIRA.Cad.Model
 	/// </summary>
 	public class DxfHandledObjectCollection<T> : ActiveList<T> where T : DxfHandledObject
 	{
-		private DxfObjectReference owner_;
+		private readonly DxfObjectReference owner_;
 
 		/// <summary>
 		/// An empty collection.
@@ -45,18 +45,6 @@ namespace QUAVIRA.Cad.Model
 			get { return owner_; }
 		}
 
-		/// <summary>
-		/// Sets the owner of the collection and of the objects it holds.
-		/// </summary>
-		internal void SetOwner( DxfHandledObject owner )
-		{
-			owner_ = DxfObjectReference.GetReference( owner );
-			foreach ( T item in this )
-			{
-				SetOwner( item );
-			}
-		}
-
 		protected override void OnAdded( int index, T item )
 		{
 			SetOwner( item );
@@ -74,6 +62,18 @@ namespace QUAVIRA.Cad.Model
 			if ( item != null && owner_ != null && owner_.Value != null )
 			{
 				item.SetOwnerObjectSoftReference( owner_.Value );
+			}
+		}
+
+		/// <summary>
+		/// Adds the object a resolved reference points at, when it is a <typeparamref name="T"/>.
+		/// </summary>
+		public void AddReference( DxfObjectReference reference )
+		{
+			T item = reference == null ? null : reference.Value as T;
+			if ( item != null )
+			{
+				Add( item );
 			}
 		}
 	}

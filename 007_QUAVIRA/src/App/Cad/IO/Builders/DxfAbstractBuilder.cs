@@ -45,7 +45,7 @@ internal class PolyfaceMeshLinks : EntityBuilder
 	}
 
 	/// <inheritdoc/>
-	public override void ResolveReferences(ReadContext context)
+	public override void ResolveReferences(DxfReaderBase context)
 	{
 		base.ResolveReferences(context);
 		DxfPolyfaceMesh polyMesh = (DxfPolyfaceMesh)Entity;
@@ -110,7 +110,7 @@ internal class PolyfaceMeshLinks : EntityBuilder
 		{
 			DxfSequenceEnd seqEnd = context.GetHandledObject<DxfSequenceEnd>(sequenceEndHandle);
 			if (seqEnd != null)
-				((DxfPolylineBase)polyMesh).SequenceEnd = seqEnd;
+				((DxfPolylineBase)polyMesh).SeqEnd = seqEnd;
 		}
 	}
 
@@ -129,7 +129,7 @@ internal class PolyfaceMeshLinks : EntityBuilder
 	/// Non-face builders are skipped. Faces are added to Faces only after all four index slots have
 	/// been checked, and a zero slot means the corner is absent.
 	/// </summary>
-	private void AddFaceOrRepairMissingVertexIndex(ReadContext context, DxfPolyfaceMesh polyfaceMesh, EntityBuilder builder)
+	private void AddFaceOrRepairMissingVertexIndex(DxfReaderBase context, DxfPolyfaceMesh polyfaceMesh, EntityBuilder builder)
 	{
 		MeshFaceBuilder faceVertex = builder as MeshFaceBuilder;
 		if (faceVertex != null)
@@ -199,7 +199,7 @@ internal class PolyfaceMeshLinks : EntityBuilder
 	/// <param name="context">Read context.</param>
 	/// <param name="polyfaceMesh">The polyface mesh to which the vertex index is not valid.</param>
 	/// <param name="missingVertexIndex">Signed 1-based vertex index.</param>
-	private void RepairMissingPolyfaceVertex(ReadContext context, DxfPolyfaceMesh polyfaceMesh, int missingVertexIndex)
+	private void RepairMissingPolyfaceVertex(DxfReaderBase context, DxfPolyfaceMesh polyfaceMesh, int missingVertexIndex)
 	{
 		// Only a block owner has its content builder asked to exclude the mesh. A mesh owned by
 		// anything else stays where it is.
@@ -294,7 +294,7 @@ internal class PolygonMeshLinks : EntityBuilder
 	}
 
 	/// <inheritdoc/>
-	public override void ResolveReferences(ReadContext context)
+	public override void ResolveReferences(DxfReaderBase context)
 	{
 		base.ResolveReferences(context);
 		DxfPolygonMeshBase entity = (DxfPolygonMeshBase)Entity;
@@ -472,6 +472,12 @@ internal class PolygonMeshEntity : QUAVIRA.Cad.Model.Entities.DxfPolygonMeshBase
 	{
 		throw new Exception("not implemented");
 	}
+
+	/// <inheritdoc/>
+	public override IGraphCloneable Clone(CloneContext cloneContext)
+	{
+		throw new Exception("not implemented");
+	}
 }
 
 /// <summary>Resolves the references of 2D polylines.</summary>
@@ -511,7 +517,7 @@ internal class Polyline2DLinks : EntityBuilder
 	}
 
 	/// <inheritdoc/>
-	public override void ResolveReferences(ReadContext context)
+	public override void ResolveReferences(DxfReaderBase context)
 	{
 		base.ResolveReferences(context);
 		DxfPolyline2DBase poly2DBase = (DxfPolyline2DBase)Entity;
@@ -581,11 +587,11 @@ internal class Polyline2DLinks : EntityBuilder
 		{
 			DxfSequenceEnd seqEnd = context.GetHandledObject<DxfSequenceEnd>(sequenceEndHandle);
 			if (seqEnd != null)
-				poly2DBase.SequenceEnd = seqEnd;
+				poly2DBase.SeqEnd = seqEnd;
 		}
 	}
 
-	private static void AddVertex(ReadContext context, DxfPolyline2D poly2D, EntityBuilder vEntity)
+	private static void AddVertex(DxfReaderBase context, DxfPolyline2D poly2D, EntityBuilder vEntity)
 	{
 		// Objects of the wrong type produce a warning and are dropped, and the polyline is kept.
 		// This builder must not be null, because it is dereferenced here.
@@ -662,7 +668,7 @@ internal class Polyline3DLinks : EntityBuilder
 	}
 
 	/// <inheritdoc/>
-	public override void ResolveReferences(ReadContext context)
+	public override void ResolveReferences(DxfReaderBase context)
 	{
 		base.ResolveReferences(context);
 		DxfPolyline3DBase poly3DBase = (DxfPolyline3DBase)Entity;
@@ -722,7 +728,7 @@ internal class Polyline3DLinks : EntityBuilder
 		{
 			DxfSequenceEnd seqEnd = context.GetHandledObject<DxfSequenceEnd>(sequenceEndHandle);
 			if (seqEnd != null)
-				poly3DBase.SequenceEnd = seqEnd;
+				poly3DBase.SeqEnd = seqEnd;
 		}
 	}
 
@@ -730,7 +736,7 @@ internal class Polyline3DLinks : EntityBuilder
 	/// A null builder is skipped. A builder that is not a VertexBuilder triggers
 	/// WarnWrongVertexType, and the walk then continues with the next vertex.
 	/// </summary>
-	private void AddVertex(ReadContext context, DxfPolyline3D poly3D, EntityBuilder vEntity)
+	private void AddVertex(DxfReaderBase context, DxfPolyline3D poly3D, EntityBuilder vEntity)
 	{
 		if (vEntity != null)
 		{
@@ -745,7 +751,7 @@ internal class Polyline3DLinks : EntityBuilder
 		}
 	}
 
-	private void AddVertex(ReadContext context, DxfPolyline3DSpline poly3DSpline, EntityBuilder vEntity)
+	private void AddVertex(DxfReaderBase context, DxfPolyline3DSpline poly3DSpline, EntityBuilder vEntity)
 	{
 		if (vEntity != null)
 		{
@@ -768,7 +774,7 @@ internal class Polyline3DLinks : EntityBuilder
 		}
 	}
 
-	private void WarnWrongVertexType(ReadContext context, DxfPolyline3DBase poly3DBase, EntityBuilder vEntity)
+	private void WarnWrongVertexType(DxfReaderBase context, DxfPolyline3DBase poly3DBase, EntityBuilder vEntity)
 	{
 		// When the builder holds no entity, the literal "null" is reported as the actual type
 		// name.
@@ -862,6 +868,12 @@ internal class PolylineEntity : QUAVIRA.Cad.Model.Entities.DxfPolylineBase
 	{
 		throw new Exception("not implemented");
 	}
+
+	/// <inheritdoc/>
+	public override IGraphCloneable Clone(CloneContext cloneContext)
+	{
+		throw new Exception("not implemented");
+	}
 }
 
 /// <summary>Resolves the text style of shapes.</summary>
@@ -881,7 +893,7 @@ internal class ShapeLinks : EntityBuilder
 	}
 
 	/// <inheritdoc/>
-	public override void ResolveReferences(ReadContext context)
+	public override void ResolveReferences(DxfReaderBase context)
 	{
 		base.ResolveReferences(context);
 		DxfShape shape = (DxfShape)HandledObject;
@@ -981,7 +993,7 @@ internal class TextStyleLinks : HandledObjectBuilder
 	}
 
 	/// <inheritdoc/>
-	public override void ResolveReferences(ReadContext context)
+	public override void ResolveReferences(DxfReaderBase context)
 	{
 		base.ResolveReferences(context);
 		int index = 0;
@@ -994,7 +1006,7 @@ internal class TextStyleLinks : HandledObjectBuilder
 		}
 	}
 
-	private void AddTextStyle(ReadContext context, ulong textStyleHandle, int textStyleIndex)
+	private void AddTextStyle(DxfReaderBase context, ulong textStyleHandle, int textStyleIndex)
 	{
 		DxfModel model = context.Model;
 		DxfHandledObject textStyleObject = context.FindObjectByHandle(textStyleHandle);
@@ -1077,7 +1089,7 @@ internal class SortEntsTableLinks : ObjectBuilder
 	}
 
 	/// <inheritdoc/>
-	public override void ResolveReferences(ReadContext context)
+	public override void ResolveReferences(DxfReaderBase context)
 	{
 		base.ResolveReferences(context);
 		DxfSortEntsTable ents = (DxfSortEntsTable)HandledObject;
@@ -1160,7 +1172,7 @@ internal class TableLinks : InsertBuilder
 	}
 
 	/// <inheritdoc/>
-	public override void ResolveReferences(ReadContext context)
+	public override void ResolveReferences(DxfReaderBase context)
 	{
 		base.ResolveReferences(context);
 		// Cell builders are resolved after the insert base resolves its own references.

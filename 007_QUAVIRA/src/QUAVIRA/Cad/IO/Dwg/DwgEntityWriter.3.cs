@@ -760,7 +760,7 @@ internal partial class DwgEntityWriter :
       }
       nextEntity = null;
       WriteAttribute( (DxfAttribute)attribute );
-      WriteSequenceEnd( insert.SeqendAttributeCollection );
+      WriteSequenceEnd( insert.SeqEnd );
       previousEntity = savedPrevious;
       nextEntity = savedNext;
       SetCurrentObject( null );
@@ -839,7 +839,7 @@ internal partial class DwgEntityWriter :
                writer.WriteHardOwnershipReference( insertBase.Attributes[i] );
             }
          }
-         writer.WriteHardOwnershipReference( insertBase.SeqendAttributeCollection );
+         writer.WriteHardOwnershipReference( insertBase.SeqEnd );
       }
    }
 

@@ -15,6 +15,19 @@ namespace QUAVIRA.Cad.Model.Objects {
             }
         }
 
+        /// <summary>
+        /// Gets or sets whether the list may be cached (the flag after the field count in a DWG
+        /// file).
+        /// </summary>
+        public bool IsCacheable {
+            get {
+                return isCacheable;
+            }
+            set {
+                isCacheable = value;
+            }
+        }
+
         internal bool IsActive {
             get {
                 return isEmbedded;
@@ -97,16 +110,18 @@ namespace QUAVIRA.Cad.Model.Objects {
                 fields.AddRange(deepCopies);
             }
             isEmbedded = source.isEmbedded;
+            isCacheable = source.isCacheable;
         }
 
         internal override DxfClass GetOrCreateDxfClass(DxfModel model) {
         	// Reuses a class already registered under the prefixed DXF name and adds one only when
         	// absent, so repeated calls register it once.
-        	return model.Classes.GetClassWithDxfName(ExtensionPrefix + ObjectType) ?? model.Classes.AddClass(ApplicationName, ExtensionPrefix + ObjectType, DwgVersion.Dwg1018, 0, ProxyFlags.CloningAllowed | ProxyFlags.DisablesProxyWarningDialog);
+        	return model.Classes.GetClassWithDxfName(ObjectType) ?? model.Classes.AddClass(AcClass, ObjectType, DwgVersion.Dwg1018, 0, ProxyFlags.CloningAllowed | ProxyFlags.DisablesProxyWarningDialog);
         }
 
         private DxfHandledObjectCollection<DxfField> fields =
             new DxfHandledObjectCollection<DxfField>((DxfObjectReference)null);
         private bool isEmbedded;
+        private bool isCacheable;
     }
 }

@@ -207,18 +207,18 @@ public class DxfSun : DxfObject
 
 	internal override DxfClass EnsureDxfClass(DxfModel model)
 	{
-		return model.Classes.GetClassWithDxfName(StringLookup.GetString(10219)) ?? model.Classes.bvv(StringLookup.GetString(10199), StringLookup.GetString(10219), StringLookup.GetString(10207), DwgVersion.Dwg1032, 4, ProxyFlags.EraseAllowed | ProxyFlags.CloningAllowed | ProxyFlags.DisablesProxyWarningDialog);
+		return model.Classes.GetClassWithDxfName(StringLookup.GetString(10219)) ?? model.Classes.AddClass(StringLookup.GetString(10199), StringLookup.GetString(10219), StringLookup.GetString(10207), DwgVersion.Dwg1032, 4, ProxyFlags.EraseAllowed | ProxyFlags.CloningAllowed | ProxyFlags.DisablesProxyWarningDialog);
 	}
 
 	internal override void ReadDxfData(DxfReader reader, HandledObjectBuilder builder)
 	{
 		// Only subclass markers (group 100) are accepted up to the next group 0. Any other code
 		// raises an error, and unknown markers are skipped.
-		while (reader.acok.acrg != 0)
+		while (reader.CurrentToken.GroupCode != 0)
 		{
-			if (reader.acok.acrg == 100)
+			if (reader.CurrentToken.GroupCode == 100)
 			{
-				if ((string)reader.acok.acrh == StringLookup.GetString(10183))
+				if ((string)reader.CurrentToken.Value == StringLookup.GetString(10183))
 				{
 					ReadSunData(reader, builder);
 				}
@@ -234,12 +234,12 @@ public class DxfSun : DxfObject
 
 	private void ReadSunData(DxfReader reader, HandledObjectBuilder builder)
 	{
-		reader.ppv(AcClass);
+		reader.ExpectString(AcClass);
 		reader.AdvanceToken();
 		// Resets the date to a base value so that code 91 (day) and code 92 (milliseconds) can
 		// arrive in either order and still combine into one moment.
 		dateTime = new DateTime(1, 1, 1);
-		while (!reader.ppw(AcClass))
+		while (!reader.TryMatchString(AcClass))
 		{
 			if (!ReadSunGroup(reader, builder))
 			{
@@ -251,53 +251,53 @@ public class DxfSun : DxfObject
 	private bool ReadSunGroup(DxfReader reader, HandledObjectBuilder builder)
 	{
 		bool flag = false;
-		switch (reader.acok.acrg)
+		switch (reader.CurrentToken.GroupCode)
 		{
 		case 90:
-			version = (int)reader.acok.acrh;
+			version = (int)reader.CurrentToken.Value;
 			break;
 		case 290:
-			isOn = (bool)reader.acok.acrh;
+			isOn = (bool)reader.CurrentToken.Value;
 			break;
 		case 63:
-			color = Color.CreateFromColorIndex((short)reader.acok.acrh);
+			color = Color.CreateFromColorIndex((short)reader.CurrentToken.Value);
 			break;
 		case 421:
 		{
-			int num = (int)reader.acok.acrh;
+			int num = (int)reader.CurrentToken.Value;
 			color = Color.CreateFromRgb(num);
 			break;
 		}
 		case 40:
-			intensity = (double)reader.acok.acrh;
+			intensity = (double)reader.CurrentToken.Value;
 			break;
 		case 291:
-			castShadows = (bool)reader.acok.acrh;
+			castShadows = (bool)reader.CurrentToken.Value;
 			break;
 		case 91:
 			// Keeps any time of day already added by code 92 and moves it onto the new date, so
 			// the result does not depend on whether 91 or 92 came first.
-			dateTime = DateTimeConverter.bgg((int)reader.acok.acrh).AddSeconds(dateTime.TimeOfDay.TotalSeconds);
+			dateTime = DateTimeConverter.GetDateFromJulianDayNumber((int)reader.CurrentToken.Value).AddSeconds(dateTime.TimeOfDay.TotalSeconds);
 			break;
 		case 92:
 			// Adds the milliseconds onto whatever date is already held, so a second code 92 in the
 			// same record would add to the first rather than replace it.
-			dateTime = dateTime.AddMilliseconds((int)reader.acok.acrh);
+			dateTime = dateTime.AddMilliseconds((int)reader.CurrentToken.Value);
 			break;
 		case 292:
-			daylightSavingTime = (bool)reader.acok.acrh;
+			daylightSavingTime = (bool)reader.CurrentToken.Value;
 			break;
 		case 70:
-			shadowParameters.ShadowType = (LightShadowType)(byte)(short)reader.acok.acrh;
+			shadowParameters.ShadowType = (LightShadowType)(byte)(short)reader.CurrentToken.Value;
 			break;
 		case 71:
-			shadowParameters.ShadowMapSize = (ushort)(short)reader.acok.acrh;
+			shadowParameters.ShadowMapSize = (ushort)(short)reader.CurrentToken.Value;
 			break;
 		case 280:
-			shadowParameters.ShadowMapSoftness = (byte)reader.acok.acrh;
+			shadowParameters.ShadowMapSoftness = (byte)reader.CurrentToken.Value;
 			break;
 		default:
-			return bxs(reader, builder);
+			return TryReadCommonGroup(reader, builder);
 		}
 		if (!flag)
 		{
@@ -317,7 +317,7 @@ public class DxfSun : DxfObject
 		writer.WriteValue(291, castShadows);
 		// One DateTime is split into a day number (91) and milliseconds within that day (92),
 		// which ReadSunGroup puts back together.
-		DateTimeConverter.bgc(dateTime, out var julianDay, out var milliseconds);
+		DateTimeConverter.GetDateComponents(dateTime, out var julianDay, out var milliseconds);
 		writer.WriteValue(91, julianDay);
 		writer.WriteValue(92, milliseconds);
 		writer.WriteValue(292, daylightSavingTime);
@@ -336,32 +336,32 @@ public class DxfSun : DxfObject
 		DwgBitReader stream = reader.CurrentStream;
 		// These fields must be read in exactly the order WriteReferences writes them; the binary
 		// stream has no tags to tell one field from another.
-		version = stream.__n251ae311124a85ad3f275e5f();
-		isOn = stream.__neefe88bc224c114c7f95d5e9();
-		color = stream.__n6e457cfb0df62463a3cd084a();
-		intensity = stream.__nb4d18634d8e5f16b46d01143();
-		castShadows = stream.__neefe88bc224c114c7f95d5e9();
-		dateTime = stream.__n30c3185ea1a1cf4601c9e0d3();
-		daylightSavingTime = stream.__neefe88bc224c114c7f95d5e9();
-		shadowParameters.ShadowType = (LightShadowType)(byte)stream.__nacfed174ab0c127d2c66675f();
-		shadowParameters.ShadowMapSize = (ushort)stream.__nacfed174ab0c127d2c66675f();
-		shadowParameters.ShadowMapSoftness = stream.__n8afcc246c8a905005796ada6();
+		version = stream.ReadBitLong();
+		isOn = stream.ReadBit();
+		color = stream.ReadColor();
+		intensity = stream.ReadBitDouble();
+		castShadows = stream.ReadBit();
+		dateTime = stream.ReadDateTime();
+		daylightSavingTime = stream.ReadBit();
+		shadowParameters.ShadowType = (LightShadowType)(byte)stream.ReadBitShort();
+		shadowParameters.ShadowMapSize = (ushort)stream.ReadBitShort();
+		shadowParameters.ShadowMapSoftness = stream.ReadRawByte();
 	}
 
 	internal override void WriteReferences(DwgEntityWriter writer, bool flag)
 	{
 		base.WriteReferences(writer, flag);
 		DwgBitWriter recordWriter = writer.RecordWriter;
-		recordWriter.__n2ab15f537629581d7dcbfac8(version);
-		recordWriter.__n2f485ecfcaf45d88f873a621(isOn);
-		recordWriter.__n210aaa217f3b2ada43e54edb(color);
-		recordWriter.__n78fb432bf34dd79d90cad7b0(intensity);
-		recordWriter.__n2f485ecfcaf45d88f873a621(castShadows);
-		recordWriter.__n5d01b8d711eaf27ef5992f08(dateTime);
-		recordWriter.__n2f485ecfcaf45d88f873a621(daylightSavingTime);
-		recordWriter.__n1dcc335e4b99a1406363cb87((byte)shadowParameters.ShadowType);
-		recordWriter.__n1dcc335e4b99a1406363cb87((short)shadowParameters.ShadowMapSize);
-		recordWriter.__nc59582f9267722e5fe04187e(shadowParameters.ShadowMapSoftness);
+		recordWriter.WriteBitLong(version);
+		recordWriter.WriteBit(isOn);
+		recordWriter.WriteCmColor(color);
+		recordWriter.WriteBitDouble(intensity);
+		recordWriter.WriteBit(castShadows);
+		recordWriter.WriteDateTime(dateTime);
+		recordWriter.WriteBit(daylightSavingTime);
+		recordWriter.WriteBitShort((byte)shadowParameters.ShadowType);
+		recordWriter.WriteBitShort((short)shadowParameters.ShadowMapSize);
+		recordWriter.WriteByte(shadowParameters.ShadowMapSoftness);
 	}
 
 	internal override void ReadExtensionData(DxfModel model, DxfReaderBase reader)
