@@ -74,6 +74,55 @@ namespace QUAVIRA.Cad.Model
 		internal void WriteDwgData( DwgEntityWriter writer ) => WriteDwgData( writer, false );
 
 		/// <summary>
+		/// Starts the DWG record of a non-entity object, as DwgEntityWriter.WriteObject does: the
+		/// object's handle registered, the record emptied, its type, the size reserved from 2000 to
+		/// 2007, its handle and its extended data, then the size reserved for R13 and R14.
+		/// <paramref name="hasChild"/> asks nothing more of the record.
+		/// </summary>
+		internal void WriteHandle( DwgEntityWriter writer, short typeCode, bool hasChild )
+		{
+			DwgBitWriter stream = writer.RecordWriter;
+			writer.RegisterHandle( this );
+			stream.Reset();
+			stream.WriteBitShortChecked( typeCode );
+			if ( writer.Version > DxfVersion.Dxf14 && writer.Version < DxfVersion.Dxf24 )
+			{
+				writer.WriteRecordEnd();
+			}
+			stream.WriteHandleReference( null, Handle );
+			if ( HasExtendedData )
+			{
+				foreach ( DxfExtendedData extendedData in ExtendedDataCollection )
+				{
+					writer.WriteExtendedData( extendedData );
+				}
+			}
+			stream.WriteBitShort( 0 );
+			if ( writer.Version <= DxfVersion.Dxf14 )
+			{
+				writer.WriteRecordEnd();
+			}
+		}
+
+		/// <summary>
+		/// The count of the object's reactors, whose handles follow its data, and the bits telling
+		/// that it has no extension dictionary (from 2004 on) and no binary data (from 2013 on).
+		/// </summary>
+		internal void WriteObjectHandleChain( DwgEntityWriter writer )
+		{
+			DwgBitWriter stream = writer.RecordWriter;
+			stream.WriteBitLong( ManagesReactors ? PersistentReactors.Count : 0 );
+			if ( writer.Version >= DxfVersion.Dxf18 )
+			{
+				stream.WriteBit( ExtensionDictionary == null );
+			}
+			if ( writer.Version > DxfVersion.Dxf24 )
+			{
+				stream.WriteBit( false );
+			}
+		}
+
+		/// <summary>
 		/// Writes the handles this object refers to, after its data.
 		/// </summary>
 		internal virtual void WriteReferences( DwgEntityWriter writer, bool handled )
