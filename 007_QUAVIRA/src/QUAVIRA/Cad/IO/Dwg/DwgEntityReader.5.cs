@@ -16,7 +16,7 @@ internal partial class DwgEntityReader
 		try
 		{
 			dxfOle.UserType = "";
-			dxfOle.OleDataVersion = bitReader.ReadBitLong();
+			dxfOle.OleDataVersion = (short)bitReader.ReadBitLong();
 			// Files newer than version 14 carry an extra long here; skipping it would misalign
 			// every later field.
 			if ((short)context.Version > 14)

@@ -229,7 +229,7 @@ namespace QUAVIRA.Cad.IO.Dwg {
 				cellStyle.PropertyOverrideFlags = (TableCellStylePropertyFlags)GeometryReader.ReadBitLong();
 				cellStyle.DataFlags = (TableCellStylePropertyFlags)GeometryReader.ReadBitLong();
 				cellStyle.SetBackColor(GeometryReader.ReadColorFrom());
-				if (cellStyle.BackColor != Model.Color.None)
+				if (cellStyle.BackColor != QUAVIRA.Cad.Model.Color.None)
 					cellStyle.IsBackColorEnabled = true;
 				cellStyle.SetContentLayoutFlags((TableCellContentLayoutFlags)GeometryReader.ReadBitLong());
 				this.ReadCellContentFormat(cellStyleBuilder, cellStyle);

@@ -178,7 +178,7 @@ namespace QUAVIRA.Cad.IO.Dwg
             writer.WriteBitDouble(element.AreaFillParameters[k]);
         }
       }
-      writer.WriteHandle(entity.Style);
+      writer.WriteHardPointerReference(entity.Style);
 
       WriteObjectRecord(entity);
     }

@@ -80,7 +80,7 @@ namespace QUAVIRA.Cad.IO.Dwg {
 			}
 			// The sequence end is written after every vertex, even when both point lists are
 			// empty.
-			this.WriteSequenceEnd(entity.SequenceEnd);
+			this.WriteSequenceEnd(entity.SeqEnd);
 
 			this.previousEntity = prevEntity;
 			this.nextEntity = nextEntity;

@@ -464,7 +464,7 @@ namespace QUAVIRA.Cad.IO.Dwg
 			writer.WriteByte(3);
 			writer.WriteRawPoint2D(a_edge.Center);
 			// The major axis end point is written through WriteRD2, not Write2RD like the centre.
-			writer.WriteRawPoint2D(a_edge.MajorAxisEndPoint);
+			writer.WriteRawVector2D(a_edge.MajorAxisEndPoint);
 			writer.WriteBitDouble(a_edge.MinorToMajorRatio);
 			writer.WriteBitDouble(a_edge.StartAngle);
 			writer.WriteBitDouble(a_edge.EndAngle);
@@ -507,8 +507,8 @@ namespace QUAVIRA.Cad.IO.Dwg
 					{
 						foreach (Point2D point in a_edge.FitPointData.FitPoints)
 							writer.WriteRawPoint2D(point);
-						writer.WriteRawPoint2D(a_edge.FitPointData.StartTangent);
-						writer.WriteRawPoint2D(a_edge.FitPointData.EndTangent);
+						writer.WriteRawVector2D(a_edge.FitPointData.StartTangent);
+						writer.WriteRawVector2D(a_edge.FitPointData.EndTangent);
 					}
 				}
 			}
