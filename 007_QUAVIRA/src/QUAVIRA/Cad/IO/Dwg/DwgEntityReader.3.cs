@@ -61,7 +61,7 @@ namespace QUAVIRA.Cad.IO.Dwg
 			context.EntityBuilders.Add(objectBuilder);
 			ReadNonEntityHeader(objectBuilder);
 			proxyObject.OriginalCustomObjectClass = proxyObject.Class;
-			proxyObject.FillData(this, objectBuilder, GeometryReader);
+			proxyObject.ReadObjectData(this, objectBuilder, GeometryReader);
 		}
 
 		private void ReadUnknownEntity()
