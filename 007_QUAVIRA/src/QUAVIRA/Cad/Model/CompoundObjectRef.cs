@@ -121,7 +121,7 @@ namespace QUAVIRA.Cad.Model
 					}
 					else
 					{
-						reader.ReadHandleWithAction(delegate (DxfObjectReference objectReference)
+						reader.ReadObjectReference(delegate (DxfObjectReference objectReference)
 						{
 							item.Owner = objectReference.Value;
 						});
@@ -130,7 +130,7 @@ namespace QUAVIRA.Cad.Model
 					// LeafObject.
 					if (item.Handle != 0ul && (flags & 2) != 0)
 					{
-						int count = stream.ReadCount();
+						int count = stream.ReadBitLong();
 						for (int j = 0; j < count; j++)
 						{
 							OwnedHandledObject pathItem = new OwnedHandledObject();
@@ -142,7 +142,7 @@ namespace QUAVIRA.Cad.Model
 				}
 				else
 				{
-					stream.ReadVersion();
+					stream.ReadBitShort();
 					int count = stream.ReadBitLong();
 					for (int m = 0; m < count; m++)
 					{
@@ -159,7 +159,7 @@ namespace QUAVIRA.Cad.Model
 			public virtual void WriteTo(DwgEntityWriter writer)
 			{
 				DwgBitWriter stream = writer.RecordWriter;
-				stream.WriteVersion(0);
+				stream.WriteBitShort(0);
 				stream.WriteBitLong(items.Count);
 				foreach (OwnedHandledObject item in items)
 				{
@@ -309,7 +309,7 @@ namespace QUAVIRA.Cad.Model
 				}
 				else
 				{
-					string text = stream.ReadText();
+					string text = stream.ReadString();
 					reference = CreateReference(text);
 				}
 				reference.ReadFrom(reader, version);
@@ -323,7 +323,7 @@ namespace QUAVIRA.Cad.Model
 			stream.WriteBit(reference != null);
 			if (reference != null)
 			{
-				stream.WriteText(reference.AcClass);
+				stream.WriteString(reference.AcClass);
 				reference.WriteTo(writer);
 			}
 		}

@@ -70,13 +70,13 @@ namespace QUAVIRA.Cad.Model
 				Handle = reader.ReadHandleReference();
 				// The reference is assigned through a callback, so ownerReference may only be set
 				// once the reader resolves it.
-				reader.ReadHandleWithAction(
+				reader.ReadObjectReference(
 				    (reference) => ownerReference = reference);
 				return;
 			}
 			if ((ownerFlags & OwnerFlags.Owned) != 0)
 			{
-				reader.ReadHandleWithAction(
+				reader.ReadObjectReference(
 				(reference) => ownerReference = reference);
 			}
 		}
@@ -95,12 +95,12 @@ namespace QUAVIRA.Cad.Model
 			if ((ownerFlags & OwnerFlags.External) != 0)
 			{
 				recordWriter.WriteHandle((ReferenceType?)null, Handle);
-				recordWriter.WriteHardPointer(owner);
+				recordWriter.WriteHardPointerReference(owner);
 				return;
 			}
 			if ((ownerFlags & OwnerFlags.Owned) != 0)
 			{
-				recordWriter.WriteSoftPointer(owner);
+				recordWriter.WriteSoftPointerReference(owner);
 			}
 		}
 
@@ -172,11 +172,11 @@ namespace QUAVIRA.Cad.Model
 			switch (kind)
 			{
 				case 0:
-					reader.ReadHandleWithAction(
+					reader.ReadObjectReference(
 						(reference) => ownerReference = reference);
 					return;
 				case 1:
-					reader.ReadHandleWithAction(
+					reader.ReadObjectReference(
 						(reference) => ownerReference = reference);
 					string handleText = stream.ReadString();
 					Handle = DxfHandledObject.Parse(handleText);

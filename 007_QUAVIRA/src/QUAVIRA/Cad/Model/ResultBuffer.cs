@@ -142,7 +142,7 @@ namespace QUAVIRA.Cad.Model
                 case GroupValueType.HandleAsString:
                     // The handle is stored as text and its object may not be loaded yet, so the
                     // value is filled in later through the reference callback.
-                    string handle = br.ReadVariableText();
+                    string handle = br.ReadString();
                     dr.Context.AddReferenceResolution(
                         DxfHandledObject.Parse(handle),
                         SetResultBufferValue
@@ -155,7 +155,7 @@ namespace QUAVIRA.Cad.Model
                     value = br.ReadRawDouble();
                     break;
                 case GroupValueType.Byte:
-                    value = br.Read();
+                    value = br.ReadRawByte();
                     break;
                 case GroupValueType.ByteArray:
                     throw new System.NotImplementedException();
@@ -169,7 +169,7 @@ namespace QUAVIRA.Cad.Model
                     value = br.ReadBitLong();
                     break;
                 case GroupValueType.Int64:
-                    value = br.ReadBitLongLong();
+                    value = br.ReadInt64();
                     break;
                 case GroupValueType.ObjectId:
                     throw new System.NotImplementedException();
@@ -182,7 +182,7 @@ namespace QUAVIRA.Cad.Model
                     dr.ReadObjectReference(SetPointerValue);
                     break;
                 case GroupValueType.String:
-                    value = br.ReadVariableText();
+                    value = br.ReadString();
                     break;
                 case GroupValueType.EmptyToBeDiscarded:
                     // Nothing is read for this type; an earlier value on this instance makes the
@@ -213,7 +213,7 @@ namespace QUAVIRA.Cad.Model
                     // A missing object is written as an empty handle string rather than failing,
                     // unlike the other value types.
                     string handle = value == null ? string.Empty : ((DxfHandledObject)value).HandleString;
-                    bw.WriteVariableText(handle);
+                    bw.WriteString(handle);
                     break;
                 case GroupValueType.Point3D:
                     CheckValueSpecified(value);
@@ -226,7 +226,7 @@ namespace QUAVIRA.Cad.Model
                     break;
                 case GroupValueType.Byte:
                     CheckValueSpecified(value);
-                    bw.Write((byte)value);
+                    bw.WriteByte((byte)value);
                     break;
                 case GroupValueType.ByteArray:
                     CheckValueSpecified(value);
@@ -251,20 +251,20 @@ namespace QUAVIRA.Cad.Model
                 // Pointer values are not checked for null here; the writer call decides how a null
                 // reference is encoded.
                 case GroupValueType.SoftPointer:
-                    bw.WriteSoftPointer((DxfHandledObject)value);
+                    bw.WriteSoftPointerReference((DxfHandledObject)value);
                     break;
                 case GroupValueType.HardPointer:
-                    bw.WriteHardPointer((DxfHandledObject)value);
+                    bw.WriteHardPointerReference((DxfHandledObject)value);
                     break;
                 case GroupValueType.SoftOwner:
-                    bw.WriteSoftOwnership((DxfHandledObject)value);
+                    bw.WriteSoftOwnershipReference((DxfHandledObject)value);
                     break;
                 case GroupValueType.HardOwner:
-                    bw.WriteHardOwnership((DxfHandledObject)value);
+                    bw.WriteHardOwnershipReference((DxfHandledObject)value);
                     break;
                 case GroupValueType.String:
                     CheckValueSpecified(value);
-                    bw.WriteVariableText((string)value);
+                    bw.WriteString((string)value);
                     break;
                 case GroupValueType.EmptyToBeDiscarded:
                     CheckValueNotSpecified(value);

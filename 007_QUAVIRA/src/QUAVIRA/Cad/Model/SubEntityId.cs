@@ -80,7 +80,7 @@ namespace QUAVIRA.Cad.Model
             // When the flag is clear the class name is left unchanged, so a reused instance keeps
             // its earlier name.
             if (br.ReadBit())
-                subEntityClassName = br.ReadVariableText();
+                subEntityClassName = br.ReadString();
         }
 
         internal void WriteDwgFields(DwgEntityWriter w)
@@ -93,7 +93,7 @@ namespace QUAVIRA.Cad.Model
             var hasClassName = !string.IsNullOrEmpty(subEntityClassName);
             bw.WriteBit(hasClassName);
             if (hasClassName)
-                bw.WriteVariableText(subEntityClassName);
+                bw.WriteString(subEntityClassName);
         }
 
         internal void ReadDxfFields(DxfReader dxfReader)

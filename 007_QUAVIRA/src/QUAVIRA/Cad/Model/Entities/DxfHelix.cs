@@ -578,8 +578,8 @@ namespace QUAVIRA.Cad.Model.Entities
 			base.WriteDwgData( writer, lookupHandles );
 			writer.RecordWriter.WriteBitLong( majorReleaseNumber_ );
 			writer.RecordWriter.WriteBitLong( maintenanceReleaseNumber_ );
-			writer.RecordWriter.WritePoint3D( axisBasePoint_ );
-			writer.RecordWriter.WritePoint3D( startPoint_ );
+			writer.RecordWriter.WriteBitPoint3D( axisBasePoint_ );
+			writer.RecordWriter.WriteBitPoint3D( startPoint_ );
 			writer.RecordWriter.WriteVector3D( axisVector_ );
 			writer.RecordWriter.WriteBitDouble( radius_ );
 			writer.RecordWriter.WriteBitDouble( turnCount_ );

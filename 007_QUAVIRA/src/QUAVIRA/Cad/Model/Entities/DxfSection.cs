@@ -405,7 +405,7 @@ namespace QUAVIRA.Cad.Model.Entities
 			this.VerticalDirection = reader.ReadVector3D();
 			TopHeight = reader.ReadDouble();
 			BottomHeight = reader.ReadDouble();
-			IndicatorTransparency = reader.ReadShort();
+			IndicatorTransparency = reader.ReadBitShort();
 			IndicatorColor = reader.ReadColor();
 			int num_vertices = reader.ReadInt32();
 			// A count of zero or below reads no points.
@@ -422,7 +422,7 @@ namespace QUAVIRA.Cad.Model.Entities
 
 			// Every field is read in exactly the order WriteDwg writes it. Changing either side
 			// alone shifts all later fields.
-			a.Builder.AddReferenceResolution(reader.ReadHandle(true), OnDwgSectionSettingsResolved);
+			a.Context.AddReferenceResolution(reader.ReadHandleReference(true), OnDwgSectionSettingsResolved);
 		}
 
 		private void OnDwgSectionSettingsResolved(DxfObjectReference a)
@@ -435,30 +435,30 @@ namespace QUAVIRA.Cad.Model.Entities
 		{
 			base.WriteDwg(a, b);
 			QUAVIRA.Cad.IO.Dwg.DwgBitWriter writer = a.RecordWriter;
-			writer.WriteInt32((int)SectionState);
-			writer.WriteInt32((int)SectionFlags);
+			writer.WriteBitLong((int)SectionState);
+			writer.WriteBitLong((int)SectionFlags);
 			writer.WriteString(Name);
 			writer.WriteVector3D(VerticalDirection);
-			writer.WriteDouble(TopHeight);
-			writer.WriteDouble(BottomHeight);
-			writer.WriteInt16(IndicatorTransparency);
+			writer.WriteBitDouble(TopHeight);
+			writer.WriteBitDouble(BottomHeight);
+			writer.WriteBitShort(IndicatorTransparency);
 			writer.WriteColor(IndicatorColor);
-			writer.WriteInt32(Vertices.Count);
+			writer.WriteBitLong(Vertices.Count);
 			foreach (QUAVIRA.Math.Point3D vertex in Vertices)
 			{
-				writer.WritePoint3D(vertex);
+				writer.WriteBitPoint3D(vertex);
 			}
 
-			writer.WriteInt32(BackLineVertices.Count);
+			writer.WriteBitLong(BackLineVertices.Count);
 			foreach (QUAVIRA.Math.Point3D back_line_vertex in BackLineVertices)
 			{
-				writer.WritePoint3D(back_line_vertex);
+				writer.WriteBitPoint3D(back_line_vertex);
 			}
 
 			// The handle is written even when there are no settings, so the DWG record layout
 			// never changes.
-			writer.WriteHandleReference(SectionSettings);
-			a.QueueObject(SectionSettings);
+			writer.WriteHardOwnershipReference(SectionSettings);
+			a.EnqueueObject(SectionSettings);
 		}
 	}
 }

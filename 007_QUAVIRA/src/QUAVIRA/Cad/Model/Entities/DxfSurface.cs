@@ -573,8 +573,8 @@ public class DxfSurface : DxfModelerGeometry
 			base.WriteDwg(writer, writeHasStrings);
 			DwgBitWriter streamWriter = writer.RecordWriter;
 			revolveOptions.WriteDwg(writer);
-			streamWriter.WritePoint3D(axisPoint);
-			streamWriter.WriteVector(axisVector);
+			streamWriter.WriteBitPoint3D(axisPoint);
+			streamWriter.WriteBitVector3D(axisVector);
 			DwgPrimitiveCodec.WriteMatrix4D(streamWriter, revolveEntityTransform);
 			streamWriter.WriteBitDouble(revolveAngle);
 			streamWriter.WriteBitDouble(startAngle);
@@ -832,7 +832,7 @@ public class DxfSurface : DxfModelerGeometry
 			base.WriteDwg(writer, writeHasStrings);
 			DwgBitWriter streamWriter = writer.RecordWriter;
 			sweepOptions.WriteDwg(writer);
-			streamWriter.WriteVector(sweepVector);
+			streamWriter.WriteBitVector3D(sweepVector);
 			DwgPrimitiveCodec.WriteMatrix4D(streamWriter, extrudedEntityTransform);
 			extrudedEntity.WriteToDwg(streamWriter);
 		}

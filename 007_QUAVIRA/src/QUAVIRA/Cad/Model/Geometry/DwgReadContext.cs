@@ -41,15 +41,15 @@ namespace QUAVIRA.Cad.Model.Geometry {
     }
     /// <since>2008</since>
     public string ReadString() {
-      return context.CurrentStream.ReadVariableText();
+      return context.CurrentStream.ReadString();
     }
     /// <since>2008</since>
     public Point3D ReadPoint3D() {
-      return context.CurrentStream.Read3BitDoublePoint3D();
+      return context.CurrentStream.ReadPoint3D();
     }
     /// <since>2008</since>
     public Vector3D ReadVector3D() {
-      return context.CurrentStream.Read3BitDoubleVector3D();
+      return context.CurrentStream.ReadVector3D();
     }
   }
 }

@@ -39,15 +39,15 @@ namespace QUAVIRA.Cad.Model.Geometry {
     }
     /// <since>2008</since>
     public void WriteString(string value) {
-      writer.RecordWriter.WriteVariableText(value);
+      writer.RecordWriter.WriteString(value);
     }
     /// <since>2008</since>
     public void WritePoint3D(Point3D value) {
-      writer.RecordWriter.Write3BitDoublePoint3D(value);
+      writer.RecordWriter.WriteBitPoint3D(value);
     }
     /// <since>2008</since>
     public void WriteVector3D(Vector3D value) {
-      writer.RecordWriter.Write3BitDoubleVector3D(value);
+      writer.RecordWriter.WriteBitVector3D(value);
     }
   }
 }
