@@ -42,7 +42,7 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 			public override string AcClass => Angle.AcClassName;
 
 			///<inheritdoc/>
-			internal override void __nb50c70715eb4c08cb9cacfe3(DxfReader r, DxfObjectBuilder b, Graph.NodeReader g)
+			internal override void __nb50c70715eb4c08cb9cacfe3(DxfReader r, ObjectBuilder b, Graph.NodeReader g)
 			{
 				// Only base fields are read; SectorType and AngleMultiplier keep their defaults
 				// after a read and are never written.

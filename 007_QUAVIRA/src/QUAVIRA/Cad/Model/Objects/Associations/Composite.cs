@@ -30,7 +30,7 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 			}
 
 			///<inheritdoc/>
-			internal override void __nb50c70715eb4c08cb9cacfe3(DxfReader r, DxfObjectBuilder b, Graph.NodeReader g)
+			internal override void __nb50c70715eb4c08cb9cacfe3(DxfReader r, ObjectBuilder b, Graph.NodeReader g)
 			{
 				base.__nb50c70715eb4c08cb9cacfe3(r, b, g);
 
@@ -48,11 +48,11 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 			internal override void __ncf35563bb82f59cca8962952(DxfWriter w)
 			{
 				base.__ncf35563bb82f59cca8962952(w);
-				w.Write(90, ownedConstraints.Count);
+				w.WriteValue(90, ownedConstraints.Count);
 				foreach (var constraint in ownedConstraints)
 				{
 					// Null entries are written as id 0 and come back as null on the next read.
-					w.Write(90, (int)(constraint?.Id ?? 0));
+					w.WriteValue(90, (int)(constraint?.Id ?? 0));
 				}
 			}
 		}

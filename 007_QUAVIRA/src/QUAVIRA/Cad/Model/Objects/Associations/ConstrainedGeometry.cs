@@ -50,7 +50,7 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 			
 		}
 		
-		internal override void __nb50c70715eb4c08cb9cacfe3(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.DxfObjectBuilder builder, Graph.NodeReader graph)
+		internal override void __nb50c70715eb4c08cb9cacfe3(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.ObjectBuilder builder, Graph.NodeReader graph)
 		{
 			base.__nb50c70715eb4c08cb9cacfe3(reader, builder, graph);
 			// The handle is handed over through a callback instead of being assigned on the spot,
@@ -135,7 +135,7 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 				
 			}
 			
-			internal override void __nb50c70715eb4c08cb9cacfe3(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.DxfObjectBuilder builder, Graph.NodeReader graph)
+			internal override void __nb50c70715eb4c08cb9cacfe3(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.ObjectBuilder builder, Graph.NodeReader graph)
 			{
 				base.__nb50c70715eb4c08cb9cacfe3(reader, builder, graph);
 				startPoint = reader.ReadPoint3D(10);
@@ -222,7 +222,7 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 			/// Both points use group code 10, so only their order tells start from end; the ray
 			/// flag is read before either point.
 			/// </summary>
-			internal override void __nb50c70715eb4c08cb9cacfe3(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.DxfObjectBuilder builder, Graph.NodeReader graph)
+			internal override void __nb50c70715eb4c08cb9cacfe3(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.ObjectBuilder builder, Graph.NodeReader graph)
 			{
 				base.__nb50c70715eb4c08cb9cacfe3(reader, builder, graph);
 				isRay = reader.ReadBool(290);
@@ -262,7 +262,7 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 			double secondValue;
 			double thirdValue;
 			double fourthValue;
-			internal override void __nb50c70715eb4c08cb9cacfe3(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.DxfObjectBuilder builder, Graph.NodeReader graph)
+			internal override void __nb50c70715eb4c08cb9cacfe3(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.ObjectBuilder builder, Graph.NodeReader graph)
 			{
 				base.__nb50c70715eb4c08cb9cacfe3(reader, builder, graph);
 				center = reader.ReadPoint3D(10);
@@ -314,7 +314,7 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 				}
 			}
 			
-			internal override void __nb50c70715eb4c08cb9cacfe3(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.DxfObjectBuilder builder, Graph.NodeReader graph)
+			internal override void __nb50c70715eb4c08cb9cacfe3(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.ObjectBuilder builder, Graph.NodeReader graph)
 			{
 				base.__nb50c70715eb4c08cb9cacfe3(reader, builder, graph);
 			}
@@ -352,7 +352,7 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 			/// Center and first point share code 10, and axis and second point share code 11, so
 			/// the read order alone decides which field receives which value.
 			/// </summary>
-			internal override void __nb50c70715eb4c08cb9cacfe3(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.DxfObjectBuilder builder, Graph.NodeReader graph)
+			internal override void __nb50c70715eb4c08cb9cacfe3(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.ObjectBuilder builder, Graph.NodeReader graph)
 			{
 				base.__nb50c70715eb4c08cb9cacfe3(reader, builder, graph);
 				center = reader.ReadPoint3D(10);
@@ -433,7 +433,7 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 			/// Point type is read from code 280 and written back as a byte, so a value outside the
 			/// byte range does not survive a write.
 			/// </summary>
-			internal override void __nb50c70715eb4c08cb9cacfe3(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.DxfObjectBuilder builder, Graph.NodeReader graph)
+			internal override void __nb50c70715eb4c08cb9cacfe3(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.ObjectBuilder builder, Graph.NodeReader graph)
 			{
 				base.__nb50c70715eb4c08cb9cacfe3(reader, builder, graph);
 				pointType = (QUAVIRA.Cad.Model.Objects.Associations.ImplicitPointType)reader.ReadByte(280);
@@ -465,7 +465,7 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 			
 			QUAVIRA.Math.Point3D point;
 			QUAVIRA.Math.Vector3D direction;
-			internal override void __nb50c70715eb4c08cb9cacfe3(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.DxfObjectBuilder builder, Graph.NodeReader graph)
+			internal override void __nb50c70715eb4c08cb9cacfe3(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.ObjectBuilder builder, Graph.NodeReader graph)
 			{
 				base.__nb50c70715eb4c08cb9cacfe3(reader, builder, graph);
 				point = reader.ReadPoint3D(10);
@@ -495,7 +495,7 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 			}
 			
 			QUAVIRA.Math.Point3D position;
-			internal override void __nb50c70715eb4c08cb9cacfe3(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.DxfObjectBuilder builder, Graph.NodeReader graph)
+			internal override void __nb50c70715eb4c08cb9cacfe3(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.ObjectBuilder builder, Graph.NodeReader graph)
 			{
 				base.__nb50c70715eb4c08cb9cacfe3(reader, builder, graph);
 				position = reader.ReadPoint3D(10);
@@ -562,7 +562,7 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 				}
 			}
 			
-			internal override void __nb50c70715eb4c08cb9cacfe3(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.DxfObjectBuilder builder, Graph.NodeReader graph)
+			internal override void __nb50c70715eb4c08cb9cacfe3(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.ObjectBuilder builder, Graph.NodeReader graph)
 			{
 				base.__nb50c70715eb4c08cb9cacfe3(reader, builder, graph);
 				scaleable = reader.ReadBool(290);
@@ -645,7 +645,7 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 			/// ints, the spline flags, control-point count, two ints, the points, and a final int.
 			/// The writer mirrors it step for step.
 			/// </summary>
-			internal override void __nb50c70715eb4c08cb9cacfe3(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.DxfObjectBuilder builder, Graph.NodeReader graph)
+			internal override void __nb50c70715eb4c08cb9cacfe3(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.ObjectBuilder builder, Graph.NodeReader graph)
 			{
 				base.__nb50c70715eb4c08cb9cacfe3(reader, builder, graph);
 				nurbsCurve = new QUAVIRA.Math.Geometry.BSplineCurve4D();

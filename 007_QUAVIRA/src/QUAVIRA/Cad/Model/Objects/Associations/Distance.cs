@@ -68,7 +68,7 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 			public override string AcClass => Distance.AcClassName;
 
 			///<inheritdoc/>
-			internal override void __nb50c70715eb4c08cb9cacfe3(DxfReader r, DxfObjectBuilder b, Graph.NodeReader g)
+			internal override void __nb50c70715eb4c08cb9cacfe3(DxfReader r, ObjectBuilder b, Graph.NodeReader g)
 			{
 				base.__nb50c70715eb4c08cb9cacfe3(r, b, g);
 				// The direction type is read before the point because it decides whether a line
@@ -89,15 +89,15 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 			internal override void __ncf35563bb82f59cca8962952(DxfWriter w)
 			{
 				base.__ncf35563bb82f59cca8962952(w);
-				w.Write(280, (byte)this.directionType);
-				w.Write(10, this.direction);
+				w.WriteValue(280, (byte)this.directionType);
+				w.WriteValue(10, this.direction);
 				// This condition must match the reader, or the writer would emit a group the
 				// reader does not expect, or leave one out.
 				if (directionType == DirectionType.PerpendicularToLine
 					|| this.directionType == DirectionType.ParallelToLine)
 				{
 					// A missing line is written as 0, which reads back as null.
-					w.Write(90, (int)(this.constrainedLine?.Id ?? 0));
+					w.WriteValue(90, (int)(this.constrainedLine?.Id ?? 0));
 				}
 			}
 		}

@@ -32,7 +32,7 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 		}
 
 		///<inheritdoc/>
-		internal override void __nff8c0dca41cfb35f2bafe21d(DxfReader r, DxfObjectBuilder b)
+		internal override void __nff8c0dca41cfb35f2bafe21d(DxfReader r, ObjectBuilder b)
 		{
 			// Loops until group code 0, which starts the next object; every group in between must
 			// belong to a subclass section opened by a 100 marker.
@@ -73,9 +73,9 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 		///<summary>   Reads the blockparameterdependencybody data. </summary>
 		/// 
 		/// <param name="r">    The DxfReader to process. </param>
-		/// <param name="b">    The DxfObjectBuilder to process. </param>
+		/// <param name="b">    The ObjectBuilder to process. </param>
 
-		internal void ReadBlockParameterDependencyBodyData(DxfReader r, DxfObjectBuilder b)
+		internal void ReadBlockParameterDependencyBodyData(DxfReader r, ObjectBuilder b)
 		{
 			r.AssertCurrentSubclassMarker(AcClassName);
 			// Group 90 must come first after the marker; the rest of the section is skipped, so
@@ -90,8 +90,8 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 			// Base sections are written first so the subclass markers come out from least to most
 			// derived.
 			base.__n7251274eafa01bbf49e54d46(w);
-			w.Write(100, AcClassName);
-			w.Write(90, this.unknown);
+			w.WriteValue(100, AcClassName);
+			w.WriteValue(90, this.unknown);
 		}
 	}
 }

@@ -21,7 +21,7 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 
 
 		///<inheritdoc/>
-		internal override void __nff8c0dca41cfb35f2bafe21d(DxfReader r, DxfObjectBuilder b)
+		internal override void __nff8c0dca41cfb35f2bafe21d(DxfReader r, ObjectBuilder b)
 		{
 			// Same loop as the derived body: it runs to group code 0 and accepts only subclass
 			// markers at each step.
@@ -54,9 +54,9 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 		///<summary>   Reads the impassocdimdependencybodybase data. </summary>
 		/// 
 		/// <param name="r">    The DxfReader to process. </param>
-		/// <param name="b">    The DxfObjectBuilder to process. </param>
+		/// <param name="b">    The ObjectBuilder to process. </param>
 
-		internal void ReadImpAssocDimDependencyBodyBaseData(DxfReader r, DxfObjectBuilder b)
+		internal void ReadImpAssocDimDependencyBodyBaseData(DxfReader r, ObjectBuilder b)
 		{
 			r.AssertCurrentSubclassMarker(AcClassName);
 			// Reads group 90 then group 1 in that order; the writer emits them in the same order
@@ -71,9 +71,9 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 		internal override void __n7251274eafa01bbf49e54d46(DxfWriter w)
 		{
 			base.__n7251274eafa01bbf49e54d46(w);
-			w.Write(100, AcClassName);
-			w.Write(90, this.unknown1);
-			w.Write(1, this.unknown2);
+			w.WriteValue(100, AcClassName);
+			w.WriteValue(90, this.unknown1);
+			w.WriteValue(1, this.unknown2);
 		}
 
 		/// <summary>   Unknown value 1. </summary>

@@ -39,7 +39,7 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 			}
 
 			///<inheritdoc/>
-			internal override void __nb50c70715eb4c08cb9cacfe3(DxfReader r, DxfObjectBuilder b, Graph.NodeReader g)
+			internal override void __nb50c70715eb4c08cb9cacfe3(DxfReader r, ObjectBuilder b, Graph.NodeReader g)
 			{
 				base.__nb50c70715eb4c08cb9cacfe3(r, b, g);
 				// Both references use group 340, so the value dependency must always come before
@@ -54,8 +54,8 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 				base.__ncf35563bb82f59cca8962952(w);
 				// The writer's order must match the reader's, or the two dependencies swap places
 				// on the next load.
-				w.Write(340, valueDependency.Value);
-				w.Write(340, dimensionDependency.Value);
+				w.WriteValue(340, valueDependency.Value);
+				w.WriteValue(340, dimensionDependency.Value);
 			}
 		}
 	}

@@ -63,7 +63,7 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 		}
 
 		///<inheritdoc/>
-		internal override void __nb50c70715eb4c08cb9cacfe3(DxfReader r, DxfObjectBuilder b, Graph.NodeReader g)
+		internal override void __nb50c70715eb4c08cb9cacfe3(DxfReader r, ObjectBuilder b, Graph.NodeReader g)
 		{
 			// Shared node fields come first, so the base read must run before this node's own
 			// groups.
@@ -83,9 +83,9 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 		{
 			base.__ncf35563bb82f59cca8962952(w);
 			// A missing owner is written as 0, which the reader turns back into null.
-			w.Write(90, (int)(owningCompositeConstraint?.Id ?? 0));
-			w.Write(290, this.isActive);
-			w.Write(290, this.isImplied);
+			w.WriteValue(90, (int)(owningCompositeConstraint?.Id ?? 0));
+			w.WriteValue(290, this.isActive);
+			w.WriteValue(290, this.isImplied);
 		}
 
 		/// <summary>   The constrained geometries. </summary>

@@ -24,12 +24,12 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 			/// 
 			/// <typeparam name="T0">   Type of the 0 type. </typeparam>
 			/// <param name="r">    The ObjectReader to process. </param>
-			/// <param name="b">    The DxfObjectBuilder to process. </param>
+			/// <param name="b">    The ObjectBuilder to process. </param>
 			/// <param name="id">   The identifier. </param>
 			/// 
 			/// <returns>   The node from reference. </returns>
 
-			public T0 GetRef<T0>(IObjectReader r, DxfObjectBuilder b, uint id)
+			public T0 GetRef<T0>(IObjectReader r, ObjectBuilder b, uint id)
 				where T0 : GraphNode
 			{
 				T0 result = default;
@@ -52,7 +52,7 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 				{
 					// Unknown ids are logged as errors, not thrown, so reading carries on with a
 					// null reference.
-					r.Messages.Add(new DxfMessage(DxfStatus.UnresolvedGraphNodeReference, Severity.Error, "GraphNode with handle ", b.Object.Handle, " could not find reference to ", id));
+					r.Messages.Add(new DxfMessage(DxfStatus.UnresolvedGraphNodeReference, Severity.Error, "GraphNode with handle ", b.AsObject.Handle, " could not find reference to ", id));
 				}
 				return result;
 			}

@@ -65,7 +65,7 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 		}
 
 		///<inheritdoc/>
-		internal virtual void __nb50c70715eb4c08cb9cacfe3(DwgReader r, DxfObjectBuilder b, Graph.NodeReader g)
+		internal virtual void __nb50c70715eb4c08cb9cacfe3(DwgReader r, ObjectBuilder b, Graph.NodeReader g)
 		{ }
 
 		///<inheritdoc/>
@@ -73,7 +73,7 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 		{ }
 
 		///<inheritdoc/>
-		internal virtual void __nb50c70715eb4c08cb9cacfe3(DxfReader r, DxfObjectBuilder b, Graph.NodeReader g)
+		internal virtual void __nb50c70715eb4c08cb9cacfe3(DxfReader r, ObjectBuilder b, Graph.NodeReader g)
 		{
 			uint id90 = r.ReadHandleRef(90);
 			// Each node repeats its own id at the start; a mismatch stops the read with an
@@ -99,15 +99,15 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 		///<inheritdoc/>
 		internal virtual void __ncf35563bb82f59cca8962952(DxfWriter w)
 		{
-			w.Write(90, (int)id);
-			w.Write(90, this.connectedNodes.Count);
+			w.WriteValue(90, (int)id);
+			w.WriteValue(90, this.connectedNodes.Count);
 			foreach (var connection in this.connectedNodes)
 			{
 				// Null entries are written as id 0, which the reader later drops as an unresolved
 				// reference.
-				w.Write(90, (int)(connection?.Id ?? 0));
+				w.WriteValue(90, (int)(connection?.Id ?? 0));
 			}
-			w.Write(70, (short)unknown2);
+			w.WriteValue(70, (short)unknown2);
 		}
 	}
 }

@@ -62,7 +62,7 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 		private bool unknown;
 
 		///<inheritdoc/>
-		internal override void __nb50c70715eb4c08cb9cacfe3(DxfReader r, DxfObjectBuilder b, Graph.NodeReader g)
+		internal override void __nb50c70715eb4c08cb9cacfe3(DxfReader r, ObjectBuilder b, Graph.NodeReader g)
 		{
 			// Base node and constraint-group fields come before the value and flag, in the same
 			// order the writer uses.
@@ -76,8 +76,8 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 		internal override void __ncf35563bb82f59cca8962952(DxfWriter w)
 		{
 			base.__ncf35563bb82f59cca8962952(w);
-			w.Write(40, this.value);
-			w.Write(290, this.unknown);
+			w.WriteValue(40, this.value);
+			w.WriteValue(290, this.unknown);
 		}
 	}
 }

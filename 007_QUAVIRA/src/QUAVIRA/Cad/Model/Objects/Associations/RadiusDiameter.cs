@@ -31,7 +31,7 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 			public override string AcClass => RadiusDiameter.AcClassName;
 
 			///<inheritdoc/>
-			internal override void __nb50c70715eb4c08cb9cacfe3(DxfReader r, DxfObjectBuilder b, Graph.NodeReader g)
+			internal override void __nb50c70715eb4c08cb9cacfe3(DxfReader r, ObjectBuilder b, Graph.NodeReader g)
 			{
 				// Only base fields are read and written; ConstraintType is never stored in the
 				// stream.

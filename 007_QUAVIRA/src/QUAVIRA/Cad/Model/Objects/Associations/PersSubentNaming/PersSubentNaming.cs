@@ -38,7 +38,7 @@ namespace QUAVIRA.Cad.Model.Objects.Associations.PersSubentNaming
 			group = (IndexedSubentGroup)context.Clone(pg.group);
 		}
 
-		public override void ReadFrom(PersistentNamingData data, DataReader reader)
+		public override void ReadFrom(PersistentNamingData data, IPersSubentDataReader reader)
 		{
 			base.ReadFrom(data, reader);
 			// The group is read into the instance created with the field, so it is filled in place
@@ -46,7 +46,7 @@ namespace QUAVIRA.Cad.Model.Objects.Associations.PersSubentNaming
 			group.ReadFrom(data, reader);
 		}
 
-		public override void WriteTo(PersistentNamingData data, DataWriter writer)
+		public override void WriteTo(PersistentNamingData data, IPersSubentDataWriter writer)
 		{
 			base.WriteTo(data, writer);
 			group.WriteTo(data, writer);
@@ -122,27 +122,27 @@ namespace QUAVIRA.Cad.Model.Objects.Associations.PersSubentNaming
 				ids.Add(id);
 		}
 
-		public override void ReadFrom(PersistentNamingData data, DataReader reader)
+		public override void ReadFrom(PersistentNamingData data, IPersSubentDataReader reader)
 		{
 			base.ReadFrom(data, reader);
-			key = reader.ReadBITLONG();
+			key = reader.ReadCount();
 			// Any nonzero value read is kept as 1, so a later write gives 0 or 1 rather than the
 			// value that was read.
-			firstFlag = (byte)(reader.ReadBITLONG() != 0 ? 1 : 0);
-			secondFlag = (byte)(reader.ReadBITLONG() != 0 ? 1 : 0);
+			firstFlag = (byte)(reader.ReadCount() != 0 ? 1 : 0);
+			secondFlag = (byte)(reader.ReadCount() != 0 ? 1 : 0);
 			// Ids are added to the existing list, which is not cleared first, so reading twice
 			// into one instance doubles the list.
 			UintListSerializer.ReadUIntList(reader, ids);
 		}
 
-		public override void WriteTo(PersistentNamingData data, DataWriter writer)
+		public override void WriteTo(PersistentNamingData data, IPersSubentDataWriter writer)
 		{
 			base.WriteTo(data, writer);
-			writer.WriteBITLONG(key);
+			writer.WriteCount(key);
 			// The order key, first flag, second flag, id list must match ReadFrom exactly, because
 			// the fields carry no tags in the stream.
-			writer.WriteBITLONG((uint)(firstFlag != 0 ? 1 : 0));
-			writer.WriteBITLONG((uint)(secondFlag != 0 ? 1 : 0));
+			writer.WriteCount((uint)(firstFlag != 0 ? 1 : 0));
+			writer.WriteCount((uint)(secondFlag != 0 ? 1 : 0));
 			UintListSerializer.WriteUIntList(writer, ids);
 		}
 
@@ -200,19 +200,19 @@ namespace QUAVIRA.Cad.Model.Objects.Associations.PersSubentNaming
 			ordinal = pd.ordinal;
 		}
 
-		public override void ReadFrom(PersistentNamingData data, DataReader reader)
+		public override void ReadFrom(PersistentNamingData data, IPersSubentDataReader reader)
 		{
 			base.ReadFrom(data, reader);
 			// The anchor is read before the ordinal, the same order WriteTo uses.
 			anchor.ReadFrom(data, reader);
-			ordinal = reader.ReadBITLONG();
+			ordinal = reader.ReadCount();
 		}
 
-		public override void WriteTo(PersistentNamingData data, DataWriter writer)
+		public override void WriteTo(PersistentNamingData data, IPersSubentDataWriter writer)
 		{
 			base.WriteTo(data, writer);
 			anchor.WriteTo(data, writer);
-			writer.WriteBITLONG(ordinal);
+			writer.WriteCount(ordinal);
 		}
 		#endregion
 
@@ -276,7 +276,7 @@ namespace QUAVIRA.Cad.Model.Objects.Associations.PersSubentNaming
 				secondIds.Add(id);
 		}
 
-		public override void ReadFrom(PersistentNamingData data, DataReader reader)
+		public override void ReadFrom(PersistentNamingData data, IPersSubentDataReader reader)
 		{
 			base.ReadFrom(data, reader);
 			// Both lists are cleared before reading so their length always equals Count; WriteTo
@@ -287,20 +287,20 @@ namespace QUAVIRA.Cad.Model.Objects.Associations.PersSubentNaming
 			// 2 the order is first0, second0, first1, second1.
 			for (int nx = Count, dx = 0; dx < nx; ++dx)
 			{
-				firstIds.Add(reader.ReadBITLONG());
-				secondIds.Add(reader.ReadBITLONG());
+				firstIds.Add(reader.ReadId());
+				secondIds.Add(reader.ReadId());
 			}
 		}
 
-		public override void WriteTo(PersistentNamingData data, DataWriter writer)
+		public override void WriteTo(PersistentNamingData data, IPersSubentDataWriter writer)
 		{
 			base.WriteTo(data, writer);
 			// Assumes both lists hold at least Count items; a shorter list makes the indexer
 			// throw.
 			for (int nx = Count, dx = 0; dx < nx; ++dx)
 			{
-				writer.WriteBITLONG(firstIds[dx]);
-				writer.WriteBITLONG(secondIds[dx]);
+				writer.WriteId(firstIds[dx]);
+				writer.WriteId(secondIds[dx]);
 			}
 		}
 		#endregion
@@ -344,13 +344,13 @@ namespace QUAVIRA.Cad.Model.Objects.Associations.PersSubentNaming
 			entries = (SubentNameList)context.Clone(pd.entries);
 		}
 
-		public override void ReadFrom(PersistentNamingData data, DataReader reader)
+		public override void ReadFrom(PersistentNamingData data, IPersSubentDataReader reader)
 		{
 			base.ReadFrom(data, reader);
 			entries.ReadFrom(data, reader);
 		}
 
-		public override void WriteTo(PersistentNamingData data, DataWriter writer)
+		public override void WriteTo(PersistentNamingData data, IPersSubentDataWriter writer)
 		{
 			base.WriteTo(data, writer);
 			entries.WriteTo(data, writer);
@@ -419,13 +419,13 @@ namespace QUAVIRA.Cad.Model.Objects.Associations.PersSubentNaming
 				sets.Add((SubentSet)context.Clone(set));
 		}
 
-		public override void ReadFrom(PersistentNamingData data, DataReader reader)
+		public override void ReadFrom(PersistentNamingData data, IPersSubentDataReader reader)
 		{
 			base.ReadFrom(data, reader);
-			id = reader.ReadBITLONG();
+			id = reader.ReadId();
 			// A count of zero adds no sets. Sets are appended to any already held, because the
 			// list is not cleared.
-			for (uint count = reader.ReadBITLONG(), ix = 0; ix < count; ++ix)
+			for (uint count = reader.ReadCount(), ix = 0; ix < count; ++ix)
 			{
 				SubentSet set = new SubentSet();
 				set.ReadFrom(data, reader);
@@ -433,12 +433,12 @@ namespace QUAVIRA.Cad.Model.Objects.Associations.PersSubentNaming
 			}
 		}
 
-		public override void WriteTo(PersistentNamingData data, DataWriter writer)
+		public override void WriteTo(PersistentNamingData data, IPersSubentDataWriter writer)
 		{
 			base.WriteTo(data, writer);
-			writer.WriteBITLONG(id);
+			writer.WriteId(id);
 			// The count is written before the sets so ReadFrom knows how many to read.
-			writer.WriteBITLONG((uint)sets.Count);
+			writer.WriteCount((uint)sets.Count);
 			foreach (SubentSet set in sets)
 				set.WriteTo(data, writer);
 		}
@@ -494,15 +494,15 @@ namespace QUAVIRA.Cad.Model.Objects.Associations.PersSubentNaming
 			}
 		}
 
-		public override void ReadFrom(PersistentNamingData data, DataReader reader)
+		public override void ReadFrom(PersistentNamingData data, IPersSubentDataReader reader)
 		{
 			base.ReadFrom(data, reader);
-			id = reader.ReadBITLONG();
+			id = reader.ReadId();
 			// Layout is id, group count, then for each group a set count and its sets. For example
 			// 1 group of 2 sets reads 1, 2, set, set.
-			for (uint groupCount = reader.ReadBITLONG(), gx = 0; gx < groupCount; ++gx)
+			for (uint groupCount = reader.ReadCount(), gx = 0; gx < groupCount; ++gx)
 			{
-				uint setCount = reader.ReadBITLONG();
+				uint setCount = reader.ReadCount();
 				List<SubentSet> group = new List<SubentSet>();
 				setGroups.Add(group);
 				for (uint sx = 0; sx < setCount; ++sx)
@@ -515,43 +515,43 @@ namespace QUAVIRA.Cad.Model.Objects.Associations.PersSubentNaming
 			// Second block: group count, then for each group a list count, and for each list an id
 			// count and its ids. For example 1 group with one list of ids 7 and 9 reads 1, 1, 2,
 			// 7, 9.
-			for (uint groupCount = reader.ReadBITLONG(), gx = 0; gx < groupCount; ++gx)
+			for (uint groupCount = reader.ReadCount(), gx = 0; gx < groupCount; ++gx)
 			{
-				uint listCount = reader.ReadBITLONG();
+				uint listCount = reader.ReadCount();
 				List<List<uint>> group = new List<List<uint>>();
 				idGroups.Add(group);
 				for (uint lx = 0; lx < listCount; ++lx)
 				{
-					uint idCount = reader.ReadBITLONG();
+					uint idCount = reader.ReadCount();
 					List<uint> ids = new List<uint>();
 					group.Add(ids);
 					for (uint ix = 0; ix < idCount; ++ix)
-						ids.Add(reader.ReadBITLONG());
+						ids.Add(reader.ReadId());
 				}
 			}
 		}
 
-		public override void WriteTo(PersistentNamingData data, DataWriter writer)
+		public override void WriteTo(PersistentNamingData data, IPersSubentDataWriter writer)
 		{
 			base.WriteTo(data, writer);
-			writer.WriteBITLONG(id);
-			writer.WriteBITLONG((uint)setGroups.Count);
+			writer.WriteId(id);
+			writer.WriteCount((uint)setGroups.Count);
 			foreach (List<SubentSet> group in setGroups)
 			{
-				writer.WriteBITLONG((uint)group.Count);
+				writer.WriteCount((uint)group.Count);
 				foreach (SubentSet set in group)
 					set.WriteTo(data, writer);
 			}
 			// The id groups are written after all set groups, in the order ReadFrom expects.
-			writer.WriteBITLONG((uint)idGroups.Count);
+			writer.WriteCount((uint)idGroups.Count);
 			foreach (List<List<uint>> group in idGroups)
 			{
-				writer.WriteBITLONG((uint)group.Count);
+				writer.WriteCount((uint)group.Count);
 				foreach (List<uint> ids in group)
 				{
-					writer.WriteBITLONG((uint)ids.Count);
+					writer.WriteCount((uint)ids.Count);
 					foreach (uint value in ids)
-						writer.WriteBITLONG(value);
+						writer.WriteId(value);
 				}
 			}
 		}
@@ -607,11 +607,11 @@ namespace QUAVIRA.Cad.Model.Objects.Associations.PersSubentNaming
 				items.Add((SubentNameBinding)context.Clone(item));
 		}
 
-		public override void ReadFrom(PersistentNamingData data, DataReader reader)
+		public override void ReadFrom(PersistentNamingData data, IPersSubentDataReader reader)
 		{
 			base.ReadFrom(data, reader);
-			revision = reader.ReadBITLONG();
-			for (uint count = reader.ReadBITLONG(), ix = 0; ix < count; ++ix)
+			revision = reader.ReadCount();
+			for (uint count = reader.ReadCount(), ix = 0; ix < count; ++ix)
 			{
 				SubentNameBinding binding = new SubentNameBinding();
 				// The binding is added to the list before it is filled, so it is kept even if a
@@ -620,32 +620,32 @@ namespace QUAVIRA.Cad.Model.Objects.Associations.PersSubentNaming
 				// The reference is read through the naming data, so the kind of subentity comes
 				// from the stream rather than from this class.
 				binding.Reference = data.ReadSubent(reader);
-				for (uint pointCount = reader.ReadBITLONG(), px = 0; px < pointCount; ++px)
+				for (uint pointCount = reader.ReadCount(), px = 0; px < pointCount; ++px)
 				{
 					SubentPoint point = new SubentPoint();
 					binding.Points.Add(point);
 					// Each point is stored as X, Y, then its detail set, the order used by
 					// WriteTo.
-					point.X = reader.ReadBITDOUBLE();
-					point.Y = reader.ReadBITDOUBLE();
+					point.X = reader.ReadDouble();
+					point.Y = reader.ReadDouble();
 					point.Detail.ReadFrom(data, reader);
 				}
 			}
 		}
 
-		public override void WriteTo(PersistentNamingData data, DataWriter writer)
+		public override void WriteTo(PersistentNamingData data, IPersSubentDataWriter writer)
 		{
 			base.WriteTo(data, writer);
-			writer.WriteBITLONG(revision);
-			writer.WriteBITLONG((uint)items.Count);
+			writer.WriteCount(revision);
+			writer.WriteCount((uint)items.Count);
 			foreach (SubentNameBinding binding in items)
 			{
 				data.WriteSubent(writer, binding.Reference);
-				writer.WriteBITLONG((uint)binding.Points.Count);
+				writer.WriteCount((uint)binding.Points.Count);
 				foreach (SubentPoint point in binding.Points)
 				{
-					writer.WriteBITDOUBLE(point.X);
-					writer.WriteBITDOUBLE(point.Y);
+					writer.WriteDouble(point.X);
+					writer.WriteDouble(point.Y);
 					point.Detail.WriteTo(data, writer);
 				}
 			}
