@@ -1,4 +1,5 @@
 using System;
+using QUAVIRA.Cad.IO.Dwg;
 
 namespace QUAVIRA.Cad.Model.Objects.Associations;
 
@@ -29,7 +30,7 @@ public abstract partial class AssocPersistentSubentityId {
 
     internal virtual string SubentityIdClassName
     {
-        get { return SubclassName; }
+        get { return EntityClassName; }
     }
 
     /// <summary>
@@ -79,21 +80,21 @@ public abstract partial class AssocPersistentSubentityId {
     /// The type code comes first in the stream and decides which subclass reads the rest, so it is
     /// consumed here and not in Read.
     /// </summary>
-    internal static AssocPersistentSubentityId Create( DwgReader reader ) {
-        var typeCode = reader.BitReader.ReadBitLong();
+    internal static AssocPersistentSubentityId Create( DwgEntityReader reader ) {
+        var typeCode = reader.CurrentStream.ReadBitLong();
         var result = CreateInstance( typeCode );
         result.Read( reader );
         return result;
     }
 
-    internal virtual void Read( DwgReader reader ) { }
+    internal virtual void Read( DwgEntityReader reader ) { }
 
     /// <summary>
     /// Subclasses call this before writing their own fields, keeping the type code ahead of them as
     /// Create expects.
     /// </summary>
-    internal virtual void Write( DwgWriter writer ) {
-        writer.BitWriter.WriteBitLong( SubentityIdTypeCode );
+    internal virtual void Write( DwgEntityWriter writer ) {
+        writer.RecordWriter.WriteBitLong( SubentityIdTypeCode );
     }
 
     /// <summary>
@@ -144,11 +145,11 @@ public abstract partial class AssocPersistentSubentityId {
             get { throw new NotImplementedException( "Type code not yet known for simple subentity id type." ); }
         }
 
-        internal override void Read( DwgReader reader ) {
+        internal override void Read( DwgEntityReader reader ) {
             base.Read( reader );
         }
 
-        internal override void Write( DwgWriter writer ) {
+        internal override void Write( DwgEntityWriter writer ) {
             base.Write( writer );
         }
 
@@ -177,6 +178,11 @@ public abstract partial class AssocPersistentSubentityId {
 
         private bool _isStart;
 
+        internal override string SubentityIdClassName
+        {
+            get { return EntityClassName; }
+        }
+
         internal override int SubentityIdTypeCode
         {
             get { return 0; }
@@ -186,14 +192,14 @@ public abstract partial class AssocPersistentSubentityId {
         /// Field order after the type code must match Write exactly; the binary stream carries no
         /// field tags.
         /// </summary>
-        internal override void Read( DwgReader reader ) {
+        internal override void Read( DwgEntityReader reader ) {
             base.Read( reader );
-            _isStart = reader.BitReader.ReadBit();
+            _isStart = reader.CurrentStream.ReadBit();
         }
 
-        internal override void Write( DwgWriter writer ) {
+        internal override void Write( DwgEntityWriter writer ) {
             base.Write( writer );
-            writer.BitWriter.WriteBit( _isStart );
+            writer.RecordWriter.WriteBit( _isStart );
         }
 
         internal override void Read( IO.DxfReader reader )
@@ -236,9 +242,9 @@ public abstract partial class AssocPersistentSubentityId {
             get { return 3; }
         }
 
-        internal override void Read( DwgReader reader ) {
+        internal override void Read( DwgEntityReader reader ) {
             base.Read( reader );
-            var dwgReader = reader.BitReader;
+            var dwgReader = reader.CurrentStream;
             // The first value is a bit short and the next two bit longs; changing a read width
             // shifts every later field.
             _unknown_90 = dwgReader.ReadBitShort();
@@ -247,9 +253,9 @@ public abstract partial class AssocPersistentSubentityId {
             _unknown_290 = dwgReader.ReadBit();
         }
 
-        internal override void Write( DwgWriter writer ) {
+        internal override void Write( DwgEntityWriter writer ) {
             base.Write( writer );
-            var dwgWriter = writer.BitWriter;
+            var dwgWriter = writer.RecordWriter;
             dwgWriter.WriteBitShort( _unknown_90 );
             dwgWriter.WriteBitLong( _unknown_90_2 );
             dwgWriter.WriteBitLong( _unknown_90_3 );

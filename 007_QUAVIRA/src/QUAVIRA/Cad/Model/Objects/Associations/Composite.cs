@@ -40,7 +40,7 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 				for (int i = 0; i < numberOwnedConstraints; ++i)
 				{
 					uint id = r.ReadHandleRef(90);
-					ownedConstraints.Add(g.GetRef<GeomConstraint>(r.ExternalObjects, b, id));
+					ownedConstraints.Add(g.GetRef<GeomConstraint>(r, b, id));
 				}
 			}
 

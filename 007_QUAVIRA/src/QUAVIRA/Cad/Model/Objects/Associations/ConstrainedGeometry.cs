@@ -60,7 +60,7 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 			uint rigidSetId = reader.ReadUInt(90);
 			// Ids are looked up through the graph, so a node listed before its rigid set can still
 			// be linked to it.
-			owningRigidSet = graph.GetRef<QUAVIRA.Cad.Model.Objects.Associations.ConstrainedGeometry.RigidSet>(reader.acxh, builder, rigidSetId);
+			owningRigidSet = graph.GetRef<QUAVIRA.Cad.Model.Objects.Associations.ConstrainedGeometry.RigidSet>(reader, builder, rigidSetId);
 		}
 		
 		internal override void __ncf35563bb82f59cca8962952(QUAVIRA.Cad.IO.DxfWriter writer)
@@ -440,7 +440,7 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 				pointIndex = reader.ReadInt(90);
 				// As with the rigid set, 0 stands for no curve and is resolved through the graph.
 				uint curveId = reader.ReadUInt(90);
-				constrainedCurve = graph.GetRef<QUAVIRA.Cad.Model.Objects.Associations.ConstrainedGeometry.Curve>(reader.acxh, builder, curveId);
+				constrainedCurve = graph.GetRef<QUAVIRA.Cad.Model.Objects.Associations.ConstrainedGeometry.Curve>(reader, builder, curveId);
 			}
 			
 			internal override void __ncf35563bb82f59cca8962952(QUAVIRA.Cad.IO.DxfWriter writer)
@@ -583,7 +583,7 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 					{
 						// Each member id is resolved through the graph, so members may appear
 						// later in the file.
-						constrainedGeometries.Add(graph.GetRef<QUAVIRA.Cad.Model.Objects.Associations.ConstrainedGeometry>(reader.acxh, builder, reader.ReadUInt(90)));
+						constrainedGeometries.Add(graph.GetRef<QUAVIRA.Cad.Model.Objects.Associations.ConstrainedGeometry>(reader, builder, reader.ReadUInt(90)));
 					}
 				}
 			}
@@ -675,7 +675,7 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 				{
 					// Points are stored as 3D positions and converted to Vector4D; the writer
 					// converts them back to Point3D.
-					nurbsCurve.ControlPoints.Add((QUAVIRA.Math.Vector4D)reader.ReadPoint3D(10));
+					nurbsCurve.ControlPoints.AddLast((QUAVIRA.Math.Vector4D)reader.ReadPoint3D(10));
 				}
 				lastValue = reader.ReadInt(90);
 			}
@@ -704,7 +704,7 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 				writer.WriteValue(90, (object)secondControlPointValue);
 				for (int i = 0; i < nurbsCurve.ControlPoints.Count; i++)
 				{
-					writer.WritePoint3D(10, (QUAVIRA.Math.Point3D)nurbsCurve.ControlPoints[i]);
+					writer.WritePoint3D(10, (QUAVIRA.Math.Point3D)System.Linq.Enumerable.ElementAt(nurbsCurve.ControlPoints, i));
 				}
 				writer.WriteValue(90, (object)lastValue);
 			}

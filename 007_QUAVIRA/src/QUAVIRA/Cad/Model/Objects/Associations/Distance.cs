@@ -74,14 +74,14 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 				// The direction type is read before the point because it decides whether a line
 				// reference follows.
 				this.directionType = (DirectionType)r.ReadByte(280);
-				this.direction = r.ReadPoint(10);
+				this.direction = r.ReadVector3D(10);
 				if (directionType == DirectionType.PerpendicularToLine
 					|| this.directionType == DirectionType.ParallelToLine)
 				{
 					uint linegraphnodeseqend = r.ReadHandleRef(90);
 					// The reference is resolved through the graph now; ConstrainedLineGraphNodeId
 					// is not set by this read.
-					this.constrainedLine = g.GetRef<GraphNode>(r.ExternalObjects, b, linegraphnodeseqend);
+					this.constrainedLine = g.GetRef<GraphNode>(r, b, linegraphnodeseqend);
 				}
 			}
 

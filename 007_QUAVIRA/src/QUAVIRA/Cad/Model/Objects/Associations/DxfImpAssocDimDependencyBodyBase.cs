@@ -62,7 +62,7 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 			// Reads group 90 then group 1 in that order; the writer emits them in the same order
 			// so a round trip keeps them.
 			this.unknown1 = r.ReadInt(90);
-			this.unknown2 = r.ReadText(1);
+			this.unknown2 = r.ReadString(1);
 			// Anything after these two groups in the section is discarded.
 			r.SkipObject();
 		}

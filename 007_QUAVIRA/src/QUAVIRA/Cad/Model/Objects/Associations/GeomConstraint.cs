@@ -71,7 +71,7 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 			// An id of 0 means there is no owning composite, and GetRef returns null for it
 			// without logging anything.
 			uint id90 = r.ReadHandleRef(90);
-			this.owningCompositeConstraint = g.GetRef<GeomConstraint.Composite>(r.ExternalObjects, b, id90);
+			this.owningCompositeConstraint = g.GetRef<GeomConstraint.Composite>(r, b, id90);
 			// Both flags use group 290, so only their order tells them apart, and it must match
 			// the writer.
 			this.isActive = r.ReadBool(290);

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using QUAVIRA.Cad.Base;
 using QUAVIRA.Cad.IO;
 using QUAVIRA.Cad.IO.Builders;
 
@@ -9,7 +10,7 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 
 	public class Graph
 	{
-		internal class NodeReader : ObjectBuilder.DxfNodeReader
+		internal class NodeReader
 		{
 			public Dictionary<uint, GraphNode> GraphNodes
 			{
@@ -17,7 +18,7 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 			}
 
 			///<inheritdoc/>
-			public void __n216a6bbd2653609466e44d1a(IObjectReader r)
+			public void __n216a6bbd2653609466e44d1a(DxfReaderBase r)
 			{ }
 
 			///<summary>   Get the node from the reference. </summary>
@@ -29,7 +30,7 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 			/// 
 			/// <returns>   The node from reference. </returns>
 
-			public T0 GetRef<T0>(IObjectReader r, ObjectBuilder b, uint id)
+			public T0 GetRef<T0>(DxfReaderBase r, ObjectBuilder b, uint id)
 				where T0 : GraphNode
 			{
 				T0 result = default;

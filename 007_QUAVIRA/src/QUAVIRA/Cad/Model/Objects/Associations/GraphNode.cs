@@ -86,7 +86,7 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 				uint idConnection = r.ReadHandleRef(90);
 				// Unresolved connections are dropped, so after reading the list can be shorter
 				// than the count in the file.
-				var node = g.GetRef<GraphNode>(r.ExternalObjects, b, idConnection);
+				var node = g.GetRef<GraphNode>(r, b, idConnection);
 				if (node != null)
 				{
 					this.connectedNodes.Add(node);

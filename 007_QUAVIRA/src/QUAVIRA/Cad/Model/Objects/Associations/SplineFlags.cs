@@ -1,4 +1,4 @@
-namespace QUAVIRA.Cad.Model.Objects.Associations
+namespace QUAVIRA.Cad.Model.Entities
 {
 	/// <summary>
 	/// Flags of a spline curve.
