@@ -39,7 +39,7 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 				int numberOwnedConstraints = r.ReadInt(90);
 				for (int i = 0; i < numberOwnedConstraints; ++i)
 				{
-					uint id = r.ReadHandleRef(90);
+					uint id = r.ReadUInt(90);
 					ownedConstraints.Add(g.GetRef<GeomConstraint>(r, b, id));
 				}
 			}

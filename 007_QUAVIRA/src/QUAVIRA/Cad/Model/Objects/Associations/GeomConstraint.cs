@@ -70,7 +70,7 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 			base.__nb50c70715eb4c08cb9cacfe3(r, b, g);
 			// An id of 0 means there is no owning composite, and GetRef returns null for it
 			// without logging anything.
-			uint id90 = r.ReadHandleRef(90);
+			uint id90 = r.ReadUInt(90);
 			this.owningCompositeConstraint = g.GetRef<GeomConstraint.Composite>(r, b, id90);
 			// Both flags use group 290, so only their order tells them apart, and it must match
 			// the writer.

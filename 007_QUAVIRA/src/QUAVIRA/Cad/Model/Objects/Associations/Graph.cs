@@ -18,7 +18,7 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 			}
 
 			///<inheritdoc/>
-			public void __n216a6bbd2653609466e44d1a(DxfReaderBase r)
+			public void __n216a6bbd2653609466e44d1a(DxfReader r)
 			{ }
 
 			///<summary>   Get the node from the reference. </summary>
@@ -30,7 +30,7 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 			/// 
 			/// <returns>   The node from reference. </returns>
 
-			public T0 GetRef<T0>(DxfReaderBase r, ObjectBuilder b, uint id)
+			public T0 GetRef<T0>(DxfReader r, ObjectBuilder b, uint id)
 				where T0 : GraphNode
 			{
 				T0 result = default;
