@@ -249,7 +249,7 @@ namespace QUAVIRA.Cad.Model.Entities
     /// </summary>
     internal int GetMissingFlags(bool useValue) {
       int result = 0;
-      if (cellValue == null || cellValue.Format.DataType == DxfValueDataType.None || !useValue) {
+      if (cellValue == null || cellValue.Format.DataType == ValueDataType.None || !useValue) {
         result |= 1;
       }
       if (ContentReference == null) {
