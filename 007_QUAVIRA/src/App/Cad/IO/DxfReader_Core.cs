@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using QUAVIRA.Cad.IO.Builders;
 using QUAVIRA.Math;
+using QUAVIRA.Math.Geometry;
 using QUAVIRA.Cad.Model;
 using QUAVIRA.Cad.Model.Objects;
 using QUAVIRA.Cad.Model.Objects.Annotations;
@@ -1146,7 +1147,7 @@ this.AdvanceToken();
 			}
 			if ( code == 280 && xrecord.Values.Count == 0 )
 			{
-				xrecord.DuplicateRecordCloningFlag = (DuplicateRecordCloning)(byte)tagReader.Value;
+				xrecord.DuplicateRecordCloningFlag = (DuplicateRecordCloningFlag)(byte)tagReader.Value;
 				AdvanceToken();
 				continue;
 			}

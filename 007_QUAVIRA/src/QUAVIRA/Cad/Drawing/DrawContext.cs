@@ -169,11 +169,29 @@ namespace QUAVIRA.Cad.Drawing
 		}
 
 		/// <summary>
-		/// The line weight <paramref name="entity"/> is drawn with, after its plot style.
+		/// The line weight <paramref name="entity"/> is drawn with, after its plot style; the
+		/// standard weight (and one left by layer or block) is 0, the default pen.
 		/// </summary>
 		public short GetLineWeight( DxfEntity entity )
 		{
-			return GetPlotStyle( entity, true ).LineWeight;
+			short lineWeight = GetPlotStyle( entity, true ).LineWeight;
+			return lineWeight < 0 ? (short)0 : lineWeight;
+		}
+
+		/// <summary>
+		/// The line type <paramref name="lineType"/> stands for in this context: by layer the line
+		/// type of the layer of <paramref name="entity"/>, by block the block reference's; any other
+		/// is itself.
+		/// </summary>
+		public DxfLineType GetLineType( DxfEntity entity, DxfLineType lineType )
+		{
+			if ( lineType == null )
+				return null;
+			if ( string.Equals( lineType.Name, "ByLayer", StringComparison.OrdinalIgnoreCase ) )
+				return entity?.GetLayer( this )?.LineType ?? lineType;
+			if ( string.Equals( lineType.Name, "ByBlock", StringComparison.OrdinalIgnoreCase ) )
+				return blockContext_ != null ? blockContext_.GetLineType( parent_ ) : lineType;
+			return lineType;
 		}
 
 		private IPlotStyle GetPlotStyle( IPlotPropertyOwner owner, bool usePlotStyleProvider )

@@ -8,7 +8,7 @@ namespace QUAVIRA.Cad.Model
 	/// </summary>
 	public class DxfHandledObjectCollection<T> : ActiveList<T> where T : DxfHandledObject
 	{
-		private DxfObjectReference owner_;
+		private readonly DxfObjectReference owner_;
 
 		/// <summary>
 		/// An empty collection.
@@ -43,18 +43,6 @@ namespace QUAVIRA.Cad.Model
 		public DxfObjectReference Owner
 		{
 			get { return owner_; }
-		}
-
-		/// <summary>
-		/// Sets the owner of the collection and of the objects it holds.
-		/// </summary>
-		internal void SetOwner( DxfHandledObject owner )
-		{
-			owner_ = DxfObjectReference.GetReference( owner );
-			foreach ( T item in this )
-			{
-				SetOwner( item );
-			}
 		}
 
 		protected override void OnAdded( int index, T item )

@@ -28,15 +28,15 @@ internal partial class DwgEntityWriter : IEntityVisitor, IObjectVisitor, DxfHatc
 		ledw.WriteRawPoint3D(ole.LowerLeft);
 		ledw.WriteRawShort(ole.HimetricWidth);
 		ledw.WriteRawShort(ole.HimetricHeight);
-		ledw.WriteRawLong(0);
-		ledw.WriteRawLong(ole.OleItemVersion);
-		ledw.WriteRawLong(ole.ItemId);
-		ledw.WriteRawLong((int)ole.AdviseType);
+		ledw.WriteRawInt32(0);
+		ledw.WriteRawInt32(ole.OleItemVersion);
+		ledw.WriteRawInt32(ole.ItemId);
+		ledw.WriteRawInt32((int)ole.AdviseType);
 		ledw.WriteRawShort(ole.Moniker ? ((short)1) : ((short)0));
-		ledw.WriteRawLong((int)ole.DrawAspect);
+		ledw.WriteRawInt32((int)ole.DrawAspect);
 		// A null OleData is written as a zero length with no payload bytes.
 		int num = ((ole.OleData != null) ? ole.OleData.Length : 0);
-		ledw.WriteRawLong(num);
+		ledw.WriteRawInt32(num);
 		if (num != 0)
 		{
 			ledw.WriteBytes(ole.OleData);
@@ -174,7 +174,7 @@ internal partial class DwgEntityWriter : IEntityVisitor, IObjectVisitor, DxfHatc
 		case GroupValueType.Handle:
 		{
 			// A null handle object is written as an empty string, not an error.
-			string s = ((value.Value == null) ? string.Empty : ((DxfHandledObject)value.Value).HandleAsString);
+			string s = ((value.Value == null) ? string.Empty : ((DxfHandledObject)value.Value).HandleString);
 			WriteString(stream, s);
 			break;
 		}
@@ -428,7 +428,7 @@ internal partial class DwgEntityWriter : IEntityVisitor, IObjectVisitor, DxfHatc
 	{
 		fieldList.WriteReferences(this, false);
 		writer.WriteBitLong(fieldList.Fields.Count);
-		writer.WriteBit(fieldList.IsIndexingRequired);
+		writer.WriteBit(fieldList.IsCacheable);
 		foreach (DxfHandledObject field in fieldList.Fields)
 		{
 			writer.WriteHardPointerReference(field);
@@ -445,7 +445,7 @@ internal partial class DwgEntityWriter : IEntityVisitor, IObjectVisitor, DxfHatc
 	public virtual void Visit(DxfIdBuffer idBuffer)
 	{
 		idBuffer.WriteReferences(this, false);
-		writer.WriteByte(idBuffer.RefCount);
+		writer.WriteByte(idBuffer.ClassVersion);
 		writer.WriteBitLong(idBuffer.HandledObjects.Count);
 		foreach (DxfHandledObject handledObject in idBuffer.HandledObjects)
 		{
@@ -495,10 +495,10 @@ internal partial class DwgEntityWriter : IEntityVisitor, IObjectVisitor, DxfHatc
 		}
 		else
 		{
-			writer.WriteByte(entity.defaultFlags);
+			writer.WriteByte(entity.FormatVersion);
 			writer.WriteString(entity.Description);
-			writer.WriteBitLong(entity.initialRowHeight);
-			writer.WriteBitLong(entity.initialColumnWidth);
+			writer.WriteBitLong(entity.InitialRowHeight);
+			writer.WriteBitLong(entity.InitialColumnWidth);
 			writer.WriteHardOwnershipReference(null);
 			WriteTableCellStyle(entity.TableCellStyle, true);
 			// The count includes the title, header and data styles only when they are not already

@@ -616,7 +616,7 @@ namespace QUAVIRA.Cad.Model.Objects
                 proxyGraphics.WriteData(proxyGraphicsStream, fileWriter.Model);
                 // The length is a raw long before Dxf24 and a bit long long from Dxf24 on.
                 if (fileWriter.Version < DxfVersion.Dxf24)
-                    dwgSectionWriter.WriteRawLong((int)proxyGraphicsStream.Length);
+                    dwgSectionWriter.WriteRawInt32((int)proxyGraphicsStream.Length);
                 else
                     dwgSectionWriter.WriteBitLongLong(proxyGraphicsStream.Length);
                 proxyGraphicsStream.Position = 0;
@@ -965,7 +965,7 @@ namespace QUAVIRA.Cad.Model.Objects
                 fileWriter.WriteValue(91, (int)originalCustomObjectClass.ClassNumber);
                 // Version fields appear only after Dxf15, or in Dxf15 when AcadVersion is above 2.
                 if ((short)fileWriter.Version > (short)DxfVersion.Dxf15 || fileWriter.Version == DxfVersion.Dxf15
-                    && fileWriter.AcadVersion > 2)
+                    && fileWriter.Version > 2)
                 {
                     if ((short)fileWriter.Version > (short)DxfVersion.Dxf27)
                     {

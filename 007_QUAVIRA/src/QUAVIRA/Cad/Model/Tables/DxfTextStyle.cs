@@ -1,4 +1,7 @@
+using System;
+using System.Collections.Generic;
 using QUAVIRA.Cad.Model;
+using QUAVIRA.Drawing;
 
 namespace QUAVIRA.Cad.Model.Tables
 {
@@ -129,6 +132,24 @@ namespace QUAVIRA.Cad.Model.Tables
 		}
 
 		/// <summary>
+		/// Returns the first of the loaders that finds the font file, or null; the callback
+		/// learns which loader found it, or that none did.
+		/// </summary>
+		internal static IFontFileLoader FindFontLoader( IList<IFontFileLoader> loaders, string filename, Action<IFontFileLoader, string, bool> onLoad )
+		{
+			foreach ( IFontFileLoader loader in loaders )
+			{
+				if ( loader.GetFileInfo( filename ) != null )
+				{
+					onLoad( loader, filename, true );
+					return loader;
+				}
+			}
+			onLoad( null, filename, false );
+			return null;
+		}
+
+		/// <summary>
 		/// Copies the font and text properties of <paramref name="from"/>.
 		/// </summary>
 		public override void CopyFrom( DxfHandledObject from, CloneContext cloneContext )
@@ -143,6 +164,23 @@ namespace QUAVIRA.Cad.Model.Tables
 			lastHeightUsed_ = style.lastHeightUsed_;
 			fontFilename_ = style.fontFilename_;
 			shxBigFontFilename_ = style.shxBigFontFilename_;
+		}
+
+		/// <summary>
+		/// The first of <paramref name="loaders"/> that finds the font file
+		/// <paramref name="filename"/>, or null; <paramref name="onLoad"/> hears which one found it.
+		/// </summary>
+		public static QUAVIRA.Drawing.IFontFileLoader FindFontLoader( System.Collections.Generic.List<QUAVIRA.Drawing.IFontFileLoader> loaders, string filename, System.Action<QUAVIRA.Drawing.IFontFileLoader, string, bool> onLoad )
+		{
+			foreach ( QUAVIRA.Drawing.IFontFileLoader loader in loaders )
+			{
+				if ( loader.GetFileInfo( filename ) != null )
+				{
+					onLoad( loader, filename, false );
+					return loader;
+				}
+			}
+			return null;
 		}
 	}
 }
