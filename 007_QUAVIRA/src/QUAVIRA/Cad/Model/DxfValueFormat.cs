@@ -35,12 +35,6 @@ namespace QUAVIRA.Cad.Model
 			return new General( dataType, unitType, formatString );
 		}
 
-		/// <inheritdoc cref="Create(ValueDataType, ValueUnitType, string)" />
-		public static DxfValueFormat CreateFormat( ValueDataType dataType, ValueUnitType unitType, string formatString )
-		{
-			return new General( dataType, unitType, formatString );
-		}
-
 		/// <summary>
 		/// The data type.
 		/// </summary>
@@ -60,6 +54,15 @@ namespace QUAVIRA.Cad.Model
 		/// The format's name.
 		/// </summary>
 		public string Name { get; set; }
+
+		/// <summary>
+		/// A copy of this format (a format is mutable, so holders that must not share one copy it).
+		/// </summary>
+		public DxfValueFormat Clone()
+		{
+			DxfValueFormat clone = (DxfValueFormat)MemberwiseClone();
+			return clone;
+		}
 
 		/// <summary>
 		/// <paramref name="value"/> as text in this format.

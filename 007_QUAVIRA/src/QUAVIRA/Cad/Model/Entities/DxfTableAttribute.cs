@@ -23,6 +23,24 @@ namespace QUAVIRA.Cad.Model.Entities
 			set => value_ = value;
 		}
 
+		/// <summary>
+		/// A copy of this attribute value; its definition is the clone of the definition when
+		/// <paramref name="cloneContext"/> has cloned it already (with its block), else the same.
+		/// </summary>
+		public DxfTableAttribute Clone( CloneContext cloneContext )
+		{
+			DxfTableAttribute clone = new DxfTableAttribute();
+			clone.value_ = value_;
+			clone.attributeDefinition_ = attributeDefinition_;
+			if ( attributeDefinition_ != null && cloneContext != null )
+			{
+				DxfAttributeDefinition definition = cloneContext.GetExistingClone( attributeDefinition_ ) as DxfAttributeDefinition;
+				if ( definition != null )
+					clone.attributeDefinition_ = definition;
+			}
+			return clone;
+		}
+
 		DxfAttributeDefinition attributeDefinition_;
 		string value_;
 	}

@@ -32,6 +32,21 @@ namespace QUAVIRA.Cad.Model.Entities
 			set => visible_ = value;
 		}
 
+		/// <summary>
+		/// Whether any border property is overridden.
+		/// </summary>
+		public bool HasOverrides => color_.HasValue || lineWeight_.HasValue || visible_.HasValue;
+
+		/// <summary>
+		/// Copies the overrides of <paramref name="other"/> into this one.
+		/// </summary>
+		public void CopyFrom( DxfTableBorderOverrides other, CloneContext cloneContext )
+		{
+			color_ = other.color_;
+			lineWeight_ = other.lineWeight_;
+			visible_ = other.visible_;
+		}
+
 		Color? color_;
 		short? lineWeight_;
 		bool? visible_;

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using QUAVIRA.Cad.Model.Objects;
+using QUAVIRA.Cad.Model.Objects.Internal;
 
 namespace QUAVIRA.Cad.Model.Entities
 {
@@ -70,9 +71,18 @@ namespace QUAVIRA.Cad.Model.Entities
 		}
 
 		/// <summary>
-		/// Gets or sets the geometry data.
+		/// Gets or sets the object the cell's geometry refers to.
 		/// </summary>
-		public CellExtensionData GeometryData
+		public DxfHandledObject GeometryObject
+		{
+			get => geometryObject_;
+			set => geometryObject_ = value;
+		}
+
+		/// <summary>
+		/// Gets or sets the geometry data (where the content lies in the cell).
+		/// </summary>
+		internal CellExtensionData GeometryData
 		{
 			get => geometryData_;
 			set => geometryData_ = value;
@@ -151,13 +161,14 @@ namespace QUAVIRA.Cad.Model.Entities
 		}
 
 		DxfTableCellStyle cellStyle_;
-		DxfTableCellStyle cellStyleOverrides_;
+		DxfTableCellStyle cellStyleOverrides_ = new DxfTableCellStyle();
 		readonly List<DxfTableCellContent> contents_ = new List<DxfTableCellContent>();
 		int customData_;
 		readonly List<DxfTableCustomData> customDataCollection_ = new List<DxfTableCustomData>();
 		int firstGeometryValue_;
 		int geometryCount_;
 		CellExtensionData geometryData_;
+		DxfHandledObject geometryObject_;
 		int geometryFlags_;
 		double geometryHeight_;
 		double geometryWidth_;

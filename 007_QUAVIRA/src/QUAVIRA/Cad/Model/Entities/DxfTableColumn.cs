@@ -62,7 +62,7 @@ namespace QUAVIRA.Cad.Model.Entities
 		}
 
 		DxfTableCellStyle cellStyle_;
-		DxfTableCellStyle cellStyleOverrides_;
+		DxfTableCellStyle cellStyleOverrides_ = new DxfTableCellStyle();
 		int customData_;
 		readonly List<DxfTableCustomData> customDataCollection_ = new List<DxfTableCustomData>();
 		string name_;

@@ -61,7 +61,7 @@ namespace QUAVIRA.Cad.Model.Entities
 		}
 
 		DxfTableCellStyle cellStyle_;
-		DxfTableCellStyle cellStyleOverrides_;
+		DxfTableCellStyle cellStyleOverrides_ = new DxfTableCellStyle();
 		readonly List<DxfTableCell> cells_ = new List<DxfTableCell>();
 		int customData_;
 		readonly List<DxfTableCustomData> customDataCollection_ = new List<DxfTableCustomData>();

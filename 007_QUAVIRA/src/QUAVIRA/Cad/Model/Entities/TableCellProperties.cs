@@ -358,7 +358,7 @@ namespace QUAVIRA.Cad.Model.Entities
         foreach (DxfTableAttribute attribute in other.attributes) {
           // Appends to the lazily created list, so attributes this clone already holds are kept
           // and the new ones are added after them.
-          Attributes.Add(attribute.lbf(context));
+          Attributes.Add(attribute.Clone(context));
         }
       }
       if (other.TextStyle != null) {

@@ -56,7 +56,7 @@ namespace QUAVIRA.Cad.Model.Entities
       set { hasBackgroundFill = value; }
     }
 
-    public DxfValueFormat Format {
+    public DxfValueFormat ValueFormat {
       get { return format; }
       set { format = value; }
     }
@@ -95,10 +95,10 @@ namespace QUAVIRA.Cad.Model.Entities
       format = other.format == null ? null : other.format.Clone();
       // Borders are copied into the objects already held here, so references to these borders
       // taken earlier stay valid.
-      topBorder.lbo(other.topBorder, context);
-      rightBorder.lbo(other.rightBorder, context);
-      bottomBorder.lbo(other.bottomBorder, context);
-      leftBorder.lbo(other.leftBorder, context);
+      topBorder.CopyFrom(other.topBorder, context);
+      rightBorder.CopyFrom(other.rightBorder, context);
+      bottomBorder.CopyFrom(other.bottomBorder, context);
+      leftBorder.CopyFrom(other.leftBorder, context);
     }
   }
 }

@@ -342,7 +342,7 @@ namespace QUAVIRA.Cad.Model.Entities
 			// A broken table keeps only the rows up to the end of the first row range, so rowCount
 			// can be smaller than tableContent.RowCount; the row loop below then covers only that
 			// prefix.
-			if (table.BreakData != null && table.BreakData.OptionFlags != DxfTableContentBreakOptionFlags.None && table.BreakData.RowRanges.Count > 0)
+			if (table.BreakData != null && table.BreakData.OptionFlags != TableBreakOptionFlags.None && table.BreakData.RowRanges.Count > 0)
 			{
 				// When the table is broken, only keep the rows up to the end of the first row range.
 				rowCount = table.BreakData.RowRanges[0].EndRowIndex + 1;
@@ -400,20 +400,20 @@ namespace QUAVIRA.Cad.Model.Entities
 									tableDataCell.ContentReference = cellContent.ValueObject; else
 									tableDataCell.ContentReference = null;
 								tableDataCell.Value.CopyFromShallow(cellContent.Value);
-								double? textRotation = table.kuz(i, j, 0, cellStyle);
+								double? textRotation = table.GetRotation(i, j, 0, cellStyle);
 								tableDataCell.Margin = textRotation.HasValue ? textRotation.Value : 0;
-								tableDataCell.TextStyle = table.kuv(i, j, 0, cellStyle);
-								tableDataCell.TextHeight = table.kuu(i, j, 0, cellStyle);
+								tableDataCell.TextStyle = table.GetTextStyle(i, j, 0, cellStyle);
+								tableDataCell.TextHeight = table.GetTextHeight(i, j, 0, cellStyle);
 							}
 							else
 							{
 								tableDataCell.ContentReference = null;
 								if (cell.Contents.Count > 0)
 									tableDataCell.Value.CopyFromShallow(cell.Contents[0].Value);
-								double? textRotation = table.kuz(i, j, -1, cellStyle);
+								double? textRotation = table.GetRotation(i, j, -1, cellStyle);
 								tableDataCell.Margin = textRotation.HasValue ? textRotation.Value : 0;
-								tableDataCell.TextStyle = table.kuv(i, j, -1, cellStyle);
-								tableDataCell.TextHeight = table.kuu(i, j, -1, cellStyle);
+								tableDataCell.TextStyle = table.GetTextStyle(i, j, -1, cellStyle);
+								tableDataCell.TextHeight = table.GetTextHeight(i, j, -1, cellStyle);
 							}
 							break;
 						case TableCellContentType.Block:
@@ -433,8 +433,8 @@ namespace QUAVIRA.Cad.Model.Entities
 							}
 							break;
 					}
-					tableDataCell.Alignment = table.kux(i, j, -1, cellStyle);
-					Color? textColor = table.kuw(i, j, -1, cellStyle);
+					tableDataCell.Alignment = table.GetAlignment(i, j, -1, cellStyle);
+					Color? textColor = table.GetContentColor(i, j, -1, cellStyle);
 					tableDataCell.ContentColor = textColor.HasValue ? textColor.Value : (Color?) null;
 					Color? backColor = table.GetBackColor(i, j);
 					if (backColor.HasValue)
@@ -450,7 +450,7 @@ namespace QUAVIRA.Cad.Model.Entities
 					// Border indices 0 to 3 of the cell map to style override entries 2 to 5.
 					for (int k = 0; k < 4; ++k)
 					{
-						DxfTableBorder border = cell.CellStyleOverrides.gha(k + 2);
+						DxfTableBorder border = cell.CellStyleOverrides.GetBorder(k + 2);
 						DxfTableBorderOverrides borderOverrides = tableDataCell.GetBorderOverrides(k);
 						if (border.OverrideColor)
 							borderOverrides.Color = border.Color; else
@@ -674,12 +674,12 @@ namespace QUAVIRA.Cad.Model.Entities
 			titleCellOverrides.CopyFrom(original.titleCellOverrides, context);
 			headerCellOverrides.CopyFrom(original.headerCellOverrides, context);
 			dataCellOverrides.CopyFrom(original.dataCellOverrides, context);
-			topBorderOverrides.lbo(original.topBorderOverrides, context);
-			rightBorderOverrides.lbo(original.rightBorderOverrides, context);
-			bottomBorderOverrides.lbo(original.bottomBorderOverrides, context);
-			leftBorderOverrides.lbo(original.leftBorderOverrides, context);
-			innerHorizontalBorderOverrides.lbo(original.innerHorizontalBorderOverrides, context);
-			innerVerticalBorderOverrides.lbo(original.innerVerticalBorderOverrides, context);
+			topBorderOverrides.CopyFrom(original.topBorderOverrides, context);
+			rightBorderOverrides.CopyFrom(original.rightBorderOverrides, context);
+			bottomBorderOverrides.CopyFrom(original.bottomBorderOverrides, context);
+			leftBorderOverrides.CopyFrom(original.leftBorderOverrides, context);
+			innerHorizontalBorderOverrides.CopyFrom(original.innerHorizontalBorderOverrides, context);
+			innerVerticalBorderOverrides.CopyFrom(original.innerVerticalBorderOverrides, context);
 			flags = original.flags;
 			foreach (TableRow tableDataRow in original.rows)
 				rows.Add(tableDataRow.Clone(context));
@@ -707,25 +707,25 @@ namespace QUAVIRA.Cad.Model.Entities
 
 					// When adjacent border overrides are enabled, if there are conflicts between the overrides
 					// create a message.
-					if (i > 0 && cell.TopBorder.lbp(DxfVersion.Dxf32) && rows[i - 1].Cells[j].BottomBorder.lbp(DxfVersion.Dxf32))
+					if (i > 0 && cell.TopBorder.HasOverrides && rows[i - 1].Cells[j].BottomBorder.HasOverrides)
 					{
 						DxfMessage message = CreateBorderConflictMessage(i, j, cell, cell.TopBorder, TableCellEdgeFlags.Top);
 						messages.Add(message);
 						valid = false;
 					}
-					if (i < RowCount - 1 && cell.BottomBorder.lbp(DxfVersion.Dxf32) && rows[i + 1].Cells[j].TopBorder.lbp(DxfVersion.Dxf32))
+					if (i < RowCount - 1 && cell.BottomBorder.HasOverrides && rows[i + 1].Cells[j].TopBorder.HasOverrides)
 					{
 						DxfMessage message = CreateBorderConflictMessage(i, j, cell, cell.BottomBorder, TableCellEdgeFlags.Bottom);
 						messages.Add(message);
 						valid = false;
 					}
-					if (j > 0 && cell.LeftBorder.lbp(DxfVersion.Dxf32) && rows[i].Cells[j - 1].RightBorder.lbp(DxfVersion.Dxf32))
+					if (j > 0 && cell.LeftBorder.HasOverrides && rows[i].Cells[j - 1].RightBorder.HasOverrides)
 					{
 						DxfMessage message = CreateBorderConflictMessage(i, j, cell, cell.LeftBorder, TableCellEdgeFlags.Left);
 						messages.Add(message);
 						valid = false;
 					}
-					if (j < ColumnCount - 1 && cell.RightBorder.lbp(DxfVersion.Dxf32) && rows[i].Cells[j + 1].LeftBorder.lbp(DxfVersion.Dxf32))
+					if (j < ColumnCount - 1 && cell.RightBorder.HasOverrides && rows[i].Cells[j + 1].LeftBorder.HasOverrides)
 					{
 						DxfMessage message = CreateBorderConflictMessage(i, j, cell, cell.RightBorder, TableCellEdgeFlags.Right);
 						messages.Add(message);
@@ -841,7 +841,7 @@ namespace QUAVIRA.Cad.Model.Entities
 		{
 			// Only flags and borderHash come from the border computation; the required and
 			// optional edge masks and the per-edge masks are discarded here.
-			hash1 = ComputeStringHash(data.Value.Format.abgm);
+			hash1 = ComputeStringHash(data.Value.Format.FormatString ?? string.Empty);
 			byte requiredEdgeFlags;
 			byte optionalEdgeFlags;
 			int hash2;
@@ -878,7 +878,7 @@ namespace QUAVIRA.Cad.Model.Entities
 			hash2 = GetBorderOverrideFlags(version, data.TopBorder);
 			if (hash2 != 0)
 				requiredEdgeFlags |= 1;
-			else if (rowIndex > 0 && rows[rowIndex - 1].Cells[columnIndex].BottomBorder.lbp(version))
+			else if (rowIndex > 0 && rows[rowIndex - 1].Cells[columnIndex].BottomBorder.HasOverrides)
 			{
 				requiredEdgeFlags |= 1;
 				optionalEdgeFlags |= 1;
@@ -886,7 +886,7 @@ namespace QUAVIRA.Cad.Model.Entities
 			hash3 = GetBorderOverrideFlags(version, data.RightBorder);
 			if (hash3 != 0)
 				requiredEdgeFlags |= 2;
-			else if (columnIndex < ColumnCount - 1 && rows[rowIndex].Cells[columnIndex + 1].LeftBorder.lbp(version))
+			else if (columnIndex < ColumnCount - 1 && rows[rowIndex].Cells[columnIndex + 1].LeftBorder.HasOverrides)
 			{
 				requiredEdgeFlags |= 2;
 				optionalEdgeFlags |= 2;
@@ -894,7 +894,7 @@ namespace QUAVIRA.Cad.Model.Entities
 			hash4 = GetBorderOverrideFlags(version, data.BottomBorder);
 			if (hash4 != 0)
 				requiredEdgeFlags |= 4;
-			else if (rowIndex < RowCount - 1 && rows[rowIndex + 1].Cells[columnIndex].TopBorder.lbp(version))
+			else if (rowIndex < RowCount - 1 && rows[rowIndex + 1].Cells[columnIndex].TopBorder.HasOverrides)
 			{
 				requiredEdgeFlags |= 4;
 				optionalEdgeFlags |= 4;
@@ -902,7 +902,7 @@ namespace QUAVIRA.Cad.Model.Entities
 			hash5 = GetBorderOverrideFlags(version, data.LeftBorder);
 			if (hash5 != 0)
 				requiredEdgeFlags |= 8;
-			else if (columnIndex > 0 && rows[rowIndex].Cells[columnIndex - 1].RightBorder.lbp(version))
+			else if (columnIndex > 0 && rows[rowIndex].Cells[columnIndex - 1].RightBorder.HasOverrides)
 			{
 				requiredEdgeFlags |= 8;
 				optionalEdgeFlags |= 8;

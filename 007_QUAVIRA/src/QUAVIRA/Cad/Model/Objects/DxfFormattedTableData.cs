@@ -65,12 +65,12 @@ namespace QUAVIRA.Cad.Model.Objects
 		{
 			base.CopyFrom( from, cloneContext );
 			DxfFormattedTableData other = (DxfFormattedTableData)from;
-			cellStyleOverrides_ = other.cellStyleOverrides_;
+			cellStyleOverrides_ = other.cellStyleOverrides_.Clone( cloneContext );
 			mergedCellRanges_.Clear();
 			mergedCellRanges_.AddRange( other.mergedCellRanges_ );
 		}
 
-		DxfTableCellStyle cellStyleOverrides_;
+		DxfTableCellStyle cellStyleOverrides_ = new DxfTableCellStyle();
 		readonly List<DxfTableCellRange> mergedCellRanges_ = new List<DxfTableCellRange>();
 	}
 }

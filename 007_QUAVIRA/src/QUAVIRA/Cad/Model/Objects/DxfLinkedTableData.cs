@@ -70,6 +70,16 @@ namespace QUAVIRA.Cad.Model.Objects
 			rows_.AddRange( other.rows_ );
 		}
 
+		/// <summary>
+		/// Gets the number of columns.
+		/// </summary>
+		public int ColumnCount => columns_.Count;
+
+		/// <summary>
+		/// Gets the number of rows.
+		/// </summary>
+		public int RowCount => rows_.Count;
+
 		readonly List<DxfTableColumn> columns_ = new List<DxfTableColumn>();
 		readonly List<DxfTableRow> rows_ = new List<DxfTableRow>();
 	}

@@ -3,39 +3,41 @@ using QUAVIRA.Cad.Model.Tables;
 namespace QUAVIRA.Cad.Model.Objects
 {
 	/// <summary>
-	/// A border of a table cell style.
+	/// A border (grid line) of a table cell style: its type, colour, line weight, line type,
+	/// visibility and double line spacing, set through the Set... methods. Which of them the
+	/// border overrides is kept apart in <see cref="PropertyOverrideFlags"/>, as the files store
+	/// it (the readers read the flags before the values), so setting a value leaves the flags
+	/// as they are.
 	/// </summary>
-	public partial class DxfTableBorder
+	public class DxfTableBorder
 	{
 		/// <summary>
-		/// Gets or sets the border type.
+		/// Gets the border type (single or double line).
 		/// </summary>
 		public BorderType BorderType
 		{
 			get => borderType_;
-			set => borderType_ = value;
 		}
 
 		/// <summary>
-		/// Gets or sets the color.
+		/// Gets the colour.
 		/// </summary>
 		public Color Color
 		{
 			get => color_;
-			set => color_ = value;
 		}
 
 		/// <summary>
-		/// Gets or sets the double line spacing.
+		/// Gets the spacing of the two lines of a double border.
 		/// </summary>
 		public double DoubleLineSpacing
 		{
 			get => doubleLineSpacing_;
-			set => doubleLineSpacing_ = value;
 		}
 
 		/// <summary>
-		/// Gets or sets the has data.
+		/// Gets or sets whether the border holds data of its own (a cell style stores only the
+		/// borders that do).
 		/// </summary>
 		public bool HasData
 		{
@@ -44,52 +46,31 @@ namespace QUAVIRA.Cad.Model.Objects
 		}
 
 		/// <summary>
-		/// Gets or sets the line type.
+		/// Gets the line type.
 		/// </summary>
 		public DxfLineType LineType
 		{
 			get => lineType_;
-			set => lineType_ = value;
 		}
 
 		/// <summary>
-		/// Gets or sets the line weight.
+		/// Gets the line weight (in 1/100 mm, or one of the by-layer/by-block values).
 		/// </summary>
 		public short LineWeight
 		{
 			get => lineWeight_;
-			set => lineWeight_ = value;
 		}
 
 		/// <summary>
-		/// Gets or sets the override color.
+		/// Gets whether the border is shown.
 		/// </summary>
-		public bool OverrideColor
+		public bool Visible
 		{
-			get => overrideColor_;
-			set => overrideColor_ = value;
+			get => visible_;
 		}
 
 		/// <summary>
-		/// Gets or sets the override line weight.
-		/// </summary>
-		public bool OverrideLineWeight
-		{
-			get => overrideLineWeight_;
-			set => overrideLineWeight_ = value;
-		}
-
-		/// <summary>
-		/// Gets or sets the override visibility.
-		/// </summary>
-		public bool OverrideVisibility
-		{
-			get => overrideVisibility_;
-			set => overrideVisibility_ = value;
-		}
-
-		/// <summary>
-		/// Gets or sets the property override flags.
+		/// Gets or sets the properties the border overrides.
 		/// </summary>
 		public TableBorderPropertyFlags PropertyOverrideFlags
 		{
@@ -98,24 +79,91 @@ namespace QUAVIRA.Cad.Model.Objects
 		}
 
 		/// <summary>
-		/// Gets or sets the visible.
+		/// Whether the colour is overridden.
 		/// </summary>
-		public bool Visible
+		public bool OverrideColor => ( propertyOverrideFlags_ & TableBorderPropertyFlags.Color ) != 0;
+
+		/// <summary>
+		/// Whether the line weight is overridden.
+		/// </summary>
+		public bool OverrideLineWeight => ( propertyOverrideFlags_ & TableBorderPropertyFlags.LineWeight ) != 0;
+
+		/// <summary>
+		/// Whether the visibility is overridden.
+		/// </summary>
+		public bool OverrideVisibility => ( propertyOverrideFlags_ & TableBorderPropertyFlags.Visibility ) != 0;
+
+		/// <summary>
+		/// Sets the border type.
+		/// </summary>
+		public void SetBorderType( BorderType borderType )
 		{
-			get => visible_;
-			set => visible_ = value;
+			borderType_ = borderType;
 		}
 
-		BorderType borderType_;
-		Color color_;
+		/// <summary>
+		/// Sets the colour.
+		/// </summary>
+		public void SetColor( Color color )
+		{
+			color_ = color;
+		}
+
+		/// <summary>
+		/// Sets the line weight.
+		/// </summary>
+		public void SetLineWeight( short lineWeight )
+		{
+			lineWeight_ = lineWeight;
+		}
+
+		/// <summary>
+		/// Sets the line type.
+		/// </summary>
+		public void SetLineType( DxfLineType lineType )
+		{
+			lineType_ = lineType;
+		}
+
+		/// <summary>
+		/// Sets the visibility.
+		/// </summary>
+		public void SetVisible( bool visible )
+		{
+			visible_ = visible;
+		}
+
+		/// <summary>
+		/// Sets the double line spacing.
+		/// </summary>
+		public void SetDoubleLineSpacing( double spacing )
+		{
+			doubleLineSpacing_ = spacing;
+		}
+
+		/// <summary>
+		/// Copies the values of <paramref name="other"/> into this border; the line type is
+		/// looked up in the target model when <paramref name="cloneContext"/> copies between models.
+		/// </summary>
+		public void CopyFrom( DxfTableBorder other, CloneContext cloneContext )
+		{
+			borderType_ = other.borderType_;
+			color_ = other.color_;
+			doubleLineSpacing_ = other.doubleLineSpacing_;
+			hasData_ = other.hasData_;
+			lineType_ = other.lineType_ == null || cloneContext == null ? other.lineType_ : CloneResolver.ResolveLineType( cloneContext, other.lineType_ );
+			lineWeight_ = other.lineWeight_;
+			propertyOverrideFlags_ = other.propertyOverrideFlags_;
+			visible_ = other.visible_;
+		}
+
+		BorderType borderType_ = BorderType.Single;
+		Color color_ = Color.ByBlock;
 		double doubleLineSpacing_;
 		bool hasData_;
 		DxfLineType lineType_;
-		short lineWeight_;
-		bool overrideColor_;
-		bool overrideLineWeight_;
-		bool overrideVisibility_;
+		short lineWeight_ = -2;
 		TableBorderPropertyFlags propertyOverrideFlags_;
-		bool visible_;
+		bool visible_ = true;
 	}
 }

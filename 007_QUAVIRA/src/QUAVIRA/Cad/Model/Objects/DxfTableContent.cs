@@ -16,30 +16,12 @@ namespace QUAVIRA.Cad.Model.Objects
 		public override string AcClass => "AcDbTableContent";
 
 		/// <summary>
-		/// Gets or sets the column count.
-		/// </summary>
-		public int ColumnCount
-		{
-			get => columnCount_;
-			set => columnCount_ = value;
-		}
-
-		/// <summary>
 		/// Gets or sets the flow direction.
 		/// </summary>
 		public TableFlowDirection? FlowDirection
 		{
 			get => flowDirection_;
 			set => flowDirection_ = value;
-		}
-
-		/// <summary>
-		/// Gets or sets the row count.
-		/// </summary>
-		public int RowCount
-		{
-			get => rowCount_;
-			set => rowCount_ = value;
 		}
 
 		/// <summary>
@@ -99,17 +81,13 @@ namespace QUAVIRA.Cad.Model.Objects
 		{
 			base.CopyFrom( from, cloneContext );
 			DxfTableContent other = (DxfTableContent)from;
-			columnCount_ = other.columnCount_;
 			flowDirection_ = other.flowDirection_;
-			rowCount_ = other.rowCount_;
 			suppressHeaderRow_ = other.suppressHeaderRow_;
 			suppressTitle_ = other.suppressTitle_;
 			tableStyle_ = other.tableStyle_;
 		}
 
-		int columnCount_;
 		TableFlowDirection? flowDirection_;
-		int rowCount_;
 		bool? suppressHeaderRow_;
 		bool? suppressTitle_;
 		DxfTableStyle tableStyle_;

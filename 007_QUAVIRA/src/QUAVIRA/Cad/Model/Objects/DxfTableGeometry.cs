@@ -1,3 +1,6 @@
+using System.Collections.Generic;
+using QUAVIRA.Cad.Model.Objects.Internal;
+
 namespace QUAVIRA.Cad.Model.Objects
 {
 	/// <summary>
@@ -14,6 +17,20 @@ namespace QUAVIRA.Cad.Model.Objects
 		/// The subclass marker.
 		/// </summary>
 		public override string AcClass => "AcDbTableGeometry";
+
+		/// <summary>
+		/// Gets or sets the number of columns.
+		/// </summary>
+		public int ColumnCount
+		{
+			get => columnCount_;
+			set => columnCount_ = value;
+		}
+
+		/// <summary>
+		/// Gets the rows: the geometry of each cell of the row.
+		/// </summary>
+		internal List<ObjectEntryList> Rows => rows_;
 
 		/// <summary>
 		/// Lets <paramref name="visitor"/> visit this object.
@@ -37,5 +54,26 @@ namespace QUAVIRA.Cad.Model.Objects
 			}
 			return clone;
 		}
+
+		/// <summary>
+		/// Copies <paramref name="from"/> into this object.
+		/// </summary>
+		public override void CopyFrom( DxfHandledObject from, CloneContext cloneContext )
+		{
+			base.CopyFrom( from, cloneContext );
+			DxfTableGeometry other = (DxfTableGeometry)from;
+			columnCount_ = other.columnCount_;
+			rows_.Clear();
+			foreach ( ObjectEntryList row in other.rows_ )
+			{
+				ObjectEntryList copy = new ObjectEntryList( row.Count );
+				foreach ( ObjectEntry entry in row )
+					copy.Add( entry.Clone( cloneContext ) );
+				rows_.Add( copy );
+			}
+		}
+
+		int columnCount_;
+		readonly List<ObjectEntryList> rows_ = new List<ObjectEntryList>();
 	}
 }
