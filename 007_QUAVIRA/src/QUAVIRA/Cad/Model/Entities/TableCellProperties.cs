@@ -249,7 +249,7 @@ namespace QUAVIRA.Cad.Model.Entities
     /// </summary>
     internal int GetMissingFlags(bool useValue) {
       int result = 0;
-      if (cellValue == null || cellValue.Format.DataType == DxfValueDataType.None || !useValue) {
+      if (cellValue == null || cellValue.Format.DataType == ValueDataType.None || !useValue) {
         result |= 1;
       }
       if (ContentReference == null) {
@@ -358,7 +358,7 @@ namespace QUAVIRA.Cad.Model.Entities
         foreach (DxfTableAttribute attribute in other.attributes) {
           // Appends to the lazily created list, so attributes this clone already holds are kept
           // and the new ones are added after them.
-          Attributes.Add(attribute.lbf(context));
+          Attributes.Add(attribute.Clone(context));
         }
       }
       if (other.TextStyle != null) {

@@ -50,7 +50,7 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 			
 		}
 		
-		internal override void __nb50c70715eb4c08cb9cacfe3(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.DxfObjectBuilder builder, Graph.NodeReader graph)
+		internal override void __nb50c70715eb4c08cb9cacfe3(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.ObjectBuilder builder, Graph.NodeReader graph)
 		{
 			base.__nb50c70715eb4c08cb9cacfe3(reader, builder, graph);
 			// The handle is handed over through a callback instead of being assigned on the spot,
@@ -60,7 +60,7 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 			uint rigidSetId = reader.ReadUInt(90);
 			// Ids are looked up through the graph, so a node listed before its rigid set can still
 			// be linked to it.
-			owningRigidSet = graph.GetRef<QUAVIRA.Cad.Model.Objects.Associations.ConstrainedGeometry.RigidSet>(reader.acxh, builder, rigidSetId);
+			owningRigidSet = graph.GetRef<QUAVIRA.Cad.Model.Objects.Associations.ConstrainedGeometry.RigidSet>(reader, builder, rigidSetId);
 		}
 		
 		internal override void __ncf35563bb82f59cca8962952(QUAVIRA.Cad.IO.DxfWriter writer)
@@ -135,7 +135,7 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 				
 			}
 			
-			internal override void __nb50c70715eb4c08cb9cacfe3(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.DxfObjectBuilder builder, Graph.NodeReader graph)
+			internal override void __nb50c70715eb4c08cb9cacfe3(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.ObjectBuilder builder, Graph.NodeReader graph)
 			{
 				base.__nb50c70715eb4c08cb9cacfe3(reader, builder, graph);
 				startPoint = reader.ReadPoint3D(10);
@@ -222,7 +222,7 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 			/// Both points use group code 10, so only their order tells start from end; the ray
 			/// flag is read before either point.
 			/// </summary>
-			internal override void __nb50c70715eb4c08cb9cacfe3(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.DxfObjectBuilder builder, Graph.NodeReader graph)
+			internal override void __nb50c70715eb4c08cb9cacfe3(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.ObjectBuilder builder, Graph.NodeReader graph)
 			{
 				base.__nb50c70715eb4c08cb9cacfe3(reader, builder, graph);
 				isRay = reader.ReadBool(290);
@@ -262,7 +262,7 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 			double secondValue;
 			double thirdValue;
 			double fourthValue;
-			internal override void __nb50c70715eb4c08cb9cacfe3(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.DxfObjectBuilder builder, Graph.NodeReader graph)
+			internal override void __nb50c70715eb4c08cb9cacfe3(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.ObjectBuilder builder, Graph.NodeReader graph)
 			{
 				base.__nb50c70715eb4c08cb9cacfe3(reader, builder, graph);
 				center = reader.ReadPoint3D(10);
@@ -314,7 +314,7 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 				}
 			}
 			
-			internal override void __nb50c70715eb4c08cb9cacfe3(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.DxfObjectBuilder builder, Graph.NodeReader graph)
+			internal override void __nb50c70715eb4c08cb9cacfe3(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.ObjectBuilder builder, Graph.NodeReader graph)
 			{
 				base.__nb50c70715eb4c08cb9cacfe3(reader, builder, graph);
 			}
@@ -352,7 +352,7 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 			/// Center and first point share code 10, and axis and second point share code 11, so
 			/// the read order alone decides which field receives which value.
 			/// </summary>
-			internal override void __nb50c70715eb4c08cb9cacfe3(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.DxfObjectBuilder builder, Graph.NodeReader graph)
+			internal override void __nb50c70715eb4c08cb9cacfe3(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.ObjectBuilder builder, Graph.NodeReader graph)
 			{
 				base.__nb50c70715eb4c08cb9cacfe3(reader, builder, graph);
 				center = reader.ReadPoint3D(10);
@@ -433,14 +433,14 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 			/// Point type is read from code 280 and written back as a byte, so a value outside the
 			/// byte range does not survive a write.
 			/// </summary>
-			internal override void __nb50c70715eb4c08cb9cacfe3(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.DxfObjectBuilder builder, Graph.NodeReader graph)
+			internal override void __nb50c70715eb4c08cb9cacfe3(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.ObjectBuilder builder, Graph.NodeReader graph)
 			{
 				base.__nb50c70715eb4c08cb9cacfe3(reader, builder, graph);
 				pointType = (QUAVIRA.Cad.Model.Objects.Associations.ImplicitPointType)reader.ReadByte(280);
 				pointIndex = reader.ReadInt(90);
 				// As with the rigid set, 0 stands for no curve and is resolved through the graph.
 				uint curveId = reader.ReadUInt(90);
-				constrainedCurve = graph.GetRef<QUAVIRA.Cad.Model.Objects.Associations.ConstrainedGeometry.Curve>(reader.acxh, builder, curveId);
+				constrainedCurve = graph.GetRef<QUAVIRA.Cad.Model.Objects.Associations.ConstrainedGeometry.Curve>(reader, builder, curveId);
 			}
 			
 			internal override void __ncf35563bb82f59cca8962952(QUAVIRA.Cad.IO.DxfWriter writer)
@@ -465,7 +465,7 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 			
 			QUAVIRA.Math.Point3D point;
 			QUAVIRA.Math.Vector3D direction;
-			internal override void __nb50c70715eb4c08cb9cacfe3(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.DxfObjectBuilder builder, Graph.NodeReader graph)
+			internal override void __nb50c70715eb4c08cb9cacfe3(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.ObjectBuilder builder, Graph.NodeReader graph)
 			{
 				base.__nb50c70715eb4c08cb9cacfe3(reader, builder, graph);
 				point = reader.ReadPoint3D(10);
@@ -495,7 +495,7 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 			}
 			
 			QUAVIRA.Math.Point3D position;
-			internal override void __nb50c70715eb4c08cb9cacfe3(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.DxfObjectBuilder builder, Graph.NodeReader graph)
+			internal override void __nb50c70715eb4c08cb9cacfe3(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.ObjectBuilder builder, Graph.NodeReader graph)
 			{
 				base.__nb50c70715eb4c08cb9cacfe3(reader, builder, graph);
 				position = reader.ReadPoint3D(10);
@@ -562,7 +562,7 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 				}
 			}
 			
-			internal override void __nb50c70715eb4c08cb9cacfe3(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.DxfObjectBuilder builder, Graph.NodeReader graph)
+			internal override void __nb50c70715eb4c08cb9cacfe3(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.ObjectBuilder builder, Graph.NodeReader graph)
 			{
 				base.__nb50c70715eb4c08cb9cacfe3(reader, builder, graph);
 				scaleable = reader.ReadBool(290);
@@ -583,7 +583,7 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 					{
 						// Each member id is resolved through the graph, so members may appear
 						// later in the file.
-						constrainedGeometries.Add(graph.GetRef<QUAVIRA.Cad.Model.Objects.Associations.ConstrainedGeometry>(reader.acxh, builder, reader.ReadUInt(90)));
+						constrainedGeometries.Add(graph.GetRef<QUAVIRA.Cad.Model.Objects.Associations.ConstrainedGeometry>(reader, builder, reader.ReadUInt(90)));
 					}
 				}
 			}
@@ -645,7 +645,7 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 			/// ints, the spline flags, control-point count, two ints, the points, and a final int.
 			/// The writer mirrors it step for step.
 			/// </summary>
-			internal override void __nb50c70715eb4c08cb9cacfe3(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.DxfObjectBuilder builder, Graph.NodeReader graph)
+			internal override void __nb50c70715eb4c08cb9cacfe3(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.ObjectBuilder builder, Graph.NodeReader graph)
 			{
 				base.__nb50c70715eb4c08cb9cacfe3(reader, builder, graph);
 				nurbsCurve = new QUAVIRA.Math.Geometry.BSplineCurve4D();
@@ -675,7 +675,7 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 				{
 					// Points are stored as 3D positions and converted to Vector4D; the writer
 					// converts them back to Point3D.
-					nurbsCurve.ControlPoints.Add((QUAVIRA.Math.Vector4D)reader.ReadPoint3D(10));
+					nurbsCurve.ControlPoints.AddLast((QUAVIRA.Math.Vector4D)reader.ReadPoint3D(10));
 				}
 				lastValue = reader.ReadInt(90);
 			}
@@ -704,7 +704,7 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 				writer.WriteValue(90, (object)secondControlPointValue);
 				for (int i = 0; i < nurbsCurve.ControlPoints.Count; i++)
 				{
-					writer.WritePoint3D(10, (QUAVIRA.Math.Point3D)nurbsCurve.ControlPoints[i]);
+					writer.WritePoint3D(10, (QUAVIRA.Math.Point3D)System.Linq.Enumerable.ElementAt(nurbsCurve.ControlPoints, i));
 				}
 				writer.WriteValue(90, (object)lastValue);
 			}
