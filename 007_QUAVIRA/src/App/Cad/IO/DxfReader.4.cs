@@ -328,7 +328,7 @@ namespace QUAVIRA.Cad.IO
 					case 348:
 						// The callback runs later, once the handle can be looked up, and stores
 						// the object it finds.
-						documentBuilder.AddReferenceResolution((ulong) tagReader.Value, reference => vport.VisualStyle = reference);
+						documentBuilder.AddReferenceResolution((ulong) tagReader.Value, reference => vport.VisualStyle = (DxfVisualStyle)reference.Value);
 						break;
 					case 60:
 						vport.IconFlags = (FontDecorationFlags) tagReader.ShortValue;
@@ -834,7 +834,7 @@ namespace QUAVIRA.Cad.IO
 						RegisterBuilder(new HandledObjectBuilder(handledObject));
 						break;
 					case 102:
-						DxfHandledObject.ReadApplicationGroup(this, builder);
+						DxfHandledObject.ReadExtensionDictionary(this, builder);
 						break;
 					// Subclass markers and all groups not listed here are skipped without effect.
 					case 100:

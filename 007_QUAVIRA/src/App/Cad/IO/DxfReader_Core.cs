@@ -901,9 +901,6 @@ this.AdvanceToken();
 				case 300:
 					group.Description = (string)tagReader.Value;
 					break;
-				case 70:
-					group.IsAnonymous = (short)tagReader.Value != 0;
-					break;
 				case 71:
 					group.Selectable = (short)tagReader.Value != 0;
 					break;
@@ -932,16 +929,16 @@ this.AdvanceToken();
 					imageDef.Filename = (string)tagReader.Value;
 					break;
 				case 10:
-					imageDef.Size = new Size2D( (double)tagReader.Value, imageDef.Size.Height );
+					imageDef.Size = new Size2D( (double)tagReader.Value, imageDef.Size.Y );
 					break;
 				case 20:
-					imageDef.Size = new Size2D( imageDef.Size.Width, (double)tagReader.Value );
+					imageDef.Size = new Size2D( imageDef.Size.X, (double)tagReader.Value );
 					break;
 				case 11:
-					imageDef.DefaultPixelSize = new Size2D( (double)tagReader.Value, imageDef.DefaultPixelSize.Height );
+					imageDef.DefaultPixelSize = new Size2D( (double)tagReader.Value, imageDef.DefaultPixelSize.Y );
 					break;
 				case 21:
-					imageDef.DefaultPixelSize = new Size2D( imageDef.DefaultPixelSize.Width, (double)tagReader.Value );
+					imageDef.DefaultPixelSize = new Size2D( imageDef.DefaultPixelSize.X, (double)tagReader.Value );
 					break;
 				case 280:
 					imageDef.ImageIsLoaded = (byte)tagReader.Value != 0;
