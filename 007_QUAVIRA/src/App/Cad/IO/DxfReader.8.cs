@@ -456,10 +456,10 @@ public partial class DxfReader : IDisposable
         switch (tagReader.GroupCode)
         {
             case 2:
-                baseAttrib.iec((string)tagReader.Value);
+                baseAttrib.TagString = (string)tagReader.Value;
                 break;
             case 70:
-                baseAttrib.abut = (AttributeFlags)(short)tagReader.Value;
+                baseAttrib.AttributeFlags = (AttributeFlags)(short)tagReader.Value;
                 break;
             case 74:
                 baseAttrib.VerticalAlignment = (TextVerticalAlignment)(short)tagReader.Value;
@@ -921,7 +921,7 @@ public partial class DxfReader : IDisposable
             case 70:
                 // The invisible edge flags are passed through iah rather than assigned to a
                 // property.
-                face.iah((InvisibleEdgeFlags)(short)tagReader.Value);
+                face.SetInvisibleEdgeFlags((InvisibleEdgeFlags)(short)tagReader.Value);
                 break;
             default:
                 return TryReadCommonGroup(builder);

@@ -324,12 +324,12 @@ namespace QUAVIRA.Cad.Model.Objects {
 		) {
 			// The first group is the block marker, written with group code 1. Skipping it keeps
 			// case 1 in ReadGroup from storing the marker text as the plot style name.
-			reader.AdvanceToken();
-			while (!reader.AtValueOrEnd()) {
+			reader.SkipCodeAndValue();
+			while (!reader.DoneReading()) {
 				// ReadGroup always consumes the current group and returns true, so this fallback
 				// skip is not reached.
 				if (!ReadGroup(reader)) {
-					reader.AdvanceToken();
+					reader.SkipCodeAndValue();
 				}
 			}
 		}
@@ -337,8 +337,8 @@ namespace QUAVIRA.Cad.Model.Objects {
 		internal bool IsEndOfSection(
 			DxfReader reader	// The DXF reader.
 		) {
-			GroupValue group = reader.CurrentToken;
-			return reader.AtValueOrEnd() ||
+			GroupValue group = reader.CurrentGroup;
+			return reader.DoneReading() ||
 				group.GroupCode == 3 && (string)group.Value == StringLookup.GetString(23847);
 		}
 
@@ -348,30 +348,30 @@ namespace QUAVIRA.Cad.Model.Objects {
 			bool reset;
 			int groupCode;
 			reset = false;
-			switch (reader.CurrentToken.GroupCode) {
+			switch (reader.CurrentGroup.GroupCode) {
 				// Groups 90 and 91 are cast straight to the enums, so bits with no named member
 				// are kept and written back unchanged.
 				case 90: {
-						sectionTypeFlags = (SectionTypeFlags)(int)reader.CurrentToken.Value;
+						sectionTypeFlags = (SectionTypeFlags)(int)reader.CurrentGroup.Value;
 						break;
 					}
 				case 91: {
-						sectionGeometryFlags = (SectionGeometryFlags)(int)reader.CurrentToken.Value;
+						sectionGeometryFlags = (SectionGeometryFlags)(int)reader.CurrentGroup.Value;
 						break;
 					}
 				case 92: {
-						groupCode = (int)reader.CurrentToken.Value;
+						groupCode = (int)reader.CurrentGroup.Value;
 						// Group 92 packs the four display booleans into bits. See SetDisplayFlags.
 						SetDisplayFlags(groupCode);
 						break;
 					}
 
 				case 63: {
-						color = Color.CreateFromColorIndex((short)reader.CurrentToken.Value);
+						color = Color.CreateFromColorIndex((short)reader.CurrentGroup.Value);
 						break;
 					}
 				case 421: {	// Direct color.
-						int dcolor = (int)reader.CurrentToken.Value;
+						int dcolor = (int)reader.CurrentGroup.Value;
 						// This value, which is 0xFF000000 as a signed int, is ignored, so the
 						// color from group 63 remains. Any other value replaces that color with an
 						// RGB one.
@@ -381,60 +381,60 @@ namespace QUAVIRA.Cad.Model.Objects {
 						break;
 					}
 				case 8: {	// Layer name.
-						layerName = (string)reader.CurrentToken.Value;
+						layerName = (string)reader.CurrentGroup.Value;
 						break;
 					}
 				case 6: {	// Linetype name.
-						lineTypeName = (string)reader.CurrentToken.Value;
+						lineTypeName = (string)reader.CurrentGroup.Value;
 						break;
 					}
 				case 40: {	// Line type scale.
-						lineTypeScale = (double)reader.CurrentToken.Value;
+						lineTypeScale = (double)reader.CurrentGroup.Value;
 						break;
 					}
 				case 1: {	// Plot style name.
-						plotStyleName = (string)reader.CurrentToken.Value;
+						plotStyleName = (string)reader.CurrentGroup.Value;
 						break;
 					}
 				case 370: {	// Line weight.
-						lineWeight = (short)reader.CurrentToken.Value;
+						lineWeight = (short)reader.CurrentGroup.Value;
 						break;
 					}
 				case 70: {	// Face transparency.
-						faceTransparency = (short)reader.CurrentToken.Value;
+						faceTransparency = (short)reader.CurrentGroup.Value;
 						break;
 					}
 				case 71: {	// Edge transparency.
-						edgeTransparency = (short)reader.CurrentToken.Value;
+						edgeTransparency = (short)reader.CurrentGroup.Value;
 						break;
 					}
 				case 72: {	// Hatch pattern type.
 						// The same short to ushort cast as in ReadDwg, so a stored -25536 becomes
 						// pattern type 40000.
-						hatchPatternType = (HatchPatternType)(ushort)(short)reader.CurrentToken.Value;
+						hatchPatternType = (HatchPatternType)(ushort)(short)reader.CurrentGroup.Value;
 						break;
 					}
 				case 2: {	// Hatch pattern name.
-						hatchPatternName = (string)reader.CurrentToken.Value;
+						hatchPatternName = (string)reader.CurrentGroup.Value;
 						break;
 					}
 				case 41: {	// Hatch pattern angle.
-						hatchAngleDegrees = (double)reader.CurrentToken.Value;
+						hatchAngleDegrees = (double)reader.CurrentGroup.Value;
 						break;
 					}
 				case 42: {	// Hatch pattern scale.
-						hatchScale = (double)reader.CurrentToken.Value;
+						hatchScale = (double)reader.CurrentGroup.Value;
 						break;
 					}
 				case 43: {	// Hatch pattern spacing.
-						hatchSpacing = (double)reader.CurrentToken.Value;
+						hatchSpacing = (double)reader.CurrentGroup.Value;
 						break;
 					}
 			}
 			// reset is never set in this method, so every group, handled or not, is consumed
 			// exactly once here.
 			if (!reset) {
-				reader.AdvanceToken();
+				reader.SkipCodeAndValue();
 			}
 			// This always returns true, because unknown group codes are consumed by the skip above
 			// rather than by the caller.
@@ -482,24 +482,24 @@ namespace QUAVIRA.Cad.Model.Objects {
 			DwgBitReader bitReader = reader.CurrentStream;
 			// Fields carry no tags in the bit stream, so this order must match WriteDwg field for
 			// field.
-			sectionTypeFlags = (SectionTypeFlags)bitReader.ReadBitLongSigned();
-			sectionGeometryFlags = (SectionGeometryFlags)bitReader.ReadBitLongSigned();
-			int value = bitReader.ReadBitLongSigned();
+			sectionTypeFlags = (SectionTypeFlags)bitReader.ReadBitLong();
+			sectionGeometryFlags = (SectionGeometryFlags)bitReader.ReadBitLong();
+			int value = bitReader.ReadBitLong();
 			SetDisplayFlags(value);
-			color = bitReader.ReadCmColor();
-			layerName = bitReader.ReadTextUnicode();
-			lineTypeName = bitReader.ReadTextUnicode();
+			color = bitReader.ReadColor();
+			layerName = bitReader.ReadTextString();
+			lineTypeName = bitReader.ReadTextString();
 			lineTypeScale = bitReader.ReadBitDouble();
-			plotStyleName = bitReader.ReadTextUnicode();
+			plotStyleName = bitReader.ReadTextString();
 			// Line weight is stored as a bit long and narrowed back to short here. WriteDwg widens
 			// it the same way.
-			lineWeight = (short)bitReader.ReadBitLongSigned();
-			faceTransparency = bitReader.ReadBitShortSigned();
-			edgeTransparency = bitReader.ReadBitShortSigned();
+			lineWeight = (short)bitReader.ReadBitLong();
+			faceTransparency = bitReader.ReadBitShort();
+			edgeTransparency = bitReader.ReadBitShort();
 			// Going through ushort lets enum values above 32767 travel as negative shorts. For
 			// example, 40000 is stored as -25536 and read back as 40000.
-			hatchPatternType = (HatchPatternType)(ushort)bitReader.ReadBitShortSigned();
-			hatchPatternName = bitReader.ReadTextUnicode();
+			hatchPatternType = (HatchPatternType)(ushort)bitReader.ReadBitShort();
+			hatchPatternName = bitReader.ReadTextString();
 			hatchAngleDegrees = bitReader.ReadBitDouble();
 			hatchScale = bitReader.ReadBitDouble();
 			hatchSpacing = bitReader.ReadBitDouble();
@@ -509,19 +509,19 @@ namespace QUAVIRA.Cad.Model.Objects {
 			DwgEntityWriter writer	// The DWG writer.
 		) {
 			DwgBitWriter bitWriter = writer.RecordWriter;
-			bitWriter.WriteBitLongSigned((int)sectionTypeFlags);
-			bitWriter.WriteBitLongSigned((int)sectionGeometryFlags);
-			bitWriter.WriteBitLongSigned(GetDisplayFlags());
+			bitWriter.WriteBitLong((int)sectionTypeFlags);
+			bitWriter.WriteBitLong((int)sectionGeometryFlags);
+			bitWriter.WriteBitLong(GetDisplayFlags());
 			bitWriter.WriteCmColor(color);
-			bitWriter.WriteTextUnicode(layerName);
-			bitWriter.WriteTextUnicode(lineTypeName);
+			bitWriter.WriteString(layerName);
+			bitWriter.WriteString(lineTypeName);
 			bitWriter.WriteBitDouble(lineTypeScale);
-			bitWriter.WriteTextUnicode(plotStyleName);
-			bitWriter.WriteBitLongSigned(lineWeight);
-			bitWriter.WriteBitShortSigned(faceTransparency);
-			bitWriter.WriteBitShortSigned(edgeTransparency);
-			bitWriter.WriteBitShortSigned((short)(ushort)hatchPatternType);
-			bitWriter.WriteTextUnicode(hatchPatternName);
+			bitWriter.WriteString(plotStyleName);
+			bitWriter.WriteBitLong(lineWeight);
+			bitWriter.WriteBitShort(faceTransparency);
+			bitWriter.WriteBitShort(edgeTransparency);
+			bitWriter.WriteBitShort((short)(ushort)hatchPatternType);
+			bitWriter.WriteString(hatchPatternName);
 			bitWriter.WriteBitDouble(hatchAngleDegrees);
 			bitWriter.WriteBitDouble(hatchScale);
 			bitWriter.WriteBitDouble(hatchSpacing);
@@ -701,12 +701,12 @@ namespace QUAVIRA.Cad.Model.Objects {
 		) {
 			// The first group is the group 1 marker written by WriteDxf. Skipping it keeps case 1
 			// below from taking the marker text as the destination file name.
-			reader.AdvanceToken();
+			reader.SkipCodeAndValue();
 			// The loop stops on the closing group 3 without consuming it, so that group is still
 			// current when this method returns.
 			while (!IsEndOfSection(reader)) {
 				if (!ReadGroup(reader)) {
-					reader.AdvanceToken();
+					reader.SkipCodeAndValue();
 				}
 			}
 		}
@@ -718,8 +718,8 @@ namespace QUAVIRA.Cad.Model.Objects {
 		internal bool IsEndOfSection(
 			DxfReader reader	// The DXF reader.
 		) {
-			GroupValue group = reader.CurrentToken;
-			return reader.AtValueOrEnd() ||
+			GroupValue group = reader.CurrentGroup;
+			return reader.DoneReading() ||
 				group.GroupCode == 3 && (string)group.Value == StringLookup.GetString(24272);
 		}
 
@@ -728,14 +728,14 @@ namespace QUAVIRA.Cad.Model.Objects {
 		) {
 			bool reset;
 			reset = false;
-			switch (reader.CurrentToken.GroupCode) {
+			switch (reader.CurrentGroup.GroupCode) {
 				case 1: {
-						destinationFileName = (string)reader.CurrentToken.Value;
+						destinationFileName = (string)reader.CurrentGroup.Value;
 						break;
 					}
 
 				case 2: {
-					string key = (string)reader.CurrentToken.Value;
+					string key = (string)reader.CurrentGroup.Value;
 					if (key == StringLookup.GetString(24265)) {
 						SectionGeometrySettings destGeomSettings;
 						destGeomSettings = new SectionGeometrySettings();
@@ -752,11 +752,11 @@ namespace QUAVIRA.Cad.Model.Objects {
 					break;
 				}
 				case 90: {
-						sectionTypeFlags = (SectionTypeFlags)(int)reader.CurrentToken.Value;
+						sectionTypeFlags = (SectionTypeFlags)(int)reader.CurrentGroup.Value;
 						break;
 					}
 				case 91: {
-						sectionGenerationFlags = (SectionGenerationFlags)(int)reader.CurrentToken.Value;
+						sectionGenerationFlags = (SectionGenerationFlags)(int)reader.CurrentGroup.Value;
 						break;
 					}
 				// Counts are not needed on read, because the collection and list grow one entry
@@ -773,16 +773,16 @@ namespace QUAVIRA.Cad.Model.Objects {
 						// The handle is handed to the context together with a callback.
 						// sourceObjects receives the reference only when that callback runs, not
 						// during this call.
-						reader.Builder.AddReferenceResolution((ulong)reader.CurrentToken.Value, AddSourceObject);
+						reader.Context.AddCallbackToResolveHardReference((ulong)reader.CurrentGroup.Value, AddSourceObject);
 						break;
 					}
 				case 331: {	// Reference.
-						reader.Builder.AddReferenceResolution((ulong)reader.CurrentToken.Value, SetDestinationBlock);
+						reader.Context.AddCallbackToResolveHardReference((ulong)reader.CurrentGroup.Value, SetDestinationBlock);
 						break;
 					}
 			}
 			if (!reset) {
-				reader.AdvanceToken();
+				reader.SkipCodeAndValue();
 			}
 			return true;
 		} // ReadGroup(…)
@@ -820,23 +820,23 @@ namespace QUAVIRA.Cad.Model.Objects {
 			DwgBitReader bitReader = reader.CurrentStream;
 			// DWG fields carry no group codes. This order must match WriteDwg exactly, or every
 			// later field is read from the wrong bits.
-			sectionTypeFlags = (SectionTypeFlags)bitReader.ReadBitLongSigned();
-			sectionGenerationFlags = (SectionGenerationFlags)bitReader.ReadBitLongSigned();
+			sectionTypeFlags = (SectionTypeFlags)bitReader.ReadBitLong();
+			sectionGenerationFlags = (SectionGenerationFlags)bitReader.ReadBitLong();
 			{
 				// A zero or negative count reads no handles.
-				int count = bitReader.ReadBitLongSigned();
+				int count = bitReader.ReadBitLong();
 				for (int i = 0; i < count; i++) {
-					reader.Builder.AddReferenceResolution(bitReader.ReadHandle(true), AddDwgSourceObject);
+					reader.Context.AddCallbackToResolveHardReference(bitReader.ReadHandleReference(true), AddDwgSourceObject);
 				}
 			}
 			// The DWG record always holds a destination block handle at this point, so the field
 			// order stays fixed whether or not a block is set.
-			reader.Builder.AddReferenceResolution(bitReader.ReadHandle(true), SetDwgDestinationBlock);
-			destinationFileName = bitReader.ReadTextUnicode();
+			reader.Context.AddCallbackToResolveHardReference(bitReader.ReadHandleReference(true), SetDwgDestinationBlock);
+			destinationFileName = bitReader.ReadTextString();
 			{
 				// Each nested settings block is read from the same stream straight after the file
 				// name, in the order WriteDwg wrote them.
-				int count = bitReader.ReadBitLongSigned();
+				int count = bitReader.ReadBitLong();
 				for (int i = 0; i < count; i++) {
 					SectionGeometrySettings sectionGeometrySettings = new SectionGeometrySettings();
 					sectionGeometrySettings.ReadDwg(reader);
@@ -849,16 +849,16 @@ namespace QUAVIRA.Cad.Model.Objects {
 			DwgEntityWriter writer	// The DWG writer.
 		) {
 			DwgBitWriter bitWriter = writer.RecordWriter;
-			bitWriter.WriteBitLongSigned((int)sectionTypeFlags);
-			bitWriter.WriteBitLongSigned((int)sectionGenerationFlags);
-			bitWriter.WriteBitLongSigned(sourceObjects.Count);
+			bitWriter.WriteBitLong((int)sectionTypeFlags);
+			bitWriter.WriteBitLong((int)sectionGenerationFlags);
+			bitWriter.WriteBitLong(sourceObjects.Count);
 			foreach (DxfHandledObject sourceObject in sourceObjects) {
-				bitWriter.WriteHandle(sourceObject);
+				bitWriter.WriteHardPointerReference(sourceObject);
 			}
 			// Written even when Value is null, because ReadDwg always reads a handle here.
-			bitWriter.WriteHandle((DxfHandledObject)destinationBlock.Value);
-			bitWriter.WriteTextUnicode(destinationFileName);
-			bitWriter.WriteBitLongSigned(sectionGeometrySettingsList.Count);
+			bitWriter.WriteHardPointerReference((DxfHandledObject)destinationBlock.Value);
+			bitWriter.WriteString(destinationFileName);
+			bitWriter.WriteBitLong(sectionGeometrySettingsList.Count);
 			foreach (SectionGeometrySettings sectionGeometrySettings in sectionGeometrySettingsList) {
 				sectionGeometrySettings.WriteDwg(writer);
 			}
@@ -1200,13 +1200,13 @@ namespace QUAVIRA.Cad.Model.Objects.Internal {
 			DwgBitReader bitReader = reader.CurrentStream;
 			// The bit stream holds these fields without tags, so they must be read in this fixed
 			// order.
-			position = bitReader.ReadBitDoubleWithDefault3D();
-			direction = bitReader.ReadBitDoubleWithDefault3D();
+			position = bitReader.ReadVector3D();
+			direction = bitReader.ReadVector3D();
 			lowerBound = bitReader.ReadBitDouble();
 			upperBound = bitReader.ReadBitDouble();
 			softness = bitReader.ReadBitDouble();
 			opacity = bitReader.ReadBitDouble();
-			mode = bitReader.ReadBitLongSigned();
+			mode = bitReader.ReadBitLong();
 		}
 
 		internal void ReadDxf(
@@ -1215,11 +1215,11 @@ namespace QUAVIRA.Cad.Model.Objects.Internal {
 			// Reading stops at the group the reader reports as done, or after a group 95 with
 			// value 0.
 			while (
-				!reader.TryMatchString(StringLookup.GetString(24146))
+				!reader.DoneAfterZero(StringLookup.GetString(24146))
 			) {
 				bool resetCodeAndValue;
 				if (!ReadGroup(reader, out resetCodeAndValue)) {
-					reader.AdvanceToken();
+					reader.SkipCodeAndValue();
 				}
 				// ReadGroup has already skipped the 95 group, so after this break the reader sits
 				// on the group that follows it.
@@ -1234,49 +1234,49 @@ namespace QUAVIRA.Cad.Model.Objects.Internal {
 			out bool done
 		) {
 			done = false;
-			switch (reader.CurrentToken.GroupCode) {
+			switch (reader.CurrentGroup.GroupCode) {
 				case 10: {
-						position.X = (double)reader.CurrentToken.Value;
+						position.X = (double)reader.CurrentGroup.Value;
 						break;
 					}
 				case 20: {
-						position.Y = (double)reader.CurrentToken.Value;
+						position.Y = (double)reader.CurrentGroup.Value;
 						break;
 					}
 				case 30: {
-						position.Z = (double)reader.CurrentToken.Value;
+						position.Z = (double)reader.CurrentGroup.Value;
 						break;
 					}
 				case 11: {
-						direction.X = (double)reader.CurrentToken.Value;
+						direction.X = (double)reader.CurrentGroup.Value;
 						break;
 					}
 				case 21: {
-						direction.Y = (double)reader.CurrentToken.Value;
+						direction.Y = (double)reader.CurrentGroup.Value;
 						break;
 					}
 				case 31: {
-						direction.Z = (double)reader.CurrentToken.Value;
+						direction.Z = (double)reader.CurrentGroup.Value;
 						break;
 					}
 				case 43: {
-						lowerBound = (double)reader.CurrentToken.Value;
+						lowerBound = (double)reader.CurrentGroup.Value;
 						break;
 					}
 				case 44: {
-						upperBound = (double)reader.CurrentToken.Value;
+						upperBound = (double)reader.CurrentGroup.Value;
 						break;
 					}
 				case 45: {
-						softness = (double)reader.CurrentToken.Value;
+						softness = (double)reader.CurrentGroup.Value;
 						break;
 					}
 				case 46: {
-						opacity = (double)reader.CurrentToken.Value;
+						opacity = (double)reader.CurrentGroup.Value;
 						break;
 					}
 				case 95: {
-						int boolValue = (int)reader.CurrentToken.Value;
+						int boolValue = (int)reader.CurrentGroup.Value;
 						// Only a zero value ends the read. A nonzero 95 is consumed and reading
 						// goes on.
 						done = boolValue == 0;
@@ -1285,7 +1285,7 @@ namespace QUAVIRA.Cad.Model.Objects.Internal {
 			}
 			// Every group is consumed here whether or not a case handled it, so the caller's
 			// fallback skip is never used.
-			reader.AdvanceToken();
+			reader.SkipCodeAndValue();
 			return true;
 		} // ReadGroup(…)
 	}

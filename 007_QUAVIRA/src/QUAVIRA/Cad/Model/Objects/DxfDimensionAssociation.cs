@@ -178,13 +178,13 @@ namespace QUAVIRA.Cad.Model.Objects {
 		internal override void ReadDxfData( DxfReader reader, HandledObjectBuilder builder ) {
 			// A group code 0 starts the next object, which ends this object's data. Any pair
 			// before it that is not a subclass marker is rejected.
-			while ( reader.CurrentToken.Value.GroupCode != 0 ) {
-				if ( reader.CurrentToken.Value.GroupCode == 100 ) {
-					var subclassMarker = (string) reader.CurrentToken.Value.Value;
+			while ( reader.Value.GroupCode != 0 ) {
+				if ( reader.Value.GroupCode == 100 ) {
+					var subclassMarker = (string) reader.Value.Value;
 					if ( subclassMarker == "AcDbDimAssoc" ) {
 						ReadAcDbDimAssoc( reader, builder );
 					} else {
-						reader.AdvanceToken();
+						reader.SkipToNextPair();
 					}
 				} else {
 					throw new DxfException( "Missing AcDbDimAssoc subclass marker." );
@@ -197,39 +197,39 @@ namespace QUAVIRA.Cad.Model.Objects {
 		#region Private methods
 
 		private void ReadAcDbDimAssoc( DxfReader reader, HandledObjectBuilder builder ) {
-			reader.ExpectString( AcClass );
-			reader.AdvanceToken();
+			reader.AssertSubclassMarker( AcClass );
+			reader.SkipToNextPair();
 			int curOsnapSubentQt = 0;
 			// Values are read until the reader is back at a subclass marker equal to AcClass, so
 			// anything outside this subclass is left for the caller.
-			while ( !reader.TryMatchString( AcClass ) ) {
+			while ( !reader.IsSubclassMarker( AcClass ) ) {
 				if ( !ReadAcDbDimAssocValue( reader, builder, ref curOsnapSubentQt ) ) {
-					reader.AdvanceToken();
+					reader.SkipToNextPair();
 				}
 			}
 		}
 
 		private bool ReadAcDbDimAssocValue( DxfReader reader, HandledObjectBuilder builder, ref int curOsnapSubentQt ) {
 			bool handled = false;
-			switch ( reader.CurrentToken.Value.GroupCode ) {
+			switch ( reader.Value.GroupCode ) {
 				case 330:
 					// The handle is resolved after loading through a callback, so the target may
 					// be read later than this object.
-					reader.Builder.AddReferenceResolution( (ulong) reader.CurrentToken.Value.Value, SetDimensionReference );
+					reader.Builder.ResolvePointer( (ulong) reader.Value.Value, SetDimensionReference );
 					break;
 				case 90:
 					// The int read for group 90 is narrowed to short before the enum cast, so only
 					// the low 16 bits survive, matching the bit short used in DWG.
-					this.fnc = (AssociativityFlags) (short) (int) reader.CurrentToken.Value.Value;
+					this.fnc = (AssociativityFlags) (short) (int) reader.Value.Value;
 					break;
 				case 70:
-					this.fnd = (short) reader.CurrentToken.Value.Value != 0;
+					this.fnd = (short) reader.Value.Value != 0;
 					break;
 				case 71:
-					this.fne = (RotatedDimensionType) (short) reader.CurrentToken.Value.Value;
+					this.fne = (RotatedDimensionType) (short) reader.Value.Value;
 					break;
 				case 1:
-					bool isDimOsnap = string.Equals( (string) reader.CurrentToken.Value.Value, "DIMOSNAP", StringComparison.InvariantCultureIgnoreCase );
+					bool isDimOsnap = string.Equals( (string) reader.Value.Value, "DIMOSNAP", StringComparison.InvariantCultureIgnoreCase );
 					if ( isDimOsnap ) {
 						// Search through the flags bit vector for the subject of the coming 4 value pairs until
 						// we reach the end of the flags vector.
@@ -245,7 +245,7 @@ namespace QUAVIRA.Cad.Model.Objects {
 						// The index moves past the filled slot here, so the next DIMOSNAP searches
 						// from the slot after it.
 						this.fnf[ curOsnapSubentQt++ ] = osnapPointRef;
-						reader.AdvanceToken();
+						reader.SkipToNextPair();
 						osnapPointRef.ReadEntries( reader, builder );
 						// Osnap doesn't need final skipping to the next pair, because osnapPointRef.ReadEntries(...)
 						// already leaves the reader at the next pair position.
@@ -256,7 +256,7 @@ namespace QUAVIRA.Cad.Model.Objects {
 					return ReadCommonValue( reader, builder );
 			}
 			if ( !handled ) {
-				reader.AdvanceToken();
+				reader.SkipToNextPair();
 			}
 			return true;
 		}
@@ -282,8 +282,8 @@ namespace QUAVIRA.Cad.Model.Objects {
 			int flags = reader.CurrentStream.ReadBitShort();
 			this.fnc = (AssociativityFlags) (short) flags;
 			this.fnd = reader.CurrentStream.ReadBit();
-			this.fne = (RotatedDimensionType) reader.CurrentStream.ReadRawChar();
-			reader.Context.AddReferenceResolution( reader.ReadHandleReference(), SetDwgDimensionReference );
+			this.fne = (RotatedDimensionType) reader.CurrentStream.ReadRawByte();
+			reader.Context.ResolvePointer( reader.ReadHandleReference(), SetDwgDimensionReference );
 			for ( int i = 0; i < 4; i++ ) {
 				// Point references are stored by flag bit rather than packed, so slot i means the
 				// same thing whether the data came from DXF or DWG.
@@ -300,8 +300,8 @@ namespace QUAVIRA.Cad.Model.Objects {
 			base.WriteReferences( writer, writeEed );
 			writer.RecordWriter.WriteBitShort( (short) this.fnc );
 			writer.RecordWriter.WriteBit( this.fnd );
-			writer.RecordWriter.WriteRawChar( (byte) this.fne );
-			writer.RecordWriter.WriteHardOwner( this.Dimension );
+			writer.RecordWriter.WriteByte( (byte) this.fne );
+			writer.RecordWriter.WriteHardOwnershipReference( this.Dimension );
 			for ( int i = 0; i < 4; i++ ) {
 				// Only flagged slots are written, and a flagged slot must hold a point reference,
 				// or WriteDwg is called on null. The DXF writer instead writes every non-null slot

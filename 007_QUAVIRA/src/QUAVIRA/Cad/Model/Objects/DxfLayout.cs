@@ -103,10 +103,11 @@ namespace QUAVIRA.Cad.Model.Objects
 			set { maxExtents_ = value; }
 		}
 
-		/// <summary>Gets the coordinate system of the layout.</summary>
+		/// <summary>Gets or sets the coordinate system of the layout.</summary>
 		public DxfUcs Ucs
 		{
 			get { return ucs_; }
+			set { ucs_ = value ?? new DxfUcs(); }
 		}
 
 		/// <summary>
@@ -180,6 +181,18 @@ namespace QUAVIRA.Cad.Model.Objects
 						viewports_.Add( viewport );
 				}
 			}
+		}
+
+		/// <summary>
+		/// Makes the layout's block the owner of each entity of the layout.
+		/// </summary>
+		public void AssociateEntitiesWithLayout()
+		{
+			DxfEntityCollection entities = Entities;
+			if ( OwnerBlock == null || entities == null )
+				return;
+			foreach ( DxfEntity entity in entities )
+				entity.SetOwnerObjectSoftReference( OwnerBlock );
 		}
 
 		/// <summary>Returns "LAYOUT".</summary>

@@ -83,12 +83,12 @@ namespace QUAVIRA.Cad.Model.Objects {
 		internal override void ReadDxfSection( DxfReader reader, HandledObjectBuilder builderResolverAndRegistry ) {
 			// Group code 0 starts the next object and ends this one; anything other than a
 			// subclass marker here is rejected.
-			while ( reader.CurrentToken.GroupCode != 0 ) {
-				if ( reader.CurrentToken.GroupCode == 100 ) {
-					if ( (string)reader.CurrentToken.Value == StringLookup.GetString( 9619 ) ) {
+			while ( reader.AcCodeValuePair.Code != 0 ) {
+				if ( reader.AcCodeValuePair.Code == 100 ) {
+					if ( (string)reader.AcCodeValuePair.Value == StringLookup.GetString( 9619 ) ) {
 						ReadAcDbSectionManager( reader, builderResolverAndRegistry );
 					} else {
-						reader.AdvanceToken();
+						reader.ReadNextMandatoryAcCodeValuePair();
 					}
 				} else {
 					throw new DxfException( StringLookup.GetString( 9600 ) );
@@ -97,27 +97,27 @@ namespace QUAVIRA.Cad.Model.Objects {
 		}
 
 		private void ReadAcDbSectionManager( DxfReader reader, HandledObjectBuilder builderResolverAndRegistry ) {
-			reader.ExpectString( AcClass );
-			reader.AdvanceToken();
+			reader.ExpectSubclassMarker( AcClass );
+			reader.ReadNextMandatoryAcCodeValuePair();
 			// Unhandled codes are skipped one pair at a time until the subclass closes.
-			while ( !reader.TryMatchString( AcClass ) ) {
+			while ( !reader.IsAcClassClosed( AcClass ) ) {
 				if ( !HandleAcDbSectionManagerDxfCode( reader, builderResolverAndRegistry ) ) {
-					reader.AdvanceToken();
+					reader.ReadNextMandatoryAcCodeValuePair();
 				}
 			}
 		}
 
 		private bool HandleAcDbSectionManagerDxfCode( DxfReader reader, HandledObjectBuilder builderResolverAndRegistry ) {
-			switch ( reader.CurrentToken.GroupCode ) {
+			switch ( reader.AcCodeValuePair.Code ) {
 				case 70:
 					// Any non-zero value counts as true; writing always emits 0 or 1.
-					isFullUpdateRequired_ = (short)reader.CurrentToken.Value != 0;
+					isFullUpdateRequired_ = (short)reader.AcCodeValuePair.Value != 0;
 					break;
 				// The handle is resolved later through a callback, so entities join the collection
 				// as references resolve, not as they are read.
 				case 330:
-					reader.Builder.AddReferenceResolution(
-						(ulong)reader.CurrentToken.Value,
+					reader.DocumentContext.ResolveReference(
+						(ulong)reader.AcCodeValuePair.Value,
 						new Action<DxfObjectReference>( OnDxfSectionEntityResolved )
 					);
 					break;
@@ -130,7 +130,7 @@ namespace QUAVIRA.Cad.Model.Objects {
 			}
 			// Handled codes advance the reader here; returning true tells the caller not to
 			// advance again.
-			reader.AdvanceToken();
+			reader.ReadNextMandatoryAcCodeValuePair();
 			return true;
 		}
 
@@ -150,11 +150,11 @@ namespace QUAVIRA.Cad.Model.Objects {
 			base.ReadDwgSection( reader, builderResolverAndRegistry );
 			DwgBitReader bitReader = reader.CurrentStream;
 			// DWG field order must match WriteReferences: flag, count, then one handle per entity.
-			isFullUpdateRequired_ = bitReader.ReadBool();
+			isFullUpdateRequired_ = bitReader.ReadBit();
 			int sectionEntityCount = bitReader.ReadBitLong();
 			for ( int i = 0; i < sectionEntityCount; i++ ) {
-				reader.Context.AddReferenceResolution(
-					bitReader.ReadHandle( true ),
+				reader.Context.ResolveReference(
+					bitReader.ReadHandleReference( true ),
 					new Action<DxfObjectReference>( OnDwgSectionEntityResolved )
 				);
 			}
@@ -163,10 +163,10 @@ namespace QUAVIRA.Cad.Model.Objects {
 		internal override void WriteReferences( DwgEntityWriter writer, bool prepareHandles ) {
 			base.WriteReferences( writer, prepareHandles );
 			DwgBitWriter rawWriter = writer.RecordWriter;
-			rawWriter.WriteBool( isFullUpdateRequired_ );
+			rawWriter.WriteBit( isFullUpdateRequired_ );
 			rawWriter.WriteBitLong( sectionGeometry_.Count );
 			foreach ( Entities.DxfEntity sectionEntity in sectionGeometry_ ) {
-				rawWriter.WriteHandle( sectionEntity );
+				rawWriter.WriteSoftPointerReference( sectionEntity );
 			}
 		}
 
