@@ -719,7 +719,7 @@ namespace QUAVIRA.Cad.IO
 
         private void ApplyEntityCommon(CommonEntityData aProperties, DxfEntity aCreatedEntity)
         {
-            aCreatedEntity.SetPaperSpace(aProperties.PaperSpace);
+            aCreatedEntity.PaperSpace = aProperties.PaperSpace;
             aCreatedEntity.Transparency = aProperties.Transparency;
             aCreatedEntity.SetColor(aProperties.Color);
             // Layer and line type are stored by name and resolved later. A null name means the

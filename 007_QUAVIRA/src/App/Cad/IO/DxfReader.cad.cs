@@ -411,7 +411,7 @@ namespace QUAVIRA.Cad.IO
                     // Only a value of 1 turns paper space on; a 0 leaves the current setting as it
                     // is.
                     if ((short) tagReader.Value == 1)
-                        lineHandler.Entity.SetPaperSpace(true);
+                        lineHandler.Entity.PaperSpace = true;
                     break;
                 case 370:
                     lineHandler.Entity.LineWeight = tagReader.ShortValue;
