@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using QUAVIRA.Cad.Base;
 using QUAVIRA.Cad.IO;
 using QUAVIRA.Cad.IO.Builders;
 
@@ -9,7 +10,7 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 
 	public class Graph
 	{
-		internal class NodeReader : ObjectBuilder.DxfNodeReader
+		internal class NodeReader
 		{
 			public Dictionary<uint, GraphNode> GraphNodes
 			{
@@ -17,19 +18,19 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 			}
 
 			///<inheritdoc/>
-			public void __n216a6bbd2653609466e44d1a(IObjectReader r)
+			public void __n216a6bbd2653609466e44d1a(DxfReader r)
 			{ }
 
 			///<summary>   Get the node from the reference. </summary>
 			/// 
 			/// <typeparam name="T0">   Type of the 0 type. </typeparam>
 			/// <param name="r">    The ObjectReader to process. </param>
-			/// <param name="b">    The DxfObjectBuilder to process. </param>
+			/// <param name="b">    The ObjectBuilder to process. </param>
 			/// <param name="id">   The identifier. </param>
 			/// 
 			/// <returns>   The node from reference. </returns>
 
-			public T0 GetRef<T0>(IObjectReader r, DxfObjectBuilder b, uint id)
+			public T0 GetRef<T0>(DxfReader r, ObjectBuilder b, uint id)
 				where T0 : GraphNode
 			{
 				T0 result = default;
@@ -52,7 +53,7 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 				{
 					// Unknown ids are logged as errors, not thrown, so reading carries on with a
 					// null reference.
-					r.Messages.Add(new DxfMessage(DxfStatus.UnresolvedGraphNodeReference, Severity.Error, "GraphNode with handle ", b.Object.Handle, " could not find reference to ", id));
+					r.Messages.Add(new DxfMessage(DxfStatus.UnresolvedGraphNodeReference, Severity.Error, "GraphNode with handle ", b.AsObject.Handle, " could not find reference to ", id));
 				}
 				return result;
 			}
