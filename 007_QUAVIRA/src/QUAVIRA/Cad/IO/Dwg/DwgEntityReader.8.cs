@@ -747,7 +747,7 @@ internal partial class DwgEntityReader
 			// A trailing long per attribute is read and dropped.
 			GeometryReader.ReadBitLong();
 		}
-		content.Format.PropertyFlags = GeometryReader.ReadBitShort();
+		content.Format.PropertyFlags = (TableCellStylePropertyFlags)GeometryReader.ReadBitShort();
 		// The format body is present only when PropertyFlags say there is data.
 		if (content.Format.HasData)
 		{
