@@ -4,54 +4,14 @@ using System.Collections.Generic;
 namespace QUAVIRA.Cad.Model
 {
 	/// <summary>
-	/// The summary of a drawing: title, subject, author, keywords, comments, who saved it last,
-	/// revision, hyperlink base, editing time, dates and custom properties.
+	/// A drawing's summary information: its title, subject, author, keywords and comments, who
+	/// saved it last, its revision, the base of its hyperlinks, the time spent editing it, its dates
+	/// and custom properties, as the DWG summary info section and the DXF header hold them.
 	/// </summary>
 	public class SummaryInfo
 	{
-		private readonly List<Property> properties_ = new List<Property>();
-
-		public string Title { get; set; }
-
-		public string Subject { get; set; }
-
-		public string Author { get; set; }
-
-		public string Keywords { get; set; }
-
-		public string Comments { get; set; }
-
-		public string LastSavedBy { get; set; }
-
-		public string RevisionNumber { get; set; }
-
-		public string HyperLinkBase { get; set; }
-
-		public TimeSpan TotalEditingTime { get; set; }
-
-		public DateTime CreationDateTime { get; set; }
-
-		public DateTime ModifiedDateTime { get; set; }
-
 		/// <summary>
-		/// The custom properties, in their order.
-		/// </summary>
-		public List<Property> Properties
-		{
-			get { return properties_; }
-		}
-
-		/// <summary>
-		/// Takes the creation and update dates of the drawing's header, after it was read.
-		/// </summary>
-		public void Initialize( DxfModel model )
-		{
-			CreationDateTime = model.Header.CreateDateTime;
-			ModifiedDateTime = model.Header.UpdateDateTime;
-		}
-
-		/// <summary>
-		/// A custom property: a name and a text value.
+		/// A custom property: a name and its value.
 		/// </summary>
 		public class Property
 		{
@@ -64,6 +24,41 @@ namespace QUAVIRA.Cad.Model
 			public string Name { get; set; }
 
 			public string Value { get; set; }
+		}
+
+		private readonly List<Property> properties_ = new List<Property>();
+
+		public string Title { get; set; } = string.Empty;
+
+		public string Subject { get; set; } = string.Empty;
+
+		public string Author { get; set; } = string.Empty;
+
+		public string Keywords { get; set; } = string.Empty;
+
+		public string Comments { get; set; } = string.Empty;
+
+		public string LastSavedBy { get; set; } = string.Empty;
+
+		public string RevisionNumber { get; set; } = string.Empty;
+
+		public string HyperLinkBase { get; set; } = string.Empty;
+
+		public TimeSpan TotalEditingTime { get; set; } = TimeSpan.Zero;
+
+		public DateTime CreationDateTime { get; set; } = DateTime.Now;
+
+		public DateTime ModifiedDateTime { get; set; } = DateTime.Now;
+
+		public List<Property> Properties => properties_;
+
+		/// <summary>
+		/// Takes the creation and modification dates of a drawing just read from its header.
+		/// </summary>
+		public void Initialize( DxfModel model )
+		{
+			CreationDateTime = model.Header.CreateDateTime;
+			ModifiedDateTime = model.Header.UpdateDateTime;
 		}
 	}
 }
