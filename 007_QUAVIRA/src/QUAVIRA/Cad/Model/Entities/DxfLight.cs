@@ -29,7 +29,7 @@ namespace QUAVIRA.Cad.Model.Entities
         private string name = "";
         private LightType lightType = LightType.Point;
         private bool isOn;
-        private Color lightColor = Color.Default;
+        private Color lightColor = QUAVIRA.Cad.Model.Color.Default;
         private bool isPlottable;
         /// <summary>
         /// These are the defaults for a new light. A file read overwrites only the values it
@@ -446,7 +446,7 @@ namespace QUAVIRA.Cad.Model.Entities
                 case 63:
                     // Both an indexed colour (63) and a true colour (421) may appear. Whichever
                     // group comes last decides the colour.
-                    lightColor = Color.CreateFromColorIndex((short)reader.CurrentToken.Value);
+                    lightColor = QUAVIRA.Cad.Model.Color.CreateFromColorIndex((short)reader.CurrentToken.Value);
                     break;
                 case 70:
                     lightType = (LightType)(short)reader.CurrentToken.Value;
@@ -482,7 +482,7 @@ namespace QUAVIRA.Cad.Model.Entities
                     shadowParameters.CastShadows = (bool)reader.CurrentToken.Value;
                     break;
                 case 421:
-                    lightColor = Color.CreateFromRgb((int)reader.CurrentToken.Value);
+                    lightColor = QUAVIRA.Cad.Model.Color.CreateFromRgb((int)reader.CurrentToken.Value);
                     break;
                 default:
                     // Unknown group codes go to the shared entity handler. Its result tells the

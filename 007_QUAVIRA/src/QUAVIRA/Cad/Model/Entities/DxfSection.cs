@@ -14,7 +14,7 @@ namespace QUAVIRA.Cad.Model.Entities
 		private double topHeight;
 		private double bottomHeight;
 		private short indicatorTransparency = 70;
-		private Color indicatorColor = Color.CreateFromColorIndex((short)9);
+		private Color indicatorColor = QUAVIRA.Cad.Model.Color.CreateFromColorIndex((short)9);
 		private System.Collections.Generic.List<Point3D> vertices = new System.Collections.Generic.List<Point3D>();
 		private System.Collections.Generic.List<Point3D> backLineVertices = new System.Collections.Generic.List<Point3D>();
 		private DxfObjectReference sectionSettingsReference = DxfObjectReference.Null;
@@ -112,7 +112,7 @@ namespace QUAVIRA.Cad.Model.Entities
 			visitor.Visit(this);
 		}
 
-		protected internal override void ExecuteDeepHelper(System.Action action,
+		protected internal override void ExecuteDeepHelper(System.Action<IGraphNode> action,
 			ExecutionContext context)
 		{
 			base.ExecuteDeepHelper(action, context);
@@ -286,12 +286,12 @@ namespace QUAVIRA.Cad.Model.Entities
 
 					break;
 				case 62:
-					IndicatorColor = Color.CreateFromColorIndex((short)a.CurrentToken.Value);
+					IndicatorColor = QUAVIRA.Cad.Model.Color.CreateFromColorIndex((short)a.CurrentToken.Value);
 
 					break;
 				case 420:
 					int rgb = (int)a.CurrentToken.Value;
-					IndicatorColor = Color.CreateFromRgb(rgb);
+					IndicatorColor = QUAVIRA.Cad.Model.Color.CreateFromRgb(rgb);
 
 					break;
 				case 11:
