@@ -411,7 +411,7 @@ namespace QUAVIRA.Cad.Model.Entities
 		internal override bool IsAvailableInAcad2007( DxfModel model )
 		{
 			// Helix entities are only available for drawings whose version is Ac1021 or later.
-			return ( int )model.Header.AcadVersion >= ( int )DxfAcadVersion.Ac1021;
+			return ( int )model.Header.AcadVersion >= ( int )DxfVersion.AC1021;
 		}
 
 		internal override short GetObjectTypeCode( DxfWriter2 writer )

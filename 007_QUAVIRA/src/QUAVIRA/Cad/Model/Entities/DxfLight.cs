@@ -334,7 +334,7 @@ namespace QUAVIRA.Cad.Model.Entities
         /// LIGHT is only offered to models whose header version is AC1021 or later. Older models
         /// don't get this entity.
         /// </summary>
-        internal override bool IsAvailableFor(DxfModel dxfModel) => dxfModel.Header.AcadVersion >= ACadVersion.AC1021;
+        internal override bool IsAvailableFor(DxfModel dxfModel) => dxfModel.Header.AcadVersion >= DxfVersion.AC1021;
 
         /// <summary>
         /// Reuses the model's class entry for this DXF name when one exists. Otherwise it registers
@@ -359,7 +359,7 @@ namespace QUAVIRA.Cad.Model.Entities
                 int code = reader.CurrentToken.GroupCode;
                 if (code != 100)
                 {
-                    if (!bxs(reader, context))
+                    if (!ReadCommonGroup(reader, context))
                         reader.AdvanceToken();
                 }
                 else
@@ -487,7 +487,7 @@ namespace QUAVIRA.Cad.Model.Entities
                 default:
                     // Unknown group codes go to the shared entity handler. Its result tells the
                     // caller whether the reader has already moved on or still needs to skip.
-                    return bxs(reader, context);
+                    return ReadCommonGroup(reader, context);
             }
             // flag is never set, so every handled code advances the reader here. The caller's skip
             // is then not reached for these codes.

@@ -154,7 +154,7 @@ namespace QUAVIRA.Cad.Model.InventorDrawing
 
         internal override short GetDwgTypeCode(DxfWriter2 writer)
         {
-            return GetBaseDwgTypeCode(writer);
+            return base.GetDwgTypeCode(writer);
         }
 
         /// <summary>
