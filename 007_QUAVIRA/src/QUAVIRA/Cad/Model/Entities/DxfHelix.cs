@@ -411,7 +411,7 @@ namespace QUAVIRA.Cad.Model.Entities
 		internal override bool IsAvailableInAcad2007( DxfModel model )
 		{
 			// Helix entities are only available for drawings whose version is Ac1021 or later.
-			return ( int )model.Header.AcadVersion >= ( int )DxfAcadVersion.Ac1021;
+			return ( int )model.Header.AcadVersion >= ( int )DxfVersion.Dxf21;
 		}
 
 		internal override short GetObjectTypeCode( DxfWriter2 writer )
@@ -578,8 +578,8 @@ namespace QUAVIRA.Cad.Model.Entities
 			base.WriteDwgData( writer, lookupHandles );
 			writer.RecordWriter.WriteBitLong( majorReleaseNumber_ );
 			writer.RecordWriter.WriteBitLong( maintenanceReleaseNumber_ );
-			writer.RecordWriter.WritePoint3D( axisBasePoint_ );
-			writer.RecordWriter.WritePoint3D( startPoint_ );
+			writer.RecordWriter.WriteBitPoint3D( axisBasePoint_ );
+			writer.RecordWriter.WriteBitPoint3D( startPoint_ );
 			writer.RecordWriter.WriteVector3D( axisVector_ );
 			writer.RecordWriter.WriteBitDouble( radius_ );
 			writer.RecordWriter.WriteBitDouble( turnCount_ );

@@ -29,7 +29,7 @@ namespace QUAVIRA.Cad.Model.Entities
         private string name = "";
         private LightType lightType = LightType.Point;
         private bool isOn;
-        private Color lightColor = Color.Default;
+        private Color lightColor = QUAVIRA.Cad.Model.Color.Default;
         private bool isPlottable;
         /// <summary>
         /// These are the defaults for a new light. A file read overwrites only the values it
@@ -334,7 +334,7 @@ namespace QUAVIRA.Cad.Model.Entities
         /// LIGHT is only offered to models whose header version is AC1021 or later. Older models
         /// don't get this entity.
         /// </summary>
-        internal override bool IsAvailableFor(DxfModel dxfModel) => dxfModel.Header.AcadVersion >= ACadVersion.AC1021;
+        internal override bool IsAvailableFor(DxfModel dxfModel) => dxfModel.Header.AcadVersion >= DxfVersion.Dxf21;
 
         /// <summary>
         /// Reuses the model's class entry for this DXF name when one exists. Otherwise it registers
@@ -359,7 +359,7 @@ namespace QUAVIRA.Cad.Model.Entities
                 int code = reader.CurrentToken.GroupCode;
                 if (code != 100)
                 {
-                    if (!bxs(reader, context))
+                    if (!ReadCommonGroup(reader, context))
                         reader.AdvanceToken();
                 }
                 else
@@ -446,7 +446,7 @@ namespace QUAVIRA.Cad.Model.Entities
                 case 63:
                     // Both an indexed colour (63) and a true colour (421) may appear. Whichever
                     // group comes last decides the colour.
-                    lightColor = Color.CreateFromColorIndex((short)reader.CurrentToken.Value);
+                    lightColor = QUAVIRA.Cad.Model.Color.CreateFromColorIndex((short)reader.CurrentToken.Value);
                     break;
                 case 70:
                     lightType = (LightType)(short)reader.CurrentToken.Value;
@@ -482,12 +482,12 @@ namespace QUAVIRA.Cad.Model.Entities
                     shadowParameters.CastShadows = (bool)reader.CurrentToken.Value;
                     break;
                 case 421:
-                    lightColor = Color.CreateFromRgb((int)reader.CurrentToken.Value);
+                    lightColor = QUAVIRA.Cad.Model.Color.CreateFromRgb((int)reader.CurrentToken.Value);
                     break;
                 default:
                     // Unknown group codes go to the shared entity handler. Its result tells the
                     // caller whether the reader has already moved on or still needs to skip.
-                    return bxs(reader, context);
+                    return ReadCommonGroup(reader, context);
             }
             // flag is never set, so every handled code advances the reader here. The caller's skip
             // is then not reached for these codes.

@@ -614,7 +614,7 @@ public abstract class DxfPolyline2DBase : DxfPolylineBase, IClipBoundaryProvider
         pathDrawer.DrawPath(
           flatShape.FlatShape,
           flatShape.Transformation,
-          Color.ToColor(),
+          EntityDrawingUtil.GetColor(this),
           flatShape.IsFilled,
           false,
           Thickness);
@@ -647,7 +647,7 @@ public abstract class DxfPolyline2DBase : DxfPolylineBase, IClipBoundaryProvider
       foreach (FlatShape4D flatShape in flatShapes)
       {
         pathDrawer.DrawPath(flatShape.FlatShape, flatShape.Transformation,
-                            this.Color.ToColor(), flatShape.IsFilled, false, Thickness);
+                            EntityDrawingUtil.GetColor(this), flatShape.IsFilled, false, Thickness);
       }
     }
   }
@@ -697,7 +697,7 @@ public abstract class DxfPolyline2DBase : DxfPolylineBase, IClipBoundaryProvider
         foreach (FlatShape4D flatShape in flatShapes)
         {
           pathDrawer.DrawPath(flatShape.FlatShape, flatShape.Transformation,
-                              this.Color.ToColor(), flatShape.IsFilled, false, Thickness);
+                              EntityDrawingUtil.GetColor(this), flatShape.IsFilled, false, Thickness);
         }
       }
     }

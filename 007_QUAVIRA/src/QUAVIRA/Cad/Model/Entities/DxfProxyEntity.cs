@@ -55,6 +55,7 @@ namespace QUAVIRA.Cad.Model.Entities
 			base.CopyFrom( from, cloneContext );
 			DxfProxyEntity other = (DxfProxyEntity)from;
 			originalCustomObjectClass_ = other.originalCustomObjectClass_;
+			CopyDataFrom( other, cloneContext );
 		}
 
 		DxfClass originalCustomObjectClass_;

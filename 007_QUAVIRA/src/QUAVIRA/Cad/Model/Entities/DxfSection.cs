@@ -14,7 +14,7 @@ namespace QUAVIRA.Cad.Model.Entities
 		private double topHeight;
 		private double bottomHeight;
 		private short indicatorTransparency = 70;
-		private Color indicatorColor = Color.CreateFromColorIndex((short)9);
+		private Color indicatorColor = QUAVIRA.Cad.Model.Color.CreateFromColorIndex((short)9);
 		private System.Collections.Generic.List<Point3D> vertices = new System.Collections.Generic.List<Point3D>();
 		private System.Collections.Generic.List<Point3D> backLineVertices = new System.Collections.Generic.List<Point3D>();
 		private DxfObjectReference sectionSettingsReference = DxfObjectReference.Null;
@@ -112,7 +112,7 @@ namespace QUAVIRA.Cad.Model.Entities
 			visitor.Visit(this);
 		}
 
-		protected internal override void ExecuteDeepHelper(System.Action action,
+		protected internal override void ExecuteDeepHelper(System.Action<IGraphNode> action,
 			ExecutionContext context)
 		{
 			base.ExecuteDeepHelper(action, context);
@@ -286,12 +286,12 @@ namespace QUAVIRA.Cad.Model.Entities
 
 					break;
 				case 62:
-					IndicatorColor = Color.CreateFromColorIndex((short)a.CurrentToken.Value);
+					IndicatorColor = QUAVIRA.Cad.Model.Color.CreateFromColorIndex((short)a.CurrentToken.Value);
 
 					break;
 				case 420:
 					int rgb = (int)a.CurrentToken.Value;
-					IndicatorColor = Color.CreateFromRgb(rgb);
+					IndicatorColor = QUAVIRA.Cad.Model.Color.CreateFromRgb(rgb);
 
 					break;
 				case 11:
@@ -399,22 +399,22 @@ namespace QUAVIRA.Cad.Model.Entities
 		{
 			base.ReadDwg(a, b);
 			QUAVIRA.Cad.IO.Dwg.DwgBitReader reader = a.CurrentStream;
-			this.SectionState = (SectionState)reader.ReadInt32();
-			this.SectionFlags = (SectionFlags)reader.ReadInt32();
+			this.SectionState = (SectionState)reader.ReadBitLong();
+			this.SectionFlags = (SectionFlags)reader.ReadBitLong();
 			this.Name = reader.ReadString();
 			this.VerticalDirection = reader.ReadVector3D();
-			TopHeight = reader.ReadDouble();
-			BottomHeight = reader.ReadDouble();
-			IndicatorTransparency = reader.ReadShort();
+			TopHeight = reader.ReadBitDouble();
+			BottomHeight = reader.ReadBitDouble();
+			IndicatorTransparency = reader.ReadBitShort();
 			IndicatorColor = reader.ReadColor();
-			int num_vertices = reader.ReadInt32();
+			int num_vertices = reader.ReadBitLong();
 			// A count of zero or below reads no points.
 			for (int i = 0; i < num_vertices; i++)
 			{
 				Vertices.Add(reader.ReadPoint3D());
 			}
 
-			int num_back_line_vertices = reader.ReadInt32();
+			int num_back_line_vertices = reader.ReadBitLong();
 			for (int i = 0; i < num_back_line_vertices; i++)
 			{
 				this.BackLineVertices.Add(reader.ReadPoint3D());
@@ -422,7 +422,7 @@ namespace QUAVIRA.Cad.Model.Entities
 
 			// Every field is read in exactly the order WriteDwg writes it. Changing either side
 			// alone shifts all later fields.
-			a.Builder.AddReferenceResolution(reader.ReadHandle(true), OnDwgSectionSettingsResolved);
+			a.Context.AddReferenceResolution(a.ReadHandleReference(), OnDwgSectionSettingsResolved);
 		}
 
 		private void OnDwgSectionSettingsResolved(DxfObjectReference a)
@@ -435,30 +435,30 @@ namespace QUAVIRA.Cad.Model.Entities
 		{
 			base.WriteDwg(a, b);
 			QUAVIRA.Cad.IO.Dwg.DwgBitWriter writer = a.RecordWriter;
-			writer.WriteInt32((int)SectionState);
-			writer.WriteInt32((int)SectionFlags);
+			writer.WriteBitLong((int)SectionState);
+			writer.WriteBitLong((int)SectionFlags);
 			writer.WriteString(Name);
-			writer.WriteVector3D(VerticalDirection);
-			writer.WriteDouble(TopHeight);
-			writer.WriteDouble(BottomHeight);
-			writer.WriteInt16(IndicatorTransparency);
+			writer.WriteBitVector3D(VerticalDirection);
+			writer.WriteBitDouble(TopHeight);
+			writer.WriteBitDouble(BottomHeight);
+			writer.WriteBitShort(IndicatorTransparency);
 			writer.WriteColor(IndicatorColor);
-			writer.WriteInt32(Vertices.Count);
+			writer.WriteBitLong(Vertices.Count);
 			foreach (QUAVIRA.Math.Point3D vertex in Vertices)
 			{
-				writer.WritePoint3D(vertex);
+				writer.WriteBitPoint3D(vertex);
 			}
 
-			writer.WriteInt32(BackLineVertices.Count);
+			writer.WriteBitLong(BackLineVertices.Count);
 			foreach (QUAVIRA.Math.Point3D back_line_vertex in BackLineVertices)
 			{
-				writer.WritePoint3D(back_line_vertex);
+				writer.WriteBitPoint3D(back_line_vertex);
 			}
 
 			// The handle is written even when there are no settings, so the DWG record layout
 			// never changes.
-			writer.WriteHandleReference(SectionSettings);
-			a.QueueObject(SectionSettings);
+			writer.WriteHardPointerReference(SectionSettings);
+			a.EnqueueObject(SectionSettings);
 		}
 	}
 }

@@ -11,6 +11,11 @@ namespace QUAVIRA.Cad.Model.Entities
 		public override string EntityType => "SEQEND";
 
 		/// <summary>
+		/// The subclass marker: a sequence end has none of its own beyond the entity's.
+		/// </summary>
+		public override string AcClass => "AcDbEntity";
+
+		/// <summary>
 		/// Lets <paramref name="visitor"/> visit this entity.
 		/// </summary>
 		public override void Accept( IEntityVisitor visitor )

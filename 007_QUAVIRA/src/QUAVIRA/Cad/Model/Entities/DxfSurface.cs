@@ -169,7 +169,7 @@ public class DxfSurface : DxfModelerGeometry
 			writer.CountUnsupportedObject(EntityType);
 			return;
 		}
-		writer.WriteEntityHeader(this);
+		writer.WriteEntityCommon(this);
 		writer.WriteModelerGeometry(this);
 		writer.WriteValue(100, StringLookup.GetString(47723));
 		writer.WriteValue(71, (short)isolineCountU);
@@ -573,8 +573,8 @@ public class DxfSurface : DxfModelerGeometry
 			base.WriteDwg(writer, writeHasStrings);
 			DwgBitWriter streamWriter = writer.RecordWriter;
 			revolveOptions.WriteDwg(writer);
-			streamWriter.WritePoint3D(axisPoint);
-			streamWriter.WriteVector(axisVector);
+			streamWriter.WriteBitPoint3D(axisPoint);
+			streamWriter.WriteVector3D(axisVector);
 			DwgPrimitiveCodec.WriteMatrix4D(streamWriter, revolveEntityTransform);
 			streamWriter.WriteBitDouble(revolveAngle);
 			streamWriter.WriteBitDouble(startAngle);
@@ -832,7 +832,7 @@ public class DxfSurface : DxfModelerGeometry
 			base.WriteDwg(writer, writeHasStrings);
 			DwgBitWriter streamWriter = writer.RecordWriter;
 			sweepOptions.WriteDwg(writer);
-			streamWriter.WriteVector(sweepVector);
+			streamWriter.WriteVector3D(sweepVector);
 			DwgPrimitiveCodec.WriteMatrix4D(streamWriter, extrudedEntityTransform);
 			extrudedEntity.WriteToDwg(streamWriter);
 		}
@@ -1400,7 +1400,7 @@ public class DxfSurface : DxfModelerGeometry
 				builder.currentSubEntity.AppendBinaryData((byte[])reader.CurrentToken.Value);
 				break;
 			default:
-				if (!loftOptions.TryReadDxfValue(reader, builder))
+				if (!loftOptions.ReadDxfGroup(reader, builder))
 				{
 					return ReadCommonGroup(reader, builder);
 				}

@@ -427,21 +427,21 @@ public abstract class DxfUnderlayReference : DxfEntity
     {
         base.ReadDwgData(reader, builder);
         DwgBitReader acdsRecordStream = reader.CurrentStream;
-        reader.Context.AddReferenceResolution(acdsRecordStream.ReadHandle(true), delegate (DxfObjectReference r)
+        reader.Context.AddReferenceResolution(reader.ReadHandleReference(), delegate (DxfObjectReference r)
         {
             underlayDefinition = r;
         });
         normal = acdsRecordStream.ReadVector3D();
         insertionPoint = acdsRecordStream.ReadPoint3D();
-        rotation = acdsRecordStream.ReadBD();
+        rotation = acdsRecordStream.ReadBitDouble();
         scaleFactor = acdsRecordStream.ReadVector3D();
-        flags = (UnderlayFlags)acdsRecordStream.Read2B();
-        contrast = acdsRecordStream.Read2B();
-        fade = acdsRecordStream.Read2B();
-        int num = acdsRecordStream.ReadBL();
+        flags = (UnderlayFlags)acdsRecordStream.ReadByte();
+        contrast = acdsRecordStream.ReadByte();
+        fade = acdsRecordStream.ReadByte();
+        int num = acdsRecordStream.ReadBitLong();
         for (int i = 0; i < num; i++)
         {
-            clipPolygon.Add(acdsRecordStream.ReadPoint2D());
+            clipPolygon.Add(acdsRecordStream.ReadRawPoint2D());
         }
     }
 
@@ -449,20 +449,20 @@ public abstract class DxfUnderlayReference : DxfEntity
     {
         base.WriteDwgData(writer, write2007Pre);
         DwgBitWriter acdsRecordStream = writer.RecordWriter;
-        acdsRecordStream.WriteHandle(UnderlayDefinition);
+        acdsRecordStream.WriteHardPointerReference(UnderlayDefinition);
         acdsRecordStream.WriteVector3D(normal);
-        acdsRecordStream.WritePoint3D(insertionPoint);
-        acdsRecordStream.WriteBD(rotation);
+        acdsRecordStream.WriteBitPoint3D(insertionPoint);
+        acdsRecordStream.WriteBitDouble(rotation);
         acdsRecordStream.WriteVector3D(scaleFactor);
-        acdsRecordStream.Write2B((byte)flags);
-        acdsRecordStream.Write2B(contrast);
-        acdsRecordStream.Write2B(fade);
-        acdsRecordStream.WriteBL((clipPolygon == null) ? 0 : clipPolygon.Count);
+        acdsRecordStream.WriteByte((byte)flags);
+        acdsRecordStream.WriteByte(contrast);
+        acdsRecordStream.WriteByte(fade);
+        acdsRecordStream.WriteBitLong((clipPolygon == null) ? 0 : clipPolygon.Count);
         if (clipPolygon != null)
         {
             foreach (Point2D item in clipPolygon)
             {
-                acdsRecordStream.Write2RD(item);
+                acdsRecordStream.WriteRawPoint2D(item);
             }
         }
     }

@@ -387,10 +387,10 @@ namespace QUAVIRA.Cad.Model.Entities
       hasBackgroundFill = other.hasBackgroundFill;
       // Borders are copied into the instances this clone already owns, so the clone never shares
       // border objects with the source.
-      topBorder.lbo(other.topBorder, context);
-      rightBorder.lbo(other.rightBorder, context);
-      bottomBorder.lbo(other.bottomBorder, context);
-      leftBorder.lbo(other.leftBorder, context);
+      topBorder.CopyFrom(other.topBorder, context);
+      rightBorder.CopyFrom(other.rightBorder, context);
+      bottomBorder.CopyFrom(other.bottomBorder, context);
+      leftBorder.CopyFrom(other.leftBorder, context);
       overrideFlags = other.overrideFlags;
     }
   }

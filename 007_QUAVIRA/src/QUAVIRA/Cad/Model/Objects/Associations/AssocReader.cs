@@ -19,15 +19,15 @@ namespace QUAVIRA.Cad.Model.Objects.Associations {
 		}
 
 		public uint ReadCount() {
-			return (uint)_bitReader.ReadBL();
+			return (uint)_bitReader.ReadBitLong();
 		}
 
 		public uint ReadId() {
-			return (uint)_bitReader.ReadBL();
+			return (uint)_bitReader.ReadBitLong();
 		}
 
 		public double ReadDouble() {
-			return _bitReader.ReadBD();
+			return _bitReader.ReadBitDouble();
 		}
 
 		/// <summary>
@@ -56,15 +56,15 @@ namespace QUAVIRA.Cad.Model.Objects.Associations {
 		public void WriteCount(uint n) {
 			// The uint is cast to int unchecked. For example, 4294967295 is written as -1 and the
 			// reader's cast turns it back into 4294967295.
-			_bitWriter.WriteBL((int)n);
+			_bitWriter.WriteBitLong((int)n);
 		}
 
 		public void WriteId(uint n) {
-			_bitWriter.WriteBL((int)n);
+			_bitWriter.WriteBitLong((int)n);
 		}
 
 		public void WriteDouble(double value) {
-			_bitWriter.WriteBD(value);
+			_bitWriter.WriteBitDouble(value);
 		}
 
 		public void WriteSubent(SubentNamingRecord record) {

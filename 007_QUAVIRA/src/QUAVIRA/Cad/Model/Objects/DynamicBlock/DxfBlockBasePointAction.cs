@@ -3,9 +3,10 @@ using QUAVIRA.Math;
 namespace QUAVIRA.Cad.Model.Objects.DynamicBlock
 {
 	/// <summary>
-	/// BasePoint action of a dynamic block.
+	/// An action of a dynamic block about a base point: the base of the scale and rotate actions
+	/// (the objects are those; the visitors and copies take them by their own type).
 	/// </summary>
-	public partial class DxfBlockBasePointAction : DxfBlockAction
+	public abstract partial class DxfBlockBasePointAction : DxfBlockAction
 	{
 		/// <summary>
 		/// Gets or sets the base point.
@@ -41,29 +42,6 @@ namespace QUAVIRA.Cad.Model.Objects.DynamicBlock
 		{
 			get => offset_;
 			set => offset_ = value;
-		}
-
-		/// <summary>
-		/// Lets <paramref name="visitor"/> visit this object.
-		/// </summary>
-		public override void Accept( IObjectVisitor visitor )
-		{
-			visitor.Visit( this );
-		}
-
-		/// <summary>
-		/// Creates a deep copy of this object.
-		/// </summary>
-		public override IGraphCloneable Clone( CloneContext cloneContext )
-		{
-			DxfBlockBasePointAction clone = (DxfBlockBasePointAction)cloneContext.GetExistingClone( this );
-			if ( clone == null )
-			{
-				clone = new DxfBlockBasePointAction();
-				cloneContext.RegisterClone( this, clone );
-				clone.CopyFrom( this, cloneContext );
-			}
-			return clone;
 		}
 
 		/// <summary>

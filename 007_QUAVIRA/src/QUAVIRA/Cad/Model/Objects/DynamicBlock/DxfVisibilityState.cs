@@ -19,7 +19,7 @@ namespace QUAVIRA.Cad.Model.Objects.DynamicBlock
 		/// <summary>
 		/// Gets the selection set1.
 		/// </summary>
-		public List<DxfHandledObject> SelectionSet1
+		public DxfHandledObjectCollection<DxfHandledObject> SelectionSet1
 		{
 			get => selectionSet1_;
 			set => selectionSet1_ = value;
@@ -28,14 +28,14 @@ namespace QUAVIRA.Cad.Model.Objects.DynamicBlock
 		/// <summary>
 		/// Gets the selection set2.
 		/// </summary>
-		public List<DxfHandledObject> SelectionSet2
+		public DxfHandledObjectCollection<DxfHandledObject> SelectionSet2
 		{
 			get => selectionSet2_;
 			set => selectionSet2_ = value;
 		}
 
 		string name_;
-		List<DxfHandledObject> selectionSet1_ = new List<DxfHandledObject>();
-		List<DxfHandledObject> selectionSet2_ = new List<DxfHandledObject>();
+		DxfHandledObjectCollection<DxfHandledObject> selectionSet1_ = new DxfHandledObjectCollection<DxfHandledObject>();
+		DxfHandledObjectCollection<DxfHandledObject> selectionSet2_ = new DxfHandledObjectCollection<DxfHandledObject>();
 	}
 }

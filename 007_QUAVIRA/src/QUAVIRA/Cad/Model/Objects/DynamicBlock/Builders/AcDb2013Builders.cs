@@ -304,7 +304,7 @@ namespace QUAVIRA.Cad.Model.Objects.DynamicBlock.Builders
 				{
 					// Each row resolves itself first; a row whose handle is still zero afterwards
 					// counts as unresolved.
-					current.ApplyFrom(documentBuilder);
+					current.ResolveReferences(documentBuilder);
 					if (current.Handle == 0)
 					{
 						flag = true;

@@ -10,7 +10,7 @@ namespace QUAVIRA.Cad.Model.Objects.DynamicBlock.Builders {
 	internal class XRecordHandleBinder : BuilderBase {
 		private DxfXRecordValue _dxfXRecordValue;
 		/// <summary>
-		/// A value of 0 means no handle is set; ApplyFrom checks this before any lookup.
+		/// A value of 0 means no handle is set; ResolveReferences checks this before any lookup.
 		/// </summary>
 		private ulong _handle;
 
@@ -26,7 +26,7 @@ namespace QUAVIRA.Cad.Model.Objects.DynamicBlock.Builders {
 		/// <summary>
 		/// With no handle the value becomes 0 and no object lookup happens.
 		/// </summary>
-		public void ApplyFrom(DxfReaderBase reader) {
+		public void ResolveReferences(DxfReaderBase reader) {
 			if (_handle != 0) {
 				_dxfXRecordValue.Value = reader.FindObjectByHandle(_handle);
 			} else {
