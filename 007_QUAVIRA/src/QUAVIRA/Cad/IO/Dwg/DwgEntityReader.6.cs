@@ -579,23 +579,23 @@ namespace QUAVIRA.Cad.IO.Dwg
 			this.ReadInsertBase(dxfTable, tableLinks);
 			if (this.context.Version > DxfVersion.Dxf21)
 			{
-				dxfTable.TableValueFlags = this.GeometryReader.ReadByte();
+				dxfTable.Version = this.GeometryReader.ReadByte();
 				tableLinks.OwnerHandle3 = this.ReadHandleReference();
-				dxfTable.Flags = this.GeometryReader.ReadBitLong();
+				dxfTable.UniqueId = this.GeometryReader.ReadBitLong();
 				if (this.context.Version > DxfVersion.Dxf24)
 				{
-					dxfTable.Options = this.GeometryReader.ReadBitLong();
+					dxfTable.OverrideFlags = this.GeometryReader.ReadBitLong();
 				}
 				else
 				{
-					dxfTable.FlowDirection = this.GeometryReader.ReadBit();
+					dxfTable.IsTitleSuppressed = this.GeometryReader.ReadBit();
 				}
 				DxfTableContent dxfTableContent = new DxfTableContent();
 				TableContentBuilder tableContentBuilder = new TableContentBuilder(dxfTableContent);
 				tableLinks.Records.Add(tableContentBuilder);
 				this.ReadTableContentBody(tableContentBuilder, dxfTableContent);
 				dxfTable.TableContent = dxfTableContent;
-				dxfTable.BlockRecordHandle = this.GeometryReader.ReadBitShort();
+				dxfTable.BorderCellColorMethod = this.GeometryReader.ReadBitShort();
 				dxfTable.HorizontalDirection = this.GeometryReader.ReadVector3D();
 				dxfTable.BreakData.Flags = this.GeometryReader.ReadBitLong();
 				if (dxfTable.BreakData.Flags != 0)
@@ -630,7 +630,7 @@ namespace QUAVIRA.Cad.IO.Dwg
 			TableEntity tableEntity = new TableEntity();
 			TableEntityBuilder tableEntityBuilder = new TableEntityBuilder(tableEntity);
 			tableLinks.Records.Add(tableEntityBuilder);
-			dxfTable.Table = tableEntity;
+			dxfTable.TableData = tableEntity;
 			tableEntity.Flags = this.GeometryReader.ReadBitShort();
 			tableEntityBuilder.StyleHandle = this.ReadHandleReference();
 			tableEntity.HorizontalDirection = this.GeometryReader.ReadVector3D();

@@ -58,17 +58,17 @@ namespace QUAVIRA.Cad.IO.Dwg
 
                 if ((options & 0x100) != 0)
                 {
-                    entity.TitleCellOverrides.BackgroundFillNone = GeometryReader.ReadBoolean();
+                    entity.TitleCellOverrides.HasBackgroundFill = GeometryReader.ReadBoolean();
                 }
 
                 if ((options & 0x200) != 0)
                 {
-                    entity.HeaderCellOverrides.BackgroundFillNone = GeometryReader.ReadBoolean();
+                    entity.HeaderCellOverrides.HasBackgroundFill = GeometryReader.ReadBoolean();
                 }
 
                 if ((options & 0x400) != 0)
                 {
-                    entity.DataCellOverrides.BackgroundFillNone = GeometryReader.ReadBoolean();
+                    entity.DataCellOverrides.HasBackgroundFill = GeometryReader.ReadBoolean();
                 }
 
                 if ((options & 0x800) != 0)

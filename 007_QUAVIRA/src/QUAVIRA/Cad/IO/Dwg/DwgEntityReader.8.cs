@@ -85,7 +85,7 @@ internal partial class DwgEntityReader
 		builder.TextStyleHandle = ReadHandleReference();
 		cellStyle.SetTextHeight(GeometryReader.ReadBitDouble());
 		cellStyle.SetAlignment((CellAlignment)GeometryReader.ReadBitShort());
-		cellStyle.SetTextColor(GeometryReader.ReadTrueColor());
+		cellStyle.SetColor(GeometryReader.ReadTrueColor());
 		cellStyle.SetBackColor(GeometryReader.ReadTrueColor());
 		cellStyle.IsBackColorEnabled = GeometryReader.ReadBit();
 		ReadTableBorder(cellStyle.BorderTop);
@@ -547,7 +547,7 @@ internal partial class DwgEntityReader
 			DxfTableColumn column = new DxfTableColumn();
 			ColumnBuilder columnBuilder = new ColumnBuilder(column);
 			builder.Entries.Add(columnBuilder);
-			tableData.AddColumn(column);
+			tableData.Columns.Add(column);
 			column.Name = GeometryReader.ReadString();
 			column.CustomData = GeometryReader.ReadBitLong();
 			int customDataCount = GeometryReader.ReadBitLong();
@@ -574,7 +574,7 @@ internal partial class DwgEntityReader
 			DxfTableRow row = new DxfTableRow();
 			RowBuilder rowBuilder = new RowBuilder(row);
 			builder.Records.Add(rowBuilder);
-			tableData.AddRow(row);
+			tableData.Rows.Add(row);
 			for (int j = 0; j < cellCount; j++)
 			{
 				DxfTableCell cell = new DxfTableCell();
@@ -702,13 +702,7 @@ internal partial class DwgEntityReader
 
     private void ReadCellExtension(CellExtensionData extension)
 	{
-		extension.DistanceToTopLeft = GeometryReader.ReadVector3D();
-		extension.DistanceToCenter = GeometryReader.ReadVector3D();
-		extension.ContentWidth = GeometryReader.ReadBitDouble();
-		extension.ContentHeight = GeometryReader.ReadBitDouble();
-		extension.Width = GeometryReader.ReadBitDouble();
-		extension.Height = GeometryReader.ReadBitDouble();
-		extension.Flags = GeometryReader.ReadBitLong();
+		extension.ReadDwg(this);
 	}
 
     private void ReadTableCustomData(LinkedTableDataBuilder builder, DxfTableCustomData customData)
@@ -747,8 +741,8 @@ internal partial class DwgEntityReader
 			// A trailing long per attribute is read and dropped.
 			GeometryReader.ReadBitLong();
 		}
-		content.Format.PropertyFlags = GeometryReader.ReadBitShort();
-		// The format body is present only when PropertyFlags say there is data.
+		content.Format.Flags = GeometryReader.ReadBitShort();
+		// The format body is present only when its flags say there is data.
 		if (content.Format.HasData)
 		{
 			ValueFormatBuilder formatBuilder = new ValueFormatBuilder(content.Format);

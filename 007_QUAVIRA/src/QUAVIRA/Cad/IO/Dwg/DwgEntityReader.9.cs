@@ -13,17 +13,17 @@ namespace QUAVIRA.Cad.IO.Dwg {
 	internal partial class DwgEntityReader {
 
 		private void ReadCellContentFormat(ValueFormatBuilder formatBuilder, DxfContentFormat contentFormat) {
-			contentFormat.FormatPropertyOverrideFlags = (TableCellStylePropertyFlags)GeometryReader.ReadBitLong();
-			contentFormat.FormatPropertyFlags = (TableCellStylePropertyFlags)GeometryReader.ReadBitLong();
+			contentFormat.PropertyOverrideFlags = (TableCellStylePropertyFlags)GeometryReader.ReadBitLong();
+			contentFormat.PropertyFlags = (TableCellStylePropertyFlags)GeometryReader.ReadBitLong();
 			formatBuilder.DataType = (ValueDataType)GeometryReader.ReadBitLong();
 			formatBuilder.UnitType = (ValueUnitType)GeometryReader.ReadBitLong();
 			formatBuilder.FormatString = GeometryReader.ReadString();
-			contentFormat.SetHorizontalCellMargin(GeometryReader.ReadBitDouble());
-			contentFormat.SetVerticalCellMargin(GeometryReader.ReadBitDouble());
-			contentFormat.SetTextAlignment((CellAlignment)(short)GeometryReader.ReadBitLong());
-			contentFormat.SetBackgroundColor(GeometryReader.ReadColorFrom());
+			contentFormat.SetRotation(GeometryReader.ReadBitDouble());
+			contentFormat.SetBlockScale(GeometryReader.ReadBitDouble());
+			contentFormat.SetAlignment((CellAlignment)(short)GeometryReader.ReadBitLong());
+			contentFormat.SetColor(GeometryReader.ReadColorFrom());
 			formatBuilder.TextStyleHandle = ReadHandleReference();
-			contentFormat.SetContentRotation(GeometryReader.ReadBitDouble());
+			contentFormat.SetTextHeight(GeometryReader.ReadBitDouble());
 		}
 
 		private ValueBuilder ReadDxfValue(DxfValue value) {
@@ -223,22 +223,22 @@ namespace QUAVIRA.Cad.IO.Dwg {
 		}
 
 		private void ReadCellStyle(CellStyleBuilder cellStyleBuilder, DxfTableCellStyle cellStyle) {
-			cellStyle.Level = (CellStyleType)GeometryReader.ReadBitLong();
-			cellStyle.ReadFlags = GeometryReader.ReadBitShort();
+			cellStyle.StyleType = (CellStyleType)GeometryReader.ReadBitLong();
+			cellStyle.Flags = GeometryReader.ReadBitShort();
 			if (cellStyle.HasData) {
-				cellStyle.PropertyOverrideFlags = (TableCellStylePropertyFlags)GeometryReader.ReadBitLong();
-				cellStyle.DataFlags = (TableCellStylePropertyFlags)GeometryReader.ReadBitLong();
+				cellStyle.OverrideFlags = (TableCellStylePropertyFlags)GeometryReader.ReadBitLong();
+				cellStyle.MergeFlags = (TableCellStylePropertyFlags)GeometryReader.ReadBitLong();
 				cellStyle.SetBackColor(GeometryReader.ReadColorFrom());
 				if (cellStyle.BackColor != Model.Color.None)
 					cellStyle.IsBackColorEnabled = true;
 				cellStyle.SetContentLayoutFlags((TableCellContentLayoutFlags)GeometryReader.ReadBitLong());
 				this.ReadCellContentFormat(cellStyleBuilder, cellStyle);
-				cellStyle.MarginPropertyOverrideFlags = GeometryReader.ReadBitShort();
+				cellStyle.MarginOverrideFlags = GeometryReader.ReadBitShort();
 				if (cellStyle.HasMarginOverrides) {
-					cellStyle.SetLeftMargin(GeometryReader.ReadBitDouble());
-					cellStyle.SetRightMargin(GeometryReader.ReadBitDouble());
-					cellStyle.SetTopMargin(GeometryReader.ReadBitDouble());
+					cellStyle.SetVerticalMargin(GeometryReader.ReadBitDouble());
+					cellStyle.SetHorizontalMargin(GeometryReader.ReadBitDouble());
 					cellStyle.SetBottomMargin(GeometryReader.ReadBitDouble());
+					cellStyle.SetRightMargin(GeometryReader.ReadBitDouble());
 					cellStyle.SetHorizontalSpacing(GeometryReader.ReadBitDouble());
 					cellStyle.SetVerticalSpacing(GeometryReader.ReadBitDouble());
 				}
@@ -274,12 +274,12 @@ namespace QUAVIRA.Cad.IO.Dwg {
 			cellStyleBuilder.Children.Add(tableBorderBuilder);
 			border.HasData = true;
 			border.PropertyOverrideFlags = (TableBorderPropertyFlags)GeometryReader.ReadBitLong();
-			border.SetType((BorderType)GeometryReader.ReadBitLong());
+			border.SetBorderType((BorderType)GeometryReader.ReadBitLong());
 			border.SetColor(GeometryReader.ReadColorFrom());
-			border.SetWidth((short)GeometryReader.ReadBitLong());
+			border.SetLineWeight((short)GeometryReader.ReadBitLong());
 			tableBorderBuilder.LineTypeHandle = ReadHandleReference();
 			border.SetVisible(GeometryReader.ReadBitLong() == 0);
-			border.SetSpacing(GeometryReader.ReadBitDouble());
+			border.SetDoubleLineSpacing(GeometryReader.ReadBitDouble());
 		}
 
 		#region Dynamic block

@@ -391,8 +391,8 @@ namespace QUAVIRA.Cad.IO.Dwg {
 					writer.WriteBitLong((int)entity.BreakData.OptionFlags);
 					writer.WriteBitLong((int)entity.BreakData.FlowDirection);
 					writer.WriteBitDouble(entity.BreakData.BreakSpacing);
-					writer.WriteBitLong(entity.BreakData.MinimumRowHeight);
-					writer.WriteBitLong(entity.BreakData.MinimumColumnWidth);
+					writer.WriteBitLong(entity.BreakData.FlowItemCount);
+					writer.WriteBitLong(entity.BreakData.RowItemCountPerBreakBlock);
 					writer.WriteBitLong(entity.BreakData.BreakHeights.Count);
 					foreach (DxfTableBreakHeight breakHeight in entity.BreakData.BreakHeights) {
 						writer.WriteBitPoint3D(breakHeight.Position);
@@ -407,7 +407,7 @@ namespace QUAVIRA.Cad.IO.Dwg {
 					writer.WriteBitLong(breakRange.EndRowIndex);
 				}
 			} else {
-				TableEntity briefTable = entity.DeprecatedBriefData;
+				TableEntity briefTable = entity.TableData;
 				writer.WriteBitShort((short)briefTable.Flags);
 				writer.WriteHardPointerReference(briefTable.TableStyle);
 				writer.WriteBitVector3D(briefTable.HorizontalDirection);
@@ -500,13 +500,13 @@ namespace QUAVIRA.Cad.IO.Dwg {
 		}
 
 		private void WriteCellLayout(CellExtensionData briefTableData) {
-			writer.WriteBitVector3D(briefTableData.DataLocation);
-			writer.WriteBitVector3D(briefTableData.DataLocationPtr);
-			writer.WriteBitDouble(briefTableData.OverrideFlags);
-			writer.WriteBitDouble(briefTableData.AutoFitFlags);
-			writer.WriteBitDouble(briefTableData.MinWidth);
-			writer.WriteBitDouble(briefTableData.MinHeight);
-			writer.WriteBitLong(briefTableData.CellOverrideValue);
+			writer.WriteBitVector3D(briefTableData.Position);
+			writer.WriteBitVector3D(briefTableData.Direction);
+			writer.WriteBitDouble(briefTableData.LowerBound);
+			writer.WriteBitDouble(briefTableData.UpperBound);
+			writer.WriteBitDouble(briefTableData.Softness);
+			writer.WriteBitDouble(briefTableData.Opacity);
+			writer.WriteBitLong(briefTableData.Mode);
 		}
 
 		private void WriteTableCellContent(DxfTableCellContent content) {

@@ -554,33 +554,33 @@ internal partial class DwgEntityWriter : IEntityVisitor, IObjectVisitor, DxfHatc
 
 	private void WriteTableCellStyle(DxfTableCellStyle cellStyle, bool writeStyleNotTableSpecificData)
 	{
-		writer.WriteBitLong((int)cellStyle.RawCellClass);
-		short num = cellStyle.RawBitMask;
+		writer.WriteBitLong((int)cellStyle.StyleType);
+		short num = cellStyle.Flags;
 		int num2 = cellStyle.CountBorders();
 		if (num2 > 0)
 		{
 			// Bit 0 is always forced on after this line, so the override block below is always
-			// written whatever RawBitMask holds.
+			// written whatever the style's data flags hold.
 			num = (short)(num | 1);
 		}
 		num = (short)(num | 1);
 		writer.WriteBitShort(num);
 		if ((num & 1) != 0)
 		{
-			writer.WriteBitLong((int)cellStyle.RawDataFlags);
-			writer.WriteBitLong((int)cellStyle.RawContentLayoutFlags);
+			writer.WriteBitLong((int)cellStyle.OverrideFlags);
+			writer.WriteBitLong((int)cellStyle.MergeFlags);
 			writer.WriteCmColor(cellStyle.BackColor);
 			writer.WriteBitLong((int)cellStyle.ContentLayoutFlags);
 			WriteContentFormat(cellStyle);
-			writer.WriteBitShort(cellStyle.RawMarginFlags);
+			writer.WriteBitShort(cellStyle.MarginOverrideFlags);
 			if (cellStyle.HasMarginOverrides)
 			{
 				writer.WriteBitDouble(cellStyle.VerticalMargin);
 				writer.WriteBitDouble(cellStyle.HorizontalMargin);
-				writer.WriteBitDouble(cellStyle.VerticalTopMargin);
-				writer.WriteBitDouble(cellStyle.VerticalBottomMargin);
-				writer.WriteBitDouble(cellStyle.HorizontalLeftMargin);
-				writer.WriteBitDouble(cellStyle.HorizontalRightMargin);
+				writer.WriteBitDouble(cellStyle.BottomMargin);
+				writer.WriteBitDouble(cellStyle.RightMargin);
+				writer.WriteBitDouble(cellStyle.HorizontalSpacing);
+				writer.WriteBitDouble(cellStyle.VerticalSpacing);
 			}
 			// The border count is written before the borders, and WriteTableBorder writes nothing
 			// for a border without data. So this count must equal the number of borders that have
@@ -621,11 +621,11 @@ internal partial class DwgEntityWriter : IEntityVisitor, IObjectVisitor, DxfHatc
 
 	private void WriteContentFormat(DxfContentFormat cellStyle)
 	{
-		writer.WriteBitLong((int)cellStyle.RawTextFlags);
-		writer.WriteBitLong((int)cellStyle.RawTextHeightAndValueFormatFlags);
+		writer.WriteBitLong((int)cellStyle.PropertyOverrideFlags);
+		writer.WriteBitLong((int)cellStyle.PropertyFlags);
 		writer.WriteBitLong((int)cellStyle.ValueFormat.DataType);
 		writer.WriteBitLong((int)cellStyle.ValueFormat.UnitType);
-		writer.WriteString(cellStyle.ValueFormat.RawFormatString);
+		writer.WriteString(cellStyle.ValueFormat.FormatString ?? string.Empty);
 		writer.WriteBitDouble(cellStyle.Rotation);
 		writer.WriteBitDouble(cellStyle.BlockScale);
 		writer.WriteBitLong((short)cellStyle.CellAlignment);
