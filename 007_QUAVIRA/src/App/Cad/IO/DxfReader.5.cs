@@ -231,7 +231,7 @@ namespace QUAVIRA.Cad.IO
 		{
 			TableLinks tableBuilder = new TableLinks(table);
 			documentBuilder.EntityBuilders.Add(tableBuilder);
-			TableEntityBuilder rowsBuilder = new TableEntityBuilder(table.TableContent);
+			TableEntityBuilder rowsBuilder = new TableEntityBuilder(table.TableData);
 			tableBuilder.Records.Add(rowsBuilder);
 
 			AdvanceToken();
@@ -262,7 +262,7 @@ namespace QUAVIRA.Cad.IO
 				{
 					// Tags the table does not recognize are skipped one at a time, so the loop
 					// always moves forward.
-					if (!table.TryReadGroup(this, tableBuilder))
+					if (!table.TryReadDxfGroup(this, tableBuilder))
 					{
 						// Ignore.
 						AdvanceToken();
@@ -447,13 +447,13 @@ namespace QUAVIRA.Cad.IO
 						builder.CurrentCellBuilder.Flags = (short)tagReader.Value;
 						break;
 					case 174:
-						builder.CurrentCell.AutoFit = ShortToBool((short)tagReader.Value);
+						builder.CurrentCell.IsEnabled = ShortToBool((short)tagReader.Value);
 						break;
 					case 175:
-						builder.CurrentCell.MergedWidth = (short)tagReader.Value;
+						builder.CurrentCell.ColumnSpan = (short)tagReader.Value;
 						break;
 					case 176:
-						builder.CurrentCell.MergedHeight = (short)tagReader.Value;
+						builder.CurrentCell.RowSpan = (short)tagReader.Value;
 						break;
 					case 177:
 						if (builder.HasCurrentCell)
@@ -465,7 +465,7 @@ namespace QUAVIRA.Cad.IO
 						builder.CurrentCellBuilder.State = (short)tagReader.Value;
 						break;
 					case 145:
-						builder.CurrentCell.Rotation = (double)tagReader.Value;
+						builder.CurrentCell.Margin = (double)tagReader.Value;
 						break;
 					case 344:
 						builder.CurrentCellBuilder.ValueHandle = (UInt64)tagReader.Value;
@@ -495,7 +495,7 @@ namespace QUAVIRA.Cad.IO
 						builder.CurrentCellBuilder.ValueHandle = (UInt64)tagReader.Value;
 						break;
 					case 144:
-						builder.CurrentCell.BlockScale = (double)tagReader.Value;
+						builder.CurrentCell.Scale = (double)tagReader.Value;
 						break;
 					case 179:
 						builder.CurrentCellBuilder.Options = (short)tagReader.Value;
@@ -527,10 +527,10 @@ namespace QUAVIRA.Cad.IO
 						builder.CurrentCell.Alignment = (CellAlignment)(short)tagReader.Value;
 						break;
 					case 64:
-						builder.CurrentCell.TextColor = DxfIndexedColorSet.GetColor(tagReader.ShortValue);
+						builder.CurrentCell.ContentColor = DxfIndexedColorSet.GetColor(tagReader.ShortValue);
 						break;
 					case 63:
-						builder.CurrentCell.FillColor = DxfIndexedColorSet.GetColor(tagReader.ShortValue);
+						builder.CurrentCell.BackgroundColor = DxfIndexedColorSet.GetColor(tagReader.ShortValue);
 						break;
 					case 65:
 						builder.CurrentCell.TopBorder.Color = DxfIndexedColorSet.GetColor(tagReader.ShortValue);
@@ -559,7 +559,7 @@ namespace QUAVIRA.Cad.IO
 					case 283:
 						// The value is inverted: a byte that ByteToBool reads as true turns the
 						// background fill off.
-						builder.CurrentCell.BackgroundFillEnabled = !ByteToBool((byte)tagReader.Value);
+						builder.CurrentCell.HasBackgroundFill = !ByteToBool((byte)tagReader.Value);
 						break;
 					case 285:
 						builder.CurrentCell.TopBorder.Visible = ByteToBool((byte)tagReader.Value);
@@ -588,17 +588,17 @@ namespace QUAVIRA.Cad.IO
 							// three.
 							if ((overrideFlags & CellOverrideFlags.ValueDataType) != 0)
 							{
-								table.TitleCellOverrides.ValueFormat = DxfValueFormat.CreateFormat(dataType, unitType, format);
+								table.TitleCellOverrides.ValueFormat = DxfValueFormat.Create(dataType, unitType, format);
 								overrideFlags &= ~CellOverrideFlags.ValueDataType;
 							}
 							else if ((overrideFlags & CellOverrideFlags.ValueUnitType) != 0)
 							{
-								table.TitleCellOverrides.ValueFormat = DxfValueFormat.CreateFormat(dataType, unitType, format);
+								table.TitleCellOverrides.ValueFormat = DxfValueFormat.Create(dataType, unitType, format);
 								overrideFlags &= ~CellOverrideFlags.ValueUnitType;
 							}
 							else if ((overrideFlags & CellOverrideFlags.ValueFormatString) != 0)
 							{
-								table.TitleCellOverrides.ValueFormat = DxfValueFormat.CreateFormat(dataType, unitType, format);
+								table.TitleCellOverrides.ValueFormat = DxfValueFormat.Create(dataType, unitType, format);
 								overrideFlags &= ~CellOverrideFlags.ValueFormatString;
 							}
 						}
@@ -739,7 +739,7 @@ namespace QUAVIRA.Cad.IO
 			if (value.Value == null && longString != null)
 				value.WriteValue(longString.ToString());
 
-			value.Format = DxfValueFormat.CreateFormat(dataType, unitType, format);
+			value.Format = DxfValueFormat.Create(dataType, unitType, format);
 			if (longText != null)
 				value.SetText(longText.ToString());
 

@@ -635,7 +635,7 @@ namespace QUAVIRA.Cad.IO
 
       private void WriteTable(DxfTable table)
       {
-         TableEntity tableEntityData = table.TableEntityData;
+         TableEntity tableEntityData = table.TableData;
          // A table the target cannot hold is skipped silently and is not counted as unsupported,
          // unlike the other entities here.
          if (!DxfTable.CanWriteToTarget(model))
@@ -873,7 +873,7 @@ namespace QUAVIRA.Cad.IO
             // null value never reaches this line.
             WriteValue(94, value != null ? (int)value.Format.UnitType : 0);
 
-            WriteValue(300, value != null ? value.Format.Format : String.Empty);
+            WriteValue(300, value != null ? value.Format.FormatString ?? String.Empty : String.Empty);
 
             if (isNonDefaultCellFormat)
                WriteUnsplitGroupText(302, 303, valueString, true);

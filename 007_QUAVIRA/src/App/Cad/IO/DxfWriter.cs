@@ -13,7 +13,6 @@ using DxfBlock = QUAVIRA.Cad.Model.Tables.DxfBlock;
 using DxfLayer = QUAVIRA.Cad.Model.Tables.DxfLayer;
 using DxfLayout = QUAVIRA.Cad.Model.Objects.DxfLayout;
 using DxfLineType = QUAVIRA.Cad.Model.Tables.DxfLineType;
-using DxfTable = QUAVIRA.Cad.Model.Tables.DxfTable;
 using DxfTextStyle = QUAVIRA.Cad.Model.Tables.DxfTextStyle;
 using DxfUcs = QUAVIRA.Cad.Model.Tables.DxfUcs;
 using DxfView = QUAVIRA.Cad.Model.Tables.DxfView;

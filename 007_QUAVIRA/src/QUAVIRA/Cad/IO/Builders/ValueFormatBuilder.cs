@@ -84,7 +84,7 @@ namespace QUAVIRA.Cad.IO.Builders
             contentFormat_.ValueFormat.FormatString = valueFormatString_;
          // A zero handle means no text style was read, so the text style is left unset.
          if (textStyleHandle_ != 0)
-            contentFormat_.SetTextIndexStyle(reader.GetHandledObject<DxfTextStyle>(textStyleHandle_));
+            contentFormat_.SetTextStyle(reader.GetHandledObject<DxfTextStyle>(textStyleHandle_));
       }
    }
 }
