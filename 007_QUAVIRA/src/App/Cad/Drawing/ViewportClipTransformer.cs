@@ -37,8 +37,8 @@ namespace QUAVIRA.Cad.Drawing
 				throw new ArgumentException(global::StringLookup.GetString(83029));
 			this.linearTolerance = linearTolerance;
 			this.angularTolerance = angularTolerance;
-			this.clipMatrix = viewport.lui();
-            this.windowMatrix = modelViewMatrix * viewport.lul();
+			this.clipMatrix = viewport.GetModelToClipTransform();
+            this.windowMatrix = modelViewMatrix * viewport.GetClipToPaperTransform();
             // The product order must match the composition, since clipMatrix applies first and
             // windowMatrix second.
             this.matrix = windowMatrix * clipMatrix;

@@ -30,7 +30,7 @@ namespace QUAVIRA.Cad.Drawing
 				throw new ArgumentException(global::StringLookup.GetString(83020));
 			this.linearTolerance = linearTolerance;
 			this.angularTolerance = angularTolerance;
-			this.clipMatrix = viewport.lui();
+			this.clipMatrix = viewport.GetModelToClipTransform();
 			this.inverseClipMatrix = this.clipMatrix.GetInverse();
 			this.clipper = new BlinnClipper3D(viewport.FrontClippingActive, viewport.BackClippingActive);
 		}
