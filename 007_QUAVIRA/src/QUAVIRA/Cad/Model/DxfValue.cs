@@ -299,7 +299,7 @@ namespace QUAVIRA.Cad.Model {
 			}
 			if (model.Header.TrueColorDxfFormat) {
 				dxfWriter.WriteValue(94, (int)Format.UnitType);
-				dxfWriter.WriteValue(300, Format.AltText);
+				dxfWriter.WriteValue(300, Format.FormatString ?? string.Empty);
 				// The value's own format is passed as the default, so a None format falls back to
 				// itself.
 				dxfWriter.WriteUnsplitGroupText(302, 303, GetValueString(Format), true);
@@ -411,7 +411,7 @@ namespace QUAVIRA.Cad.Model {
 				}
 			}
 			xrecord.Values.Add(94, (int)Format.UnitType);
-			xrecord.Values.Add(300, Format.AltText);
+			xrecord.Values.Add(300, Format.FormatString ?? string.Empty);
 			xrecord.Values.Add(302, GetValueString(Format));
 		}
 
