@@ -212,7 +212,7 @@ namespace QUAVIRA.Cad.Model.Entities
 		internal class ProxyEntityReader
 		{
 			private readonly DwgVersion version_;
-			private readonly uint binaryDataSizeInBits_;
+			private readonly long binaryDataSizeInBits_;
 			private readonly DwgBitReader binaryReader_;
 			private readonly uint stringDataSizeInBits_;
 			private readonly DwgBitReader stringReader_;
@@ -224,7 +224,7 @@ namespace QUAVIRA.Cad.Model.Entities
 			/// <paramref name="binaryReader"/> (texts from <paramref name="stringReader"/> when
 			/// not null).
 			/// </summary>
-			public ProxyEntityReader( DwgVersion version, uint binaryDataSizeInBits, DwgBitReader binaryReader,
+			public ProxyEntityReader( DwgVersion version, long binaryDataSizeInBits, DwgBitReader binaryReader,
 				uint stringDataSizeInBits, DwgBitReader stringReader, IList<DxfObjectTypedReference> objectReferences )
 			{
 				version_ = version;
