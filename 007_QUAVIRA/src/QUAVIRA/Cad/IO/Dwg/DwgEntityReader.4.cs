@@ -536,7 +536,7 @@ namespace QUAVIRA.Cad.IO.Dwg
 			ReadEntityLinks(builder);
 			if ((short)context.Version > 21)
 			{
-				binder.TargetAttribute.AttributeVersion = GeometryReader.ReadRawByte();
+				binder.TargetAttribute.FormatVersion = GeometryReader.ReadRawByte();
 			}
 			AttributeMode mode = AttributeMode.Single;
 			if ((short)context.Version > 27)
