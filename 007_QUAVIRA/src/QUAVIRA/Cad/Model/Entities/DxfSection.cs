@@ -403,8 +403,8 @@ namespace QUAVIRA.Cad.Model.Entities
 			this.SectionFlags = (SectionFlags)reader.ReadBitLong();
 			this.Name = reader.ReadString();
 			this.VerticalDirection = reader.ReadVector3D();
-			TopHeight = reader.ReadBitDouble();
-			BottomHeight = reader.ReadBitDouble();
+			TopHeight = reader.ReadDouble();
+			BottomHeight = reader.ReadDouble();
 			IndicatorTransparency = reader.ReadBitShort();
 			IndicatorColor = reader.ReadColor();
 			int num_vertices = reader.ReadBitLong();
@@ -422,7 +422,7 @@ namespace QUAVIRA.Cad.Model.Entities
 
 			// Every field is read in exactly the order WriteDwg writes it. Changing either side
 			// alone shifts all later fields.
-			a.Context.AddReferenceResolution(a.ReadHandleReference(), OnDwgSectionSettingsResolved);
+			a.Context.AddReferenceResolution(reader.ReadHandleReference(true), OnDwgSectionSettingsResolved);
 		}
 
 		private void OnDwgSectionSettingsResolved(DxfObjectReference a)
@@ -438,7 +438,7 @@ namespace QUAVIRA.Cad.Model.Entities
 			writer.WriteBitLong((int)SectionState);
 			writer.WriteBitLong((int)SectionFlags);
 			writer.WriteString(Name);
-			writer.WriteBitVector3D(VerticalDirection);
+			writer.WriteVector3D(VerticalDirection);
 			writer.WriteBitDouble(TopHeight);
 			writer.WriteBitDouble(BottomHeight);
 			writer.WriteBitShort(IndicatorTransparency);
@@ -457,7 +457,7 @@ namespace QUAVIRA.Cad.Model.Entities
 
 			// The handle is written even when there are no settings, so the DWG record layout
 			// never changes.
-			writer.WriteHardPointerReference(SectionSettings);
+			writer.WriteHardOwnershipReference(SectionSettings);
 			a.EnqueueObject(SectionSettings);
 		}
 	}

@@ -574,7 +574,7 @@ public class DxfSurface : DxfModelerGeometry
 			DwgBitWriter streamWriter = writer.RecordWriter;
 			revolveOptions.WriteDwg(writer);
 			streamWriter.WriteBitPoint3D(axisPoint);
-			streamWriter.WriteVector3D(axisVector);
+			streamWriter.WriteBitVector3D(axisVector);
 			DwgPrimitiveCodec.WriteMatrix4D(streamWriter, revolveEntityTransform);
 			streamWriter.WriteBitDouble(revolveAngle);
 			streamWriter.WriteBitDouble(startAngle);
@@ -832,7 +832,7 @@ public class DxfSurface : DxfModelerGeometry
 			base.WriteDwg(writer, writeHasStrings);
 			DwgBitWriter streamWriter = writer.RecordWriter;
 			sweepOptions.WriteDwg(writer);
-			streamWriter.WriteVector3D(sweepVector);
+			streamWriter.WriteBitVector3D(sweepVector);
 			DwgPrimitiveCodec.WriteMatrix4D(streamWriter, extrudedEntityTransform);
 			extrudedEntity.WriteToDwg(streamWriter);
 		}

@@ -427,7 +427,7 @@ public abstract class DxfUnderlayReference : DxfEntity
     {
         base.ReadDwgData(reader, builder);
         DwgBitReader acdsRecordStream = reader.CurrentStream;
-        reader.Context.AddReferenceResolution(reader.ReadHandleReference(), delegate (DxfObjectReference r)
+        reader.Context.AddReferenceResolution(acdsRecordStream.ReadHandleReference(true), delegate (DxfObjectReference r)
         {
             underlayDefinition = r;
         });
@@ -435,9 +435,9 @@ public abstract class DxfUnderlayReference : DxfEntity
         insertionPoint = acdsRecordStream.ReadPoint3D();
         rotation = acdsRecordStream.ReadBitDouble();
         scaleFactor = acdsRecordStream.ReadVector3D();
-        flags = (UnderlayFlags)acdsRecordStream.ReadByte();
-        contrast = acdsRecordStream.ReadByte();
-        fade = acdsRecordStream.ReadByte();
+        flags = (UnderlayFlags)acdsRecordStream.ReadBitPair();
+        contrast = acdsRecordStream.ReadBitPair();
+        fade = acdsRecordStream.ReadBitPair();
         int num = acdsRecordStream.ReadBitLong();
         for (int i = 0; i < num; i++)
         {
@@ -454,9 +454,9 @@ public abstract class DxfUnderlayReference : DxfEntity
         acdsRecordStream.WriteBitPoint3D(insertionPoint);
         acdsRecordStream.WriteBitDouble(rotation);
         acdsRecordStream.WriteVector3D(scaleFactor);
-        acdsRecordStream.WriteByte((byte)flags);
-        acdsRecordStream.WriteByte(contrast);
-        acdsRecordStream.WriteByte(fade);
+        acdsRecordStream.WriteBitCode((byte)flags);
+        acdsRecordStream.WriteBitCode(contrast);
+        acdsRecordStream.WriteBitCode(fade);
         acdsRecordStream.WriteBitLong((clipPolygon == null) ? 0 : clipPolygon.Count);
         if (clipPolygon != null)
         {
