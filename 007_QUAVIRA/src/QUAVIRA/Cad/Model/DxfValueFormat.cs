@@ -28,11 +28,12 @@ namespace QUAVIRA.Cad.Model
 		}
 
 		/// <summary>
-		/// A format for the given data and unit types with a format string.
+		/// A format for the given data and unit types with a format string (a type not given
+		/// stands for the general data type and no unit).
 		/// </summary>
-		public static DxfValueFormat Create( ValueDataType dataType, ValueUnitType unitType, string formatString )
+		public static DxfValueFormat Create( ValueDataType? dataType, ValueUnitType? unitType, string formatString )
 		{
-			return new General( dataType, unitType, formatString );
+			return new General( dataType ?? ValueDataType.General, unitType ?? ValueUnitType.None, formatString );
 		}
 
 		/// <summary>

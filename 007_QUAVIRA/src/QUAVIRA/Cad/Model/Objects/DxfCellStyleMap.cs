@@ -20,7 +20,7 @@ namespace QUAVIRA.Cad.Model.Objects
 		/// <summary>
 		/// Gets the cell styles.
 		/// </summary>
-		public List<DxfTableCellStyle> CellStyles
+		public DxfTableStyle.CellStyleCollection CellStyles
 		{
 			get => cellStyles_;
 		}
@@ -59,6 +59,6 @@ namespace QUAVIRA.Cad.Model.Objects
 			cellStyles_.AddRange( other.cellStyles_ );
 		}
 
-		readonly List<DxfTableCellStyle> cellStyles_ = new List<DxfTableCellStyle>();
+		readonly DxfTableStyle.CellStyleCollection cellStyles_ = new DxfTableStyle.CellStyleCollection();
 	}
 }

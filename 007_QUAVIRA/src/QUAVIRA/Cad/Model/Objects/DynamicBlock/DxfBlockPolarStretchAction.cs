@@ -5,7 +5,7 @@ namespace QUAVIRA.Cad.Model.Objects.DynamicBlock
 	/// <summary>
 	/// PolarStretch action of a dynamic block.
 	/// </summary>
-	public partial class DxfBlockPolarStretchAction : DxfBlockAction
+	public partial class DxfBlockPolarStretchAction : DxfBlockAngleOffsetAction
 	{
 		/// <summary>
 		/// An entity stretched by the action, with the indexes of its stretched points.
@@ -68,24 +68,6 @@ namespace QUAVIRA.Cad.Model.Objects.DynamicBlock
 		{
 			get => actionConnections_;
 			set => actionConnections_ = value;
-		}
-
-		/// <summary>
-		/// Gets or sets the angle offset.
-		/// </summary>
-		public double AngleOffset
-		{
-			get => angleOffset_;
-			set => angleOffset_ = value;
-		}
-
-		/// <summary>
-		/// Gets or sets the distance coefficient.
-		/// </summary>
-		public double DistanceCoefficient
-		{
-			get => distanceCoefficient_;
-			set => distanceCoefficient_ = value;
 		}
 
 		/// <summary>
@@ -164,8 +146,6 @@ namespace QUAVIRA.Cad.Model.Objects.DynamicBlock
 			base.CopyFrom( from, cloneContext );
 			DxfBlockPolarStretchAction other = (DxfBlockPolarStretchAction)from;
 			actionConnections_ = other.actionConnections_;
-			angleOffset_ = other.angleOffset_;
-			distanceCoefficient_ = other.distanceCoefficient_;
 			frame_ = other.frame_;
 			selectionSet2_ = other.selectionSet2_;
 			stretchEntities_ = other.stretchEntities_;
@@ -173,8 +153,6 @@ namespace QUAVIRA.Cad.Model.Objects.DynamicBlock
 		}
 
 		DxfConnectionPoint[] actionConnections_;
-		double angleOffset_;
-		double distanceCoefficient_;
 		Point2D[] frame_;
 		DxfHandledObjectCollection<DxfHandledObject> rotateSelection_ = new DxfHandledObjectCollection<DxfHandledObject>( (DxfObjectReference)null );
 		DxfEvalGraph.GraphNodeId[] selectionSet2_;
