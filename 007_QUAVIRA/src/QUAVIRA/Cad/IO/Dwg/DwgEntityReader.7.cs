@@ -482,7 +482,7 @@ namespace QUAVIRA.Cad.IO.Dwg
             entity.Fade = bitReader.ReadByte();
             if (context.Version > DxfVersion.Dxf21)
             {
-                entity.ClipMode = (bitReader.ReadBoolean() ? ClipMode.Inside : ClipMode.Outside);
+                entity.ClipMode = (bitReader.ReadBoolean() ? DxfRasterImage.ClipModes.Inside : DxfRasterImage.ClipModes.Outside);
             }
             if (bitReader.ReadBitShort() == 1)
             {
@@ -522,7 +522,7 @@ namespace QUAVIRA.Cad.IO.Dwg
             entity.Fade = bitReader.ReadByte();
             if (context.Version > DxfVersion.Dxf21)
             {
-                entity.ClipMode = (bitReader.ReadBoolean() ? ClipMode.Inside : ClipMode.Outside);
+                entity.ClipMode = (bitReader.ReadBoolean() ? DxfRasterImage.ClipModes.Inside : DxfRasterImage.ClipModes.Outside);
             }
             if (bitReader.ReadBitShort() == 1)
             {

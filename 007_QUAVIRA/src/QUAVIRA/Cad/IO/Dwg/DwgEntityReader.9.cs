@@ -210,7 +210,7 @@ namespace QUAVIRA.Cad.IO.Dwg {
 				cellStyleBuilder.Style.Id = GeometryReader.ReadBitLong();
 				cellStyleBuilder.Style.CellType = (CellType)GeometryReader.ReadBitLong();
 				cellStyleBuilder.Style.Name = GeometryReader.ReadString();
-				if (cellStyleMap.CellStyles.Contains(cellStyleBuilder.Style.Name)) {
+				if (cellStyleMap.CellStyles.Exists(style => style.Name == cellStyleBuilder.Style.Name)) {
 					for (int j = 0; j < cellStyleMap.CellStyles.Count; j++) {
 						if (cellStyleMap.CellStyles[j].Name == cellStyleBuilder.Style.Name) {
 							cellStyleMap.CellStyles[j] = cellStyleBuilder.Style;

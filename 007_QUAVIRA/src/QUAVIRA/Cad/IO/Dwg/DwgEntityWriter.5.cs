@@ -105,7 +105,7 @@ namespace QUAVIRA.Cad.IO.Dwg {
 			// The clip-inside bit exists only for versions after AC1021; older files have no such
 			// field.
 			if (version > DxfVersion.AC1021)
-				writer.WriteBit(entity.ClipMode == ClipMode.Inside);
+				writer.WriteBit(entity.ClipMode == DxfRasterImage.ClipModes.Inside);
 			// Clip type 1 stores two corner points and type 2 stores a counted polygon. Two or
 			// fewer boundary vertices select type 1, which reads indices 0 and 1, so at least two
 			// vertices must be present.
@@ -144,7 +144,7 @@ namespace QUAVIRA.Cad.IO.Dwg {
 			writer.WriteByte(entity.Contrast);
 			writer.WriteByte(entity.Fade);
 			if (version > DxfVersion.AC1021)
-				writer.WriteBit(entity.ClipMode == ClipMode.Inside);
+				writer.WriteBit(entity.ClipMode == DxfRasterImage.ClipModes.Inside);
 			// Same clip-type rule as for images: more than two boundary vertices give a polygon,
 			// otherwise two corner points are expected.
 			short clipType = 1;
