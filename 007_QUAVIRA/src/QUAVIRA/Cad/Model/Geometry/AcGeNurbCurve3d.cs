@@ -151,7 +151,7 @@ namespace QUAVIRA.Cad.Model.Geometry
 			this.weightsGrowLength = acGeNurbCurve3d.weightsGrowLength;
 		}
 
-		internal override int ClassVersion
+		internal override int ObjectTypeCode
 		{
 			get
 			{
@@ -160,36 +160,36 @@ namespace QUAVIRA.Cad.Model.Geometry
 		}
 
 		/// <summary>
-		/// The field order must match WriteFields exactly. Each array is stored as count, count
+		/// The field order must match WriteProperties exactly. Each array is stored as count, count
 		/// again, grow length, then the elements. Elements are appended, so read into an empty
 		/// instance.
 		/// </summary>
-		internal override void ReadFields(ReadContext reader)
+		internal override void ReadProperties(ReadContext reader)
 		{
-			base.ReadFields(reader);
+			base.ReadProperties(reader);
 			this.evalMode = reader.ReadBool();
-			// Read and discarded to keep the stream aligned. WriteFields always writes false here.
+			// Read and discarded to keep the stream aligned. WriteProperties always writes false here.
 			reader.ReadBool();
-			this.degree = reader.ReadInt();
+			this.degree = reader.ReadInt32();
 			this.knotTolerance = reader.ReadDouble();
-			int num2 = reader.ReadInt();
-			int num3 = reader.ReadInt();
-			this.knotsGrowLength = reader.ReadInt();
+			int num2 = reader.ReadInt32();
+			int num3 = reader.ReadInt32();
+			this.knotsGrowLength = reader.ReadInt32();
 			// Only the first count drives the loop. A count of zero or less reads no elements.
 			for (int i = 0; i < num2; i++)
 			{
 				this.knots.Add(reader.ReadDouble());
 			}
-			int num4 = reader.ReadInt();
-			int num5 = reader.ReadInt();
-			this.weightsGrowLength = reader.ReadInt();
+			int num4 = reader.ReadInt32();
+			int num5 = reader.ReadInt32();
+			this.weightsGrowLength = reader.ReadInt32();
 			for (int j = 0; j < num4; j++)
 			{
 				this.weights.Add(reader.ReadDouble());
 			}
-			int num6 = reader.ReadInt();
-			int num7 = reader.ReadInt();
-			this.controlPointsGrowLength = reader.ReadInt();
+			int num6 = reader.ReadInt32();
+			int num7 = reader.ReadInt32();
+			this.controlPointsGrowLength = reader.ReadInt32();
 			for (int k = 0; k < num6; k++)
 			{
 				this.controlPoints.Add(reader.ReadPoint3D());
@@ -199,30 +199,30 @@ namespace QUAVIRA.Cad.Model.Geometry
 		/// <summary>
 		/// For example, two knots are written as 2, 2, grow length, then two doubles.
 		/// </summary>
-		internal override void WriteFields(WriteContext writer)
+		internal override void WriteProperties(WriteContext writer)
 		{
-			base.WriteFields(writer);
+			base.WriteProperties(writer);
 			writer.WriteBool(this.evalMode);
 			writer.WriteBool(false);
-			writer.WriteInt(this.degree);
+			writer.WriteInt32(this.degree);
 			writer.WriteDouble(this.knotTolerance);
-			writer.WriteInt(this.knots.Count);
-			writer.WriteInt(this.knots.Count);
-			writer.WriteInt(this.knotsGrowLength);
+			writer.WriteInt32(this.knots.Count);
+			writer.WriteInt32(this.knots.Count);
+			writer.WriteInt32(this.knotsGrowLength);
 			for (int i = 0; i < this.knots.Count; i++)
 			{
 				writer.WriteDouble(this.knots[i]);
 			}
-			writer.WriteInt(this.weights.Count);
-			writer.WriteInt(this.weights.Count);
-			writer.WriteInt(this.weightsGrowLength);
+			writer.WriteInt32(this.weights.Count);
+			writer.WriteInt32(this.weights.Count);
+			writer.WriteInt32(this.weightsGrowLength);
 			for (int j = 0; j < this.weights.Count; j++)
 			{
 				writer.WriteDouble(this.weights[j]);
 			}
-			writer.WriteInt(this.controlPoints.Count);
-			writer.WriteInt(this.controlPoints.Count);
-			writer.WriteInt(this.controlPointsGrowLength);
+			writer.WriteInt32(this.controlPoints.Count);
+			writer.WriteInt32(this.controlPoints.Count);
+			writer.WriteInt32(this.controlPointsGrowLength);
 			for (int k = 0; k < this.controlPoints.Count; k++)
 			{
 				writer.WritePoint3D(this.controlPoints[k]);
