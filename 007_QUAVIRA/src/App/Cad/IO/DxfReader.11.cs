@@ -768,7 +768,7 @@ namespace QUAVIRA.Cad.IO
                     // Unknown codes go to the table's common reader. Its return value decides
                     // whether the caller skips the group, so that reader must advance itself
                     // whenever it returns true.
-                    return table.ReadRecord(this, builder);
+                    return table.TryReadCommonGroup(this, builder);
             }
             AdvanceToken();
             return true;
@@ -839,7 +839,7 @@ namespace QUAVIRA.Cad.IO
         {
             if (tagReader.GroupCode != 340)
             {
-                return table.ReadRecord(this, builder);
+                return table.TryReadCommonGroup(this, builder);
             }
             // Only the raw handle is stored here. The style object is resolved later through the
             // builder.

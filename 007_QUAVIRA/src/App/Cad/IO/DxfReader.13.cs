@@ -24,7 +24,7 @@ namespace QUAVIRA.Cad.IO {
             // HandleCommonSubentities returning true means it already moved past its tags, so
             // NextGroup runs only when it returns false.
             while (tagReader.GroupCode != 0 && tagReader.GroupCode != 100) {
-                if (!actionElement.HandleCommonSubentities(this, contextBuilder)) {
+                if (!actionElement.TryReadCommonGroup(this, contextBuilder)) {
                     AdvanceToken();
                 }
             }
@@ -62,7 +62,7 @@ namespace QUAVIRA.Cad.IO {
                     default:
                         // `continue` skips the loop's NextGroup because the handler has already
                         // moved forward.
-                        if (parameter.HandleCommonSubentities(this, contextBuilder)) {
+                        if (parameter.TryReadCommonGroup(this, contextBuilder)) {
                             continue;
                         }
                         break;
@@ -78,7 +78,7 @@ namespace QUAVIRA.Cad.IO {
             actionElement.ActionConnection = ReadConnectionPoint(94, 303);
             AdvanceToken();
             while (tagReader.GroupCode != 0 && tagReader.GroupCode != 100) {
-                if (!actionElement.HandleCommonSubentities(this, contextBuilder)) {
+                if (!actionElement.TryReadCommonGroup(this, contextBuilder)) {
                     AdvanceToken();
                 }
             }
@@ -208,7 +208,7 @@ namespace QUAVIRA.Cad.IO {
                         actionElement.AngleOffset = (double)tagReader.Value;
                         break;
                     default:
-                        if (actionElement.HandleCommonSubentities(this, contextBuilder)) {
+                        if (actionElement.TryReadCommonGroup(this, contextBuilder)) {
                             continue;
                         }
                         break;
@@ -254,7 +254,7 @@ namespace QUAVIRA.Cad.IO {
                         parameter.Angle = ReadParameterValueSet(97, 145, 176, 410);
                         break;
                     default:
-                        if (parameter.HandleCommonSubentities(this, contextBuilder)) {
+                        if (parameter.TryReadCommonGroup(this, contextBuilder)) {
                             continue;
                         }
                         break;
@@ -282,7 +282,7 @@ namespace QUAVIRA.Cad.IO {
                         parameter.ChainActions = (byte)tagReader.Value != 0;
                         break;
                     default:
-                        if (parameter.HandleCommonSubentities(this, contextBuilder)) {
+                        if (parameter.TryReadCommonGroup(this, contextBuilder)) {
                             continue;
                         }
                         break;
@@ -305,7 +305,7 @@ namespace QUAVIRA.Cad.IO {
             ReadAngleOffsetAction(ref angleOffsetAction);
             AdvanceToken();
             while (tagReader.GroupCode != 0 && tagReader.GroupCode != 100) {
-                if (!actionElement.HandleCommonSubentities(this, contextBuilder)) {
+                if (!actionElement.TryReadCommonGroup(this, contextBuilder)) {
                     AdvanceToken();
                 }
             }
@@ -328,7 +328,7 @@ namespace QUAVIRA.Cad.IO {
                         parameter.Description = (string)tagReader.Value;
                         break;
                     default:
-                        if (parameter.HandleCommonSubentities(this, contextBuilder)) {
+                        if (parameter.TryReadCommonGroup(this, contextBuilder)) {
                             continue;
                         }
                         break;
@@ -425,7 +425,7 @@ namespace QUAVIRA.Cad.IO {
                         actionElement.UnknownFlag = (byte)tagReader.Value != 0;
                         break;
                     default:
-                        if (actionElement.HandleCommonSubentities(this, contextBuilder)) {
+                        if (actionElement.TryReadCommonGroup(this, contextBuilder)) {
                             continue;
                         }
                         break;
@@ -454,7 +454,7 @@ namespace QUAVIRA.Cad.IO {
                         parameter.Distance = ReadParameterValueSet(96, 141, 175, 307);
                         break;
                     default:
-                        if (parameter.HandleCommonSubentities(this, contextBuilder)) {
+                        if (parameter.TryReadCommonGroup(this, contextBuilder)) {
                             continue;
                         }
                         break;
@@ -504,7 +504,7 @@ namespace QUAVIRA.Cad.IO {
                         parameter.Connection.ConnectionPointId = new DxfEvalGraph.GraphNodeId((int)tagReader.Value);
                         break;
                     default:
-                        if (parameter.HandleCommonSubentities(this, contextBuilder)) {
+                        if (parameter.TryReadCommonGroup(this, contextBuilder)) {
                             continue;
                         }
                         break;
@@ -520,7 +520,7 @@ namespace QUAVIRA.Cad.IO {
             actionElement.ActionConnections = ReadConnectionPoints(actionElement.ActionConnections.Length, 92, 301);
             AdvanceToken();
             while (tagReader.GroupCode != 0 && tagReader.GroupCode != 100) {
-                if (!actionElement.HandleCommonSubentities(this, contextBuilder)) {
+                if (!actionElement.TryReadCommonGroup(this, contextBuilder)) {
                     AdvanceToken();
                 }
             }
@@ -550,7 +550,7 @@ namespace QUAVIRA.Cad.IO {
                         blockElement.VersionMinor = (int)tagReader.Value;
                         break;
                     default:
-                        if (blockElement.HandleCommonSubentities(this, contextBuilder)) {
+                        if (blockElement.TryReadCommonGroup(this, contextBuilder)) {
                             continue;
                         }
                         break;
@@ -573,7 +573,7 @@ namespace QUAVIRA.Cad.IO {
                         parameter.BasePoint2 = ReadPoint3D();
                         break;
                     default:
-                        if (parameter.HandleCommonSubentities(this, contextBuilder)) {
+                        if (parameter.TryReadCommonGroup(this, contextBuilder)) {
                             continue;
                         }
                         break;
@@ -621,7 +621,7 @@ namespace QUAVIRA.Cad.IO {
                         element.ValueType = (Int16)tagReader.Value;
                         break;
                     default:
-                        if (element.HandleCommonSubentities(this, contextBuilder)) {
+                        if (element.TryReadCommonGroup(this, contextBuilder)) {
                             continue;
                         }
                         break;
@@ -645,7 +645,7 @@ namespace QUAVIRA.Cad.IO {
                         actionElement.ColumnOffset = (double)tagReader.Value;
                         break;
                     default:
-                        if (actionElement.HandleCommonSubentities(this, contextBuilder)) {
+                        if (actionElement.TryReadCommonGroup(this, contextBuilder)) {
                             continue;
                         }
                         break;
@@ -673,7 +673,7 @@ namespace QUAVIRA.Cad.IO {
             }
             AdvanceToken();
             while (tagReader.GroupCode != 0 && tagReader.GroupCode != 100) {
-                if (!parameter.HandleCommonSubentities(this, contextBuilder)) {
+                if (!parameter.TryReadCommonGroup(this, contextBuilder)) {
                     AdvanceToken();
                 }
             }
@@ -701,7 +701,7 @@ namespace QUAVIRA.Cad.IO {
                         actionElement.Offset = ReadPoint3D();
                         break;
                     default:
-                        if (actionElement.HandleCommonSubentities(this, contextBuilder)) {
+                        if (actionElement.TryReadCommonGroup(this, contextBuilder)) {
                             continue;
                         }
                         break;
@@ -788,7 +788,7 @@ namespace QUAVIRA.Cad.IO {
                         actionElement.Position = ReadPoint3D();
                         break;
                     default:
-                        if (actionElement.HandleCommonSubentities(this, contextBuilder)) {
+                        if (actionElement.TryReadCommonGroup(this, contextBuilder)) {
                             continue;
                         }
                         break;
@@ -872,7 +872,7 @@ namespace QUAVIRA.Cad.IO {
                         parameter.BasePoint = (DxfBlockTwoPointsParameter.PointType)(Int16)tagReader.Value;
                         break;
                     default:
-                        if (parameter.HandleCommonSubentities(this, contextBuilder)) {
+                        if (parameter.TryReadCommonGroup(this, contextBuilder)) {
                             continue;
                         }
                         break;
@@ -905,7 +905,7 @@ namespace QUAVIRA.Cad.IO {
                         parameter.SecondProperty = ReadParameterPropertyInfo(171, 92, 302);
                         break;
                     default:
-                        if (parameter.HandleCommonSubentities(this, contextBuilder)) {
+                        if (parameter.TryReadCommonGroup(this, contextBuilder)) {
                             continue;
                         }
                         break;
@@ -1010,7 +1010,7 @@ namespace QUAVIRA.Cad.IO {
         {
             DxfEvalGraphExpression node = (DxfEvalGraphExpression)((ObjectBuilder)contextBuilder).AsObject;
             if (readStatistics) {
-                node.ReadStatistics(this, contextBuilder);
+                node.AllocateExtensionData(this, contextBuilder);
             }
             ExpectString(StringLookup.GetString(92658));
             AdvanceToken();
@@ -1035,7 +1035,7 @@ namespace QUAVIRA.Cad.IO {
                         break;
                     }
                     default:
-                        if (node.HandleCommonSubentities(this, contextBuilder)) {
+                        if (node.TryReadCommonGroup(this, contextBuilder)) {
                             continue;
                         }
                         break;

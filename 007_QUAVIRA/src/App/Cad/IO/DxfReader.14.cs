@@ -570,7 +570,7 @@ namespace QUAVIRA.Cad.IO
             // A true return means the grip consumed the tag and moved the reader on, so nothing is
             // advanced here. A false return means the tag is unknown and is skipped, which keeps
             // the loop from spinning on the same tag.
-            if (!visibilityGrip.HandleCommonSubentities(this, builder))
+            if (!visibilityGrip.TryReadCommonGroup(this, builder))
             {
                AdvanceToken();
             }
@@ -585,7 +585,7 @@ namespace QUAVIRA.Cad.IO
          AdvanceToken();
          while (tagReader.GroupCode != 0 && tagReader.GroupCode != 100)
          {
-            if (!rotationGrip.HandleCommonSubentities(this, builder))
+            if (!rotationGrip.TryReadCommonGroup(this, builder))
             {
                AdvanceToken();
             }
@@ -600,7 +600,7 @@ namespace QUAVIRA.Cad.IO
          AdvanceToken();
          while (tagReader.GroupCode != 0 && tagReader.GroupCode != 100)
          {
-            if (!polarGrip.HandleCommonSubentities(this, builder))
+            if (!polarGrip.TryReadCommonGroup(this, builder))
             {
                AdvanceToken();
             }
@@ -615,7 +615,7 @@ namespace QUAVIRA.Cad.IO
          // whatever tag ReadGrip left current.
          while (tagReader.GroupCode != 0 && tagReader.GroupCode != 100)
          {
-            if (!grip.HandleCommonSubentities(this, builder))
+            if (!grip.TryReadCommonGroup(this, builder))
             {
                AdvanceToken();
             }
@@ -630,7 +630,7 @@ namespace QUAVIRA.Cad.IO
          AdvanceToken();
          while (tagReader.GroupCode != 0 && tagReader.GroupCode != 100)
          {
-            if (!lookupGrip.HandleCommonSubentities(this, builder))
+            if (!lookupGrip.TryReadCommonGroup(this, builder))
             {
                AdvanceToken();
             }
@@ -666,7 +666,7 @@ namespace QUAVIRA.Cad.IO
                   // ReadDxf returning true skips the shared AdvanceToken below, so the object must
                   // already have moved the tag reader past what it consumed. Otherwise the loop
                   // would step over a tag it never looked at.
-                  if (linearGrip.HandleCommonSubentities(this, builder))
+                  if (linearGrip.TryReadCommonGroup(this, builder))
                   {
                      continue;
                   }
@@ -711,7 +711,7 @@ namespace QUAVIRA.Cad.IO
                   break;
 
                default:
-                  if (flipGrip.HandleCommonSubentities(this, builder))
+                  if (flipGrip.TryReadCommonGroup(this, builder))
                   {
                      continue;
                   }
@@ -725,7 +725,7 @@ namespace QUAVIRA.Cad.IO
       private void ReadBlockPurgePreventer(ObjectBuilder builder)
       {
          DxfBlockPurgePreventer purgePreventer = (DxfBlockPurgePreventer)builder.AsObject;
-         purgePreventer.BeginReadDxf(this, builder);
+         purgePreventer.AllocateExtensionData(this, builder);
          ExpectString(StringLookup.GetString(92538));
          AdvanceToken();
          // Cleared before the tags are read. The loop itself never assigns it, so any value
@@ -739,7 +739,7 @@ namespace QUAVIRA.Cad.IO
             {
                purgePreventer.Version = (short)tagReader.Value;
             }
-            else if (purgePreventer.HandleCommonSubentities(this, builder))
+            else if (purgePreventer.TryReadCommonGroup(this, builder))
             {
                continue;
             }
@@ -754,7 +754,7 @@ namespace QUAVIRA.Cad.IO
       private void ReadBlockRepresentationData(DynamicBlockBuilder builder)
       {
          DxfBlockRepresentationData representationData = (DxfBlockRepresentationData)((ObjectBuilder)builder).AsObject;
-         representationData.BeginReadDxf(this, builder);
+         representationData.AllocateExtensionData(this, builder);
          ExpectString(StringLookup.GetString(92507));
          AdvanceToken();
          while (tagReader.GroupCode != 0 && tagReader.GroupCode != 100)
@@ -772,7 +772,7 @@ namespace QUAVIRA.Cad.IO
                   break;
 
                default:
-                  if (representationData.HandleCommonSubentities(this, builder))
+                  if (representationData.TryReadCommonGroup(this, builder))
                   {
                      continue;
                   }
@@ -806,7 +806,7 @@ namespace QUAVIRA.Cad.IO
                   break;
 
                default:
-                  if (alignmentGrip.HandleCommonSubentities(this, builder))
+                  if (alignmentGrip.TryReadCommonGroup(this, builder))
                   {
                      continue;
                   }
@@ -825,7 +825,7 @@ namespace QUAVIRA.Cad.IO
          AdvanceToken();
          while (tagReader.GroupCode != 0 && tagReader.GroupCode != 100)
          {
-            if (!xyGrip.HandleCommonSubentities(this, builder))
+            if (!xyGrip.TryReadCommonGroup(this, builder))
             {
                AdvanceToken();
             }
@@ -844,7 +844,7 @@ namespace QUAVIRA.Cad.IO
          AdvanceToken();
          while (tagReader.GroupCode != 0 && tagReader.GroupCode != 100)
          {
-            if (!exprGrip.HandleCommonSubentities(this, builder))
+            if (!exprGrip.TryReadCommonGroup(this, builder))
             {
                AdvanceToken();
             }

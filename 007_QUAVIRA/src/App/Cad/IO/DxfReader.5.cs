@@ -262,7 +262,7 @@ namespace QUAVIRA.Cad.IO
 				{
 					// Tags the table does not recognize are skipped one at a time, so the loop
 					// always moves forward.
-					if (!table.TryReadDxfGroup(this, tableBuilder))
+					if (!table.TryReadCommonGroup(this, tableBuilder))
 					{
 						// Ignore.
 						AdvanceToken();

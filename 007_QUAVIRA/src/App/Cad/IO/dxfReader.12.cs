@@ -305,7 +305,7 @@ namespace QUAVIRA.Cad.IO
                default:
                   // When ReadExtendedObject takes a tag it has already advanced, so the loop
                   // continues without advancing again.
-                  if (graph.ReadExtendedObject(this, builder))
+                  if (graph.TryReadCommonGroup(this, builder))
                      continue;
                   break;
             }
@@ -637,7 +637,7 @@ namespace QUAVIRA.Cad.IO
 
          while (tagReader.GroupCode is not 0 and not 100)
          {
-            if (!parameter.ReadExtendedObject(this, builder))
+            if (!parameter.TryReadCommonGroup(this, builder))
                AdvanceToken();
          }
       }
@@ -723,7 +723,7 @@ namespace QUAVIRA.Cad.IO
                   break;
 
                default:
-                  if (parameter.ReadExtendedObject(this, builder))
+                  if (parameter.TryReadCommonGroup(this, builder))
                      continue;
                   break;
             }
@@ -835,7 +835,7 @@ namespace QUAVIRA.Cad.IO
                      break;
                   }
                default:
-                  if (parameter.ReadExtendedObject(this, builder))
+                  if (parameter.TryReadCommonGroup(this, builder))
                      continue;
                   break;
             }
@@ -1028,7 +1028,7 @@ namespace QUAVIRA.Cad.IO
                   parameter.UnknownFlag3 = (bool)tagReader.Value;
                   break;
                default:
-                  if (parameter.ReadExtendedObject(this, objectBuilder))
+                  if (parameter.TryReadCommonGroup(this, objectBuilder))
                      continue;
                   break;
             }
@@ -1236,7 +1236,7 @@ namespace QUAVIRA.Cad.IO
                   }
                   break;
                default:
-                  if (stretchAction.ReadExtendedObject(this, builder))
+                  if (stretchAction.TryReadCommonGroup(this, builder))
                      continue;
                   break;
             }
