@@ -88,7 +88,7 @@ namespace QUAVIRA.Cad.IO.Builders
          if (context.Version >= DxfVersion.AutoCad2004 &&
              context.Version <= DxfVersion.AutoCad2010)
          {
-            viewport.lut(context.Model);
+            viewport.ReadMviewExtendedData(context.Model);
          }
          if (this.frozenLayerHandles != null)
          {
