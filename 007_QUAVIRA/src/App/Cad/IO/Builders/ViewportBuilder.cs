@@ -88,7 +88,7 @@ namespace QUAVIRA.Cad.IO.Builders
          if (context.Version >= DxfVersion.AutoCad2004 &&
              context.Version <= DxfVersion.AutoCad2010)
          {
-            viewport.lut(context.Model);
+            viewport.ReadMviewExtendedData(context.Model);
          }
          if (this.frozenLayerHandles != null)
          {
@@ -118,7 +118,7 @@ namespace QUAVIRA.Cad.IO.Builders
          }
          if (this.headerHandle != 0UL)
          {
-            viewport.acbu = context.GetHandledObject<DxfViewportEntityHeader>(this.headerHandle);
+            viewport.ViewportEntityHeader = context.GetHandledObject<DxfViewportEntityHeader>(this.headerHandle);
          }
       }
    }

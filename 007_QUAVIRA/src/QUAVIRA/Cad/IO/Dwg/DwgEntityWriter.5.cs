@@ -105,7 +105,7 @@ namespace QUAVIRA.Cad.IO.Dwg {
 			// The clip-inside bit exists only for versions after AC1021; older files have no such
 			// field.
 			if (version > DxfVersion.AC1021)
-				writer.WriteBit(entity.ClipMode == ClipMode.Inside);
+				writer.WriteBit(entity.ClipMode == DxfRasterImage.ClipModes.Inside);
 			// Clip type 1 stores two corner points and type 2 stores a counted polygon. Two or
 			// fewer boundary vertices select type 1, which reads indices 0 and 1, so at least two
 			// vertices must be present.
@@ -144,7 +144,7 @@ namespace QUAVIRA.Cad.IO.Dwg {
 			writer.WriteByte(entity.Contrast);
 			writer.WriteByte(entity.Fade);
 			if (version > DxfVersion.AC1021)
-				writer.WriteBit(entity.ClipMode == ClipMode.Inside);
+				writer.WriteBit(entity.ClipMode == DxfRasterImage.ClipModes.Inside);
 			// Same clip-type rule as for images: more than two boundary vertices give a polygon,
 			// otherwise two corner points are expected.
 			short clipType = 1;
@@ -391,8 +391,8 @@ namespace QUAVIRA.Cad.IO.Dwg {
 					writer.WriteBitLong((int)entity.BreakData.OptionFlags);
 					writer.WriteBitLong((int)entity.BreakData.FlowDirection);
 					writer.WriteBitDouble(entity.BreakData.BreakSpacing);
-					writer.WriteBitLong(entity.BreakData.MinimumRowHeight);
-					writer.WriteBitLong(entity.BreakData.MinimumColumnWidth);
+					writer.WriteBitLong(entity.BreakData.FlowItemCount);
+					writer.WriteBitLong(entity.BreakData.RowItemCountPerBreakBlock);
 					writer.WriteBitLong(entity.BreakData.BreakHeights.Count);
 					foreach (DxfTableBreakHeight breakHeight in entity.BreakData.BreakHeights) {
 						writer.WriteBitPoint3D(breakHeight.Position);
@@ -407,7 +407,7 @@ namespace QUAVIRA.Cad.IO.Dwg {
 					writer.WriteBitLong(breakRange.EndRowIndex);
 				}
 			} else {
-				TableEntity briefTable = entity.DeprecatedBriefData;
+				TableEntity briefTable = entity.TableData;
 				writer.WriteBitShort((short)briefTable.Flags);
 				writer.WriteHardPointerReference(briefTable.TableStyle);
 				writer.WriteBitVector3D(briefTable.HorizontalDirection);
@@ -500,13 +500,13 @@ namespace QUAVIRA.Cad.IO.Dwg {
 		}
 
 		private void WriteCellLayout(CellExtensionData briefTableData) {
-			writer.WriteBitVector3D(briefTableData.DataLocation);
-			writer.WriteBitVector3D(briefTableData.DataLocationPtr);
-			writer.WriteBitDouble(briefTableData.OverrideFlags);
-			writer.WriteBitDouble(briefTableData.AutoFitFlags);
-			writer.WriteBitDouble(briefTableData.MinWidth);
-			writer.WriteBitDouble(briefTableData.MinHeight);
-			writer.WriteBitLong(briefTableData.CellOverrideValue);
+			writer.WriteBitVector3D(briefTableData.Position);
+			writer.WriteBitVector3D(briefTableData.Direction);
+			writer.WriteBitDouble(briefTableData.LowerBound);
+			writer.WriteBitDouble(briefTableData.UpperBound);
+			writer.WriteBitDouble(briefTableData.Softness);
+			writer.WriteBitDouble(briefTableData.Opacity);
+			writer.WriteBitLong(briefTableData.Mode);
 		}
 
 		private void WriteTableCellContent(DxfTableCellContent content) {

@@ -14,7 +14,7 @@ namespace QUAVIRA.Cad.Model.Entities
 		private double topHeight;
 		private double bottomHeight;
 		private short indicatorTransparency = 70;
-		private Color indicatorColor = Color.CreateFromColorIndex((short)9);
+		private Color indicatorColor = QUAVIRA.Cad.Model.Color.CreateFromColorIndex((short)9);
 		private System.Collections.Generic.List<Point3D> vertices = new System.Collections.Generic.List<Point3D>();
 		private System.Collections.Generic.List<Point3D> backLineVertices = new System.Collections.Generic.List<Point3D>();
 		private DxfObjectReference sectionSettingsReference = DxfObjectReference.Null;
@@ -112,7 +112,7 @@ namespace QUAVIRA.Cad.Model.Entities
 			visitor.Visit(this);
 		}
 
-		protected internal override void ExecuteDeepHelper(System.Action action,
+		protected internal override void ExecuteDeepHelper(System.Action<IGraphNode> action,
 			ExecutionContext context)
 		{
 			base.ExecuteDeepHelper(action, context);
@@ -286,12 +286,12 @@ namespace QUAVIRA.Cad.Model.Entities
 
 					break;
 				case 62:
-					IndicatorColor = Color.CreateFromColorIndex((short)a.CurrentToken.Value);
+					IndicatorColor = QUAVIRA.Cad.Model.Color.CreateFromColorIndex((short)a.CurrentToken.Value);
 
 					break;
 				case 420:
 					int rgb = (int)a.CurrentToken.Value;
-					IndicatorColor = Color.CreateFromRgb(rgb);
+					IndicatorColor = QUAVIRA.Cad.Model.Color.CreateFromRgb(rgb);
 
 					break;
 				case 11:
@@ -399,22 +399,22 @@ namespace QUAVIRA.Cad.Model.Entities
 		{
 			base.ReadDwg(a, b);
 			QUAVIRA.Cad.IO.Dwg.DwgBitReader reader = a.CurrentStream;
-			this.SectionState = (SectionState)reader.ReadInt32();
-			this.SectionFlags = (SectionFlags)reader.ReadInt32();
+			this.SectionState = (SectionState)reader.ReadBitLong();
+			this.SectionFlags = (SectionFlags)reader.ReadBitLong();
 			this.Name = reader.ReadString();
 			this.VerticalDirection = reader.ReadVector3D();
 			TopHeight = reader.ReadDouble();
 			BottomHeight = reader.ReadDouble();
 			IndicatorTransparency = reader.ReadBitShort();
 			IndicatorColor = reader.ReadColor();
-			int num_vertices = reader.ReadInt32();
+			int num_vertices = reader.ReadBitLong();
 			// A count of zero or below reads no points.
 			for (int i = 0; i < num_vertices; i++)
 			{
 				Vertices.Add(reader.ReadPoint3D());
 			}
 
-			int num_back_line_vertices = reader.ReadInt32();
+			int num_back_line_vertices = reader.ReadBitLong();
 			for (int i = 0; i < num_back_line_vertices; i++)
 			{
 				this.BackLineVertices.Add(reader.ReadPoint3D());

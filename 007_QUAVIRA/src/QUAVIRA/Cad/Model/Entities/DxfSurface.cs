@@ -169,7 +169,7 @@ public class DxfSurface : DxfModelerGeometry
 			writer.CountUnsupportedObject(EntityType);
 			return;
 		}
-		writer.WriteEntityHeader(this);
+		writer.WriteEntityCommon(this);
 		writer.WriteModelerGeometry(this);
 		writer.WriteValue(100, StringLookup.GetString(47723));
 		writer.WriteValue(71, (short)isolineCountU);
@@ -1400,7 +1400,7 @@ public class DxfSurface : DxfModelerGeometry
 				builder.currentSubEntity.AppendBinaryData((byte[])reader.CurrentToken.Value);
 				break;
 			default:
-				if (!loftOptions.TryReadDxfValue(reader, builder))
+				if (!loftOptions.ReadDxfGroup(reader, builder))
 				{
 					return ReadCommonGroup(reader, builder);
 				}

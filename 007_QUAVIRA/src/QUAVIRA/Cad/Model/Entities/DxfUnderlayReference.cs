@@ -441,7 +441,7 @@ public abstract class DxfUnderlayReference : DxfEntity
         int num = acdsRecordStream.ReadBitLong();
         for (int i = 0; i < num; i++)
         {
-            clipPolygon.Add(acdsRecordStream.ReadPoint2D());
+            clipPolygon.Add(acdsRecordStream.ReadRawPoint2D());
         }
     }
 
