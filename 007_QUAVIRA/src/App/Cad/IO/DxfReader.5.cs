@@ -588,17 +588,17 @@ namespace QUAVIRA.Cad.IO
 							// three.
 							if ((overrideFlags & CellOverrideFlags.ValueDataType) != 0)
 							{
-								table.TitleCellOverrides.ValueFormat = DxfValueFormat.CreateFormat(dataType, unitType, format);
+								table.TitleCellOverrides.ValueFormat = DxfValueFormat.Create(dataType.GetValueOrDefault(), unitType.GetValueOrDefault(), format);
 								overrideFlags &= ~CellOverrideFlags.ValueDataType;
 							}
 							else if ((overrideFlags & CellOverrideFlags.ValueUnitType) != 0)
 							{
-								table.TitleCellOverrides.ValueFormat = DxfValueFormat.CreateFormat(dataType, unitType, format);
+								table.TitleCellOverrides.ValueFormat = DxfValueFormat.Create(dataType.GetValueOrDefault(), unitType.GetValueOrDefault(), format);
 								overrideFlags &= ~CellOverrideFlags.ValueUnitType;
 							}
 							else if ((overrideFlags & CellOverrideFlags.ValueFormatString) != 0)
 							{
-								table.TitleCellOverrides.ValueFormat = DxfValueFormat.CreateFormat(dataType, unitType, format);
+								table.TitleCellOverrides.ValueFormat = DxfValueFormat.Create(dataType.GetValueOrDefault(), unitType.GetValueOrDefault(), format);
 								overrideFlags &= ~CellOverrideFlags.ValueFormatString;
 							}
 						}
@@ -739,7 +739,7 @@ namespace QUAVIRA.Cad.IO
 			if (value.Value == null && longString != null)
 				value.WriteValue(longString.ToString());
 
-			value.Format = DxfValueFormat.CreateFormat(dataType, unitType, format);
+			value.Format = DxfValueFormat.Create(dataType.GetValueOrDefault(), unitType.GetValueOrDefault(), format);
 			if (longText != null)
 				value.SetText(longText.ToString());
 

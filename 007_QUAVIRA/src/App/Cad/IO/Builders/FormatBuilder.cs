@@ -58,7 +58,7 @@ namespace QUAVIRA.Cad.IO.Builders
          // own is ignored.
          if (this.valueDataType.HasValue)
          {
-            this.valueObject.Format = DxfValueFormat.czt(this.valueDataType, this.valueUnitType, this.valueFormattingString);
+            this.valueObject.ValueFormat = DxfValueFormat.Create(this.valueDataType.Value, this.valueUnitType.GetValueOrDefault(), this.valueFormattingString);
          }
       }
    }
