@@ -57,6 +57,28 @@ namespace QUAVIRA.Cad.Model.Objects
 		{
 		}
 
+		/// <summary>
+		/// Reads the groups a DXF object record starts with, standing on its name (group 0): its
+		/// handle, owner, extension dictionary, reactors and extended data, up to its first
+		/// subclass marker. An object with a handle is then registered with the reader, so that
+		/// references to it resolve.
+		/// </summary>
+		internal void AllocateExtensionData( QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.HandledObjectBuilder builder )
+		{
+			reader.AdvanceToken();
+			while ( reader.CurrentToken.GroupCode != 0 && reader.CurrentToken.GroupCode != 100 )
+			{
+				if ( !TryReadCommonGroup( reader, builder ) )
+				{
+					reader.AdvanceToken();
+				}
+			}
+			if ( Handle != 0 )
+			{
+				reader.RegisterBuilder( builder );
+			}
+		}
+
 		protected DxfObject()
 		{
 		}
