@@ -863,7 +863,7 @@ this.AdvanceToken();
 		dxfObject.AllocateExtensionData( this, builder );
 		while ( tagReader.GroupCode != 0 )
 		{
-			if ( !readGroup() && !dxfObject.ReadRecord( this, builder ) )
+			if ( !readGroup() && !dxfObject.TryReadCommonGroup( this, builder ) )
 			{
 				AdvanceToken();
 			}
