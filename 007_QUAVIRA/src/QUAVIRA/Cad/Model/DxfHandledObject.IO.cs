@@ -160,5 +160,25 @@ namespace QUAVIRA.Cad.Model
 		{
 		}
 
+		/// <summary>
+		/// Writes the extended data at the end of the object's DXF record: per application its
+		/// name (group 1001) and its values.
+		/// </summary>
+		internal void WriteExtensionData( DxfWriter writer )
+		{
+			if ( !HasExtendedData )
+			{
+				return;
+			}
+			foreach ( DxfExtendedData extendedData in ExtendedDataCollection )
+			{
+				writer.WriteValue( 1001, extendedData.AppId.Name );
+				foreach ( IExtendedDataValue value in extendedData.Values )
+				{
+					value.Accept( writer.Options );
+				}
+			}
+		}
+
 	}
 }

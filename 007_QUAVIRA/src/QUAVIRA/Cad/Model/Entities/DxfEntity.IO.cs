@@ -24,6 +24,16 @@ namespace QUAVIRA.Cad.Model.Entities
 		}
 
 		/// <summary>
+		/// Reads a DXF group of the entity's own, one the DXF reader's common entity groups don't
+		/// cover, and moves past it; false, without moving, for a group the entity doesn't take.
+		/// An entity takes none unless a derived class does.
+		/// </summary>
+		internal virtual bool TryReadDxfGroup( DxfReader reader, EntityBuilder builder )
+		{
+			return false;
+		}
+
+		/// <summary>
 		/// Writes the extended data: per application its name (group 1001) and its values.
 		/// </summary>
 		internal void WriteExtendedData( DxfWriter writer )
