@@ -543,7 +543,7 @@ namespace QUAVIRA.Cad.IO
             // The builder is registered before reading so that the handles it collects are
             // resolved after the whole document has been read.
             documentBuilder.EntityBuilders.Add(builder);
-            table.BeginDxfRead(this, builder);
+            table.AllocateExtensionData(this, builder);
             while (tagReader.GroupCode != 0)
             {
                 // Each section of this object must start with a subclass marker (group 100). Any
@@ -768,7 +768,7 @@ namespace QUAVIRA.Cad.IO
                     // Unknown codes go to the table's common reader. Its return value decides
                     // whether the caller skips the group, so that reader must advance itself
                     // whenever it returns true.
-                    return table.TryReadDxfGroup(this, builder);
+                    return table.TryReadCommonGroup(this, builder);
             }
             AdvanceToken();
             return true;
@@ -781,7 +781,7 @@ namespace QUAVIRA.Cad.IO
         {
             TableContentBuilder builder = new TableContentBuilder(table);
             documentBuilder.EntityBuilders.Add(builder);
-            table.BeginDxfRead(this, builder);
+            table.AllocateExtensionData(this, builder);
             while (tagReader.GroupCode != 0)
             {
                 if (tagReader.GroupCode != 100)
@@ -839,7 +839,7 @@ namespace QUAVIRA.Cad.IO
         {
             if (tagReader.GroupCode != 340)
             {
-                return table.TryReadDxfGroup(this, builder);
+                return table.TryReadCommonGroup(this, builder);
             }
             // Only the raw handle is stored here. The style object is resolved later through the
             // builder.

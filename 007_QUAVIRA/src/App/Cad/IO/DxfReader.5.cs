@@ -231,7 +231,7 @@ namespace QUAVIRA.Cad.IO
 		{
 			TableLinks tableBuilder = new TableLinks(table);
 			documentBuilder.EntityBuilders.Add(tableBuilder);
-			TableEntityBuilder rowsBuilder = new TableEntityBuilder(table.TableContent);
+			TableEntityBuilder rowsBuilder = new TableEntityBuilder(table.TableData);
 			tableBuilder.Records.Add(rowsBuilder);
 
 			AdvanceToken();
@@ -262,7 +262,7 @@ namespace QUAVIRA.Cad.IO
 				{
 					// Tags the table does not recognize are skipped one at a time, so the loop
 					// always moves forward.
-					if (!table.TryReadGroup(this, tableBuilder))
+					if (!table.ReadCommonGroup(this, tableBuilder))
 					{
 						// Ignore.
 						AdvanceToken();

@@ -635,7 +635,7 @@ namespace QUAVIRA.Cad.IO
 
       private void WriteTable(DxfTable table)
       {
-         TableEntity tableEntityData = table.TableEntityData;
+         TableEntity tableEntityData = table.TableData;
          // A table the target cannot hold is skipped silently and is not counted as unsupported,
          // unlike the other entities here.
          if (!DxfTable.CanWriteToTarget(model))
