@@ -270,11 +270,11 @@ namespace QUAVIRA.Cad.IO
                     // An owner block with no layout sends the viewport to the model layout.
                     if (ownerLayout == null)
                     {
-                        Model.ModelLayout.Viewports.AddInternal(viewport);
+                        Model.ModelLayout.Viewports.Add(viewport);
                     }
                     else
                     {
-                        ownerLayout.Viewports.AddInternal(viewport);
+                        ownerLayout.Viewports.Add(viewport);
                     }
                 }
             }

@@ -795,32 +795,32 @@ namespace QUAVIRA.Cad.IO
                     break;
                 case 274:
                     PrepareTableStyleOverride(tableStyleBuilder, recordTypesToTest);
-                    tableStyleBuilder.CellStyle.BorderTop.SetLineweight((short)tagReader.Value);
+                    tableStyleBuilder.CellStyle.BorderTop.SetLineWeight((short)tagReader.Value);
                     recordTypesToTest.Add(tagReader.GroupCode);
                     break;
                 case 275:
                     PrepareTableStyleOverride(tableStyleBuilder, recordTypesToTest);
-                    tableStyleBuilder.CellStyle.BorderInsideHorizontal.SetLineweight((short)tagReader.Value);
+                    tableStyleBuilder.CellStyle.BorderInsideHorizontal.SetLineWeight((short)tagReader.Value);
                     recordTypesToTest.Add(tagReader.GroupCode);
                     break;
                 case 276:
                     PrepareTableStyleOverride(tableStyleBuilder, recordTypesToTest);
-                    tableStyleBuilder.CellStyle.BorderBottom.SetLineweight((short)tagReader.Value);
+                    tableStyleBuilder.CellStyle.BorderBottom.SetLineWeight((short)tagReader.Value);
                     recordTypesToTest.Add(tagReader.GroupCode);
                     break;
                 case 277:
                     PrepareTableStyleOverride(tableStyleBuilder, recordTypesToTest);
-                    tableStyleBuilder.CellStyle.BorderLeft.SetLineweight((short)tagReader.Value);
+                    tableStyleBuilder.CellStyle.BorderLeft.SetLineWeight((short)tagReader.Value);
                     recordTypesToTest.Add(tagReader.GroupCode);
                     break;
                 case 278:
                     PrepareTableStyleOverride(tableStyleBuilder, recordTypesToTest);
-                    tableStyleBuilder.CellStyle.BorderInsideVertical.SetLineweight((short)tagReader.Value);
+                    tableStyleBuilder.CellStyle.BorderInsideVertical.SetLineWeight((short)tagReader.Value);
                     recordTypesToTest.Add(tagReader.GroupCode);
                     break;
                 case 279:
                     PrepareTableStyleOverride(tableStyleBuilder, recordTypesToTest);
-                    tableStyleBuilder.CellStyle.BorderRight.SetLineweight((short)tagReader.Value);
+                    tableStyleBuilder.CellStyle.BorderRight.SetLineWeight((short)tagReader.Value);
                     recordTypesToTest.Add(tagReader.GroupCode);
                     break;
                 case 284:
@@ -1032,13 +1032,13 @@ namespace QUAVIRA.Cad.IO
                     cell.Style.StyleType = (CellStyleType)(int)tagReader.Value;
                     break;
                 case 170:
-                    cell.Style.Alignment = (short)tagReader.Value;
+                    cell.Style.SetAlignment((CellAlignment)(short)tagReader.Value);
                     break;
                 case 91:
                     cell.Style.OverrideFlags = (TableCellStylePropertyFlags)(int)tagReader.Value;
                     break;
                 case 92:
-                    cell.Style.FieldFlags = (TableCellStylePropertyFlags)(int)tagReader.Value;
+                    cell.Style.MergeFlags = (TableCellStylePropertyFlags)(int)tagReader.Value;
                     break;
                 case 62:
                     cell.Style.SetColor(DxfIndexedColorSet.GetColor((short)tagReader.Value));
@@ -1061,7 +1061,7 @@ namespace QUAVIRA.Cad.IO
                     }
                     break;
                 case 171:
-                    cell.Style.BackgroundEnabled = (short)tagReader.Value;
+                    cell.Style.IsBackColorEnabled = ShortToBool((short)tagReader.Value);
                     break;
                 case 301:
                     if ((string)tagReader.Value == "Margins")
@@ -1222,7 +1222,7 @@ namespace QUAVIRA.Cad.IO
                     border.SetColor(DxfIndexedColorSet.GetColor((short)tagReader.Value));
                     break;
                 case 92:
-                    border.SetLineweight((short)(int)tagReader.Value);
+                    border.SetLineWeight((short)(int)tagReader.Value);
                     break;
                 case 340:
                     ulong handle = (ulong)tagReader.Value;

@@ -629,7 +629,7 @@ namespace QUAVIRA.Cad.IO
                             {
                                 DxfTableColumn column = new DxfTableColumn();
                                 builder.Entries.Add(new ColumnBuilder(column));
-                                table.AddColumn(column);
+                                table.Columns.Add(column);
                             }
                         }
                         break;
@@ -647,7 +647,7 @@ namespace QUAVIRA.Cad.IO
                             }
                             RowBuilder rowBuilder = new RowBuilder(row);
                             builder.Records.Add(rowBuilder);
-                            table.AddRow(row);
+                            table.Rows.Add(row);
                             ReadTableRow(builder, rowBuilder, row);
                         }
                         break;

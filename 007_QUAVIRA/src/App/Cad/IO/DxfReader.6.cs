@@ -754,7 +754,7 @@ namespace QUAVIRA.Cad.IO
             vertex.Bulge = aProperties.Bulge;
             vertex.StartWidth = aProperties.StartWidth;
             vertex.EndWidth = aProperties.EndWidth;
-            vertex.VertexFlags = aProperties.VertexFlags;
+            vertex.Flags = aProperties.VertexFlags;
             vertex.TangentDirection = aProperties.TangentDirection;
             return vertex;
         }

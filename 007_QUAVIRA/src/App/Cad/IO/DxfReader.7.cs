@@ -1388,7 +1388,7 @@ namespace QUAVIRA.Cad.IO
             case 290:
                 bool modeValue = (bool)tagReader.Value;
                 // True maps to Inside and false to Outside.
-                image.ClipMode = modeValue ? ClipMode.Inside : ClipMode.Outside;
+                image.ClipMode = modeValue ? DxfRasterImage.ClipModes.Inside : DxfRasterImage.ClipModes.Outside;
                 break;
 
             // clip vertices

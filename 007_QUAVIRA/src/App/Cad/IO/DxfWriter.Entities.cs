@@ -828,14 +828,14 @@ namespace QUAVIRA.Cad.IO
                            // Packs the date as eight 16-bit fields in the order year, month, day
                            // of week, day, hour, minute, second and millisecond.
                            byte[] systemTime = new byte[16];
-                           DxfValue.PutInt16(systemTime, 0, date.Year);
-                           DxfValue.PutInt16(systemTime, 2, date.Month);
-                           DxfValue.PutInt16(systemTime, 4, (int)date.DayOfWeek);
-                           DxfValue.PutInt16(systemTime, 6, date.Day);
-                           DxfValue.PutInt16(systemTime, 8, date.Hour);
-                           DxfValue.PutInt16(systemTime, 10, date.Minute);
-                           DxfValue.PutInt16(systemTime, 12, date.Second);
-                           DxfValue.PutInt16(systemTime, 14, date.Millisecond);
+                           DxfValue.WriteInt16LittleEndian(systemTime, 0, date.Year);
+                           DxfValue.WriteInt16LittleEndian(systemTime, 2, date.Month);
+                           DxfValue.WriteInt16LittleEndian(systemTime, 4, (int)date.DayOfWeek);
+                           DxfValue.WriteInt16LittleEndian(systemTime, 6, date.Day);
+                           DxfValue.WriteInt16LittleEndian(systemTime, 8, date.Hour);
+                           DxfValue.WriteInt16LittleEndian(systemTime, 10, date.Minute);
+                           DxfValue.WriteInt16LittleEndian(systemTime, 12, date.Second);
+                           DxfValue.WriteInt16LittleEndian(systemTime, 14, date.Millisecond);
                            WriteValue(310, systemTime);
                         }
                         else

@@ -601,10 +601,10 @@ namespace QUAVIRA.Cad.IO
          foreach (KeyValuePair<string, DxfValue> entry in field.Values)
          {
             WriteValue(6, entry.Key);
-            entry.Value.Write(this);
+            entry.Value.WriteDxfValue(this);
          }
          WriteValue(7, field.Key);
-         field.Value.Write(this);
+         field.Value.WriteDxfValue(this);
          WriteGroupText(301, 9, field.ValueString);
          // Code 98 holds the length of the value string, counted in characters.
          WriteValue(98, field.ValueString.Length);
