@@ -27,7 +27,7 @@ namespace QUAVIRA.Cad.IO.Builders
          // Zero means no line type was stored, so the border keeps its current line type.
          if (this.lineTypeHandle != 0UL)
          {
-            this.border.gem(context.GetHandledObject<DxfLineType>(this.lineTypeHandle));
+            this.border.SetLineType(context.GetHandledObject<DxfLineType>(this.lineTypeHandle));
          }
       }
    }

@@ -112,12 +112,12 @@ namespace QUAVIRA.Cad.IO.Builders
       /// </summary>
       private static StyleSetter[] valueSetters = new StyleSetter[]
       {
-         (tableCellStyle, value) => tableCellStyle.ggu(value),
-         (tableCellStyle, value) => tableCellStyle.ggt(value),
-         (tableCellStyle, value) => tableCellStyle.ggv(value),
-         (tableCellStyle, value) => tableCellStyle.ggw(value),
-         (tableCellStyle, value) => tableCellStyle.ggx(value),
-         (tableCellStyle, value) => tableCellStyle.ggy(value)
+         (tableCellStyle, value) => tableCellStyle.SetVerticalMargin(value),
+         (tableCellStyle, value) => tableCellStyle.SetHorizontalMargin(value),
+         (tableCellStyle, value) => tableCellStyle.SetBottomMargin(value),
+         (tableCellStyle, value) => tableCellStyle.SetRightMargin(value),
+         (tableCellStyle, value) => tableCellStyle.SetHorizontalSpacing(value),
+         (tableCellStyle, value) => tableCellStyle.SetVerticalSpacing(value)
       };
 
       private delegate void StyleSetter(DxfTableCellStyle tableCellStyle, double value);

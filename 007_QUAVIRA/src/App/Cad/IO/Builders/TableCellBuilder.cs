@@ -44,7 +44,7 @@ namespace QUAVIRA.Cad.IO.Builders
       {
          if (this.contentHandle != 0UL)
          {
-            this.cell.abzm = context.FindObjectByHandle(this.contentHandle);
+            this.cell.GeometryObject = context.FindObjectByHandle(this.contentHandle);
          }
          // Style id 0 means no cell style, and without a table style there is nothing to look the
          // id up in.

@@ -86,7 +86,7 @@ namespace QUAVIRA.Cad.IO.Builders
       /// </summary>
       public void AddRowHeight(double height)
       {
-         this.table.Rows[this.rowIndex].acay = height;
+         this.table.Rows[this.rowIndex].Height = height;
          this.rowIndex++;
       }
 
@@ -95,7 +95,7 @@ namespace QUAVIRA.Cad.IO.Builders
       /// </summary>
       public void AddColumnWidth(double width)
       {
-         this.table.Columns[this.columnIndex].acax = width;
+         this.table.Columns[this.columnIndex].Width = width;
          this.columnIndex++;
       }
 
@@ -151,7 +151,7 @@ namespace QUAVIRA.Cad.IO.Builders
          this.columnIndex = this.cellIndex % this.table.ColumnCount;
          // Reuses these indexes, so after cells are read the row and column counters for heights
          // and widths point at the last cell.
-         this.currentCell = this.table.Rows[this.rowIndex].acaz[this.columnIndex];
+         this.currentCell = this.table.Rows[this.rowIndex].Cells[this.columnIndex];
          this.currentCell.Source = kind;
          this.currentCellBuilder = new CellDetailBuilder(this.currentCell);
          this.items.Add(this.currentCellBuilder);

@@ -118,7 +118,7 @@ namespace QUAVIRA.Cad.IO.Builders
          }
          if (this.headerHandle != 0UL)
          {
-            viewport.acbu = context.GetHandledObject<DxfViewportEntityHeader>(this.headerHandle);
+            viewport.ViewportEntityHeader = context.GetHandledObject<DxfViewportEntityHeader>(this.headerHandle);
          }
       }
    }
