@@ -681,7 +681,7 @@ namespace QUAVIRA.Cad.IO
 			int vertexCount = streamReader.ReadCount();
 			var polyLine = new DxfLwPolyline();
 			for (var i = 0; i < vertexCount; ++i) {
-				polyLine.Vertices.Add(TransformPoint(pointReader()));
+				polyLine.Vertices.Add(new DxfLwPolyline.Vertex(TransformPoint(pointReader())));
 			}
 			AddEntity(polyLine);
 		}
@@ -690,7 +690,7 @@ namespace QUAVIRA.Cad.IO
 			int vertexCount = streamReader.ReadTextInt();
 			var polyLine = new DxfLwPolyline();
 			for (var i = 0; i < vertexCount; ++i) {
-				polyLine.Vertices.Add(streamReader.ReadTextPoint());
+				polyLine.Vertices.Add(new DxfLwPolyline.Vertex(streamReader.ReadTextPoint()));
 			}
 			AddEntity(polyLine);
 		}

@@ -412,7 +412,7 @@ namespace QUAVIRA.Cad.IO
                 switch (tagReader.GroupCode)
                 {
                     case 170:
-                        cell_content.Format.FormatFlags = (short)tagReader.Value;
+                        cell_content.Format.Flags = (short)tagReader.Value;
                         break;
                     case 300:
                         if ((string)tagReader.Value == StringLookup.GetString(94928))
