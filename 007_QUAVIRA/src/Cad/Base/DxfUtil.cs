@@ -250,6 +250,16 @@ namespace QUAVIRA.Cad.Base
 			return Transformation4D.GetScaleTransform( from1, from2, fromCenter, to1, to2, toCenter, out scale );
 		}
 
+		/// <summary>
+		/// As <see cref="GetScaleTransform(Point3D, Point3D, Point3D, Point3D, Point3D, Point3D)"/>
+		/// in the XY plane, as a WPF transform.
+		/// </summary>
+		public static System.Windows.Media.MatrixTransform GetScaleWMMatrixTransform( Point2D from1, Point2D from2, Point2D fromCenter, Point2D to1, Point2D to2, Point2D toCenter )
+		{
+			Matrix4D m = GetScaleTransform( (Point3D)from1, (Point3D)from2, (Point3D)fromCenter, (Point3D)to1, (Point3D)to2, (Point3D)toCenter );
+			return new System.Windows.Media.MatrixTransform( m.M00, m.M10, m.M01, m.M11, m.M03, m.M13 );
+		}
+
 		private static bool IsClosed<T>( IList<T> points )
 		{
 			return points is Polyline<T> polyline && polyline.Closed;
