@@ -3,6 +3,7 @@ using LorlevoPreviewField;
 using System;
 using System.IO;
 using System.Drawing;
+using Color = System.Drawing.Color;
 using System.Drawing.Imaging;
 using QUAVIRA.Cad.IO;
 using QUAVIRA.Cad.Model;

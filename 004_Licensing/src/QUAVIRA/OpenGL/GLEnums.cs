@@ -22,7 +22,12 @@ namespace QUAVIRA.OpenGL
         DEPTH_TEST = 0x0B71
     }
 
-    public enum ClearBufferFlags { }
+    [System.Flags]
+    public enum ClearBufferFlags
+    {
+        DEPTH_BUFFER_BIT = 0x0100,
+        COLOR_BUFFER_BIT = 0x4000
+    }
 
     public enum ClientArrayType { }
 
@@ -97,7 +102,10 @@ namespace QUAVIRA.OpenGL
         POSITION = 0x1203
     }
 
-    public enum ListMode { }
+    public enum ListMode
+    {
+        COMPILE = 0x1300
+    }
 
     public enum LogicalOperation { }
 
@@ -119,7 +127,13 @@ namespace QUAVIRA.OpenGL
 
     public enum MeshMode2 { }
 
-    public enum Mode { }
+    public enum Mode
+    {
+        POINTS = 0x0000,
+        LINE_LOOP = 0x0002,
+        LINE_STRIP = 0x0003,
+        TRIANGLES = 0x0004
+    }
 
     public enum PixelCopyType { }
 
