@@ -87,7 +87,7 @@ namespace QUAVIRA.Cad.IO
                 default:
                     // Unknown codes are offered to the object's own reader. A false result makes
                     // the caller advance one record, so the tag is skipped.
-                    return dictionary.ReadRecord(this, dictionaryBuilder);
+                    return dictionary.TryReadCommonGroup(this, dictionaryBuilder);
             }
             AdvanceToken();
             // Returns true to tell the caller the reader has already advanced, so it must not
@@ -148,7 +148,7 @@ namespace QUAVIRA.Cad.IO
             }
             else
             {
-                return dictionary.ReadRecord(this, dictionaryBuilder);
+                return dictionary.TryReadCommonGroup(this, dictionaryBuilder);
             }
             AdvanceToken();
             return true;
@@ -198,7 +198,7 @@ namespace QUAVIRA.Cad.IO
                     // Code 280 is read past without being stored.
                     break;
                 default:
-                    return dictionary.ReadRecord(this, dictionaryBuilder);
+                    return dictionary.TryReadCommonGroup(this, dictionaryBuilder);
             }
             AdvanceToken();
             return true;
@@ -316,7 +316,7 @@ namespace QUAVIRA.Cad.IO
                     // These codes are read past without being stored.
                     break;
                 default:
-                    return field.ReadRecord(this, fieldBuilder);
+                    return field.TryReadCommonGroup(this, fieldBuilder);
             }
             AdvanceToken();
             return true;
@@ -460,7 +460,7 @@ namespace QUAVIRA.Cad.IO
                     mlineElementNames.Add(new Pair<DxfMLineStyle.Element, string>(lastElement, lineTypeName));
                     break;
                 default:
-                    return mlineStyle.ReadRecord(this, dictionaryBuilder);
+                    return mlineStyle.TryReadCommonGroup(this, dictionaryBuilder);
             }
             AdvanceToken();
             return true;
@@ -682,7 +682,7 @@ namespace QUAVIRA.Cad.IO
                     }
                     break;
                 default:
-                    return plotSettings.ReadRecord(this, dictionaryBuilder);
+                    return plotSettings.TryReadCommonGroup(this, dictionaryBuilder);
             }
             AdvanceToken();
             return true;
@@ -884,7 +884,7 @@ namespace QUAVIRA.Cad.IO
                     recordTypesToTest.Add(tagReader.GroupCode);
                     break;
                 default:
-                    return tableStyle.ReadRecord(this, tableStyleBuilder);
+                    return tableStyle.TryReadCommonGroup(this, tableStyleBuilder);
             }
             AdvanceToken();
             return true;
@@ -955,7 +955,7 @@ namespace QUAVIRA.Cad.IO
                     // reader on the first tag that is not code 1.
                     return true;
                 default:
-                    return cellStyleMapBuilder.HandledObject.ReadRecord(this, cellStyleMapBuilder);
+                    return cellStyleMapBuilder.HandledObject.TryReadCommonGroup(this, cellStyleMapBuilder);
             }
             AdvanceToken();
             return true;

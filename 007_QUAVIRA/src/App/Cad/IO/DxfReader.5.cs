@@ -655,11 +655,11 @@ namespace QUAVIRA.Cad.IO
 						// the text is appended and the value is rewritten with the whole string so
 						// far.
 						if (longString == null)
-							value.WriteValue((string)tagReader.Value);
+							value.SetValue((string)tagReader.Value);
 						else
 						{
 							longString.Append((string)tagReader.Value);
-							value.WriteValue(longString.ToString());
+							value.SetValue(longString.ToString());
 						}
 						break;
 					case 2:
@@ -676,17 +676,17 @@ namespace QUAVIRA.Cad.IO
 							// ReadPoint3D reads ahead into the 21 and 31 tags. The LoadCurrentCode
 							// below then skips whatever tag it stopped on.
 							Point3D point = ReadPoint3D();
-							value.WriteValue(point);
+							value.SetValue(point);
 						}
 						break;
 					case 90:
 						dataType = (ValueDataType)(int)tagReader.Value;
 						break;
 					case 91:
-						value.WriteValue((int)tagReader.Value);
+						value.SetValue((int)tagReader.Value);
 						break;
 					case 93:
-						value.ValueFlags = (int)tagReader.Value;
+						value.Flags = (int)tagReader.Value;
 						break;
 					case 94:
 						unitType = (ValueUnitType)(int)tagReader.Value;
@@ -703,17 +703,17 @@ namespace QUAVIRA.Cad.IO
 						longText.Append((string)tagReader.Value);
 						break;
 					case 140:
-						value.WriteValue((double)tagReader.Value);
+						value.SetValue((double)tagReader.Value);
 						break;
 					case 310:
 						{
 							byte[] bytes = (byte[])tagReader.Value;
 							// If the date cannot be read from the bytes, the tag is dropped and
 							// the value stays as it was.
-							DateTime? date = DxfValue.ReadDate(model.Header.AcadVersion, bytes);
+							DateTime? date = DxfValue.DecodeDate(model.Header.AcadVersion, bytes);
 							if (date.HasValue)
 							{
-								value.WriteValue(date.Value);
+								value.SetValue(date.Value);
 							}
 						}
 						break;
@@ -737,11 +737,11 @@ namespace QUAVIRA.Cad.IO
 			// A long string that was started by code 2 but never followed by code 1 still becomes
 			// the value.
 			if (value.Value == null && longString != null)
-				value.WriteValue(longString.ToString());
+				value.SetValue(longString.ToString());
 
 			value.Format = DxfValueFormat.Create(dataType.GetValueOrDefault(), unitType.GetValueOrDefault(), format);
 			if (longText != null)
-				value.SetText(longText.ToString());
+				value.SetCachedString(longText.ToString());
 
 			// A string-typed value with no text gets an empty string rather than null.
 			if (dataType.GetValueOrDefault() == ValueDataType.String && value.Value == null)
