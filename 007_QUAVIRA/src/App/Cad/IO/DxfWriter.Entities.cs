@@ -635,7 +635,7 @@ namespace QUAVIRA.Cad.IO
 
       private void WriteTable(DxfTable table)
       {
-         TableEntity tableEntityData = table.TableEntityData;
+         TableEntity tableEntityData = table.TableData;
          // A table the target cannot hold is skipped silently and is not counted as unsupported,
          // unlike the other entities here.
          if (!DxfTable.CanWriteToTarget(model))
@@ -828,14 +828,14 @@ namespace QUAVIRA.Cad.IO
                            // Packs the date as eight 16-bit fields in the order year, month, day
                            // of week, day, hour, minute, second and millisecond.
                            byte[] systemTime = new byte[16];
-                           DxfValue.PutInt16(systemTime, 0, date.Year);
-                           DxfValue.PutInt16(systemTime, 2, date.Month);
-                           DxfValue.PutInt16(systemTime, 4, (int)date.DayOfWeek);
-                           DxfValue.PutInt16(systemTime, 6, date.Day);
-                           DxfValue.PutInt16(systemTime, 8, date.Hour);
-                           DxfValue.PutInt16(systemTime, 10, date.Minute);
-                           DxfValue.PutInt16(systemTime, 12, date.Second);
-                           DxfValue.PutInt16(systemTime, 14, date.Millisecond);
+                           DxfValue.WriteInt16LittleEndian(systemTime, 0, date.Year);
+                           DxfValue.WriteInt16LittleEndian(systemTime, 2, date.Month);
+                           DxfValue.WriteInt16LittleEndian(systemTime, 4, (int)date.DayOfWeek);
+                           DxfValue.WriteInt16LittleEndian(systemTime, 6, date.Day);
+                           DxfValue.WriteInt16LittleEndian(systemTime, 8, date.Hour);
+                           DxfValue.WriteInt16LittleEndian(systemTime, 10, date.Minute);
+                           DxfValue.WriteInt16LittleEndian(systemTime, 12, date.Second);
+                           DxfValue.WriteInt16LittleEndian(systemTime, 14, date.Millisecond);
                            WriteValue(310, systemTime);
                         }
                         else
@@ -873,7 +873,7 @@ namespace QUAVIRA.Cad.IO
             // null value never reaches this line.
             WriteValue(94, value != null ? (int)value.Format.UnitType : 0);
 
-            WriteValue(300, value != null ? value.Format.Format : String.Empty);
+            WriteValue(300, value != null ? value.Format.FormatString : String.Empty);
 
             if (isNonDefaultCellFormat)
                WriteUnsplitGroupText(302, 303, valueString, true);

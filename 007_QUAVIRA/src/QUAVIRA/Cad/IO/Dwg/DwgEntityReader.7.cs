@@ -58,17 +58,17 @@ namespace QUAVIRA.Cad.IO.Dwg
 
                 if ((options & 0x100) != 0)
                 {
-                    entity.TitleCellOverrides.BackgroundFillNone = GeometryReader.ReadBoolean();
+                    entity.TitleCellOverrides.HasBackgroundFill = GeometryReader.ReadBoolean();
                 }
 
                 if ((options & 0x200) != 0)
                 {
-                    entity.HeaderCellOverrides.BackgroundFillNone = GeometryReader.ReadBoolean();
+                    entity.HeaderCellOverrides.HasBackgroundFill = GeometryReader.ReadBoolean();
                 }
 
                 if ((options & 0x400) != 0)
                 {
-                    entity.DataCellOverrides.BackgroundFillNone = GeometryReader.ReadBoolean();
+                    entity.DataCellOverrides.HasBackgroundFill = GeometryReader.ReadBoolean();
                 }
 
                 if ((options & 0x800) != 0)
@@ -482,7 +482,7 @@ namespace QUAVIRA.Cad.IO.Dwg
             entity.Fade = bitReader.ReadByte();
             if (context.Version > DxfVersion.Dxf21)
             {
-                entity.ClipMode = (bitReader.ReadBoolean() ? ClipMode.Inside : ClipMode.Outside);
+                entity.ClipMode = (bitReader.ReadBoolean() ? DxfRasterImage.ClipModes.Inside : DxfRasterImage.ClipModes.Outside);
             }
             if (bitReader.ReadBitShort() == 1)
             {
@@ -522,7 +522,7 @@ namespace QUAVIRA.Cad.IO.Dwg
             entity.Fade = bitReader.ReadByte();
             if (context.Version > DxfVersion.Dxf21)
             {
-                entity.ClipMode = (bitReader.ReadBoolean() ? ClipMode.Inside : ClipMode.Outside);
+                entity.ClipMode = (bitReader.ReadBoolean() ? DxfRasterImage.ClipModes.Inside : DxfRasterImage.ClipModes.Outside);
             }
             if (bitReader.ReadBitShort() == 1)
             {

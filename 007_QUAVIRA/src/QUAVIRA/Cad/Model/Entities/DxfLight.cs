@@ -334,7 +334,7 @@ namespace QUAVIRA.Cad.Model.Entities
         /// LIGHT is only offered to models whose header version is AC1021 or later. Older models
         /// don't get this entity.
         /// </summary>
-        internal override bool IsAvailableFor(DxfModel dxfModel) => dxfModel.Header.AcadVersion >= DxfVersion.AC1021;
+        internal override bool IsAvailableFor(DxfModel dxfModel) => dxfModel.Header.AcadVersion >= DxfVersion.Dxf21;
 
         /// <summary>
         /// Reuses the model's class entry for this DXF name when one exists. Otherwise it registers

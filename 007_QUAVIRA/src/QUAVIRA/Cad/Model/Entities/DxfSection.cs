@@ -399,22 +399,22 @@ namespace QUAVIRA.Cad.Model.Entities
 		{
 			base.ReadDwg(a, b);
 			QUAVIRA.Cad.IO.Dwg.DwgBitReader reader = a.CurrentStream;
-			this.SectionState = (SectionState)reader.ReadInt32();
-			this.SectionFlags = (SectionFlags)reader.ReadInt32();
+			this.SectionState = (SectionState)reader.ReadBitLong();
+			this.SectionFlags = (SectionFlags)reader.ReadBitLong();
 			this.Name = reader.ReadString();
 			this.VerticalDirection = reader.ReadVector3D();
 			TopHeight = reader.ReadDouble();
 			BottomHeight = reader.ReadDouble();
 			IndicatorTransparency = reader.ReadBitShort();
 			IndicatorColor = reader.ReadColor();
-			int num_vertices = reader.ReadInt32();
+			int num_vertices = reader.ReadBitLong();
 			// A count of zero or below reads no points.
 			for (int i = 0; i < num_vertices; i++)
 			{
 				Vertices.Add(reader.ReadPoint3D());
 			}
 
-			int num_back_line_vertices = reader.ReadInt32();
+			int num_back_line_vertices = reader.ReadBitLong();
 			for (int i = 0; i < num_back_line_vertices; i++)
 			{
 				this.BackLineVertices.Add(reader.ReadPoint3D());
