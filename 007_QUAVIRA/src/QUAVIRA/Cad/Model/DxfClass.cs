@@ -54,6 +54,15 @@ namespace QUAVIRA.Cad.Model
 		public int MaintenanceVersion { get; set; }
 
 		/// <summary>
+		/// The first class of the list, class number 500, from which the numbers of the others
+		/// count; null for an empty list.
+		/// </summary>
+		internal static DxfClass GetModelClass( DxfClassCollection classes )
+		{
+			return classes.Count == 0 ? null : classes[0];
+		}
+
+		/// <summary>
 		/// The proxy flags written for a version: R14 and older know only the operation bits.
 		/// </summary>
 		public ProxyFlags GetEffectiveProxyFlags( DxfVersion version )

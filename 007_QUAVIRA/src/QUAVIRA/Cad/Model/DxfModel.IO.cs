@@ -63,6 +63,15 @@ namespace QUAVIRA.Cad.Model
 		}
 
 		/// <summary>
+		/// Takes an entry of the data storage that a writer made. The DXF writer writes the whole
+		/// data storage from <see cref="GetDocumentData"/> (its ACDSDATA section), which holds the
+		/// streams themselves, so an entry needs nothing more here.
+		/// </summary>
+		internal void AddDataStorageEntry( DxfWriter2 writer )
+		{
+		}
+
+		/// <summary>
 		/// Gives an object about to be written a handle, when it has none.
 		/// </summary>
 		internal void PrepareObject( DxfHandledObject handledObject, ExecutionContext context )

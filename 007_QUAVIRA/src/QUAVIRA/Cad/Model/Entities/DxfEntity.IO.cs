@@ -15,6 +15,18 @@ namespace QUAVIRA.Cad.Model.Entities
 		}
 
 		/// <summary>
+		/// Adds the entity to the entities of the block that owns it, when they lack it.
+		/// </summary>
+		internal override void ApplyOwnership( DxfModel model, DxfReaderBase reader )
+		{
+			Tables.DxfBlock block = OwnerObjectSoftReference as Tables.DxfBlock;
+			if ( block != null && !block.Entities.Contains( this ) )
+			{
+				block.Entities.Add( this );
+			}
+		}
+
+		/// <summary>
 		/// Writes the common entity groups, then the entity's own.
 		/// </summary>
 		internal override void WriteDxf( DxfWriter writer )
