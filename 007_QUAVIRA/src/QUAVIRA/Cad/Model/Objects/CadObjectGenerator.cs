@@ -324,12 +324,12 @@ namespace QUAVIRA.Cad.Model.Objects {
 		) {
 			// The first group is the block marker, written with group code 1. Skipping it keeps
 			// case 1 in ReadGroup from storing the marker text as the plot style name.
-			reader.SkipCodeAndValue();
-			while (!reader.DoneReading()) {
+			reader.AdvanceToken();
+			while (!reader.AtValueOrEnd()) {
 				// ReadGroup always consumes the current group and returns true, so this fallback
 				// skip is not reached.
 				if (!ReadGroup(reader)) {
-					reader.SkipCodeAndValue();
+					reader.AdvanceToken();
 				}
 			}
 		}
@@ -337,8 +337,8 @@ namespace QUAVIRA.Cad.Model.Objects {
 		internal bool IsEndOfSection(
 			DxfReader reader	// The DXF reader.
 		) {
-			GroupValue group = reader.CurrentGroup;
-			return reader.DoneReading() ||
+			GroupValue group = reader.CurrentToken;
+			return reader.AtValueOrEnd() ||
 				group.GroupCode == 3 && (string)group.Value == StringLookup.GetString(23847);
 		}
 
@@ -348,30 +348,30 @@ namespace QUAVIRA.Cad.Model.Objects {
 			bool reset;
 			int groupCode;
 			reset = false;
-			switch (reader.CurrentGroup.GroupCode) {
+			switch (reader.CurrentToken.GroupCode) {
 				// Groups 90 and 91 are cast straight to the enums, so bits with no named member
 				// are kept and written back unchanged.
 				case 90: {
-						sectionTypeFlags = (SectionTypeFlags)(int)reader.CurrentGroup.Value;
+						sectionTypeFlags = (SectionTypeFlags)(int)reader.CurrentToken.Value;
 						break;
 					}
 				case 91: {
-						sectionGeometryFlags = (SectionGeometryFlags)(int)reader.CurrentGroup.Value;
+						sectionGeometryFlags = (SectionGeometryFlags)(int)reader.CurrentToken.Value;
 						break;
 					}
 				case 92: {
-						groupCode = (int)reader.CurrentGroup.Value;
+						groupCode = (int)reader.CurrentToken.Value;
 						// Group 92 packs the four display booleans into bits. See SetDisplayFlags.
 						SetDisplayFlags(groupCode);
 						break;
 					}
 
 				case 63: {
-						color = Color.CreateFromColorIndex((short)reader.CurrentGroup.Value);
+						color = Color.CreateFromColorIndex((short)reader.CurrentToken.Value);
 						break;
 					}
 				case 421: {	// Direct color.
-						int dcolor = (int)reader.CurrentGroup.Value;
+						int dcolor = (int)reader.CurrentToken.Value;
 						// This value, which is 0xFF000000 as a signed int, is ignored, so the
 						// color from group 63 remains. Any other value replaces that color with an
 						// RGB one.
@@ -381,60 +381,60 @@ namespace QUAVIRA.Cad.Model.Objects {
 						break;
 					}
 				case 8: {	// Layer name.
-						layerName = (string)reader.CurrentGroup.Value;
+						layerName = (string)reader.CurrentToken.Value;
 						break;
 					}
 				case 6: {	// Linetype name.
-						lineTypeName = (string)reader.CurrentGroup.Value;
+						lineTypeName = (string)reader.CurrentToken.Value;
 						break;
 					}
 				case 40: {	// Line type scale.
-						lineTypeScale = (double)reader.CurrentGroup.Value;
+						lineTypeScale = (double)reader.CurrentToken.Value;
 						break;
 					}
 				case 1: {	// Plot style name.
-						plotStyleName = (string)reader.CurrentGroup.Value;
+						plotStyleName = (string)reader.CurrentToken.Value;
 						break;
 					}
 				case 370: {	// Line weight.
-						lineWeight = (short)reader.CurrentGroup.Value;
+						lineWeight = (short)reader.CurrentToken.Value;
 						break;
 					}
 				case 70: {	// Face transparency.
-						faceTransparency = (short)reader.CurrentGroup.Value;
+						faceTransparency = (short)reader.CurrentToken.Value;
 						break;
 					}
 				case 71: {	// Edge transparency.
-						edgeTransparency = (short)reader.CurrentGroup.Value;
+						edgeTransparency = (short)reader.CurrentToken.Value;
 						break;
 					}
 				case 72: {	// Hatch pattern type.
 						// The same short to ushort cast as in ReadDwg, so a stored -25536 becomes
 						// pattern type 40000.
-						hatchPatternType = (HatchPatternType)(ushort)(short)reader.CurrentGroup.Value;
+						hatchPatternType = (HatchPatternType)(ushort)(short)reader.CurrentToken.Value;
 						break;
 					}
 				case 2: {	// Hatch pattern name.
-						hatchPatternName = (string)reader.CurrentGroup.Value;
+						hatchPatternName = (string)reader.CurrentToken.Value;
 						break;
 					}
 				case 41: {	// Hatch pattern angle.
-						hatchAngleDegrees = (double)reader.CurrentGroup.Value;
+						hatchAngleDegrees = (double)reader.CurrentToken.Value;
 						break;
 					}
 				case 42: {	// Hatch pattern scale.
-						hatchScale = (double)reader.CurrentGroup.Value;
+						hatchScale = (double)reader.CurrentToken.Value;
 						break;
 					}
 				case 43: {	// Hatch pattern spacing.
-						hatchSpacing = (double)reader.CurrentGroup.Value;
+						hatchSpacing = (double)reader.CurrentToken.Value;
 						break;
 					}
 			}
 			// reset is never set in this method, so every group, handled or not, is consumed
 			// exactly once here.
 			if (!reset) {
-				reader.SkipCodeAndValue();
+				reader.AdvanceToken();
 			}
 			// This always returns true, because unknown group codes are consumed by the skip above
 			// rather than by the caller.
@@ -701,12 +701,12 @@ namespace QUAVIRA.Cad.Model.Objects {
 		) {
 			// The first group is the group 1 marker written by WriteDxf. Skipping it keeps case 1
 			// below from taking the marker text as the destination file name.
-			reader.SkipCodeAndValue();
+			reader.AdvanceToken();
 			// The loop stops on the closing group 3 without consuming it, so that group is still
 			// current when this method returns.
 			while (!IsEndOfSection(reader)) {
 				if (!ReadGroup(reader)) {
-					reader.SkipCodeAndValue();
+					reader.AdvanceToken();
 				}
 			}
 		}
@@ -718,8 +718,8 @@ namespace QUAVIRA.Cad.Model.Objects {
 		internal bool IsEndOfSection(
 			DxfReader reader	// The DXF reader.
 		) {
-			GroupValue group = reader.CurrentGroup;
-			return reader.DoneReading() ||
+			GroupValue group = reader.CurrentToken;
+			return reader.AtValueOrEnd() ||
 				group.GroupCode == 3 && (string)group.Value == StringLookup.GetString(24272);
 		}
 
@@ -728,14 +728,14 @@ namespace QUAVIRA.Cad.Model.Objects {
 		) {
 			bool reset;
 			reset = false;
-			switch (reader.CurrentGroup.GroupCode) {
+			switch (reader.CurrentToken.GroupCode) {
 				case 1: {
-						destinationFileName = (string)reader.CurrentGroup.Value;
+						destinationFileName = (string)reader.CurrentToken.Value;
 						break;
 					}
 
 				case 2: {
-					string key = (string)reader.CurrentGroup.Value;
+					string key = (string)reader.CurrentToken.Value;
 					if (key == StringLookup.GetString(24265)) {
 						SectionGeometrySettings destGeomSettings;
 						destGeomSettings = new SectionGeometrySettings();
@@ -752,11 +752,11 @@ namespace QUAVIRA.Cad.Model.Objects {
 					break;
 				}
 				case 90: {
-						sectionTypeFlags = (SectionTypeFlags)(int)reader.CurrentGroup.Value;
+						sectionTypeFlags = (SectionTypeFlags)(int)reader.CurrentToken.Value;
 						break;
 					}
 				case 91: {
-						sectionGenerationFlags = (SectionGenerationFlags)(int)reader.CurrentGroup.Value;
+						sectionGenerationFlags = (SectionGenerationFlags)(int)reader.CurrentToken.Value;
 						break;
 					}
 				// Counts are not needed on read, because the collection and list grow one entry
@@ -773,16 +773,16 @@ namespace QUAVIRA.Cad.Model.Objects {
 						// The handle is handed to the context together with a callback.
 						// sourceObjects receives the reference only when that callback runs, not
 						// during this call.
-						reader.Context.AddCallbackToResolveHardReference((ulong)reader.CurrentGroup.Value, AddSourceObject);
+						reader.Builder.AddReferenceResolution((ulong)reader.CurrentToken.Value, AddSourceObject);
 						break;
 					}
 				case 331: {	// Reference.
-						reader.Context.AddCallbackToResolveHardReference((ulong)reader.CurrentGroup.Value, SetDestinationBlock);
+						reader.Builder.AddReferenceResolution((ulong)reader.CurrentToken.Value, SetDestinationBlock);
 						break;
 					}
 			}
 			if (!reset) {
-				reader.SkipCodeAndValue();
+				reader.AdvanceToken();
 			}
 			return true;
 		} // ReadGroup(…)
@@ -826,12 +826,12 @@ namespace QUAVIRA.Cad.Model.Objects {
 				// A zero or negative count reads no handles.
 				int count = bitReader.ReadBitLong();
 				for (int i = 0; i < count; i++) {
-					reader.Context.AddCallbackToResolveHardReference(bitReader.ReadHandleReference(true), AddDwgSourceObject);
+					reader.Builder.AddReferenceResolution(bitReader.ReadHandleReference(true), AddDwgSourceObject);
 				}
 			}
 			// The DWG record always holds a destination block handle at this point, so the field
 			// order stays fixed whether or not a block is set.
-			reader.Context.AddCallbackToResolveHardReference(bitReader.ReadHandleReference(true), SetDwgDestinationBlock);
+			reader.Builder.AddReferenceResolution(bitReader.ReadHandleReference(true), SetDwgDestinationBlock);
 			destinationFileName = bitReader.ReadTextString();
 			{
 				// Each nested settings block is read from the same stream straight after the file
@@ -1215,11 +1215,11 @@ namespace QUAVIRA.Cad.Model.Objects.Internal {
 			// Reading stops at the group the reader reports as done, or after a group 95 with
 			// value 0.
 			while (
-				!reader.DoneAfterZero(StringLookup.GetString(24146))
+				!reader.TryMatchString(StringLookup.GetString(24146))
 			) {
 				bool resetCodeAndValue;
 				if (!ReadGroup(reader, out resetCodeAndValue)) {
-					reader.SkipCodeAndValue();
+					reader.AdvanceToken();
 				}
 				// ReadGroup has already skipped the 95 group, so after this break the reader sits
 				// on the group that follows it.
@@ -1234,49 +1234,49 @@ namespace QUAVIRA.Cad.Model.Objects.Internal {
 			out bool done
 		) {
 			done = false;
-			switch (reader.CurrentGroup.GroupCode) {
+			switch (reader.CurrentToken.GroupCode) {
 				case 10: {
-						position.X = (double)reader.CurrentGroup.Value;
+						position.X = (double)reader.CurrentToken.Value;
 						break;
 					}
 				case 20: {
-						position.Y = (double)reader.CurrentGroup.Value;
+						position.Y = (double)reader.CurrentToken.Value;
 						break;
 					}
 				case 30: {
-						position.Z = (double)reader.CurrentGroup.Value;
+						position.Z = (double)reader.CurrentToken.Value;
 						break;
 					}
 				case 11: {
-						direction.X = (double)reader.CurrentGroup.Value;
+						direction.X = (double)reader.CurrentToken.Value;
 						break;
 					}
 				case 21: {
-						direction.Y = (double)reader.CurrentGroup.Value;
+						direction.Y = (double)reader.CurrentToken.Value;
 						break;
 					}
 				case 31: {
-						direction.Z = (double)reader.CurrentGroup.Value;
+						direction.Z = (double)reader.CurrentToken.Value;
 						break;
 					}
 				case 43: {
-						lowerBound = (double)reader.CurrentGroup.Value;
+						lowerBound = (double)reader.CurrentToken.Value;
 						break;
 					}
 				case 44: {
-						upperBound = (double)reader.CurrentGroup.Value;
+						upperBound = (double)reader.CurrentToken.Value;
 						break;
 					}
 				case 45: {
-						softness = (double)reader.CurrentGroup.Value;
+						softness = (double)reader.CurrentToken.Value;
 						break;
 					}
 				case 46: {
-						opacity = (double)reader.CurrentGroup.Value;
+						opacity = (double)reader.CurrentToken.Value;
 						break;
 					}
 				case 95: {
-						int boolValue = (int)reader.CurrentGroup.Value;
+						int boolValue = (int)reader.CurrentToken.Value;
 						// Only a zero value ends the read. A nonzero 95 is consumed and reading
 						// goes on.
 						done = boolValue == 0;
@@ -1285,7 +1285,7 @@ namespace QUAVIRA.Cad.Model.Objects.Internal {
 			}
 			// Every group is consumed here whether or not a case handled it, so the caller's
 			// fallback skip is never used.
-			reader.SkipCodeAndValue();
+			reader.AdvanceToken();
 			return true;
 		} // ReadGroup(…)
 	}

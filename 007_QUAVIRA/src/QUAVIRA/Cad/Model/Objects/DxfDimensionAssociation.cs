@@ -178,13 +178,13 @@ namespace QUAVIRA.Cad.Model.Objects {
 		internal override void ReadDxfData( DxfReader reader, HandledObjectBuilder builder ) {
 			// A group code 0 starts the next object, which ends this object's data. Any pair
 			// before it that is not a subclass marker is rejected.
-			while ( reader.Value.GroupCode != 0 ) {
-				if ( reader.Value.GroupCode == 100 ) {
-					var subclassMarker = (string) reader.Value.Value;
+			while ( reader.CurrentToken.Value.GroupCode != 0 ) {
+				if ( reader.CurrentToken.Value.GroupCode == 100 ) {
+					var subclassMarker = (string) reader.CurrentToken.Value.Value;
 					if ( subclassMarker == "AcDbDimAssoc" ) {
 						ReadAcDbDimAssoc( reader, builder );
 					} else {
-						reader.SkipToNextPair();
+						reader.AdvanceToken();
 					}
 				} else {
 					throw new DxfException( "Missing AcDbDimAssoc subclass marker." );
@@ -197,39 +197,39 @@ namespace QUAVIRA.Cad.Model.Objects {
 		#region Private methods
 
 		private void ReadAcDbDimAssoc( DxfReader reader, HandledObjectBuilder builder ) {
-			reader.AssertSubclassMarker( AcClass );
-			reader.SkipToNextPair();
+			reader.ExpectString( AcClass );
+			reader.AdvanceToken();
 			int curOsnapSubentQt = 0;
 			// Values are read until the reader is back at a subclass marker equal to AcClass, so
 			// anything outside this subclass is left for the caller.
-			while ( !reader.IsSubclassMarker( AcClass ) ) {
+			while ( !reader.TryMatchString( AcClass ) ) {
 				if ( !ReadAcDbDimAssocValue( reader, builder, ref curOsnapSubentQt ) ) {
-					reader.SkipToNextPair();
+					reader.AdvanceToken();
 				}
 			}
 		}
 
 		private bool ReadAcDbDimAssocValue( DxfReader reader, HandledObjectBuilder builder, ref int curOsnapSubentQt ) {
 			bool handled = false;
-			switch ( reader.Value.GroupCode ) {
+			switch ( reader.CurrentToken.Value.GroupCode ) {
 				case 330:
 					// The handle is resolved after loading through a callback, so the target may
 					// be read later than this object.
-					reader.Builder.ResolvePointer( (ulong) reader.Value.Value, SetDimensionReference );
+					reader.Builder.AddReferenceResolution( (ulong) reader.CurrentToken.Value.Value, SetDimensionReference );
 					break;
 				case 90:
 					// The int read for group 90 is narrowed to short before the enum cast, so only
 					// the low 16 bits survive, matching the bit short used in DWG.
-					this.fnc = (AssociativityFlags) (short) (int) reader.Value.Value;
+					this.fnc = (AssociativityFlags) (short) (int) reader.CurrentToken.Value.Value;
 					break;
 				case 70:
-					this.fnd = (short) reader.Value.Value != 0;
+					this.fnd = (short) reader.CurrentToken.Value.Value != 0;
 					break;
 				case 71:
-					this.fne = (RotatedDimensionType) (short) reader.Value.Value;
+					this.fne = (RotatedDimensionType) (short) reader.CurrentToken.Value.Value;
 					break;
 				case 1:
-					bool isDimOsnap = string.Equals( (string) reader.Value.Value, "DIMOSNAP", StringComparison.InvariantCultureIgnoreCase );
+					bool isDimOsnap = string.Equals( (string) reader.CurrentToken.Value.Value, "DIMOSNAP", StringComparison.InvariantCultureIgnoreCase );
 					if ( isDimOsnap ) {
 						// Search through the flags bit vector for the subject of the coming 4 value pairs until
 						// we reach the end of the flags vector.
@@ -245,7 +245,7 @@ namespace QUAVIRA.Cad.Model.Objects {
 						// The index moves past the filled slot here, so the next DIMOSNAP searches
 						// from the slot after it.
 						this.fnf[ curOsnapSubentQt++ ] = osnapPointRef;
-						reader.SkipToNextPair();
+						reader.AdvanceToken();
 						osnapPointRef.ReadEntries( reader, builder );
 						// Osnap doesn't need final skipping to the next pair, because osnapPointRef.ReadEntries(...)
 						// already leaves the reader at the next pair position.
@@ -256,7 +256,7 @@ namespace QUAVIRA.Cad.Model.Objects {
 					return TryReadCommonGroup( reader, builder );
 			}
 			if ( !handled ) {
-				reader.SkipToNextPair();
+				reader.AdvanceToken();
 			}
 			return true;
 		}
@@ -283,7 +283,7 @@ namespace QUAVIRA.Cad.Model.Objects {
 			this.fnc = (AssociativityFlags) (short) flags;
 			this.fnd = reader.CurrentStream.ReadBit();
 			this.fne = (RotatedDimensionType) reader.CurrentStream.ReadRawByte();
-			reader.Context.ResolvePointer( reader.ReadHandleReference(), SetDwgDimensionReference );
+			reader.Context.AddReferenceResolution( reader.ReadHandleReference(), SetDwgDimensionReference );
 			for ( int i = 0; i < 4; i++ ) {
 				// Point references are stored by flag bit rather than packed, so slot i means the
 				// same thing whether the data came from DXF or DWG.

@@ -83,12 +83,12 @@ namespace QUAVIRA.Cad.Model.Objects {
 		internal override void ReadDxfSection( DxfReader reader, HandledObjectBuilder builderResolverAndRegistry ) {
 			// Group code 0 starts the next object and ends this one; anything other than a
 			// subclass marker here is rejected.
-			while ( reader.AcCodeValuePair.Code != 0 ) {
-				if ( reader.AcCodeValuePair.Code == 100 ) {
-					if ( (string)reader.AcCodeValuePair.Value == StringLookup.GetString( 9619 ) ) {
+			while ( reader.CurrentToken.GroupCode != 0 ) {
+				if ( reader.CurrentToken.GroupCode == 100 ) {
+					if ( (string)reader.CurrentToken.Value == StringLookup.GetString( 9619 ) ) {
 						ReadAcDbSectionManager( reader, builderResolverAndRegistry );
 					} else {
-						reader.ReadNextMandatoryAcCodeValuePair();
+						reader.AdvanceToken();
 					}
 				} else {
 					throw new DxfException( StringLookup.GetString( 9600 ) );
@@ -97,27 +97,27 @@ namespace QUAVIRA.Cad.Model.Objects {
 		}
 
 		private void ReadAcDbSectionManager( DxfReader reader, HandledObjectBuilder builderResolverAndRegistry ) {
-			reader.ExpectSubclassMarker( AcClass );
-			reader.ReadNextMandatoryAcCodeValuePair();
+			reader.ExpectString( AcClass );
+			reader.AdvanceToken();
 			// Unhandled codes are skipped one pair at a time until the subclass closes.
-			while ( !reader.IsAcClassClosed( AcClass ) ) {
+			while ( !reader.TryMatchString( AcClass ) ) {
 				if ( !HandleAcDbSectionManagerDxfCode( reader, builderResolverAndRegistry ) ) {
-					reader.ReadNextMandatoryAcCodeValuePair();
+					reader.AdvanceToken();
 				}
 			}
 		}
 
 		private bool HandleAcDbSectionManagerDxfCode( DxfReader reader, HandledObjectBuilder builderResolverAndRegistry ) {
-			switch ( reader.AcCodeValuePair.Code ) {
+			switch ( reader.CurrentToken.GroupCode ) {
 				case 70:
 					// Any non-zero value counts as true; writing always emits 0 or 1.
-					isFullUpdateRequired_ = (short)reader.AcCodeValuePair.Value != 0;
+					isFullUpdateRequired_ = (short)reader.CurrentToken.Value != 0;
 					break;
 				// The handle is resolved later through a callback, so entities join the collection
 				// as references resolve, not as they are read.
 				case 330:
-					reader.DocumentContext.ResolveReference(
-						(ulong)reader.AcCodeValuePair.Value,
+					reader.Builder.AddReferenceResolution(
+						(ulong)reader.CurrentToken.Value,
 						new Action<DxfObjectReference>( OnDxfSectionEntityResolved )
 					);
 					break;
@@ -130,7 +130,7 @@ namespace QUAVIRA.Cad.Model.Objects {
 			}
 			// Handled codes advance the reader here; returning true tells the caller not to
 			// advance again.
-			reader.ReadNextMandatoryAcCodeValuePair();
+			reader.AdvanceToken();
 			return true;
 		}
 
@@ -153,7 +153,7 @@ namespace QUAVIRA.Cad.Model.Objects {
 			isFullUpdateRequired_ = bitReader.ReadBit();
 			int sectionEntityCount = bitReader.ReadBitLong();
 			for ( int i = 0; i < sectionEntityCount; i++ ) {
-				reader.Context.ResolveReference(
+				reader.Context.AddReferenceResolution(
 					bitReader.ReadHandleReference( true ),
 					new Action<DxfObjectReference>( OnDwgSectionEntityResolved )
 				);
