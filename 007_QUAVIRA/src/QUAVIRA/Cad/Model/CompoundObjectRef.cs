@@ -121,7 +121,7 @@ namespace QUAVIRA.Cad.Model
 					}
 					else
 					{
-						reader.ReadHandleWithAction(delegate (DxfObjectReference objectReference)
+						reader.ReadObjectReference(delegate (DxfObjectReference objectReference)
 						{
 							item.Owner = objectReference.Value;
 						});

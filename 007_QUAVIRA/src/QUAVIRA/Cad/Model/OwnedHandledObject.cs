@@ -70,13 +70,13 @@ namespace QUAVIRA.Cad.Model
 				Handle = reader.ReadHandleReference();
 				// The reference is assigned through a callback, so ownerReference may only be set
 				// once the reader resolves it.
-				reader.ReadHandleWithAction(
+				reader.ReadObjectReference(
 				    (reference) => ownerReference = reference);
 				return;
 			}
 			if ((ownerFlags & OwnerFlags.Owned) != 0)
 			{
-				reader.ReadHandleWithAction(
+				reader.ReadObjectReference(
 				(reference) => ownerReference = reference);
 			}
 		}
@@ -172,11 +172,11 @@ namespace QUAVIRA.Cad.Model
 			switch (kind)
 			{
 				case 0:
-					reader.ReadHandleWithAction(
+					reader.ReadObjectReference(
 						(reference) => ownerReference = reference);
 					return;
 				case 1:
-					reader.ReadHandleWithAction(
+					reader.ReadObjectReference(
 						(reference) => ownerReference = reference);
 					string handleText = stream.ReadString();
 					Handle = DxfHandledObject.Parse(handleText);

@@ -405,7 +405,7 @@ namespace QUAVIRA.Cad.Model.Entities
 			this.VerticalDirection = reader.ReadVector3D();
 			TopHeight = reader.ReadDouble();
 			BottomHeight = reader.ReadDouble();
-			IndicatorTransparency = reader.ReadShort();
+			IndicatorTransparency = reader.ReadInt16();
 			IndicatorColor = reader.ReadColor();
 			int num_vertices = reader.ReadInt32();
 			// A count of zero or below reads no points.
@@ -422,7 +422,7 @@ namespace QUAVIRA.Cad.Model.Entities
 
 			// Every field is read in exactly the order WriteDwg writes it. Changing either side
 			// alone shifts all later fields.
-			a.Builder.AddReferenceResolution(reader.ReadHandle(true), OnDwgSectionSettingsResolved);
+			a.Context.AddReferenceResolution(reader.ReadHandle(true), OnDwgSectionSettingsResolved);
 		}
 
 		private void OnDwgSectionSettingsResolved(DxfObjectReference a)
@@ -458,7 +458,7 @@ namespace QUAVIRA.Cad.Model.Entities
 			// The handle is written even when there are no settings, so the DWG record layout
 			// never changes.
 			writer.WriteHandleReference(SectionSettings);
-			a.QueueObject(SectionSettings);
+			a.EnqueueObject(SectionSettings);
 		}
 	}
 }

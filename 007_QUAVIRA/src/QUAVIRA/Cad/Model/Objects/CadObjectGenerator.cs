@@ -826,12 +826,12 @@ namespace QUAVIRA.Cad.Model.Objects {
 				// A zero or negative count reads no handles.
 				int count = bitReader.ReadBitLong();
 				for (int i = 0; i < count; i++) {
-					reader.Builder.AddReferenceResolution(bitReader.ReadHandleReference(true), AddDwgSourceObject);
+					reader.Context.AddReferenceResolution(bitReader.ReadHandleReference(true), AddDwgSourceObject);
 				}
 			}
 			// The DWG record always holds a destination block handle at this point, so the field
 			// order stays fixed whether or not a block is set.
-			reader.Builder.AddReferenceResolution(bitReader.ReadHandleReference(true), SetDwgDestinationBlock);
+			reader.Context.AddReferenceResolution(bitReader.ReadHandleReference(true), SetDwgDestinationBlock);
 			destinationFileName = bitReader.ReadTextString();
 			{
 				// Each nested settings block is read from the same stream straight after the file

@@ -178,9 +178,9 @@ namespace QUAVIRA.Cad.Model.Objects {
 		internal override void ReadDxfData( DxfReader reader, HandledObjectBuilder builder ) {
 			// A group code 0 starts the next object, which ends this object's data. Any pair
 			// before it that is not a subclass marker is rejected.
-			while ( reader.CurrentToken.Value.GroupCode != 0 ) {
-				if ( reader.CurrentToken.Value.GroupCode == 100 ) {
-					var subclassMarker = (string) reader.CurrentToken.Value.Value;
+			while ( reader.CurrentToken.GroupCode != 0 ) {
+				if ( reader.CurrentToken.GroupCode == 100 ) {
+					var subclassMarker = (string) reader.CurrentToken.Value;
 					if ( subclassMarker == "AcDbDimAssoc" ) {
 						ReadAcDbDimAssoc( reader, builder );
 					} else {
@@ -211,25 +211,25 @@ namespace QUAVIRA.Cad.Model.Objects {
 
 		private bool ReadAcDbDimAssocValue( DxfReader reader, HandledObjectBuilder builder, ref int curOsnapSubentQt ) {
 			bool handled = false;
-			switch ( reader.CurrentToken.Value.GroupCode ) {
+			switch ( reader.CurrentToken.GroupCode ) {
 				case 330:
 					// The handle is resolved after loading through a callback, so the target may
 					// be read later than this object.
-					reader.Builder.AddReferenceResolution( (ulong) reader.CurrentToken.Value.Value, SetDimensionReference );
+					reader.Builder.AddReferenceResolution( (ulong) reader.CurrentToken.Value, SetDimensionReference );
 					break;
 				case 90:
 					// The int read for group 90 is narrowed to short before the enum cast, so only
 					// the low 16 bits survive, matching the bit short used in DWG.
-					this.fnc = (AssociativityFlags) (short) (int) reader.CurrentToken.Value.Value;
+					this.fnc = (AssociativityFlags) (short) (int) reader.CurrentToken.Value;
 					break;
 				case 70:
-					this.fnd = (short) reader.CurrentToken.Value.Value != 0;
+					this.fnd = (short) reader.CurrentToken.Value != 0;
 					break;
 				case 71:
-					this.fne = (RotatedDimensionType) (short) reader.CurrentToken.Value.Value;
+					this.fne = (RotatedDimensionType) (short) reader.CurrentToken.Value;
 					break;
 				case 1:
-					bool isDimOsnap = string.Equals( (string) reader.CurrentToken.Value.Value, "DIMOSNAP", StringComparison.InvariantCultureIgnoreCase );
+					bool isDimOsnap = string.Equals( (string) reader.CurrentToken.Value, "DIMOSNAP", StringComparison.InvariantCultureIgnoreCase );
 					if ( isDimOsnap ) {
 						// Search through the flags bit vector for the subject of the coming 4 value pairs until
 						// we reach the end of the flags vector.
