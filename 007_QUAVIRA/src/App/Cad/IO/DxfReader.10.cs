@@ -1032,7 +1032,7 @@ namespace QUAVIRA.Cad.IO
                     cell.Style.StyleType = (CellStyleType)(int)tagReader.Value;
                     break;
                 case 170:
-                    cell.Style.SetAlignment((CellAlignment)(short)tagReader.Value);
+                    cell.Style.Flags = (short)tagReader.Value;
                     break;
                 case 91:
                     cell.Style.OverrideFlags = (TableCellStylePropertyFlags)(int)tagReader.Value;
@@ -1061,7 +1061,7 @@ namespace QUAVIRA.Cad.IO
                     }
                     break;
                 case 171:
-                    cell.Style.IsBackColorEnabled = ShortToBool((short)tagReader.Value);
+                    cell.Style.MarginOverrideFlags = (short)tagReader.Value;
                     break;
                 case 301:
                     if ((string)tagReader.Value == "Margins")

@@ -262,7 +262,7 @@ namespace QUAVIRA.Cad.IO
 				{
 					// Tags the table does not recognize are skipped one at a time, so the loop
 					// always moves forward.
-					if (!table.ReadCommonGroup(this, tableBuilder))
+					if (!table.TryReadCommonGroup(this, tableBuilder))
 					{
 						// Ignore.
 						AdvanceToken();
@@ -447,7 +447,7 @@ namespace QUAVIRA.Cad.IO
 						builder.CurrentCellBuilder.Flags = (short)tagReader.Value;
 						break;
 					case 174:
-						builder.CurrentCell.AutoFit = ShortToBool((short)tagReader.Value);
+						builder.CurrentCell.IsEnabled = ShortToBool((short)tagReader.Value);
 						break;
 					case 175:
 						builder.CurrentCell.ColumnSpan = (short)tagReader.Value;
@@ -465,7 +465,7 @@ namespace QUAVIRA.Cad.IO
 						builder.CurrentCellBuilder.State = (short)tagReader.Value;
 						break;
 					case 145:
-						builder.CurrentCell.Rotation = (double)tagReader.Value;
+						builder.CurrentCell.Margin = (double)tagReader.Value;
 						break;
 					case 344:
 						builder.CurrentCellBuilder.ValueHandle = (UInt64)tagReader.Value;

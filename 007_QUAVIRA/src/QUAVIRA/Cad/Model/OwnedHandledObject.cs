@@ -95,12 +95,12 @@ namespace QUAVIRA.Cad.Model
 			if ((ownerFlags & OwnerFlags.External) != 0)
 			{
 				recordWriter.WriteHandle((ReferenceType?)null, Handle);
-				recordWriter.WriteHardPointer(owner);
+				recordWriter.WriteHardPointerReference(owner);
 				return;
 			}
 			if ((ownerFlags & OwnerFlags.Owned) != 0)
 			{
-				recordWriter.WriteSoftPointer(owner);
+				recordWriter.WriteSoftPointerReference(owner);
 			}
 		}
 
