@@ -175,7 +175,7 @@ namespace QUAVIRA.Cad.IO
       /// </summary>
       private void ReadEvalGraphBody(ObjectBuilder builder)
       {
-         builder.AsObject.ReadObjectData(this, builder);
+         builder.AsObject.AllocateExtensionData(this, builder);
 
          EvalGraphBuilder graphBuilder = builder as EvalGraphBuilder;
          DxfEvalGraph graph = (DxfEvalGraph)builder.AsObject;
