@@ -5,7 +5,7 @@ namespace QUAVIRA.Cad.Model.Entities
 	/// <summary>
 	/// Base class of attributes and attribute definitions.
 	/// </summary>
-	public abstract partial class DxfAttributeBase : DxfText
+	public abstract partial class DxfAttributeBase : DxfText, IAnnotative
 	{
 		/// <summary>
 		/// The extended data written (with the registered application) after the multiline

@@ -6,7 +6,7 @@ namespace QUAVIRA.Cad.Model.Entities
 	/// <summary>
 	/// Multiline text entity.
 	/// </summary>
-	public partial class DxfMText : DxfEntity
+	public partial class DxfMText : DxfEntity, IAnnotative
 	{
 		/// <summary>
 		/// Gets or sets the attachment point.
