@@ -94,7 +94,7 @@ namespace QUAVIRA.Cad.Model
 		/// </summary>
 		private DxfObjectReference objectReference = DxfObjectReference.Null;
 
-		internal class ReferenceLinker : IReferenceLinker
+		internal class ReferenceLinker : BuilderBase
 		{
 			public ReferenceLinker(DxfTypedObjectReference typedReference)
 			{
@@ -107,11 +107,11 @@ namespace QUAVIRA.Cad.Model
 				set;
 			}
 
-			public void ResolveReferences(CadObjectBuilder cadObjectBuilder)
+			public void ResolveReferences(DxfReaderBase cadObjectBuilder)
 			{
 				// A handle with no matching object leaves ObjectReference unchanged, normally
 				// DxfObjectReference.Null.
-				DxfHandledObject obj = cadObjectBuilder.GetObjectFromHandle(handle);
+				DxfHandledObject obj = cadObjectBuilder.FindObjectByHandle(handle);
 				if (obj != null)
 					typedReference.ObjectReference = obj.Reference;
 			}
