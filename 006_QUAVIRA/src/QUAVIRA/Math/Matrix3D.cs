@@ -48,6 +48,17 @@ namespace QUAVIRA.Math
                 a.M20 * b.M02 + a.M21 * b.M12 + a.M22 * b.M22);
         }
 
+        /// <summary>
+        /// Every element times <paramref name="s"/>.
+        /// </summary>
+        public static Matrix3D operator *(Matrix3D m, double s)
+        {
+            return new Matrix3D(
+                m.M00 * s, m.M01 * s, m.M02 * s,
+                m.M10 * s, m.M11 * s, m.M12 * s,
+                m.M20 * s, m.M21 * s, m.M22 * s);
+        }
+
         public static bool operator ==(Matrix3D a, Matrix3D b)
         {
             return a.Equals(b);

@@ -341,6 +341,18 @@ namespace QUAVIRA.Math
         }
 
         /// <summary>
+        /// The transposed matrix: rows become columns.
+        /// </summary>
+        public Matrix4D GetTranspose()
+        {
+            return new Matrix4D(
+                M00, M10, M20, M30,
+                M01, M11, M21, M31,
+                M02, M12, M22, M32,
+                M03, M13, M23, M33);
+        }
+
+        /// <summary>
         /// The inverse matrix; invertible tells whether there is one (else the result is the
         /// zero matrix).
         /// </summary>
