@@ -171,7 +171,7 @@ namespace QUAVIRA.Cad.Drawing
 			// When both ends project to the same 2D point, the clipper would get a zero-length
 			// line; a point test on the start is used instead.
 			if (start.X == end.X && start.Y == end.Y) {
-				return IsInsideShape((Point2D) start) ? new Segment4D[] {segment} : SegmentClippedAway4D;
+				return IsInsideShape((Point2D) start) ? new Segment4D[] {segment} : SegmentsClippedAway4D;
 			}
 			Polyline3D segmentPolyline;
 			segmentPolyline = new Polyline3D(2, false);
@@ -183,7 +183,7 @@ namespace QUAVIRA.Cad.Drawing
 			clippedPolylines = clipper3D.Clip(polyline3DBuffer, out clipped);
 			// If outside, return an empty collection; if inside, return the original polyline, but clipped at the shape borders.
 			if (clippedPolylines.Count == 0) {
-				return SegmentClippedAway4D;
+				return SegmentsClippedAway4D;
 			}
 			// Transform the intersected 3D polylines to 4D segments.
 			IList<Segment4D> clippedSegments;
