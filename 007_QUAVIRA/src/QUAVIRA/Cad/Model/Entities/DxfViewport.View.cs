@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using QUAVIRA.Cad.Base;
 using QUAVIRA.Cad.Drawing;
+using QUAVIRA.Cad.Model.Tables;
 using QUAVIRA.Math;
 using QUAVIRA.Math.Geometry;
 
@@ -159,6 +160,18 @@ namespace QUAVIRA.Cad.Model.Entities
 			if ( outsideLeft == count || outsideRight == count || outsideBottom == count || outsideTop == count )
 				return InsideTestResult.Outside;
 			return InsideTestResult.BothSides;
+		}
+
+		/// <summary>
+		/// True when the viewport shows <paramref name="entity"/>: the entity is visible in the
+		/// context and its layer is not frozen in this viewport.
+		/// </summary>
+		public bool IsVisible( DrawContext drawContext, DxfEntity entity )
+		{
+			if ( !entity.IsVisibleInContext( drawContext, false ) )
+				return false;
+			DxfLayer layer = entity.GetLayer( drawContext );
+			return layer == null || !FrozenLayers.Contains( layer );
 		}
 
 		/// <summary>
