@@ -225,19 +225,15 @@ namespace QUAVIRA.Cad.Model.Entities
 		}
 
 		/// <summary>
-		/// Applies the entity's own transformation to the context when it is not the identity;
-		/// true then, with the state that undoes it.
+		/// Applies to the context, when its drawables are drawn, a transformation the entity's
+		/// drawables leave out; true then, with the state that undoes it. The entities give their
+		/// drawables in world coordinates (their <see cref="Transform"/> already applied), so
+		/// there is none: false.
 		/// </summary>
 		public bool TransformationApplied( DrawContext drawContext, out DrawContext.SavedEntityState state )
 		{
-			Matrix4D transform = Transform;
-			if ( transform == Matrix4D.Identity )
-			{
-				state = null;
-				return false;
-			}
-			state = drawContext.ApplyPreTransform( transform );
-			return true;
+			state = null;
+			return false;
 		}
 
 		/// <summary>
