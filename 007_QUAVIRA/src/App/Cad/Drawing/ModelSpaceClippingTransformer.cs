@@ -174,10 +174,14 @@ namespace QUAVIRA.Cad.Drawing
             // Post-multiplying applies the pre-transform first, so incoming geometry is treated as
             // pre-transform space before the model-to-device mapping.
             m_matrix *= preTransform;
-            Matrix4D preTransformInverse = preTransform.GetInverse();
+            bool invertible;
+            Matrix4D preTransformInverse = preTransform.GetInverse(out invertible);
             // The clipper stays in the space of the incoming geometry, so it is moved by the
-            // inverse of the pre-transform.
-            m_clipper.ApplyTransform(preTransformInverse);
+            // inverse of the pre-transform. A singular pre-transform (a text or block of zero
+            // size) collapses what it draws to less than a plane; the clipper can't be taken
+            // into that space and stays as it is.
+            if (invertible)
+                m_clipper.ApplyTransform(preTransformInverse);
             m_matrix3D *= new Matrix3D(preTransform.M00, preTransform.M01, preTransform.M02, preTransform.M10, preTransform.M11, preTransform.M12,
                                        preTransform.M20, preTransform.M21, preTransform.M22);
             // The scaler is derived from m_matrix3D, so it must be rebuilt after every change to

@@ -153,19 +153,39 @@ namespace QUAVIRA.Cad.Drawing
 		}
 
 		/// <summary>
-		/// The colour a part of <paramref name="entity"/> drawn in <paramref name="color"/> gets.
-		/// With <paramref name="usePlotStyleProvider"/> false the configuration's plot style
-		/// provider is passed by, so a colour equal to the background is kept as it is.
+		/// The colour a part of <paramref name="entity"/> drawn in <paramref name="color"/> gets
+		/// (a text or hatch path, a colour setter's colour): by layer the colour of the entity's
+		/// layer, by block the block reference's, then through the plot style as
+		/// <see cref="GetPlotColor(DxfEntity)"/>, with the entity's transparency.
+		/// <paramref name="entityColor"/> tells whether the colour is the entity's own (colour
+		/// setters) or one its paths carry (text and hatch paths, false); both go through the
+		/// configuration's plot style provider, so that a colour equal to the background is
+		/// corrected for either.
 		/// </summary>
-		public ArgbColor GetPlotColor( DxfEntity entity, Color color, bool usePlotStyleProvider )
+		public ArgbColor GetPlotColor( DxfEntity entity, Color color, bool entityColor )
 		{
-			return GetPlotColor( entity, new FixedColorPropertyOwner( entity, color ), usePlotStyleProvider );
+			return GetPlotColor( entity, new FixedColorPropertyOwner( entity, ResolveColor( entity, color ) ), true );
+		}
+
+		private EntityColor ResolveColor( DxfEntity entity, Color color )
+		{
+			switch ( color.ColorType )
+			{
+				case ColorType.ByLayer:
+					DxfLayer layer = entity?.GetLayer( this );
+					return layer == null ? EntityColor.CreateFromColorIndex( 7 ) : EntityColor.CreateFrom( layer.Color );
+				case ColorType.ByBlock:
+					return blockContext_ == null ? EntityColor.CreateFromColorIndex( 7 ) : blockContext_.GetEntityColor( parent_ );
+				default:
+					return EntityColor.CreateFrom( color );
+			}
 		}
 
 		private ArgbColor GetPlotColor( DxfEntity entity, IPlotPropertyOwner owner, bool usePlotStyleProvider )
 		{
 			ArgbColor argbColor = GetPlotStyle( owner, usePlotStyleProvider ).Color.ToArgbColor( config_.IndexedColors );
-			return new ArgbColor( entity.GetAlpha( this ), argbColor.R, argbColor.G, argbColor.B );
+			byte alpha = entity == null ? (byte)255 : entity.GetAlpha( this );
+			return new ArgbColor( alpha, argbColor.R, argbColor.G, argbColor.B );
 		}
 
 		/// <summary>
