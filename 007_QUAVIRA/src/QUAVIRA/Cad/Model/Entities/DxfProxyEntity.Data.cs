@@ -23,7 +23,7 @@ namespace QUAVIRA.Cad.Model.Entities
 		/// <summary>
 		/// Gets or sets the entity's graphics as its application drew them.
 		/// </summary>
-		public ProxyGraphics ProxyGraphics
+		public Objects.ProxyGraphics ProxyGraphics
 		{
 			get => proxyGraphics_;
 			set => proxyGraphics_ = value;
@@ -180,7 +180,7 @@ namespace QUAVIRA.Cad.Model.Entities
 
 		private void CopyDataFrom( DxfProxyEntity other, CloneContext cloneContext )
 		{
-			proxyGraphics_ = other.proxyGraphics_ == null ? null : (ProxyGraphics)other.proxyGraphics_.Clone( cloneContext );
+			proxyGraphics_ = other.proxyGraphics_ == null ? null : (Objects.ProxyGraphics)other.proxyGraphics_.Clone( cloneContext );
 			version_ = other.version_;
 			maintenanceVersion_ = other.maintenanceVersion_;
 			dataFormatIsDxf_ = other.dataFormatIsDxf_;
@@ -193,7 +193,7 @@ namespace QUAVIRA.Cad.Model.Entities
 				objectReferences_.Add( (DxfObjectTypedReference)reference.Clone( cloneContext ) );
 		}
 
-		ProxyGraphics proxyGraphics_;
+		Objects.ProxyGraphics proxyGraphics_;
 		DwgVersion version_;
 		int maintenanceVersion_;
 		bool dataFormatIsDxf_;
