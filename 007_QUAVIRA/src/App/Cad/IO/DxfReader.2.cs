@@ -11,12 +11,21 @@ namespace QUAVIRA.Cad.IO;
 /// <summary>Used to read in DXF files.</summary>
 public partial class DxfReader : IDisposable {
   /// <summary>
-  /// Builds the shared table that maps each header variable name to the handler that applies its
-  /// value. It runs once per application domain, before DxfReader is first used. Any exception
-  /// here, such as a duplicate name, surfaces as a TypeInitializationException and leaves the type
-  /// unusable for the rest of the process.
+  /// The header variable table, in a class of its own so that it is built when the first header
+  /// is read, not when DxfReader is first used: the names come through StringLookup, and
+  /// DxfReader.Read must reach its licence check before any of them is looked up. (The lines of
+  /// its static constructor keep the indentation they had as DxfReader's.)
   /// </summary>
-  static DxfReader() {
+  private static class HeaderVariables {
+  internal static readonly Dictionary<string, GroupCodeAction> groupCodeActions;
+
+  /// <summary>
+  /// Builds the shared table that maps each header variable name to the handler that applies its
+  /// value. It runs once per application domain, before the first header variable is looked up.
+  /// Any exception here, such as a duplicate name, surfaces as a TypeInitializationException and
+  /// leaves the table unusable for the rest of the process.
+  /// </summary>
+  static HeaderVariables() {
     // Every handler below is bound to this one setters instance, so all readers in the process
     // call into the same object.
     HeaderFieldSetters setters = HeaderFieldSetters.Instance;
@@ -284,6 +293,7 @@ public partial class DxfReader : IDisposable {
     // global:: binds to the top-level StringLookup type, so a type of the same name in this
     // namespace or its imports cannot take its place.
     groupCodeActions.Add(global::StringLookup.GetString(nameId), action);
+  }
   }
 
   /// <summary>

@@ -175,7 +175,11 @@ namespace QUAVIRA.Cad.IO
         /// </summary>
         internal const double DegreesToRadians = 0.017453292519943295;
 
-        private static readonly Dictionary<string, GroupCodeAction> groupCodeActions;
+        /// <summary>
+        /// Maps each header variable name to the handler that applies its value; built on first
+        /// use (see <see cref="HeaderVariables"/>).
+        /// </summary>
+        private static Dictionary<string, GroupCodeAction> groupCodeActions => HeaderVariables.groupCodeActions;
 
         private HandleReader context;
         private DxfFileReader documentBuilder;

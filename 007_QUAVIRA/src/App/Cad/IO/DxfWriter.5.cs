@@ -257,6 +257,15 @@ namespace QUAVIRA.Cad.IO
 	}
 	internal class CommonGroupValues
 	{
+		/// <summary>
+		/// An explicit static constructor, so that the values (whose names come through
+		/// StringLookup) are made when one is first used, not as soon as a method that names them
+		/// is compiled: DxfReader.Read names them after its licence check.
+		/// </summary>
+		static CommonGroupValues()
+		{
+		}
+
 		public static readonly GroupValue ZeroCodeValue01 = new GroupValue(0, StringLookup.GetString(98357));
 
 		public static readonly GroupValue ZeroCodeValue02 = new GroupValue(0, StringLookup.GetString(98365));
