@@ -5,6 +5,12 @@ using QUAVIRA.Cad.Model.Entities;
 
 namespace QUAVIRA.Cad.IO {
   internal class ClassNumberRegistry {
+    /// <summary>
+    /// We'll hand this class to other converters, and if need be they can access simple
+    /// facilities through this.
+    /// </summary>
+    public readonly ClassLookup Lookup;
+
     private Dictionary<Type, short> classNumbers = new Dictionary<Type, short>();
     /// <summary>
     /// The model we're writing.
@@ -13,6 +19,7 @@ namespace QUAVIRA.Cad.IO {
 
     public ClassNumberRegistry(DxfModel model) {
       this.model = model;
+      this.Lookup = new ClassLookup(model);
     }
 
     /// <summary>
@@ -60,6 +67,13 @@ namespace QUAVIRA.Cad.IO {
         throw new Exception(global::StringLookup.GetString(59146) + entity.GetType() + global::StringLookup.GetString(59148));
       }
       return value;
+    }
+
+    internal class ClassLookup {
+      public readonly DxfClass ModelClass;
+      public ClassLookup(DxfModel model) {
+        this.ModelClass = DxfClass.GetModelClass(model.Classes);
+      }
     }
   }
 }

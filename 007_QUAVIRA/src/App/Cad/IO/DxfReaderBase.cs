@@ -1695,7 +1695,7 @@ namespace QUAVIRA.Cad.IO
         {
             foreach (HandledObjectBuilder entityBuilder in entityBuilders.Where(builder => builder != null))
             {
-                entityBuilder.HandledObject.ReadExtensionData(model, this);
+                entityBuilder.HandledObject.ApplyOwnership(model, this);
             }
         }
 

@@ -117,6 +117,13 @@ namespace QUAVIRA.Cad.IO
         }
 
         /// <summary>
+        /// Stored entries are handed to the model rather than written directly, so whatever the
+        /// model does with them decides when they reach the output.
+        /// </summary>
+        void WriteDataStorageEntry( DxfWriter2 entryWriter ) =>
+            model.AddDataStorageEntry( entryWriter );
+
+        /// <summary>
         /// Subclass data is enabled when either header flag is set. WriteSubclassMarker checks only
         /// SupportH, so these two conditions can differ.
         /// </summary>
