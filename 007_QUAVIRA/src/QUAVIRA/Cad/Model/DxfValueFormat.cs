@@ -52,11 +52,6 @@ namespace QUAVIRA.Cad.Model
 		public string FormatString { get; set; }
 
 		/// <summary>
-		/// The format's name.
-		/// </summary>
-		public string Name { get; set; }
-
-		/// <summary>
 		/// A copy of this format (a format is mutable, so holders that must not share one copy it).
 		/// </summary>
 		public DxfValueFormat Clone()

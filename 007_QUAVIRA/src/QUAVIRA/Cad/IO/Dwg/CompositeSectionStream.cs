@@ -217,6 +217,8 @@ internal class CompositeSectionStream : DwgBitReader {
 
     public void SkipBytes(int count) => this.primary.SkipBytes(count);
 
+    public void ResetShift() => this.primary.ResetShift();
+
     /// <summary>
     /// Text strings always come from the string stream.
     /// </summary>

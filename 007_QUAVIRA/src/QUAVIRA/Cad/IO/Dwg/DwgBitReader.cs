@@ -196,5 +196,11 @@ namespace QUAVIRA.Cad.IO.Dwg
 		ulong ReadHandleReference( ulong ownerHandle, bool resolveRelative, out ReferenceType referenceType );
 
 		void SkipBytes( int count );
+
+		/// <summary>
+		/// Moves to the start of the next byte when the position is inside one, so what follows
+		/// is read from a byte boundary.
+		/// </summary>
+		void ResetShift();
 	}
 }

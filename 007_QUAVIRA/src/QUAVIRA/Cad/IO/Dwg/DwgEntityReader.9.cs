@@ -29,9 +29,9 @@ namespace QUAVIRA.Cad.IO.Dwg {
 		private ValueBuilder ReadDxfValue(DxfValue value) {
 			ValueBuilder valueBuilder = new ValueBuilder(value);
 
-			value.Tag = 0;
+			value.Flags = 0;
 			if (context.IsVersion21OrLater)
-				value.Tag = GeometryReader.ReadBitLong();
+				value.Flags = GeometryReader.ReadBitLong();
 			ValueDataType dataType = (ValueDataType)GeometryReader.ReadBitLong();
 			if (!context.IsVersion21OrLater ||
 				!value.IsEmpty) {
@@ -78,8 +78,8 @@ namespace QUAVIRA.Cad.IO.Dwg {
 			if (context.IsVersion21OrLater) {
 				ValueUnitType unitType = (ValueUnitType)GeometryReader.ReadBitLong();
 				value.SetFormat(DxfValueFormat.Create(dataType, unitType));
-				value.Format.Name = GeometryReader.ReadString();
-				value.SetValueString(GeometryReader.ReadString());
+				value.Format.FormatString = GeometryReader.ReadString();
+				value.SetCachedString(GeometryReader.ReadString());
 			} else {
 				value.SetFormat(DxfValueFormat.Create(dataType, ValueUnitType.None));
 			}

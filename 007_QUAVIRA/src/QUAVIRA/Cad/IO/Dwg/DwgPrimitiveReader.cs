@@ -200,6 +200,12 @@ namespace QUAVIRA.Cad.IO.Dwg
 			SetPosition( GetBitPosition() + count * 8L );
 		}
 
+		public void ResetShift()
+		{
+			if ( bitIndex_ != 0 )
+				SetPosition( ( bytePosition_ + 1 ) * 8 );
+		}
+
 		private int CurrentByte()
 		{
 			if ( currentByte_ < 0 )

@@ -1,30 +1,11 @@
-using QUAVIRA.Cad.Model.Tables;
-
 namespace QUAVIRA.Cad.Model.Objects.DynamicBlock
 {
 	/// <summary>
-	/// Keeps a dynamic block from being purged.
+	/// Keeps a dynamic block from being purged: representation data with no fields of its own,
+	/// as the DWG reader and writer treat it.
 	/// </summary>
-	public partial class DxfBlockPurgePreventer : DxfObject
+	public partial class DxfBlockPurgePreventer : DxfBlockRepresentationData
 	{
-		/// <summary>
-		/// Gets or sets the dynamic block.
-		/// </summary>
-		public DxfBlock DynamicBlock
-		{
-			get => dynamicBlock_;
-			set => dynamicBlock_ = value;
-		}
-
-		/// <summary>
-		/// Gets or sets the version.
-		/// </summary>
-		public short Version
-		{
-			get => version_;
-			set => version_ = value;
-		}
-
 		/// <summary>
 		/// Lets <paramref name="visitor"/> visit this object.
 		/// </summary>
@@ -47,19 +28,5 @@ namespace QUAVIRA.Cad.Model.Objects.DynamicBlock
 			}
 			return clone;
 		}
-
-		/// <summary>
-		/// Copies the data of <paramref name="from"/> to this one.
-		/// </summary>
-		public override void CopyFrom( DxfHandledObject from, CloneContext cloneContext )
-		{
-			base.CopyFrom( from, cloneContext );
-			DxfBlockPurgePreventer other = (DxfBlockPurgePreventer)from;
-			dynamicBlock_ = other.dynamicBlock_;
-			version_ = other.version_;
-		}
-
-		DxfBlock dynamicBlock_;
-		short version_;
 	}
 }
