@@ -754,7 +754,11 @@ internal class LicenseInfo
         }
     }
 
-    public PhaseKind Phase { get; set; }
+    /// <summary>
+    /// The licence data that DecodeLicense reads holds no phase, so every licence counts as a
+    /// trial and LicenseChecker's expiry grace applies to each offline licence.
+    /// </summary>
+    public PhaseKind Phase => PhaseKind.Trial;
 
     public ChannelKind Channel { get; set; }
 

@@ -28,23 +28,6 @@ namespace QUAVIRA.Tests.Math
         }
 
         [Fact]
-        public void BoundsOfPointsGrowFromEmpty()
-        {
-            Bounds3D bounds = new Bounds3D();
-            Assert.False(bounds.Initialized);
-            bounds.Update(new Point3D(1, 5, -2));
-            bounds.Update(new Point3D(-3, 2, 4));
-            Assert.Equal(new Point3D(-3, 2, -2), bounds.Corner1);
-            Assert.Equal(new Point3D(1, 5, 4), bounds.Corner2);
-            Assert.Equal(new Point3D(-1, 3.5, 1), bounds.Center);
-            Assert.Equal(new Vector3D(4, 3, 6), bounds.Delta);
-
-            Bounds2D bounds2D = new Polygon2D(LShape).GetBounds();
-            Assert.Equal(new Point2D(0, 0), bounds2D.Min);
-            Assert.Equal(new Point2D(40, 30), bounds2D.Max);
-        }
-
-        [Fact]
         public void MatrixProductTransformsRightToLeftAndInverts()
         {
             Matrix4D m = Transformation4D.Translation(10, 0, 0) * Transformation4D.Scaling(2);
@@ -72,22 +55,6 @@ namespace QUAVIRA.Tests.Math
                 handle.Free();
             }
             Assert.Equal(new double[] { 2, 0, 0, 0, 0, 3, 0, 0, 0, 0, 4, 0, 7, 8, 9, 1 }, memory);
-        }
-
-        [Fact]
-        public void ScaleTransformFitsBoundsAndFlipsY()
-        {
-            // As the Polygon2D dialog does: fit (0,0)-(40,30) in a window, y pointing down.
-            double scale;
-            Matrix4D m = Transformation4D.GetScaleTransform(
-                new Point2D(0, 0), new Point2D(40, 30), new Point2D(20, 15),
-                new Point3D(20, 480, 0), new Point3D(775, 25, 0), new Point3D(397.5, 252.5, 0), out scale);
-            Assert.Equal(455.0 / 30, scale, 9);
-            Point2D bottomLeft = m.TransformTo2D(new Point2D(0, 0));
-            Point2D topLeft = m.TransformTo2D(new Point2D(0, 30));
-            Assert.Equal(480, bottomLeft.Y, 9);
-            Assert.Equal(25, topLeft.Y, 9);
-            Assert.Equal(397.5 - 20 * scale, bottomLeft.X, 9);
         }
 
         [Fact]

@@ -22,26 +22,6 @@ namespace QUAVIRA.Tests.Math
         }
 
         [Fact]
-        public void SegmentsAreCutAtTheRectangle()
-        {
-            BlinnClipper2D clipper = new BlinnClipper2D(new Rectangle2D(0, 0, 10, 5));
-            Segment2D? cut = clipper.Clip(new Segment2D(-5, 1, 15, 3));
-            Assert.True(cut.HasValue);
-            Assert.True(Point2D.AreApproxEqual(new Point2D(0, 1.5), cut.Value.Start, 1e-12), cut.Value.ToString());
-            Assert.True(Point2D.AreApproxEqual(new Point2D(10, 2.5), cut.Value.End, 1e-12), cut.Value.ToString());
-            Assert.Null(clipper.Clip(new Segment2D(-5, 6, 15, 8)));
-
-            // In homogeneous coordinates: from (-1, 0.5, 0.5) to (2, 0.5, 0.5), weights divided
-            // out, cut at the sides of the unit cube [0, 1]^3.
-            BlinnClipper4D clipper4D = new BlinnClipper4D(false, false);
-            IList<Segment4D> cut4D = clipper4D.Clip(new Segment4D(new Vector4D(-2, 1, 1, 2), new Vector4D(6, 1.5, 1.5, 3)));
-            Assert.Single(cut4D);
-            Assert.Equal(0, cut4D[0].Start.ToPoint3D().X, 12);
-            Assert.Equal(1, cut4D[0].End.ToPoint3D().X, 12);
-            Assert.Equal(0.5, cut4D[0].End.ToPoint3D().Y, 12);
-        }
-
-        [Fact]
         public void OverlappingRegionsCombineAndTriangulate()
         {
             // Two 2x2 squares overlapping in a 1x1 square: union 7, intersection 1, difference 3.

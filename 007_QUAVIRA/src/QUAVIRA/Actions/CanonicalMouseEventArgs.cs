@@ -22,11 +22,6 @@ namespace QUAVIRA.Actions
 		public Point2D Position => position_;
 
 		/// <summary>
-		/// Whether the world position was set by a constraint.
-		/// </summary>
-		public bool IsWcsPositionConstrained => constrained_;
-
-		/// <summary>
 		/// The world position: the one set, else the canvas position carried back by the
 		/// context's projection.
 		/// </summary>
@@ -41,12 +36,10 @@ namespace QUAVIRA.Actions
 		public void SetWcsPosition( Point3D position, bool constrained )
 		{
 			wcsPosition_ = position;
-			constrained_ = constrained;
 		}
 
 		readonly Point2D position_;
 		Point3D? wcsPosition_;
-		bool constrained_;
 	}
 
 	/// <summary>

@@ -15,17 +15,10 @@ namespace QUAVIRA.Actions
 		/// </summary>
 		public InteractionContext( Rectangle2D canvasRectangle, Matrix4D projectionTransform, bool projectionFlipsOrientation, ArgbColor backgroundColor )
 		{
-			canvasRectangle_ = canvasRectangle;
 			projectionTransform_ = projectionTransform;
 			inverseProjectionTransform_ = projectionTransform.GetInverse();
-			projectionFlipsOrientation_ = projectionFlipsOrientation;
 			backgroundColor_ = backgroundColor;
 		}
-
-		/// <summary>
-		/// The canvas.
-		/// </summary>
-		public Rectangle2D CanvasRectangle => canvasRectangle_;
 
 		/// <summary>
 		/// From world coordinates to the canvas.
@@ -36,11 +29,6 @@ namespace QUAVIRA.Actions
 		/// From the canvas to world coordinates.
 		/// </summary>
 		public Matrix4D InverseProjectionTransform => inverseProjectionTransform_;
-
-		/// <summary>
-		/// Whether the projection mirrors (a canvas with Y downward).
-		/// </summary>
-		public bool ProjectionFlipsOrientation => projectionFlipsOrientation_;
 
 		/// <summary>
 		/// The canvas's background colour.
@@ -56,10 +44,8 @@ namespace QUAVIRA.Actions
 			set => lengthFormatString_ = value;
 		}
 
-		readonly Rectangle2D canvasRectangle_;
 		readonly Matrix4D projectionTransform_;
 		readonly Matrix4D inverseProjectionTransform_;
-		readonly bool projectionFlipsOrientation_;
 		readonly ArgbColor backgroundColor_;
 		string lengthFormatString_ = "0.####";
 	}

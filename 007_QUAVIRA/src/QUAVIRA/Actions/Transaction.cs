@@ -32,11 +32,6 @@ namespace QUAVIRA.Actions
 		}
 
 		/// <summary>
-		/// The commands done in the transaction.
-		/// </summary>
-		public CommandGroup UndoGroup => undoGroup_;
-
-		/// <summary>
 		/// Raised when the change is kept.
 		/// </summary>
 		public event EventHandler Committed;

@@ -25,13 +25,5 @@ namespace QUAVIRA.Math.Geometry
             Normal = normal.GetUnit();
             Distance = distance;
         }
-
-        /// <summary>
-        /// Signed distance of the point from the plane, positive on the side the normal points to.
-        /// </summary>
-        public double GetDistance(Point3D point)
-        {
-            return Vector3D.DotProduct(Normal, (Vector3D)point) - Distance;
-        }
     }
 }

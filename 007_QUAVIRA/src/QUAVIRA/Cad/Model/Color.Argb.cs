@@ -47,14 +47,6 @@ namespace QUAVIRA.Cad.Model
 		}
 
 		/// <summary>
-		/// The colour as a System.Drawing colour.
-		/// </summary>
-		public System.Drawing.Color ToColor()
-		{
-			return ToArgbColor();
-		}
-
-		/// <summary>
 		/// The red, green and blue as DXF group 420 holds them, with the alpha byte above.
 		/// </summary>
 		public int ToArgb( byte alpha )

@@ -31,11 +31,6 @@ namespace QUAVIRA.Cad.Model
 		internal void Read( DwgEntityReader reader, HandledObjectBuilder builder ) => ReadDwg( reader, builder );
 
 		/// <summary>
-		/// The DXF reader's name for <see cref="ReadDxf"/> when it reads an object's data.
-		/// </summary>
-		internal void ReadObjectData( DxfReader reader, HandledObjectBuilder builder ) => ReadDxf( reader, builder );
-
-		/// <summary>
 		/// Puts an object that was read into its owner once the owner is known; entities go into
 		/// the entities of their block.
 		/// </summary>

@@ -161,14 +161,6 @@ namespace QUAVIRA.Cad.Model
 		}
 
 		/// <summary>
-		/// Removes a persistent reactor.
-		/// </summary>
-		public bool RemovePersistentReactor( DxfHandledObject reactor )
-		{
-			return persistentReactors_ != null && persistentReactors_.Remove( reactor );
-		}
-
-		/// <summary>
 		/// The extended data, per application.
 		/// </summary>
 		public DxfExtendedDataCollection ExtendedDataCollection

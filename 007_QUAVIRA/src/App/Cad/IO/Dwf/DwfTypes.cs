@@ -71,21 +71,14 @@ namespace QUAVIRA.Cad.IO
 			get { return resources.GetString( nameof( DxfFileLineNumber ) ); }
 		}
 
-		/// <summary>
-		/// The description of an entity's control point when it names none of its own (the
-		/// interaction's labels are not in the missing resource: they are given here).
-		/// </summary>
 		internal static string DefaultControlPointDescription
 		{
-			get { return "Control point"; }
+			get { return resources.GetString( nameof( DefaultControlPointDescription ) ); }
 		}
 
-		/// <summary>
-		/// The label of the length field of a polyline's segment being drawn.
-		/// </summary>
 		internal static string LengthFieldLabel
 		{
-			get { return "Length"; }
+			get { return resources.GetString( nameof( LengthFieldLabel ) ); }
 		}
 	}
 }

@@ -13,14 +13,6 @@ namespace QUAVIRA.Cad.Model.Entities
 		}
 
 		/// <summary>
-		/// The colour as a System.Drawing colour.
-		/// </summary>
-		public System.Drawing.Color ToColor()
-		{
-			return ToArgbColor();
-		}
-
-		/// <summary>
 		/// The screen colour, indexed colours looked up in the given table.
 		/// </summary>
 		public ArgbColor ToArgbColor( ArgbColor[] indexedColors )

@@ -8,11 +8,6 @@ namespace QUAVIRA.Cad.Model.Tables
 	/// </summary>
 	public class DxfDimensionStyle : DxfTableRecord
 	{
-		/// <summary>
-		/// The name of the style every new drawing holds.
-		/// </summary>
-		public const string StandardName = "Standard";
-
 		private string postFix_ = string.Empty;
 		private string alternateDimensioningSuffix_ = string.Empty;
 		private double scaleFactor_ = 1;

@@ -10,11 +10,6 @@ namespace QUAVIRA.Cad.Model.Tables
 	/// </summary>
 	public class DxfTextStyle : DxfTableRecord
 	{
-		/// <summary>
-		/// The name of the style every new drawing holds.
-		/// </summary>
-		public const string StandardName = "Standard";
-
 		private TextStyleFlags flags_;
 		private double fixedHeight_;
 		private double widthFactor_ = 1;
