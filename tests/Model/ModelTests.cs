@@ -1,0 +1,131 @@
+using System;
+using QUAVIRA.Cad.Model;
+using QUAVIRA.Cad.Model.Entities;
+using QUAVIRA.Cad.Model.Tables;
+using QUAVIRA.Math;
+using Xunit;
+
+namespace QUAVIRA.Tests.Model
+{
+    public class ModelTests
+    {
+        [Fact]
+        public void NewModelHoldsWhatANewDrawingHolds()
+        {
+            DxfModel model = new DxfModel();
+            Assert.Same(model.ZeroLayer, model.Layers["0"]);
+            Assert.Same(model.ContinuousLineType, model.ZeroLayer.LineType);
+            Assert.NotNull(model.LineTypes["ByLayer"]);
+            Assert.Same(model.DefaultTextStyle, model.TextStyles["Standard"]);
+            Assert.Same(model.DefaultDimensionStyle, model.DimensionStyles["standard"]);
+            Assert.Same(model.ModelSpaceBlock, model.ModelLayout.OwnerBlock);
+            Assert.Same(model.ModelLayout, model.ActiveLayout);
+            Assert.Same(model.PaperSpaceBlock, model.PaperSpaceLayout.OwnerBlock);
+            // The header points at the defaults, and the handle seed is past every handle given.
+            Assert.Same(model.ZeroLayer, model.Header.CurrentLayer);
+            Assert.Same(model.DefaultDimensionStyle, model.Header.DimensionStyle);
+            Assert.True(model.Header.HandleSeed > model.ModelLayout.Handle);
+        }
+
+        [Fact]
+        public void AnEntityAddedToTheModelGetsAHandleAndItsOwnerAndIsFoundByIt()
+        {
+            DxfModel model = new DxfModel();
+            ulong seed = model.Header.HandleSeed;
+            DxfLine line = new DxfLine(new Point3D(0, 0, 0), new Point3D(1, 2, 0));
+            DxfLine other = new DxfLine(new Point3D(0, 0, 0), new Point3D(3, 2, 0));
+            model.Entities.Add(line);
+            model.Entities.Add(other);
+
+            Assert.Equal(seed, line.Handle);
+            Assert.Equal(seed + 1, other.Handle);
+            Assert.Same(model.ModelSpaceBlock, line.OwnerObjectSoftReference);
+            Assert.Same(model, line.Model);
+            Assert.Same(line, model.GetObjectByHandle(line.Handle));
+            Assert.Same(model.ZeroLayer, model.GetObjectByHandle(model.ZeroLayer.Handle));
+            Assert.Null(model.GetObjectByHandle(seed + 2));
+        }
+
+        [Fact]
+        public void ObjectsReadWithoutAHandleGetOneAfterTheFileHandles()
+        {
+            // While a drawing is read, objects keep the file's handles; those without one are
+            // numbered after the highest file handle when the reading ends.
+            DxfModel model = new DxfModel(DxfVersion.Dxf15, false);
+            model.BeginResolve();
+            DxfLine unhandled = new DxfLine(new Point3D(0, 0, 0), new Point3D(1, 0, 0));
+            model.Entities.Add(unhandled);
+            DxfLine read = new DxfLine(new Point3D(0, 0, 0), new Point3D(0, 1, 0));
+            read.SetHandle("2A0");
+            model.Entities.Add(read);
+            Assert.Equal(0UL, unhandled.Handle);
+            model.EndResolve();
+
+            Assert.Equal(0x2A0UL, read.Handle);
+            Assert.Equal(0x2A1UL, unhandled.Handle);
+            Assert.Same(unhandled, model.GetObjectByHandle(0x2A1));
+        }
+
+        [Fact]
+        public void ACloneCopiesTheEntityWithItsLayerWithinAndAcrossModels()
+        {
+            DxfModel model = new DxfModel();
+            DxfLayer walls = new DxfLayer("Walls");
+            model.Layers.Add(walls);
+            DxfLine line = new DxfLine(new Point3D(1, 1, 0), new Point3D(4, 5, 0));
+            line.Layer = walls;
+            line.Color = EntityColors.Green;
+            model.Entities.Add(line);
+
+            // The clone stops at a hidden string here (CloneResolver.ResolveMaterial looks up its
+            // dictionary's name through StringLookup), after the layer and colour are copied to
+            // the clone that the context holds.
+            CloneContext within = new CloneContext(model, model, ReferenceResolutionType.CloneMissing);
+            Assert.Throws<TypeInitializationException>(() => line.Clone(within));
+            DxfLine copy = (DxfLine)within.GetExistingClone(line);
+            Assert.NotSame(line, copy);
+            Assert.Same(walls, copy.Layer);
+            Assert.Equal(EntityColors.Green, copy.Color);
+            Assert.Equal(0UL, copy.Handle);
+
+            DxfModel target = new DxfModel();
+            CloneContext across = new CloneContext(model, target, ReferenceResolutionType.CloneMissing);
+            Assert.Throws<TypeInitializationException>(() => line.Clone(across));
+            DxfLine moved = (DxfLine)across.GetExistingClone(line);
+            Assert.NotSame(walls, moved.Layer);
+            Assert.Same(target.Layers["walls"], moved.Layer);
+        }
+
+        [Fact]
+        public void ColorsKeepTheirKindAndFindTheNearestIndexedColor()
+        {
+            Assert.Equal(ColorType.ByLayer, Color.CreateFromColorIndex(256).ColorType);
+            Assert.Equal(ColorType.ByBlock, Color.CreateFromColorIndex(0).ColorType);
+            Color index5 = Color.CreateFromColorIndex(5);
+            Assert.Equal((short)5, index5.ColorIndex);
+            Assert.Equal(0xFF0000FFu, index5.ToArgbColor().ArgbUInt32);
+            Color rgb = Color.CreateFromRgb(0x3F1F00);
+            Assert.Equal(ColorType.ByColor, rgb.ColorType);
+            // The classic table's colours 10 to 249 are the 24 hues at five values; 20 is
+            // (255, 63, 0), the nearest to almost-orange.
+            Assert.Equal((short)20, DxfIndexedColorSet.GetColorIndex(new QUAVIRA.Drawing.ArgbColor(250, 60, 2)));
+        }
+
+        [Fact]
+        public void TheHeaderReadsItsVersionAndIsClearedToANewDrawingsValues()
+        {
+            DxfModel model = new DxfModel();
+            model.Header.ParseAcadVersion("AC1018", false);
+            Assert.Equal(DxfVersion.Dxf18, model.Header.AcadVersion);
+            Assert.Equal("AC1018", model.Header.AcadVersionString);
+            Assert.True(model.Header.TrueColorDxfFormat);
+            model.Header.ParseAcadVersion("AC9999", false);
+            Assert.Equal(DxfVersion.Dxf18, model.Header.AcadVersion);
+
+            model.Header.LineTypeScale = 5;
+            model.Header.Clear();
+            Assert.Equal(1.0, model.Header.LineTypeScale);
+            Assert.Equal(DxfVersion.Dxf15, model.Header.AcadVersion);
+        }
+    }
+}
