@@ -1,0 +1,89 @@
+using System;
+using System.IO;
+using QUAVIRA.Cad.IO;
+using QUAVIRA.Cad.Model;
+using QUAVIRA.Cad.Model.Entities;
+using QUAVIRA.Math;
+using Xunit;
+
+namespace QUAVIRA.Tests.IO
+{
+	/// <summary>
+	/// DXF reading and writing through the programs' calls: DxfReader.Read(path) (CadLibConv, the
+	/// viewers, SoltaZo) and DxfWriter.Write(path, model) (CadLibConv).
+	/// </summary>
+	public class DxfReadWriteTests
+	{
+		/// <summary>
+		/// A small drawing made by hand: a header with the version, a layer table with the layer
+		/// "Walls", and a LINE, a CIRCLE and a TEXT on that layer.
+		/// </summary>
+		internal const string SmallDrawing =
+			"  0\nSECTION\n  2\nHEADER\n  9\n$ACADVER\n  1\nAC1015\n  0\nENDSEC\n" +
+			"  0\nSECTION\n  2\nTABLES\n" +
+			"  0\nTABLE\n  2\nLAYER\n  5\n2\n 70\n1\n" +
+			"  0\nLAYER\n  5\n10\n100\nAcDbSymbolTableRecord\n100\nAcDbLayerTableRecord\n  2\nWalls\n 70\n0\n 62\n1\n  6\nContinuous\n" +
+			"  0\nENDTAB\n  0\nENDSEC\n" +
+			"  0\nSECTION\n  2\nENTITIES\n" +
+			"  0\nLINE\n  5\n20\n100\nAcDbEntity\n  8\nWalls\n100\nAcDbLine\n 10\n0.0\n 20\n0.0\n 30\n0.0\n 11\n10.0\n 21\n5.0\n 31\n0.0\n" +
+			"  0\nCIRCLE\n  5\n21\n100\nAcDbEntity\n  8\nWalls\n100\nAcDbCircle\n 10\n2.0\n 20\n3.0\n 30\n0.0\n 40\n1.5\n" +
+			"  0\nTEXT\n  5\n22\n100\nAcDbEntity\n  8\nWalls\n100\nAcDbText\n 10\n1.0\n 20\n1.0\n 30\n0.0\n 40\n2.5\n  1\nHello\n" +
+			"  0\nENDSEC\n  0\nEOF\n";
+
+		/// <summary>
+		/// With no licence installed, Read refuses at its licence check, before any group of the
+		/// file is read and before any of the reader's hidden names (StringLookup) is looked up.
+		/// The refusal's own message is hidden too (StringTable), so the test tells the refusal by
+		/// where it comes from.
+		/// </summary>
+		[Fact]
+		public void Read_WithNoLicenceInstalled_RefusesAtTheLicenceCheck()
+		{
+			string path = Path.GetTempFileName();
+			File.WriteAllText( path, SmallDrawing );
+			try
+			{
+				Exception refusal = Record.Exception( () => DxfReader.Read( path ) );
+				Assert.NotNull( refusal );
+				string all = refusal.ToString();
+				Assert.Contains( "LicenseChecker.EnsureLicensed", all );
+				Assert.DoesNotContain( "StringLookup", all );
+				Assert.DoesNotContain( "CommonGroupValues", all );
+			}
+			finally
+			{
+				File.Delete( path );
+			}
+		}
+
+		/// <summary>
+		/// The web handler's drawing (a closed rectangle and two aligned dimensions): the writer
+		/// sets itself up and gets to the header, where it stops at the first hidden section name.
+		/// </summary>
+		[Fact]
+		public void Write_WebHandlersDrawing_GetsToTheHeader()
+		{
+			DxfModel model = new DxfModel();
+			DxfLwPolyline rectangle = new DxfLwPolyline( new Point2D[] { new Point2D( 0, 0 ), new Point2D( 100, 0 ), new Point2D( 100, 40 ), new Point2D( 0, 40 ) } );
+			rectangle.Closed = true;
+			model.Entities.Add( rectangle );
+			DxfDimension.Aligned dimension = new DxfDimension.Aligned( model.DefaultDimensionStyle );
+			dimension.DimensionLineLocation = new Point3D( 150, 20, 0 );
+			dimension.ExtensionLine1StartPoint = new Point3D( 100, 0, 0 );
+			dimension.ExtensionLine2StartPoint = new Point3D( 100, 40, 0 );
+			model.Entities.Add( dimension );
+			string path = Path.GetTempFileName();
+			try
+			{
+				Exception stop = Record.Exception( () => DxfWriter.Write( path, model ) );
+				Assert.NotNull( stop );
+				Assert.Contains( "DxfWriter.WriteHeader", stop.ToString() );
+				Assert.Contains( "StringLookup", stop.ToString() );
+			}
+			finally
+			{
+				File.Delete( path );
+			}
+		}
+	}
+}
