@@ -993,7 +993,7 @@ namespace QUAVIRA.Cad.Model.Entities
 		Point3D insertionPoint_;
 		Point3D insertionPointWcs_;
 		double insertionRotation_;
-		Vector3D insertionScaleFactor_ = Vector3D.ZAxis;
+		Vector3D insertionScaleFactor_ = new Vector3D( 1, 1, 1 );
 		double lineSpacingFactor_;
 		LineSpacingStyle lineSpacingStyle_;
 		double measurement_;
