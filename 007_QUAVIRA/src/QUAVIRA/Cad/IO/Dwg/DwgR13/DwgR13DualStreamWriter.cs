@@ -75,6 +75,7 @@ namespace QUAVIRA.Cad.IO.Dwg.DwgR13
 
 		/// <summary>
 		/// Flushes both writers; the order does not matter because they write to separate streams.
+		/// Named as the 2007 container's twin: Flush is the DwgBitWriter member (patch the size).
 		/// </summary>
 		public void FlushAll()
 		{
