@@ -1,7 +1,12 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using QUAVIRA.Cad;
+using QUAVIRA.Cad.Model;
+using QUAVIRA.Cad.Model.Entities;
+using QUAVIRA.Cad.Model.Tables;
+using QUAVIRA.Cad.Model.Text;
 using QUAVIRA.Math;
 using Xunit;
 
@@ -76,6 +81,35 @@ namespace QUAVIRA.Tests.Text
             Assert.Equal(0, b.Max.X, 9);
             Assert.Equal(4, b.Max.Y, 9);
             Assert.Equal(0, b.Min.Y, 9);
+        }
+
+        [Fact]
+        public void MTextLineGrowsWithItsCharactersAndStopsAtTabs()
+        {
+            // The style names the font file; the model reads it as the drawing code does.
+            string path = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".shx");
+            File.WriteAllBytes(path, Font());
+            try
+            {
+                var model = new DxfModel();
+                var style = new DxfTextStyle("TEST", path);
+                model.TextStyles.Add(style);
+                Func<string, double> width = text =>
+                    new DxfMText(text, Point3D.Zero, 4) { Style = style }.GetBounds(model, BoundsMode.Medium).Max.X;
+
+                // At height 4 (the font is 8 above its baseline) 'A' is 8 wide and advances 9.
+                Assert.Equal(8, width("A"), 9);
+                Assert.Equal(17, width("AA"), 9);
+                Assert.Equal(26, width("AAA"), 9);
+                // A tab goes to the next default stop (every 4 text heights), or to the stop that
+                // the paragraph sets (\pxt: in text heights).
+                Assert.Equal(24, width("A\tA"), 9);
+                Assert.Equal(20, width("\\pxt3;A\tA"), 9);
+            }
+            finally
+            {
+                File.Delete(path);
+            }
         }
     }
 }
