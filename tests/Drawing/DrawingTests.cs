@@ -1,0 +1,202 @@
+using System;
+using System.Drawing;
+using Color = System.Drawing.Color;
+using System.IO;
+using System.Reflection;
+using System.Web;
+using System.Web.Hosting;
+using QUAVIRA.Cad.Drawing;
+using QUAVIRA.Cad.IO;
+using QUAVIRA.Cad.Model;
+using QUAVIRA.Cad.Model.Entities;
+using QUAVIRA.Cad.Model.Tables;
+using QUAVIRA.Math;
+using WebApplication;
+using Xunit;
+
+namespace QUAVIRA.Tests.Drawing
+{
+	/// <summary>
+	/// The web handler's tests change the working directory (where the model looks for its text
+	/// font), so these tests run apart from the others.
+	/// </summary>
+	[CollectionDefinition( "Drawing", DisableParallelization = true )]
+	public class DrawingCollection
+	{
+	}
+
+	[Collection( "Drawing" )]
+	public class DrawingTests
+	{
+		/// <summary>
+		/// A worker request for GenerateImage.ashx that keeps the bytes of the response.
+		/// </summary>
+		private class ResponseCapture : SimpleWorkerRequest
+		{
+			public readonly MemoryStream Body = new MemoryStream();
+
+			public ResponseCapture( string query )
+				: base( "/", Path.GetTempPath(), "GenerateImage.ashx", query, new StringWriter() )
+			{
+			}
+
+			public override void SendResponseFromMemory( byte[] data, int length )
+			{
+				Body.Write( data, 0, length );
+			}
+		}
+
+		private static bool IsGreen( Color c ) => c.G > c.R + 60 && c.G > c.B + 60;
+
+		private static bool IsDark( Color c ) => c.R < 80 && c.G < 80 && c.B < 80;
+
+		private static DxfModel CreateWebDrawing( double width, double height )
+		{
+			MethodInfo createDrawing = typeof( GenerateImage ).GetMethod( "CreateDrawing", BindingFlags.NonPublic | BindingFlags.Static );
+			return (DxfModel)createDrawing.Invoke( null, new object[] { width, height } );
+		}
+
+		/// <summary>
+		/// Runs <paramref name="action"/> in the web application's folder, as xsp4 serves it: the
+		/// model finds its text font there, txt.shx. (TrueType text can't be laid out here: its
+		/// metrics are measured on a hidden string.)
+		/// </summary>
+		private static void WithDigitFont( Action action )
+		{
+			string workingDirectory = Environment.CurrentDirectory;
+			try
+			{
+				Environment.CurrentDirectory = Path.Combine( AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", "008_WebApplication" );
+				action();
+			}
+			finally
+			{
+				Environment.CurrentDirectory = workingDirectory;
+			}
+		}
+
+		[Fact]
+		public void WebHandlerAnswersJpegOfGreenRectangleWithDarkDimensionTexts()
+		{
+			ResponseCapture request = new ResponseCapture( "width=100&height=40" );
+			HttpContext context = new HttpContext( request );
+			WithDigitFont( () =>
+			{
+				new GenerateImage().ProcessRequest( context );
+				context.Response.Flush();
+			} );
+
+			Assert.Equal( "image/jpeg", context.Response.ContentType );
+			using ( Bitmap image = new Bitmap( new MemoryStream( request.Body.ToArray() ) ) )
+			{
+				Assert.Equal( 500, image.Width );
+				Assert.Equal( 400, image.Height );
+				int minX = int.MaxValue, minY = int.MaxValue, maxX = -1, maxY = -1;
+				for ( int y = 0; y < image.Height; y++ )
+					for ( int x = 0; x < image.Width; x++ )
+						if ( IsGreen( image.GetPixel( x, y ) ) )
+						{
+							minX = System.Math.Min( minX, x ); maxX = System.Math.Max( maxX, x );
+							minY = System.Math.Min( minY, y ); maxY = System.Math.Max( maxY, y );
+						}
+				// The green rectangle is 100 by 40: its pixels span a box of that shape.
+				Assert.True( maxX > minX && maxY > minY );
+				Assert.InRange( (double)( maxX - minX ) / ( maxY - minY ), 2.2, 2.8 );
+				// Its edges are green, its inside is white.
+				Assert.True( IsGreen( image.GetPixel( ( minX + maxX ) / 2, minY ) ) || IsGreen( image.GetPixel( ( minX + maxX ) / 2, minY + 1 ) ) );
+				Assert.False( IsGreen( image.GetPixel( ( minX + maxX ) / 2, ( minY + maxY ) / 2 ) ) );
+
+				// The dimension of the top side: its line is the darkest row above the rectangle,
+				// its text 100.0 lies above the line (clear of the arrow heads).
+				int lineRow = DarkestLine( image, 0, minY - 1, true );
+				int darkAbove = CountDark( image, minX, maxX, 0, lineRow - 8 );
+				// The dimension of the right side: its line is the darkest column right of the
+				// rectangle, its text 40.0 lies between the rectangle and the line.
+				int lineColumn = DarkestLine( image, maxX + 1, image.Width - 1, false );
+				int darkRight = CountDark( image, maxX + 2, lineColumn - 8, minY, maxY );
+				Assert.True( darkAbove > 30, "dark pixels above the top dimension line: " + darkAbove );
+				Assert.True( darkRight > 30, "dark pixels left of the right dimension line: " + darkRight );
+			}
+		}
+
+		private static int DarkestLine( Bitmap image, int from, int to, bool rows )
+		{
+			int best = -1, bestCount = -1;
+			for ( int i = from; i <= to; i++ )
+			{
+				int count = rows ? CountDark( image, 0, image.Width - 1, i, i ) : CountDark( image, i, i, 0, image.Height - 1 );
+				if ( count > bestCount )
+				{
+					best = i;
+					bestCount = count;
+				}
+			}
+			return best;
+		}
+
+		private static int CountDark( Bitmap image, int x0, int x1, int y0, int y1 )
+		{
+			int count = 0;
+			for ( int y = System.Math.Max( 0, y0 ); y <= System.Math.Min( image.Height - 1, y1 ); y++ )
+				for ( int x = System.Math.Max( 0, x0 ); x <= System.Math.Min( image.Width - 1, x1 ); x++ )
+					if ( IsDark( image.GetPixel( x, y ) ) )
+						count++;
+			return count;
+		}
+
+		[Fact]
+		public void BoundsOfTheWebDrawingHoldTheRectangleAndBothDimensionLines()
+		{
+			BoundsCalculator calculator = new BoundsCalculator();
+			WithDigitFont( () => calculator.GetBounds( CreateWebDrawing( 100, 40 ) ) );
+			Bounds3D bounds = calculator.Bounds;
+			Assert.True( bounds.Initialized );
+			Assert.True( bounds.Min.X <= 0 && bounds.Min.Y <= 0 );
+			// The dimension of the right side lies at x = 150, the one of the top side at y = 60.
+			Assert.True( bounds.Max.X >= 150, "max x " + bounds.Max.X );
+			Assert.True( bounds.Max.Y >= 60, "max y " + bounds.Max.Y );
+		}
+
+		[Fact]
+		public void ExportedPngShowsEachEntityInItsLayersColour()
+		{
+			DxfModel model = new DxfModel();
+			DxfLayer red = new DxfLayer( "Red" ) { Color = QUAVIRA.Cad.Model.Color.CreateFromColorIndex( 1 ) };
+			DxfLayer blue = new DxfLayer( "Blue" ) { Color = QUAVIRA.Cad.Model.Color.CreateFromColorIndex( 5 ) };
+			model.Layers.Add( red );
+			model.Layers.Add( blue );
+			model.Entities.Add( new DxfLine( new Point3D( 0, 0, 0 ), new Point3D( 100, 0, 0 ) ) { Layer = red } );
+			model.Entities.Add( new DxfCircle( new Point3D( 50, 50, 0 ), 30 ) { Layer = blue } );
+
+			MemoryStream png = new MemoryStream();
+			using ( Bitmap bitmap = ImageExporter.CreateAutoSizedBitmap( model, Matrix4D.Identity, GraphicsConfig.WhiteBackground, new Size( 200, 200 ) ) )
+				ImageExporter.EncodeImageToPng( bitmap, png );
+			png.Position = 0;
+			using ( Bitmap image = new Bitmap( png ) )
+			{
+				int redPixels = 0, bluePixels = 0, redTop = int.MaxValue, redBottom = -1, blueBottom = -1;
+				for ( int y = 0; y < image.Height; y++ )
+					for ( int x = 0; x < image.Width; x++ )
+					{
+						Color c = image.GetPixel( x, y );
+						if ( c.R > c.G + 60 && c.R > c.B + 60 )
+						{
+							redPixels++;
+							redTop = System.Math.Min( redTop, y );
+							redBottom = System.Math.Max( redBottom, y );
+						}
+						else if ( c.B > c.R + 60 && c.B > c.G + 60 )
+						{
+							bluePixels++;
+							blueBottom = System.Math.Max( blueBottom, y );
+						}
+					}
+				// The line (y = 0) is the bottom of the drawing, a thin horizontal band below the circle.
+				Assert.True( redPixels > 50, "red " + redPixels );
+				Assert.True( bluePixels > 100, "blue " + bluePixels );
+				Assert.True( redBottom - redTop <= 3, "red rows " + redTop + ".." + redBottom );
+				Assert.True( redTop > blueBottom, "red from row " + redTop + ", blue down to row " + blueBottom );
+			}
+		}
+	}
+}
