@@ -18,7 +18,8 @@ namespace QUAVIRA.Cad.IO
 {
 	/// <summary>
 	/// Draws a model into a bitmap of a given size, fitted and centred with a margin of
-	/// <see cref="Margin"/> pixels, and encodes images in the common formats.
+	/// <see cref="Margin"/> pixels (through <see cref="ImageExporterV2"/> where the model is drawn
+	/// through drawables), and encodes images in the common formats.
 	/// </summary>
 	public static class ImageExporter
 	{
@@ -133,16 +134,15 @@ namespace QUAVIRA.Cad.IO
 		{
 			layout = layout ?? model.ModelLayout;
 			IDrawable drawable = CreateDrawable( model, layout, viewports, graphicsConfig, transform );
-			DrawableDrawContext drawContext = new DrawableDrawContext( model, layout, graphicsConfig );
-			drawContext.SetTransforms( Matrix4D.Identity, Matrix4D.Identity, false );
-			Bounds3D bounds = new Bounds3D();
-			drawable.GetWorldBounds( drawContext, bounds, false );
-			if ( !bounds.Initialized )
-				return CreateEmptyBitmap( graphicsConfig.BackColor, size.Width, size.Height );
-			IDrawableInstance instance = DrawableUtil.CreateDrawableInstance( drawContext, drawable );
-			return ImageExporterV2.CreateBitmap( model, layout, instance, graphicsConfig,
-				g => { g.SmoothingMode = smoothingMode; g.PixelOffsetMode = PixelOffsetMode.HighQuality; },
-				GetFitTransform( bounds, size ), size.Width, size.Height );
+			IDrawableInstance instance = DrawableUtil.CreateDrawableInstance( new DrawableDrawContext( model, layout, graphicsConfig ), drawable );
+			// ImageExporterV2 fits the drawing with its margin and crops the image to it; the
+			// drawing is then centred in the bitmap of the size asked for.
+			Bitmap bitmap = CreateEmptyBitmap( graphicsConfig.BackColor, size.Width, size.Height );
+			using ( Bitmap fitted = ImageExporterV2.CreateAutoSizedBitmap( model, layout, drawable, instance, graphicsConfig,
+				setup => { setup.SmoothingMode = smoothingMode; setup.PixelOffsetMode = PixelOffsetMode.HighQuality; }, Matrix4D.Identity, size ) )
+			using ( Graphics g = Graphics.FromImage( bitmap ) )
+				g.DrawImageUnscaled( fitted, ( size.Width - fitted.Width ) / 2, ( size.Height - fitted.Height ) / 2 );
+			return bitmap;
 		}
 
 		internal static IDrawable CreateDrawable( DxfModel model, DxfLayout layout, ICollection<DxfViewport> viewports, GraphicsConfig graphicsConfig, Matrix4D transform )
