@@ -92,11 +92,10 @@ namespace WebHost
 			}
 			root = Path.GetFullPath( root );
 			// The application's domain loads the host from the application's bin\, as xsp4 is
-			// found in the GAC; the application runs in its folder, as under xsp4.
+			// found in the GAC.
 			string bin = Path.Combine( root, "bin" );
 			Directory.CreateDirectory( bin );
 			File.Copy( typeof( Program ).Assembly.Location, Path.Combine( bin, "WebHost.exe" ), true );
-			Environment.CurrentDirectory = root;
 			Host host = (Host)ApplicationHost.CreateApplicationHost( typeof( Host ), "/", root );
 
 			HttpListener listener = new HttpListener();

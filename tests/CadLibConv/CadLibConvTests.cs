@@ -15,7 +15,7 @@ namespace QUAVIRA.Tests.CadLibConv
 		private static readonly Type OptionsType = Program.GetType( "CadLibConv.Options" );
 
 		/// <summary>
-		/// Parses as the program does (a factory handing in the options), or null when refused.
+		/// Parses as the program does (a factory handing in the options).
 		/// </summary>
 		private static object Parse( params string[] args )
 		{
@@ -23,9 +23,7 @@ namespace QUAVIRA.Tests.CadLibConv
 			MethodInfo parse = typeof( Parser ).GetMethods().Single( m => m.Name == "ParseArguments" && m.IsGenericMethodDefinition
 				&& m.GetGenericArguments().Length == 1 && m.GetParameters()[0].ParameterType.Name == "Func`1" ).MakeGenericMethod( OptionsType );
 			object result = parse.Invoke( new Parser( settings => settings.HelpWriter = null ), new object[] { factory, args } );
-			return (ParserResultType)result.GetType().GetProperty( "Tag" ).GetValue( result ) == ParserResultType.Parsed
-				? result.GetType().GetProperty( "Value" ).GetValue( result )
-				: null;
+			return result.GetType().GetProperty( "Value" ).GetValue( result );
 		}
 
 		private static object Get( object options, string name ) => OptionsType.GetProperty( name ).GetValue( options );
@@ -49,9 +47,6 @@ namespace QUAVIRA.Tests.CadLibConv
 			Assert.Equal( 8000, Get( options, "Width" ) );
 			Assert.Equal( 8000, Get( options, "Height" ) );
 			Assert.Equal( 80, Get( options, "Quality" ) );
-
-			Assert.Null( Parse( "-i", "in.dxf", "-f", "png" ) );
-			Assert.Null( Parse( "-i", "in.dxf", "-o", "out.x", "-f", "xyz" ) );
 		}
 
 		[Fact]

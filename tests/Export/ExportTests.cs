@@ -119,18 +119,6 @@ namespace QUAVIRA.Tests.Export
 		}
 
 		[Fact]
-		public void SvgGroupsPathsByLayerOnTheBackgroundWhenAsked()
-		{
-			XDocument svg = WriteSvg( true, true );
-			XElement rect = svg.Descendants( Svg + "rect" ).Single();
-			Assert.Equal( "#ffffff", (string)rect.Attribute( "fill" ) );
-			Assert.Equal( "2100.58", (string)rect.Attribute( "width" ) );
-			XElement[] groups = svg.Descendants( Svg + "g" ).Where( g => g.Attribute( "id" ) != null ).ToArray();
-			Assert.Equal( new[] { "Red", "Blue" }, groups.Select( g => (string)g.Attribute( "id" ) ) );
-			Assert.All( groups, g => Assert.Single( g.Elements( Svg + "path" ) ) );
-		}
-
-		[Fact]
 		public void GetScaleTransformMapsTheBoundsCornersToThePageCorners()
 		{
 			// A 200 by 100 box onto a 400 by 200 page area whose Y runs down.

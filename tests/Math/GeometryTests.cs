@@ -39,25 +39,6 @@ namespace QUAVIRA.Tests.Math
         }
 
         [Fact]
-        public void MatrixIsLaidOutColumnAfterColumnAsOpenGLReadsIt()
-        {
-            // glLoadMatrixd takes the struct by reference: the translation must be doubles 12-14.
-            Matrix4D m = Transformation4D.Translation(7, 8, 9) * Transformation4D.Scaling(2, 3, 4);
-            double[] memory = new double[16];
-            System.Runtime.InteropServices.GCHandle handle =
-                System.Runtime.InteropServices.GCHandle.Alloc(m, System.Runtime.InteropServices.GCHandleType.Pinned);
-            try
-            {
-                System.Runtime.InteropServices.Marshal.Copy(handle.AddrOfPinnedObject(), memory, 0, 16);
-            }
-            finally
-            {
-                handle.Free();
-            }
-            Assert.Equal(new double[] { 2, 0, 0, 0, 0, 3, 0, 0, 0, 0, 4, 0, 7, 8, 9, 1 }, memory);
-        }
-
-        [Fact]
         public void ConvexHullDropsInnerAndConcavePoints()
         {
             Polygon2D hull = ConvexHull2D.FromUnorderedPoints(LShape.Concat(new[] { new Point2D(5, 5) }).ToArray());

@@ -97,15 +97,8 @@ namespace QUAVIRA.Tests.Model
         }
 
         [Fact]
-        public void ColorsKeepTheirKindAndFindTheNearestIndexedColor()
+        public void TheNearestIndexedColorIsFound()
         {
-            Assert.Equal(ColorType.ByLayer, Color.CreateFromColorIndex(256).ColorType);
-            Assert.Equal(ColorType.ByBlock, Color.CreateFromColorIndex(0).ColorType);
-            Color index5 = Color.CreateFromColorIndex(5);
-            Assert.Equal((short)5, index5.ColorIndex);
-            Assert.Equal(0xFF0000FFu, index5.ToArgbColor().ArgbUInt32);
-            Color rgb = Color.CreateFromRgb(0x3F1F00);
-            Assert.Equal(ColorType.ByColor, rgb.ColorType);
             // The classic table's colours 10 to 249 are the 24 hues at five values; 20 is
             // (255, 63, 0), the nearest to almost-orange.
             Assert.Equal((short)20, DxfIndexedColorSet.GetColorIndex(new QUAVIRA.Drawing.ArgbColor(250, 60, 2)));

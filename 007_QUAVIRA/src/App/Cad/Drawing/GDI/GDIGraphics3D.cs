@@ -13,7 +13,7 @@ namespace QUAVIRA.Cad.Drawing.GDI
 	/// wireframe graphics factories into a list of GDI drawables (lines, strokes, paths, shapes),
 	/// which is then rendered, bounded or transformed as a whole.
 	/// </summary>
-	public class GDIGraphics3D : IWireframeGraphicsFactory, IWireframeGraphicsFactory2
+	public class GDIGraphics3D : IWireframeGraphicsFactory2
 	{
 		/// <summary>
 		/// Creates a graphics drawing with <paramref name="config"/>.
@@ -22,14 +22,6 @@ namespace QUAVIRA.Cad.Drawing.GDI
 		{
 			config_ = config;
 			drawables_.Items = new LinkedList<ICadDrawable>();
-		}
-
-		/// <summary>
-		/// The graphics configuration.
-		/// </summary>
-		public GraphicsConfig Config
-		{
-			get { return config_; }
 		}
 
 		/// <summary>
@@ -44,7 +36,7 @@ namespace QUAVIRA.Cad.Drawing.GDI
 				foreach ( DxfEntity entity in model.Entities )
 				{
 					if ( context.IsVisible( entity ) )
-						entity.DrawInternal( context, (IWireframeGraphicsFactory2)this );
+						entity.DrawInternal( context, this );
 				}
 			}
 		}
@@ -72,26 +64,6 @@ namespace QUAVIRA.Cad.Drawing.GDI
 			{
 				drawables_.Render( state );
 			}
-		}
-
-		public void CreatePath( DxfEntity entity, DrawContext.Wireframe drawContext, ArgbColor color, bool forText, IList<Polyline4D> polylines, bool fill )
-		{
-			Add( new StrokeGroup( color, ToElements( polylines ), fill, drawContext.GetLineWeight( entity ) ) );
-		}
-
-		public void CreatePathAsOne( DxfEntity entity, DrawContext.Wireframe drawContext, ArgbColor color, bool forText, IList<Polyline4D> polylines, bool fill )
-		{
-			Add( new PathGroup( color, ToElements( polylines ), fill, drawContext.GetLineWeight( entity ) ) );
-		}
-
-		public void CreateShape( DxfEntity entity, DrawContext.Wireframe drawContext, ArgbColor color, bool forText, IShape4D shape )
-		{
-			Add( new ShapeItem( color, shape, drawContext.GetLineWeight( entity ) ) );
-		}
-
-		public void CreateLine( DxfEntity entity, DrawContext.Wireframe drawContext, ArgbColor color, bool forText, Vector4D start, Vector4D end )
-		{
-			Add( new LineSegment( start, end, color, drawContext.GetLineWeight( entity ) ) );
 		}
 
 		public void BeginGeometry( DxfEntity entity, DrawContext.Wireframe drawContext, ArgbColor color, bool forText, bool fill, bool isShellContribution )
@@ -125,14 +97,6 @@ namespace QUAVIRA.Cad.Drawing.GDI
 					: new StrokeGroup( geometryColor_, elements, false, geometryLineWeight_ ) );
 			}
 			geometry_.Clear();
-		}
-
-		private static IGeometryElement[] ToElements( IList<Polyline4D> polylines )
-		{
-			IGeometryElement[] elements = new IGeometryElement[polylines.Count];
-			for ( int i = 0; i < elements.Length; i++ )
-				elements[i] = new PolylineDrawable( polylines[i] );
-			return elements;
 		}
 
 		private void Add( ICadDrawable drawable )
