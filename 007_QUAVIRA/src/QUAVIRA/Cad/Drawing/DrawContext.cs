@@ -240,18 +240,6 @@ namespace QUAVIRA.Cad.Drawing
 		}
 
 		/// <summary>
-		/// Applies <paramref name="preTransform"/> before the current transform (an entity's own
-		/// coordinate system); the returned state undoes it through <see cref="RestoreEntitySettings"/>.
-		/// </summary>
-		public SavedEntityState ApplyPreTransform( Matrix4D preTransform )
-		{
-			SavedEntityState state = SaveEntitySettings();
-			transform_ = transform_ * preTransform;
-			ResetCachedState();
-			return state;
-		}
-
-		/// <summary>
 		/// Drops what was derived from the transform.
 		/// </summary>
 		internal virtual void ResetCachedState()

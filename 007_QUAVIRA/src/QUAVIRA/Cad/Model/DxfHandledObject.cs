@@ -77,15 +77,6 @@ namespace QUAVIRA.Cad.Model
 		}
 
 		/// <summary>
-		/// The reference to the owner.
-		/// </summary>
-		internal DxfObjectReference OwnerReference
-		{
-			get { return ownerReference_; }
-			set { ownerReference_ = value ?? DxfObjectReference.Null; }
-		}
-
-		/// <summary>
 		/// Sets the owner of this object.
 		/// </summary>
 		public virtual void SetOwnerObjectSoftReference( IDxfHandledObject owner )

@@ -457,14 +457,6 @@ namespace QUAVIRA.Cad.Model
 		}
 
 		/// <summary>
-		/// The model space block; the drawing code's name for <see cref="ModelSpaceBlock"/>.
-		/// </summary>
-		public DxfBlock BlockModelSpace
-		{
-			get { return modelSpaceBlock_; }
-		}
-
-		/// <summary>
 		/// The block of the paper space layout that is shown in the drawing's own window; the
 		/// block named "*Paper_Space".
 		/// </summary>

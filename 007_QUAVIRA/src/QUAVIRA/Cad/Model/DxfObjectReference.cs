@@ -58,14 +58,6 @@ namespace QUAVIRA.Cad.Model
 		}
 
 		/// <summary>
-		/// True when this reference points at no object.
-		/// </summary>
-		public bool IsNull
-		{
-			get { return value_ == null; }
-		}
-
-		/// <summary>
 		/// The shared reference of the given object, or <see cref="Null"/> for null.
 		/// </summary>
 		public static DxfObjectReference GetReference( IDxfHandledObject value )

@@ -79,24 +79,6 @@ namespace QUAVIRA.Cad.Model.Tables
 		}
 
 		/// <summary>
-		/// Gets or sets whether the layer is locked against editing.
-		/// </summary>
-		public bool Locked
-		{
-			get { return locked_; }
-			set { locked_ = value; }
-		}
-
-		/// <summary>
-		/// Gets or sets whether the entities of this layer are plotted.
-		/// </summary>
-		public bool PlotEnabled
-		{
-			get { return plotEnabled_; }
-			set { plotEnabled_ = value; }
-		}
-
-		/// <summary>
 		/// Gets whether the entities of this layer are shown: the layer is on and not frozen.
 		/// </summary>
 		public bool IsVisible
