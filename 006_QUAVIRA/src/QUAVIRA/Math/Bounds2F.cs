@@ -55,10 +55,5 @@ namespace QUAVIRA.Math
         {
             Update(p.X, p.Y);
         }
-
-        public void Update(Point2F p)
-        {
-            Update(p.X, p.Y);
-        }
     }
 }

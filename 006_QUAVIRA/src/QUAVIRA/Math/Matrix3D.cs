@@ -77,11 +77,6 @@ namespace QUAVIRA.Math
                 M20 * v.X + M21 * v.Y + M22 * v.Z);
         }
 
-        public Point3D Transform(Point3D p)
-        {
-            return (Point3D)Transform((Vector3D)p);
-        }
-
         /// <summary>
         /// Transform a point of the plane as (x, y, 1), dividing by the resulting weight.
         /// </summary>

@@ -295,11 +295,6 @@ namespace QUAVIRA.Math
             return TransformToPointF(new Vector4D(p.X, p.Y, 0, 1));
         }
 
-        public System.Drawing.PointF TransformToPointF(Point3D p)
-        {
-            return TransformToPointF(new Vector4D(p));
-        }
-
         /// <summary>
         /// The translation part: where the origin goes.
         /// </summary>

@@ -102,11 +102,6 @@ namespace QUAVIRA.Math
             return System.Math.Abs(a.X - b.X) <= tolerance && System.Math.Abs(a.Y - b.Y) <= tolerance;
         }
 
-        public static bool AreApproxEqual(Vector2D a, Vector2D b)
-        {
-            return AreApproxEqual(a, b, 1e-8);
-        }
-
         public static Vector2D operator +(Vector2D u, Vector2D v)
         {
             return new Vector2D(u.X + v.X, u.Y + v.Y);

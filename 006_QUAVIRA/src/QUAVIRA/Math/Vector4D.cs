@@ -60,11 +60,6 @@ namespace QUAVIRA.Math
             return X * X + Y * Y + Z * Z + W * W;
         }
 
-        public double GetLength()
-        {
-            return System.Math.Sqrt(X * X + Y * Y + Z * Z + W * W);
-        }
-
         public static double DotProduct(Vector4D u, Vector4D v)
         {
             return u.X * v.X + u.Y * v.Y + u.Z * v.Z + u.W * v.W;

@@ -53,14 +53,6 @@ namespace QUAVIRA.Drawing
 		}
 
 		/// <summary>
-		/// A colour from alpha, red, green and blue, each 0..255.
-		/// </summary>
-		public static ArgbColor FromArgb( int alpha, int red, int green, int blue )
-		{
-			return new ArgbColor( alpha, red, green, blue );
-		}
-
-		/// <summary>
 		/// The ARGB value as a signed integer, as <see cref="System.Drawing.Color.ToArgb"/> gives it.
 		/// </summary>
 		public int Argb

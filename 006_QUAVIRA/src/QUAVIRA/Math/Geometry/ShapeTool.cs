@@ -47,14 +47,6 @@ namespace QUAVIRA.Math.Geometry
             return result;
         }
 
-        public static IList<Polyline4D> ToPolyline4Ds(this IList<Polyline2D> polylines, Matrix4D transform)
-        {
-            List<Polyline4D> result = new List<Polyline4D>(polylines.Count);
-            foreach (Polyline2D polyline in polylines)
-                result.Add(polyline.ToPolyline4D(transform));
-            return result;
-        }
-
         /// <summary>
         /// Walk the flattened shape: moveTo starts a subpath at a point, lineTo adds a point to it,
         /// close closes it. Curves are flattened within epsilon; buffer holds 3 points for the

@@ -392,17 +392,6 @@ namespace QUAVIRA.Cad.Drawing
 			}
 
 			private readonly CharTriangulationCache charTriangulationCache_ = new CharTriangulationCache();
-
-			/// <summary>
-			/// Draws model space in model coordinates.
-			/// </summary>
-			public class ModelSpace : Surface
-			{
-				public ModelSpace( DxfModel model, GraphicsConfig config, Matrix4D transform )
-					: base( model, model.ModelLayout, config, transform )
-				{
-				}
-			}
 		}
 
 		private DrawContext parent_;

@@ -82,14 +82,5 @@ namespace QUAVIRA.Cad.Model
 			TItem item;
 			return TryGetValue( key, out item );
 		}
-
-		/// <summary>
-		/// Removes the first item with the key.
-		/// </summary>
-		public bool Remove( TKey key )
-		{
-			TItem item;
-			return TryGetValue( key, out item ) && Remove( item );
-		}
 	}
 }

@@ -35,15 +35,6 @@ namespace QUAVIRA.Cad.Model.Entities
 		}
 
 		/// <summary>
-		/// Gets or sets the end tangent.
-		/// </summary>
-		public Vector3D EndTangent
-		{
-			get => endTangent_;
-			set => endTangent_ = value;
-		}
-
-		/// <summary>
 		/// Gets the fit points.
 		/// </summary>
 		public List<Point3D> FitPoints
@@ -78,29 +69,11 @@ namespace QUAVIRA.Cad.Model.Entities
 		}
 
 		/// <summary>
-		/// Gets or sets the start tangent.
-		/// </summary>
-		public Vector3D StartTangent
-		{
-			get => startTangent_;
-			set => startTangent_ = value;
-		}
-
-		/// <summary>
 		/// Gets the weights.
 		/// </summary>
 		public List<double> Weights
 		{
 			get => weights_;
-		}
-
-		/// <summary>
-		/// Gets or sets the z axis.
-		/// </summary>
-		public Vector3D ZAxis
-		{
-			get => zAxis_;
-			set => zAxis_ = value;
 		}
 
 		/// <summary>

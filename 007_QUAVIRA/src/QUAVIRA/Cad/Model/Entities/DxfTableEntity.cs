@@ -145,19 +145,6 @@ namespace QUAVIRA.Cad.Model.Entities
 		}
 
 		/// <summary>
-		/// Gets the number of rows.
-		/// </summary>
-		public int RowCount
-		{
-			get
-			{
-				if ( tableData_ != null )
-					return tableData_.RowCount;
-				return tableContent_ == null ? 0 : tableContent_.RowCount;
-			}
-		}
-
-		/// <summary>
 		/// The rotation of content <paramref name="content"/> of the cell (-1: of the cell) as
 		/// its formats set it, in radians; 0 when none does.
 		/// </summary>

@@ -94,16 +94,6 @@ namespace QUAVIRA.Cad.Model.Entities
 			}
 		}
 
-		/// <summary>
-		/// The extents of the laid out text in its own coordinates (<see cref="Transform"/>).
-		/// </summary>
-		public Bounds2D GetBounds( DxfModel model )
-		{
-			Bounds2D bounds = new Bounds2D();
-			GetChunks( model, bounds );
-			return bounds;
-		}
-
 		/// <inheritdoc />
 		public override void DrawInternal( DrawContext.Wireframe context, IWireframeGraphicsFactory graphicsFactory )
 		{

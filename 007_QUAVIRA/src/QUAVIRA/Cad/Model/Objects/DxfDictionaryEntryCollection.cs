@@ -62,14 +62,6 @@ namespace QUAVIRA.Cad.Model.Objects
 		}
 
 		/// <summary>
-		/// Removes the entry; false when it is not here.
-		/// </summary>
-		public bool Remove( DxfDictionaryEntry entry )
-		{
-			return entries_.Remove( entry );
-		}
-
-		/// <summary>
 		/// Removes every entry with the name (compared ignoring case); returns how many.
 		/// </summary>
 		public int RemoveAll( string name )
@@ -140,20 +132,6 @@ namespace QUAVIRA.Cad.Model.Objects
 			public TypedWrapper( DxfDictionaryEntryCollection wrappedEntries )
 			{
 				wrappedEntries_ = wrappedEntries;
-			}
-
-			/// <summary>
-			/// Gets the number of values of type <typeparamref name="T"/>.
-			/// </summary>
-			public int Count
-			{
-				get
-				{
-					int count = 0;
-					foreach ( T item in this )
-						count++;
-					return count;
-				}
 			}
 
 			/// <summary>

@@ -79,14 +79,6 @@ namespace QUAVIRA.Cad.Model.Tables
 		}
 
 		/// <summary>
-		/// Gets whether the entities of this layer are shown: the layer is on and not frozen.
-		/// </summary>
-		public bool IsVisible
-		{
-			get { return enabled_ && !frozen_; }
-		}
-
-		/// <summary>
 		/// Returns the clone of this layer in <paramref name="cloneContext"/>, creating it if needed.
 		/// </summary>
 		public override IGraphCloneable Clone( CloneContext cloneContext )

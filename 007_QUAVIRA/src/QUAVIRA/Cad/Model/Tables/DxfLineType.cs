@@ -119,22 +119,6 @@ namespace QUAVIRA.Cad.Model.Tables
 		}
 
 		/// <summary>
-		/// Gets whether this is the "ByLayer" line type.
-		/// </summary>
-		public bool IsByLayer
-		{
-			get { return string.Equals( Name, ByLayerName, System.StringComparison.OrdinalIgnoreCase ); }
-		}
-
-		/// <summary>
-		/// Gets whether this is the "ByBlock" line type.
-		/// </summary>
-		public bool IsByBlock
-		{
-			get { return string.Equals( Name, ByBlockName, System.StringComparison.OrdinalIgnoreCase ); }
-		}
-
-		/// <summary>
 		/// Returns the clone of this line type in <paramref name="cloneContext"/>, creating it if
 		/// needed.
 		/// </summary>
@@ -232,12 +216,6 @@ namespace QUAVIRA.Cad.Model.Tables
 			public bool IsText
 			{
 				get { return ( elementType_ & ElementType.IsText ) != 0; }
-			}
-
-			/// <summary>Gets whether <see cref="Rotation"/> is absolute rather than relative to the line.</summary>
-			public bool IsRotationAbsolute
-			{
-				get { return ( elementType_ & ElementType.IsRotationAbsolute ) != 0; }
 			}
 
 			/// <summary>Gets or sets the number of the embedded shape in the text style's shape file.</summary>

@@ -127,24 +127,6 @@ namespace QUAVIRA.Cad.Model.Tables
 		}
 
 		/// <summary>
-		/// Returns the first of the loaders that finds the font file, or null; the callback
-		/// learns which loader found it, or that none did.
-		/// </summary>
-		internal static IFontFileLoader FindFontLoader( IList<IFontFileLoader> loaders, string filename, Action<IFontFileLoader, string, bool> onLoad )
-		{
-			foreach ( IFontFileLoader loader in loaders )
-			{
-				if ( loader.GetFileInfo( filename ) != null )
-				{
-					onLoad( loader, filename, true );
-					return loader;
-				}
-			}
-			onLoad( null, filename, false );
-			return null;
-		}
-
-		/// <summary>
 		/// Copies the font and text properties of <paramref name="from"/>.
 		/// </summary>
 		public override void CopyFrom( DxfHandledObject from, CloneContext cloneContext )

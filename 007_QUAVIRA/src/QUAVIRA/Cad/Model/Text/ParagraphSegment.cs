@@ -13,11 +13,6 @@ namespace QUAVIRA.Cad.Model.Text
 			format_ = format;
 		}
 
-		public ParagraphFormat Format
-		{
-			get { return format_; }
-		}
-
 		protected override GlyphRun CreateClone( bool consumeDescentAbove )
 		{
 			return new ParagraphSegment( format_, _shxTextStyle );
