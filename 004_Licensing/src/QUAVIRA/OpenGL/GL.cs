@@ -27,7 +27,16 @@ namespace QUAVIRA.OpenGL
         [DllImport(GLDll, EntryPoint = "glAlphaFunc")]
         public extern static void AlphaFunc(AlphaFunction func, float refx);
         [DllImport(GLDll, EntryPoint = "glAreTexturesResident")]
-        public extern static uint AreTexturesResident(int n, [In] uint[] textures, [Out] uint[] residences);
+        private extern static uint AreTexturesResidentNative(int n, [In] uint[] textures, [Out] byte[] residences);
+        public static uint AreTexturesResident(int n, [In] uint[] textures, [Out] uint[] residences)
+        {
+            byte[] flags = new byte[n > 0 ? n : 0];
+            uint result = AreTexturesResidentNative(n, textures, flags);
+            if (result == 0)
+                for (int i = 0; i < flags.Length; i++)
+                    residences[i] = flags[i];
+            return result;
+        }
         [DllImport(GLDll, EntryPoint = "glArrayElement")]
         public extern static void ArrayElement(int i);
         /// <summary>
@@ -286,7 +295,15 @@ namespace QUAVIRA.OpenGL
         /// is returned when it switches back.
         /// </summary>
         [DllImport(GLDll, EntryPoint = "glFeedbackBuffer")]
-        public extern static void FeedbackBuffer(int size, FeedBackMode mode, [Out] float[] buffer);
+        private extern static void FeedbackBufferNative(int size, FeedBackMode mode, IntPtr buffer);
+        private static GCHandle feedbackBufferHandle;
+        public static void FeedbackBuffer(int size, FeedBackMode mode, [Out] float[] buffer)
+        {
+            if (feedbackBufferHandle.IsAllocated)
+                feedbackBufferHandle.Free();
+            feedbackBufferHandle = GCHandle.Alloc(buffer, GCHandleType.Pinned);
+            FeedbackBufferNative(size, mode, feedbackBufferHandle.AddrOfPinnedObject());
+        }
         [DllImport(GLDll, EntryPoint = "glFinish")]
         public extern static void Finish();
         [DllImport(GLDll, EntryPoint = "glFlush")]
@@ -297,7 +314,7 @@ namespace QUAVIRA.OpenGL
         /// </summary>
         [DllImport(GLDll, EntryPoint = "glFogCoordPointer")]
         public extern static void FogCoordPointer(DataType type, int stride, [In] IntPtr pointer);
-        [DllImport(GLDll, EntryPoint = "glFogf")]
+        [DllImport(GLDll, EntryPoint = "glFogi")]
         public extern static void Fogf(FogParameter fogParameter, FogMode param);
         [DllImport(GLDll, EntryPoint = "glFogf")]
         public extern static void Fogf(FogParameter fogParameter, float param);
@@ -331,7 +348,14 @@ namespace QUAVIRA.OpenGL
         [DllImport(GLDll, EntryPoint = "glGenTextures")]
         public extern static void GenTextures(int n, [Out] uint[] textures);
         [DllImport(GLDll, EntryPoint = "glGetBooleanv")]
-        public extern static void GetBooleanv(GetTarget target, [Out] uint[] parameters);
+        private extern static void GetBooleanvNative(GetTarget target, [Out] byte[] parameters);
+        public static void GetBooleanv(GetTarget target, [Out] uint[] parameters)
+        {
+            byte[] flags = new byte[parameters.Length];
+            GetBooleanvNative(target, flags);
+            for (int i = 0; i < flags.Length; i++)
+                parameters[i] = flags[i];
+        }
         /// <summary>
         /// This extension function must be exported by the library. If it is not, the first call
         /// throws EntryPointNotFoundException.
@@ -805,7 +829,15 @@ namespace QUAVIRA.OpenGL
         /// records were stored.
         /// </summary>
         [DllImport(GLDll, EntryPoint = "glSelectBuffer")]
-        public extern static void SelectBuffer(int size, [Out] uint[] buffer);
+        private extern static void SelectBufferNative(int size, IntPtr buffer);
+        private static GCHandle selectBufferHandle;
+        public static void SelectBuffer(int size, [Out] uint[] buffer)
+        {
+            if (selectBufferHandle.IsAllocated)
+                selectBufferHandle.Free();
+            selectBufferHandle = GCHandle.Alloc(buffer, GCHandleType.Pinned);
+            SelectBufferNative(size, selectBufferHandle.AddrOfPinnedObject());
+        }
         [DllImport(GLDll, EntryPoint = "glShadeModel")]
         public extern static void ShadeModel(ShadingModel mode);
         /// <summary>
@@ -893,7 +925,7 @@ namespace QUAVIRA.OpenGL
         [DllImport(GLDll, EntryPoint = "glTexEnvf")]
         public extern static void TexEnvf(TextureEnvironmentTarget target, TextureEnvironmentParameterName pname,
             float param);
-        [DllImport(GLDll, EntryPoint = "glTexEnvf")]
+        [DllImport(GLDll, EntryPoint = "glTexEnvi")]
         public extern static void TexEnvf(TextureEnvironmentTarget target, TextureEnvironmentParameterName pname,
             TextureEnvironmentMode param);
         [DllImport(GLDll, EntryPoint = "glTexEnvfv")]
@@ -908,9 +940,9 @@ namespace QUAVIRA.OpenGL
         [DllImport(GLDll, EntryPoint = "glTexEnviv")]
         public extern static void TexEnviv(TextureEnvironmentTarget target, TextureEnvironmentParameterName pname,
             [In] int[] parameters);
-        [DllImport(GLDll, EntryPoint = "glTexGend")]
+        [DllImport(GLDll, EntryPoint = "glTexGeni")]
         public extern static void TexGend(TextureCoordName coord, TextureGenParameter pname, TextureGenMode param);
-        [DllImport(GLDll, EntryPoint = "glTexGenf")]
+        [DllImport(GLDll, EntryPoint = "glTexGeni")]
         public extern static void TexGenf(TextureCoordName coord, TextureGenParameter pname, TextureGenMode param);
         [DllImport(GLDll, EntryPoint = "glTexGeni")]
         public extern static void TexGeni(TextureCoordName coord, TextureGenParameter pname, TextureGenMode param);
@@ -952,25 +984,25 @@ namespace QUAVIRA.OpenGL
         [DllImport(GLDll, EntryPoint = "glTexImage2D")]
         public extern static void TexImage2D(TextureTarget target, int level, PixelFormatInternal internalFormat,
             int width, int height, int border, PixelFormat format, DataType dataType, [In] byte[] pixels);
-        [DllImport(GLDll, EntryPoint = "glTexParameterf")]
+        [DllImport(GLDll, EntryPoint = "glTexParameteri")]
         public extern static void TexParameterf(TextureTarget target, TextureParameterName pname,
             TextureWrapMode param);
-        [DllImport(GLDll, EntryPoint = "glTexParameterf")]
+        [DllImport(GLDll, EntryPoint = "glTexParameteri")]
         public extern static void TexParameterf(TextureTarget target, TextureParameterName pname,
             TextureMagFilter param);
-        [DllImport(GLDll, EntryPoint = "glTexParameterf")]
+        [DllImport(GLDll, EntryPoint = "glTexParameteri")]
         public extern static void TexParameterf(TextureTarget target, TextureParameterName pname,
             TextureMinFilter param);
-        [DllImport(GLDll, EntryPoint = "glTexParameterf")]
+        [DllImport(GLDll, EntryPoint = "glTexParameteri")]
         public extern static void TexParameterf(TextureTarget target, TextureParameterName pname,
             ComparisonFunction param);
-        [DllImport(GLDll, EntryPoint = "glTexParameterf")]
+        [DllImport(GLDll, EntryPoint = "glTexParameteri")]
         public extern static void TexParameterf(TextureTarget target, TextureParameterName pname,
             TextureCompareMode param);
-        [DllImport(GLDll, EntryPoint = "glTexParameterf")]
+        [DllImport(GLDll, EntryPoint = "glTexParameteri")]
         public extern static void TexParameterf(TextureTarget target, TextureParameterName pname,
             DepthTextureMode param);
-        [DllImport(GLDll, EntryPoint = "glTexParameterf")]
+        [DllImport(GLDll, EntryPoint = "glTexParameteri")]
         public extern static void TexParameterf(TextureTarget target, TextureParameterName pname, bool param);
         [DllImport(GLDll, EntryPoint = "glTexParameterf")]
         public extern static void TexParameterf(TextureTarget target, TextureParameterName pname, float param);
@@ -1092,8 +1124,14 @@ namespace QUAVIRA.OpenGL
         /// </summary>
         [DllImport(GLDll, EntryPoint = "glVertexPointer")]
         public static extern void VertexPointer(int size, DataType dataType, int stride, IntPtr pointer);
-        [DllImport(GLDll, EntryPoint = "glVertexPointer")]
-        public static extern void VertexPointer(int size, DataType dataType, int stride, double[] vertices);
+        private static GCHandle vertexPointerHandle;
+        public static void VertexPointer(int size, DataType dataType, int stride, double[] vertices)
+        {
+            if (vertexPointerHandle.IsAllocated)
+                vertexPointerHandle.Free();
+            vertexPointerHandle = GCHandle.Alloc(vertices, GCHandleType.Pinned);
+            VertexPointer(size, dataType, stride, vertexPointerHandle.AddrOfPinnedObject());
+        }
         [DllImport(GLDll, EntryPoint = "glViewport")]
         public static extern void Viewport(int x, int y, int width, int height);
 
