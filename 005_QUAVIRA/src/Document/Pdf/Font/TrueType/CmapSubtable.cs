@@ -135,7 +135,7 @@ internal abstract class CmapSubtable
 
         public override void Read(FontStream stream)
         {
-            long start = stream.Position;
+            long start = stream.Position - 2;
             length = stream.ReadUInt16();
             language = stream.ReadUInt16();
             long position = stream.Position;
@@ -183,7 +183,7 @@ internal abstract class CmapSubtable
             int subHeaderIndex = subHeaderKeys[highByte] >> 3;
             if (subHeaderIndex == 0)
             {
-                return highByte;
+                charCode &= 0xFFu;
             }
 
             SubHeader subHeader = subHeaders[subHeaderIndex];
@@ -193,7 +193,7 @@ internal abstract class CmapSubtable
                 return 0;
             }
 
-            int index = (subHeader.IdRangeOffset >> 1) - (subHeaders.Length - subHeaderIndex) * 8 - 2 + (lowByte - subHeader.FirstCode);
+            int index = (subHeader.IdRangeOffset >> 1) - (subHeaders.Length - subHeaderIndex) * 4 + 3 + (lowByte - subHeader.FirstCode);
             if (index < 0 || index >= glyphIndexArray.Length)
             {
                 return 0;
@@ -205,14 +205,14 @@ internal abstract class CmapSubtable
                 return 0;
             }
 
-            return (highByte << 8) + glyph + subHeader.IdDelta & 0xFFFF;
+            return glyph + subHeader.IdDelta & 0xFFFF;
         }
 
         public override ushort Format => 2;
 
         public override void Read(FontStream stream)
         {
-            long start = stream.Position;
+            long start = stream.Position - 2;
             length = stream.ReadUInt16();
             language = stream.ReadUInt16();
             ushort maxKey = 0;
@@ -227,8 +227,8 @@ internal abstract class CmapSubtable
                 subHeaderKeys[i] = key;
             }
 
-            subHeaders = new SubHeader[maxKey + 1];
-            for (int i = 0; i <= maxKey; i++)
+            subHeaders = new SubHeader[(maxKey >> 3) + 1];
+            for (int i = 0; i < subHeaders.Length; i++)
             {
                 SubHeader subHeader = new SubHeader();
                 subHeader.Read(stream);
@@ -248,9 +248,10 @@ internal abstract class CmapSubtable
         public override void Write(FontStream stream)
         {
             long start = stream.Position;
+            base.Write(stream);
             stream.WriteUInt16(length);
             stream.WriteUInt16(language);
-            if (length != glyphIndexArray.Length)
+            if ((length - (int)(stream.Position - start) - subHeaderKeys.Length * 2 - subHeaders.Length * 8) >> 1 > glyphIndexArray.Length)
             {
                 throw new global::System.Exception(
                     StringDecoder.DecodeString(29237));
@@ -388,7 +389,7 @@ internal abstract class CmapSubtable
 
         public override void Read(FontStream stream)
         {
-            long start = stream.Position;
+            long start = stream.Position - 2;
             length = stream.ReadUInt16();
             language = stream.ReadUInt16();
             segCountX2 = stream.ReadUInt16();
@@ -428,6 +429,7 @@ internal abstract class CmapSubtable
         public override void Write(FontStream stream)
         {
             long start = stream.Position;
+            base.Write(stream);
             stream.WriteUInt16(length);
             stream.WriteUInt16(language);
             stream.WriteUInt16(segCountX2);
@@ -500,7 +502,7 @@ internal abstract class CmapSubtable
 
         public override void Read(FontStream stream)
         {
-            long start = stream.Position;
+            long start = stream.Position - 2;
             length = stream.ReadUInt16();
             language = stream.ReadUInt16();
             firstCode = stream.ReadUInt16();
