@@ -10,17 +10,17 @@ namespace FontEnumTypes {
         /// Fields are marshalled in this declared order, so reordering, adding or removing a field
         /// changes the layout GDI fills in.
         /// </summary>
-        public long Height;
-        public long Ascent;
-        public long Descent;
-        public long InternalLeading;
-        public long ExternalLeading;
-        public long AveCharWidth;
-        public long MaxCharWidth;
-        public long Weight;
-        public long Overhang;
-        public long DigitizedAspectX;
-        public long DigitizedAspectY;
+        public int Height;
+        public int Ascent;
+        public int Descent;
+        public int InternalLeading;
+        public int ExternalLeading;
+        public int AveCharWidth;
+        public int MaxCharWidth;
+        public int Weight;
+        public int Overhang;
+        public int DigitizedAspectX;
+        public int DigitizedAspectY;
         public char FirstChar;
         public char LastChar;
         public char DefaultChar;
@@ -30,13 +30,15 @@ namespace FontEnumTypes {
         public byte StruckOut;
         public byte PitchAndFamily;
         public byte CharSet;
+        public uint Flags;
+        public uint SizeEm;
+        public uint CellHeight;
+        public uint AvgWidth;
         /// <summary>
         /// The layout must match the native structure exactly, or the values read after the
         /// callback are misaligned.
         /// </summary>
-        public ulong FontSignature;
-        public uint Flags;
-        public uint SizeEm;
-        public uint CellHeight;
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 6)]
+        public uint[] FontSignature;
     }
 }
