@@ -458,8 +458,17 @@ internal sealed class Inflater
         /// </summary>
         internal void ReadBytes(byte[] buffer, int offset, int count)
         {
-            int read = stream.Read(buffer, offset, count);
-            BitPosition += read << 3;
+            int total = 0;
+            while (total < count)
+            {
+                int read = stream.Read(buffer, offset + total, count - total);
+                if (read <= 0)
+                {
+                    break;
+                }
+                total += read;
+            }
+            BitPosition += total << 3;
         }
     }
 
@@ -499,7 +508,7 @@ internal sealed class Inflater
             // with position reset to 0, so the window stays consistent.
             if (count >= WindowSize)
             {
-                Array.Copy(data, offset, buffer, 0, WindowSize);
+                Array.Copy(data, offset + count - WindowSize, buffer, 0, WindowSize);
                 position = 0;
                 return;
             }
