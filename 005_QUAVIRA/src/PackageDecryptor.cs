@@ -37,7 +37,6 @@ internal class PackageDecryptor
             int keyOffset = headerReader.ReadByte();
             int keyLength = headerReader.ReadByte();
             byte[] key = new byte[keyLength];
-            headerReader.Read(key, 0, keyLength);
             // Offsets of 64 or more take the key from the executing assembly's public key,
             // starting at keyOffset+12. An unsigned assembly throws.
             if (keyOffset < 64)
