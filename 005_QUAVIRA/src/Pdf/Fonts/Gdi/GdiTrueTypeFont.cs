@@ -116,8 +116,8 @@ namespace Pdf.Fonts.Gdi
         }
 
         /// <summary>
-        /// Bits follow the PDF font descriptor flags: 1 FixedPitch, 2 Serif, 4 Symbolic, 32
-        /// Nonsymbolic, 64 Italic. A fixed-pitch italic font that takes the else branch gets 1 | 64
+        /// Bits follow the PDF font descriptor flags: 1 FixedPitch, 2 Serif, 4 Symbolic, 8 Script,
+        /// 32 Nonsymbolic, 64 Italic. A fixed-pitch italic font that takes the else branch gets 1 | 64
         /// | 32 = 97.
         /// </summary>
         public int Flags
@@ -136,7 +136,7 @@ namespace Pdf.Fonts.Gdi
                 }
                 if (os2Table.a1omxfVKtY())
                 {
-                    f |= 4;
+                    f |= 8;
                 }
                 if (os2Table.fDimgsaK2x())
                 {
