@@ -9,17 +9,17 @@ namespace QUAVIRA.Pdf.Font.Gdi.Structures;
 [StructLayout(LayoutKind.Sequential, CharSet = System.Runtime.InteropServices.CharSet.Auto)]
 internal struct TextMetricEx
 {
-    public long Height;
-    public long Ascent;
-    public long Descent;
-    public long InternalLeading;
-    public long ExternalLeading;
-    public long AverageCharWidth;
-    public long MaxCharWidth;
-    public long Weight;
-    public long Overhang;
-    public long DigitizedAspectX;
-    public long DigitizedAspectY;
+    public int Height;
+    public int Ascent;
+    public int Descent;
+    public int InternalLeading;
+    public int ExternalLeading;
+    public int AverageCharWidth;
+    public int MaxCharWidth;
+    public int Weight;
+    public int Overhang;
+    public int DigitizedAspectX;
+    public int DigitizedAspectY;
     /// <summary>
     /// The char width here depends on CharSet.Auto, which selects the character set used for
     /// marshalling.
@@ -33,7 +33,7 @@ internal struct TextMetricEx
     public byte StruckOut;
     public byte PitchAndFamily;
     public byte CharSet;
-    public ulong Flags;
+    public uint Flags;
     public uint EmSize;
     public uint CellHeight;
     public uint AverageWidth;
