@@ -223,9 +223,8 @@ namespace QUAVIRA.Math
 				// Find largest element in column, find those so that we scale
 				// with something.
 				double maxElem = 0;
-				// The largest magnitude in the column is only compared against tolerance; the
-				// pivot used is always this[k, k]. A small diagonal with a larger entry below it
-				// passes this test and still divides by that small value.
+				// The largest magnitude in the column is compared against tolerance; the
+				// pivot used is always this[k, k], so it is checked against tolerance as well.
 				for (int i = k; i < jMax; ++i)
 				{
 					double elem = System.Math.Abs(this[i, k]);
@@ -235,7 +234,7 @@ namespace QUAVIRA.Math
 					}
 				}
 				// Check tolerance.
-				if (maxElem < tolerance)
+				if (maxElem < tolerance || System.Math.Abs(this[k, k]) < tolerance)
 				{
 					return false;
 				}
