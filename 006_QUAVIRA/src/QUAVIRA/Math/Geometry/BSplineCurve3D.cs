@@ -907,9 +907,8 @@ namespace QUAVIRA.Math.Geometry {
         }
 
         /// <summary>
-        /// Return true iff the inner points pass the alternative closeness test against the line
-        /// through the first and the last point, or are within epsilon of the first point if both
-        /// coincide.
+        /// Return true iff the inner points are within epsilon of the line through the first and
+        /// the last point, or of the first point if both coincide.
         /// </summary>
         private bool IsWithinEpsilonXY( IList<Point3D> points, double epsilon ) {
             bool result = true;
@@ -938,7 +937,7 @@ namespace QUAVIRA.Math.Geometry {
                     Vector3D offset = points[i] - start;
                     Vector3D cross = Vector3D.CrossProduct( direction, offset );
                     double crossLengthSquared = cross.GetLengthSquared();
-                    if ( crossLengthSquared * crossLengthSquared > threshold ) {
+                    if ( crossLengthSquared > threshold ) {
                         result = false;
                         break;
                     }
