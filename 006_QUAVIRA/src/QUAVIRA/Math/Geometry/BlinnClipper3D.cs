@@ -349,9 +349,9 @@ namespace QUAVIRA.Math.Geometry
          closure.filled = filled;
          closure.owner = this;
          closure.addFinal = addClippedPolyline;
-         // Four testers use stages 1 to 3, five use stages 4 to 7, two use stage 8, and any other
-         // count uses stages 9 to 13, which read testers 1 to 5. testers[0] is always applied here
-         // first.
+         // Four testers use stages 1 to 3, five use stages 4 to 7, two use stage 8, six use stages
+         // 9 to 13, which read testers 1 to 5, and any other count is chained tester by tester.
+         // testers[0], when present, is always applied first.
          if (testers.Length == 4)
          {
             ClipToAction(polyline, closure.filled, testers[0], new Action<Polyline3D>(closure.ClipStage1));
@@ -364,10 +364,27 @@ namespace QUAVIRA.Math.Geometry
          {
             ClipToAction(polyline, closure.filled, testers[0], new Action<Polyline3D>(closure.ClipStage8));
          }
-         else
+         else if (testers.Length == 6)
          {
             ClipToAction(polyline, closure.filled, testers[0], new Action<Polyline3D>(closure.ClipStage9));
          }
+         else
+         {
+            ClipFromTester(polyline, filled, 0, addClippedPolyline);
+         }
+      }
+
+      /// <summary>
+      /// Clips against testers[index] and the testers after it, then passes each piece on.
+      /// </summary>
+      void ClipFromTester(Polyline3D polyline, bool filled, int index, Action<Polyline3D> addClippedPolyline)
+      {
+         if (index == testers.Length)
+         {
+            addClippedPolyline(polyline);
+            return;
+         }
+         ClipToAction(polyline, filled, testers[index], p => ClipFromTester(p, filled, index + 1, addClippedPolyline));
       }
 
       /// <summary>
@@ -1480,7 +1497,7 @@ namespace QUAVIRA.Math.Geometry
                }
                else
                {
-                  result.PointTypes[position - 1] = ClipPointType.Line;
+                  result.PointTypes[position - 1] = ClipPointType.Move;
                   if (currentInside)
                   {
                      result.InsertIntersection(position, insideTester.GetIntersection(previous, current), ClipPointType.Line);
@@ -1511,7 +1528,7 @@ namespace QUAVIRA.Math.Geometry
                }
                else
                {
-                  result.PointTypes[position - 1] = ClipPointType.Line;
+                  result.PointTypes[position - 1] = ClipPointType.Move;
                   if (firstInside)
                   {
                      result.InsertIntersection(position, insideTester.GetIntersection(previous, first), ClipPointType.Line);
