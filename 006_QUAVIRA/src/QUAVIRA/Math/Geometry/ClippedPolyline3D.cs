@@ -135,12 +135,12 @@ namespace QUAVIRA.Math.Geometry
 				if (pointTypes.Count > 0)
 				{
 					// On a closed polyline the wrapping segment from the last vertex back to
-					// vertex 0 becomes the segment leaving the new last vertex.
+					// vertex 0 becomes the segment leaving vertex 0, which stays first.
 					if (polyline.Closed)
 					{
 						ClipPointType clipType = pointTypes[pointTypes.Count - 1] & (ClipPointType.Move | ClipPointType.Line);
 						ClipPointType pointType = pointTypes[0] & (ClipPointType.Dot | ClipPointType.IsClipIntersection) | clipType;
-						clippedPolyline2D.pointTypes.Add(pointType);
+						clippedPolyline2D.pointTypes.Insert(0, pointType);
 					}
 					else
 					{
@@ -370,7 +370,7 @@ namespace QUAVIRA.Math.Geometry
 
 		private void SetAsClipped(ClipPointType type)
 		{
-			pointTypes = new ClipPointType[polyline.Count];
+			pointTypes = new List<ClipPointType>(new ClipPointType[polyline.Count]);
 			int index = 0;
 			for (int count = pointTypes.Count; index < count; ++index)
 				pointTypes[index] = type;

@@ -497,9 +497,7 @@ namespace QUAVIRA.Math.Geometry
 
 		private void AssignClipPointTypes(ClipPointType clipPointType)
 		{
-			// Fills a fixed-size array, so later Insert calls on PointTypes would fail. Pass a
-			// list through the other constructor when inserting intersections is needed.
-			pointTypes = new ClipPointType[polyline.Count];
+			pointTypes = new List<ClipPointType>(new ClipPointType[polyline.Count]);
 			for (int i = 0; i < pointTypes.Count; i++)
 				pointTypes[i] = clipPointType;
 
