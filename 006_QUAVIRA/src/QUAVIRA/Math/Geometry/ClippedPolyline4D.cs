@@ -237,7 +237,7 @@ namespace QUAVIRA.Math.Geometry
 					reverse.pointTypes.Add(newPointType);
 				}
 
-				// The last entry corresponds to old vertex 0. It is added after the loop so the
+				// The entry for old vertex 0 is added after the loop so the
 				// list keeps one type per vertex.
 				if (pointTypes.Count > 0)
 				{
@@ -251,7 +251,7 @@ namespace QUAVIRA.Math.Geometry
 												 (ClipPointType.Move | ClipPointType.Line);
 						ClipPointType newPointType = pointTypes[0] &
 							(ClipPointType.Dot | ClipPointType.IsClipIntersection) | lineType;
-						reverse.pointTypes.Add(newPointType);
+						reverse.pointTypes.Insert(0, newPointType);
 					}
 					else
 					{
