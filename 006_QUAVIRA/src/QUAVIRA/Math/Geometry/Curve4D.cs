@@ -334,6 +334,8 @@ namespace QUAVIRA.Math.Geometry {
 			int b = 0;
 			// Index in 'this.ints'.
 			int i = 0;
+			// Index in 'this.doubles'.
+			int d = 0;
 			Vector4D move = current;
 			for (int s = 0; s < SegmentTypes.Length; s++) {
 				switch (SegmentTypes[s]) {
@@ -417,10 +419,11 @@ namespace QUAVIRA.Math.Geometry {
 							ref current,
 							ref b,
 							ref i,
-							0,
+							d,
 							addPoint,
 							degree
 						);
+						d += Ints[i - 1] + degree + 1;
 						break;
 					}
 					case CurveSegmentType.QuadBSplineTo: {
@@ -431,10 +434,11 @@ namespace QUAVIRA.Math.Geometry {
 							ref current,
 							ref b,
 							ref i,
-							0,
+							d,
 							addPoint,
 							degree
 						);
+						d += Ints[i - 1] + degree + 1;
 						break;
 					}
 					case CurveSegmentType.CubicBSplineTo: {
@@ -445,10 +449,11 @@ namespace QUAVIRA.Math.Geometry {
 							ref current,
 							ref b,
 							ref i,
-							0,
+							d,
 							addPoint,
 							degree
 						);
+						d += Ints[i - 1] + degree + 1;
 						break;
 					}
 					case CurveSegmentType.Close: {
@@ -513,6 +518,8 @@ namespace QUAVIRA.Math.Geometry {
 			int b = 0;
 			// Index in 'this.ints'.
 			int i = 0;
+			// Index in 'this.doubles'.
+			int d = 0;
 			Vector4D move = current;
 			for (int s = 0; s < SegmentTypes.Length; s++) {
 				switch (SegmentTypes[s]) {
@@ -590,10 +597,11 @@ namespace QUAVIRA.Math.Geometry {
 							ref current,
 							ref b,
 							ref i,
-							0,
+							d,
 							addPoint,
 							degree
 						);
+						d += Ints[i - 1] + degree + 1;
 						break;
 					}
 					case CurveSegmentType.QuadBSplineTo: {
@@ -605,10 +613,11 @@ namespace QUAVIRA.Math.Geometry {
 							ref current,
 							ref b,
 							ref i,
-							0,
+							d,
 							addPoint,
 							degree
 						);
+						d += Ints[i - 1] + degree + 1;
 						break;
 					}
 					case CurveSegmentType.CubicBSplineTo: {
@@ -620,10 +629,11 @@ namespace QUAVIRA.Math.Geometry {
 							ref current,
 							ref b,
 							ref i,
-							0,
+							d,
 							addPoint,
 							degree
 						);
+						d += Ints[i - 1] + degree + 1;
 						break;
 					}
 					case CurveSegmentType.Close: {
@@ -805,10 +815,9 @@ namespace QUAVIRA.Math.Geometry {
 			var curve = new BSplineCurve4D(degree);
 			int offset = spi;
 			int length = numberOfControlPoints + degree + 1;
-			// Knots are always read from offset spi, which every caller passes as 0, so each
-			// B-spline segment uses the knot vector at the start of Doubles. A curve with several
-			// B-spline segments therefore shares the first knot vector. The length is count +
-			// degree + 1, for example 7 + 2 + 1 = 10 for circleDoubles.
+			// Knots are read from offset spi, which the caller advances past the knots of each
+			// earlier B-spline segment, so each segment uses its own knot vector in Doubles. The
+			// length is count + degree + 1, for example 7 + 2 + 1 = 10 for circleDoubles.
 			curve.AddKnots(Doubles, offset, length);
 			curve.ControlPoints.AddLast(current);
 			int pi = 0;
@@ -1085,8 +1094,8 @@ namespace QUAVIRA.Math.Geometry {
 					(Point3D) Vector3D.FromAngle(endAngle)
 				));
 				// The int written here is the count including the current point, which is what
-				// RenderBSpline expects. The whole standard knot vector is appended, but rendering
-				// always reads knots from offset 0.
+				// RenderBSpline expects. The whole standard knot vector is appended, and rendering
+				// reads each segment's knots from its own offset.
 				this.ints.Add(pointParamCount);
 				var dbls = Curve4D.standardKnots[arcCount];
 				for (int i = 0; i < dbls.Length; ++i) {
