@@ -2379,7 +2379,7 @@ namespace QUAVIRA.Math.Geometry {
           } else if (a.edge1 == b.edge2) {
             shared = a.edge1;
           } else if (a.edge2 == b.edge1) {
-            shared = a.edge1;
+            shared = a.edge2;
           } else if (a.edge2 == b.edge2) {
             shared = a.edge2;
           }
