@@ -233,9 +233,10 @@ namespace QUAVIRA.Math.Geometry {
 			if (cross == Vector3D.Zero) {
 				// the rectangle is a line segment or a point
 				if (XAxis != Vector3D.Zero && YAxis != Vector3D.Zero) {
-					// Two parallel non-zero axes cannot be reduced to a single segment here, so
-					// this case throws.
-					throw new Exception();
+					// Two parallel non-zero axes reduce the rectangle to one segment along XAxis
+					// that covers all four corners.
+					double s = Vector3D.DotProduct( YAxis, XAxis)/Vector3D.DotProduct( XAxis, XAxis);
+					return new Segment3D( Origin + System.Math.Min( 0, s)*XAxis, Origin + (1 + System.Math.Max( 0, s))*XAxis).GetExpandedBounds( delta);
 				}
 				else if (XAxis != Vector3D.Zero) {
 					return new Segment3D( Origin, Origin + XAxis).GetExpandedBounds( delta);
