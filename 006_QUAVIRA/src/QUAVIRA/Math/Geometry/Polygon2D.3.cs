@@ -322,7 +322,7 @@ public partial class Polygon2D : List<Point2D>, IShape2D
 						{
 							break;
 						}
-						if (CheckOverlap(edge, below.Value, currentPoint.Point3))
+						if (CheckOverlap(edge, edgeEnumerator.Current, currentPoint.Point3))
 						{
 							return true;
 						}
@@ -337,14 +337,14 @@ public partial class Polygon2D : List<Point2D>, IShape2D
 					{
 						return true;
 					}
-					while (edgeEnumerator.MovePrevious())
+					while (edgeEnumerator.MoveNext())
 					{
 						edgeEnumerator.CurrentNode.Value.clm(currentPoint.Point3.X);
 						if (!MathUtil.AreApproxEqual(above.Value.ggz.Y, edgeEnumerator.Current.ggz.Y, tolerance))
 						{
 							break;
 						}
-						if (CheckOverlap(edge, above.Value, currentPoint.Point3))
+						if (CheckOverlap(edge, edgeEnumerator.Current, currentPoint.Point3))
 						{
 							return true;
 						}
