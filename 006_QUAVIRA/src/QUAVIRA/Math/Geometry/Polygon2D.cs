@@ -374,11 +374,13 @@ public partial class Polygon2D : List<Point2D>, IShape2D
         {
             // Each segment looks for another incoming segment at its start point that begins at
             // its own end point. Such a pair runs A to B and B to A, so both are marked Removed.
-            // Only the first such pair in each polygon is marked, because the break leaves the
-            // polygon once a pair is found.
+            // Every such pair in each polygon is marked. A segment that is already marked is
+            // skipped, so it cannot be paired a second time.
             foreach (var p1 in region)
                 foreach (var s1 in p1)
                 {
+                    if (s1.State == SegmentState.Removed)
+                        continue;
                     bool removed = false;
                     foreach (var v in s1.Start.Vertices)
                         if (v.InSegment != s1 &&
@@ -391,7 +393,7 @@ public partial class Polygon2D : List<Point2D>, IShape2D
                             break;
                         }
                     if (removed)
-                        break;
+                        continue;
                 }
             // Marked segments are removed in a second pass so that the collections are not changed
             // while they are being enumerated above.
