@@ -115,7 +115,7 @@ namespace QUAVIRA.Math
                         step = new ComplexD(((f.Real * df.Real) + (f.Imaginary * df.Imaginary)) / dfSquared, ((f.Imaginary * df.Real) - (f.Real * df.Imaginary)) / dfSquared);
                         ComplexD derivativeChange = previousF - df;
                         ComplexD positionChange = previousZ - z;
-                        // Estimate of |f''|^2 from the change in f between the last two points.
+                        // Estimate of |f''|^2 from the change in f' between the last two points.
                         // Stage two, pure Newton, is taken only when this says Newton converges
                         // from here.
                         double ratio = derivativeChange.GetModulusSquared() / positionChange.GetModulusSquared();
@@ -144,7 +144,7 @@ namespace QUAVIRA.Math
                     }
                     previousZ = z;
                     previousValue = value;
-                    previousF = f;
+                    previousF = df;
                     bool retry;
                     do
                     {
