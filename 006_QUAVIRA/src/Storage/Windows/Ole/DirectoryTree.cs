@@ -94,8 +94,6 @@ namespace Storage.Windows.Ole {
         int entriesPerSector = dh.SectorSize / 128;
         for (int i = 0; i < entriesPerSector; i++) {
           DirectoryEntry entry = new DirectoryEntry(dh);
-          if (entry.EntryType == Type.Invalid)
-            break;
           entries.Add(entry);
         }
         dirSID = dh.FatTable.Sectors[(int)dirSID];
