@@ -233,15 +233,15 @@ internal static class OleBinaryReader
         }
         CheckCount(stream, length, 2);
         builder = new System.Text.StringBuilder(length);
-        // For an odd character count, one extra byte is skipped on top of any unread characters.
-        padding = length % 2;
+        // For an odd character count, two extra bytes are skipped on top of any unread characters.
+        padding = 2 * (length % 2);
         index = 0;
         while (index < length) {
             ch = ReadCharValue(stream);
             if (ch == 0) {
-                // Characters after the terminator are never decoded; each counts as one byte of
-                // skip here even though the loop reads two bytes per character.
-                padding += length - index - 1;
+                // Characters after the terminator are never decoded; each counts as two bytes of
+                // skip here, matching the two bytes the loop reads per character.
+                padding += 2 * (length - index - 1);
                 break;
             }
             builder.Append(ch);
@@ -924,7 +924,8 @@ internal static class OleBinaryReader
             ReadMultiDimensionalArray<int>(reader, decoder, (itemReader, itemDecoder) => itemReader.ReadInt32()));
         propertyReaders.Add(PropertyType.VT_ARRAY | PropertyType.VT_R4, (reader, decoder) =>
             ReadMultiDimensionalArray<float>(reader, decoder, (itemReader, itemDecoder) => itemReader.ReadSingle()));
-        propertyReaders.Add(PropertyType.VT_ARRAY | PropertyType.VT_R8, (reader, decoder) => reader.ReadDouble());
+        propertyReaders.Add(PropertyType.VT_ARRAY | PropertyType.VT_R8, (reader, decoder) =>
+            ReadMultiDimensionalArray<double>(reader, decoder, (itemReader, itemDecoder) => itemReader.ReadDouble()));
         propertyReaders.Add(PropertyType.VT_ARRAY | PropertyType.VT_CY, (reader, decoder) =>
             ReadMultiDimensionalArray<long>(reader, decoder, (itemReader, itemDecoder) => itemReader.ReadInt64()));
         propertyReaders.Add(PropertyType.VT_ARRAY | PropertyType.VT_DATE, (reader, decoder) =>
@@ -965,7 +966,7 @@ internal static class OleBinaryReader
         });
         propertyReaders.Add(PropertyType.VT_ARRAY | PropertyType.VT_UI2, (reader, decoder) => {
             System.Array values =
-                ReadMultiDimensionalArray<bool>(reader, decoder, (itemReader, itemDecoder) => itemReader.ReadUInt16() != 0);
+                ReadMultiDimensionalArray<ushort>(reader, decoder, (itemReader, itemDecoder) => itemReader.ReadUInt16());
             if (values.Length % 2 != 0) {
                 SkipReaderBytes(reader, 2);
             }
