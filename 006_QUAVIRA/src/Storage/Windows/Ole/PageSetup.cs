@@ -561,7 +561,7 @@ namespace Storage.Windows.Ole
 			PaperSizes[PaperKind.Folio] = new PaperSize(StringTable.GetString(9491), InchesToHundredths(8.5), InchesToHundredths(13.0));
 			PaperSizes[PaperKind.Quarto] = new PaperSize(StringTable.GetString(9479), MillimetersToHundredths(215.0), MillimetersToHundredths(275.0));
 			PaperSizes[PaperKind.Standard10x14] = new PaperSize(StringTable.GetString(10061), InchesToHundredths(10.0), InchesToHundredths(14.0));
-			PaperSizes[PaperKind.Standard11x17] = new PaperSize(StringTable.GetString(10104), InchesToHundredths(10.0), InchesToHundredths(17.0));
+			PaperSizes[PaperKind.Standard11x17] = new PaperSize(StringTable.GetString(10104), InchesToHundredths(11.0), InchesToHundredths(17.0));
 			PaperSizes[PaperKind.Note] = new PaperSize(StringTable.GetString(10083), InchesToHundredths(8.5), InchesToHundredths(11.0));
 			PaperSizes[PaperKind.Envelope9] = new PaperSize(StringTable.GetString(10009), InchesToHundredths(3.875), InchesToHundredths(8.875));
 			PaperSizes[PaperKind.Envelope10] = new PaperSize(StringTable.GetString(10038), InchesToHundredths(4.125), InchesToHundredths(9.5));
