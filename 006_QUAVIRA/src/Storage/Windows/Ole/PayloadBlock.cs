@@ -18,7 +18,7 @@ namespace Storage.Windows.Ole {
         if ( r.BaseStream.CanSeek && n > r.BaseStream.Length - r.BaseStream.Position ) throw new EndOfStreamException() ;
         this.payloadBytes = new byte[n];
         OleBinaryReader.ReadFully(r.BaseStream,this.payloadBytes);
-        int m = l % 8 ;
+        int m = l % 4 ;
         if ( m != 0 ) OleBinaryReader.SkipBytes(r.BaseStream,4-m);
       }
 
