@@ -95,6 +95,8 @@ namespace QUAVIRA.Cad.Drawing
 			_testCount++;
 			// _bounds is reused across calls, so it is reset before taking the new corners.
 			_bounds.Reset();
+			for (int i = amountOfCorners; i < _cornersClip.Length; i++)
+				_cornersClip[i] = _cornersClip[0];
 			_bounds.Update(_cornersClip);
 			_clip.IsInside(_bounds, out bool interior, out bool overlap);
 			if (interior)
