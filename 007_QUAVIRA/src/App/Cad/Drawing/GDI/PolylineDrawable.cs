@@ -142,9 +142,9 @@ namespace QUAVIRA.Cad.Drawing.GDI
 		{
 			UpdatePointsInViewportSpace(transformation);
 			graphics.StartFigure();
-			// A selected open polyline is added as a polygon, so it is closed in the path though
-			// it is drawn open.
-			if (isSelected || closed_)
+			// Only a closed polyline is added as a polygon; an open one is added as lines, as it
+			// is drawn.
+			if (closed_)
 			{
 				graphics.AddPolygon(points_);
 			}
