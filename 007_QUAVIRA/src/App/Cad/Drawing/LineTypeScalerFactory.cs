@@ -57,10 +57,10 @@ namespace QUAVIRA.Cad.Drawing
       }
       else if (QUAVIRA.Math.MathUtil.AreApproxEqual(lengthSquared1, lengthSquared2) && QUAVIRA.Math.MathUtil.AreApproxEqual(lengthSquared1, lengthSquared3))
       {
-        // Unlike the orthogonal uniform branch, this passes the squared length, not its square
-        // root, as the scale. The matrix must be invertible, because the base class inverts it in
+        // Like the orthogonal uniform branch, this passes the square root of the squared length
+        // as the scale. The matrix must be invertible, because the base class inverts it in
         // its constructor.
-        lineTypeScaler = new UniformOcsLineTypeScaler(lengthSquared1, matrix);
+        lineTypeScaler = new UniformOcsLineTypeScaler(Math.Sqrt(lengthSquared1), matrix);
 
       }
       else
@@ -400,7 +400,7 @@ namespace QUAVIRA.Cad.Drawing
 
       /// <summary>
       /// Works like the non-uniform version but uses the full stored transform instead of per-axis
-      /// scales. Unlike that version, the correction matrix has 1.0 at row 1, column 2.
+      /// scales. As in that version, the correction matrix has 0.0 at row 1, column 2.
       /// </summary>
       public Matrix3D ApplyWcsToOcsCorrection(Matrix3D matrix)
       {
@@ -414,7 +414,7 @@ namespace QUAVIRA.Cad.Drawing
         Vector3D interf = inverseTransform.Transform(Vector3D.CrossProduct(vector3D1, v).GetUnit());
         Vector3D vector3D2 = new Vector3D(matrix.M01, matrix.M11, matrix.M21);
         Vector3D vector3D3 = new Vector3D(Vector3D.DotProduct(interf, obj1), Vector3D.DotProduct(interf, vector3D2), Vector3D.DotProduct(interf, obj2));
-        Matrix3D matrix3D = new Matrix3D(num1, vector3D3.X, 0.0, 0.0, vector3D3.Y, 1.0, 0.0, vector3D3.Z, 1.0);
+        Matrix3D matrix3D = new Matrix3D(num1, vector3D3.X, 0.0, 0.0, vector3D3.Y, 0.0, 0.0, vector3D3.Z, 1.0);
         return matrix * matrix3D;
       }
     }
