@@ -361,9 +361,9 @@ namespace QUAVIRA.Cad.Drawing
 			getPlotArea = from.getPlotArea;
 			strokeNonTextPolygons = from.strokeNonTextPolygons;
 			strokeTextPolygons = from.strokeTextPolygons;
-			// The reference is shared, not cloned, so the copy and its source render with the same
-			// GraphicsConfig object.
-			graphicsConfig = from.graphicsConfig;
+			// The configuration is cloned, so changes to the copy's GraphicsConfig object do not
+			// reach its source.
+			graphicsConfig = (GraphicsConfig) from.graphicsConfig?.Clone();
 			// Entries are added to whatever this instance already holds, not swapped in. A key
 			// present on both sides throws ArgumentException. When this instance is read-only, Add
 			// throws, and by then the scalar fields above have already been overwritten.
