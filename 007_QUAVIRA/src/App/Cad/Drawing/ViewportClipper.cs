@@ -52,10 +52,10 @@ internal class ViewportClipper : IClipper3D
 	{
 		clippingPolygons[ 0 ] = other.clippingPolygons[ 0 ];
 		polygon = other.polygon;
-		// These overloads receive no inside flag, unlike those called in the public constructor.
-		clipper2D = new GarlaviaClipper2D( clippingPolygons, FillMode );
-		clipper3D = new GarlaviaClipper3D( clippingPolygons, FillMode );
-		polylineClipper = new GarlaviaNonDestructivePolylineClipper3D( clippingPolygons, FillMode );
+		// These overloads receive the inside flag, like those called in the public constructor.
+		clipper2D = new GarlaviaClipper2D( clippingPolygons, other.clipInside, FillMode );
+		clipper3D = new GarlaviaClipper3D( clippingPolygons, other.clipInside, FillMode );
+		polylineClipper = new GarlaviaNonDestructivePolylineClipper3D( clippingPolygons, other.clipInside, FillMode );
 		clipInside = other.clipInside;
 		polygonBounds = new Bounds2D( other.polygonBounds );
 		boundsCenter = other.boundsCenter;
