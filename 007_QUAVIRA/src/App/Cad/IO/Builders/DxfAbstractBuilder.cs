@@ -364,14 +364,14 @@ internal class PolygonMeshLinks : EntityBuilder
 	}
 
 	/// <summary>
-	/// A null builder is skipped, but a builder that is not a VertexBuilder makes the cast throw.
+	/// A null builder, or a builder that is not a VertexBuilder, is skipped.
 	/// The returned count equals the running tally.
 	/// </summary>
 	private int AddVertex(DxfPolygonMesh mesh, EntityBuilder builder, ref int meshVertexCount)
 	{
-		if (builder != null)
+		VertexBuilder vertex = builder as VertexBuilder;
+		if (vertex != null)
 		{
-			VertexBuilder vertex = (VertexBuilder)builder;
 			mesh.Vertices.Add((DxfVertex3D)vertex.Entity);
 			meshVertexCount++;
 		}
@@ -381,9 +381,9 @@ internal class PolygonMeshLinks : EntityBuilder
 
 	private void AddVertex(DxfPolygonSplineMesh mesh, EntityBuilder builder, ref int controlPointCount, ref int approximationPointCount)
 	{
-		if (builder != null)
+		VertexBuilder vertex = builder as VertexBuilder;
+		if (vertex != null)
 		{
-			VertexBuilder vertex = (VertexBuilder)builder;
 			// The IsSplineControlPoint flag on the vertex builder decides which of the two lists
 			// receives the vertex.
 			if (vertex.IsSplineControlPoint)
@@ -532,7 +532,7 @@ internal class Polyline2DLinks : EntityBuilder
 				EntityBuilder vertex = context.FindReferenceBuilder(firstVertexHandle);
 				while (vertex != null)
 				{
-					AddVertex(poly2DSpline, vertex);
+					AddSplineVertex(context, poly2DSpline, vertex);
 					if (vertex.HandledObject.Handle == lastVertexHandle)
 					{
 						break;
@@ -546,7 +546,7 @@ internal class Polyline2DLinks : EntityBuilder
 				for (int i = 0; i < vertexHandles.Count; i++)
 				{
 					ulong vertexHandle = vertexHandles[i];
-					AddVertex(poly2DSpline, context.FindReferenceBuilder(vertexHandle));
+					AddSplineVertex(context, poly2DSpline, context.FindReferenceBuilder(vertexHandle));
 				}
 			}
 		}
@@ -594,13 +594,13 @@ internal class Polyline2DLinks : EntityBuilder
 	private static void AddVertex(DxfReaderBase context, DxfPolyline2D poly2D, EntityBuilder vEntity)
 	{
 		// Objects of the wrong type produce a warning and are dropped, and the polyline is kept.
-		// This builder must not be null, because it is dereferenced here.
-		DxfVertex2D vertex = vEntity.HandledObject as DxfVertex2D;
+		// A null builder is skipped.
+		DxfVertex2D vertex = vEntity?.HandledObject as DxfVertex2D;
 		if (vertex != null)
 		{
 			poly2D.Vertices.Add(vertex);
 		}
-		else if (vEntity.HandledObject != null)
+		else if (vEntity?.HandledObject != null)
 		{
 			DxfMessage message2 = new DxfMessage(DxfStatus.WrongType, Severity.Warning);
 			message2.Parameters.Add(DxfMessage.k_expectedStr, "Assumes each element is " + nameof(DxfVertex2D) + ".");
@@ -612,8 +612,6 @@ internal class Polyline2DLinks : EntityBuilder
 
 	private static void AddVertex(DxfPolyline2DSpline poly2DSpline, EntityBuilder vEntity)
 	{
-		// This path has no type check and no null check: a builder for a non-DxfVertex2D object,
-		// or a null builder, throws here.
 		DxfVertex2D vertex = (DxfVertex2D)vEntity.HandledObject;
 		if (vertex.IsSplineControlPoint)
 		{
@@ -622,6 +620,23 @@ internal class Polyline2DLinks : EntityBuilder
 		else
 		{
 			poly2DSpline.ApproximationPoints.Add(vertex);
+		}
+	}
+
+	private static void AddSplineVertex(DxfReaderBase context, DxfPolyline2DSpline poly2DSpline, EntityBuilder vEntity)
+	{
+		// Null builders are skipped, and objects of the wrong type produce a warning and are dropped.
+		if (vEntity?.HandledObject is DxfVertex2D)
+		{
+			AddVertex(poly2DSpline, vEntity);
+		}
+		else if (vEntity?.HandledObject != null)
+		{
+			DxfMessage message2 = new DxfMessage(DxfStatus.WrongType, Severity.Warning);
+			message2.Parameters.Add(DxfMessage.k_expectedStr, "Assumes each element is " + nameof(DxfVertex2D) + ".");
+			message2.Parameters.Add(DxfMessage.k_ownerStr, poly2DSpline.EntityType);
+			message2.Parameters.Add(DxfMessage.k_actualStr, vEntity.HandledObject.EntityType);
+			context.Messages.Add(message2);
 		}
 	}
 
