@@ -248,6 +248,9 @@ namespace QUAVIRA.Cad.IO
 						currentFlag = new DwfFlag(false);
 						flagStack.Push(currentFlag);
 						ReadExtendedAsciiOpcode(out end);
+						if (end) {
+							return;
+						}
 						break;
 					case 41:
 						return;
@@ -923,10 +926,10 @@ namespace QUAVIRA.Cad.IO
 			}
 			++knot;
 			for (var i = 0; i < controlPointCount; ++i) {
-				for (var j = 0; j < 3; ++j) {
+				for (var j = 0; i > 0 && j < 3; ++j) {
 					spline.Knots.Add(knot);
 				}
-				++knot;
+				knot = i + 1;
 				spline.ControlPoints.Add((Point3D)TransformPoint(streamReader.ReadIntPoint()));
 				spline.ControlPoints.Add((Point3D)TransformPoint(streamReader.ReadIntPoint()));
 				spline.ControlPoints.Add((Point3D)TransformPoint(streamReader.ReadIntPoint()));
