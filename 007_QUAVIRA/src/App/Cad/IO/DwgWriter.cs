@@ -134,9 +134,9 @@ namespace QUAVIRA.Cad.IO
                     throw new DxfException(StringLookup.GetString(71516), messages);
             }
 
-            // Versions outside Dxf12 through Dxf32 are rejected before anything is written to the
+            // Versions outside Dxf13 through Dxf32 are rejected before anything is written to the
             // stream.
-            if (_model.Header.AcadVersion < DxfVersion.Dxf12 || _model.Header.AcadVersion > DxfVersion.Dxf32)
+            if (_model.Header.AcadVersion < DxfVersion.Dxf13 || _model.Header.AcadVersion > DxfVersion.Dxf32)
                 throw new NotSupportedException(StringLookup.GetString(71473));
 
             DxfWriter2 vars = new DxfWriter2(_model, FileFormat.Dwg, _writeConfig);
