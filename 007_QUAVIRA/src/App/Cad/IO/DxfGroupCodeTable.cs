@@ -851,13 +851,17 @@ internal sealed class DxfGroupCodeTable
 
     private static void WriteByteArray(object value, BinaryGroupWriter writer)
     {
-        // A null array writes nothing, not even a length byte.
+        // A null array writes only a zero length byte.
         if (value != null)
         {
             byte[] bytes = (byte[])value;
             byte length = (byte)bytes.Length;
             writer.writer.Write(length);
             writer.Writer.Write(bytes);
+        }
+        else
+        {
+            writer.Writer.Write((byte)0);
         }
     }
 
