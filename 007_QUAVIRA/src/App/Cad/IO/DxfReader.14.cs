@@ -375,8 +375,8 @@ namespace QUAVIRA.Cad.IO
             // positive value.
             int vertexIndex = ToZeroBasedIndex(index);
             DxfVertex3D vertex = null;
-            // An index past the end gives null rather than an exception.
-            if (vertexIndex < polyface.Vertices.Count)
+            // An index past the end, or an index of zero, gives null rather than an exception.
+            if (vertexIndex >= 0 && vertexIndex < polyface.Vertices.Count)
             {
                vertex = polyface.Vertices[vertexIndex];
             }
@@ -611,8 +611,12 @@ namespace QUAVIRA.Cad.IO
       {
          DxfBlockPropertiesTableGrip grip = (DxfBlockPropertiesTableGrip)((ObjectBuilder)builder).AsObject;
          ReadGrip(builder);
-         // Unlike the other grip readers, this one checks no subclass marker. The loop starts on
-         // whatever tag ReadGrip left current.
+         // Unlike the other grip readers, this one checks no subclass marker. A subclass marker
+         // left current by ReadGrip is stepped over before the loop starts.
+         if (tagReader.GroupCode == 100)
+         {
+            AdvanceToken();
+         }
          while (tagReader.GroupCode != 0 && tagReader.GroupCode != 100)
          {
             if (!grip.TryReadCommonGroup(this, builder))
