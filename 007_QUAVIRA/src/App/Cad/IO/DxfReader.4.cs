@@ -1050,7 +1050,7 @@ namespace QUAVIRA.Cad.IO
 				string second2 = pair3.Second;
 				if (string.Compare(second2, "ByLayer", StringComparison.InvariantCultureIgnoreCase) == 0)
 				{
-					first2.LineType = model.ByBlockLineType;
+					first2.LineType = model.ByLayerLineType;
 				}
 				else
 				{
