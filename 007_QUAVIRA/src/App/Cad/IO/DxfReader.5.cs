@@ -663,13 +663,12 @@ namespace QUAVIRA.Cad.IO
 						}
 						break;
 					case 2:
-						// Only the first code 2 is kept. Any later code 2 is ignored once the
-						// builder exists.
+						// Each code 2 chunk is appended to the long string.
 						if (longString == null)
 						{
 							longString = new StringBuilder();
-							longString.Append((string)tagReader.Value);
 						}
+						longString.Append((string)tagReader.Value);
 						break;
 					case 11:
 						{
@@ -1262,9 +1261,11 @@ namespace QUAVIRA.Cad.IO
 					}
 					else
 					{
-						// The return value is ignored here, so the loop depends on
-						// TryReadCommonGroup advancing the reader on every tag.
-						TryReadCommonGroup(oleBuilder);
+						// Tags that TryReadCommonGroup does not handle are skipped.
+						if (!TryReadCommonGroup(oleBuilder))
+						{
+							AdvanceToken();
+						}
 					}
 				}
 			}
@@ -1303,9 +1304,11 @@ namespace QUAVIRA.Cad.IO
 				}
 				else
 				{
-					// The return value is ignored here as well, so TryReadCommonGroup must always
-					// advance the reader.
-					TryReadCommonGroup(builder);
+					// Tags that TryReadCommonGroup does not handle are skipped.
+					if (!TryReadCommonGroup(builder))
+					{
+						AdvanceToken();
+					}
 				}
 			}
 		}
