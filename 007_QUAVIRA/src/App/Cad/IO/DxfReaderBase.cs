@@ -870,12 +870,12 @@ namespace QUAVIRA.Cad.IO
         {
             get
             {
-                return modelDrawingInterfereObjectStyleHandle;
+                return modelDrawingInterfereViewportStyleHandle;
             }
 
             set
             {
-                modelDrawingInterfereObjectStyleHandle = value;
+                modelDrawingInterfereViewportStyleHandle = value;
             }
         }
 
@@ -1280,6 +1280,11 @@ namespace QUAVIRA.Cad.IO
                             defaultClone.SetHandle(handledObject.Handle);
                             defaultClone.SetOwnerObjectSoftReference(handledObject.OwnerObjectSoftReference);
                             defaultScales = DxfAnnotationScaleObjectContextData.GetAnnotativeContextDataDictionary(defaultClone);
+                            if (defaultScales == null)
+                            {
+                                defaultClone = null;
+                                break;
+                            }
                             // The cloned scale dictionary is emptied; it is refilled from the
                             // first scale of each matching entity in the loop.
                             defaultScales.Entries.Clear();
@@ -1744,13 +1749,12 @@ namespace QUAVIRA.Cad.IO
                     {
                         orderedEntries.Add(current);
                         viewportEntityHeaderBuilders.Remove(current);
-                        // The walk stops at handle 0, at a self reference, or at an unknown
-                        // handle. A longer cycle would loop without end, because Remove does not
-                        // stop the walk.
+                        // The walk stops at handle 0, at a self reference, at an unknown
+                        // handle, or at an entry that is already ordered.
                         while (current.ViewHandle != 0 && current.ViewHandle != current.HandledObject.Handle)
                         {
                             current = (ViewportHeaderBuilder)FindBuilderByHandle(current.ViewHandle);
-                            if (current == null)
+                            if (current == null || orderedEntries.Contains(current))
                             {
                                 break;
                             }
