@@ -455,7 +455,7 @@ namespace QUAVIRA.Cad.IO
             WriteValue( 1070, (short) groupCode );
             // A null object is written as an empty string rather than being skipped, so the
             // code/value pairing is kept.
-            WriteValue( 1005, dxfHandledObject == null ? string.Empty : dxfHandledObject.OwnerBlockName );
+            WriteValue( 1005, dxfHandledObject == null ? (object) string.Empty : dxfHandledObject.Handle );
         }
 
         void WriteXDataString( int groupCode, string val )
