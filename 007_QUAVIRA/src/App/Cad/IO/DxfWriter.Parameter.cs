@@ -1044,12 +1044,12 @@ namespace QUAVIRA.Cad.IO
 				// data includes the points computed from the fit points.
 				s.WriteDxf(writer);
 				// This runs only when UpdateSplineFromFitPoints returned true. After writing, both
-				// ControlPoints and FitPoints are cleared, so the spline object is changed by
-				// being visited.
+				// ControlPoints and Knots are cleared, so the spline is left defined by its fit
+				// points as before.
 				if (restoreToWhatItWas)
 				{
 					s.ControlPoints.Clear();
-					s.FitPoints.Clear();
+					s.Knots.Clear();
 				}
 			}
 
