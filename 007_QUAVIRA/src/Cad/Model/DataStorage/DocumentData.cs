@@ -226,6 +226,7 @@ namespace QUAVIRA.Cad.Model.DataStorage
                objPageId++;
             }
          }
+         _systemColumn.Add( systemData );
       }
 
       private readonly List<DxfTable2> _aclabColumn = new List<DxfTable2>();
@@ -464,6 +465,7 @@ namespace QUAVIRA.Cad.Model.DataStorage
             _descender.Items.AddRange( saveFrom.Classes );
 
             long beforeWritingPos = mayor.Position;
+            _positionColumn = beforeWritingPos;
 
             for ( int index = 0; index < PRE_HEADER_SENTINEL_LENGTH; ++index )
             {
