@@ -58,6 +58,7 @@ namespace QUAVIRA.Cad.Model.DataStorage
                         reader.AdvanceToken();
                         break;
 
+                    case ValueKind.Bytes:
                     case ValueKind.Stream:
                         {
                             // The first group gives the total byte count, used only to size the
@@ -125,7 +126,7 @@ namespace QUAVIRA.Cad.Model.DataStorage
                     return;
 
                 case ValueKind.String:
-                    writer.WriteValue(0, Owner.Value);
+                    writer.WriteValue(Owner.GroupCode, Owner.Value);
                     return;
 
                 case ValueKind.SByte:
