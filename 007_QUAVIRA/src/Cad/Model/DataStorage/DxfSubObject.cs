@@ -81,6 +81,9 @@ internal class DxfSubObject : IDumpable
 			case 1:
 				label = (string)group.Value;
 				break;
+			case 90:
+				count = (int)group.Value;
+				break;
 			}
 			reader.AdvanceToken();
 			group = reader.CurrentToken;
