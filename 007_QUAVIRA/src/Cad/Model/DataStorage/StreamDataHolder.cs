@@ -46,8 +46,11 @@ namespace QUAVIRA.Cad.Model.DataStorage
         {
             // Writes the length as a 32-bit prefix before the bytes, so the data must not be
             // longer than uint can hold.
-            stream.WriteUInt32((uint)_data.Length);
-            StreamUtil.Forward(_data, stream.BaseStream);
+            stream.WriteUInt32(_data == null ? 0 : (uint)_data.Length);
+            if (_data != null)
+            {
+                StreamUtil.Forward(_data, stream.BaseStream);
+            }
         }
 
         public void Dump(DumpWriter writer)
