@@ -197,9 +197,8 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 		public void DrawImage(DxfRasterImage image, IList<Polygon2D> clippingPolygons, Matrix4D transform)
 		{
 			IList<Polygon2D> polygons = GetClippedPolygons(clippingPolygons);
-			// The test is on the input list, not on the clipped result, so an image whose polygons
-			// all clip away is still handed on with an empty polygon list.
-			if (clippingPolygons.Count > 0)
+			// The test is on the clipped result, so an image whose polygons all clip away is skipped.
+			if (polygons.Count > 0)
 				_innerDrawer.DrawImage(image, polygons, transform);
 		}
 
@@ -257,7 +256,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 		public void DrawScalableImage(IBitmapProvider image, Size2D lowResImageSize, IList<Polygon2D> clippingPolygons, Matrix4D transform)
 		{
 			IList<Polygon2D> polygons = GetClippedPolygons(clippingPolygons);
-			if (clippingPolygons.Count > 0)
+			if (polygons.Count > 0)
 				_innerDrawer.DrawScalableImage(image, lowResImageSize, polygons, transform);
 		}
 
