@@ -137,6 +137,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
           }, delegate
           {
             drawer.DrawLines(arrayOfPoint2D, true);
+            arrayOfPoint2D = null;
           }, delegate(Vector4D p)
           {
             arrayOfPoint2D.Add((Point2D)p);
@@ -168,6 +169,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
           double num;
           auc.wdn(pointList, true, out array, out num);
           drawContext.abdm.wdk(drawContext, drawer, pointList, array, num, true, drawContext.LineType);
+          pointList = null;
         }, delegate(Vector4D p)
         {
           pointList.Add((Point3D)p);
@@ -298,11 +300,11 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
               flag = false;
               drawableList.Add(new ClippedPolylineDrawable(clippedPolyline3D));
               break;
-            // An unfilled polyline that is fully inside adds nothing to the list, so a mixed
-            // result of inside and outside polylines returns an Intersect list without the inside
-            // ones.
+            // An unfilled polyline that is fully inside is added whole, so a mixed result of
+            // inside and outside polylines returns an Intersect list that keeps the inside ones.
             case InsideTestResult.Inside:
               flag = false;
+              drawableList.Add(new ClippedPolylineDrawable(new ClippedPolyline3D(current3)));
               break;
             case InsideTestResult.Outside:
               flag2 = false;
