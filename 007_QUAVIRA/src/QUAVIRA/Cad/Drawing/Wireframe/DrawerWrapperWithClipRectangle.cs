@@ -118,7 +118,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
             IList<QUAVIRA.Math.Geometry.Polygon2D> clipRegion, Math.Matrix4D transform)
         {
             var newClipRegion = ClipAgainstRectangle(clipRegion);
-            if (clipRegion.Count > 0)
+            if (newClipRegion.Count > 0)
                 drawer.DrawImage(rasterImage, newClipRegion, transform);
         }
 
@@ -157,7 +157,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
             IList<QUAVIRA.Math.Geometry.Polygon2D> clipRegion, Math.Matrix4D transform)
         {
             var newClipRegion = ClipAgainstRectangle(clipRegion);
-            if (clipRegion.Count > 0)
+            if (newClipRegion.Count > 0)
                 drawer.DrawScalableImage(bitmapProvider, size, newClipRegion, transform);
         }
 
