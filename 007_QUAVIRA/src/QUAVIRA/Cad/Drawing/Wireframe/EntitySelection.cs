@@ -132,7 +132,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 				{
 					Select(currentState);
 				}
-				stateStack.Push(currentState);
+				stateStack.Push(parent);
 			}
 
 			/// <summary>
@@ -172,10 +172,11 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 			/// <summary>
 			/// A plain set only keeps entities that are already selected or that were just hit; it
 			/// never selects anything by itself. A toggle can turn a hit entity off, and then it is
-			/// not added to the lists.
+			/// taken out of the lists.
 			/// </summary>
 			protected void ApplySelectionOperation(EntitySelectionState entityData)
 			{
+				bool wasSelected = entityData.Drawable.IsSelected;
 				switch (owner.selectionUpdateOperation)
 				{
 					case SelectionUpdateOperation.Add:
@@ -185,15 +186,19 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 						entityData.Drawable.IsSelected = !entityData.Drawable.IsSelected;
 						break;
 				}
-				if (entityData.Drawable.IsSelected)
+				if (entityData.Drawable.IsSelected && !wasSelected)
 				{
 					Select(entityData);
+				}
+				else if (!entityData.Drawable.IsSelected && wasSelected)
+				{
+					owner.selected.Remove(entityData.Info);
+					owner.selectedInstances.Remove(entityData.Drawable);
 				}
 			}
 
 			/// <summary>
-			/// An entity that was already selected at BeginEntity and is hit again is added a
-			/// second time here.
+			/// Adds the entity to both lists and marks it as selected.
 			/// </summary>
 			private void Select(EntitySelectionState entityData)
 			{
@@ -330,7 +335,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 				if (clipBoundary != null && clipBoundary.Count > 0)
 				{
 					TransformPolygons(clipBoundary, matrix, out newBoundary);
-					ProcessPolygon(clipBoundary);
+					ProcessPolygon(newBoundary);
 				}
 				else
 				{
@@ -354,7 +359,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 				if (clipBoundary != null)
 				{
 					TransformPolygons(clipBoundary, matrix, out newBoundary);
-					ProcessPolygon(clipBoundary);
+					ProcessPolygon(newBoundary);
 				}
 				else
 				{
@@ -593,7 +598,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 				if (clipBoundary != null && clipBoundary.Count > 0)
 				{
 					TransformPolygons(clipBoundary, matrix, out newBoundary);
-					ProcessPolygon(clipBoundary);
+					ProcessPolygon(newBoundary);
 				}
 				else
 				{
@@ -617,7 +622,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 				if (clipBoundary != null)
 				{
 					TransformPolygons(clipBoundary, matrix, out newBoundary);
-					ProcessPolygon(clipBoundary);
+					ProcessPolygon(newBoundary);
 				}
 				else
 				{
