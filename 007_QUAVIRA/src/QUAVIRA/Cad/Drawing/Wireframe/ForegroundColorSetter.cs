@@ -26,13 +26,13 @@ internal class ForegroundColorSetter : IDrawable, IDrawableWithOptionalBounds
 	}
 
 	/// <summary>
-	/// A configured fixed foreground colour overrides the entity colour with a shared zero ARGB
-	/// value; only otherwise is the plot colour resolved.
+	/// A configured fixed foreground colour overrides the entity colour; only otherwise is the
+	/// plot colour resolved.
 	/// </summary>
 	public void Draw(DrawableDrawContext context, IDrawer2D drawer2D)
 	{
 		if (context.Config.FixedForegroundColor.HasValue)
-			drawer2D.SetColor(zeroArgbColor);
+			drawer2D.SetColor(context.Config.FixedForegroundColor.Value);
 		else
 			drawer2D.SetColor(context.GetPlotColor(context.CurrentEntity, color, true));
 	}
