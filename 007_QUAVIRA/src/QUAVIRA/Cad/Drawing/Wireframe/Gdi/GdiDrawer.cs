@@ -424,9 +424,9 @@ namespace QUAVIRA.Cad.Drawing.Wireframe.Gdi
                      _graphics.Clip = newClipRegion;
                   }
 
-                  // The rotation and skew terms are laid out differently here than in DrawImage.
+                  // The rotation and skew terms are laid out the same way here as in DrawImage.
                   // Anyone changing either method should check both against a rotated image.
-                  using (Matrix m = new Matrix((float)vx.X, (float)vy.X, (float)vx.Y,
+                  using (Matrix m = new Matrix((float)vx.X, (float)vx.Y, (float)vy.X,
                          (float)vy.Y, (float)p0.X, (float)p0.Y))
                   {
                      _graphics.Transform = m;
