@@ -271,7 +271,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 				else
 				{
 					fullyOutside = false;
-					newFace.Loops.Add(outline);
+					newFace.Loops.Add(new VertexLoop(new List<int>(outline.Indices)));
 				}
 				polyLine.Clear();
 			}
@@ -382,8 +382,8 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 
 		/// <summary>
 		/// Compacts points to those referenced, keeping their order. Example: usage [T,F,T] maps 0
-		/// to 0 and 2 to 1. Indices are rewritten in place, so VertexPair objects shared between
-		/// edge groups must be rewritten only once per pass.
+		/// to 0 and 2 to 1. Edges are replaced by remapped pairs, since VertexPair objects are shared
+		/// between edge groups.
 		/// </summary>
 		static List<Point3D> adjustClippedPoints(
 			List<Point3D> points, List<MeshFace> faces)
@@ -420,10 +420,10 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 			{
 				foreach (MeshEdge2 triangle in face.Edges)
 				{
-					foreach (VertexPair edge in triangle.Edges)
+					for (int e = 0; e < triangle.Edges.Count; e++)
 					{
-						edge.StartIndex = indexMap[edge.StartIndex];
-						edge.EndIndex = indexMap[edge.EndIndex];
+						VertexPair edge = triangle.Edges[e];
+						triangle.Edges[e] = new VertexPair(indexMap[edge.StartIndex], indexMap[edge.EndIndex]);
 					}
 				}
 				foreach (VertexLoop outline in face.Loops)
