@@ -173,8 +173,9 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
       }
       else
       {
-        Matrix4D matrix = drawContext.CurrentCoordSystem.OcsToDcs;
-        Point3D point = matrix.Transform(coord);
+        Matrix4D matrix = drawContext.ContextState.OcsToContextCs;
+        Point3D point = (CsDepthOffset == drawContext.ContextState.ContextCsDepthOffset) ?
+          coord : matrix.Transform(coord);
         // A point cannot be partly inside, so the result is only ever fully inside or fully
         // outside.
         if (clipper.IsInside(point))
