@@ -23,7 +23,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 		public void GetBounds(DrawableDrawContext drawContext, Bounds3D bounds)
 		{
 			IList<Point3D> list = drawContext.vww();
-			bounds.CollectCorners(list);
+			box.CollectCorners(list);
 			// Count is read after CollectCorners, so any points it adds are included.
 			int count = list.Count;
 			for (int i = 0; i < count; i++)

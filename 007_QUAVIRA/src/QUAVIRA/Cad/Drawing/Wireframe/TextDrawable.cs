@@ -36,7 +36,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
         public override void GetWorldBounds(DrawableDrawContext drawContext, Bounds3D bounds)
         {
             IList<Point3D> localBounds = drawContext.GetPoints3DBuffer();
-            bounds.CollectCorners(localBounds);
+            Bounds.CollectCorners(localBounds);
             int count = localBounds.Count;
             for (int i = 0; i < count; i++)
             {
