@@ -153,8 +153,8 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 			var bottomEnd = matrix.TransformTo3D(end);
 			var topStart = extrudedMatrix.TransformTo3D(start);
 			var topEnd = extrudedMatrix.TransformTo3D(end);
-			ClipSegment3D(context, clipper, bottomStart, bottomStart, output, ref allInside, ref allOutside);
-			ClipSegment3D(context, clipper, topStart, topStart, output, ref allInside, ref allOutside);
+			ClipSegment3D(context, clipper, bottomStart, bottomEnd, output, ref allInside, ref allOutside);
+			ClipSegment3D(context, clipper, topStart, topEnd, output, ref allInside, ref allOutside);
 			ClipSegment3D(context, clipper, bottomStart, topStart, output, ref allInside, ref allOutside);
 			ClipSegment3D(context, clipper, bottomEnd, topEnd, output, ref allInside, ref allOutside);
 		}
