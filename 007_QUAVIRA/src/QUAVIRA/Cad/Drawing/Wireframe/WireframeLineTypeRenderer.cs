@@ -2064,7 +2064,7 @@ internal class WireframeLineTypeRenderer
             double startPointWidth = startWidth;
             if (element == 0)
             {
-                EmitDotLine(addLine, start, startNormal, startPointWidth);
+                EmitDotLine(addLine, start, outwardNormals ? -startNormal : startNormal, startPointWidth);
                 elementIndex++;
                 element = GetLineTypeElement(elementLengths, elementIndex, repetitionCount);
             }
@@ -2125,7 +2125,7 @@ internal class WireframeLineTypeRenderer
                             // The split point is pushed back onto the arc by taking its angle from
                             // the center, so dash ends lie on the curve and not on the chord.
                             Vector2D radial = Vector2D.FromAngle((start + position * step - center).GetAngle());
-                            double width = startWidth + position * widthPerLength;
+                            double width = startPointWidth + position * widthPerLength;
                             Point2D dashEnd = center + (radius + 0.5 * width) * radial;
                             Vector2D normal = outwardNormals ? radial : -radial;
                             if (element > 0)
@@ -2152,7 +2152,7 @@ internal class WireframeLineTypeRenderer
                             element = GetLineTypeElement(elementLengths, elementIndex, repetitionCount);
                             while (element == 0)
                             {
-                                EmitDotLine(addLine, dashStart, dashStartNormal, dashStartWidth);
+                                EmitDotLine(addLine, dashStart, outwardNormals ? -dashStartNormal : dashStartNormal, dashStartWidth);
                                 AddElement(context, addShape, entityCS, lineType, elementIndex, dashStart, direction, shapeIndex);
                                 elementIndex++;
                                 element = GetLineTypeElement(elementLengths, elementIndex, repetitionCount);
@@ -2170,7 +2170,7 @@ internal class WireframeLineTypeRenderer
                         element = GetLineTypeElement(elementLengths, elementIndex, repetitionCount);
                         if (element == 0)
                         {
-                            EmitDotLine(addLine, start, startNormal, startPointWidth);
+                            EmitDotLine(addLine, start, outwardNormals ? -startNormal : startNormal, startPointWidth);
                             Vector2D direction = (end - start).GetUnit();
                             AddElement(context, addShape, entityCS, lineType, elementIndex, start, direction, shapeIndex);
                             elementIndex++;
