@@ -140,8 +140,8 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 		internal void ClipPolylines(QUAVIRA.Math.Geometry.IClipper3D clipper, Action<PolylineSet> resultHandler,
 			ref bool allInside, ref bool allOutside)
 		{
-			// The clipped set copies IsFilled but not FillMode.
-			PolylineSet clippedSet = new PolylineSet(){IsFilled = IsFilled};
+			// The clipped set copies IsFilled and FillMode.
+			PolylineSet clippedSet = new PolylineSet(){IsFilled = IsFilled, FillMode = FillMode};
 			bool clipped = false;
 			if (IsFilled)
 			{
@@ -189,7 +189,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 		internal void ClipOffsetPolylines(QUAVIRA.Math.Geometry.IClipper3D clipper, QUAVIRA.Math.Vector3D offset,
 			Action<PolylineSet> resultHandler, ref bool allInside, ref bool allOutside)
 		{
-			PolylineSet clippedSet = new PolylineSet(){IsFilled = IsFilled};
+			PolylineSet clippedSet = new PolylineSet(){IsFilled = IsFilled, FillMode = FillMode};
 			bool clipped = false;
 			if (IsFilled)
 			{
@@ -525,8 +525,9 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 					DrawableList clippedList = clippedDrawable as DrawableList;
 					if (clippedList == null)
 					{
-						// A clipped result that is not a list is added to the freshly built
-						// drawables, which are not replaced in that case.
+						// A clipped result that is not a list is put into a new list that
+						// replaces the freshly built drawables.
+						clippedText.drawables = new DrawableList();
 						clippedText.drawables.Add(clippedDrawable);
 					}
 					else
