@@ -90,7 +90,9 @@ internal class CompositeSectionStream : DwgBitReader {
         set {
             this.primary.IsModified = value;
             this.secondary.IsModified = value;
-            this.tertiary.IsModified = value;
+            if (this.tertiary != null) {
+                this.tertiary.IsModified = value;
+            }
         }
     }
 
@@ -107,7 +109,9 @@ internal class CompositeSectionStream : DwgBitReader {
         set {
             this.primary.TextEncoding = value;
             this.secondary.TextEncoding = value;
-            this.tertiary.TextEncoding = value;
+            if (this.tertiary != null) {
+                this.tertiary.TextEncoding = value;
+            }
         }
     }
 
