@@ -31,6 +31,7 @@ namespace QUAVIRA.Cad.IO.Dwg.Dwg2004
       {
          this.input = input;
          this.output = output;
+         savedPtrs = new byte*[0x8000];
          fixed (byte* array = input)
          {
             startPtr = array + start;
