@@ -58,7 +58,7 @@ namespace QUAVIRA.Cad.IO.Dwg.Dwg2004
             else
             if (byte0 <= 31)
             {
-               if (byte0 == 16)
+               if ((byte0 & 7) == 0)
                {
                   matchLength = 9;
                   int byteN = (byte)input.ReadByte();
@@ -70,8 +70,8 @@ namespace QUAVIRA.Cad.IO.Dwg.Dwg2004
                   matchLength += byteN;
                }
                else
-                  matchLength = (byte0 & 15) + 2;
-               matchFileOffset = input.ReadByte() + input.ReadByte() * 256 + 0xffff + 1 - 4;
+                  matchLength = (byte0 & 7) + 2;
+               matchFileOffset = ((byte0 & 8) << 13) + input.ReadByte() + input.ReadByte() * 256 + 0xffff + 1 - 4;
                numLiteralBytes = matchFileOffset & 3;
             }
             else
