@@ -18,6 +18,7 @@ namespace QUAVIRA.Cad.IO.Dwg.Dwg2007
 			this.data = data;
 			this.output = output;
 			this.isFirstByte = true;
+			Array.Clear(this.hashTable, 0, this.hashTable.Length);
 			fixed (byte* ptr = data)
 			{
 				this.start = ptr + offset;
@@ -112,15 +113,15 @@ namespace QUAVIRA.Cad.IO.Dwg.Dwg2007
 				{
 					byte* ptr = this.current + 3;
 					byte* limit;
-					// Match length is capped at 65791 bytes after the first three and never runs
+					// Match length is capped at 65791 bytes in total and never runs
 					// past the end of the input.
-					if (ptr + 65791 > this.end)
+					if (ptr + 65788 > this.end)
 					{
 						limit = this.end;
 					}
 					else
 					{
-						limit = ptr + 65791;
+						limit = ptr + 65788;
 					}
 					while (ptr < limit && *ptr == ptr[-distance])
 					{
