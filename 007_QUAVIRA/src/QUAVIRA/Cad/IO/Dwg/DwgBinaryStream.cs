@@ -74,7 +74,10 @@ namespace QUAVIRA.Cad.IO.Dwg
 		/// </summary>
 		public virtual byte ReadByte()
 		{
-			return (byte)stream.ReadByte();
+			int value = stream.ReadByte();
+			if (value < 0)
+				throw (new EndOfStreamException());
+			return (byte)value;
 		} // ReadByte (...)
 
 		/// <summary>
@@ -121,7 +124,8 @@ namespace QUAVIRA.Cad.IO.Dwg
 		{
 			// All fixed-width numbers are little-endian, whatever the platform.
 			byte[] intBytes = new byte[2];
-			stream.Read(intBytes, 0, 2);
+			if (stream.Read(intBytes, 0, 2) < 2)
+				throw (new EndOfStreamException());
 			return LittleEndianBitConverter.ToInt16(intBytes);
 		} // ReadInt16 (...)
 
@@ -142,7 +146,8 @@ namespace QUAVIRA.Cad.IO.Dwg
 		public virtual ushort ReadUInt16()
 		{
 			byte[] intBytes = new byte[2];
-			stream.Read(intBytes, 0, 2);
+			if (stream.Read(intBytes, 0, 2) < 2)
+				throw (new EndOfStreamException());
 			return LittleEndianBitConverter.ToUInt16(intBytes);
 		} // ReadUInt16 (...)
 
@@ -163,7 +168,8 @@ namespace QUAVIRA.Cad.IO.Dwg
 		public virtual int ReadInt32()
 		{
 			byte[] intBytes = new byte[4];
-			stream.Read(intBytes, 0, 4);
+			if (stream.Read(intBytes, 0, 4) < 4)
+				throw (new EndOfStreamException());
 			return LittleEndianBitConverter.ToInt32(intBytes);
 		} // ReadInt32 (...)
 
@@ -185,7 +191,8 @@ namespace QUAVIRA.Cad.IO.Dwg
 		public virtual uint ReadUInt32()
 		{
 			byte[] uintBytes = new byte[4];
-			stream.Read(uintBytes, 0, 4);
+			if (stream.Read(uintBytes, 0, 4) < 4)
+				throw (new EndOfStreamException());
 			return LittleEndianBitConverter.ToUInt32(uintBytes);
 		} // ReadUInt32 (...)
 
@@ -206,7 +213,8 @@ namespace QUAVIRA.Cad.IO.Dwg
 		public virtual long ReadInt64()
 		{
 			byte[] longBytes = new byte[8];
-			stream.Read(longBytes, 0, 8);
+			if (stream.Read(longBytes, 0, 8) < 8)
+				throw (new EndOfStreamException());
 			return LittleEndianBitConverter.ToInt64(longBytes);
 		} // ReadInt64 (...)
 
@@ -227,7 +235,8 @@ namespace QUAVIRA.Cad.IO.Dwg
 		public virtual ulong ReadUInt64()
 		{
 			byte[] ulongBytes = new byte[8];
-			stream.Read(ulongBytes, 0, 8);
+			if (stream.Read(ulongBytes, 0, 8) < 8)
+				throw (new EndOfStreamException());
 			return LittleEndianBitConverter.ToUInt64(ulongBytes);
 		} // ReadUInt64 (...)
 
