@@ -23,7 +23,7 @@ namespace QUAVIRA.Cad.IO.Dwg
 
                 if ((options & 0x2) != 0)
                 {
-                    entity.SuppressHeaderRow = true;
+                    entity.SuppressHeaderRow = GeometryReader.ReadBoolean();
                 }
 
                 if ((options & 0x4) != 0)
@@ -358,7 +358,7 @@ namespace QUAVIRA.Cad.IO.Dwg
             }
             if ((r & 0x100) != 0)
             {
-                merges.Visible = GeometryReader.ReadBitShort() != 0;
+                merges.Visible = GeometryReader.ReadBitShort() == 0;
             }
         }
 

@@ -15,13 +15,8 @@ namespace QUAVIRA.Cad.IO.Dwg
             Int32 flags = 0;
             if (table.SuppressTitle != null)
                 flags |= 1;
-            // Only a true value sets this bit, and no value follows for it in the data below. A
-            // false override is therefore not stored at all.
             if (table.SuppressHeaderRow != null)
-            {
-                if (table.SuppressHeaderRow.Value)
-                    flags |= 2;
-            }
+                flags |= 2;
             if (table.FlowDirection != null)
                 flags |= 4;
             if (table.HorizontalMargin != null)
@@ -83,6 +78,8 @@ namespace QUAVIRA.Cad.IO.Dwg
                 writer.WriteBitLong(flags);
             if (table.SuppressTitle != null)
                 writer.WriteBit((Boolean)table.SuppressTitle);
+            if (table.SuppressHeaderRow != null)
+                writer.WriteBit((Boolean)table.SuppressHeaderRow);
             if (table.FlowDirection != null)
                 writer.WriteBitShort((Int16)table.FlowDirection.Value);
             if (table.HorizontalMargin != null)
@@ -244,17 +241,17 @@ namespace QUAVIRA.Cad.IO.Dwg
             if (flags != 0)
                 writer.WriteBitLong(flags);
             if (table.BottomBorderOverrides.Visible.HasValue)
-                writer.WriteBitShort((Int16)(((Boolean)table.BottomBorderOverrides.Visible) ? 1 : 0));
+                writer.WriteBitShort((Int16)(((Boolean)table.BottomBorderOverrides.Visible) ? 0 : 1));
             if (table.TopBorderOverrides.Visible.HasValue)
-                writer.WriteBitShort((Int16)(((Boolean)table.TopBorderOverrides.Visible) ? 1 : 0));
+                writer.WriteBitShort((Int16)(((Boolean)table.TopBorderOverrides.Visible) ? 0 : 1));
             if (table.InnerHorizontalBorderOverrides.Visible.HasValue)
-                writer.WriteBitShort((Int16)(((Boolean)table.InnerHorizontalBorderOverrides.Visible) ? 1 : 0));
+                writer.WriteBitShort((Int16)(((Boolean)table.InnerHorizontalBorderOverrides.Visible) ? 0 : 1));
             if (table.InnerVerticalBorderOverrides.Visible.HasValue)
-                writer.WriteBitShort((Int16)(((Boolean)table.InnerVerticalBorderOverrides.Visible) ? 1 : 0));
+                writer.WriteBitShort((Int16)(((Boolean)table.InnerVerticalBorderOverrides.Visible) ? 0 : 1));
             if (table.RightBorderOverrides.Visible.HasValue)
-                writer.WriteBitShort((Int16)(((Boolean)table.RightBorderOverrides.Visible) ? 1 : 0));
+                writer.WriteBitShort((Int16)(((Boolean)table.RightBorderOverrides.Visible) ? 0 : 1));
             if (table.LeftBorderOverrides.Visible.HasValue)
-                writer.WriteBitShort((Int16)(((Boolean)table.LeftBorderOverrides.Visible) ? 1 : 0));
+                writer.WriteBitShort((Int16)(((Boolean)table.LeftBorderOverrides.Visible) ? 0 : 1));
         }
 
         /// <summary>
@@ -492,7 +489,7 @@ namespace QUAVIRA.Cad.IO.Dwg
             if (borderOverrides.LineWeight != null)
                 writer.WriteBitShort(borderOverrides.LineWeight.Value);
             if (borderOverrides.Visible != null)
-                writer.WriteBitShort((Int16)(((Boolean)borderOverrides.Visible) ? 1 : 0));
+                writer.WriteBitShort((Int16)(((Boolean)borderOverrides.Visible) ? 0 : 1));
         }
 
         public void Visit(DxfTableGeometry geometry)
