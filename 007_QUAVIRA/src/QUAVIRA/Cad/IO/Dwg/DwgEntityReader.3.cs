@@ -210,7 +210,7 @@ namespace QUAVIRA.Cad.IO.Dwg
 			dataSize = bitReader.ReadRawUInt32();
 			long size = dataSize;
 			handleReader = handleStreamPool;
-			handleReader.WriteFromStream(StreamHelpers.ClonePagedStream(pagedStream), dataSize);
+			handleReader.WriteFromStream(StreamHelpers.ClonePagedStream(pagedStream), objectSize * 8U);
 			handleReader.SetPosition(size);
 			if (context.Version == DxfVersion.Dxf21)
 			{

@@ -346,7 +346,7 @@ namespace QUAVIRA.Cad.IO.Dwg
                     handleReader = handleStreamPool;
                     // The handle stream reads from its own clone of the paged stream, so moving it
                     // does not shift the data stream's position.
-                    handleReader.WriteFromStream(StreamHelpers.ClonePagedStream(pagedStream), handleAreaSize);
+                    handleReader.WriteFromStream(StreamHelpers.ClonePagedStream(pagedStream), bitCount);
                     // Handles are stored after the data bits, so this stream starts at bit
                     // dataSize.
                     handleReader.SetPosition(dataSize);
