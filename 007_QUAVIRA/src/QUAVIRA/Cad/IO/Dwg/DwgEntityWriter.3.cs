@@ -912,9 +912,9 @@ internal partial class DwgEntityWriter :
    public void Visit( DxfLine line )
    {
       WriteEntity( line, false );
-      // R13/R14 write full points. From R15 on, the Z values are dropped when both are zero, and
+      // R12–R14 write full points. From R15 on, the Z values are dropped when both are zero, and
       // each end coordinate is coded against the start.
-      if ( version == DxfVersion.Dxf13 || version == DxfVersion.Dxf14 )
+      if ( version >= DxfVersion.Dxf12 && version <= DxfVersion.Dxf14 )
       {
          writer.WriteBitPoint3D( line.Start );
          writer.WriteBitPoint3D( line.End );
