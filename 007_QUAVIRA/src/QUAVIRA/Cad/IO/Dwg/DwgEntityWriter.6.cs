@@ -723,7 +723,7 @@ namespace QUAVIRA.Cad.IO.Dwg
                 }
                 writer.WriteHardPointerReference(viewport.ClippingBoundaryEntity);
             }
-            if (version <= DxfVersion.Dxf15)
+            if (version == DxfVersion.Dxf15)
             {
                 if (object.ReferenceEquals(viewport.OwnerObjectSoftReference, model.PaperSpaceBlock))
                     writer.WriteHardPointerReference(viewport.ViewportEntityHeader);
