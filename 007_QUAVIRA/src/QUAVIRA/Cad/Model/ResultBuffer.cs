@@ -234,9 +234,8 @@ namespace QUAVIRA.Cad.Model
                 case GroupValueType.Int16:
                 case GroupValueType.UInt16:
                     CheckValueSpecified(value);
-                    // Convert accepts any numeric value that fits in a short, so a boxed int or
-                    // ushort within range also writes; larger values throw an overflow exception.
-                    bw.WriteBitShort(Convert.ToInt16(value));
+                    // A UInt16 value above 32767 wraps into the short; an Int16 value must fit.
+                    bw.WriteBitShort(groupValueType == GroupValueType.UInt16 ? unchecked((short)Convert.ToInt32(value)) : Convert.ToInt16(value));
                     break;
                 case GroupValueType.Int32:
                     CheckValueSpecified(value);

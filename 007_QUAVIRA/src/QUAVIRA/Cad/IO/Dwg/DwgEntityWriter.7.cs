@@ -215,7 +215,7 @@ internal partial class DwgEntityWriter : IEntityVisitor, IObjectVisitor, DxfHatc
 		case GroupValueType.Int16:
 		case GroupValueType.UInt16:
 			RequireValue(value);
-			WriteInt16(stream, Convert.ToInt16(value.Value, CultureInfo.InvariantCulture));
+			WriteInt16(stream, groupValueType == GroupValueType.UInt16 ? unchecked((short)Convert.ToInt32(value.Value, CultureInfo.InvariantCulture)) : Convert.ToInt16(value.Value, CultureInfo.InvariantCulture));
 			break;
 		case GroupValueType.Int32:
 			RequireValue(value);

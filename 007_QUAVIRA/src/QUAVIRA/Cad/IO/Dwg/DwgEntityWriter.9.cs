@@ -269,9 +269,11 @@ namespace QUAVIRA.Cad.IO.Dwg
           case GroupValueType.Int16:
           case GroupValueType.UInt16:
             RequireValue(value);
-            // Convert.ToInt16 throws OverflowException outside -32768..32767, and UInt16 codes
-            // share this path, so a UInt16 value above 32767 fails here rather than wrapping.
-            writer.WriteBitShort(Convert.ToInt16(value.Value, CultureInfo.InvariantCulture));
+            // UInt16 values come boxed as short (see DxfGroupCodeTable), ushort or int; their low
+            // 16 bits are written, so values above 32767 wrap into the short.
+            writer.WriteBitShort(valueType == GroupValueType.UInt16
+              ? unchecked((short) Convert.ToInt32(value.Value, CultureInfo.InvariantCulture))
+              : Convert.ToInt16(value.Value, CultureInfo.InvariantCulture));
             break;
           case GroupValueType.Int32:
             RequireValue(value);
