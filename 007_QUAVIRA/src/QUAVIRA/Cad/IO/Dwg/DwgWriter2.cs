@@ -337,7 +337,7 @@ internal class DwgWriter2
         private void WriteFileDependencies()
         {
             this.fileDependencySection.PageSize = 128 /*0x80*/;
-            FileDependencyCollection dependencyCollection = new FileDependencyCollection();
+            FileDependencyCollection dependencyCollection = this.model.FileDependencies;
             // The page size grows by 128 bytes for each dependency once there is more than one.
             // For example, 3 dependencies give a page size of 384.
             if (dependencyCollection.Count > 1)

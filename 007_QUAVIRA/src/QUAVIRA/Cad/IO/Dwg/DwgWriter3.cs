@@ -587,7 +587,7 @@ namespace QUAVIRA.Cad.IO.Dwg
       private void WriteFileDependencies()
       {
          dependenciesSection.PageSize = 256u;
-         FileDependencyCollection fileDependencyCollection = new FileDependencyCollection();
+         FileDependencyCollection fileDependencyCollection = model.FileDependencies;
          if (fileDependencyCollection.Count > 1)
          {
             dependenciesSection.PageSize = (ulong) (128 * fileDependencyCollection.Count);
