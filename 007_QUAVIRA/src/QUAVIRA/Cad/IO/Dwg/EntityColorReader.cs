@@ -25,11 +25,11 @@ namespace QUAVIRA.Cad.IO.Dwg
 		{
 			isBookColor = false;
 			short num = ReadBitShort();
-			// A zero short means ByBlock and opaque, and nothing further is read.
+			// A zero short means ByBlock with by-layer transparency, and nothing further is read.
 			if (num == 0)
 			{
 				color = EntityColor.ByBlock;
-				transparency = Transparency.Opaque;
+				transparency = Transparency.ByLayer;
 			}
 			else
 			{
