@@ -269,8 +269,8 @@ namespace QUAVIRA.Cad.Model.Acis {
 					 break;
 				  }
 				  case DataType.Enum: {
-					 // Enum elements come back out under the Long tag.
-					 WriteInt( ( (UnknownDataElement<int>)element ).value );
+					 // Enum elements come back out under the Enum tag.
+					 WriteIdentifier( null, ( (UnknownDataElement<int>)element ).value );
 					 break;
 				  }
 				  // Terminator elements produce no output.
