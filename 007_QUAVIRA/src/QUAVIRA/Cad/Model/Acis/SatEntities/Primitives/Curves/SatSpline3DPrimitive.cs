@@ -169,6 +169,10 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.Curves
 
         public override void AddToApproxmation(SatLoop loop, SatCurve curve, SatCoedge coedge, ApproximatedCurve approximation, Accuracy accuracy)
         {
+            if (splineCurve == null)
+            {
+                return;
+            }
             double deviation;
             // With relative accuracy the tolerance scales with the diagonal of the control
             // polygon's bounding box.
