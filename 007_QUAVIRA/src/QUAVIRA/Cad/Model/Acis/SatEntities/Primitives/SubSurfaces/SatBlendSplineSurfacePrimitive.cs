@@ -24,7 +24,7 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces
 		/// <summary>
 		/// Allowed values (with corresponding indexes) for enumerated values.
 		/// </summary>
-		public readonly static int[] RadiusCountEnumIndexes = { -1, 0, 0, 1 };
+		public readonly static int[] RadiusCountEnumIndexes = { -1, 0, 1, 1 };
 
 		/// <summary>
 		/// Allowed values (with corresponding indexes) for enumerated values.
