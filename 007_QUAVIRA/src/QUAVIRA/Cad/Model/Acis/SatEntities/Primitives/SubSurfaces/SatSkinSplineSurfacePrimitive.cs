@@ -48,7 +48,7 @@ public class SatSkinSplineSurfacePrimitive : SatSubSurfacePrimitive
 		}
 		netCurves = netCurveList.ToArray();
 		// The extra curve list exists only from version 4.0; below that version extraCurves stays
-		// null and is not written.
+		// null and is written as an empty list.
 		if (AcisFormat.AcisVersion4_0_Gate42 <= reader.Version)
 		{
 			num = ReadCount(reader);
@@ -82,7 +82,7 @@ public class SatSkinSplineSurfacePrimitive : SatSubSurfacePrimitive
 		}
 		if (AcisFormat.AcisVersion4_0_Gate42 <= writer.Version)
 		{
-			num = extraCurves.Length;
+			num = extraCurves?.Length ?? 0;
 			writer.WriteInt(num);
 			writer.WriteNewLine();
 			for (int i = 0; i < num; i++)
