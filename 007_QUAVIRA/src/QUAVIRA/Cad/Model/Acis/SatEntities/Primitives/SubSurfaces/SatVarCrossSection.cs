@@ -82,7 +82,7 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces
         {
             // Applies the reverse of the read shift. G2Continuous (4) is written as file index 5.
             int crossSelIndex = (int)crossSelectionType;
-            if (crossSelIndex >= (int)CrossSectionType.G2Continuous)
+            if (crossSelIndex >= (int)CrossSectionType.RoundChamfer)
             {
                 crossSelIndex++;
             }
