@@ -56,7 +56,7 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces.SkinSupport
         {
             // Writing an older version omits the count, so exactly one subsection is required and
             // any other count throws.
-            if (writer.Version >= AcisFormat.AcisVersion14_0)
+            if (writer.Version >= AcisFormat.AcisVersion210_0_Gate68)
             {
                 writer.WriteInt(subSections.Count);
             }
