@@ -229,6 +229,12 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities
                 w.WriteString(StringLookup.GetString(58682));
                 w.WriteInt(m_SmallAngularDeviation);
 
+                w.WriteString(StringLookup.GetString(57902));
+                w.WriteInt(m_SmallOccupiedHandleBitmask);
+
+                w.WriteString(StringLookup.GetString(57862));
+                w.WriteInt(m_MidAngularRandomVariation);
+
                 // The trailing name closes the list. ReadFields keeps consuming tokens as field
                 // names until it meets a terminator name.
                 w.WriteString(StringLookup.GetString(58660));
