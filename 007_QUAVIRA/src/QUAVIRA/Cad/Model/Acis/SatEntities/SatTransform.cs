@@ -66,35 +66,40 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities
         {
             get
             {
-                // The three vectors form the columns of the 3x3 part, and m_Extra multiplies only
-                // the diagonal. The defaults (X, Y and Z axes, m_Extra 1) give the identity;
+                // The three vectors form the columns of the 3x3 part, and m_Extra multiplies the
+                // whole 3x3 part. The defaults (X, Y and Z axes, m_Extra 1) give the identity;
                 // m_Extra 2 gives a diagonal of 2, 2, 2.
                 return new Matrix4D(
-                    m_Rotate.X * m_Extra, m_Shear.X, m_Scale.X, m_Translate.X,
-                    m_Rotate.Y, m_Shear.Y * m_Extra, m_Scale.Y, m_Translate.Y,
-                    m_Rotate.Z, m_Shear.Z, m_Scale.Z * m_Extra, m_Translate.Z,
+                    m_Rotate.X * m_Extra, m_Shear.X * m_Extra, m_Scale.X * m_Extra, m_Translate.X,
+                    m_Rotate.Y * m_Extra, m_Shear.Y * m_Extra, m_Scale.Y * m_Extra, m_Translate.Y,
+                    m_Rotate.Z * m_Extra, m_Shear.Z * m_Extra, m_Scale.Z * m_Extra, m_Translate.Z,
                     0, 0, 0, 1);
             }
             set
             {
-                // m_Extra is taken from the current vectors before they are overwritten. It
-                // becomes the largest of their squared lengths; for example, a rotate of (2,0,0)
-                // gives 4.
-                m_Extra = m_Rotate.GetLengthSquared();
-                double shear = m_Shear.GetLengthSquared();
+                // m_Extra is taken from the incoming matrix. It becomes the square root of the
+                // largest squared length of its first three columns; for example, a first column
+                // of (2,0,0) gives 2.
+                m_Extra = value.M00 * value.M00 + value.M10 * value.M10 + value.M20 * value.M20;
+                double shear = value.M01 * value.M01 + value.M11 * value.M11 + value.M21 * value.M21;
                 if (m_Extra < shear)
                 {
                     m_Extra = shear;
                 }
-                double scale = m_Scale.GetLengthSquared();
+                double scale = value.M02 * value.M02 + value.M12 * value.M12 + value.M22 * value.M22;
                 if (m_Extra < scale)
                 {
                     m_Extra = scale;
                 }
+                m_Extra = System.Math.Sqrt(m_Extra);
+                if (m_Extra == 0.0)
+                {
+                    m_Extra = 1.0;
+                }
                 Matrix4D m = value;
-                // The incoming matrix is multiplied by a uniform scaling of m_Extra, and the
+                // The incoming matrix is multiplied by a uniform scaling of 1 / m_Extra, and the
                 // columns below are taken from that product.
-                m *= Transformation4D.Scaling(m_Extra, m_Extra, m_Extra);
+                m *= Transformation4D.Scaling(1.0 / m_Extra, 1.0 / m_Extra, 1.0 / m_Extra);
                 m_Rotate[0] = m.M00;
                 m_Rotate[1] = m.M10;
                 m_Rotate[2] = m.M20;
