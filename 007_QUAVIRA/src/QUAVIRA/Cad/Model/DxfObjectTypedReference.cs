@@ -81,7 +81,7 @@ namespace QUAVIRA.Cad.Model {
 		/// <remarks>
 		/// See <see cref="IsOwnerReferenceType"/> for more information.
 		/// </remarks>
-		public bool IsPointerReferenceType => _referenceType == ReferenceType.Unknown || _referenceType == ReferenceType.HardPointerReference;
+		public bool IsPointerReferenceType => _referenceType == ReferenceType.SoftPointerReference || _referenceType == ReferenceType.HardPointerReference;
 
 		/// <summary>
 		/// Gets or sets the referenced object reference.
