@@ -270,7 +270,7 @@ namespace QUAVIRA.Cad.Model {
 				}
 				case ValueDataType.Point2D:
 				case ValueDataType.Point3D: {
-					Point3D point = (Point3D)_value;
+					Point3D point = _value is Point2D ? new Point3D(((Point2D)_value).X, ((Point2D)_value).Y, 0d) : (Point3D)_value;
 					dxfWriter.WritePoint3D(11, point);
 					break;
 				}
@@ -356,6 +356,7 @@ namespace QUAVIRA.Cad.Model {
 			if (valueDataType != null && unitType != null) {
 				_format = DxfValueFormat.Create(valueDataType.Value, unitType.Value, altText);
 			}
+			_valueString = null;
 		}
 
 		internal void WriteXRecord(DxfXRecord xrecord) {
@@ -384,7 +385,7 @@ namespace QUAVIRA.Cad.Model {
 				}
 				case ValueDataType.Point2D:
 				case ValueDataType.Point3D: {
-					Point3D point = (Point3D)Value;
+					Point3D point = Value is Point2D ? new Point3D(((Point2D)Value).X, ((Point2D)Value).Y, 0d) : (Point3D)Value;
 					xrecord.Values.Add(11, point);
 					break;
 				}
