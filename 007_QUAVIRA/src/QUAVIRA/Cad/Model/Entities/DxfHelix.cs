@@ -288,7 +288,7 @@ namespace QUAVIRA.Cad.Model.Entities
 			// The radius is scaled by how much the matrix stretches the axis direction. Under
 			// non-uniform scaling this only tracks the axial stretch.
 			radius_ = radius_ * matrix.Transform( oldData.oldAxisDirection ).GetLength() / oldData.oldAxisDirection.GetLength();
-			Vector3D oldHeightVector = Transform.Transform( endPoint ) - axisBasePoint_;
+			Vector3D oldHeightVector = matrix.Transform( endPoint ) - axisBasePoint_;
 			// The turn count is kept and the pitch is recomputed from the transformed axis length.
 			turnHeight_ = oldHeightVector.GetLength() / TurnCount;
 			// A mirroring transform, which has a negative determinant, reverses the winding
