@@ -70,7 +70,7 @@ public class DxfImage : DxfRasterImage
     internal static DxfClass FindOrAddImageClass( DxfModel model )
     {
         return model.Classes.GetClassWithDxfName( "IMAGE" ) ??
-            model.Classes.AddClass( "AcDbEntity", "IMAGE",
+            model.Classes.AddClass( "AcDbRasterImage", "IMAGE",
                 "ISM", DwgVersion.Dwg1014, 0, ProxyFlags.EraseAllowed | ProxyFlags.TransformAllowed | ProxyFlags.ColorChangeAllowed | ProxyFlags.LayerChangeAllowed | ProxyFlags.LinetypeChangeAllowed | ProxyFlags.LinetypeScaleChangeAllowed | ProxyFlags.VisibilityChangeAllowed | ProxyFlags.R13FormatProxy );
     }
 
