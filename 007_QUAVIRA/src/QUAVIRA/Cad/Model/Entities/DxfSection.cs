@@ -208,7 +208,7 @@ namespace QUAVIRA.Cad.Model.Entities
 				{
 					switch ((string)a.CurrentToken.Value)
 					{
-						case "AcDbDxfSection":
+						case "AcDbSection":
 							ReadSectionSubclass(a, b);
 
 							break;
