@@ -162,8 +162,8 @@ public class DxfSurface : DxfModelerGeometry
 	internal override void WriteDxf(DxfWriter writer)
 	{
 		// Headers that do not support surfaces get no output at all, only a tally of the skipped
-		// entity type. Subclasses call this first, but they still write their own sections
-		// afterwards.
+		// entity type. Subclasses call this first and then skip their own sections in that
+		// case as well.
 		if (!writer.Model.Header.SupportsSurfaces)
 		{
 			writer.CountUnsupportedObject(EntityType);
@@ -540,6 +540,10 @@ public class DxfSurface : DxfModelerGeometry
 		internal override void WriteDxf(DxfWriter writer)
 		{
 			base.WriteDxf(writer);
+			if (!writer.Model.Header.SupportsSurfaces)
+			{
+				return;
+			}
 			writer.WriteValue(100, "AcDbRevolvedSurface");
 			// The revolve entity is written without a null check, so a revolved surface with no
 			// entity fails to save.
@@ -809,6 +813,10 @@ public class DxfSurface : DxfModelerGeometry
 		internal override void WriteDxf(DxfWriter writer)
 		{
 			base.WriteDxf(writer);
+			if (!writer.Model.Header.SupportsSurfaces)
+			{
+				return;
+			}
 			writer.WriteValue(100, "AcDbExtrudedSurface");
 			extrudedEntity.WriteToDxf(writer, 90);
 			writer.WriteVector3D(10, sweepVector);
@@ -1104,6 +1112,10 @@ public class DxfSurface : DxfModelerGeometry
 		internal override void WriteDxf(DxfWriter writer)
 		{
 			base.WriteDxf(writer);
+			if (!writer.Model.Header.SupportsSurfaces)
+			{
+				return;
+			}
 			writer.WriteValue(100, "AcDbSweptSurface");
 			// The sweep entity is written before the path entity. The reader relies on the
 			// 90-then-91 order to tell them apart.
@@ -1413,6 +1425,10 @@ public class DxfSurface : DxfModelerGeometry
 		internal override void WriteDxf(DxfWriter writer)
 		{
 			base.WriteDxf(writer);
+			if (!writer.Model.Header.SupportsSurfaces)
+			{
+				return;
+			}
 			writer.WriteValue(100, "AcDbLoftedSurface");
 			writer.WriteMatrix4D(40, loftEntityTransform);
 			foreach (AcisSubEntity item in crossSectionEntities)
