@@ -81,7 +81,7 @@ namespace QUAVIRA.Cad.Model.Entities
             {
                 count++;
             }
-            if (material != null)
+            if (material.Value != null)
             {
                 count++;
             }
