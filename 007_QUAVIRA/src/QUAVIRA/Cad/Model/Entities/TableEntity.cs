@@ -966,11 +966,14 @@ namespace QUAVIRA.Cad.Model.Entities
 		}
 
 		/// <summary>
-		/// Replacing a column inserts a fresh cell at its index in every row.
+		/// Replacing a column puts a fresh cell in place of the one at its index in every row.
 		/// </summary>
 		private void OnColumnSet(object sender, int index, TableColumn oldItem, TableColumn newItem)
 		{
-			InsertCellAt(index);
+			if (isUpdating)
+				return;
+			foreach (TableRow rowDatum in rows)
+				rowDatum.Cells[index] = new TableCellProperties();
 		}
 
 		private void OnRowRemoved(object sender, int index, TableRow item)
