@@ -620,6 +620,8 @@ namespace QUAVIRA.Cad.Model.Entities
                 // another.
                 lastWidth = double.MinValue;
                 state = StrokeState.None;
+                lastQuad = null;
+                firstQuad = null;
                 this.closed = closed;
                 path = new Path4D.Builder();
 
