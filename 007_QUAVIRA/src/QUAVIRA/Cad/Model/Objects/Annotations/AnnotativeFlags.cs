@@ -99,6 +99,8 @@ namespace QUAVIRA.Cad.Model.Objects.Annotations
 			}
 			else
 			{
+				if (dxfHandledObject.Model == null)
+					return;
 				DxfExtendedData annotative;
 				DxfExtendedData.ValueCollection annotativeValueCollection;
 				if (dxfHandledObject.ExtendedDataCollection.TryGetValue(GetOrCreateAppId(dxfHandledObject.Model), out annotative))
