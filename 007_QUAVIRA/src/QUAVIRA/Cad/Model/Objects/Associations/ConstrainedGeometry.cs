@@ -80,12 +80,12 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 		
 		public class TwoPointsConstructionLine : QUAVIRA.Cad.Model.Objects.Associations.ConstrainedGeometry.ConstructionLine
 		{
-			internal new const string ClassName = "Constrained2PointsConstructionLine";
+			internal new const string ClassName = "AcConstrained2PointsConstructionLine";
 			public override string AcClass
 			{
 				get
 				{
-					return "Constrained2PointsConstructionLine";
+					return "AcConstrained2PointsConstructionLine";
 				}
 			}
 		}
