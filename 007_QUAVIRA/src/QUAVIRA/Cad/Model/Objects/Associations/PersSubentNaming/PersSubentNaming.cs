@@ -73,13 +73,12 @@ namespace QUAVIRA.Cad.Model.Objects.Associations.PersSubentNaming
 		}
 
 		/// <summary>
-		/// IsVisible and IsHidden read and write the same field, so setting one always changes the
-		/// other; firstFlag has no property.
+		/// IsVisible reads and writes the first flag and IsHidden the second flag.
 		/// </summary>
 		public byte IsVisible
 		{
-			get { return secondFlag; }
-			set { secondFlag = value; }
+			get { return firstFlag; }
+			set { firstFlag = value; }
 		}
 
 		public byte IsHidden
