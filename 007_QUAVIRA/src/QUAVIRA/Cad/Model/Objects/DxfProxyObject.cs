@@ -401,7 +401,7 @@ namespace QUAVIRA.Cad.Model.Objects
         {
             // This applies only to binary-format data whose object version is AC1021 or later,
             // read from a file after Dxf14 and before Dxf21. The string data then sits in the
-            // binary stream, starting at binaryDataSizeInBits + stringDataSizeInBits.
+            // binary stream, starting at binaryDataSizeInBits - stringDataSizeInBits.
             if (!originalCustomObjectDataFormatIsDxf && this.version >= DwgVersion.AC1021 &&
                 version > DxfVersion.Dxf14 && version < DxfVersion.Dxf21)
             {
@@ -416,7 +416,7 @@ namespace QUAVIRA.Cad.Model.Objects
                 {
                     stringDataStream = new PagedMemoryStream(BufferSize, BufferSize);
                     UnicodeTextReader stringReader = new UnicodeTextReader(null, binaryDataStream);
-                    stringReader.AdvancePosition(binaryDataSizeInBits + stringDataSizeInBits);
+                    stringReader.AdvancePosition(binaryDataSizeInBits - stringDataSizeInBits);
                     stringReader.ReadUInt32From((PagedMemoryStream)stringDataStream);
                 }
             }
