@@ -268,7 +268,7 @@ namespace QUAVIRA.Cad.Model.Objects.DynamicBlock.Builders
 		public override void ResolveReferences(DxfReaderBase documentBuilder)
 		{
 			base.ResolveReferences(documentBuilder);
-			// Set when a column resolves to any object or when a row handle stays zero; either
+			// Set when a column resolves to no object or when a row handle stays zero; either
 			// case removes the owning graph.
 			bool flag = false;
 			// The cast result is used without a null check, so this builder must only be given a
@@ -291,7 +291,7 @@ namespace QUAVIRA.Cad.Model.Objects.DynamicBlock.Builders
 					// at least as long as ColumnInformation.
 					val.ColumnInformation[j].Parameter = documentBuilder.GetHandledObject<DxfObject>(ColumnParameterHandles[j]);
 					val.ColumnInformation[j].UnknownObject1 = documentBuilder.GetHandledObject<DxfObject>(ColumnUnknownHandles[j]);
-					if (val.ColumnInformation[j].Parameter == null && val.ColumnInformation[j].UnknownObject1 == null)
+					if (val.ColumnInformation[j].Parameter != null || val.ColumnInformation[j].UnknownObject1 != null)
 					{
 						continue;
 					}
@@ -537,7 +537,7 @@ namespace QUAVIRA.Cad.Model.Objects.DynamicBlock.Builders
 			// Both handle jagged arrays are indexed by state and must have at least
 			// VisibilityStates.Length rows. A state's row may be null, which means that state has
 			// no selection set.
-			for (int j = 0; j < val.VisibilityStates.Length; j++)
+			for (int j = 0; val.VisibilityStates != null && j < val.VisibilityStates.Length; j++)
 			{
 				if (visibilitySet1Handles[j] == null || visibilitySet1Handles[j].Length == 0)
 				{
@@ -563,7 +563,7 @@ namespace QUAVIRA.Cad.Model.Objects.DynamicBlock.Builders
 					}
 				}
 			}
-			for (int l = 0; l < val.VisibilityStates.Length; l++)
+			for (int l = 0; val.VisibilityStates != null && l < val.VisibilityStates.Length; l++)
 			{
 				if (visibilitySet2Handles[l] == null || visibilitySet2Handles[l].Length == 0)
 				{
@@ -602,7 +602,7 @@ namespace QUAVIRA.Cad.Model.Objects.DynamicBlock.Builders
 					}
 				}
 			}
-			// This null check comes after the loops above have already indexed VisibilityStates.
+			// The loops above skip a null VisibilityStates; this check does the same for the scan.
 			if (val.VisibilityStates == null)
 			{
 				return;
