@@ -282,34 +282,44 @@ namespace QUAVIRA.Cad.Model.Text
          Graphics graphics = DrawingHelpers.SharedGraphics;
          if (charPositions != null)
          {
-            // Gets the position after each character.
-            CharacterRange[] characterRanges = new CharacterRange[s.Length];
-            for (int i = 0; i < s.Length; ++i)
-               characterRanges[i] = new CharacterRange(i, 1);
-
+            // Gets the position after each character, in batches of at most 32 ranges per call.
             System.Drawing.StringFormat format = new System.Drawing.StringFormat(StringFormat.GenericTypographic);
             format.FormatFlags |= _stringFormatFlags;
-            format.SetMeasurableCharacterRanges(characterRanges);
-            // A zero-size layout rectangle together with NoWrap and NoClip measures the whole
-            // string on one line without clipping.
-            Region[] regions = graphics.MeasureCharacterRanges(s, _info.Font, new RectangleF(0, 0, 0, 0), format);
-            if (regions.Length > 0)
+            try
             {
-               for (int i = 0; i < regions.Length; ++i)
+               for (int start = 0; start < s.Length; start += 32)
                {
-                  System.Drawing.Region region = regions[i];
+                  int count = s.Length - start < 32 ? s.Length - start : 32;
+                  CharacterRange[] characterRanges = new CharacterRange[count];
+                  for (int i = 0; i < count; ++i)
+                     characterRanges[i] = new CharacterRange(start + i, 1);
 
-                  // Only the right side of the region is used.
-                  RectangleF region_rectangleF = region.GetBounds(graphics);
-                  region.Dispose();
+                  format.SetMeasurableCharacterRanges(characterRanges);
+                  // A zero-size layout rectangle together with NoWrap and NoClip measures the whole
+                  // string on one line without clipping.
+                  Region[] regions = graphics.MeasureCharacterRanges(s, _info.Font, new RectangleF(0, 0, 0, 0), format);
+                  if (regions.Length > 0)
+                  {
+                     for (int i = 0; i < regions.Length; ++i)
+                     {
+                        System.Drawing.Region region = regions[i];
 
-                  // The last value assigned is the advance of the final character, and that is
-                  // what this method returns.
-                  result = new Vector2D(region_rectangleF.Right, 0);
-                  charPositions.Add(result);
+                        // Only the right side of the region is used.
+                        RectangleF region_rectangleF = region.GetBounds(graphics);
+                        region.Dispose();
+
+                        // The last value assigned is the advance of the final character, and that is
+                        // what this method returns.
+                        result = new Vector2D(region_rectangleF.Right, 0);
+                        charPositions.Add(result);
+                     }
+                  }
                }
             }
-            format.Dispose();
+            finally
+            {
+               format.Dispose();
+            }
          }
          else
          {
