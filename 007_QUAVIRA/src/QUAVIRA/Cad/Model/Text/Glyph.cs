@@ -15,7 +15,7 @@ namespace QUAVIRA.Cad.Model.Text
 		private IShape2D _path ;
 		private bool _filled ;
 		private readonly Vector2D _advance ;
-		private Bounds2D _bounds ;
+		private volatile Bounds2D _bounds ;
 
 		public Glyph(char letter, IShape2D path, Vector2D advance, bool filled)
 		{
@@ -88,8 +88,9 @@ namespace QUAVIRA.Cad.Model.Text
 				{
 					if (_bounds == null)
 					{
-						_bounds = new Bounds2D() ;
-						_path.AddToBounds(_bounds) ;
+						Bounds2D bounds = new Bounds2D() ;
+						_path.AddToBounds(bounds) ;
+						_bounds = bounds ;
 					}
 				}
 			}
