@@ -78,7 +78,7 @@ namespace QUAVIRA.Cad.Model.Text
 			}
 
 			// Returns the end point of the run in 3D, from which the next run can continue.
-			return (Vector3D)realizedTransformation.TransformTo3D((Point2D)_advance) ;
+			return (Vector3D)combinedTransformation.TransformTo3D((Point2D)_advance) ;
 		}
 
 		public IShape2D CanonicalPath
