@@ -86,9 +86,8 @@ namespace QUAVIRA.Cad.Model.Text
 			byte b2 = reader.ReadByte() ;
 			byte b3 = reader.ReadByte() ;
 			byte b4 = reader.ReadByte() ;
-			// The result is cast to ushort, so only the low 16 bits of the big-endian value are
-			// kept.
-			return (ushort)(b1 << 24 | b2 << 16 | b3 << 8 | b4) ;
+			// The result is the full big-endian 32-bit value.
+			return (uint)(b1 << 24 | b2 << 16 | b3 << 8 | b4) ;
 		}
 
 		public GlyphKind GetClass(uint key)
