@@ -140,12 +140,13 @@ namespace QUAVIRA.Cad.Model.Text
 			if (_lineSpacingStyle == LineSpacingStyle.AtLeast)
 			{
 				Bounds2D extents = LayoutText(context, null) ;
+				double measuredOriginY = Origin.Y ;
 				double descendingBelow = maxAscent - extents.Corner2.Y + Origin.Y ;
 				if (descendingBelow < 0)
 					Origin += new Vector2D(0, descendingBelow) ;
 
 				origin = Origin + (maxLineFeed * _spacingFactor) ;
-				double descendingAbove = maxDescent - Origin.Y + extents.Corner1.Y ;
+				double descendingAbove = maxDescent - measuredOriginY + extents.Corner1.Y ;
 				if (descendingAbove < 0)
 					origin.Y += descendingAbove ;
 			}
