@@ -205,8 +205,7 @@ namespace QUAVIRA.Cad.Model.Text {
             // Rebuilds the transformation from the images of three points: the origin and the ends
             // of the text's width and height. A non-linear or projective transformer is therefore
             // approximated by an affine frame at the text's origin.
-            Point3D p0 = Position;
-            Vector4D O = new Vector4D(p0.X, p0.Y, p0.Z, 1);
+            Vector4D O = new Vector4D(0, 0, 0, 1);
             Point3D p0p = transformer.TransformToPoint3D(transformation*O);
             // Bounds are measured with white space ignored, so a text that is empty or only blanks
             // gives a zero delta. The divisions below then have no finite result.
