@@ -14,7 +14,7 @@ namespace QUAVIRA.Cad.Model.Text
 		{
 			// The index is decremented before splitting, so the head ends one character before the
 			// given index.
-			if ((text.Length > 1) && (text.Length >= index - 1))
+			if ((text.Length > 1) && (index >= 1) && (text.Length >= index - 1))
 			{
 				index-- ;
 				return new Pair<string, string>(text.Substring(0, index), text.Substring(index)) ;
