@@ -35,11 +35,12 @@ namespace WebApplication
             DxfModel model = CreateDrawing(width, height);
             // The drawing is fitted into a fixed 500×400 bitmap, so the units of the request
             // values never set the pixel size.
-            Bitmap img = ImageExporter.CreateAutoSizedBitmap(model, Matrix4D.Identity, GraphicsConfig.WhiteBackgroundCorrectForBackColor, SmoothingMode.HighQuality, new Size(500, 400));
-
-            // Return the image to the client.
-            context.Response.ContentType = "image/jpeg";
-            img.Save(context.Response.OutputStream, ImageFormat.Jpeg);
+            using (Bitmap img = ImageExporter.CreateAutoSizedBitmap(model, Matrix4D.Identity, GraphicsConfig.WhiteBackgroundCorrectForBackColor, SmoothingMode.HighQuality, new Size(500, 400)))
+            {
+                // Return the image to the client.
+                context.Response.ContentType = "image/jpeg";
+                img.Save(context.Response.OutputStream, ImageFormat.Jpeg);
+            }
         }
 
         /// <summary>
