@@ -66,9 +66,9 @@ namespace LanveNix
             // The Cita_* values are multiplied straight into the coordinates, so they must be in
             // radians. This is the linear small-angle form: each axis gets its shift, two rotation
             // cross terms and ppm times its own input.
-            tempXYZ.x = from.x + sp.dX - sp.Cita_X * from.y + sp.Cita_Y * from.z + ppm * from.x;
-            tempXYZ.y = from.y + sp.dY + sp.Cita_X * from.x - sp.Cita_Z * from.z + ppm * from.y;
-            tempXYZ.z = from.z + sp.dZ - sp.Cita_Y * from.x + sp.Cita_Z * from.y + ppm * from.z;
+            tempXYZ.x = from.x + sp.dX - sp.Cita_Z * from.y + sp.Cita_Y * from.z + ppm * from.x;
+            tempXYZ.y = from.y + sp.dY + sp.Cita_Z * from.x - sp.Cita_X * from.z + ppm * from.y;
+            tempXYZ.z = from.z + sp.dZ - sp.Cita_Y * from.x + sp.Cita_X * from.y + ppm * from.z;
             return tempXYZ;
         }
 
@@ -116,26 +116,27 @@ namespace LanveNix
         private Point_BLH passXYZToBLH(double x, double y, double z, double semiMajor, double flattening)
         {
             double B_Di, L_Cr, H_Z, e2, N;
-            // Math.Atan returns only -π/2 to π/2. The result depends only on y/x, so (x, y) and
-            // (-x, -y) give the same longitude.
-            L_Cr = Math.Atan(y / x);
+            // Math.Atan2 returns -π to π and uses the signs of both y and x, so (x, y) and
+            // (-x, -y) give different longitudes.
+            L_Cr = Math.Atan2(y, x);
             // Dividing sqrt(x²+y²) by cos(atan(z/p)) gives sqrt(x²+y²+z²). This is the distance
-            // from the origin, and it is what ends up in blh.h.
+            // from the origin; the height above the ellipsoid replaces it once the latitude is known.
             H_Z = Math.Sqrt(Math.Pow(x, 2) + Math.Pow(y, 2)) / Math.Cos(Math.Atan(z / Math.Sqrt(Math.Pow(x, 2) + Math.Pow(y, 2))));
             double t = 0;
-            // The starting latitude comes from p/z. When z is 0 the ratio is +Infinity and Atan
-            // gives π/2.
-            double oldB_Di = Math.Atan(Math.Sqrt(Math.Pow(x, 2) + Math.Pow(y, 2)) / z);
+            // The starting latitude comes from z/p. When p is 0 the ratio is infinite and Atan
+            // gives ±π/2.
+            double oldB_Di = Math.Atan(z / Math.Sqrt(Math.Pow(x, 2) + Math.Pow(y, 2)));
             B_Di = oldB_Di;
             do
             {
                 // This is e² = 2f − f². For f = 1/298.257223563 it is about 0.0066944.
                 e2 = 1 - Math.Pow(1 - flattening, 2);
-                B_Di = Math.Atan(Math.Sqrt(Math.Pow(x, 2) + Math.Pow(y, 2)) / z * Math.Pow(1 - e2 * Math.Pow(Math.Sin(B_Di), 2), -2.0 / 3));
+                B_Di = Math.Atan((z + e2 * semiMajor / Math.Sqrt(1 - e2 * Math.Pow(Math.Sin(B_Di), 2)) * Math.Sin(B_Di)) / Math.Sqrt(Math.Pow(x, 2) + Math.Pow(y, 2)));
                 t = Math.Abs(B_Di - oldB_Di);
                 oldB_Di = B_Di;
             } while (t > 0.0000001);
             N = semiMajor / Math.Sqrt(1 - e2 * Math.Pow(Math.Sin(B_Di), 2));
+            H_Z = Math.Sqrt(Math.Pow(x, 2) + Math.Pow(y, 2)) * Math.Cos(B_Di) + z * Math.Sin(B_Di) - semiMajor * semiMajor / N;
             Point_BLH blh = new Point_BLH();
             // lat, lng and h are returned as computed, so both angles are in radians.
             blh.lat = B_Di;
