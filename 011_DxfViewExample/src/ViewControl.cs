@@ -74,6 +74,11 @@ namespace DxfViewExample
                     // projection is computed here.
                     UpdateProjectionTransform();
 
+                    if (this.IsHandleCreated && this.glGraphics != null)
+                    {
+                        SetupModelGraphics();
+                    }
+
                     this.Invalidate();
                 }
             }
@@ -93,6 +98,11 @@ namespace DxfViewExample
             pfd.AccumBits = 64;
             glGraphics.Initialize(RenderingContext.FromWindowHandle(this.Handle, pfd));
 
+            SetupModelGraphics();
+        }
+
+        private void SetupModelGraphics()
+        {
             if (this.model != null)
             {
                 // OpenGL initialization.
