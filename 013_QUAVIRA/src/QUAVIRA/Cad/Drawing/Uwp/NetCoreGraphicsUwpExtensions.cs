@@ -118,8 +118,8 @@ internal class BitmapMemoryManager : MemoryManager<Bgra32>
 
 	public override unsafe MemoryHandle Pin(int elementIndex = 0)
 	{
-		// Returns the start of the buffer whatever elementIndex is passed.
-		return new MemoryHandle(_pixelBuffer);
+		// Returns a pointer to the requested element within the buffer.
+		return new MemoryHandle((Bgra32*)_pixelBuffer + elementIndex);
 	}
 
 	public override void Unpin()
