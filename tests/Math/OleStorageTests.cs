@@ -30,5 +30,25 @@ namespace QUAVIRA.Tests.Math
             Assert.True(reader.ContainsStream(OleObjectReader.ContentsStreamPath));
             Assert.Null(reader.GetStreamBytes("Missing"));
         }
+
+        [Fact]
+        public void StreamBehindADeletedEntryReadsBack()
+        {
+            // Deleting a stream leaves an unused entry between the root and the entry that stays.
+            byte[] kept = Enumerable.Range(0, 50).Select(i => (byte)(i + 1)).ToArray();
+            MemoryStream file = new MemoryStream();
+            using (RootStorage root = RootStorage.Create(file, Version.V3, StorageModeFlags.LeaveOpen))
+            {
+                using (CfbStream stream = root.CreateStream("Gone"))
+                    stream.Write(kept, 0, 10);
+                using (CfbStream stream = root.CreateStream("Kept"))
+                    stream.Write(kept, 0, kept.Length);
+                root.Delete("Gone");
+            }
+
+            OleObjectReader reader = new OleObjectReader(file.ToArray(), 0);
+            Assert.Equal(kept, reader.GetStreamBytes("Kept"));
+            Assert.Null(reader.GetStreamBytes("Gone"));
+        }
     }
 }
