@@ -85,6 +85,42 @@ namespace QUAVIRA.Tests.Viewers
 		}
 
 		[Fact]
+		public void AModelSetOnAShownViewReplacesTheDrawing()
+		{
+			DxfLine line;
+			using ( MainForm form = new MainForm( CreateModel( out line ) ) )
+			{
+				form.StartPosition = FormStartPosition.Manual;
+				form.Location = new Point( 0, 0 );
+				form.ClientSize = new Size( 300, 300 );
+				form.Show();
+				Pump();
+				// The new model holds the red line only, so the green circle must go.
+				DxfModel next = new DxfModel();
+				DxfLayer red = new DxfLayer( "Red" ) { Color = QUAVIRA.Cad.Model.Color.CreateFromColorIndex( 1 ) };
+				next.Layers.Add( red );
+				next.Entities.Add( new DxfLine( new Point3D( 0, 0, 0 ), new Point3D( 100, 0, 0 ) ) { Layer = red } );
+				ViewControl view = (ViewControl)form.Controls[0];
+				view.Model = next;
+				Pump();
+				Bitmap capture = new Bitmap( view.ClientSize.Width, view.ClientSize.Height );
+				using ( Graphics g = Graphics.FromImage( capture ) )
+					g.CopyFromScreen( view.PointToScreen( Point.Empty ), Point.Empty, capture.Size );
+				int reds = 0, greens = 0;
+				for ( int y = 0; y < capture.Height; y++ )
+					for ( int x = 0; x < capture.Width; x++ )
+					{
+						Color c = capture.GetPixel( x, y );
+						if ( IsRed( c ) ) reds++;
+						if ( IsGreen( c ) ) greens++;
+					}
+				Assert.True( reds > 50, "red pixels: " + reds );
+				Assert.Equal( 0, greens );
+				form.Close();
+			}
+		}
+
+		[Fact]
 		public void EntitySelectorPicksTheNearerOfTwoLines()
 		{
 			DxfModel model = new DxfModel();
