@@ -198,5 +198,19 @@ namespace QUAVIRA.Tests.Drawing
 				Assert.True( redTop > blueBottom, "red from row " + redTop + ", blue down to row " + blueBottom );
 			}
 		}
+
+		[Fact]
+		public void LineTypeScaleOfASkewedUniformTransformIsItsScaleAndKeepsItsZAxis()
+		{
+			// Every axis is 2 long, but the y axis leans 45 degrees towards the x axis.
+			double h = System.Math.Sqrt( 2 );
+			Matrix3D skewed = new Matrix3D( 2, h, 0, 0, h, 0, 0, 0, 2 );
+			ILineTypeScaler scaler = LineTypeScalerFactory.CreateLineTypeScaler( skewed );
+			Assert.Equal( 2.0, scaler.GetScaledLength( new Vector2D( 1, 0 ) ), 9 );
+			Matrix3D corrected = scaler.ApplyWcsToOcsCorrection( skewed );
+			Assert.Equal( 0.0, corrected.M02, 9 );
+			Assert.Equal( 0.0, corrected.M12, 9 );
+			Assert.Equal( 2.0, corrected.M22, 9 );
+		}
 	}
 }
