@@ -3,6 +3,7 @@ using System.IO;
 using System.Text;
 using QUAVIRA.Cad.IO.Dwg;
 using QUAVIRA.Cad.Model;
+using QUAVIRA.Cad.Model.Entities;
 using QUAVIRA.Math;
 using Xunit;
 
@@ -74,6 +75,20 @@ namespace QUAVIRA.Tests.Dwg
 			Assert.Equal( new byte[] { 0xAC, 0x02 }, Take( buffer, DwgWriterBase.EncodeUnsignedVarInt( 300, buffer ) ) );
 			Assert.Equal( new byte[] { 0xE4, 0x40 }, Take( buffer, DwgWriterBase.EncodeSignedVarInt( -100, buffer ) ) );
 			Assert.Equal( new byte[] { 0xE4, 0x00 }, Take( buffer, DwgWriterBase.EncodeSignedVarInt( 100, buffer ) ) );
+		}
+
+		[Fact]
+		public void ByBlockColourWithoutTransparencyReadsBackByLayerTransparency()
+		{
+			MemoryStream stream = new MemoryStream();
+			DwgBitWriter writer = DwgWriterBase.CreateBasicWriter( DxfVersion.Dxf18, stream, Encoding.GetEncoding( 1252 ) );
+			writer.WriteEntityColor( EntityColor.ByBlock, Transparency.ByLayer, false );
+			writer.Flush();
+
+			DwgBitReader reader = DwgPrimitiveReader.CreateReader( DxfVersion.Dxf18, new MemoryStream( stream.ToArray() ) );
+			reader.ReadColorAndTransparency( out EntityColor color, out Transparency transparency, out bool _ );
+			Assert.Equal( EntityColor.ByBlock, color );
+			Assert.Equal( Transparency.ByLayer, transparency );
 		}
 
 		private static byte[] Take( byte[] buffer, int count )
