@@ -91,6 +91,13 @@ namespace QUAVIRA.Tests.Dwg
 			Assert.Equal( Transparency.ByLayer, transparency );
 		}
 
+		[Fact]
+		public void TextWithoutTerminatorAtTheEndThrowsInsteadOfReadingOn()
+		{
+			DwgBinaryStream stream = DwgBinaryStream.Create( new MemoryStream( Encoding.ASCII.GetBytes( "abc" ) ), DxfVersion.Dxf18, Encoding.GetEncoding( 1252 ) );
+			Assert.Throws<EndOfStreamException>( () => stream.ReadNullTerminatedString() );
+		}
+
 		private static byte[] Take( byte[] buffer, int count )
 		{
 			byte[] bytes = new byte[count];
