@@ -1,6 +1,7 @@
 using System;
 using QUAVIRA.Cad.Model;
 using QUAVIRA.Cad.Model.Entities;
+using QUAVIRA.Cad.Model.Objects;
 using QUAVIRA.Cad.Model.Tables;
 using QUAVIRA.Math;
 using Xunit;
@@ -119,6 +120,17 @@ namespace QUAVIRA.Tests.Model
             model.Header.Clear();
             Assert.Equal(1.0, model.Header.LineTypeScale);
             Assert.Equal(DxfVersion.Dxf15, model.Header.AcadVersion);
+        }
+
+        [Fact]
+        public void AValueHoldingA2DPointIsWrittenToAnXRecordAsA3DPoint()
+        {
+            DxfValue value = new DxfValue();
+            value.Format = DxfValueFormat.Create(ValueDataType.Point2D, ValueUnitType.None);
+            value.SetValue(new Point2D(3, 4));
+            DxfXRecord record = new DxfXRecord();
+            value.WriteXRecord(record);
+            Assert.Equal(new Point3D(3, 4, 0), record.Values.Find(v => v.Code == 11).Value);
         }
     }
 }
