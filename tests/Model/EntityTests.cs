@@ -164,5 +164,15 @@ namespace QUAVIRA.Tests.Model
 			Assert.Equal( System.Math.PI / 2, attribute.Rotation, 9 );
 			Assert.Same( block, insert.Block );
 		}
+
+		[Fact]
+		public void TransformedHelixKeepsItsTurnHeight()
+		{
+			DxfHelix helix = new DxfHelix( Point3D.Zero, new Point3D( 2, 0, 0 ), Vector3D.ZAxis, 2, 4, 3, true );
+			helix.TransformMe( new TransformConfig(), RotateAndMove );
+			AssertNear( new Point3D( 10, 20, 0 ), helix.AxisBasePoint );
+			Assert.Equal( 3, helix.TurnHeight, 9 );
+			Assert.Equal( 4, helix.TurnCount, 9 );
+		}
 	}
 }
