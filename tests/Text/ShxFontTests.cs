@@ -111,5 +111,41 @@ namespace QUAVIRA.Tests.Text
                 File.Delete(path);
             }
         }
+
+        // Moves every point by (10, 20, 0), as a drawing's transformer does.
+        private class Move : ITransformer4D
+        {
+            public Matrix4D Matrix => Transformation4D.Translation(10, 20, 0);
+            public Vector4D Transform(Vector4D point) => Matrix.Transform(point);
+            public Point3D TransformToPoint3D(Vector4D point) => Matrix.TransformToPoint3D(point);
+        }
+
+        [Fact]
+        public void TransformedTextChunkMovesByTheTransformerOnly()
+        {
+            string path = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".shx");
+            File.WriteAllBytes(path, Font());
+            try
+            {
+                var model = new DxfModel();
+                var style = new DxfTextStyle("TEST", path);
+                model.TextStyles.Add(style);
+                var text = new DxfText("AB", new Point3D(5, 3, 0), 4) { Style = style };
+                TextChunk chunk = text.GetChunks(model, null)[0];
+                Point3D before = chunk.Position;
+                Matrix4D frame = chunk.Transformation;
+
+                chunk.Transform(new Move());
+                Assert.Equal(before.X + 10, chunk.Position.X, 9);
+                Assert.Equal(before.Y + 20, chunk.Position.Y, 9);
+                Assert.Equal(before.Z, chunk.Position.Z, 9);
+                Assert.Equal(frame.M00, chunk.Transformation.M00, 9);
+                Assert.Equal(frame.M11, chunk.Transformation.M11, 9);
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
     }
 }
