@@ -78,6 +78,18 @@ namespace QUAVIRA.Tests.Math
         }
 
         [Fact]
+        public void ClippedPolylineDrawsOnlyItsPartInsideTheViewBox()
+        {
+            // From outside the box to its centre: only the piece from the box's side is drawn.
+            BlinnClipper3D clipper = new BlinnClipper3D(-1, 1, -1, 1, -1, 1, true, true);
+            ClippedPolyline3D clipped;
+            Assert.Equal(InsideTestResult.BothSides, clipper.Clip(
+                new ClippedPolyline3D(new Polyline3D(false, new Point3D(-2, 0, 0), new Point3D(0, 0, 0))), out clipped));
+            Polyline3D piece = Assert.Single(clipped.ToPolylines());
+            Assert.Equal(new[] { -1.0, 0.0 }, piece.Select(p => p.X));
+        }
+
+        [Fact]
         public void PolygonInAPlaneIsClippedAndMappedBackToThePlane()
         {
             // The square (0,0)-(4,4) of a plane lifted to z = 0.5 and shifted by (-2, -2): the
