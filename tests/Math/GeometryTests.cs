@@ -67,6 +67,17 @@ namespace QUAVIRA.Tests.Math
         }
 
         [Fact]
+        public void RectangleWithParallelAxesExpandsAsTheSegmentItCovers()
+        {
+            // Seen edge-on the rectangle is the segment from x = -2 to x = 4.
+            IBounds3D bounds = new OrientedRectangle3D(new Point3D(0, 0, 0), new Vector3D(4, 0, 0), new Vector3D(-2, 0, 0))
+                .GetExpandedBounds(1);
+            Assert.True(bounds.IsInside(new Point3D(-2.5, 0.5, 0), 1e-9));
+            Assert.True(bounds.IsInside(new Point3D(4.5, 0, -0.5), 1e-9));
+            Assert.False(bounds.IsInside(new Point3D(5.5, 0, 0), 1e-9));
+        }
+
+        [Fact]
         public void BSplineCurvePassesThroughClampedEndsAndBlendsInside()
         {
             // Quadratic, clamped: ends on the first and last control points, middle of one span
