@@ -237,7 +237,7 @@ namespace QUAVIRA.Math.Geometry
 					reverse.pointTypes.Add(newPointType);
 				}
 
-				// The last entry corresponds to old vertex 0. It is added after the loop so the
+				// The entry for old vertex 0 is added after the loop so the
 				// list keeps one type per vertex.
 				if (pointTypes.Count > 0)
 				{
@@ -251,7 +251,7 @@ namespace QUAVIRA.Math.Geometry
 												 (ClipPointType.Move | ClipPointType.Line);
 						ClipPointType newPointType = pointTypes[0] &
 							(ClipPointType.Dot | ClipPointType.IsClipIntersection) | lineType;
-						reverse.pointTypes.Add(newPointType);
+						reverse.pointTypes.Insert(0, newPointType);
 					}
 					else
 					{
@@ -497,9 +497,7 @@ namespace QUAVIRA.Math.Geometry
 
 		private void AssignClipPointTypes(ClipPointType clipPointType)
 		{
-			// Fills a fixed-size array, so later Insert calls on PointTypes would fail. Pass a
-			// list through the other constructor when inserting intersections is needed.
-			pointTypes = new ClipPointType[polyline.Count];
+			pointTypes = new List<ClipPointType>(new ClipPointType[polyline.Count]);
 			for (int i = 0; i < pointTypes.Count; i++)
 				pointTypes[i] = clipPointType;
 
