@@ -9,18 +9,18 @@ internal class EdgeSpan
     /// <summary>
     /// The Y span of the contour at the sweep's X.
     /// </summary>
-    internal IntervalD ggs;
+    internal IntervalD Span;
 
     /// <summary>
     /// How many of the contour's edges the span pass has met at this X.
     /// </summary>
-    internal int ggt;
+    internal int EdgeCount;
 
     /// <summary>
     /// Starts the span pass at a new X.
     /// </summary>
-    internal void ckp()
+    internal void StartPass()
     {
-        ggt = 0;
+        EdgeCount = 0;
     }
 }

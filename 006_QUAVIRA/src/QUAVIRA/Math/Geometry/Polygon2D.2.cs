@@ -60,11 +60,11 @@ public partial class Polygon2D : List<Point2D>, IShape2D
             Polygon2D.BooleanOperationsObsolete.MarkCoincidentSimplices(simplicesA, simplicesB);
             foreach (Polygon2D.BooleanOperationsObsolete.Simplex simplex in simplicesA)
             {
-                simplex.cju(originalB, tolerance);
+                simplex.ClassifyForUnionA(originalB, tolerance);
             }
             foreach (Polygon2D.BooleanOperationsObsolete.Simplex simplex in simplicesB)
             {
-                simplex.cjv(originalA, tolerance);
+                simplex.ClassifyForUnionB(originalA, tolerance);
             }
         }
 
@@ -79,11 +79,11 @@ public partial class Polygon2D : List<Point2D>, IShape2D
             Polygon2D.BooleanOperationsObsolete.MarkCoincidentSimplices(simplicesA, simplicesB);
             foreach (Polygon2D.BooleanOperationsObsolete.Simplex simplex in simplicesA)
             {
-                simplex.cjw(originalB, tolerance);
+                simplex.ClassifyForIntersectionA(originalB, tolerance);
             }
             foreach (Polygon2D.BooleanOperationsObsolete.Simplex simplex in simplicesB)
             {
-                simplex.cjx(originalA, tolerance);
+                simplex.ClassifyForIntersectionB(originalA, tolerance);
             }
         }
 
@@ -98,11 +98,11 @@ public partial class Polygon2D : List<Point2D>, IShape2D
             Polygon2D.BooleanOperationsObsolete.MarkCoincidentSimplices(simplicesA, simplicesB);
             foreach (Polygon2D.BooleanOperationsObsolete.Simplex simplex in simplicesA)
             {
-                simplex.cjy(originalB, tolerance);
+                simplex.ClassifyForDifferenceA(originalB, tolerance);
             }
             foreach (Polygon2D.BooleanOperationsObsolete.Simplex simplex in simplicesB)
             {
-                simplex.cjz(originalA, tolerance);
+                simplex.ClassifyForDifferenceB(originalA, tolerance);
             }
         }
 
@@ -117,11 +117,11 @@ public partial class Polygon2D : List<Point2D>, IShape2D
             Polygon2D.BooleanOperationsObsolete.MarkCoincidentSimplices(simplicesA, simplicesB);
             foreach (Polygon2D.BooleanOperationsObsolete.Simplex simplex in simplicesA)
             {
-                simplex.cka(originalB, tolerance);
+                simplex.ClassifyForXorA(originalB, tolerance);
             }
             foreach (Polygon2D.BooleanOperationsObsolete.Simplex simplex in simplicesB)
             {
-                simplex.ckb(originalA, tolerance);
+                simplex.ClassifyForXorB(originalA, tolerance);
             }
         }
 
@@ -152,12 +152,12 @@ public partial class Polygon2D : List<Point2D>, IShape2D
             {
                 foreach (Polygon2D.BooleanOperationsObsolete.SplitSegment segmentA in segmentListA)
                 {
-                    Segment2D lineA = segmentA.ggl;
+                    Segment2D lineA = segmentA.Segment;
                     foreach (List<Polygon2D.BooleanOperationsObsolete.SplitSegment> segmentListB in segmentsB)
                     {
                         foreach (Polygon2D.BooleanOperationsObsolete.SplitSegment segmentB in segmentListB)
                         {
-                            Segment2D lineB = segmentB.ggl;
+                            Segment2D lineB = segmentB.Segment;
                             double[] parametersA, parametersB;
                             // Non-intersecting pairs are skipped; parametersA and parametersB are
                             // read as paired arrays of equal length.
@@ -205,8 +205,8 @@ public partial class Polygon2D : List<Point2D>, IShape2D
                                 // The same split point goes to both segments, so A and B get
                                 // identical vertices at the crossing; each side gets its own
                                 // parameter.
-                                segmentA.cjj(parameterA, splitPoint);
-                                segmentB.cjj(parameterB, splitPoint);
+                                segmentA.AddSplitPoint(parameterA, splitPoint);
+                                segmentB.AddSplitPoint(parameterB, splitPoint);
                             }
                         }
                     }
@@ -217,7 +217,7 @@ public partial class Polygon2D : List<Point2D>, IShape2D
             {
                 Polygon2D polygon = new Polygon2D();
                 splitA.Add(polygon);
-                foreach (Polygon2D.BooleanOperationsObsolete.SplitSegment segment in segments) { segment.cjl(polygon); }
+                foreach (Polygon2D.BooleanOperationsObsolete.SplitSegment segment in segments) { segment.AppendTo(polygon); }
                 // Split points may repeat the closing vertex of the ring, so a duplicate last
                 // vertex equal to the first is dropped. An empty result polygon would throw here
                 // on polygon[0], since the Count check comes after the index.
@@ -228,7 +228,7 @@ public partial class Polygon2D : List<Point2D>, IShape2D
             {
                 Polygon2D polygon = new Polygon2D();
                 splitB.Add(polygon);
-                foreach (Polygon2D.BooleanOperationsObsolete.SplitSegment segment in segments) { segment.cjl(polygon); }
+                foreach (Polygon2D.BooleanOperationsObsolete.SplitSegment segment in segments) { segment.AppendTo(polygon); }
                 if (polygon[0] == polygon[polygon.Count - 1] && polygon.Count > 1) { polygon.RemoveAt(polygon.Count - 1); }
             }
         }
@@ -250,7 +250,7 @@ public partial class Polygon2D : List<Point2D>, IShape2D
 
             internal double Distance { get { return distance; } }
 
-            internal Point2D Point2 { get { return point; } }
+            internal Point2D Point { get { return point; } }
 
             public int CompareTo(Polygon2D.BooleanOperationsObsolete.ParametricPoint other)
             {
@@ -312,10 +312,10 @@ public partial class Polygon2D : List<Point2D>, IShape2D
                 foreach (Polygon2D.BooleanOperationsObsolete.Simplex simplexB in simplicesB)
                 {
                     // Exact equality, not tolerance: this relies on the split step having given
-                    // both sets identical point values. Same direction sets ggp on both edges,
-                    // opposite direction sets ggq.
-                    if (simplexA.ggm.Start == simplexB.ggm.Start && simplexA.ggm.End == simplexB.ggm.End) { simplexB.ggp = true; simplexA.ggp = true; }
-                    else if (simplexA.ggm.Start == simplexB.ggm.End && simplexA.ggm.End == simplexB.ggm.Start) { simplexA.ggq = true; simplexB.ggq = true; }
+                    // both sets identical point values. Same direction sets SharedSameWay on both edges,
+                    // opposite direction sets SharedOtherWay.
+                    if (simplexA.Segment.Start == simplexB.Segment.Start && simplexA.Segment.End == simplexB.Segment.End) { simplexB.SharedSameWay = true; simplexA.SharedSameWay = true; }
+                    else if (simplexA.Segment.Start == simplexB.Segment.End && simplexA.Segment.End == simplexB.Segment.Start) { simplexA.SharedOtherWay = true; simplexB.SharedOtherWay = true; }
                 }
             }
         }
@@ -326,17 +326,17 @@ public partial class Polygon2D : List<Point2D>, IShape2D
         /// </summary>
         internal class Simplex
         {
-            internal Segment2D ggm;
+            internal Segment2D Segment;
 
             /// <summary>
             /// An edge of the other operand runs over this one the same way.
             /// </summary>
-            internal bool ggp;
+            internal bool SharedSameWay;
 
             /// <summary>
             /// An edge of the other operand runs over this one the other way.
             /// </summary>
-            internal bool ggq;
+            internal bool SharedOtherWay;
 
             internal bool Kept;
 
@@ -344,64 +344,64 @@ public partial class Polygon2D : List<Point2D>, IShape2D
 
             internal Simplex(Point2D start, Point2D end)
             {
-                ggm = new Segment2D(start, end);
+                Segment = new Segment2D(start, end);
             }
 
             /// <summary>Union, an edge of A against B: kept outside B and once where both run the same way.</summary>
-            internal void cju(List<Simplex> others, double tolerance)
+            internal void ClassifyForUnionA(List<Simplex> others, double tolerance)
             {
                 bool inside = Classify(others, tolerance);
-                Kept = ggp || (!ggq && !inside);
+                Kept = SharedSameWay || (!SharedOtherWay && !inside);
             }
 
             /// <summary>Union, an edge of B against A: kept outside A.</summary>
-            internal void cjv(List<Simplex> others, double tolerance)
+            internal void ClassifyForUnionB(List<Simplex> others, double tolerance)
             {
                 bool inside = Classify(others, tolerance);
-                Kept = !ggp && !ggq && !inside;
+                Kept = !SharedSameWay && !SharedOtherWay && !inside;
             }
 
             /// <summary>Intersection, an edge of A against B: kept inside B and once where both run the same way.</summary>
-            internal void cjw(List<Simplex> others, double tolerance)
+            internal void ClassifyForIntersectionA(List<Simplex> others, double tolerance)
             {
                 bool inside = Classify(others, tolerance);
-                Kept = ggp || (!ggq && inside);
+                Kept = SharedSameWay || (!SharedOtherWay && inside);
             }
 
             /// <summary>Intersection, an edge of B against A: kept inside A.</summary>
-            internal void cjx(List<Simplex> others, double tolerance)
+            internal void ClassifyForIntersectionB(List<Simplex> others, double tolerance)
             {
                 bool inside = Classify(others, tolerance);
-                Kept = !ggp && !ggq && inside;
+                Kept = !SharedSameWay && !SharedOtherWay && inside;
             }
 
             /// <summary>Difference A - B, an edge of A: kept outside B and where B lies across it.</summary>
-            internal void cjy(List<Simplex> others, double tolerance)
+            internal void ClassifyForDifferenceA(List<Simplex> others, double tolerance)
             {
                 bool inside = Classify(others, tolerance);
-                Kept = ggq || (!ggp && !inside);
+                Kept = SharedOtherWay || (!SharedSameWay && !inside);
             }
 
             /// <summary>Difference A - B, an edge of B: kept inside A, backwards.</summary>
-            internal void cjz(List<Simplex> others, double tolerance)
+            internal void ClassifyForDifferenceB(List<Simplex> others, double tolerance)
             {
                 bool inside = Classify(others, tolerance);
-                Kept = !ggp && !ggq && inside;
+                Kept = !SharedSameWay && !SharedOtherWay && inside;
                 Reversed = true;
             }
 
             /// <summary>Exclusive or, an edge of A against B: kept unless shared, backwards inside B.</summary>
-            internal void cka(List<Simplex> others, double tolerance)
+            internal void ClassifyForXorA(List<Simplex> others, double tolerance)
             {
                 bool inside = Classify(others, tolerance);
-                Kept = !ggp && !ggq;
+                Kept = !SharedSameWay && !SharedOtherWay;
                 Reversed = inside;
             }
 
             /// <summary>Exclusive or, an edge of B against A: kept unless shared, backwards inside A.</summary>
-            internal void ckb(List<Simplex> others, double tolerance)
+            internal void ClassifyForXorB(List<Simplex> others, double tolerance)
             {
-                cka(others, tolerance);
+                ClassifyForXorA(others, tolerance);
             }
 
             /// <summary>
@@ -411,23 +411,23 @@ public partial class Polygon2D : List<Point2D>, IShape2D
             /// </summary>
             private bool Classify(List<Simplex> others, double tolerance)
             {
-                Point2D middle = ggm.Start + 0.5 * ggm.GetDelta();
+                Point2D middle = Segment.Start + 0.5 * Segment.GetDelta();
                 bool inside = false;
                 foreach (Simplex other in others)
                 {
-                    Point2D a = other.ggm.Start;
-                    Point2D b = other.ggm.End;
+                    Point2D a = other.Segment.Start;
+                    Point2D b = other.Segment.End;
                     Vector2D delta = b - a;
                     double lengthSquared = Vector2D.DotProduct(delta, delta);
-                    if (!ggp && !ggq && lengthSquared > 0)
+                    if (!SharedSameWay && !SharedOtherWay && lengthSquared > 0)
                     {
                         double t = System.Math.Max(0, System.Math.Min(1, Vector2D.DotProduct(middle - a, delta) / lengthSquared));
                         if (Point2D.AreApproxEqual(middle, a + t * delta, tolerance))
                         {
-                            if (Vector2D.DotProduct(ggm.GetDelta(), delta) > 0)
-                                ggp = true;
+                            if (Vector2D.DotProduct(Segment.GetDelta(), delta) > 0)
+                                SharedSameWay = true;
                             else
-                                ggq = true;
+                                SharedOtherWay = true;
                         }
                     }
                     if ((a.Y > middle.Y) != (b.Y > middle.Y) &&
@@ -446,19 +446,19 @@ public partial class Polygon2D : List<Point2D>, IShape2D
         /// </summary>
         internal class SplitSegment
         {
-            internal Segment2D ggl;
+            internal Segment2D Segment;
 
             private List<Polygon2D.BooleanOperationsObsolete.ParametricPoint> splitPoints;
 
             internal SplitSegment(Segment2D segment)
             {
-                ggl = segment;
+                Segment = segment;
             }
 
             /// <summary>
             /// Adds a split point at the parameter along the edge (0 at its start, 1 at its end).
             /// </summary>
-            internal void cjj(double parameter, Point2D point)
+            internal void AddSplitPoint(double parameter, Point2D point)
             {
                 if (splitPoints == null)
                     splitPoints = new List<Polygon2D.BooleanOperationsObsolete.ParametricPoint>();
@@ -469,14 +469,14 @@ public partial class Polygon2D : List<Point2D>, IShape2D
             /// Appends the edge's start and its split points in order along it to the polygon,
             /// leaving out a point equal to the one before it.
             /// </summary>
-            internal void cjl(Polygon2D polygon)
+            internal void AppendTo(Polygon2D polygon)
             {
-                AddPoint(polygon, ggl.Start);
+                AddPoint(polygon, Segment.Start);
                 if (splitPoints != null)
                 {
                     splitPoints.Sort();
                     foreach (Polygon2D.BooleanOperationsObsolete.ParametricPoint splitPoint in splitPoints)
-                        AddPoint(polygon, splitPoint.Point2);
+                        AddPoint(polygon, splitPoint.Point);
                 }
             }
 

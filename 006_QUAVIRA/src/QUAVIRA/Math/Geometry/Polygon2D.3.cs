@@ -24,7 +24,7 @@ public partial class Polygon2D : List<Point2D>, IShape2D
 			{
 				#region Properties
 
-				public Point2D Point4 { get; set; }
+				public Point2D Point { get; set; }
 
 				#endregion
 
@@ -32,11 +32,11 @@ public partial class Polygon2D : List<Point2D>, IShape2D
 
 				public int CompareTo(SweepPoint a)
 				{
-					if (Point4.X < a.Point3.X)
+					if (Point.X < a.Point.X)
 					{
 						return -1;
 					}
-					if (Point4.X > a.Point3.X)
+					if (Point.X > a.Point.X)
 					{
 						return 1;
 					}
@@ -71,7 +71,7 @@ public partial class Polygon2D : List<Point2D>, IShape2D
 			/// <summary>
 			/// The vertex location.
 			/// </summary>
-			public Point2D Point3
+			public Point2D Point
 			{
 				get => point;
 				set => point = value;
@@ -239,41 +239,41 @@ public partial class Polygon2D : List<Point2D>, IShape2D
 					{
 						foreach (EdgeSpan contour in contours)
 						{
-							contour.ckp();
+							contour.StartPass();
 						}
 						Queue<EdgeSpan> openSpans = new Queue<EdgeSpan>();
 						foreach (SweepEdge edge in activeEdges)
 						{
-							// Edges whose gha is positive infinity are skipped in the span pass.
-							if (double.IsPositiveInfinity(edge.gha))
+							// Edges whose Slope is positive infinity are skipped in the span pass.
+							if (double.IsPositiveInfinity(edge.Slope))
 							{
 								continue;
 							}
-							edge.clm(currentPoint.Point3.X);
-							if (edge.ggv.ggt % 2 == 0)
+							edge.EvaluateAt(currentPoint.Point.X);
+							if (edge.Contour.EdgeCount % 2 == 0)
 							{
-								if (edge.ggv.ggs == null)
+								if (edge.Contour.Span == null)
 								{
-									edge.ggv.ggs = new IntervalD(edge.ggz.Y, false, edge.ggz.Y, false);
+									edge.Contour.Span = new IntervalD(edge.PointAtSweep.Y, false, edge.PointAtSweep.Y, false);
 								}
 								else
 								{
-									edge.ggv.ggs.Min = edge.ggz.Y;
-									edge.ggv.ggs.Max = edge.ggz.Y;
+									edge.Contour.Span.Min = edge.PointAtSweep.Y;
+									edge.Contour.Span.Max = edge.PointAtSweep.Y;
 								}
 							}
 							else
 							{
-								edge.ggv.ggs.Max = edge.ggz.Y;
-								if (!openSpans.Contains(edge.ggv))
+								edge.Contour.Span.Max = edge.PointAtSweep.Y;
+								if (!openSpans.Contains(edge.Contour))
 								{
-									openSpans.Enqueue(edge.ggv);
+									openSpans.Enqueue(edge.Contour);
 								}
 							}
-							edge.ggv.ggt++;
+							edge.Contour.EdgeCount++;
 							foreach (EdgeSpan span in openSpans)
 							{
-								if (span != edge.ggv && span.ggs.Overlaps(edge.ggv.ggs, tolerance))
+								if (span != edge.Contour && span.Span.Overlaps(edge.Contour.Span, tolerance))
 								{
 									intersectionFound = true;
 									return;
@@ -292,8 +292,8 @@ public partial class Polygon2D : List<Point2D>, IShape2D
 
 			private void RemoveEdge(SweepEdge edge)
 			{
-				activeEdges.Remove(edge.ghb);
-				edge.ghb = null;
+				activeEdges.Remove(edge.TreeNode);
+				edge.TreeNode = null;
 			}
 
 			/// <summary>
@@ -303,13 +303,13 @@ public partial class Polygon2D : List<Point2D>, IShape2D
 			private bool InsertEdge(SweepEdge edge)
 			{
 				RedBlackTree<SweepEdge>.Node node = activeEdges.TryAdd(edge);
-				edge.ghb = node;
+				edge.TreeNode = node;
 				edgeEnumerator.CurrentNode = node;
 				if (edgeEnumerator.MovePrevious())
 				{
 					RedBlackTree<SweepEdge>.Node below = edgeEnumerator.CurrentNode;
-					below.Value.clm(currentPoint.Point3.X);
-					if (CheckOverlap(edge, below.Value, currentPoint.Point3))
+					below.Value.EvaluateAt(currentPoint.Point.X);
+					if (CheckOverlap(edge, below.Value, currentPoint.Point))
 					{
 						return true;
 					}
@@ -317,12 +317,12 @@ public partial class Polygon2D : List<Point2D>, IShape2D
 					// are walked as well, so ties within tolerance are not missed.
 					while (edgeEnumerator.MovePrevious())
 					{
-						edgeEnumerator.CurrentNode.Value.clm(currentPoint.Point3.X);
-						if (!MathUtil.AreApproxEqual(below.Value.ggz.Y, edgeEnumerator.Current.ggz.Y, tolerance))
+						edgeEnumerator.CurrentNode.Value.EvaluateAt(currentPoint.Point.X);
+						if (!MathUtil.AreApproxEqual(below.Value.PointAtSweep.Y, edgeEnumerator.Current.PointAtSweep.Y, tolerance))
 						{
 							break;
 						}
-						if (CheckOverlap(edge, edgeEnumerator.Current, currentPoint.Point3))
+						if (CheckOverlap(edge, edgeEnumerator.Current, currentPoint.Point))
 						{
 							return true;
 						}
@@ -332,19 +332,19 @@ public partial class Polygon2D : List<Point2D>, IShape2D
 				if (edgeEnumerator.MoveNext())
 				{
 					RedBlackTree<SweepEdge>.Node above = edgeEnumerator.CurrentNode;
-					above.Value.clm(currentPoint.Point3.X);
-					if (CheckOverlap(edge, above.Value, currentPoint.Point3))
+					above.Value.EvaluateAt(currentPoint.Point.X);
+					if (CheckOverlap(edge, above.Value, currentPoint.Point))
 					{
 						return true;
 					}
 					while (edgeEnumerator.MoveNext())
 					{
-						edgeEnumerator.CurrentNode.Value.clm(currentPoint.Point3.X);
-						if (!MathUtil.AreApproxEqual(above.Value.ggz.Y, edgeEnumerator.Current.ggz.Y, tolerance))
+						edgeEnumerator.CurrentNode.Value.EvaluateAt(currentPoint.Point.X);
+						if (!MathUtil.AreApproxEqual(above.Value.PointAtSweep.Y, edgeEnumerator.Current.PointAtSweep.Y, tolerance))
 						{
 							break;
 						}
-						if (CheckOverlap(edge, edgeEnumerator.Current, currentPoint.Point3))
+						if (CheckOverlap(edge, edgeEnumerator.Current, currentPoint.Point))
 						{
 							return true;
 						}
@@ -358,25 +358,25 @@ public partial class Polygon2D : List<Point2D>, IShape2D
 			/// while touching does not. For edges of the same contour, a single crossing ahead of
 			/// the sweep (at a larger X, or the same X with Y above position.Y + tolerance) is
 			/// queued as a sweep point, so the pair is handled when the sweep reaches it. Either
-			/// way the pair is marked with clk so it is checked only once.
+			/// way the pair is marked with MarkChecked so it is checked only once.
 			/// </summary>
 			private bool CheckOverlap(SweepEdge edge, SweepEdge other, Point2D position)
 			{
 				double limitY = position.Y + tolerance;
-				if (!edge.cll(other))
+				if (!edge.IsChecked(other))
 				{
-					if (edge.ggv == other.ggv)
+					if (edge.Contour == other.Contour)
 					{
-						if (!edge.cln(other))
+						if (!edge.SharesEndPoint(other))
 						{
 							double[] edgeParameters;
 							double[] otherParameters;
-							if (Segment2D.GetIntersectionParameters(edge.ggx, other.ggx, out edgeParameters, out otherParameters, tolerance) &&
+							if (Segment2D.GetIntersectionParameters(edge.Segment, other.Segment, out edgeParameters, out otherParameters, tolerance) &&
 								edgeParameters.Length == 1)
 							{
 								for (int i = 0; i < edgeParameters.Length; i++)
 								{
-									Point2D intersection = edge.ggx.Start + edgeParameters[i] * edge.ggx.GetDelta();
+									Point2D intersection = edge.Segment.Start + edgeParameters[i] * edge.Segment.GetDelta();
 									if (intersection.X < position.X)
 									{
 										continue;
@@ -387,18 +387,18 @@ public partial class Polygon2D : List<Point2D>, IShape2D
 									{
 										continue;
 									}
-									searchKey.Point4 = intersection;
+									searchKey.Point = intersection;
 									SweepPoint sweepPoint = sweepPoints.Find(searchKey);
 									if (sweepPoint == null)
 									{
 										sweepPoint = new SweepPoint(intersection);
 										sweepPoints.Add(sweepPoint);
 									}
-									if (!double.IsInfinity(edge.gha) && !double.IsInfinity(other.gha))
+									if (!double.IsInfinity(edge.Slope) && !double.IsInfinity(other.Slope))
 									{
 										if (!sweepPoint.BoundaryEdgeStore.Contains(edge) &&
-											!MathUtil.AreApproxEqual(sweepPoint.Point3.X, edge.ggx.Start.X, tolerance) &&
-											!MathUtil.AreApproxEqual(sweepPoint.Point3.X, edge.ggx.End.X, tolerance))
+											!MathUtil.AreApproxEqual(sweepPoint.Point.X, edge.Segment.Start.X, tolerance) &&
+											!MathUtil.AreApproxEqual(sweepPoint.Point.X, edge.Segment.End.X, tolerance))
 										{
 											if (sweepPoint.OverlapEdges == null || !sweepPoint.OverlapEdges.Contains(edge))
 											{
@@ -406,8 +406,8 @@ public partial class Polygon2D : List<Point2D>, IShape2D
 											}
 										}
 										if (!sweepPoint.BoundaryEdges.Contains(other) &&
-											!MathUtil.AreApproxEqual(sweepPoint.Point3.X, other.ggx.Start.X, tolerance) &&
-											!MathUtil.AreApproxEqual(sweepPoint.Point3.X, other.ggx.End.X, tolerance))
+											!MathUtil.AreApproxEqual(sweepPoint.Point.X, other.Segment.Start.X, tolerance) &&
+											!MathUtil.AreApproxEqual(sweepPoint.Point.X, other.Segment.End.X, tolerance))
 										{
 											if (sweepPoint.OverlapEdges == null || !sweepPoint.OverlapEdges.Contains(other))
 											{
@@ -422,48 +422,48 @@ public partial class Polygon2D : List<Point2D>, IShape2D
 					else
 					{
 						bool touching;
-						if (Segment2D.Intersects(edge.ggx, other.ggx, out touching) && !touching)
+						if (Segment2D.Intersects(edge.Segment, other.Segment, out touching) && !touching)
 						{
 							intersectionFound = true;
 							return true;
 						}
 					}
-					edge.clk(other);
-					other.clk(edge);
+					edge.MarkChecked(other);
+					other.MarkChecked(edge);
 				}
 				return false;
 			}
 
 			/// <summary>
-			/// Orders active edges by their Y at the current sweep X, then by ggy.Y, then by ggu.
+			/// Orders active edges by their Y at the current sweep X, then by FarEnd.Y, then by Order.
 			/// Because of this the ordering depends on currentPoint, and edges must be removed and
 			/// reinserted whenever their relative order changes.
 			/// </summary>
 			public int Compare(SweepEdge a, SweepEdge b)
 			{
-				a.clm(currentPoint.Point3.X);
-				b.clm(currentPoint.Point3.X);
-				if (a.ggz.Y < b.ggz.Y)
+				a.EvaluateAt(currentPoint.Point.X);
+				b.EvaluateAt(currentPoint.Point.X);
+				if (a.PointAtSweep.Y < b.PointAtSweep.Y)
 				{
 					return -1;
 				}
-				if (a.ggz.Y > b.ggz.Y)
+				if (a.PointAtSweep.Y > b.PointAtSweep.Y)
 				{
 					return 1;
 				}
-				if (a.ggy.Y < b.ggy.Y)
+				if (a.FarEnd.Y < b.FarEnd.Y)
 				{
 					return -1;
 				}
-				if (a.ggy.Y > b.ggy.Y)
+				if (a.FarEnd.Y > b.FarEnd.Y)
 				{
 					return 1;
 				}
-				if (a.ggu < b.ggu)
+				if (a.Order < b.Order)
 				{
 					return -1;
 				}
-				if (a.ggu > b.ggu)
+				if (a.Order > b.Order)
 				{
 					return 1;
 				}

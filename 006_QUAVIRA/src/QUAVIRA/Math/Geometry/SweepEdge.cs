@@ -12,41 +12,41 @@ internal class SweepEdge
     /// <summary>
     /// Orders edges that meet at the same Y and end at the same Y.
     /// </summary>
-    internal int ggu;
+    internal int Order;
 
     /// <summary>
     /// The contour the edge belongs to.
     /// </summary>
-    internal EdgeSpan ggv;
+    internal EdgeSpan Contour;
 
-    internal Segment2D ggx;
+    internal Segment2D Segment;
 
     /// <summary>
     /// The far end of the edge, ordering edges that meet at the sweep's X.
     /// </summary>
-    internal Point2D ggy;
+    internal Point2D FarEnd;
 
     /// <summary>
-    /// The point of the edge at the sweep's X, set by <see cref="clm"/>.
+    /// The point of the edge at the sweep's X, set by <see cref="EvaluateAt"/>.
     /// </summary>
-    internal Point2D ggz;
+    internal Point2D PointAtSweep;
 
     /// <summary>
     /// The slope dy/dx; infinite for a vertical edge.
     /// </summary>
-    internal double gha;
+    internal double Slope;
 
     /// <summary>
     /// The edge's node in the active edge tree while it is there.
     /// </summary>
-    internal RedBlackTree<SweepEdge>.Node ghb;
+    internal RedBlackTree<SweepEdge>.Node TreeNode;
 
     private HashSet<SweepEdge> checkedEdges;
 
     /// <summary>
     /// Marks the other edge as checked against this one.
     /// </summary>
-    internal void clk(SweepEdge other)
+    internal void MarkChecked(SweepEdge other)
     {
         if (checkedEdges == null)
             checkedEdges = new HashSet<SweepEdge>();
@@ -56,28 +56,28 @@ internal class SweepEdge
     /// <summary>
     /// Whether the other edge has been checked against this one.
     /// </summary>
-    internal bool cll(SweepEdge other)
+    internal bool IsChecked(SweepEdge other)
     {
         return checkedEdges != null && checkedEdges.Contains(other);
     }
 
     /// <summary>
-    /// Sets <see cref="ggz"/> to the edge's point at x (a vertical edge gives its lower end).
+    /// Sets <see cref="PointAtSweep"/> to the edge's point at x (a vertical edge gives its lower end).
     /// </summary>
-    internal void clm(double x)
+    internal void EvaluateAt(double x)
     {
-        if (double.IsInfinity(gha))
-            ggz = new Point2D(x, System.Math.Min(ggx.Start.Y, ggx.End.Y));
+        if (double.IsInfinity(Slope))
+            PointAtSweep = new Point2D(x, System.Math.Min(Segment.Start.Y, Segment.End.Y));
         else
-            ggz = new Point2D(x, ggx.Start.Y + gha * (x - ggx.Start.X));
+            PointAtSweep = new Point2D(x, Segment.Start.Y + Slope * (x - Segment.Start.X));
     }
 
     /// <summary>
     /// Whether the edges share an end point, as neighbours in a contour do.
     /// </summary>
-    internal bool cln(SweepEdge other)
+    internal bool SharesEndPoint(SweepEdge other)
     {
-        return ggx.Start == other.ggx.Start || ggx.Start == other.ggx.End ||
-            ggx.End == other.ggx.Start || ggx.End == other.ggx.End;
+        return Segment.Start == other.Segment.Start || Segment.Start == other.Segment.End ||
+            Segment.End == other.Segment.Start || Segment.End == other.Segment.End;
     }
 }
