@@ -65,7 +65,7 @@ public partial class DxfReader : IDisposable
     }
 
     /// <summary>
-    /// Reads tags until the subclass check reports the end. The ppv/ppw pair with the same lookup
+    /// Reads tags until the subclass check reports the end. The ExpectString/TryMatchString pair with the same lookup
     /// key marks where it begins and ends.
     /// </summary>
     private void ReadSolidSubclass(EntityBuilder builder, DxfSolid solid, Point3D?[] points)
@@ -672,7 +672,7 @@ public partial class DxfReader : IDisposable
                 string[] array = ((string)tagReader.Value).Split(new[] { '$' }, StringSplitOptions.None);
                 if (array != null && array.Length == 2)
                 {
-                    // The new color keeps the existing color's abea value, so a 63 or 421 tag read
+                    // The new color keeps the existing color's Data value, so a 63 or 421 tag read
                     // earlier still contributes to it.
                     mtext.BackgroundFillInfo.Color = Color.CreateFromData(mtext.BackgroundFillInfo.Color.Data, array[0], array[1]);
                 }
@@ -919,7 +919,7 @@ public partial class DxfReader : IDisposable
                 points[3] = new Point3D(points[3]?.X ?? 0.0, points[3]?.Y ?? 0.0, (double)tagReader.Value);
                 break;
             case 70:
-                // The invisible edge flags are passed through iah rather than assigned to a
+                // The invisible edge flags are passed through SetInvisibleEdgeFlags rather than assigned to a
                 // property.
                 face.SetInvisibleEdgeFlags((InvisibleEdgeFlags)(short)tagReader.Value);
                 break;

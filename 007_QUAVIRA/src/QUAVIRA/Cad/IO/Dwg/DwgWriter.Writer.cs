@@ -602,8 +602,8 @@ namespace QUAVIRA.Cad.IO.Dwg
       private void CreateHeaderDataSectionStream()
       {
          headerDataStream = new System.IO.MemoryStream();
-         DwgFileHeaderWriter hsw = new DwgFileHeaderWriter(headerDataStream, model, encoding);
-         hsw.WriteHeader();
+         DwgFileHeaderWriter headerDataWriter = new DwgFileHeaderWriter(headerDataStream, model, encoding);
+         headerDataWriter.WriteHeader();
       }
 
       private void CreateHeaderStream()

@@ -43,7 +43,7 @@ namespace QUAVIRA.Cad.Model.Objects {
 		/// </param>
 		public DxfDimensionAssociation( DxfDimension dimension, AssociativityFlags associativityFlags ) {
 			Dimension = dimension;
-			this.fnc = associativityFlags;
+			this.associativityFlags = associativityFlags;
 		}
 
 		#endregion
@@ -53,30 +53,30 @@ namespace QUAVIRA.Cad.Model.Objects {
 		/// <summary>
 		/// The associated dimension.
 		/// </summary>
-		public DxfEntity Dimension { get { return (DxfEntity) this.fnb.Value; } set { this.fnb = DxfObjectReference.GetReference( value ); } }
+		public DxfEntity Dimension { get { return (DxfEntity) this.dimensionReference.Value; } set { this.dimensionReference = DxfObjectReference.GetReference( value ); } }
 
 		/// <summary>
 		/// Specifies which aspects of the associated entity change cause the dimension to
 		/// update.
 		/// </summary>
-		public AssociativityFlags AssociativityFlags { get { return this.fnc; } set { this.fnc = value; } }
+		public AssociativityFlags AssociativityFlags { get { return this.associativityFlags; } set { this.associativityFlags = value; } }
 
 		/// <summary>
 		/// Specifies whether the dimensions are created in model space (false), or on
 		/// layout / paper space (true).
 		/// </summary>
-		public bool IsTransSpace { get { return this.fnd; } set { this.fnd = value; } }
+		public bool IsTransSpace { get { return this.isTransSpace; } set { this.isTransSpace = value; } }
 
 		/// <summary>
 		/// The type of dimension that is rotated. See RotatedDimensionType enumeration.
 		/// </summary>
-		public RotatedDimensionType RotatedDimensionType { get { return this.fne; } set { this.fne = value; } }
+		public RotatedDimensionType RotatedDimensionType { get { return this.rotatedDimensionType; } set { this.rotatedDimensionType = value; } }
 
 		/// <summary>
 		/// Contains 0 to 4 references of the marker/control points for the associated
 		/// dimension.
 		/// </summary>
-		public DxfOSnapPointRef[] OsnapPointRefs { get { return this.fnf; } }
+		public DxfOSnapPointRef[] OsnapPointRefs { get { return this.osnapPointRefs; } }
 
 		/// <summary>
 		/// Associates the specified dimension with the specified entities
@@ -152,14 +152,14 @@ namespace QUAVIRA.Cad.Model.Objects {
 			// The dimension goes through the clone context, so it maps to its clone when the whole
 			// graph is cloned together.
 			Dimension = (DxfEntity) cloneContext.Clone( from2.Dimension );
-			this.fnc = from2.fnc;
-			this.fnd = from2.fnd;
-			this.fne = from2.fne;
+			this.associativityFlags = from2.associativityFlags;
+			this.isTransSpace = from2.isTransSpace;
+			this.rotatedDimensionType = from2.rotatedDimensionType;
 			// All four slots are copied, including empty ones, so a null slot in the source stays
 			// null in the clone.
 			for ( int i = 0; i < 4; i++ ) {
-				DxfOSnapPointRef other = from2.fnf[ i ];
-				this.fnf[ i ] = (DxfOSnapPointRef) cloneContext.Clone( other );
+				DxfOSnapPointRef other = from2.osnapPointRefs[ i ];
+				this.osnapPointRefs[ i ] = (DxfOSnapPointRef) cloneContext.Clone( other );
 			}
 		}
 
@@ -220,20 +220,20 @@ namespace QUAVIRA.Cad.Model.Objects {
 				case 90:
 					// The int read for group 90 is narrowed to short before the enum cast, so only
 					// the low 16 bits survive, matching the bit short used in DWG.
-					this.fnc = (AssociativityFlags) (short) (int) reader.CurrentToken.Value;
+					this.associativityFlags = (AssociativityFlags) (short) (int) reader.CurrentToken.Value;
 					break;
 				case 70:
-					this.fnd = (short) reader.CurrentToken.Value != 0;
+					this.isTransSpace = (short) reader.CurrentToken.Value != 0;
 					break;
 				case 71:
-					this.fne = (RotatedDimensionType) (short) reader.CurrentToken.Value;
+					this.rotatedDimensionType = (RotatedDimensionType) (short) reader.CurrentToken.Value;
 					break;
 				case 1:
 					bool isDimOsnap = string.Equals( (string) reader.CurrentToken.Value, "DIMOSNAP", StringComparison.InvariantCultureIgnoreCase );
 					if ( isDimOsnap ) {
 						// Search through the flags bit vector for the subject of the coming 4 value pairs until
 						// we reach the end of the flags vector.
-						while ( curOsnapSubentQt < 4 && ( ( (int) this.fnc & ( 1 << curOsnapSubentQt ) ) == 0 ) ) {
+						while ( curOsnapSubentQt < 4 && ( ( (int) this.associativityFlags & ( 1 << curOsnapSubentQt ) ) == 0 ) ) {
 							++curOsnapSubentQt;
 						}
 						// A DIMOSNAP group after every flagged slot has been filled has no slot
@@ -244,7 +244,7 @@ namespace QUAVIRA.Cad.Model.Objects {
 						DxfOSnapPointRef osnapPointRef = new DxfOSnapPointRef();
 						// The index moves past the filled slot here, so the next DIMOSNAP searches
 						// from the slot after it.
-						this.fnf[ curOsnapSubentQt++ ] = osnapPointRef;
+						this.osnapPointRefs[ curOsnapSubentQt++ ] = osnapPointRef;
 						reader.AdvanceToken();
 						osnapPointRef.ReadEntries( reader, builder );
 						// Osnap doesn't need final skipping to the next pair, because osnapPointRef.ReadEntries(...)
@@ -266,10 +266,10 @@ namespace QUAVIRA.Cad.Model.Objects {
 			base.WriteDxfData( writer );
 			writer.WriteValue( 100, this.AcClass );
 			writer.WriteObjectReference( 330, this.Dimension );
-			writer.WriteValue( 90, (int) this.fnc );
-			writer.WriteBoolAsInt16( 70, this.fnd );
-			writer.WriteValue( 71, (short) this.fne );
-			foreach ( DxfOSnapPointRef osnapPointRef in this.fnf ) {
+			writer.WriteValue( 90, (int) this.associativityFlags );
+			writer.WriteBoolAsInt16( 70, this.isTransSpace );
+			writer.WriteValue( 71, (short) this.rotatedDimensionType );
+			foreach ( DxfOSnapPointRef osnapPointRef in this.osnapPointRefs ) {
 				if ( osnapPointRef != null ) {
 					osnapPointRef.WriteDxf( writer );
 				}
@@ -280,16 +280,16 @@ namespace QUAVIRA.Cad.Model.Objects {
 		internal override void ReadDwgData( DwgEntityReader reader, HandledObjectBuilder builder ) {
 			base.ReadDwgData( reader, builder );
 			int flags = reader.CurrentStream.ReadBitShort();
-			this.fnc = (AssociativityFlags) (short) flags;
-			this.fnd = reader.CurrentStream.ReadBit();
-			this.fne = (RotatedDimensionType) reader.CurrentStream.ReadRawByte();
+			this.associativityFlags = (AssociativityFlags) (short) flags;
+			this.isTransSpace = reader.CurrentStream.ReadBit();
+			this.rotatedDimensionType = (RotatedDimensionType) reader.CurrentStream.ReadRawByte();
 			reader.Context.AddReferenceResolution( reader.ReadHandleReference(), SetDwgDimensionReference );
 			for ( int i = 0; i < 4; i++ ) {
 				// Point references are stored by flag bit rather than packed, so slot i means the
 				// same thing whether the data came from DXF or DWG.
 				if ( ( flags & ( 1 << i ) ) != 0 ) {
 					DxfOSnapPointRef osnapPointRef = new DxfOSnapPointRef();
-					this.fnf[ i ] = osnapPointRef;
+					this.osnapPointRefs[ i ] = osnapPointRef;
 					osnapPointRef.ReadDwg( reader, builder );
 				}
 			}
@@ -298,38 +298,38 @@ namespace QUAVIRA.Cad.Model.Objects {
 		/// <inheritdoc />
 		internal override void WriteReferences( DwgEntityWriter writer, bool writeEed ) {
 			base.WriteReferences( writer, writeEed );
-			writer.RecordWriter.WriteBitShort( (short) this.fnc );
-			writer.RecordWriter.WriteBit( this.fnd );
-			writer.RecordWriter.WriteByte( (byte) this.fne );
+			writer.RecordWriter.WriteBitShort( (short) this.associativityFlags );
+			writer.RecordWriter.WriteBit( this.isTransSpace );
+			writer.RecordWriter.WriteByte( (byte) this.rotatedDimensionType );
 			writer.RecordWriter.WriteHardOwnershipReference( this.Dimension );
 			for ( int i = 0; i < 4; i++ ) {
 				// Only flagged slots are written, and a flagged slot must hold a point reference,
 				// or WriteDwg is called on null. The DXF writer instead writes every non-null slot
 				// regardless of flags.
-				if ( ( (int) this.fnc & ( 1 << i ) ) != 0 ) {
-					this.fnf[ i ].WriteDwg( writer );
+				if ( ( (int) this.associativityFlags & ( 1 << i ) ) != 0 ) {
+					this.osnapPointRefs[ i ].WriteDwg( writer );
 				}
 			}
 		}
 
 		private void SetDimensionReference( DxfObjectReference value ) {
-			this.fnb = value;
+			this.dimensionReference = value;
 		}
 
 		private void SetDwgDimensionReference( DxfObjectReference value ) {
-			this.fnb = value;
+			this.dimensionReference = value;
 		}
 
 		#endregion
 
-		private AssociativityFlags fnc;
-		private bool fnd;
-		private RotatedDimensionType fne;
+		private AssociativityFlags associativityFlags;
+		private bool isTransSpace;
+		private RotatedDimensionType rotatedDimensionType;
 		/// <summary>
 		/// Always four slots, indexed by association flag bit. Unused slots are null.
 		/// </summary>
-		private DxfOSnapPointRef[] fnf = new DxfOSnapPointRef[ 4 ];
-		private const string fng = "ACAD_DIMASSOC";
-		private DxfObjectReference fnb = DxfObjectReference.Null;
+		private DxfOSnapPointRef[] osnapPointRefs = new DxfOSnapPointRef[ 4 ];
+		private const string ExtensionDictionaryKey = "ACAD_DIMASSOC";
+		private DxfObjectReference dimensionReference = DxfObjectReference.Null;
 	}
 }

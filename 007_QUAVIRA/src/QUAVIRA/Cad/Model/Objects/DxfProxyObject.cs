@@ -514,13 +514,13 @@ namespace QUAVIRA.Cad.Model.Objects
             }
         }
 
-        private void WriteBinaryData(DwgBitWriter dwgWriter, Stream srcBinaryStrean, long sizeBinaryDataInBits)
+        private void WriteBinaryData(DwgBitWriter dwgWriter, Stream srcBinaryStream, long sizeBinaryDataInBits)
         {
             // Whole bytes are copied first, then the leftover bits one by one. Example: 21 bits is
             // 2 bytes plus 5 bits.
             int numBytes = (int)(sizeBinaryDataInBits >> 3);
             int restBits = (int)sizeBinaryDataInBits & 7;
-            PagedMemoryStream pagedBinaryStream = srcBinaryStrean as PagedMemoryStream;
+            PagedMemoryStream pagedBinaryStream = srcBinaryStream as PagedMemoryStream;
             if (pagedBinaryStream != null)
             {
                 int remainingNumBytes = numBytes;
@@ -538,7 +538,7 @@ namespace QUAVIRA.Cad.Model.Objects
             }
             else
             {
-                MemoryStream memoryStream = srcBinaryStrean as MemoryStream;
+                MemoryStream memoryStream = srcBinaryStream as MemoryStream;
                 if (memoryStream != null)
                 {
                     // GetBuffer copies from offset 0 of the underlying array, whatever the
@@ -552,14 +552,14 @@ namespace QUAVIRA.Cad.Model.Objects
                     int numReads = numBytes / buffer.Length;
                     for (int iRead = 0; iRead < numReads; ++iRead)
                     {
-                        srcBinaryStrean.Read(buffer, 0, buffer.Length);
+                        srcBinaryStream.Read(buffer, 0, buffer.Length);
                         dwgWriter.WriteBytes(buffer, 0, buffer.Length);
                     }
 
                     int restNumBytes = numBytes % buffer.Length;
                     if (restNumBytes > 0)
                     {
-                        srcBinaryStrean.Read(buffer, 0, restNumBytes);
+                        srcBinaryStream.Read(buffer, 0, restNumBytes);
                         dwgWriter.WriteBytes(buffer, 0, restNumBytes);
                     }
                 }
@@ -569,14 +569,14 @@ namespace QUAVIRA.Cad.Model.Objects
             // left at position 0.
             if (restBits != 0)
             {
-                srcBinaryStrean.Position = numBytes;
-                int val = srcBinaryStrean.ReadByte();
+                srcBinaryStream.Position = numBytes;
+                int val = srcBinaryStream.ReadByte();
                 for (; restBits > 0; --restBits)
                 {
                     dwgWriter.WriteBit((val & 128) != 0);
                     val = val << 1;
                 }
-                srcBinaryStrean.Position = 0;
+                srcBinaryStream.Position = 0;
             }
         }
 
@@ -894,8 +894,8 @@ namespace QUAVIRA.Cad.Model.Objects
                                     dxfReader.AdvanceToken();
                                 }
                             }
-                            GroupValue gvp = new GroupValue(code, point);
-                            proxyWriter.Write(gvp);
+                            GroupValue pointValue = new GroupValue(code, point);
+                            proxyWriter.Write(pointValue);
                             break;
                         }
                     case GroupValueType.HardPointer:
@@ -908,8 +908,8 @@ namespace QUAVIRA.Cad.Model.Objects
                         DxfHandledObject referencedObject = new DxfHandledObject();
                         referencedObject.SetHandle(handle);
                         DxfObjectReference reference = new DxfObjectReference((IDxfHandledObject)referencedObject);
-                        GroupValue gvpReference = new GroupValue(dxfReader.CurrentToken.GroupCode, reference);
-                        proxyWriter.Write(gvpReference);
+                        GroupValue referenceValue = new GroupValue(dxfReader.CurrentToken.GroupCode, reference);
+                        proxyWriter.Write(referenceValue);
                         dxfReader.AdvanceToken();
                         break;
                     default:
