@@ -53,14 +53,14 @@ namespace QUAVIRA.Cad.IO {
 			DxfGroupCodeTable.WriteBinaryValue(groupCode, group.Value, this);
 		}
 
-		public void WriteDouble( GroupValue group ) {
+		public void WriteInt16( GroupValue group ) {
 			if ( group.GroupCode == 999 )
 				return;
 			WriteCode( group.GroupCode );
 			DxfGroupCodeTable.WriteInt16( group.Value, this );
 		}
 
-		public void WriteInteger( GroupValue group ) {
+		public void WriteUInt16( GroupValue group ) {
 			if ( group.GroupCode == 999 )
 				return;
 			WriteCode( group.GroupCode );

@@ -223,7 +223,7 @@ namespace QUAVIRA.Cad.IO
             else
             {
                 gv = new GroupValue( groupCode, val );
-                tagWriter.WriteDouble( gv );
+                tagWriter.WriteInt16( gv );
             }
         }
 
@@ -242,7 +242,7 @@ namespace QUAVIRA.Cad.IO
             else
             {
                 gv = new GroupValue( groupCode, val );
-                tagWriter.WriteInteger( gv );
+                tagWriter.WriteUInt16( gv );
             }
         }
 

@@ -15,12 +15,12 @@ namespace QUAVIRA.Cad.IO
 		/// <summary>
 		/// Writes a 16-bit value.
 		/// </summary>
-		void WriteDouble( GroupValue group );
+		void WriteInt16( GroupValue group );
 
 		/// <summary>
 		/// Writes a 16-bit value as unsigned.
 		/// </summary>
-		void WriteInteger( GroupValue group );
+		void WriteUInt16( GroupValue group );
 
 		void WriteString( GroupValue group );
 

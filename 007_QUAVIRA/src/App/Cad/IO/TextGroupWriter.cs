@@ -19,12 +19,12 @@ namespace QUAVIRA.Cad.IO {
 			writer_.WriteLine( group.GetStringValue( groupCode ) );
 		}
 
-		public void WriteDouble( GroupValue group ) {
+		public void WriteInt16( GroupValue group ) {
 			WriteCode( group.GroupCode );
 			writer_.WriteLine( DxfGroupCodeTable.FormatInt16( group.Value ) );
 		}
 
-		public void WriteInteger( GroupValue group ) {
+		public void WriteUInt16( GroupValue group ) {
 			WriteCode( group.GroupCode );
 			writer_.WriteLine( DxfGroupCodeTable.FormatUInt16( group.Value ) );
 		}
