@@ -22,9 +22,9 @@ namespace QUAVIRA.Cad.IO.Builders
       private TableCellProperties currentCell;
       private CellDetailBuilder currentCellBuilder;
       private bool hasCurrentCell;
-      private FormatBuilder dataFormat;
       private FormatBuilder titleFormat;
       private FormatBuilder headerFormat;
+      private FormatBuilder dataFormat;
       private int cellIndex = -1;
       private List<BuilderBase> items = new List<BuilderBase>();
       private List<BuilderBase> children = new List<BuilderBase>();
@@ -32,11 +32,9 @@ namespace QUAVIRA.Cad.IO.Builders
       public TableEntityBuilder(TableEntity table)
       {
          this.table = table;
-         // The names do not match the override sets passed in: dataFormat wraps the title
-         // overrides and headerFormat wraps the data overrides.
-         this.dataFormat = new FormatBuilder(table.TitleCellOverrides);
-         this.titleFormat = new FormatBuilder(table.HeaderCellOverrides);
-         this.headerFormat = new FormatBuilder(table.DataCellOverrides);
+         this.titleFormat = new FormatBuilder(table.TitleCellOverrides);
+         this.headerFormat = new FormatBuilder(table.HeaderCellOverrides);
+         this.dataFormat = new FormatBuilder(table.DataCellOverrides);
       }
 
       public TableEntity Table
@@ -114,12 +112,6 @@ namespace QUAVIRA.Cad.IO.Builders
          get { return this.hasCurrentCell; }
       }
 
-      public FormatBuilder DataFormat
-      {
-         get { return this.dataFormat; }
-         set { this.dataFormat = value; }
-      }
-
       public FormatBuilder TitleFormat
       {
          get { return this.titleFormat; }
@@ -130,6 +122,12 @@ namespace QUAVIRA.Cad.IO.Builders
       {
          get { return this.headerFormat; }
          set { this.headerFormat = value; }
+      }
+
+      public FormatBuilder DataFormat
+      {
+         get { return this.dataFormat; }
+         set { this.dataFormat = value; }
       }
 
       public List<BuilderBase> Children
@@ -177,9 +175,9 @@ namespace QUAVIRA.Cad.IO.Builders
             this.table.TableStyle = context.GetHandledObject<DxfTableStyle>(this.styleHandle);
          }
          context.ResolveAll(this.items);
-         this.dataFormat.ApplyTo(context);
          this.titleFormat.ApplyTo(context);
          this.headerFormat.ApplyTo(context);
+         this.dataFormat.ApplyTo(context);
       }
    }
 }

@@ -98,17 +98,17 @@ namespace QUAVIRA.Cad.IO.Dwg
                 }
                 if ((options & 0x20000) != 0)
                 {
-                    builder.DataFormat.TextStyleHandle = ReadHandleReference();
+                    builder.TitleFormat.TextStyleHandle = ReadHandleReference();
                 }
 
                 if ((options & 0x40000) != 0)
                 {
-                    builder.TitleFormat.TextStyleHandle = ReadHandleReference();
+                    builder.HeaderFormat.TextStyleHandle = ReadHandleReference();
                 }
 
                 if ((options & 0x80000) != 0)
                 {
-                    builder.HeaderFormat.TextStyleHandle = ReadHandleReference();
+                    builder.DataFormat.TextStyleHandle = ReadHandleReference();
                 }
 
                 if ((options & 0x100000) != 0)
@@ -130,15 +130,15 @@ namespace QUAVIRA.Cad.IO.Dwg
                 {
                     if ((options & 0x800000) != 0)
                     {
-                        ReadCellValue(builder.DataFormat);
+                        ReadCellValue(builder.TitleFormat);
                     }
                     if ((options & 0x1000000) != 0)
                     {
-                        ReadCellValue(builder.TitleFormat);
+                        ReadCellValue(builder.HeaderFormat);
                     }
                     if ((options & 0x2000000) != 0)
                     {
-                        ReadCellValue(builder.HeaderFormat);
+                        ReadCellValue(builder.DataFormat);
                     }
                 }
             }
