@@ -879,7 +879,7 @@ namespace QUAVIRA.Cad.Model
 		public bool TrueColorDxfFormat => AcadVersion >= DxfVersion.Dxf18;
 		public bool SupportsColorObjects => AcadVersion >= DxfVersion.Dxf18;
 		public bool WritingCurrentRewrittenClassVersion => AcadVersion >= DxfVersion.Dxf18;
-		public bool ShadowsDisplayed => AcadVersion >= DxfVersion.Dxf18;
+		public bool SupportsFieldList => AcadVersion >= DxfVersion.Dxf18;
 		public bool EnforcedPre2004Format => AcadVersion < DxfVersion.Dxf18;
 
 		/// <summary>

@@ -64,7 +64,7 @@ namespace QUAVIRA.Cad.Model.Objects {
         }
 
         internal override bool IsEnabledInHeader(DxfModel model) {
-        	return model.Header.ShadowsDisplayed;
+        	return model.Header.SupportsFieldList;
         }
 
         /// <summary>
