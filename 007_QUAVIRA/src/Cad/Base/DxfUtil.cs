@@ -132,18 +132,10 @@ namespace QUAVIRA.Cad.Base
 		}
 
 		/// <summary>
-		/// <paramref name="polyline"/> taken to 4D by <paramref name="transform"/>.
-		/// </summary>
-		public static Polyline4D aage( Polyline3D polyline, Matrix4D transform )
-		{
-			return TransformPolylineTo4D( polyline, transform );
-		}
-
-		/// <summary>
 		/// The bounds of the corners of <paramref name="bounds"/> transformed by
 		/// <paramref name="transform"/>.
 		/// </summary>
-		public static Bounds3D aafw( Bounds3D bounds, Matrix4D transform )
+		public static Bounds3D TransformBounds( Bounds3D bounds, Matrix4D transform )
 		{
 			Bounds3D result = new Bounds3D();
 			if ( bounds.Initialized )
@@ -158,7 +150,7 @@ namespace QUAVIRA.Cad.Base
 		/// <summary>
 		/// The points of <paramref name="polygon"/> placed in 3D by <paramref name="transform"/>.
 		/// </summary>
-		public static IList<Point3D> aagg( IList<Point2D> polygon, Matrix4D transform )
+		public static IList<Point3D> TransformPolygonTo3D( IList<Point2D> polygon, Matrix4D transform )
 		{
 			Polyline3D result = new Polyline3D( polygon.Count, true );
 			foreach ( Point2D point in polygon )
@@ -169,7 +161,7 @@ namespace QUAVIRA.Cad.Base
 		/// <summary>
 		/// The points of <paramref name="polyline"/> placed in 3D by <paramref name="transform"/>.
 		/// </summary>
-		public static Polyline3D aagi( Polyline2D polyline, Matrix4D transform )
+		public static Polyline3D TransformPolylineTo3D( Polyline2D polyline, Matrix4D transform )
 		{
 			Polyline3D result = new Polyline3D( polyline.Count, polyline.Closed );
 			foreach ( Point2D point in polyline )
@@ -180,7 +172,7 @@ namespace QUAVIRA.Cad.Base
 		/// <summary>
 		/// <paramref name="segment"/> taken to the output by <paramref name="transform"/>.
 		/// </summary>
-		internal static Segment4D aagt( Segment3D segment, DrawingEntity transform )
+		internal static Segment4D ToSegment4D( Segment3D segment, DrawingEntity transform )
 		{
 			return new Segment4D( transform.ToVector4D( segment.Start ), transform.ToVector4D( segment.End ) );
 		}
@@ -188,7 +180,7 @@ namespace QUAVIRA.Cad.Base
 		/// <summary>
 		/// <paramref name="polyline"/> taken to the output by <paramref name="transform"/>.
 		/// </summary>
-		internal static Polyline4D aagp( Polyline3D polyline, DrawingEntity transform )
+		internal static Polyline4D ToPolyline4D( Polyline3D polyline, DrawingEntity transform )
 		{
 			Polyline4D result = new Polyline4D( polyline.Count, polyline.Closed );
 			foreach ( Point3D point in polyline )
@@ -200,7 +192,7 @@ namespace QUAVIRA.Cad.Base
 		/// The positions of <paramref name="polyline"/> taken to the output by
 		/// <paramref name="transform"/>.
 		/// </summary>
-		internal static Polyline4D aagq( Polyline2D2N polyline, DrawingEntity transform )
+		internal static Polyline4D ToPolyline4D( Polyline2D2N polyline, DrawingEntity transform )
 		{
 			Polyline4D result = new Polyline4D( polyline.Count, polyline.Closed );
 			foreach ( Point2D2N point in polyline )
@@ -334,14 +326,14 @@ namespace QUAVIRA.Cad.Base
 		{
 			foreach ( Polyline2D polyline in group )
 			{
-				polylines.Add( aagi( polyline, transform ) );
+				polylines.Add( TransformPolylineTo3D( polyline, transform ) );
 				isDividing.Add( false );
 			}
 			if ( !includeDividing || dividingGroup == null )
 				return;
 			foreach ( Polyline2D polyline in dividingGroup )
 			{
-				polylines.Add( aagi( polyline, transform ) );
+				polylines.Add( TransformPolylineTo3D( polyline, transform ) );
 				isDividing.Add( true );
 			}
 		}

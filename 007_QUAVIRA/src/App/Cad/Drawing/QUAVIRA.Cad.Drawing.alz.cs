@@ -272,7 +272,7 @@ namespace QUAVIRA.Cad.Drawing
             if (polyline.Count == 1)
             {
                 p0 = polyline[0];
-                seg = DxfUtil.aagt(new Segment3D(p0, p0 + extrusion), m);
+                seg = DxfUtil.ToSegment4D(new Segment3D(p0, p0 + extrusion), m);
                 graphicsFactory.CreateSegment(seg.Start, seg.End);
             }
             else if (polyline.Count == 2)
@@ -282,7 +282,7 @@ namespace QUAVIRA.Cad.Drawing
                 // Two points extrude to one closed quad: start, end, end+extrusion,
                 // start+extrusion. For example, (0,0,0)-(1,0,0) with extrusion (0,0,2) gives the
                 // rectangle (0,0,0),(1,0,0),(1,0,2),(0,0,2).
-                polyline4D = DxfUtil.aagp(new Polyline3D(true, new Point3D[] { p0, p1, p1 + extrusion, p0 + extrusion }), m);
+                polyline4D = DxfUtil.ToPolyline4D(new Polyline3D(true, new Point3D[] { p0, p1, p1 + extrusion, p0 + extrusion }), m);
                 CreateFilledPolygon(entity, context, graphicsFactory, polyline4D, null);
             }
             else
@@ -302,7 +302,7 @@ namespace QUAVIRA.Cad.Drawing
                     Point3D p4;
                     Polyline4D pl3;
 
-                    pl0 = DxfUtil.aagp(polyline, m);
+                    pl0 = DxfUtil.ToPolyline4D(polyline, m);
                     CreateFilledPolygon(entity, context, graphicsFactory, pl0, null);
                     // The previous vertex starts as the last one, so the first wall built joins
                     // the last vertex to the first.
@@ -318,13 +318,13 @@ namespace QUAVIRA.Cad.Drawing
                         pl1.Add(p4);
                         // Each wall runs current bottom, previous bottom, previous top, current
                         // top. Keeping this order keeps the winding the same for every wall.
-                        pl3 = DxfUtil.aagp(new Polyline3D(true, new Point3D[] { p3, a0, p2, p4 }), m);
+                        pl3 = DxfUtil.ToPolyline4D(new Polyline3D(true, new Point3D[] { p3, a0, p2, p4 }), m);
                         CreateFilledPolygon(entity, context, graphicsFactory, pl3, null);
                         // Shift the current pair into the previous slots for the next wall.
                         a0 = p3;
                         p2 = p4;
                     }
-                    pl2 = DxfUtil.aagp(pl1, m);
+                    pl2 = DxfUtil.ToPolyline4D(pl1, m);
                     // The top is drawn only after the loop, because that is where its vertices are
                     // collected.
                     CreateFilledPolygon(entity, context, graphicsFactory, pl2, null);
@@ -351,7 +351,7 @@ namespace QUAVIRA.Cad.Drawing
                         p3 = polyline[i];
                         p4 = p3 + extrusion;
                         pl0.Add(p4);
-                        pl1 = DxfUtil.aagp(new Polyline3D(true, new Point3D[] { p3, a0, p2, p4 }), m);
+                        pl1 = DxfUtil.ToPolyline4D(new Polyline3D(true, new Point3D[] { p3, a0, p2, p4 }), m);
                         CreateFilledPolygon(entity, context, graphicsFactory, pl1, null);
                         a0 = p3;
                         p2 = p4;
@@ -380,7 +380,7 @@ namespace QUAVIRA.Cad.Drawing
             DrawingEntity transformation;
             Vector3D d;
             Vector4D offset;
-            // Clone before adding the matrix, because wrc() hands out an object that other drawing
+            // Clone before adding the matrix, because GetSurfaceTransformer() hands out an object that other drawing
             // code shares. Changing it in place would move everything drawn after this.
             transformation = (DrawingEntity)context.GetSurfaceTransformer().Clone();
             transformation.Compose(matrix);
@@ -441,7 +441,7 @@ namespace QUAVIRA.Cad.Drawing
                 // pl is the bottom outline in output space. polyline4D below is the same outline
                 // shifted by the thickness offset, with the same count and Closed flag, so indices
                 // match between the two.
-                Polyline4D pl = DxfUtil.aagq(polyline, transformation);
+                Polyline4D pl = DxfUtil.ToPolyline4D(polyline, transformation);
                 Polyline4D polyline4D =
                     new Polyline4D(count, closed);
                 int i;
@@ -501,7 +501,7 @@ namespace QUAVIRA.Cad.Drawing
             transformation = (DrawingEntity)context.GetSurfaceTransformer().Clone();
             transformation.Compose(matrix);
             // The thickness offset goes through the cloned transformation, as in
-            // ExtrudeNormalPolyline. The shared wrc() object is left as it was.
+            // ExtrudeNormalPolyline. The shared GetSurfaceTransformer() object is left as it was.
             vec = transformation.TransformVector3D(new Vector3D(0.0, 0.0, thickness));
             offset = (Vector4D)vec;
             if (polyline.Count == 1)
@@ -607,8 +607,8 @@ namespace QUAVIRA.Cad.Drawing
                 bool closed = polyline.Closed;
                 // Both outlines are transformed with the same object and must have the same vertex
                 // count, because every loop below indexes them in step.
-                Polyline4D pl = DxfUtil.aagq(polyline, transformation);
-                Polyline4D pl1 = DxfUtil.aagq(otherPolyline, transformation);
+                Polyline4D pl = DxfUtil.ToPolyline4D(polyline, transformation);
+                Polyline4D pl1 = DxfUtil.ToPolyline4D(otherPolyline, transformation);
                 Polyline4D polyline4D =
                     new Polyline4D(count, closed);
                 Polyline4D polyline4D2 =
@@ -843,8 +843,8 @@ namespace QUAVIRA.Cad.Drawing
             {
                 int count = polyline.Count;
                 bool closed = polyline.Closed;
-                Polyline4D transformed = DxfUtil.aagq(polyline, transformation);
-                Polyline4D transformed2 = DxfUtil.aagq(otherPolyline, transformation);
+                Polyline4D transformed = DxfUtil.ToPolyline4D(polyline, transformation);
+                Polyline4D transformed2 = DxfUtil.ToPolyline4D(otherPolyline, transformation);
                 if (filled)
                 {
                     // Filled output is one quad strip between the two outlines. The outlines
@@ -1003,8 +1003,8 @@ namespace QUAVIRA.Cad.Drawing
                 bool closed = polyline.Closed;
                 // Both outlines go through the same matrix and must have matching vertex counts
                 // for the index loop below.
-                Polyline3D transformed = DxfUtil.aagi(polyline, m);
-                Polyline3D transformed2 = DxfUtil.aagi(otherPolyline, m);
+                Polyline3D transformed = DxfUtil.TransformPolylineTo3D(polyline, m);
+                Polyline3D transformed2 = DxfUtil.TransformPolylineTo3D(otherPolyline, m);
                 if (filled)
                 {
                     // Filled gives one quad strip between the outlines, and nothing else is added.
@@ -1047,7 +1047,7 @@ namespace QUAVIRA.Cad.Drawing
             // Only outlines are created here. Nothing is filled, whatever the Closed flag says.
             foreach (Polyline3D i in polylines)
             {
-                Polyline4D pl = DxfUtil.aagp(i, m);
+                Polyline4D pl = DxfUtil.ToPolyline4D(i, m);
                 graphicsFactory.CreatePolyline(pl, i.Closed);
             }
         }
@@ -1069,7 +1069,7 @@ namespace QUAVIRA.Cad.Drawing
             DrawingEntity m;
             Polyline4D polyline4D;
             m = context.GetSurfaceTransformer();
-            polyline4D = DxfUtil.aagp(polyline, m);
+            polyline4D = DxfUtil.ToPolyline4D(polyline, m);
             if (filled)
             {
                 CreateFilledPolygon(entity, context, graphicsFactory, polyline4D, null);
@@ -1088,7 +1088,7 @@ namespace QUAVIRA.Cad.Drawing
             Polyline4D polyline4D;
 
             m = context.GetSurfaceTransformer();
-            polyline4D = DxfUtil.aagp(polyline, m);
+            polyline4D = DxfUtil.ToPolyline4D(polyline, m);
             CreateFilledPolygon(entity, context, graphicsFactory, polyline4D, edgeVisibilities);
         }
 
@@ -1099,7 +1099,7 @@ namespace QUAVIRA.Cad.Drawing
             DrawingEntity m;
             Polyline4D polyline4D;
             m = context.GetSurfaceTransformer();
-            polyline4D = DxfUtil.aagp(new Polyline3D(points), m);
+            polyline4D = DxfUtil.ToPolyline4D(new Polyline3D(points), m);
             CreateFilledPolygon(entity, context, graphicsFactory, polyline4D, edgeVisibilities);
         }
 

@@ -122,7 +122,7 @@ namespace QUAVIRA.Cad.Drawing
 		/// </summary>
 		public IList<Polyline4D> Transform(Polyline3D polyline, bool hasArea)
 		{
-            Polyline4D p4D = DxfUtil.aage(polyline, clipMatrix);
+            Polyline4D p4D = DxfUtil.TransformPolylineTo4D(polyline, clipMatrix);
             bool complete;
             return ModelSpaceClippingTransformer.TransformPolylines(this.clipper.Clip(p4D, hasArea /* filled */, out complete), this.windowMatrix);
 		}
@@ -190,7 +190,7 @@ namespace QUAVIRA.Cad.Drawing
 
 		public InsideTestResult TryIsInside(Bounds3D bounds)
 		{
-            bounds = DxfUtil.aafw(bounds, this.clipMatrix);
+            bounds = DxfUtil.TransformBounds(bounds, this.clipMatrix);
 			return this.clipper.TryIsInside(bounds);
 		}
 

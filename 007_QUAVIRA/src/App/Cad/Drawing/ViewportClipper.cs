@@ -305,7 +305,7 @@ internal class ViewportClipper : IClipper3D
 				planeToClip = Transformation4D.GetCoordSystem(new Vector3D(1.0, 0.0, -normal.X * inverseZ), new Vector3D(0.0, 1.0, -normal.Y * inverseZ), Vector3D.Zero, new Point3D(0.0, 0.0, planeDistance * inverseZ));
 				planeToWorld = transform * planeToClip;
 				state.Result = new List<IList<Point3D>>(clippedPolygons.Count);
-				foreach( Polygon2D clippedPolygon in clippedPolygons ) state.Result.Add(DxfUtil.aagg(clippedPolygon, planeToWorld));
+				foreach( Polygon2D clippedPolygon in clippedPolygons ) state.Result.Add(DxfUtil.TransformPolygonTo3D(clippedPolygon, planeToWorld));
 			}
 		}
 		else fullyClipped = true;

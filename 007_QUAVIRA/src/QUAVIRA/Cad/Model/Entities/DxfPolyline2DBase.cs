@@ -991,7 +991,7 @@ public abstract class DxfPolyline2DBase : DxfPolylineBase, IClipBoundaryProvider
         IList<Polyline2D> group = segments[i];
         for (int j = 0; j < group.Count; j++)
         {
-          polylines.Add(DxfUtil.aagi(group[j], transform));
+          polylines.Add(DxfUtil.TransformPolylineTo3D(group[j], transform));
           isBDividing.Add(false);
         }
       }
