@@ -109,12 +109,12 @@ namespace QUAVIRA.Math.Geometry
                 {
                     if (topCounter > 0)
                     {
-                        int xich = convexHull.Count - 1;
+                        int hullLast = convexHull.Count - 1;
                         // In C# the operands are evaluated left to right, so this is last minus
                         // second-to-last. A cross product of 0 or more drops the last top point,
                         // which also removes collinear points.
                         double cp = Vector2D.CrossProduct(
-                            point - convexHull[xich], convexHull[xich--] - convexHull[xich]);
+                            point - convexHull[hullLast], convexHull[hullLast--] - convexHull[hullLast]);
                         while (cp >= 0)
                         {
                             convexHull.RemoveAt(convexHull.Count - 1);
@@ -122,9 +122,9 @@ namespace QUAVIRA.Math.Geometry
                             // is never removed.
                             if (--topCounter < 1)
                                 break;
-                            xich = convexHull.Count - 1;
+                            hullLast = convexHull.Count - 1;
                             cp = Vector2D.CrossProduct(
-                                point - convexHull[xich], convexHull[xich--] - convexHull[xich]);
+                                point - convexHull[hullLast], convexHull[hullLast--] - convexHull[hullLast]);
                         }
                     }
 
@@ -164,18 +164,18 @@ namespace QUAVIRA.Math.Geometry
             Point2D finalPoint = nextPoint;
             if (topCounter > 0)
             {
-                int xich = convexHull.Count - 1;
+                int hullLast = convexHull.Count - 1;
                 double cp = Vector2D.CrossProduct(
-                    finalPoint - convexHull[xich], convexHull[xich--] - convexHull[xich]);
+                    finalPoint - convexHull[hullLast], convexHull[hullLast--] - convexHull[hullLast]);
                 while (cp >= 0)
                 {
                     convexHull.RemoveAt(convexHull.Count - 1);
                     if (--topCounter < 1)
                         break;
 
-                    xich = convexHull.Count - 1;
+                    hullLast = convexHull.Count - 1;
                     cp = Vector2D.CrossProduct(
-                        finalPoint - convexHull[xich], convexHull[xich--] - convexHull[xich]);
+                        finalPoint - convexHull[hullLast], convexHull[hullLast--] - convexHull[hullLast]);
                 }
             }
 

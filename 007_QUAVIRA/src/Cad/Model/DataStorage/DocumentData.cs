@@ -305,10 +305,10 @@ namespace QUAVIRA.Cad.Model.DataStorage
          public DataStorageKey ResolveObjectType( StoredObject.SegmentIndex.SegmentRef fix )
          {
             DataStorageKey handleRef = (DataStorageKey) ( -1 );
-            DxfTable2 klas = _output.Objects.Find( klasse => klasse.Flags == fix.Length );
-            if ( klas != null )
+            DxfTable2 table = _output.Objects.Find( candidate => candidate.Flags == fix.Length );
+            if ( table != null )
             {
-               handleRef = klas.Mode;
+               handleRef = table.Mode;
             }
             return handleRef;
          }
@@ -498,9 +498,9 @@ namespace QUAVIRA.Cad.Model.DataStorage
          /// _startAddress counts the entries added so far, so it always holds the index the next
          /// entry will get. Section Ids and chunk indices depend on this.
          /// </summary>
-         private void AddHeaderMapEntry( StoredObject.SegmentTable.SegmentHeader whv )
+         private void AddHeaderMapEntry( StoredObject.SegmentTable.SegmentHeader segmentHeader )
          {
-            _headerNumError.SegmentHeaders.Add( whv );
+            _headerNumError.SegmentHeaders.Add( segmentHeader );
             ++_startAddress;
          }
 

@@ -207,8 +207,8 @@ namespace QUAVIRA.Cad.Drawing.Wireframe {
             // differs per viewport, and viewports with model space hidden add nothing.
             foreach (DxfViewport viewport in viewports) {
                 if (viewport.ModelSpaceVisible) {
-                    var vcd = new ClippedDrawable(viewport.GetClipPolygon(graphicsConfig), modelSpaceDrawable);
-                    var ed = new ViewportDrawable(viewport) { Drawable = vcd };
+                    var clippedDrawable = new ClippedDrawable(viewport.GetClipPolygon(graphicsConfig), modelSpaceDrawable);
+                    var ed = new ViewportDrawable(viewport) { Drawable = clippedDrawable };
                     r.Add(ed);
                 }
             }

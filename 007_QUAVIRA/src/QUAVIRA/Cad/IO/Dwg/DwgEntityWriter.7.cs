@@ -18,28 +18,28 @@ namespace QUAVIRA.Cad.IO.Dwg;
 /// </summary>
 internal partial class DwgEntityWriter : IEntityVisitor, IObjectVisitor, DxfHatch.BoundaryPath.IEdgeVisitor
 {
-	public static void WriteOleFields(DwgBitWriter ledw, DxfOle ole)
+	public static void WriteOleFields(DwgBitWriter bitWriter, DxfOle ole)
 	{
-		ledw.WriteByte(ole.UnknownByte1);
-		ledw.WriteByte(ole.UnknownByte2);
-		ledw.WriteRawPoint3D(ole.UpperLeft);
-		ledw.WriteRawPoint3D(ole.UpperRight);
-		ledw.WriteRawPoint3D(ole.LowerRight);
-		ledw.WriteRawPoint3D(ole.LowerLeft);
-		ledw.WriteRawShort(ole.HimetricWidth);
-		ledw.WriteRawShort(ole.HimetricHeight);
-		ledw.WriteRawInt32(0);
-		ledw.WriteRawInt32(ole.OleItemVersion);
-		ledw.WriteRawInt32(ole.ItemId);
-		ledw.WriteRawInt32((int)ole.AdviseType);
-		ledw.WriteRawShort(ole.Moniker ? ((short)1) : ((short)0));
-		ledw.WriteRawInt32((int)ole.DrawAspect);
+		bitWriter.WriteByte(ole.UnknownByte1);
+		bitWriter.WriteByte(ole.UnknownByte2);
+		bitWriter.WriteRawPoint3D(ole.UpperLeft);
+		bitWriter.WriteRawPoint3D(ole.UpperRight);
+		bitWriter.WriteRawPoint3D(ole.LowerRight);
+		bitWriter.WriteRawPoint3D(ole.LowerLeft);
+		bitWriter.WriteRawShort(ole.HimetricWidth);
+		bitWriter.WriteRawShort(ole.HimetricHeight);
+		bitWriter.WriteRawInt32(0);
+		bitWriter.WriteRawInt32(ole.OleItemVersion);
+		bitWriter.WriteRawInt32(ole.ItemId);
+		bitWriter.WriteRawInt32((int)ole.AdviseType);
+		bitWriter.WriteRawShort(ole.Moniker ? ((short)1) : ((short)0));
+		bitWriter.WriteRawInt32((int)ole.DrawAspect);
 		// A null OleData is written as a zero length with no payload bytes.
 		int num = ((ole.OleData != null) ? ole.OleData.Length : 0);
-		ledw.WriteRawInt32(num);
+		bitWriter.WriteRawInt32(num);
 		if (num != 0)
 		{
-			ledw.WriteBytes(ole.OleData);
+			bitWriter.WriteBytes(ole.OleData);
 		}
 	}
 

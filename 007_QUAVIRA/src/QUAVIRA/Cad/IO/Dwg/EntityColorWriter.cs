@@ -57,11 +57,11 @@ namespace QUAVIRA.Cad.IO.Dwg
 		/// <summary>
 		/// Writes a color object to the given writer.
 		/// </summary>
-		/// <param name="wdw"></param>
+		/// <param name="writer"></param>
 		/// <param name="color"></param>
-		public override void WriteColor(DwgBitWriter wdw, Color color)
+		public override void WriteColor(DwgBitWriter writer, Color color)
 		{
-			this.WriteCmColor(wdw, color);
+			this.WriteCmColor(writer, color);
 		}
 
 		public override void WriteEntityColor(EntityColor color, Transparency transparency, bool writeFlags)

@@ -47,11 +47,11 @@ namespace QUAVIRA.Cad.Model.Acis {
     /// Create a binary SAT reader instance.
     /// </summary>
     internal BinarySatReader(IEntityReader baseHandler, ISubEntityRegistry adapterContainer, int version,
-      MemoryStream csytd, Action<TraceKind, object> missingHandlerMethod = null) {
+      MemoryStream stream, Action<TraceKind, object> missingHandlerMethod = null) {
       this.baseHandler = baseHandler;
       this.adapterContainer = adapterContainer;
       this.version = version;
-      this.csytd = csytd;
+      this.stream = stream;
       this.missingHandlerMethod = missingHandlerMethod;
     }
 
@@ -67,13 +67,13 @@ namespace QUAVIRA.Cad.Model.Acis {
         throw new SatFormatException("Invalid binary stream string length");
     }
 
-    private static SatReaderBase CreateLiteralReader(IEntityReader baseHandler, ISubEntityRegistry adapterContainer, int version, MemoryStream csytd) {
+    private static SatReaderBase CreateLiteralReader(IEntityReader baseHandler, ISubEntityRegistry adapterContainer, int version, MemoryStream stream) {
       // A literal is a 32-bit length followed by that many single-byte characters.
-      int len = StreamHelpers.ReadInt32(csytd);
-      CheckLength(csytd, len);
+      int len = StreamHelpers.ReadInt32(stream);
+      CheckLength(stream, len);
       string literal = string.Empty;
       for (int i = 0; i < len; i++)
-        literal += (char)csytd.ReadByte();
+        literal += (char)stream.ReadByte();
       TextSatReader.Tokenizer tokenizer = new TextSatReader.Tokenizer(literal);
 
       // The text reader kind depends on the version thresholds, checked from oldest to newest.
@@ -94,7 +94,7 @@ namespace QUAVIRA.Cad.Model.Acis {
     protected void SwitchToLiteral() {
       // From here on reads go to the inner reader until ReadTerminator finds the entity
       // terminator.
-      adapter = CreateLiteralReader(baseHandler, adapterContainer, version, csytd);
+      adapter = CreateLiteralReader(baseHandler, adapterContainer, version, stream);
     }
 
     /// <summary>
@@ -114,8 +114,8 @@ namespace QUAVIRA.Cad.Model.Acis {
     /// <summary>
     /// Create a reader of the same type as this one.
     /// </summary>
-    protected virtual SatReaderBase CreateSibling(IEntityReader baseHandler, ISubEntityRegistry adapterContainer, int version, MemoryStream csytd) {
-      return new BinarySatReader(baseHandler, adapterContainer, version, csytd, missingHandlerMethod);
+    protected virtual SatReaderBase CreateSibling(IEntityReader baseHandler, ISubEntityRegistry adapterContainer, int version, MemoryStream stream) {
+      return new BinarySatReader(baseHandler, adapterContainer, version, stream, missingHandlerMethod);
     }
 
     /// <summary>
@@ -126,11 +126,11 @@ namespace QUAVIRA.Cad.Model.Acis {
       object val = null;
       // ReadValue never delegates to an inner reader; anything other than a double consumes only
       // the lead byte and yields "*".
-      DataType dataType = (DataType)(byte)csytd.ReadByte();
+      DataType dataType = (DataType)(byte)stream.ReadByte();
       if (missingHandlerMethod != null)
         missingHandlerMethod(TraceKind.LeadByte, dataType);
       if (dataType == DataType.Double)
-        val = StreamHelpers.ReadDouble(csytd);
+        val = StreamHelpers.ReadDouble(stream);
       else
         val = "*";
       return val;
@@ -148,9 +148,9 @@ namespace QUAVIRA.Cad.Model.Acis {
     /// </summary>
     /// <param name="header"></param>
     public virtual void ReadHeader(SatHeader header) {
-      header.NumberOfRecords = StreamHelpers.ReadInt32(csytd);
-      header.EntityCount = StreamHelpers.ReadInt32(csytd);
-      int historySaved = StreamHelpers.ReadInt32(csytd);
+      header.NumberOfRecords = StreamHelpers.ReadInt32(stream);
+      header.EntityCount = StreamHelpers.ReadInt32(stream);
+      int historySaved = StreamHelpers.ReadInt32(stream);
       header.HistorySaved = historySaved != 0;
       if (version >= AcisFormat.AcisVersion2_0_Gate28) {
         header.Product = ReadString();
@@ -169,12 +169,12 @@ namespace QUAVIRA.Cad.Model.Acis {
       Point3D pos = new Point3D();
       // A literal found here switches to the inner reader, which then supplies this very value.
       if (!HasInner()) {
-        DataType dataType = (DataType)(byte)csytd.ReadByte();
+        DataType dataType = (DataType)(byte)stream.ReadByte();
         if (missingHandlerMethod != null) missingHandlerMethod(TraceKind.LeadByte, dataType);
         if (DataType.Position == dataType) {
-          pos.X = StreamHelpers.ReadDouble(csytd);
-          pos.Y = StreamHelpers.ReadDouble(csytd);
-          pos.Z = StreamHelpers.ReadDouble(csytd);
+          pos.X = StreamHelpers.ReadDouble(stream);
+          pos.Y = StreamHelpers.ReadDouble(stream);
+          pos.Z = StreamHelpers.ReadDouble(stream);
         }
         else if (DataType.LiteralCharString == dataType) {
           SwitchToLiteral();
@@ -196,12 +196,12 @@ namespace QUAVIRA.Cad.Model.Acis {
     public virtual Vector3D ReadVector() {
       Vector3D vector = new Vector3D();
       if (!HasInner()) {
-        DataType dataType = (DataType)(byte)csytd.ReadByte();
+        DataType dataType = (DataType)(byte)stream.ReadByte();
         if (missingHandlerMethod != null) missingHandlerMethod(TraceKind.LeadByte, dataType);
         if (DataType.Vector == dataType) {
-          vector.X = StreamHelpers.ReadDouble(csytd);
-          vector.Y = StreamHelpers.ReadDouble(csytd);
-          vector.Z = StreamHelpers.ReadDouble(csytd);
+          vector.X = StreamHelpers.ReadDouble(stream);
+          vector.Y = StreamHelpers.ReadDouble(stream);
+          vector.Z = StreamHelpers.ReadDouble(stream);
         }
         else if (DataType.LiteralCharString == dataType) {
           SwitchToLiteral();
@@ -223,11 +223,11 @@ namespace QUAVIRA.Cad.Model.Acis {
     public virtual int ReadInt() {
       try {
         if (!HasInner()) {
-          DataType dataType = (DataType)(byte)csytd.ReadByte();
+          DataType dataType = (DataType)(byte)stream.ReadByte();
           if (missingHandlerMethod != null)
             missingHandlerMethod(TraceKind.LeadByte, dataType);
           if (DataType.Long == dataType) {
-            int val = StreamHelpers.ReadInt32(csytd);
+            int val = StreamHelpers.ReadInt32(stream);
             if (missingHandlerMethod != null) missingHandlerMethod(TraceKind.Long, val);
             return val;
           }
@@ -257,11 +257,11 @@ namespace QUAVIRA.Cad.Model.Acis {
     public virtual int ReadPointer() {
       try {
         if (!HasInner()) {
-          DataType dataType = (DataType)(byte)csytd.ReadByte();
+          DataType dataType = (DataType)(byte)stream.ReadByte();
           if (missingHandlerMethod != null)
             missingHandlerMethod(TraceKind.LeadByte, dataType);
           if (DataType.Pointer == dataType) {
-            int val = StreamHelpers.ReadInt32(csytd);
+            int val = StreamHelpers.ReadInt32(stream);
             if (missingHandlerMethod != null) missingHandlerMethod(TraceKind.Pointer, val);
             return val;
           }
@@ -287,11 +287,11 @@ namespace QUAVIRA.Cad.Model.Acis {
     public virtual double ReadDouble() {
       try {
         if (!HasInner()) {
-          DataType dataType = (DataType)(byte)csytd.ReadByte();
+          DataType dataType = (DataType)(byte)stream.ReadByte();
           if (missingHandlerMethod != null)
             missingHandlerMethod(TraceKind.LeadByte, dataType);
           if (DataType.Double == dataType) {
-            double val = StreamHelpers.ReadDouble(csytd);
+            double val = StreamHelpers.ReadDouble(stream);
             if (missingHandlerMethod != null) missingHandlerMethod(TraceKind.Double, val);
             return val;
           }
@@ -316,7 +316,7 @@ namespace QUAVIRA.Cad.Model.Acis {
     public virtual void ReadSubtypeStart() {
       try {
         if (!HasInner()) {
-          DataType dataType = (DataType)(byte)csytd.ReadByte();
+          DataType dataType = (DataType)(byte)stream.ReadByte();
           if (missingHandlerMethod != null)
             missingHandlerMethod(TraceKind.LeadByte, dataType);
           if (DataType.SubtypeStart != dataType) {
@@ -348,7 +348,7 @@ namespace QUAVIRA.Cad.Model.Acis {
     public virtual void ReadSubtypeEnd() {
       try {
         if (!HasInner()) {
-          DataType dataType = (DataType)(byte)csytd.ReadByte();
+          DataType dataType = (DataType)(byte)stream.ReadByte();
           if (missingHandlerMethod != null)
             missingHandlerMethod(TraceKind.LeadByte, dataType);
           if (DataType.SubtypeEnd != dataType) {
@@ -375,42 +375,42 @@ namespace QUAVIRA.Cad.Model.Acis {
     public virtual string ReadString() {
       try {
         // Strings are always read from the binary stream, even while an inner reader is active.
-        DataType dataType = (DataType)(byte)csytd.ReadByte();
+        DataType dataType = (DataType)(byte)stream.ReadByte();
         if (missingHandlerMethod != null)
           missingHandlerMethod(TraceKind.LeadByte, dataType);
         switch (dataType) {
           case DataType.ShortCharString:
             // A short string has a one-byte length, so at most 255 bytes; this length is not
             // checked against the stream end.
-            byte len = (byte)csytd.ReadByte();
+            byte len = (byte)stream.ReadByte();
             byte[] str1 = new byte[len];
-            csytd.Read(str1, 0, len);
+            stream.Read(str1, 0, len);
             string s1 = Encodings.Ascii.GetString(str1, 0, str1.Length);
             if (missingHandlerMethod != null) missingHandlerMethod(TraceKind.String, s1);
             return s1;
           case DataType.CharString:
             // A 16-bit length; a negative value is rejected by CheckLength.
-            short len2 = StreamHelpers.ReadInt16(csytd);
-            CheckLength(csytd, len2);
+            short len2 = StreamHelpers.ReadInt16(stream);
+            CheckLength(stream, len2);
             byte[] str2 = new byte[len2];
-            csytd.Read(str2, 0, len2);
+            stream.Read(str2, 0, len2);
             string s2 = Encodings.Ascii.GetString(str2, 0, str2.Length);
             if (missingHandlerMethod != null) missingHandlerMethod(TraceKind.String, s2);
             return s2;
           case DataType.LongCharSring:
-            int len3 = StreamHelpers.ReadInt32(csytd);
-            CheckLength(csytd, len3);
+            int len3 = StreamHelpers.ReadInt32(stream);
+            CheckLength(stream, len3);
             byte[] str3 = new byte[len3];
-            csytd.Read(str3, 0, len3);
+            stream.Read(str3, 0, len3);
             string s3 = Encodings.Ascii.GetString(str3, 0, str3.Length);
             if (missingHandlerMethod != null) missingHandlerMethod(TraceKind.String, s3);
             return s3;
           // A literal string read here is returned as text, not used to switch to an inner reader.
           case DataType.LiteralCharString:
-            int len4 = StreamHelpers.ReadInt32(csytd);
-            CheckLength(csytd, len4);
+            int len4 = StreamHelpers.ReadInt32(stream);
+            CheckLength(stream, len4);
             byte[] str4 = new byte[len4];
-            csytd.Read(str4, 0, len4);
+            stream.Read(str4, 0, len4);
             string s4 = Encodings.Ascii.GetString(str4, 0, str4.Length);
             if (missingHandlerMethod != null) missingHandlerMethod(TraceKind.String, s4);
             return s4;
@@ -431,13 +431,13 @@ namespace QUAVIRA.Cad.Model.Acis {
     /// </param>
     public virtual void ReadFlag(IFlagHolder flag) {
       if (!HasInner()) {
-        DataType dataType = (DataType)(byte)csytd.ReadByte();
+        DataType dataType = (DataType)(byte)stream.ReadByte();
         if (missingHandlerMethod != null)
           missingHandlerMethod(TraceKind.LeadByte, dataType);
         if (DataType.LiteralCharString == dataType)
           SwitchToLiteral();
         else if (DataType.Long == dataType) {
-          int val = StreamHelpers.ReadInt32(csytd);
+          int val = StreamHelpers.ReadInt32(stream);
           // A Long flag must be exactly 0 or 1.
           if (val != 0 && val != 1)
             throw new SatFormatException("Invalid binary flag");
@@ -468,14 +468,14 @@ namespace QUAVIRA.Cad.Model.Acis {
     /// <returns>The enumeration value.</returns>
     public virtual int ReadEnum(string[] enums, int[] keys) {
       if (!HasInner()) {
-        DataType dataType = (DataType)(byte)csytd.ReadByte();
+        DataType dataType = (DataType)(byte)stream.ReadByte();
         if (missingHandlerMethod != null)
           missingHandlerMethod(TraceKind.LeadByte, dataType);
         if (DataType.LiteralCharString == dataType) {
           SwitchToLiteral();
         }
         else if (DataType.Enum == dataType) {
-          int val = StreamHelpers.ReadInt32(csytd);
+          int val = StreamHelpers.ReadInt32(stream);
           if (keys != null) {
             // With keys, the value must equal one of them; without keys, it must be an index into
             // enums.
@@ -520,23 +520,23 @@ namespace QUAVIRA.Cad.Model.Acis {
     /// </summary>
     /// <returns>The identifier.</returns>
     public virtual string ReadIdentifier() {
-      DataType ytd = (DataType)(byte)csytd.ReadByte();
-      if (missingHandlerMethod != null) missingHandlerMethod(TraceKind.LeadByte, ytd);
+      DataType leadByte = (DataType)(byte)stream.ReadByte();
+      if (missingHandlerMethod != null) missingHandlerMethod(TraceKind.LeadByte, leadByte);
       // Identifiers are read only from the binary stream; a literal here is rejected.
-      if (DataType.Level1Id != ytd && DataType.Level2Id != ytd)
+      if (DataType.Level1Id != leadByte && DataType.Level2Id != leadByte)
         throw new SatFormatException("InvalidCrossSubytpeAdapterDescriptor");
       StringBuilder sb = new StringBuilder(255);
-      byte len = (byte)csytd.ReadByte();
+      byte len = (byte)stream.ReadByte();
       byte[] str = new byte[len];
-      csytd.Read(str, 0, len);
+      stream.Read(str, 0, len);
       sb.Append(Encodings.Ascii.GetString(str, 0, str.Length));
       // A Level2Id part means another part follows; the chain ends with the first part whose lead
       // byte is not Level2Id. E.g. "a" then "b" gives "a-b".
-      while (ytd == DataType.Level2Id) {
-        ytd = (DataType)(byte)csytd.ReadByte();
-        len = (byte)csytd.ReadByte();
+      while (leadByte == DataType.Level2Id) {
+        leadByte = (DataType)(byte)stream.ReadByte();
+        len = (byte)stream.ReadByte();
         str = new byte[len];
-        csytd.Read(str, 0, len);
+        stream.Read(str, 0, len);
         sb.Append('-');
         sb.Append(Encodings.Ascii.GetString(str, 0, str.Length));
       }
@@ -555,10 +555,10 @@ namespace QUAVIRA.Cad.Model.Acis {
       for (; ; ) {
         // The lead byte is peeked and the position restored, so the typed readers below can read
         // it again.
-        long pos = csytd.Position;
-        DataType dataType = (DataType)(byte)csytd.ReadByte();
+        long pos = stream.Position;
+        DataType dataType = (DataType)(byte)stream.ReadByte();
         if (missingHandlerMethod != null) missingHandlerMethod(TraceKind.LeadByte, dataType);
-        csytd.Seek(pos, SeekOrigin.Begin);
+        stream.Seek(pos, SeekOrigin.Begin);
         switch (dataType) {
           case DataType.Byte:
           case DataType.Char:
@@ -570,10 +570,10 @@ namespace QUAVIRA.Cad.Model.Acis {
           case DataType.Level1Id:
           case DataType.Level2Id:
             // Skips the lead byte already peeked.
-            csytd.ReadByte();
-            byte len1 = (byte)csytd.ReadByte();
+            stream.ReadByte();
+            byte len1 = (byte)stream.ReadByte();
             byte[] str1 = new byte[len1];
-            csytd.Read(str1, 0, len1);
+            stream.Read(str1, 0, len1);
             unknownData.Add(new UnknownDataElement<string>(dataType, Encodings.Ascii.GetString(str1, 0, len1)));
             if (missingHandlerMethod != null) missingHandlerMethod(TraceKind.UnknownData, unknownData[unknownData.Count - 1]);
             break;
@@ -595,7 +595,7 @@ namespace QUAVIRA.Cad.Model.Acis {
           case DataType.True:
           case DataType.False:
             // Skips the lead byte and stores the following byte as the value.
-            unknownData.Add(new UnknownDataElement<int>(dataType, csytd.ReadByte()));
+            unknownData.Add(new UnknownDataElement<int>(dataType, stream.ReadByte()));
             if (missingHandlerMethod != null) missingHandlerMethod(TraceKind.UnknownData, unknownData[unknownData.Count - 1]);
             break;
           case DataType.Pointer:
@@ -611,13 +611,13 @@ namespace QUAVIRA.Cad.Model.Acis {
             if (missingHandlerMethod != null) missingHandlerMethod(TraceKind.UnknownData, unknownData[unknownData.Count - 1]);
             break;
           case DataType.Enum:
-            csytd.ReadByte();
-            unknownData.Add(new UnknownDataElement<int>(dataType, StreamHelpers.ReadInt32(csytd)));
+            stream.ReadByte();
+            unknownData.Add(new UnknownDataElement<int>(dataType, StreamHelpers.ReadInt32(stream)));
             if (missingHandlerMethod != null) missingHandlerMethod(TraceKind.UnknownData, unknownData[unknownData.Count - 1]);
             break;
           // None bytes are skipped as padding.
           case DataType.None:
-            csytd.ReadByte();
+            stream.ReadByte();
             break;
           case DataType.Terminator:
             // The terminator is left unread for ReadTerminator.
@@ -636,7 +636,7 @@ namespace QUAVIRA.Cad.Model.Acis {
     /// </param>
     /// <returns>Whether the terminator was found.</returns>
     public virtual bool ReadTerminator(bool tolerateMismatch) {
-      DataType dataType = (DataType)(byte)csytd.ReadByte();
+      DataType dataType = (DataType)(byte)stream.ReadByte();
       if (missingHandlerMethod != null) missingHandlerMethod(TraceKind.LeadByte, dataType);
       if (DataType.Terminator != dataType) {
         if (tolerateMismatch) {
@@ -644,7 +644,7 @@ namespace QUAVIRA.Cad.Model.Acis {
           // after it.
           if (dataType == DataType.Pointer) {
             // A pointer in place of the terminator is skipped.
-            int val = StreamHelpers.ReadInt32(csytd);
+            int val = StreamHelpers.ReadInt32(stream);
             if (missingHandlerMethod != null) missingHandlerMethod(TraceKind.SkippedPointer, val);
           }
           // Other lead bytes are consumed but their payload is left in the stream.
@@ -673,7 +673,7 @@ namespace QUAVIRA.Cad.Model.Acis {
     /// <returns></returns>
     public virtual SatReaderBase Fork() {
       // The clone shares the same stream and position, but starts with no inner reader.
-      return CreateSibling(baseHandler, adapterContainer, version, csytd);
+      return CreateSibling(baseHandler, adapterContainer, version, stream);
     }
 
     /// <summary>
@@ -730,7 +730,7 @@ namespace QUAVIRA.Cad.Model.Acis {
     private readonly IEntityReader baseHandler;
     private readonly ISubEntityRegistry adapterContainer;
     private readonly int version;
-    private readonly MemoryStream csytd;
+    private readonly MemoryStream stream;
     /// <summary>
     /// Optional; every read step tests it for null before calling it.
     /// </summary>

@@ -33,7 +33,7 @@ namespace QUAVIRA.Cad.Model.Text
 		/// Centre and right attachments map to matching justification, and every other attachment
 		/// point falls back to left.
 		/// </summary>
-		public ParagraphFormat(AttachmentPoint ap, double lsf)
+		public ParagraphFormat(AttachmentPoint ap, double lineSpacingFactor)
 		{
 			switch (ap)
 			{
@@ -53,7 +53,7 @@ namespace QUAVIRA.Cad.Model.Text
 				justification = LineBreakKind.Left;
 				break;
 			}
-			lineSpacing = lsf;
+			lineSpacing = lineSpacingFactor;
 		}
 
 		public static readonly TabStop[] NoTabStops = new TabStop[0];
@@ -299,19 +299,19 @@ namespace QUAVIRA.Cad.Model.Text
 			f.Position = scale * p;
 			f.Delimiter = p2;
 			int i;
-			TabStop[] tfsn = new TabStop[tabStops.Length+1];
+			TabStop[] newTabStops = new TabStop[tabStops.Length+1];
 			// The new stop goes in front of the first larger stop, which keeps the array sorted,
 			// and stops that compare equal keep the order they were added in.
 			for (i = 0; i < tabStops.Length; i++)
 			{
 				if (tabStops[i].CompareTo(f) > 0)
 					break;
-				tfsn[i] = tabStops[i];
+				newTabStops[i] = tabStops[i];
 			}
-			tfsn[i] = f;
+			newTabStops[i] = f;
 			for (; i < tabStops.Length; i++)
-				tfsn[i+1] = tabStops[i];
-			tabStops = tfsn;
+				newTabStops[i+1] = tabStops[i];
+			tabStops = newTabStops;
 		}
 
 		private static double ParseDouble(string a)

@@ -66,9 +66,9 @@ namespace QUAVIRA.Cad.IO.Dwg.Dwg2004
          }
       }
 
-      public static int GetPaddingBits(int rvac)
+      public static int GetPaddingBits(int length)
       {
-         int valueInt17 = 31 - ((rvac + 32 - 1) % 32);
+         int valueInt17 = 31 - ((length + 32 - 1) % 32);
          return valueInt17;
       }
 

@@ -111,13 +111,13 @@ namespace QUAVIRA.Cad.Model.Objects.Associations.PersSubentNaming
 		public override void CopyFrom(SubentityBase source, CloneContext context)
 		{
 			base.CopyFrom (source, context);
-			SubentNameFlags ppd = (SubentNameFlags)source;
-			key = ppd.key;
-			firstFlag = ppd.firstFlag;
-			secondFlag = ppd.secondFlag;
+			SubentNameFlags other = (SubentNameFlags)source;
+			key = other.key;
+			firstFlag = other.firstFlag;
+			secondFlag = other.secondFlag;
 			// Ids are appended, so a target that already holds ids keeps them ahead of the copied
 			// ones.
-			foreach (uint id in ppd.ids)
+			foreach (uint id in other.ids)
 				ids.Add(id);
 		}
 
