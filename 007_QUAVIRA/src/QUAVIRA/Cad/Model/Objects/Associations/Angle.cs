@@ -42,17 +42,17 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 			public override string AcClass => Angle.AcClassName;
 
 			///<inheritdoc/>
-			internal override void __nb50c70715eb4c08cb9cacfe3(DxfReader r, ObjectBuilder b, Graph.NodeReader g)
+			internal override void Read(DxfReader r, ObjectBuilder b, Graph.NodeReader g)
 			{
 				// Only base fields are read; SectorType and AngleMultiplier keep their defaults
 				// after a read and are never written.
-				base.__nb50c70715eb4c08cb9cacfe3(r, b, g);
+				base.Read(r, b, g);
 			}
 
 			///<inheritdoc/>
-			internal override void __ncf35563bb82f59cca8962952(DxfWriter w)
+			internal override void Write(DxfWriter w)
 			{
-				base.__ncf35563bb82f59cca8962952(w);
+				base.Write(w);
 			}
 		}
 

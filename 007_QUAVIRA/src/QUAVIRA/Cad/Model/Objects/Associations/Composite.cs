@@ -30,9 +30,9 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 			}
 
 			///<inheritdoc/>
-			internal override void __nb50c70715eb4c08cb9cacfe3(DxfReader r, ObjectBuilder b, Graph.NodeReader g)
+			internal override void Read(DxfReader r, ObjectBuilder b, Graph.NodeReader g)
 			{
-				base.__nb50c70715eb4c08cb9cacfe3(r, b, g);
+				base.Read(r, b, g);
 
 				// Unlike GraphNode connections, unresolved owned constraints are added as null, so
 				// the list length always matches the count.
@@ -45,9 +45,9 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 			}
 
 			///<inheritdoc/>
-			internal override void __ncf35563bb82f59cca8962952(DxfWriter w)
+			internal override void Write(DxfWriter w)
 			{
-				base.__ncf35563bb82f59cca8962952(w);
+				base.Write(w);
 				w.WriteValue(90, ownedConstraints.Count);
 				foreach (var constraint in ownedConstraints)
 				{

@@ -50,9 +50,9 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 			
 		}
 		
-		internal override void __nb50c70715eb4c08cb9cacfe3(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.ObjectBuilder builder, Graph.NodeReader graph)
+		internal override void Read(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.ObjectBuilder builder, Graph.NodeReader graph)
 		{
-			base.__nb50c70715eb4c08cb9cacfe3(reader, builder, graph);
+			base.Read(reader, builder, graph);
 			// The handle is handed over through a callback instead of being assigned on the spot,
 			// which lets the reader supply the reference when it resolves it.
 			reader.ReadHandleWithAction(330, SetGeomDependency);
@@ -63,9 +63,9 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 			owningRigidSet = graph.GetRef<QUAVIRA.Cad.Model.Objects.Associations.ConstrainedGeometry.RigidSet>(reader, builder, rigidSetId);
 		}
 		
-		internal override void __ncf35563bb82f59cca8962952(QUAVIRA.Cad.IO.DxfWriter writer)
+		internal override void Write(QUAVIRA.Cad.IO.DxfWriter writer)
 		{
-			base.__ncf35563bb82f59cca8962952(writer);
+			base.Write(writer);
 			writer.WriteObjectReference(330, GeomDependency);
 			// A missing rigid set is written as 0. The unsigned id is cast unchecked, so ids above
 			// int.MaxValue are stored as negative ints; for example 4294967295 becomes -1, and
@@ -135,16 +135,16 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 				
 			}
 			
-			internal override void __nb50c70715eb4c08cb9cacfe3(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.ObjectBuilder builder, Graph.NodeReader graph)
+			internal override void Read(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.ObjectBuilder builder, Graph.NodeReader graph)
 			{
-				base.__nb50c70715eb4c08cb9cacfe3(reader, builder, graph);
+				base.Read(reader, builder, graph);
 				startPoint = reader.ReadPoint3D(10);
 				endPoint = reader.ReadPoint3D(11);
 			}
 			
-			internal override void __ncf35563bb82f59cca8962952(QUAVIRA.Cad.IO.DxfWriter writer)
+			internal override void Write(QUAVIRA.Cad.IO.DxfWriter writer)
 			{
-				base.__ncf35563bb82f59cca8962952(writer);
+				base.Write(writer);
 				writer.WritePoint3D(10, startPoint);
 				writer.WritePoint3D(11, endPoint);
 			}
@@ -222,17 +222,17 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 			/// Both points use group code 10, so only their order tells start from end; the ray
 			/// flag is read before either point.
 			/// </summary>
-			internal override void __nb50c70715eb4c08cb9cacfe3(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.ObjectBuilder builder, Graph.NodeReader graph)
+			internal override void Read(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.ObjectBuilder builder, Graph.NodeReader graph)
 			{
-				base.__nb50c70715eb4c08cb9cacfe3(reader, builder, graph);
+				base.Read(reader, builder, graph);
 				isRay = reader.ReadBool(290);
 				startPoint = reader.ReadPoint3D(10);
 				endPoint = reader.ReadPoint3D(10);
 			}
 			
-			internal override void __ncf35563bb82f59cca8962952(QUAVIRA.Cad.IO.DxfWriter writer)
+			internal override void Write(QUAVIRA.Cad.IO.DxfWriter writer)
 			{
-				base.__ncf35563bb82f59cca8962952(writer);
+				base.Write(writer);
 				writer.WriteValue(290, (object)isRay);
 				writer.WritePoint3D(10, startPoint);
 				writer.WritePoint3D(10, endPoint);
@@ -262,9 +262,9 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 			double secondValue;
 			double thirdValue;
 			double fourthValue;
-			internal override void __nb50c70715eb4c08cb9cacfe3(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.ObjectBuilder builder, Graph.NodeReader graph)
+			internal override void Read(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.ObjectBuilder builder, Graph.NodeReader graph)
 			{
-				base.__nb50c70715eb4c08cb9cacfe3(reader, builder, graph);
+				base.Read(reader, builder, graph);
 				center = reader.ReadPoint3D(10);
 				firstVector = reader.ReadVector3D(10);
 				secondVector = reader.ReadVector3D(10);
@@ -274,9 +274,9 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 				fourthValue = reader.ReadDouble(40);
 			}
 			
-			internal override void __ncf35563bb82f59cca8962952(QUAVIRA.Cad.IO.DxfWriter writer)
+			internal override void Write(QUAVIRA.Cad.IO.DxfWriter writer)
 			{
-				base.__ncf35563bb82f59cca8962952(writer);
+				base.Write(writer);
 				writer.WritePoint3D(10, center);
 				writer.WriteVector3D(10, firstVector);
 				writer.WriteVector3D(10, secondVector);
@@ -314,9 +314,9 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 				}
 			}
 			
-			internal override void __nb50c70715eb4c08cb9cacfe3(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.ObjectBuilder builder, Graph.NodeReader graph)
+			internal override void Read(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.ObjectBuilder builder, Graph.NodeReader graph)
 			{
-				base.__nb50c70715eb4c08cb9cacfe3(reader, builder, graph);
+				base.Read(reader, builder, graph);
 			}
 		}
 		
@@ -352,9 +352,9 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 			/// Center and first point share code 10, and axis and second point share code 11, so
 			/// the read order alone decides which field receives which value.
 			/// </summary>
-			internal override void __nb50c70715eb4c08cb9cacfe3(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.ObjectBuilder builder, Graph.NodeReader graph)
+			internal override void Read(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.ObjectBuilder builder, Graph.NodeReader graph)
 			{
-				base.__nb50c70715eb4c08cb9cacfe3(reader, builder, graph);
+				base.Read(reader, builder, graph);
 				center = reader.ReadPoint3D(10);
 				axis = reader.ReadVector3D(11);
 				value = reader.ReadDouble(40);
@@ -362,9 +362,9 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 				secondPoint = reader.ReadPoint3D(11);
 			}
 			
-			internal override void __ncf35563bb82f59cca8962952(QUAVIRA.Cad.IO.DxfWriter writer)
+			internal override void Write(QUAVIRA.Cad.IO.DxfWriter writer)
 			{
-				base.__ncf35563bb82f59cca8962952(writer);
+				base.Write(writer);
 				writer.WritePoint3D(10, center);
 				writer.WriteVector3D(11, axis);
 				writer.WriteValue(40, (object)value);
@@ -433,9 +433,9 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 			/// Point type is read from code 280 and written back as a byte, so a value outside the
 			/// byte range does not survive a write.
 			/// </summary>
-			internal override void __nb50c70715eb4c08cb9cacfe3(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.ObjectBuilder builder, Graph.NodeReader graph)
+			internal override void Read(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.ObjectBuilder builder, Graph.NodeReader graph)
 			{
-				base.__nb50c70715eb4c08cb9cacfe3(reader, builder, graph);
+				base.Read(reader, builder, graph);
 				pointType = (QUAVIRA.Cad.Model.Objects.Associations.ImplicitPointType)reader.ReadByte(280);
 				pointIndex = reader.ReadInt(90);
 				// As with the rigid set, 0 stands for no curve and is resolved through the graph.
@@ -443,9 +443,9 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 				constrainedCurve = graph.GetRef<QUAVIRA.Cad.Model.Objects.Associations.ConstrainedGeometry.Curve>(reader, builder, curveId);
 			}
 			
-			internal override void __ncf35563bb82f59cca8962952(QUAVIRA.Cad.IO.DxfWriter writer)
+			internal override void Write(QUAVIRA.Cad.IO.DxfWriter writer)
 			{
-				base.__ncf35563bb82f59cca8962952(writer);
+				base.Write(writer);
 				writer.WriteValue(280, (object)(byte)pointType);
 				writer.WriteValue(90, (object)pointIndex);
 				writer.WriteValue(90, unchecked((int)(constrainedCurve == null ? 0u : constrainedCurve.Id)));
@@ -465,16 +465,16 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 			
 			QUAVIRA.Math.Point3D point;
 			QUAVIRA.Math.Vector3D direction;
-			internal override void __nb50c70715eb4c08cb9cacfe3(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.ObjectBuilder builder, Graph.NodeReader graph)
+			internal override void Read(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.ObjectBuilder builder, Graph.NodeReader graph)
 			{
-				base.__nb50c70715eb4c08cb9cacfe3(reader, builder, graph);
+				base.Read(reader, builder, graph);
 				point = reader.ReadPoint3D(10);
 				direction = reader.ReadVector3D(10);
 			}
 			
-			internal override void __ncf35563bb82f59cca8962952(QUAVIRA.Cad.IO.DxfWriter writer)
+			internal override void Write(QUAVIRA.Cad.IO.DxfWriter writer)
 			{
-				base.__ncf35563bb82f59cca8962952(writer);
+				base.Write(writer);
 				writer.WritePoint3D(10, point);
 				writer.WriteVector3D(10, direction);
 			}
@@ -495,15 +495,15 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 			}
 			
 			QUAVIRA.Math.Point3D position;
-			internal override void __nb50c70715eb4c08cb9cacfe3(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.ObjectBuilder builder, Graph.NodeReader graph)
+			internal override void Read(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.ObjectBuilder builder, Graph.NodeReader graph)
 			{
-				base.__nb50c70715eb4c08cb9cacfe3(reader, builder, graph);
+				base.Read(reader, builder, graph);
 				position = reader.ReadPoint3D(10);
 			}
 			
-			internal override void __ncf35563bb82f59cca8962952(QUAVIRA.Cad.IO.DxfWriter writer)
+			internal override void Write(QUAVIRA.Cad.IO.DxfWriter writer)
 			{
-				base.__ncf35563bb82f59cca8962952(writer);
+				base.Write(writer);
 				writer.WritePoint3D(10, position);
 			}
 		}
@@ -562,9 +562,9 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 				}
 			}
 			
-			internal override void __nb50c70715eb4c08cb9cacfe3(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.ObjectBuilder builder, Graph.NodeReader graph)
+			internal override void Read(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.ObjectBuilder builder, Graph.NodeReader graph)
 			{
-				base.__nb50c70715eb4c08cb9cacfe3(reader, builder, graph);
+				base.Read(reader, builder, graph);
 				scaleable = reader.ReadBool(290);
 				double[] values = new double[16];
 				int count;
@@ -588,9 +588,9 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 				}
 			}
 			
-			internal override void __ncf35563bb82f59cca8962952(QUAVIRA.Cad.IO.DxfWriter writer)
+			internal override void Write(QUAVIRA.Cad.IO.DxfWriter writer)
 			{
-				base.__ncf35563bb82f59cca8962952(writer);
+				base.Write(writer);
 				writer.WriteValue(290, (object)scaleable);
 				transform.ForEachElement(element => writer.WriteValue(40, (object)element));
 				writer.WriteValue(90, (object)constrainedGeometries.Count);
@@ -645,9 +645,9 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 			/// ints, the spline flags, control-point count, two ints, the points, and a final int.
 			/// The writer mirrors it step for step.
 			/// </summary>
-			internal override void __nb50c70715eb4c08cb9cacfe3(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.ObjectBuilder builder, Graph.NodeReader graph)
+			internal override void Read(QUAVIRA.Cad.IO.DxfReader reader, QUAVIRA.Cad.IO.Builders.ObjectBuilder builder, Graph.NodeReader graph)
 			{
-				base.__nb50c70715eb4c08cb9cacfe3(reader, builder, graph);
+				base.Read(reader, builder, graph);
 				nurbsCurve = new QUAVIRA.Math.Geometry.BSplineCurve4D();
 				firstFlag = reader.ReadShort(70);
 				secondFlag = reader.ReadShort(70);
@@ -680,9 +680,9 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 				lastValue = reader.ReadInt(90);
 			}
 			
-			internal override void __ncf35563bb82f59cca8962952(QUAVIRA.Cad.IO.DxfWriter writer)
+			internal override void Write(QUAVIRA.Cad.IO.DxfWriter writer)
 			{
-				base.__ncf35563bb82f59cca8962952(writer);
+				base.Write(writer);
 				writer.WriteValue(70, (object)firstFlag);
 				writer.WriteValue(70, (object)secondFlag);
 				writer.WriteValue(90, (object)nurbsCurve.Degree);

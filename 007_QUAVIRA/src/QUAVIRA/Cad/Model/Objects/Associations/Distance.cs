@@ -68,9 +68,9 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 			public override string AcClass => Distance.AcClassName;
 
 			///<inheritdoc/>
-			internal override void __nb50c70715eb4c08cb9cacfe3(DxfReader r, ObjectBuilder b, Graph.NodeReader g)
+			internal override void Read(DxfReader r, ObjectBuilder b, Graph.NodeReader g)
 			{
-				base.__nb50c70715eb4c08cb9cacfe3(r, b, g);
+				base.Read(r, b, g);
 				// The direction type is read before the point because it decides whether a line
 				// reference follows.
 				this.directionType = (DirectionType)r.ReadByte(280);
@@ -86,9 +86,9 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 			}
 
 			///<inheritdoc/>
-			internal override void __ncf35563bb82f59cca8962952(DxfWriter w)
+			internal override void Write(DxfWriter w)
 			{
-				base.__ncf35563bb82f59cca8962952(w);
+				base.Write(w);
 				w.WriteValue(280, (byte)this.directionType);
 				w.WriteValue(10, this.direction);
 				// This condition must match the reader, or the writer would emit a group the

@@ -35,7 +35,7 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 		/// <summary>
 		/// Reads the object's DXF sections (the derived bodies read theirs).
 		/// </summary>
-		internal virtual void __nff8c0dca41cfb35f2bafe21d( DxfReader r, ObjectBuilder b )
+		internal virtual void ReadDxfSections( DxfReader r, ObjectBuilder b )
 		{
 			ReadAssocDependencyBodyData( r, b );
 		}
@@ -53,7 +53,7 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 		/// <summary>
 		/// Writes the base section; derived bodies write theirs after it.
 		/// </summary>
-		internal virtual void __n7251274eafa01bbf49e54d46( DxfWriter w )
+		internal virtual void WriteDxfSections( DxfWriter w )
 		{
 			w.WriteValue( 100, AcClassName );
 			w.WriteValue( 90, version_ );

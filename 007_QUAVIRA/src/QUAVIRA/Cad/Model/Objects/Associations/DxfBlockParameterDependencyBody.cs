@@ -32,7 +32,7 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 		}
 
 		///<inheritdoc/>
-		internal override void __nff8c0dca41cfb35f2bafe21d(DxfReader r, ObjectBuilder b)
+		internal override void ReadDxfSections(DxfReader r, ObjectBuilder b)
 		{
 			// Loops until group code 0, which starts the next object; every group in between must
 			// belong to a subclass section opened by a 100 marker.
@@ -85,11 +85,11 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 		}
 
 		///<inheritdoc/>
-		internal override void __n7251274eafa01bbf49e54d46(DxfWriter w)
+		internal override void WriteDxfSections(DxfWriter w)
 		{
 			// Base sections are written first so the subclass markers come out from least to most
 			// derived.
-			base.__n7251274eafa01bbf49e54d46(w);
+			base.WriteDxfSections(w);
 			w.WriteValue(100, AcClassName);
 			w.WriteValue(90, this.unknown);
 		}

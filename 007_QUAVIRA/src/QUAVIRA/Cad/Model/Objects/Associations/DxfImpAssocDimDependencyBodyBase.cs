@@ -21,7 +21,7 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 
 
 		///<inheritdoc/>
-		internal override void __nff8c0dca41cfb35f2bafe21d(DxfReader r, ObjectBuilder b)
+		internal override void ReadDxfSections(DxfReader r, ObjectBuilder b)
 		{
 			// Same loop as the derived body: it runs to group code 0 and accepts only subclass
 			// markers at each step.
@@ -68,9 +68,9 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 		}
 
 		///<inheritdoc/>
-		internal override void __n7251274eafa01bbf49e54d46(DxfWriter w)
+		internal override void WriteDxfSections(DxfWriter w)
 		{
-			base.__n7251274eafa01bbf49e54d46(w);
+			base.WriteDxfSections(w);
 			w.WriteValue(100, AcClassName);
 			w.WriteValue(90, this.unknown1);
 			w.WriteValue(1, this.unknown2);

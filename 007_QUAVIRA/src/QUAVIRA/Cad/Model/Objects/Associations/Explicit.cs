@@ -39,9 +39,9 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 			}
 
 			///<inheritdoc/>
-			internal override void __nb50c70715eb4c08cb9cacfe3(DxfReader r, ObjectBuilder b, Graph.NodeReader g)
+			internal override void Read(DxfReader r, ObjectBuilder b, Graph.NodeReader g)
 			{
-				base.__nb50c70715eb4c08cb9cacfe3(r, b, g);
+				base.Read(r, b, g);
 				// Both references use group 340, so the value dependency must always come before
 				// the dimension dependency.
 				r.ReadHandleWithAction(340, (obj) => valueDependency = obj);
@@ -49,9 +49,9 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 			}
 
 			///<inheritdoc/>
-			internal override void __ncf35563bb82f59cca8962952(DxfWriter w)
+			internal override void Write(DxfWriter w)
 			{
-				base.__ncf35563bb82f59cca8962952(w);
+				base.Write(w);
 				// The writer's order must match the reader's, or the two dependencies swap places
 				// on the next load.
 				w.WriteValue(340, valueDependency.Value);

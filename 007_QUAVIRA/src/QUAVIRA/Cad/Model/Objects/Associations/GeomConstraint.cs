@@ -63,11 +63,11 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 		}
 
 		///<inheritdoc/>
-		internal override void __nb50c70715eb4c08cb9cacfe3(DxfReader r, ObjectBuilder b, Graph.NodeReader g)
+		internal override void Read(DxfReader r, ObjectBuilder b, Graph.NodeReader g)
 		{
 			// Shared node fields come first, so the base read must run before this node's own
 			// groups.
-			base.__nb50c70715eb4c08cb9cacfe3(r, b, g);
+			base.Read(r, b, g);
 			// An id of 0 means there is no owning composite, and GetRef returns null for it
 			// without logging anything.
 			uint id90 = r.ReadUInt(90);
@@ -79,9 +79,9 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 		}
 
 		///<inheritdoc/>
-		internal override void __ncf35563bb82f59cca8962952(DxfWriter w)
+		internal override void Write(DxfWriter w)
 		{
-			base.__ncf35563bb82f59cca8962952(w);
+			base.Write(w);
 			// A missing owner is written as 0, which the reader turns back into null.
 			w.WriteValue(90, (int)(owningCompositeConstraint?.Id ?? 0));
 			w.WriteValue(290, this.isActive);

@@ -18,7 +18,7 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 			}
 
 			///<inheritdoc/>
-			public void __n216a6bbd2653609466e44d1a(DxfReader r)
+			public void Read(DxfReader r)
 			{ }
 
 			///<summary>   Get the node from the reference. </summary>

@@ -65,15 +65,15 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 		}
 
 		///<inheritdoc/>
-		internal virtual void __nb50c70715eb4c08cb9cacfe3(DwgReader r, ObjectBuilder b, Graph.NodeReader g)
+		internal virtual void Read(DwgReader r, ObjectBuilder b, Graph.NodeReader g)
 		{ }
 
 		///<inheritdoc/>
-		internal virtual void __ncf35563bb82f59cca8962952(DwgWriter w)
+		internal virtual void Write(DwgWriter w)
 		{ }
 
 		///<inheritdoc/>
-		internal virtual void __nb50c70715eb4c08cb9cacfe3(DxfReader r, ObjectBuilder b, Graph.NodeReader g)
+		internal virtual void Read(DxfReader r, ObjectBuilder b, Graph.NodeReader g)
 		{
 			uint id90 = r.ReadUInt(90);
 			// Each node repeats its own id at the start; a mismatch stops the read with an
@@ -97,7 +97,7 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 		}
 
 		///<inheritdoc/>
-		internal virtual void __ncf35563bb82f59cca8962952(DxfWriter w)
+		internal virtual void Write(DxfWriter w)
 		{
 			w.WriteValue(90, (int)id);
 			w.WriteValue(90, this.connectedNodes.Count);

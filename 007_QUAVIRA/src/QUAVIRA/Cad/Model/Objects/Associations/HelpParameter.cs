@@ -62,20 +62,20 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 		private bool unknown;
 
 		///<inheritdoc/>
-		internal override void __nb50c70715eb4c08cb9cacfe3(DxfReader r, ObjectBuilder b, Graph.NodeReader g)
+		internal override void Read(DxfReader r, ObjectBuilder b, Graph.NodeReader g)
 		{
 			// Base node and constraint-group fields come before the value and flag, in the same
 			// order the writer uses.
-			base.__nb50c70715eb4c08cb9cacfe3(r, b, g);
+			base.Read(r, b, g);
 			this.value = r.ReadDouble(40);
 			// The flag is kept only so it can be written back; no member exposes it.
 			this.unknown = r.ReadBool(290);
 		}
 
 		///<inheritdoc/>
-		internal override void __ncf35563bb82f59cca8962952(DxfWriter w)
+		internal override void Write(DxfWriter w)
 		{
-			base.__ncf35563bb82f59cca8962952(w);
+			base.Write(w);
 			w.WriteValue(40, this.value);
 			w.WriteValue(290, this.unknown);
 		}
