@@ -359,7 +359,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
         PathShape.PlanarPointBuffer3D pointBuffer = new PathShape.PlanarPointBuffer3D();
         pointBuffer.state = state;
         pointBuffer.points = (IList<Point3D>) null;
-        // This branch flattens in object coordinates with the relative epsilon. adum.ygu receives
+        // This branch flattens in object coordinates with the relative epsilon. PendingState.DrawPolyline receives
         // 3D points together with the line type.
         this.path.Render(this.ResolveFlattenEpsilon(pointBuffer.state.drawContext.Config.RelativeShapeFlattenEpsilon, this.shapeBounds), false, new Action(pointBuffer.FlushOpenAndRestart), new Action(pointBuffer.FlushClosedPath), new Action(pointBuffer.FlushOpenPath), new Action<Vector4D>(pointBuffer.AddVectorPoint), (int) this.renderFlags);
       }
@@ -659,7 +659,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
         state.extrusionMatrix = state.ocsToDcs * Transformation4D.Translation(this.ExtrusionVector);
         bool canFill = this.CanFillExtruded(state.drawContext);
         // Filled shapes and continuous line types go through RenderExtruded. Other cases flatten
-        // and hand each strip to adum.ygv so the line type is applied along the extrusion.
+        // and hand each strip to PendingState.DrawPolylineMeasured so the line type is applied along the extrusion.
         if (this.isFilled || state.drawContext.DrawContinuousLineType)
         {
           this.RenderExtruded(state.drawContext, canFill, new PathShape.ExtrudedPathShape.PolylineEmitter(state.EmitPolyline), new PathShape.ExtrudedPathShape.PointListEmitter(state.EmitPointList), new PathShape.ExtrudedPathShape.FilledPathEmitter(state.EmitFilledPaths));
@@ -866,7 +866,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
             PathShape.ExtrudedPathShape.ExtrudedContinuousClipBuffer clipBuffer = new PathShape.ExtrudedPathShape.ExtrudedContinuousClipBuffer();
             clipBuffer.clipState = state;
             clipBuffer.points = (IList<Point3D>) null;
-            // yat takes the context depth offset. Its result is what adum.ygw uses in this buffer.
+            // GetRelativeCoordSystem takes the context depth offset. Its result is what PendingState.DrawPolylineToShapes uses in this buffer.
             clipBuffer.coordSystem = clipBuffer.clipState.drawContext.GetRelativeCoordSystem(clipBuffer.clipState.drawContext.ContextState.ContextCsDepthOffset);
             this.path.Render(clipBuffer.clipState.ocsToContext, this.ResolveFlattenEpsilon(clipBuffer.clipState.drawContext.Config.RelativeShapeFlattenEpsilon, this.shapeBounds), false, new Action(clipBuffer.FlushPoints), new Action(clipBuffer.FlushClosedPoints), new Action(clipBuffer.FlushPointsSecondary), new Action<Vector4D>(clipBuffer.AddPoint), 0);
           }
@@ -1018,7 +1018,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
         }
 
         /// <summary>
-        /// Starts a new strip after handing the pending one to adum.ygv as open. When drawPlain
+        /// Starts a new strip after handing the pending one to PendingState.DrawPolylineMeasured as open. When drawPlain
         /// comes back true the plain extruded polyline is drawn instead.
         /// </summary>
         internal void StartLineStrip()
@@ -1100,7 +1100,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
         }
 
         /// <summary>
-        /// A pending non-empty strip is emitted as open before a new buffer from yar is taken.
+        /// A pending non-empty strip is emitted as open before a new buffer from GetPoints3DBuffer is taken.
         /// </summary>
         internal void StartLine()
         {
@@ -1368,8 +1368,8 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
         }
 
         /// <summary>
-        /// Flushes the pending points as an open line through adum.ygw. When addPlain is true the
-        /// plain polyline is clipped instead. A fresh buffer from yar follows.
+        /// Flushes the pending points as an open line through PendingState.DrawPolylineToShapes. When addPlain is true the
+        /// plain polyline is clipped instead. A fresh buffer from GetPoints3DBuffer follows.
         /// </summary>
         internal void FlushPoints()
         {
@@ -1475,7 +1475,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
       }
 
       /// <summary>
-      /// Draws pending points as an open line and starts a new buffer from yaq.
+      /// Draws pending points as an open line and starts a new buffer from GetPoints2DBuffer.
       /// </summary>
       internal void FlushOpenAndRestart()
       {
@@ -1699,8 +1699,8 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
       }
 
       /// <summary>
-      /// Hands pending points to adum.ygu as open with the line type, then takes a fresh buffer
-      /// from yar.
+      /// Hands pending points to PendingState.DrawPolyline as open with the line type, then takes a fresh buffer
+      /// from GetPoints3DBuffer.
       /// </summary>
       internal void FlushOpenAndRestart()
       {

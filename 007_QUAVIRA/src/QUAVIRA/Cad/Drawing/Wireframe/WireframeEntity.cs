@@ -527,7 +527,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 			{
 				if (Radius != 0)
 				{
-					// The three delegates receive OCS geometry from yjh and map it to DCS
+					// The three delegates receive OCS geometry from DrawDashedArc and map it to DCS
 					// themselves.
 					var ocsToDcs = context.CurrentCoordSystem.OcsToDcs;
 					bool draw;
@@ -566,7 +566,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 						};
 						context.PendingState.DrawDashedArc(context, fillLines, drawSegment, drawShape, Center, StartAngle, EndAngle, false, Radius, StartWidth, EndWidth, context.LineType, out draw);
 					}
-					// When draw is true after yjh, the outline is also drawn from the fallback
+					// When draw is true after DrawDashedArc, the outline is also drawn from the fallback
 					// path with a continuous line.
 					if (draw)
 					{
@@ -899,7 +899,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 						{
 							shape.Draw(context, drawer);
 						};
-						// yje calls the delegates with OCS geometry for the band between the two
+						// DrawDashedLine2D calls the delegates with OCS geometry for the band between the two
 						// points and sets draw when the fallback path is also needed.
 						context.PendingState.DrawDashedLine2D(context, fillLines, drawSegment, drawShape, startPoint, endPoint, StartWidth, EndWidth, context.LineType, out draw);
 					}
@@ -1050,7 +1050,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 						}
 						else
 						{
-							// The two flags combine the results of every callback that yje made.
+							// The two flags combine the results of every callback that DrawDashedLine2D made.
 							r = ClipHelper.ToInsideTestResult(allInside, allOutside);
 							switch (r)
 							{

@@ -63,7 +63,7 @@ namespace QUAVIRA.Cad.Model.Text
 			foreach (char c1 in ch)
 			{
 				GlyphBase l = glyphCache.GetGlyph(c1, vert, '?');
-				// Glyphs whose abkl is false are skipped, so the array can be shorter than the
+				// Glyphs whose HasPath is false are skipped, so the array can be shorter than the
 				// string.
 				if (l.HasPath)
 					layouts[i++] = l;

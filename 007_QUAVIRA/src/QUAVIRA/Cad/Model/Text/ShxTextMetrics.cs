@@ -20,7 +20,7 @@ namespace QUAVIRA.Cad.Model.Text
 			double h = sf.Above != 0 ? sf.Above : sf.Height;
 			scale = 1.0 / h;
 			descent = sf.Below * scale;
-			// When abnl is set, the font's horizontal linefeed advance replaces the base line
+			// When IsVertical is set, the font's horizontal linefeed advance replaces the base line
 			// feed, scaled by the ascent.
 			lineFeedAdvance = fs.IsVertical ? new Vector2D(sf.HorizontalLinefeedAdvance * scale * Ascent, 0) : base.LineFeedAdvance;
 			// This shares its cache with ShxFont instances built for the same file.
