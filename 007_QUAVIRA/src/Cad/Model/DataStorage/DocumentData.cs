@@ -20,22 +20,22 @@ namespace QUAVIRA.Cad.Model.DataStorage
       
       public List<DxfTable2> Objects
       {
-         get { return _aclabColumn; }
+         get { return _objects; }
       }
       
       public List<DwgHandlePair> Sections
       {
-         get { return _dependenciesColumn; }
+         get { return _sections; }
       }
       
       public List<DwgIndexTable> Classes
       {
-         get { return _systemColumn; }
+         get { return _classes; }
       }
       
       public Dictionary<DataStorageKey, StreamMap> Streams
       {
-         get { return _pagesColumn; }
+         get { return _streams; }
       }
 
       /// <summary>
@@ -45,10 +45,10 @@ namespace QUAVIRA.Cad.Model.DataStorage
       internal StreamMap GetOrAddBucket( DataStorageKey codepage )
       {
          StreamMap pages;
-         if ( !_pagesColumn.TryGetValue( codepage, out pages ) )
+         if ( !_streams.TryGetValue( codepage, out pages ) )
          {
             pages = new StreamMap();
-            _pagesColumn.Add( codepage, pages );
+            _streams.Add( codepage, pages );
          }
          return pages;
       }
@@ -62,21 +62,21 @@ namespace QUAVIRA.Cad.Model.DataStorage
          if ( stream == null )
             throw new ArgumentNullException( StringLookup.GetString( 43055 ) );
          StreamMap pageMap;
-         if ( !_pagesColumn.TryGetValue( codepage, out pageMap ) )
+         if ( !_streams.TryGetValue( codepage, out pageMap ) )
          {
             pageMap = new StreamMap();
-            _pagesColumn.Add( codepage, pageMap );
+            _streams.Add( codepage, pageMap );
          }
          pageMap.AddStream( id, stream );
       }
       
       public void Dump( DumpWriter writer )
       {
-         writer.WriteField( StringLookup.GetString( 43050 ), _aclabColumn );
-         writer.WriteField( StringLookup.GetString( 43026 ), _dependenciesColumn );
-         writer.WriteField( StringLookup.GetString( 43018 ), _systemColumn );
+         writer.WriteField( StringLookup.GetString( 43050 ), _objects );
+         writer.WriteField( StringLookup.GetString( 43026 ), _sections );
+         writer.WriteField( StringLookup.GetString( 43018 ), _classes );
          writer.OpenObject( StringLookup.GetString( 43493 ) );
-         foreach ( KeyValuePair<DataStorageKey, StreamMap> codepage in _pagesColumn )
+         foreach ( KeyValuePair<DataStorageKey, StreamMap> codepage in _streams )
          {
             writer.WriteLine( StringLookup.GetString( 43474 ), codepage.Key, codepage.Value.Count );
             foreach ( KeyValuePair<ulong, List<Stream>> page in codepage.Value )
@@ -114,7 +114,7 @@ namespace QUAVIRA.Cad.Model.DataStorage
          DxfTable2 header = new DxfTable2 {TableName = StringLookup.GetString( 43410 ), Flags = 0};
          header.Handles.Add( 0x0 );
          header.Handles.Add( 1 );
-         _aclabColumn.Add( header );
+         _objects.Add( header );
 
          DwgRecord hVar = new DwgRecord {Flags = AttributeKind.All, Handle = 0, Text = StringLookup.GetString( 43405 ), TypeCode = 10};
          hVar.Chunks.Add( new byte[] {0x2, 0, 0, 0, 0, 0, 0, 0} );
@@ -155,7 +155,7 @@ namespace QUAVIRA.Cad.Model.DataStorage
          DwgRecord classToken =
             new DwgRecord {Flags = AttributeKind.All, Handle = 2, Text = StringLookup.GetString( 43765 ), TypeCode = 1};
          classes.Records.Add( classToken );
-         _aclabColumn.Add( classes );
+         _objects.Add( classes );
       }
 
       private void CreateAcDbObjects()
@@ -164,7 +164,7 @@ namespace QUAVIRA.Cad.Model.DataStorage
          DwgRecord objectsToken =
             new DwgRecord {Flags = AttributeKind.All, Handle = 3, Text = StringLookup.GetString( 43716 ), TypeCode = 1};
          objects.Records.Add( objectsToken );
-         _aclabColumn.Add( objects );
+         _objects.Add( objects );
       }
 
       private void CreateDependencies()
@@ -173,7 +173,7 @@ namespace QUAVIRA.Cad.Model.DataStorage
          DwgRecord dependenciesToken =
             new DwgRecord {Flags = AttributeKind.All, Handle = 4, Text = StringLookup.GetString( 43671 ), TypeCode = 1};
          dependencies.Records.Add( dependenciesToken );
-         _aclabColumn.Add( dependencies );
+         _objects.Add( dependencies );
       }
 
       private void CreateSecurity()
@@ -188,16 +188,16 @@ namespace QUAVIRA.Cad.Model.DataStorage
          };
          securityToken.Chunks.Add( new byte[1] );
          security.Records.Add( securityToken );
-         _aclabColumn.Add( security );
+         _objects.Add( security );
       }
 
       private void CreateObjFreeSpace()
       {
          // The four pairs are added in order, and only the last one has size 0.
-         _dependenciesColumn.Add( new DwgHandlePair {Offset = 8, Size = 0x1} );
-         _dependenciesColumn.Add( new DwgHandlePair {Offset = 8, Size = 0x1} );
-         _dependenciesColumn.Add( new DwgHandlePair {Offset = 8, Size = 0x1} );
-         _dependenciesColumn.Add( new DwgHandlePair {Offset = 8, Size = 0x0} );
+         _sections.Add( new DwgHandlePair {Offset = 8, Size = 0x1} );
+         _sections.Add( new DwgHandlePair {Offset = 8, Size = 0x1} );
+         _sections.Add( new DwgHandlePair {Offset = 8, Size = 0x1} );
+         _sections.Add( new DwgHandlePair {Offset = 8, Size = 0x0} );
       }
 
       /// <summary>
@@ -211,12 +211,12 @@ namespace QUAVIRA.Cad.Model.DataStorage
          ulong objPageId = 0;
          systemData.Groups = new DwgIndexTable.DwgIndexEntry[1][];
          int entryCount = 0;
-         foreach ( KeyValuePair<DataStorageKey, StreamMap> codepage in _pagesColumn )
+         foreach ( KeyValuePair<DataStorageKey, StreamMap> codepage in _streams )
          {
             entryCount += codepage.Value.Count;
          }
          systemData.Groups[0] = new DwgIndexTable.DwgIndexEntry[entryCount];
-         foreach ( KeyValuePair<DataStorageKey, StreamMap> codepage in _pagesColumn )
+         foreach ( KeyValuePair<DataStorageKey, StreamMap> codepage in _streams )
          {
             foreach ( KeyValuePair<ulong, List<Stream>> page in codepage.Value )
             {
@@ -226,25 +226,25 @@ namespace QUAVIRA.Cad.Model.DataStorage
                objPageId++;
             }
          }
-         _systemColumn.Add( systemData );
+         _classes.Add( systemData );
       }
 
-      private readonly List<DxfTable2> _aclabColumn = new List<DxfTable2>();
-      private readonly List<DwgHandlePair> _dependenciesColumn = new List<DwgHandlePair>();
-      private readonly List<DwgIndexTable> _systemColumn = new List<DwgIndexTable>();
-      private readonly Dictionary<DataStorageKey, StreamMap> _pagesColumn = new Dictionary<DataStorageKey, StreamMap>();
+      private readonly List<DxfTable2> _objects = new List<DxfTable2>();
+      private readonly List<DwgHandlePair> _sections = new List<DwgHandlePair>();
+      private readonly List<DwgIndexTable> _classes = new List<DwgIndexTable>();
+      private readonly Dictionary<DataStorageKey, StreamMap> _streams = new Dictionary<DataStorageKey, StreamMap>();
 
       internal class DwgModelSerializer
       {
          public DwgBinaryStream DwgStream
          {
-            get { return _forAutoReaderCoordinatorField; }
-            set { _forAutoReaderCoordinatorField = value; }
+            get { return _dwgStream; }
+            set { _dwgStream = value; }
          }
 
          public long BaseOffset
          {
-            get { return _positionColumn; }
+            get { return _baseOffset; }
          }
 
          public const string DataSectionTag = "ACDSDATA";
@@ -253,47 +253,47 @@ namespace QUAVIRA.Cad.Model.DataStorage
 
          public DocumentData Model
          {
-            get { return _output; }
+            get { return _model; }
          }
 
          public DwgFileHeader Header
          {
-            get { return _recordReader; }
+            get { return _header; }
          }
 
          public StoredObject.SegmentTable PageTable
          {
-            get { return _headerNumError; }
+            get { return _pageTable; }
          }
 
          public StoredObject.SegmentIndex ObjectIndex
          {
-            get { return _resulterUp; }
+            get { return _objectIndex; }
          }
 
          public StoredObject.HeaderIndex ObjectIdSection
          {
-            get { return _freeSpaceQuery; }
+            get { return _objectIdSection; }
          }
 
          public StoredObject.ItemList ClassSection
          {
-            get { return _descender; }
+            get { return _classSection; }
          }
 
          public SortedDictionary<uint, List<StoredObject.SegmentIndex.SegmentRef>> EntriesByHandle
          {
-            get { return _DimgenerationalMinus; }
+            get { return _entriesByHandle; }
          }
          
          public Dictionary<ulong, DxfRecordGroup> GroupsByKey
          {
-            get { return _sentinelStreamsWrap; }
+            get { return _groupsByKey; }
          }
 
          public DataStorageKey ResolveHandle( int index )
          {
-            StoredObject.SegmentIndex.SegmentRef fixa = _resulterUp.Segments[index];
+            StoredObject.SegmentIndex.SegmentRef fixa = _objectIndex.Segments[index];
             return ResolveObjectType( fixa );
          }
 
@@ -305,7 +305,7 @@ namespace QUAVIRA.Cad.Model.DataStorage
          public DataStorageKey ResolveObjectType( StoredObject.SegmentIndex.SegmentRef fix )
          {
             DataStorageKey handleRef = (DataStorageKey) ( -1 );
-            DxfTable2 table = _output.Objects.Find( candidate => candidate.Flags == fix.Length );
+            DxfTable2 table = _model.Objects.Find( candidate => candidate.Flags == fix.Length );
             if ( table != null )
             {
                handleRef = table.Mode;
@@ -321,13 +321,13 @@ namespace QUAVIRA.Cad.Model.DataStorage
          /// </summary>
          public void Read( out DocumentData LightOut, DwgBinaryStream explicitlyReader, IList<DxfMessage> msgHandler )
          {
-            _output = new DocumentData( false );
-            _propagandist = msgHandler;
-            LightOut = _output;
-            _forAutoReaderCoordinatorField = explicitlyReader;
-            _positionColumn = explicitlyReader.Position;
+            _model = new DocumentData( false );
+            _messages = msgHandler;
+            LightOut = _model;
+            _dwgStream = explicitlyReader;
+            _baseOffset = explicitlyReader.Position;
             // The header sits at the base position, and every address below is relative to it.
-            _recordReader.ReadFrom( explicitlyReader );
+            _header.ReadFrom( explicitlyReader );
             ProcPreHeaderSentinel();
             ProcObjects();
             ProcMetaData();
@@ -335,20 +335,20 @@ namespace QUAVIRA.Cad.Model.DataStorage
             ProcClass();
             ProcData();
 
-            LightOut.Classes.AddRange( _descender.Items );
+            LightOut.Classes.AddRange( _classSection.Items );
          }
          
          public void AddMessage( DxfMessage msg )
          {
-            _propagandist.Add( msg );
+            _messages.Add( msg );
          }
 
          private void ProcPreHeaderSentinel()
          {
             // SectionOffset in the header locates the segment table, so a bad offset shows up here
             // first.
-            _forAutoReaderCoordinatorField.Position = _positionColumn + _recordReader.SectionOffset;
-            _headerNumError.ReadFields( this );
+            _dwgStream.Position = _baseOffset + _header.SectionOffset;
+            _pageTable.ReadFields( this );
          }
 
          /// <summary>
@@ -357,9 +357,9 @@ namespace QUAVIRA.Cad.Model.DataStorage
          /// </summary>
          private StoredObject.SegmentTable.SegmentHeader GetSegmentHeader( uint index )
          {
-            if ( index >= (uint) _headerNumError.SegmentHeaders.Count )
+            if ( index >= (uint) _pageTable.SegmentHeaders.Count )
                throw new InvalidDataException( "Segment index " + index + " is outside the segment table." );
-            return _headerNumError.SegmentHeaders[(int) index];
+            return _pageTable.SegmentHeaders[(int) index];
          }
 
          /// <summary>
@@ -368,17 +368,17 @@ namespace QUAVIRA.Cad.Model.DataStorage
          /// </summary>
          private void ProcHeader()
          {
-            _forAutoReaderCoordinatorField.Position = _positionColumn + (long) GetSegmentHeader( _recordReader.ObjectMapSectionIndex ).Address;
-            _resulterUp.ReadFields( this );
-            foreach ( StoredObject.SegmentIndex.SegmentRef header in _resulterUp.Segments )
+            _dwgStream.Position = _baseOffset + (long) GetSegmentHeader( _header.ObjectMapSectionIndex ).Address;
+            _objectIndex.ReadFields( this );
+            foreach ( StoredObject.SegmentIndex.SegmentRef header in _objectIndex.Segments )
             {
                if ( !header.IsUnowned )
                {
                   List<StoredObject.SegmentIndex.SegmentRef> sectionHeader;
-                  if ( !_DimgenerationalMinus.TryGetValue( header.Owner, out sectionHeader ) )
+                  if ( !_entriesByHandle.TryGetValue( header.Owner, out sectionHeader ) )
                   {
                      sectionHeader = new List<StoredObject.SegmentIndex.SegmentRef>();
-                     _DimgenerationalMinus.Add( header.Owner, sectionHeader );
+                     _entriesByHandle.Add( header.Owner, sectionHeader );
                   }
                   sectionHeader.Add( header );
                }
@@ -391,9 +391,9 @@ namespace QUAVIRA.Cad.Model.DataStorage
          /// </summary>
          private void ProcClass()
          {
-            foreach ( var sectionHeaders in _DimgenerationalMinus )
+            foreach ( var sectionHeaders in _entriesByHandle )
             {
-               _forAutoReaderCoordinatorField.Position = _positionColumn +
+               _dwgStream.Position = _baseOffset +
                                               (long) GetSegmentHeader( sectionHeaders.Key ).Address;
                StoredObject.ObjectTable dataMap = new StoredObject.ObjectTable();
                dataMap.ReadFields( this );
@@ -406,7 +406,7 @@ namespace QUAVIRA.Cad.Model.DataStorage
                      if ( index >= headers.Count )
                         throw new InvalidDataException( "Object table entry " + index + " has no matching segment reference." );
                      Stream dataStream = subSection.Payload.ReadStream( this );
-                     _output.AddStream( ResolveObjectType( headers[index] ), subSection.Handle, dataStream );
+                     _model.AddStream( ResolveObjectType( headers[index] ), subSection.Handle, dataStream );
                   }
                   index++;
                }
@@ -415,9 +415,9 @@ namespace QUAVIRA.Cad.Model.DataStorage
 
          private void ProcObjects()
          {
-            _forAutoReaderCoordinatorField.Position = _positionColumn +
-                                           (long) GetSegmentHeader( _recordReader.ObjectIdSectionIndex ).Address;
-            _freeSpaceQuery.ReadFields( this );
+            _dwgStream.Position = _baseOffset +
+                                           (long) GetSegmentHeader( _header.ObjectIdSectionIndex ).Address;
+            _objectIdSection.ReadFields( this );
          }
 
          /// <summary>
@@ -426,25 +426,25 @@ namespace QUAVIRA.Cad.Model.DataStorage
          /// </summary>
          private void ProcMetaData()
          {
-            _objMapPages.Capacity = _freeSpaceQuery.OwnerIds.Count;
-            foreach ( uint address in _freeSpaceQuery.OwnerIds )
+            _objMapPages.Capacity = _objectIdSection.OwnerIds.Count;
+            foreach ( uint address in _objectIdSection.OwnerIds )
             {
-               _forAutoReaderCoordinatorField.Position = _positionColumn + (long) GetSegmentHeader( address ).Address;
+               _dwgStream.Position = _baseOffset + (long) GetSegmentHeader( address ).Address;
                StoredObject.StringStore objmap = new StoredObject.StringStore();
                objmap.ReadFields( this );
                _objMapPages.Add( objmap );
             }
             foreach ( StoredObject.StringStore procMap in _objMapPages )
             {
-               _output.Objects.AddRange( procMap.NamedReferences );
-               _output.Sections.AddRange( procMap.HandleReferences );
+               _model.Objects.AddRange( procMap.NamedReferences );
+               _model.Sections.AddRange( procMap.HandleReferences );
             }
          }
 
          private void ProcData()
          {
-            _forAutoReaderCoordinatorField.Position = _positionColumn + (long) GetSegmentHeader( _recordReader.ClassSectionIndex ).Address;
-            _descender.ReadFields( this );
+            _dwgStream.Position = _baseOffset + (long) GetSegmentHeader( _header.ClassSectionIndex ).Address;
+            _classSection.ReadFields( this );
          }
 
          /// <summary>
@@ -454,18 +454,18 @@ namespace QUAVIRA.Cad.Model.DataStorage
          /// </summary>
          public void Write( DocumentData saveFrom, DwgBinaryStream mayor )
          {
-            _forAutoReaderCoordinatorField = mayor;
-            _output = saveFrom;
+            _dwgStream = mayor;
+            _model = saveFrom;
 
             StoredObject.StringStore objMapPage = new StoredObject.StringStore();
             objMapPage.NamedReferences.AddRange( saveFrom.Objects );
             objMapPage.HandleReferences.AddRange( saveFrom.Sections );
             _objMapPages.Add( objMapPage );
 
-            _descender.Items.AddRange( saveFrom.Classes );
+            _classSection.Items.AddRange( saveFrom.Classes );
 
             long beforeWritingPos = mayor.Position;
-            _positionColumn = beforeWritingPos;
+            _baseOffset = beforeWritingPos;
 
             for ( int index = 0; index < PRE_HEADER_SENTINEL_LENGTH; ++index )
             {
@@ -488,10 +488,10 @@ namespace QUAVIRA.Cad.Model.DataStorage
 
             // TrailerSize is measured from the reserved header bytes to the end of the segment
             // table, so the header counts itself in.
-            _recordReader.TrailerSize = (int) ( mayor.Position - beforeWritingPos );
+            _header.TrailerSize = (int) ( mayor.Position - beforeWritingPos );
 
-            _forAutoReaderCoordinatorField.Position = beforeWritingPos;
-            _recordReader.WriteTo( mayor );
+            _dwgStream.Position = beforeWritingPos;
+            _header.WriteTo( mayor );
          }
 
          /// <summary>
@@ -500,7 +500,7 @@ namespace QUAVIRA.Cad.Model.DataStorage
          /// </summary>
          private void AddHeaderMapEntry( StoredObject.SegmentTable.SegmentHeader segmentHeader )
          {
-            _headerNumError.SegmentHeaders.Add( segmentHeader );
+            _pageTable.SegmentHeaders.Add( segmentHeader );
             ++_startAddress;
          }
 
@@ -511,7 +511,7 @@ namespace QUAVIRA.Cad.Model.DataStorage
             // streams have added their own chunk entries. The Id and the entry's position can
             // therefore differ when any stream is split.
             dataMap.Storage.PreviewAddress = _startAddress;
-            foreach ( KeyValuePair<DataStorageKey, StreamMap> codepage in _output.Streams )
+            foreach ( KeyValuePair<DataStorageKey, StreamMap> codepage in _model.Streams )
             {
                foreach ( KeyValuePair<ulong, List<Stream>> page in codepage.Value )
                {
@@ -552,7 +552,7 @@ namespace QUAVIRA.Cad.Model.DataStorage
             {
                // The segment address is taken before the record is written and is relative to the
                // section base, as all addresses here are.
-               ulong preCalcSize = (ulong) ( w.Position - _positionColumn );
+               ulong preCalcSize = (ulong) ( w.Position - _baseOffset );
                StoredObject.StreamSegment section = new StoredObject.StreamSegment {
                   RecordStart = multiSectionHeaderStream.DataSize, 
                   Type = (int) multiSectionHeaderStream.PageCount, 
@@ -582,10 +582,10 @@ namespace QUAVIRA.Cad.Model.DataStorage
 
          private void WriteHeader( DwgBinaryStream w )
          {
-            WriteSection( w, _resulterUp );
+            WriteSection( w, _objectIndex );
             // The Id is assigned inside WriteSection, so the header index can only be copied after
             // that call.
-            _recordReader.ObjectMapSectionIndex = _resulterUp.Storage.PreviewAddress;
+            _header.ObjectMapSectionIndex = _objectIndex.Storage.PreviewAddress;
          }
 
          private void WriteObjMapPages( DwgBinaryStream w )
@@ -598,32 +598,32 @@ namespace QUAVIRA.Cad.Model.DataStorage
 
          private void WriteObjects( DwgBinaryStream w )
          {
-            WriteSection( w, _freeSpaceQuery );
-            _recordReader.ObjectIdSectionIndex = _freeSpaceQuery.Storage.PreviewAddress;
+            WriteSection( w, _objectIdSection );
+            _header.ObjectIdSectionIndex = _objectIdSection.Storage.PreviewAddress;
          }
 
          private void WriteSystem( DwgBinaryStream w )
          {
-            WriteSection( w, _descender );
-            _recordReader.ClassSectionIndex = _descender.Storage.PreviewAddress;
+            WriteSection( w, _classSection );
+            _header.ClassSectionIndex = _classSection.Storage.PreviewAddress;
          }
 
          private void WriteHeaderMap( DwgBinaryStream w )
          {
-            long sectionStart = w.Position - _positionColumn;
+            long sectionStart = w.Position - _baseOffset;
             // The table takes 12 bytes per entry plus 48 fixed bytes, and the total is then padded
             // against 128. For example, 5 entries give 5*12+48 = 108 bytes before padding.
-            int sectionLength = _headerNumError.SegmentHeaders.Count * 12 + 48;
+            int sectionLength = _pageTable.SegmentHeaders.Count * 12 + 48;
             uint sectionLengthWithCRC = (uint) sectionLength + StoredObject.PaddingFor( (uint) sectionLength, 128 );
-            _headerNumError.Storage.PreviewAddress = 1;
+            _pageTable.Storage.PreviewAddress = 1;
             // This entry is the second placeholder added in Write. It is filled in only now
             // because the table's own position and size are known only here.
-            _headerNumError.SegmentHeaders[1].Address = (ulong) sectionStart;
-            _headerNumError.SegmentHeaders[1].Size = sectionLengthWithCRC;
-            _headerNumError.WriteRecord( this );
-            _recordReader.SectionOffset = (uint) sectionStart;
+            _pageTable.SegmentHeaders[1].Address = (ulong) sectionStart;
+            _pageTable.SegmentHeaders[1].Size = sectionLengthWithCRC;
+            _pageTable.WriteRecord( this );
+            _header.SectionOffset = (uint) sectionStart;
             // PageCount includes both placeholder entries and every chunk page.
-            _recordReader.PageCount = _headerNumError.SegmentHeaders.Count;
+            _header.PageCount = _pageTable.SegmentHeaders.Count;
          }
 
          /// <summary>
@@ -633,7 +633,7 @@ namespace QUAVIRA.Cad.Model.DataStorage
          /// </summary>
          private void WriteSection( DwgBinaryStream w, StoredObject sec )
          {
-            long sectionStart = w.Position - _positionColumn;
+            long sectionStart = w.Position - _baseOffset;
             sec.Storage.PreviewAddress = _startAddress;
             sec.WriteRecord( this );
             AddHeaderMapEntry( new StoredObject.SegmentTable.SegmentHeader
@@ -660,7 +660,7 @@ namespace QUAVIRA.Cad.Model.DataStorage
          public void ReadDxf( out DocumentData LightOut, DxfReader binder )
          {
             LightOut = new DocumentData( false );
-            _output = LightOut;
+            _model = LightOut;
 
             while ( binder.CurrentToken != CommonGroupValues.ZeroCodeValue02 && binder.CurrentToken != GroupValue.Sentinel )
             {
@@ -709,7 +709,7 @@ namespace QUAVIRA.Cad.Model.DataStorage
          /// </summary>
          public void WriteDxf( DocumentData ExampleSilo, DxfWriter bind )
          {
-            _output = ExampleSilo;
+            _model = ExampleSilo;
             bind.WriteValue( 0, StringLookup.GetString( 43576 ) );
             bind.WriteValue( 2, StringLookup.GetString( 43552 ) );
             bind.WriteValue( 70, (short) 2 );
@@ -739,19 +739,19 @@ namespace QUAVIRA.Cad.Model.DataStorage
          }
 
          private const int PRE_HEADER_SENTINEL_LENGTH = 128;
-         private DwgBinaryStream _forAutoReaderCoordinatorField;
-         private IList<DxfMessage> _propagandist;
-         private long _positionColumn;
-         private DocumentData _output;
+         private DwgBinaryStream _dwgStream;
+         private IList<DxfMessage> _messages;
+         private long _baseOffset;
+         private DocumentData _model;
          private uint _startAddress;
-         private readonly DwgFileHeader _recordReader = new DwgFileHeader();
-         private readonly StoredObject.SegmentTable _headerNumError = new StoredObject.SegmentTable();
-         private readonly StoredObject.SegmentIndex _resulterUp = new StoredObject.SegmentIndex();
-         private readonly StoredObject.HeaderIndex _freeSpaceQuery = new StoredObject.HeaderIndex();
+         private readonly DwgFileHeader _header = new DwgFileHeader();
+         private readonly StoredObject.SegmentTable _pageTable = new StoredObject.SegmentTable();
+         private readonly StoredObject.SegmentIndex _objectIndex = new StoredObject.SegmentIndex();
+         private readonly StoredObject.HeaderIndex _objectIdSection = new StoredObject.HeaderIndex();
          private readonly List<StoredObject.StringStore> _objMapPages = new List<StoredObject.StringStore>();
-         private readonly StoredObject.ItemList _descender = new StoredObject.ItemList();
-         private readonly SortedDictionary<uint, List<StoredObject.SegmentIndex.SegmentRef>> _DimgenerationalMinus = new SortedDictionary<uint, List<StoredObject.SegmentIndex.SegmentRef>>();
-         private readonly Dictionary<ulong, DxfRecordGroup> _sentinelStreamsWrap = new Dictionary<ulong, DxfRecordGroup>();
+         private readonly StoredObject.ItemList _classSection = new StoredObject.ItemList();
+         private readonly SortedDictionary<uint, List<StoredObject.SegmentIndex.SegmentRef>> _entriesByHandle = new SortedDictionary<uint, List<StoredObject.SegmentIndex.SegmentRef>>();
+         private readonly Dictionary<ulong, DxfRecordGroup> _groupsByKey = new Dictionary<ulong, DxfRecordGroup>();
       }
    }
 
@@ -759,13 +759,13 @@ namespace QUAVIRA.Cad.Model.DataStorage
    {
       public uint Handle
       {
-         get { return _startValue; }
-         set { _startValue = value; }
+         get { return _handle; }
+         set { _handle = value; }
       }
 
       public List<DxfPayloadStorage> Records
       {
-         get { return _codesLabel; }
+         get { return _records; }
       }
 
       /// <summary>
@@ -790,14 +790,14 @@ namespace QUAVIRA.Cad.Model.DataStorage
                   // ReadNext.
                   DxfPayloadStorage byteGroup = new DxfPayloadStorage();
                   byteGroup.ReadRecords( vellum );
-                  _codesLabel.Add( byteGroup );
+                  _records.Add( byteGroup );
                   break;
                }
                case 90:
                {
                   // The value is read as int and reinterpreted as uint, so negative values wrap
                   // around. WriteTo casts it back, so the bits survive a round trip.
-                  _startValue = (uint) (int) vellum.CurrentToken.Value;
+                  _handle = (uint) (int) vellum.CurrentToken.Value;
                   vellum.AdvanceToken();
                   break;
                }
@@ -817,8 +817,8 @@ namespace QUAVIRA.Cad.Model.DataStorage
       public void WriteTo( DxfWriter plater )
       {
          plater.WriteValue( 0, StringLookup.GetString( 43968 ) );
-         plater.WriteValue( 90, (int) _startValue );
-         foreach ( DxfPayloadStorage code in _codesLabel )
+         plater.WriteValue( 90, (int) _handle );
+         foreach ( DxfPayloadStorage code in _records )
          {
             code.WriteToDxf( plater );
          }
@@ -826,185 +826,185 @@ namespace QUAVIRA.Cad.Model.DataStorage
 
       public void Dump( DumpWriter writer )
       {
-         writer.WriteField( StringLookup.GetString( 43957 ), _startValue );
-         writer.WriteField( StringLookup.GetString( 43961 ), _codesLabel );
+         writer.WriteField( StringLookup.GetString( 43957 ), _handle );
+         writer.WriteField( StringLookup.GetString( 43961 ), _records );
       }
 
-      private uint _startValue;
-      private readonly List<DxfPayloadStorage> _codesLabel = new List<DxfPayloadStorage>();
+      private uint _handle;
+      private readonly List<DxfPayloadStorage> _records = new List<DxfPayloadStorage>();
    }
 
    internal class DwgFileHeader : IDumpable
    {
       public uint Signature
       {
-         get { return _startNameStr; }
-         set { _startNameStr = value; }
+         get { return _signature; }
+         set { _signature = value; }
       }
 
       public int PageSize
       {
-         get { return _lessNameRef; }
-         set { _lessNameRef = value; }
+         get { return _pageSize; }
+         set { _pageSize = value; }
       }
 
       public int Version
       {
-         get { return _lessEqualsItt; }
-         set { _lessEqualsItt = value; }
+         get { return _version; }
+         set { _version = value; }
       }
 
       public int SubVersion
       {
-         get { return _lessEqualsNameStr; }
-         set { _lessEqualsNameStr = value; }
+         get { return _subVersion; }
+         set { _subVersion = value; }
       }
 
       public int HeaderFlagA
       {
-         get { return _lessEqualsTrack; }
-         set { _lessEqualsTrack = value; }
+         get { return _headerFlagA; }
+         set { _headerFlagA = value; }
       }
 
       public int HeaderFlagB
       {
-         get { return _lessEqualsLenght; }
-         set { _lessEqualsLenght = value; }
+         get { return _headerFlagB; }
+         set { _headerFlagB = value; }
       }
 
       public uint SectionOffset
       {
-         get { return _prefixPosn; }
-         set { _prefixPosn = value; }
+         get { return _sectionOffset; }
+         set { _sectionOffset = value; }
       }
 
       public int SectionCountA
       {
-         get { return _offsetCreator; }
-         set { _offsetCreator = value; }
+         get { return _sectionCountA; }
+         set { _sectionCountA = value; }
       }
 
       public int PageCount
       {
-         get { return _offset; }
-         set { _offset = value; }
+         get { return _pageCount; }
+         set { _pageCount = value; }
       }
 
       public uint ObjectIdSectionIndex
       {
-         get { return _stmt; }
-         set { _stmt = value; }
+         get { return _objectIdSectionIndex; }
+         set { _objectIdSectionIndex = value; }
       }
 
       public uint ObjectMapSectionIndex
       {
-         get { return _stm1; }
-         set { _stm1 = value; }
+         get { return _objectMapSectionIndex; }
+         set { _objectMapSectionIndex = value; }
       }
 
       public uint ClassSectionIndex
       {
-         get { return _stm2; }
-         set { _stm2 = value; }
+         get { return _classSectionIndex; }
+         set { _classSectionIndex = value; }
       }
 
       public uint TrailingIndex
       {
-         get { return _stm0; }
-         set { _stm0 = value; }
+         get { return _trailingIndex; }
+         set { _trailingIndex = value; }
       }
 
       public int TrailerSize
       {
-         get { return _dataLength; }
-         set { _dataLength = value; }
+         get { return _trailerSize; }
+         set { _trailerSize = value; }
       }
 
       public void Dump( DumpWriter writer )
       {
-         writer.WriteField( StringLookup.GetString( 43937 ), _startNameStr );
-         writer.WriteField( StringLookup.GetString( 43923 ), _lessNameRef );
-         writer.WriteField( StringLookup.GetString( 43908 ), _lessEqualsItt );
-         writer.WriteField( StringLookup.GetString( 43915 ), _lessEqualsNameStr );
-         writer.WriteField( StringLookup.GetString( 43891 ), _lessEqualsTrack );
-         writer.WriteField( StringLookup.GetString( 43898 ), _lessEqualsLenght );
-         writer.WriteField( StringLookup.GetString( 43862 ), _prefixPosn );
-         writer.WriteField( StringLookup.GetString( 43843 ), _offsetCreator );
-         writer.WriteField( StringLookup.GetString( 43839 ), _offset );
-         writer.WriteField( StringLookup.GetString( 43816 ), _stmt );
-         writer.WriteField( StringLookup.GetString( 43776 ), _stm1 );
-         writer.WriteField( StringLookup.GetString( 44282 ), _stm2 );
-         writer.WriteField( StringLookup.GetString( 44247 ), _stm0 );
-         writer.WriteField( StringLookup.GetString( 44229 ), _dataLength );
+         writer.WriteField( StringLookup.GetString( 43937 ), _signature );
+         writer.WriteField( StringLookup.GetString( 43923 ), _pageSize );
+         writer.WriteField( StringLookup.GetString( 43908 ), _version );
+         writer.WriteField( StringLookup.GetString( 43915 ), _subVersion );
+         writer.WriteField( StringLookup.GetString( 43891 ), _headerFlagA );
+         writer.WriteField( StringLookup.GetString( 43898 ), _headerFlagB );
+         writer.WriteField( StringLookup.GetString( 43862 ), _sectionOffset );
+         writer.WriteField( StringLookup.GetString( 43843 ), _sectionCountA );
+         writer.WriteField( StringLookup.GetString( 43839 ), _pageCount );
+         writer.WriteField( StringLookup.GetString( 43816 ), _objectIdSectionIndex );
+         writer.WriteField( StringLookup.GetString( 43776 ), _objectMapSectionIndex );
+         writer.WriteField( StringLookup.GetString( 44282 ), _classSectionIndex );
+         writer.WriteField( StringLookup.GetString( 44247 ), _trailingIndex );
+         writer.WriteField( StringLookup.GetString( 44229 ), _trailerSize );
       }
 
       internal void ReadFrom( DwgBinaryStream input )
       {
-         _startNameStr = input.ReadUInt32();
-         _lessNameRef = input.ReadInt32();
-         _lessEqualsItt = input.ReadInt32();
-         _lessEqualsNameStr = input.ReadInt32();
-         _lessEqualsTrack = input.ReadInt32();
-         _lessEqualsLenght = input.ReadInt32();
-         _prefixPosn = input.ReadUInt32();
-         _offsetCreator = input.ReadInt32();
-         _offset = input.ReadInt32();
-         _stmt = input.ReadUInt32();
-         _stm1 = input.ReadUInt32();
-         _stm2 = input.ReadUInt32();
-         _stm0 = input.ReadUInt32();
-         _dataLength = input.ReadInt32();
+         _signature = input.ReadUInt32();
+         _pageSize = input.ReadInt32();
+         _version = input.ReadInt32();
+         _subVersion = input.ReadInt32();
+         _headerFlagA = input.ReadInt32();
+         _headerFlagB = input.ReadInt32();
+         _sectionOffset = input.ReadUInt32();
+         _sectionCountA = input.ReadInt32();
+         _pageCount = input.ReadInt32();
+         _objectIdSectionIndex = input.ReadUInt32();
+         _objectMapSectionIndex = input.ReadUInt32();
+         _classSectionIndex = input.ReadUInt32();
+         _trailingIndex = input.ReadUInt32();
+         _trailerSize = input.ReadInt32();
       }
 
       internal void WriteTo( DwgBinaryStream output )
       {
-         output.WriteUInt32( _startNameStr );
+         output.WriteUInt32( _signature );
          // Each value is written before it is checked, so when this throws the stream already
          // holds the bytes written so far.
-         if ( _startNameStr != DSC_SENTINEL )
-            throw new Exception( StringLookup.GetString( 44236 ) + _startNameStr + StringLookup.GetString( 44192 ) + DSC_SENTINEL +
+         if ( _signature != DSC_SENTINEL )
+            throw new Exception( StringLookup.GetString( 44236 ) + _signature + StringLookup.GetString( 44192 ) + DSC_SENTINEL +
                                  StringLookup.GetString( 44181 ) );
-         output.WriteInt32( _lessNameRef );
-         output.WriteInt32( _lessEqualsItt );
+         output.WriteInt32( _pageSize );
+         output.WriteInt32( _version );
          // Only version 2 or 3 is accepted on write; ReadFrom takes any value.
-         if ( _lessEqualsItt != 2 && _lessEqualsItt != 3 )
-            throw new Exception( StringLookup.GetString( 44179 ) + _lessEqualsItt +
+         if ( _version != 2 && _version != 3 )
+            throw new Exception( StringLookup.GetString( 44179 ) + _version +
                                  StringLookup.GetString( 44161 ) );
-         output.WriteInt32( _lessEqualsNameStr );
+         output.WriteInt32( _subVersion );
          // SubVersion must equal MAP_VERSION on write, though any value is read.
-         if ( _lessEqualsNameStr != MAP_VERSION )
-            throw new Exception( StringLookup.GetString( 44159 ) + _lessEqualsNameStr + StringLookup.GetString( 44192 ) +
+         if ( _subVersion != MAP_VERSION )
+            throw new Exception( StringLookup.GetString( 44159 ) + _subVersion + StringLookup.GetString( 44192 ) +
                                  MAP_VERSION + StringLookup.GetString( 44181 ) );
-         output.WriteInt32( _lessEqualsTrack );
-         output.WriteInt32( _lessEqualsLenght );
-         output.WriteUInt32( _prefixPosn );
-         output.WriteInt32( _offsetCreator );
-         output.WriteInt32( _offset );
-         output.WriteUInt32( _stmt );
-         output.WriteUInt32( _stm1 );
-         output.WriteUInt32( _stm2 );
-         output.WriteUInt32( _stm0 );
-         output.WriteInt32( _dataLength );
+         output.WriteInt32( _headerFlagA );
+         output.WriteInt32( _headerFlagB );
+         output.WriteUInt32( _sectionOffset );
+         output.WriteInt32( _sectionCountA );
+         output.WriteInt32( _pageCount );
+         output.WriteUInt32( _objectIdSectionIndex );
+         output.WriteUInt32( _objectMapSectionIndex );
+         output.WriteUInt32( _classSectionIndex );
+         output.WriteUInt32( _trailingIndex );
+         output.WriteInt32( _trailerSize );
       }
 
-      private uint _startNameStr = DSC_SENTINEL;
-      private int _lessNameRef = RECORD_COUNT_MAX;
-      private int _lessEqualsItt = 2;
-      private int _lessEqualsNameStr = MAP_VERSION;
-      private int _lessEqualsTrack;
-      private int _lessEqualsLenght = 1;
+      private uint _signature = DSC_SENTINEL;
+      private int _pageSize = RECORD_COUNT_MAX;
+      private int _version = 2;
+      private int _subVersion = MAP_VERSION;
+      private int _headerFlagA;
+      private int _headerFlagB = 1;
       /// <summary>
       /// The default of 128 equals PRE_HEADER_SENTINEL_LENGTH, the reserved gap the writer leaves
       /// at the start of the section.
       /// </summary>
-      private uint _prefixPosn = 128;
-      private int _offsetCreator;
-      private int _offset;
-      private uint _stmt;
-      private uint _stm1;
-      private uint _stm2;
-      private uint _stm0;
-      private int _dataLength;
+      private uint _sectionOffset = 128;
+      private int _sectionCountA;
+      private int _pageCount;
+      private uint _objectIdSectionIndex;
+      private uint _objectMapSectionIndex;
+      private uint _classSectionIndex;
+      private uint _trailingIndex;
+      private int _trailerSize;
       private const uint DSC_SENTINEL = 0x6472616A;
       private const int MAP_VERSION = 2;
       private const int RECORD_COUNT_MAX = 128;
