@@ -128,10 +128,10 @@ namespace QUAVIRA.Cad.IO
          private Transparency transparency = Transparency.ByLayer;
          internal bool PaperSpace
          {
-            get { return isHidden; }
-            set { isHidden = value; }
+            get { return paperSpace; }
+            set { paperSpace = value; }
          }
-         private bool isHidden;
+         private bool paperSpace;
          internal short LineWeight
          {
             get { return lineWeight; }
@@ -179,10 +179,10 @@ namespace QUAVIRA.Cad.IO
          private double elevation;
          private PolylineFlags flags;
          private SplineType splineType;
-         private ushort controlPointCount;
-         private ushort fitPointCount;
-         private ushort knotCount;
-         private ushort weightCount;
+         private ushort mVertexCount;
+         private ushort nVertexCount;
+         private ushort mSurfaceDensity;
+         private ushort nSurfaceDensity;
 
          public double DefaultStartWidth
          {
@@ -242,23 +242,23 @@ namespace QUAVIRA.Cad.IO
 
          public ushort MVertexCount
          {
-            get { return controlPointCount; }
-            set { controlPointCount = value; }
+            get { return mVertexCount; }
+            set { mVertexCount = value; }
          }
          public ushort NVertexCount
          {
-            get { return fitPointCount; }
-            set { fitPointCount = value; }
+            get { return nVertexCount; }
+            set { nVertexCount = value; }
          }
          public ushort MSurfaceDensity
          {
-            get { return knotCount; }
-            set { knotCount = value; }
+            get { return mSurfaceDensity; }
+            set { mSurfaceDensity = value; }
          }
          public ushort NSurfaceDensity
          {
-            get { return weightCount; }
-            set { weightCount = value; }
+            get { return nSurfaceDensity; }
+            set { nSurfaceDensity = value; }
          }
          public SplineType SplineType
          {
@@ -284,14 +284,14 @@ namespace QUAVIRA.Cad.IO
       {
          private Point3D location;
          private VertexFlags flags;
-         private double weight;
-         private double offset;
+         private double startWidth;
+         private double endWidth;
          private double bulge;
-         private double tension;
-         private short code;
-         private short index;
-         private short count;
-         private short level;
+         private double tangentDirection;
+         private short vertexIndex1;
+         private short vertexIndex2;
+         private short vertexIndex3;
+         private short vertexIndex4;
 
          public Point3D Vertex
          {
@@ -324,13 +324,13 @@ namespace QUAVIRA.Cad.IO
          }
          public double StartWidth
          {
-            get { return weight; }
-            set { weight = value; }
+            get { return startWidth; }
+            set { startWidth = value; }
          }
          public double TangentDirection
          {
-            get { return tension; }
-            set { tension = value; }
+            get { return tangentDirection; }
+            set { tangentDirection = value; }
          }
          public double Bulge
          {
@@ -339,28 +339,28 @@ namespace QUAVIRA.Cad.IO
          }
          public double EndWidth
          {
-            get { return offset; }
-            set { offset = value; }
+            get { return endWidth; }
+            set { endWidth = value; }
          }
          public short VertexIndex1
          {
-            get { return code; }
-            set { code = value; }
+            get { return vertexIndex1; }
+            set { vertexIndex1 = value; }
          }
          public short VertexIndex2
          {
-            get { return index; }
-            set { index = value; }
+            get { return vertexIndex2; }
+            set { vertexIndex2 = value; }
          }
          public short VertexIndex3
          {
-            get { return count; }
-            set { count = value; }
+            get { return vertexIndex3; }
+            set { vertexIndex3 = value; }
          }
          public short VertexIndex4
          {
-            get { return level; }
-            set { level = value; }
+            get { return vertexIndex4; }
+            set { vertexIndex4 = value; }
          }
 
          /// <summary>
