@@ -9,19 +9,19 @@ namespace QUAVIRA.Cad.IO.Dwg
   /// </summary>
   internal class HandleEntry
   {
-    private ulong file_offset;
-    private long size;
-    private ObjectBuilder2 p;
+    private ulong handle;
+    private long offset;
+    private ObjectBuilder2 builder;
 
     /// <summary>
     /// Constructs a new instance of the class.
     /// </summary>
-    /// <param name="file_offset">Handle of the object.</param>
-    /// <param name="size">Offset of the serialized DWG object.</param>
-    public HandleEntry(ulong file_offset, long size)
+    /// <param name="handle">Handle of the object.</param>
+    /// <param name="offset">Offset of the serialized DWG object.</param>
+    public HandleEntry(ulong handle, long offset)
     {
-      this.file_offset = file_offset;
-      this.size = size;
+      this.handle = handle;
+      this.offset = offset;
     }
 
     /// <summary>
@@ -29,7 +29,7 @@ namespace QUAVIRA.Cad.IO.Dwg
     /// </summary>
     public ulong Handle
     {
-      get { return file_offset; }
+      get { return handle; }
     }
 
     /// <summary>
@@ -37,13 +37,13 @@ namespace QUAVIRA.Cad.IO.Dwg
     /// </summary>
     public long Offset
     {
-      get { return size; }
+      get { return offset; }
     }
 
     public ObjectBuilder2 Builder
     {
-      get { return p; }
-      set { p = value; }
+      get { return builder; }
+      set { builder = value; }
     }
 
     /// <summary>
@@ -53,7 +53,7 @@ namespace QUAVIRA.Cad.IO.Dwg
     public override string ToString()
     {
       // The text between the handle and the offset comes from the lookup table.
-      return file_offset + StringLookup.GetString(79075) + size;
+      return handle + StringLookup.GetString(79075) + offset;
     }
   }
 }

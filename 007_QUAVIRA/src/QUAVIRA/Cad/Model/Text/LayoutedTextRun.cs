@@ -13,7 +13,7 @@ namespace QUAVIRA.Cad.Model.Text
 		private readonly string _text ;
 		readonly IDxfFont _font ;
 		readonly Color _color ;
-		readonly GeneralShape2D _draw ;
+		readonly GeneralShape2D _path ;
 		readonly GlyphBase[] _charPaths ;
 		readonly double _widthFactor ;
 		readonly QUAVIRA.Math.Vector2D _advance ;
@@ -37,11 +37,11 @@ namespace QUAVIRA.Cad.Model.Text
 			// factor of 0.8 give (8, 0).
 			if (widthFactor != 1)
 				_advance.X *= widthFactor ;
-			_draw = new QUAVIRA.Math.Geometry.GeneralShape2D() ;
+			_path = new QUAVIRA.Math.Geometry.GeneralShape2D() ;
 			QUAVIRA.Math.Vector2D charOrigin = Vector2D.Zero ;
 			foreach (var charPath in charPaths)
 			{
-				_draw.Append(charPath.Path, false, Transformation3D.Translation(charOrigin.X, charOrigin.Y)) ;
+				_path.Append(charPath.Path, false, Transformation3D.Translation(charOrigin.X, charOrigin.Y)) ;
 				charOrigin += charPath.Advance * widthFactor ;
 			}
 		}
@@ -83,12 +83,12 @@ namespace QUAVIRA.Cad.Model.Text
 
 		public IShape2D CanonicalPath
 		{
-			get { return _draw ; }
+			get { return _path ; }
 		}
 
 		public IShape2D TransformedPath
 		{
-			get { return new GeneralShape2D(_draw, _transformation, true) ; }
+			get { return new GeneralShape2D(_path, _transformation, true) ; }
 		}
 
 		public Matrix2D BasicTransformation
