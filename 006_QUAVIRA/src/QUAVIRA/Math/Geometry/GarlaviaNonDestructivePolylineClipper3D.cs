@@ -851,7 +851,7 @@ namespace QUAVIRA.Math.Geometry {
 						else {
 							PolylineChain chain = new PolylineChain(nextChainId++, edge.Source.IsClosed);
 							chain.Node = outputPolylines.AddLast(chain);
-							edge.OutputEnd = edge.Upward ? (ChainEnd)new TailEnd(chain) : new HeadEnd(chain);
+							edge.OutputEnd = edge.Upward ? new TailEnd(chain) : new HeadEnd(chain);
 							edge.AddPoint(edge.Bottom, inside, false);
 						}
 					}
@@ -926,7 +926,7 @@ namespace QUAVIRA.Math.Geometry {
 					else {
 						PolylineChain chain = new PolylineChain(nextChainId++, edge.Source.IsClosed);
 						chain.Node = outputPolylines.AddLast(chain);
-						end = edge.Upward ? (ChainEnd)new TailEnd(chain) : new HeadEnd(chain);
+						end = edge.Upward ? new TailEnd(chain) : new HeadEnd(chain);
 						end.AddPoint(edge.GetPointAt(sweepX, sweepY), edge.DrawInside, false);
 						// A chain that starts mid-edge or against a same-direction neighbour
 						// cannot close back on itself.

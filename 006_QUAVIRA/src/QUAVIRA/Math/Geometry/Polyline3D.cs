@@ -30,7 +30,7 @@ public class Polyline3D : Polyline<Point3D> {
 			Add((Point3D)polyline[i]);
 	}
 
-	public Polyline3D(Polyline3D polyline) : this(polyline.Closed, (IList<Point3D>)polyline) { }
+	public Polyline3D(Polyline3D polyline) : this(polyline.Closed, polyline) { }
 
 	/// <summary>
 	/// The result keeps the source's closed flag and holds each point after the matrix transform.

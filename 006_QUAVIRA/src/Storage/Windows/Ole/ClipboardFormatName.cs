@@ -44,7 +44,7 @@ namespace Storage.Windows.Ole {
       if ( s.CanSeek && n > s.Length - s.Position ) throw new EndOfStreamException() ;
     }
 
-    private static StandardClipboardFormat? FormatFromCode ( uint a ) { return Enum.IsDefined(typeof(StandardClipboardFormat),a) ? (StandardClipboardFormat?)a : (StandardClipboardFormat?)null ; }
+    private static StandardClipboardFormat? FormatFromCode ( uint a ) { return Enum.IsDefined(typeof(StandardClipboardFormat),a) ? (StandardClipboardFormat?)a : null; }
 
     /// <summary>
     /// False for the zero-length case, letting callers fall back to another copy.

@@ -649,7 +649,7 @@ internal static class OleBinaryReader
         }
         finally {
             if (graphics != null) {
-                ((System.IDisposable)graphics).Dispose();
+                graphics.Dispose();
             }
         }
         return bitmap;

@@ -168,11 +168,11 @@ internal class ViewportClipper : IClipper3D
 			state.Result = new List<IList<Point2D>>();
 			Vector3D clipDirection = transform.TransformTo3D( direction );
 			Polyline3D polyline3D = new(clip_points.Count, true);
-			for( int i = 0; i < clip_points.Count; i++ ) ( ( List<Point3D> )( polyline3D ) ).Add( clip_points_to_clip.TransformTo3D( clip_points[ i ] ) );
+			for( int i = 0; i < clip_points.Count; i++ ) polyline3D.Add( clip_points_to_clip.TransformTo3D( clip_points[ i ] ) );
 			state.WorldToPlane = Transformation4D.GetWorldToPlaneTransform( clip_points_to_clip, bounds );
 			foreach( Polyline2D polyline2D in clippedLines )
 			{
-				if( ( ( List<Point2D> )( polyline2D ) ).Count == 2 )
+				if(polyline2D.Count == 2 )
 				{
 					Point3D start = transform.TransformTo3D( ( ( List<Point2D> ) polyline2D )[ 0 ] );
 					Point3D end = transform.TransformTo3D( ( ( List<Point2D> ) polyline2D )[ 1 ] );
@@ -196,7 +196,7 @@ internal class ViewportClipper : IClipper3D
 			Matrix4D worldToPlane;
 			{
 				pointCount = clip_points.Count;
-				for( int index = 0; index < pointCount; index++ ) ( ( List<Point2D> )( polygon2D ) ).Add( toClip.TransformTo2D( clip_points[ index ] ) );
+				for( int index = 0; index < pointCount; index++ ) polygon2D.Add( toClip.TransformTo2D( clip_points[ index ] ) );
 			}
 			polygonBuffer[ 0 ] = polygon2D;
 			clippedPolygons = clipper2D.Clip(polygonBuffer, out fullyClipped);
@@ -211,8 +211,8 @@ internal class ViewportClipper : IClipper3D
 			worldToPlane = Transformation4D.GetWorldToPlaneTransform( toClip, bounds );
 			foreach( Polygon2D clippedPolygon in clippedPolygons )
 			{
-				Polygon2D resultPolygon = new(( ( List<Point2D> )clippedPolygon ).Count);
-				for( int i = 0; i < ( ( List<Point2D> )clippedPolygon ).Count; i++ ) ( ( List<Point2D> )( resultPolygon ) ).Add( worldToPlane.Transform( ( ( List<Point2D> ) clippedPolygon )[ i ] ) );
+				Polygon2D resultPolygon = new(clippedPolygon.Count);
+				for( int i = 0; i < clippedPolygon.Count; i++ ) resultPolygon.Add( worldToPlane.Transform( ( ( List<Point2D> ) clippedPolygon )[ i ] ) );
 				state.Result.Add(resultPolygon);
 			}
 		}
@@ -267,7 +267,7 @@ internal class ViewportClipper : IClipper3D
 				Vector3D clipDirection = transform.TransformTo3D( direction );
 				foreach( Polyline2D polyline2D in clippedLines )
 				{
-					if( ( ( List<Point2D> )( polyline2D ) ).Count == 2 )
+					if(polyline2D.Count == 2 )
 					{
 						Point3D start = transform.TransformTo3D( ( ( List<Point2D> ) polyline2D )[ 0 ] );
 						Point3D end = transform.TransformTo3D( ( ( List<Point2D> ) polyline2D )[ 1 ] );
@@ -291,7 +291,7 @@ internal class ViewportClipper : IClipper3D
 				Matrix4D planeToClip, planeToWorld;
 				{
 					pointCount = points.Count;
-					for( int index = 0; index < pointCount; index++ ) ( ( List<Point2D> )( polygon2D ) ).Add( toClip.TransformTo2D( points[ index ] ) );
+					for( int index = 0; index < pointCount; index++ ) polygon2D.Add( toClip.TransformTo2D( points[ index ] ) );
 				}
 				polygonBuffer[ 0 ] = polygon2D;
 				clippedPolygons = clipper2D.Clip(polygonBuffer, out fullyClipped);
@@ -326,7 +326,7 @@ internal class ViewportClipper : IClipper3D
 
 	public InsideTestResult Clip( Polyline3D polyline, out IList<Polyline3D> polylineParts )
 	{
-		if( ( ( List<Point3D> )( polyline ) ).Count == 0 )
+		if(polyline.Count == 0 )
 		{
 			polylineParts = EmptyPolylines;
 			return InsideTestResult.Outside;
@@ -345,7 +345,7 @@ internal class ViewportClipper : IClipper3D
 	{
 		// A polyline that is empty or already marked clipped is passed back unchanged and reported
 		// as having no intersection.
-		if( ( ( List<Point3D> )polyline.Polyline ).Count == 0 || polyline.IsClipped )
+		if(polyline.Polyline.Count == 0 || polyline.IsClipped )
 		{
 			clippedPolyline = polyline;
 			return InsideTestResult.Outside;

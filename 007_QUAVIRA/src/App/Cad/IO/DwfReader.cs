@@ -611,7 +611,7 @@ namespace QUAVIRA.Cad.IO
 				Point2D point2D = TransformPoint(pointReader());
 				Point3D posVec = (Point3D)point2D;
 				var vertex = new DxfVertex3D(posVec);
-				((DxfHandledObjectCollection<DxfVertex3D>)polyfaceMesh.Vertices).Add(vertex);
+                polyfaceMesh.Vertices.Add(vertex);
 			}
 			int faceCount = vertexCount - 2;
 			for (var i = (short)0; i < faceCount; ++i) {
@@ -630,7 +630,7 @@ namespace QUAVIRA.Cad.IO
 				var vertex = new DxfVertex3D(posVec);
 				uint rgb = streamReader.ReadUInt32();
 				ApplyRgbColor(vertex, rgb);
-				((DxfHandledObjectCollection<DxfVertex3D>)polyfaceMesh.Vertices).Add(vertex);
+                polyfaceMesh.Vertices.Add(vertex);
 			}
 			int faceCount = vertexCount - 2;
 			for (var i = (short)0; i < faceCount; ++i) {
@@ -652,7 +652,7 @@ namespace QUAVIRA.Cad.IO
 				streamReader.ReadInt32();
 				var rgb = streamReader.ReadUInt32();
 				ApplyRgbColor(vertex, rgb);
-				((DxfHandledObjectCollection<DxfVertex3D>)polyfaceMesh.Vertices).Add(vertex);
+                polyfaceMesh.Vertices.Add(vertex);
 			}
 			var faceCount = (short)vertexCount;
 			for (var i = (short)0; i < faceCount; ++i) {

@@ -68,11 +68,11 @@ namespace QUAVIRA.Cad.IO {
                 }
             }
             foreach (ViewportBuilder viewportBuilder in BlockRecordBuilders) {
-                DxfViewport viewport = (DxfViewport)((HandledObjectBuilder)viewportBuilder).HandledObject;
+                DxfViewport viewport = (DxfViewport)viewportBuilder.HandledObject;
                 // The builder's LineWeight value selects how the viewport is tied to a layout: 0
                 // uses its own block handle, 1 and 2 use the reserved handles; any other value
                 // leaves the viewport unassigned here.
-                switch (((EntityBuilder)viewportBuilder).LineWeight) {
+                switch (viewportBuilder.LineWeight) {
                     case 0:
                         if (viewportBuilder.VisualStyleHandle != 0) {
                             DxfBlock ownerBlock = GetHandledObject<DxfBlock>(viewportBuilder.VisualStyleHandle);

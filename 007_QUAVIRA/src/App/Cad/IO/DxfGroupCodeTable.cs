@@ -785,7 +785,7 @@ internal sealed class DxfGroupCodeTable
 
     private static object ReadInt16(BinaryGroupReader reader)
     {
-        return (short)reader.Reader.ReadInt16();
+        return reader.Reader.ReadInt16();
     }
 
     private static object ReadUInt16(BinaryGroupReader reader)
@@ -797,12 +797,12 @@ internal sealed class DxfGroupCodeTable
 
     private static object ReadInt32(BinaryGroupReader reader)
     {
-        return (int)reader.Reader.ReadInt32();
+        return reader.Reader.ReadInt32();
     }
 
     private static object ReadInt64(BinaryGroupReader reader)
     {
-        return (long)reader.Reader.ReadInt64();
+        return reader.Reader.ReadInt64();
     }
 
     internal static object ReadHandle(BinaryGroupReader reader)

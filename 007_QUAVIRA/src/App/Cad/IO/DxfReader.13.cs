@@ -13,7 +13,7 @@ namespace QUAVIRA.Cad.IO {
         {
             // Nested subclass readers run in this order. Each returns with the reader on the next
             // subclass marker (100), so ExpectSubclassMarker below checks the tag it left.
-            DxfBlockScaleAction actionElement = (DxfBlockScaleAction)((ObjectBuilder)contextBuilder).AsObject;
+            DxfBlockScaleAction actionElement = (DxfBlockScaleAction)contextBuilder.AsObject;
             ReadBasePointAction(contextBuilder);
             ExpectString(StringLookup.GetString(95530));
             // The number of pointers read comes from the array's current length, so the model must
@@ -34,7 +34,7 @@ namespace QUAVIRA.Cad.IO {
         /// </summary>
         private void ReadRotationParameter(EvalGraphExpressionBinder contextBuilder)
         {
-            DxfBlockRotationParameter parameter = (DxfBlockRotationParameter)((ObjectBuilder)contextBuilder).AsObject;
+            DxfBlockRotationParameter parameter = (DxfBlockRotationParameter)contextBuilder.AsObject;
             ReadPointParameter(contextBuilder);
             ExpectString(StringLookup.GetString(95493));
             AdvanceToken();
@@ -72,7 +72,7 @@ namespace QUAVIRA.Cad.IO {
         }
         private void ReadRotateAction(AttachedEntitiesBuilder contextBuilder)
         {
-            DxfBlockRotateAction actionElement = (DxfBlockRotateAction)((ObjectBuilder)contextBuilder).AsObject;
+            DxfBlockRotateAction actionElement = (DxfBlockRotateAction)contextBuilder.AsObject;
             ReadBasePointAction(contextBuilder);
             ExpectString(StringLookup.GetString(95994));
             actionElement.ActionConnection = ReadConnectionPoint(94, 303);
@@ -89,7 +89,7 @@ namespace QUAVIRA.Cad.IO {
         /// </summary>
         private void ReadPolarStretchAction(PolarStretchActionBuilder contextBuilder)
         {
-            DxfBlockPolarStretchAction actionElement = (DxfBlockPolarStretchAction)((ObjectBuilder)contextBuilder).AsObject;
+            DxfBlockPolarStretchAction actionElement = (DxfBlockPolarStretchAction)contextBuilder.AsObject;
             ReadAction(contextBuilder);
             ExpectString(StringLookup.GetString(95954));
             actionElement.ActionConnections = ReadConnectionPoints(actionElement.ActionConnections.Length, 92, 301);
@@ -224,7 +224,7 @@ namespace QUAVIRA.Cad.IO {
         /// </summary>
         private void ReadPolarParameter(EvalGraphExpressionBinder contextBuilder)
         {
-            DxfBlockPolarParameter parameter = (DxfBlockPolarParameter)((ObjectBuilder)contextBuilder).AsObject;
+            DxfBlockPolarParameter parameter = (DxfBlockPolarParameter)contextBuilder.AsObject;
             ReadPointParameter(contextBuilder);
             ExpectString(StringLookup.GetString(95854));
             AdvanceToken();
@@ -268,7 +268,7 @@ namespace QUAVIRA.Cad.IO {
         /// </summary>
         private void ReadParameterBase(EvalGraphExpressionBinder contextBuilder, bool readStatistics)
         {
-            DxfBlockParameter parameter = (DxfBlockParameter)((ObjectBuilder)contextBuilder).AsObject;
+            DxfBlockParameter parameter = (DxfBlockParameter)contextBuilder.AsObject;
             ReadElement(contextBuilder, readStatistics);
             ExpectString(StringLookup.GetString(95786));
             AdvanceToken();
@@ -292,7 +292,7 @@ namespace QUAVIRA.Cad.IO {
         }
         private void ReadMoveAction(AttachedEntitiesBuilder contextBuilder)
         {
-            DxfBlockMoveAction actionElement = (DxfBlockMoveAction)((ObjectBuilder)contextBuilder).AsObject;
+            DxfBlockMoveAction actionElement = (DxfBlockMoveAction)contextBuilder.AsObject;
             ReadAction(contextBuilder);
             ExpectString(StringLookup.GetString(95751));
             actionElement.ActionConnections = ReadConnectionPoints(actionElement.ActionConnections.Length, 92, 301);
@@ -312,7 +312,7 @@ namespace QUAVIRA.Cad.IO {
         }
         private void ReadLookUpParameter(EvalGraphExpressionBinder contextBuilder)
         {
-            DxfBlockLookUpParameter parameter = (DxfBlockLookUpParameter)((ObjectBuilder)contextBuilder).AsObject;
+            DxfBlockLookUpParameter parameter = (DxfBlockLookUpParameter)contextBuilder.AsObject;
             ReadSinglePointParameter(contextBuilder);
             ExpectString(StringLookup.GetString(96243));
             AdvanceToken();
@@ -342,7 +342,7 @@ namespace QUAVIRA.Cad.IO {
         /// </summary>
         private void ReadLookupAction(AttachedEntitiesBuilder contextBuilder)
         {
-            DxfBlockLookupAction actionElement = (DxfBlockLookupAction)((ObjectBuilder)contextBuilder).AsObject;
+            DxfBlockLookupAction actionElement = (DxfBlockLookupAction)contextBuilder.AsObject;
             ReadAction(contextBuilder);
             ExpectString(StringLookup.GetString(96234));
             // Cleared, so a file with no 301 tag leaves both arrays null.
@@ -435,7 +435,7 @@ namespace QUAVIRA.Cad.IO {
         }
         private void ReadLinearParameter(EvalGraphExpressionBinder contextBuilder)
         {
-            DxfBlockLinearParameter parameter = (DxfBlockLinearParameter)((ObjectBuilder)contextBuilder).AsObject;
+            DxfBlockLinearParameter parameter = (DxfBlockLinearParameter)contextBuilder.AsObject;
             ReadPointParameter(contextBuilder);
             ExpectString(StringLookup.GetString(96193));
             AdvanceToken();
@@ -468,7 +468,7 @@ namespace QUAVIRA.Cad.IO {
         /// </summary>
         private void ReadFlipParameter(EvalGraphExpressionBinder contextBuilder)
         {
-            DxfBlockFlipParameter parameter = (DxfBlockFlipParameter)((ObjectBuilder)contextBuilder).AsObject;
+            DxfBlockFlipParameter parameter = (DxfBlockFlipParameter)contextBuilder.AsObject;
             ReadPointParameter(contextBuilder);
             ExpectString(StringLookup.GetString(96184));
             AdvanceToken();
@@ -514,7 +514,7 @@ namespace QUAVIRA.Cad.IO {
         }
         private void ReadFlipAction(AttachedEntitiesBuilder contextBuilder)
         {
-            DxfBlockFlipAction actionElement = (DxfBlockFlipAction)((ObjectBuilder)contextBuilder).AsObject;
+            DxfBlockFlipAction actionElement = (DxfBlockFlipAction)contextBuilder.AsObject;
             ReadAction(contextBuilder);
             ExpectString(StringLookup.GetString(96145));
             actionElement.ActionConnections = ReadConnectionPoints(actionElement.ActionConnections.Length, 92, 301);
@@ -531,7 +531,7 @@ namespace QUAVIRA.Cad.IO {
         /// </summary>
         private void ReadElement(EvalGraphExpressionBinder contextBuilder, bool readStatistics)
         {
-            DxfBlockElement blockElement = (DxfBlockElement)((ObjectBuilder)contextBuilder).AsObject;
+            DxfBlockElement blockElement = (DxfBlockElement)contextBuilder.AsObject;
             ReadEvalGraphExpression(contextBuilder, readStatistics);
             ExpectString(StringLookup.GetString(96141));
             AdvanceToken();
@@ -560,7 +560,7 @@ namespace QUAVIRA.Cad.IO {
         }
         private void ReadBasePointParameter(EvalGraphExpressionBinder contextBuilder)
         {
-            DxfBlockBasePointParameter parameter = (DxfBlockBasePointParameter)((ObjectBuilder)contextBuilder).AsObject;
+            DxfBlockBasePointParameter parameter = (DxfBlockBasePointParameter)contextBuilder.AsObject;
             ReadSinglePointParameter(contextBuilder);
             ExpectString(StringLookup.GetString(96124));
             AdvanceToken();
@@ -586,7 +586,7 @@ namespace QUAVIRA.Cad.IO {
         /// </summary>
         private void ReadUserParameter(UserParameterBuilder contextBuilder)
         {
-            DxfBlockUserParameter element = (DxfBlockUserParameter)((ObjectBuilder)contextBuilder).AsObject;
+            DxfBlockUserParameter element = (DxfBlockUserParameter)contextBuilder.AsObject;
             ReadSinglePointParameter(contextBuilder);
             // Defaults are set first, so codes missing from the file leave known values instead of
             // earlier contents.
@@ -631,7 +631,7 @@ namespace QUAVIRA.Cad.IO {
         }
         private void ReadArrayAction(AttachedEntitiesBuilder contextBuilder)
         {
-            DxfBlockArrayAction actionElement = (DxfBlockArrayAction)((ObjectBuilder)contextBuilder).AsObject;
+            DxfBlockArrayAction actionElement = (DxfBlockArrayAction)contextBuilder.AsObject;
             ReadAction(contextBuilder);
             ExpectString(StringLookup.GetString(96014));
             actionElement.ActionConnections = ReadConnectionPoints(actionElement.ActionConnections.Length, 92, 301);
@@ -659,7 +659,7 @@ namespace QUAVIRA.Cad.IO {
         /// </summary>
         private void ReadAlignmentParameter(EvalGraphExpressionBinder contextBuilder)
         {
-            DxfBlockAlignmentParameter parameter = (DxfBlockAlignmentParameter)((ObjectBuilder)contextBuilder).AsObject;
+            DxfBlockAlignmentParameter parameter = (DxfBlockAlignmentParameter)contextBuilder.AsObject;
             ReadPointParameter(contextBuilder);
             ExpectString(StringLookup.GetString(92409));
             AdvanceToken();
@@ -683,7 +683,7 @@ namespace QUAVIRA.Cad.IO {
         /// </summary>
         private void ReadBasePointAction(AttachedEntitiesBuilder contextBuilder)
         {
-            DxfBlockBasePointAction actionElement = (DxfBlockBasePointAction)((ObjectBuilder)contextBuilder).AsObject;
+            DxfBlockBasePointAction actionElement = (DxfBlockBasePointAction)contextBuilder.AsObject;
             ReadAction(contextBuilder);
             ExpectString(StringLookup.GetString(92365));
             actionElement.Connections = ReadConnectionPoints(actionElement.Connections.Length, 92, 301);
@@ -715,7 +715,7 @@ namespace QUAVIRA.Cad.IO {
         /// </summary>
         private void ReadGrip(EvalGraphExpressionBinder contextBuilder)
         {
-            DxfBlockGrip grip = (DxfBlockGrip)((ObjectBuilder)contextBuilder).AsObject;
+            DxfBlockGrip grip = (DxfBlockGrip)contextBuilder.AsObject;
             ReadElement(contextBuilder, true);
             ExpectString(StringLookup.GetString(92323));
             AdvanceToken();
@@ -750,7 +750,7 @@ namespace QUAVIRA.Cad.IO {
         /// </summary>
         private void ReadAction(AttachedEntitiesBuilder contextBuilder)
         {
-            DxfBlockAction actionElement = (DxfBlockAction)((ObjectBuilder)contextBuilder).AsObject;
+            DxfBlockAction actionElement = (DxfBlockAction)contextBuilder.AsObject;
             ReadElement(contextBuilder, true);
             ExpectString(StringLookup.GetString(92309));
             // Cleared, so a missing count leaves them null. A zero count gives an empty array.
@@ -830,7 +830,7 @@ namespace QUAVIRA.Cad.IO {
         }
         internal void ReadTwoPointsParameter(EvalGraphExpressionBinder contextBuilder, bool readStatistics)
         {
-            DxfBlockTwoPointsParameter parameter = (DxfBlockTwoPointsParameter)((ObjectBuilder)contextBuilder).AsObject;
+            DxfBlockTwoPointsParameter parameter = (DxfBlockTwoPointsParameter)contextBuilder.AsObject;
             ReadParameterBase(contextBuilder, readStatistics);
             ExpectString(StringLookup.GetString(92293));
             parameter.GripIds = null;
@@ -886,7 +886,7 @@ namespace QUAVIRA.Cad.IO {
         /// </summary>
         private void ReadSinglePointParameter(EvalGraphExpressionBinder contextBuilder)
         {
-            DxfBlockSinglePointParameter parameter = (DxfBlockSinglePointParameter)((ObjectBuilder)contextBuilder).AsObject;
+            DxfBlockSinglePointParameter parameter = (DxfBlockSinglePointParameter)contextBuilder.AsObject;
             ReadParameterBase(contextBuilder, true);
             ExpectString(StringLookup.GetString(92287));
             AdvanceToken();
@@ -1008,7 +1008,7 @@ namespace QUAVIRA.Cad.IO {
         /// </summary>
         private void ReadEvalGraphExpression(EvalGraphExpressionBinder contextBuilder, bool readStatistics)
         {
-            DxfEvalGraphExpression node = (DxfEvalGraphExpression)((ObjectBuilder)contextBuilder).AsObject;
+            DxfEvalGraphExpression node = (DxfEvalGraphExpression)contextBuilder.AsObject;
             if (readStatistics) {
                 node.AllocateExtensionData(this, contextBuilder);
             }

@@ -556,7 +556,7 @@ namespace QUAVIRA.Cad.IO
       /// </summary>
       private void ReadBlockVisibilityGrip(EvalGraphExpressionBinder builder)
       {
-         DxfBlockVisibilityGrip visibilityGrip = (DxfBlockVisibilityGrip)((ObjectBuilder)builder).AsObject;
+         DxfBlockVisibilityGrip visibilityGrip = (DxfBlockVisibilityGrip)builder.AsObject;
          // ReadGrip reads the data shared by all grips. The subclass marker check that follows
          // expects the reader to be positioned on the marker right after it.
          ReadGrip(builder);
@@ -579,7 +579,7 @@ namespace QUAVIRA.Cad.IO
 
       private void ReadBlockRotationGrip(EvalGraphExpressionBinder builder)
       {
-         DxfBlockRotationGrip rotationGrip = (DxfBlockRotationGrip)((ObjectBuilder)builder).AsObject;
+         DxfBlockRotationGrip rotationGrip = (DxfBlockRotationGrip)builder.AsObject;
          ReadGrip(builder);
          ExpectString(StringLookup.GetString(92637));
          AdvanceToken();
@@ -594,7 +594,7 @@ namespace QUAVIRA.Cad.IO
 
       private void ReadBlockPolarGrip(EvalGraphExpressionBinder builder)
       {
-         DxfBlockPolarGrip polarGrip = (DxfBlockPolarGrip)((ObjectBuilder)builder).AsObject;
+         DxfBlockPolarGrip polarGrip = (DxfBlockPolarGrip)builder.AsObject;
          ReadGrip(builder);
          ExpectString(StringLookup.GetString(92599));
          AdvanceToken();
@@ -609,7 +609,7 @@ namespace QUAVIRA.Cad.IO
 
       private void ReadBlockPropertiesTableGrip(EvalGraphExpressionBinder builder)
       {
-         DxfBlockPropertiesTableGrip grip = (DxfBlockPropertiesTableGrip)((ObjectBuilder)builder).AsObject;
+         DxfBlockPropertiesTableGrip grip = (DxfBlockPropertiesTableGrip)builder.AsObject;
          ReadGrip(builder);
          // Unlike the other grip readers, this one checks no subclass marker. A subclass marker
          // left current by ReadGrip is stepped over before the loop starts.
@@ -628,7 +628,7 @@ namespace QUAVIRA.Cad.IO
 
       private void ReadBlockLookupGrip(EvalGraphExpressionBinder builder)
       {
-         DxfBlockLookupGrip lookupGrip = (DxfBlockLookupGrip)((ObjectBuilder)builder).AsObject;
+         DxfBlockLookupGrip lookupGrip = (DxfBlockLookupGrip)builder.AsObject;
          ReadGrip(builder);
          ExpectString(StringLookup.GetString(92580));
          AdvanceToken();
@@ -643,7 +643,7 @@ namespace QUAVIRA.Cad.IO
 
       private void ReadBlockLinearGrip(EvalGraphExpressionBinder builder)
       {
-         DxfBlockLinearGrip linearGrip = (DxfBlockLinearGrip)((ObjectBuilder)builder).AsObject;
+         DxfBlockLinearGrip linearGrip = (DxfBlockLinearGrip)builder.AsObject;
          ReadGrip(builder);
          ExpectString(StringLookup.GetString(92560));
          AdvanceToken();
@@ -685,7 +685,7 @@ namespace QUAVIRA.Cad.IO
 
       private void ReadBlockFlipGrip(EvalGraphExpressionBinder builder)
       {
-         DxfBlockFlipGrip flipGrip = (DxfBlockFlipGrip)((ObjectBuilder)builder).AsObject;
+         DxfBlockFlipGrip flipGrip = (DxfBlockFlipGrip)builder.AsObject;
          ReadGrip(builder);
          ExpectString(StringLookup.GetString(92556));
          AdvanceToken();
@@ -757,7 +757,7 @@ namespace QUAVIRA.Cad.IO
       /// </summary>
       private void ReadBlockRepresentationData(DynamicBlockBuilder builder)
       {
-         DxfBlockRepresentationData representationData = (DxfBlockRepresentationData)((ObjectBuilder)builder).AsObject;
+         DxfBlockRepresentationData representationData = (DxfBlockRepresentationData)builder.AsObject;
          representationData.AllocateExtensionData(this, builder);
          ExpectString(StringLookup.GetString(92507));
          AdvanceToken();
@@ -788,7 +788,7 @@ namespace QUAVIRA.Cad.IO
 
       private void ReadBlockAlignmentGrip(EvalGraphExpressionBinder builder)
       {
-         DxfBlockAlignmentGrip alignmentGrip = (DxfBlockAlignmentGrip)((ObjectBuilder)builder).AsObject;
+         DxfBlockAlignmentGrip alignmentGrip = (DxfBlockAlignmentGrip)builder.AsObject;
          ReadGrip(builder);
          ExpectString(StringLookup.GetString(92479));
          AdvanceToken();
@@ -823,7 +823,7 @@ namespace QUAVIRA.Cad.IO
 
       private void ReadBlockXYGrip(EvalGraphExpressionBinder builder)
       {
-         DxfBlockXYGrip xyGrip = (DxfBlockXYGrip)((ObjectBuilder)builder).AsObject;
+         DxfBlockXYGrip xyGrip = (DxfBlockXYGrip)builder.AsObject;
          ReadGrip(builder);
          ExpectString(StringLookup.GetString(92456));
          AdvanceToken();
@@ -838,7 +838,7 @@ namespace QUAVIRA.Cad.IO
 
       private void ReadBlockGripExpression(EvalGraphExpressionBinder builder)
       {
-         DxfBlockGripExpression exprGrip = (DxfBlockGripExpression)((ObjectBuilder)builder).AsObject;
+         DxfBlockGripExpression exprGrip = (DxfBlockGripExpression)builder.AsObject;
          // The flag passed here is the same one the proxy node reader uses.
          ReadEvalGraphExpression(builder, true);
          ExpectString(StringLookup.GetString(92440));
@@ -859,7 +859,7 @@ namespace QUAVIRA.Cad.IO
       {
          // The result is discarded. The cast only enforces that the builder holds a proxy node and
          // throws InvalidCastException otherwise.
-         _ = (DxfDynamicBlockProxyNode)((ObjectBuilder)builder).AsObject;
+         _ = (DxfDynamicBlockProxyNode)builder.AsObject;
          ReadEvalGraphExpression(builder, true);
       }
 
@@ -1021,7 +1021,7 @@ namespace QUAVIRA.Cad.IO
          {
             // Adds a property with a null value. The next value tag fills in the most recently
             // added property.
-            reader.Model.SummaryInfo.Properties.Add(new SummaryInfo.Property((string)value, (string)null));
+            reader.Model.SummaryInfo.Properties.Add(new SummaryInfo.Property((string)value, null));
          }
 
          internal void SetSummaryPropertyValue(DxfHeader header, DxfReaderBase reader, object value)

@@ -309,7 +309,7 @@ public partial class DxfReader : IDisposable {
   /// <summary>Reads and returns a DxfModel from a filesystem file.</summary>
   /// <param name="filename">The name of the file to read.</param>
   /// <returns>The read model.</returns>
-  public static DxfModel Read(string filename) => Read(filename, (ProgressEventHandler?)null);
+  public static DxfModel Read(string filename) => Read(filename, null);
 
   /// <summary>Reads and returns a DxfModel from a filesystem file.</summary>
   /// <param name="filename">The name of the file to read.</param>
@@ -443,7 +443,7 @@ public partial class DxfReader : IDisposable {
   /// <summary>Reads and returns a DxfModel from a stream.</summary>
   /// <param name="stream">The stream to access.</param>
   /// <returns>A new DxfModel.</returns>
-  public static DxfModel Read(Stream stream) => Read(stream, (ProgressEventHandler?)null);
+  public static DxfModel Read(Stream stream) => Read(stream, null);
 
   /// <summary>Reads and returns a DxfModel from a stream.</summary>
   /// <param name="stream">The stream to read from.</param>

@@ -897,7 +897,7 @@ namespace QUAVIRA.Cad.IO
 			documentBuilder.AddBuilder(builder);
 			// Entities are read into a collection with no owner reference. Reading stops at the
 			// block-end record.
-			builder.Entities = new DxfEntityCollection((DxfObjectReference) null);
+			builder.Entities = new DxfEntityCollection(null);
 			ReadEntities(builder.Entities, CommonGroupValues.ZeroCodeValue15);
 			// When the block-end record is missing, no BlockEnd object is created and the reader
 			// skips to the next code-0 tag.
@@ -961,7 +961,7 @@ namespace QUAVIRA.Cad.IO
 							name = "*Paper_Space";
 						}
 					}
-					((BlockBeginBuilder) builder).BlockName = name;
+                        builder.BlockName = name;
 					break;
 				}
 

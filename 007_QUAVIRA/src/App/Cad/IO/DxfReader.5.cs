@@ -1214,7 +1214,7 @@ namespace QUAVIRA.Cad.IO
 			// When there are no chunks, the length is 0 and nothing is decoded.
 			if (dataBytes.Length > 0)
 			{
-				DwgReader oleReader = new DwgReader(new MemoryStream(dataBytes), (ReadConfig)null);
+				DwgReader oleReader = new DwgReader(new MemoryStream(dataBytes), null);
 				bool success = DwgEntityReader.TryReadOle(DwgPrimitiveReader.Create(documentBuilder.Version, oleReader, new MemoryStream(dataBytes), false), _oleObject);
 
 				if (!success)

@@ -191,7 +191,7 @@ if (dxfObjectName == "TABLESTYLE")
 {
 // The table style is created with a null name and false, and its contents are then filled from the
 // file by ReadTableStyle.
-DxfTableStyle dxfTableStyle = new DxfTableStyle((string)null, false);
+DxfTableStyle dxfTableStyle = new DxfTableStyle(null, false);
 this.ReadTableStyle(dxfTableStyle);
 dxfObject = dxfTableStyle;
 }

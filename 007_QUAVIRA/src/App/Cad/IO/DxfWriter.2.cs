@@ -10,15 +10,15 @@ public partial class DxfWriter {
 	private void WritePolyline3DSpline(QUAVIRA.Cad.Model.Entities.DxfPolyline3DSpline polyline) {
 		WriteEntityCommon(polyline);
 		WriteSubclassMarker(global::StringLookup.GetString(103433));
-		WriteValue(66, (object)(short)1);
+		WriteValue(66, (short)1);
 		// Bits 8 (3D polyline) and 4 (spline-fit) are always set on top of the stored flags, so a
 		// reader recognizes the shape even if Flags lacks them. For example, Flags 1 (closed) is
 		// written as 13.
-		WriteValue(70, (object)(short)(12 | (short)polyline.Flags));
+		WriteValue(70, (short)(12 | (short)polyline.Flags));
 
 		// A spline type of zero is omitted, and readers then fall back to their default.
 		if ((short)polyline.SplineType != 0) {
-			WriteValue(75, (object)(short)polyline.SplineType);
+			WriteValue(75, (short)polyline.SplineType);
 		}
 
 		polyline.WriteCustomData(this);
@@ -52,11 +52,11 @@ public partial class DxfWriter {
 	private void WritePolyline2D(QUAVIRA.Cad.Model.Entities.DxfPolyline2D polyline) {
 		WriteEntityCommon(polyline);
 		WriteSubclassMarker(global::StringLookup.GetString(103930));
-		WriteValue(66, (object)(short)1);
-		WriteValue(70, (object)(short)polyline.Flags);
+		WriteValue(66, (short)1);
+		WriteValue(70, (short)polyline.Flags);
 
 		if (polyline.Thickness != 0.0) {
-			WriteValue(39, (object)polyline.Thickness);
+			WriteValue(39, polyline.Thickness);
 		}
 
 		// Only the Z of group 10 carries data here, namely the elevation. X and Y are always
@@ -64,11 +64,11 @@ public partial class DxfWriter {
 		WriteVector3D(10, new QUAVIRA.Math.Vector3D(0.0, 0.0, polyline.Elevation));
 
 		if (polyline.DefaultStartWidth != 0.0) {
-			WriteValue(40, (object)polyline.DefaultStartWidth);
+			WriteValue(40, polyline.DefaultStartWidth);
 		}
 
 		if (polyline.DefaultEndWidth != 0.0) {
-			WriteValue(41, (object)polyline.DefaultEndWidth);
+			WriteValue(41, polyline.DefaultEndWidth);
 		}
 
 		WriteExtrusionIfNotDefault(polyline.ZAxis);
@@ -89,26 +89,26 @@ public partial class DxfWriter {
 	private void WritePolyline2DSpline(QUAVIRA.Cad.Model.Entities.DxfPolyline2DSpline polyline) {
 		WriteEntityCommon(polyline);
 		WriteSubclassMarker(global::StringLookup.GetString(103915));
-		WriteValue(66, (object)(short)1);
-		WriteValue(70, (object)(short)polyline.Flags);
+		WriteValue(66, (short)1);
+		WriteValue(70, (short)polyline.Flags);
 
 		if ((short)polyline.SplineType != 0) {
-			WriteValue(75, (object)(short)polyline.SplineType);
+			WriteValue(75, (short)polyline.SplineType);
 		}
 
 		if (polyline.Thickness != 0.0) {
-			WriteValue(39, (object)polyline.Thickness);
+			WriteValue(39, polyline.Thickness);
 		}
 
 		// As in the plain 2D polyline, the point holds only the elevation in Z.
 		WriteVector3D(10, new QUAVIRA.Math.Vector3D(0.0, 0.0, polyline.Elevation));
 
 		if (polyline.DefaultStartWidth != 0.0) {
-			WriteValue(40, (object)polyline.DefaultStartWidth);
+			WriteValue(40, polyline.DefaultStartWidth);
 		}
 
 		if (polyline.DefaultEndWidth != 0.0) {
-			WriteValue(41, (object)polyline.DefaultEndWidth);
+			WriteValue(41, polyline.DefaultEndWidth);
 		}
 
 		WriteExtrusionIfNotDefault(polyline.ZAxis);
@@ -138,18 +138,18 @@ public partial class DxfWriter {
 	private void WritePolygonMesh(QUAVIRA.Cad.Model.Entities.DxfPolygonMesh mesh) {
 		WriteEntityCommon(mesh);
 		WriteSubclassMarker(global::StringLookup.GetString(103900));
-		WriteValue(66, (object)(short)1);
+		WriteValue(66, (short)1);
 		// Bit 16 marks a polygon mesh and is always forced on.
-		WriteValue(70, (object)(short)(16 | (short)mesh.Flags));
+		WriteValue(70, (short)(16 | (short)mesh.Flags));
 
 		// Zero counts are left out of the output. The cast to short does not fit counts above
 		// 32767.
 		if (mesh.MVertexCount != 0) {
-			WriteValue(71, (object)(short)mesh.MVertexCount);
+			WriteValue(71, (short)mesh.MVertexCount);
 		}
 
 		if (mesh.NVertexCount != 0) {
-			WriteValue(72, (object)(short)mesh.NVertexCount);
+			WriteValue(72, (short)mesh.NVertexCount);
 		}
 
 		mesh.WriteCustomData(this);
@@ -168,28 +168,28 @@ public partial class DxfWriter {
 	private void WritePolygonSplineMesh(QUAVIRA.Cad.Model.Entities.DxfPolygonSplineMesh mesh) {
 		WriteEntityCommon(mesh);
 		WriteSubclassMarker(global::StringLookup.GetString(103884));
-		WriteValue(66, (object)(short)1);
+		WriteValue(66, (short)1);
 		// The value 20 is 16 (polygon mesh) plus 4 (spline-fit), combined with the stored flags.
-		WriteValue(70, (object)(short)(20 | (short)mesh.Flags));
+		WriteValue(70, (short)(20 | (short)mesh.Flags));
 
 		if (mesh.MControlPointCount != 0) {
-			WriteValue(71, (object)(short)mesh.MControlPointCount);
+			WriteValue(71, (short)mesh.MControlPointCount);
 		}
 
 		if (mesh.NControlPointCount != 0) {
-			WriteValue(72, (object)(short)mesh.NControlPointCount);
+			WriteValue(72, (short)mesh.NControlPointCount);
 		}
 
 		if (mesh.SmoothSurfaceMDensity != 0) {
-			WriteValue(73, (object)(short)mesh.SmoothSurfaceMDensity);
+			WriteValue(73, (short)mesh.SmoothSurfaceMDensity);
 		}
 
 		if (mesh.SmoothSurfaceNDensity != 0) {
-			WriteValue(74, (object)(short)mesh.SmoothSurfaceNDensity);
+			WriteValue(74, (short)mesh.SmoothSurfaceNDensity);
 		}
 
 		if ((short)mesh.SplineType != 0) {
-			WriteValue(75, (object)(short)mesh.SplineType);
+			WriteValue(75, (short)mesh.SplineType);
 		}
 
 		mesh.WriteCustomData(this);
@@ -228,18 +228,18 @@ public partial class DxfWriter {
 	private void WritePolyfaceMesh(QUAVIRA.Cad.Model.Entities.DxfPolyfaceMesh mesh) {
 		WriteEntityCommon(mesh);
 		WriteSubclassMarker(global::StringLookup.GetString(103868));
-		WriteValue(66, (object)(short)1);
+		WriteValue(66, (short)1);
 		// Bit 64 marks a polyface mesh. Stored flags are not written for this type.
-		WriteValue(70, (object)(short)64);
+		WriteValue(70, (short)64);
 
 		if (mesh.Vertices.Count != 0) {
 			// Group 71 is the vertex count and group 72 is the face count. Both are cast to short,
 			// so each is limited to 32767.
-			WriteValue(71, (object)(short)mesh.Vertices.Count);
+			WriteValue(71, (short)mesh.Vertices.Count);
 		}
 
 		if (mesh.Faces.Count != 0) {
-			WriteValue(72, (object)(short)mesh.Faces.Count);
+			WriteValue(72, (short)mesh.Faces.Count);
 		}
 
 		mesh.WriteCustomData(this);
@@ -259,7 +259,7 @@ public partial class DxfWriter {
 			faceIndex++;
 		}
 
-		WriteEntityHeader(((QUAVIRA.Cad.Model.Entities.DxfPolylineBase)mesh).SeqEnd);
+		WriteEntityHeader(mesh.SeqEnd);
 	}
 
 	/// <summary>
@@ -273,25 +273,25 @@ public partial class DxfWriter {
 		WritePoint2D(10, vertex.Position);
 
 		if (vertex.StartWidth != 0.0) {
-			WriteValue(40, (object)vertex.StartWidth);
+			WriteValue(40, vertex.StartWidth);
 		}
 
 		if (vertex.EndWidth != 0.0) {
-			WriteValue(41, (object)vertex.EndWidth);
+			WriteValue(41, vertex.EndWidth);
 		}
 
 		if (vertex.Bulge != 0.0) {
-			WriteValue(42, (object)vertex.Bulge);
+			WriteValue(42, vertex.Bulge);
 		}
 
 		if (vertex.HasTangent) {
 			// Angles are stored in radians and written in degrees by multiplying by 180/π. For
 			// example, π/2 is written as 90.
-			WriteValue(50, (object)(vertex.TangentDirection * 57.29577951308232));
+			WriteValue(50, vertex.TangentDirection * 57.29577951308232);
 		}
 
 		// The flags go last, after the optional width, bulge and tangent groups.
-		WriteValue(70, (object)(short)flags);
+		WriteValue(70, (short)flags);
 	}
 
 	private void WriteSplineVertex(QUAVIRA.Cad.Model.Entities.DxfVertex3D vertex, QUAVIRA.Cad.Model.Entities.VertexFlags flags) {
@@ -299,7 +299,7 @@ public partial class DxfWriter {
 		WriteSubclassMarker(global::StringLookup.GetString(103811));
 		WriteSubclassMarker(global::StringLookup.GetString(103816));
 		WritePoint3D(10, vertex.Position);
-		WriteValue(70, (object)(short)flags);
+		WriteValue(70, (short)flags);
 	}
 
 	private void WriteMeshVertex(QUAVIRA.Cad.Model.Entities.DxfVertex3D vertex, QUAVIRA.Cad.Model.Entities.VertexFlags flags) {
@@ -307,7 +307,7 @@ public partial class DxfWriter {
 		WriteSubclassMarker(global::StringLookup.GetString(103779));
 		WriteSubclassMarker(global::StringLookup.GetString(103784));
 		WritePoint3D(10, vertex.Position);
-		WriteValue(70, (object)(short)flags);
+		WriteValue(70, (short)flags);
 	}
 
 	/// <summary>
@@ -318,7 +318,7 @@ public partial class DxfWriter {
 		WriteSubclassMarker(global::StringLookup.GetString(103746));
 		WriteSubclassMarker(global::StringLookup.GetString(103735));
 		WritePoint3D(10, vertex.Position);
-		WriteValue(70, (object)(short)192);
+		WriteValue(70, (short)192);
 	}
 
 	/// <summary>
@@ -330,7 +330,7 @@ public partial class DxfWriter {
 		WriteSubclassMarker(global::StringLookup.GetString(103712));
 		WriteVector3D(10, QUAVIRA.Math.Vector3D.Zero);
 		// A flag of 128 without 64 marks the record as a face rather than a position vertex.
-		WriteValue(70, (object)(short)128);
+		WriteValue(70, (short)128);
 		int count = face.Corners.Count;
 
 		for (int i = 0; i < count; i++) {
@@ -363,11 +363,11 @@ public partial class DxfWriter {
 		WriteSubclassMarker(global::StringLookup.GetString(103695));
 
 		if (shape.Thickness != 0.0) {
-			WriteValue(39, (object)shape.Thickness);
+			WriteValue(39, shape.Thickness);
 		}
 
 		WritePoint3D(10, shape.InsertionPoint);
-		WriteValue(40, (object)shape.ScaleFactor);
+		WriteValue(40, shape.ScaleFactor);
 
 		// For versions 9 and below, a shape is identified by either its name or its index. The
 		// name is written only when it is non-empty, and otherwise the index is written (see the
@@ -377,22 +377,22 @@ public partial class DxfWriter {
 		}
 
 		if (shape.Rotation != 0.0) {
-			WriteValue(50, (object)(shape.Rotation * 57.29577951308232));
+			WriteValue(50, shape.Rotation * 57.29577951308232);
 		}
 
 		// A relative X scale of 1 is the default and is omitted.
 		if (shape.RelativeXScaleFactor != 1.0) {
-			WriteValue(41, (object)shape.RelativeXScaleFactor);
+			WriteValue(41, shape.RelativeXScaleFactor);
 		}
 
 		if (shape.ObliqueAngle != 0.0) {
-			WriteValue(51, (object)(shape.ObliqueAngle * 57.29577951308232));
+			WriteValue(51, shape.ObliqueAngle * 57.29577951308232);
 		}
 
 		// This mirrors the name check above. ShapeIndex must have a value whenever this branch
 		// runs.
 		if ((short)version > 9 || string.IsNullOrEmpty(shape.Name)) {
-			WriteValue(70, (object)(short)shape.ShapeIndex.Value);
+			WriteValue(70, (short)shape.ShapeIndex.Value);
 		}
 
 		WriteExtrusionIfNotDefault(shape.ZAxis);
@@ -409,7 +409,7 @@ public partial class DxfWriter {
 		}
 
 		if (solid.Thickness != 0.0) {
-			WriteValue(39, (object)solid.Thickness);
+			WriteValue(39, solid.Thickness);
 		}
 
 		WriteExtrusionIfNotDefault(solid.ZAxis);
@@ -428,31 +428,31 @@ public partial class DxfWriter {
 		WriteSubclassMarker(global::StringLookup.GetString(104187));
 
 		if (text.Thickness != 0.0) {
-			WriteValue(39, (object)text.Thickness);
+			WriteValue(39, text.Thickness);
 		}
 
 		WritePoint3D(10, text.AlignmentPoint1);
-		WriteValue(40, (object)text.Height);
+		WriteValue(40, text.Height);
 		WriteValue(1, text.Text);
 
 		if (text.WidthFactor != 1.0) {
-			WriteValue(41, (object)text.WidthFactor);
+			WriteValue(41, text.WidthFactor);
 		}
 
 		if (text.ObliqueAngle != 0.0) {
-			WriteValue(51, (object)(text.ObliqueAngle * 57.29577951308232));
+			WriteValue(51, text.ObliqueAngle * 57.29577951308232);
 		}
 
 		if (text.Rotation != 0.0) {
-			WriteValue(50, (object)(text.Rotation * 57.29577951308232));
+			WriteValue(50, text.Rotation * 57.29577951308232);
 		}
 
 		if ((short)text.TextGenerationFlags != 0) {
-			WriteValue(71, (object)(short)text.TextGenerationFlags);
+			WriteValue(71, (short)text.TextGenerationFlags);
 		}
 
 		if ((short)text.HorizontalAlignment != 0) {
-			WriteValue(72, (object)(short)text.HorizontalAlignment);
+			WriteValue(72, (short)text.HorizontalAlignment);
 		}
 
 		// An override, such as an attribute's own alignment point, always wins. Otherwise the
@@ -480,7 +480,7 @@ public partial class DxfWriter {
 		}
 
 		if (writeVerticalAlignment && (short)text.VerticalAlignment != 0) {
-			WriteValue(73, (object)(short)text.VerticalAlignment);
+			WriteValue(73, (short)text.VerticalAlignment);
 		}
 	}
 
@@ -499,16 +499,16 @@ public partial class DxfWriter {
 	private void WriteMTextContent(QUAVIRA.Cad.Model.Entities.DxfMText mtext) {
 		WritePoint3D(10, mtext.InsertionPoint);
 		WriteVector3D(11, mtext.XAxis);
-		WriteValue(40, (object)mtext.Height);
-		WriteValue(41, (object)mtext.ReferenceRectangleWidth);
+		WriteValue(40, mtext.Height);
+		WriteValue(41, mtext.ReferenceRectangleWidth);
 
 		// The reference rectangle height exists only from version 21 on.
 		if ((short)version >= 21) {
-			WriteValue(46, (object)mtext.ReferenceRectangleHeight);
+			WriteValue(46, mtext.ReferenceRectangleHeight);
 		}
 
-		WriteValue(71, (object)(short)mtext.AttachmentPoint);
-		WriteValue(72, (object)(short)mtext.DrawingDirection);
+		WriteValue(71, (short)mtext.AttachmentPoint);
+		WriteValue(72, (short)mtext.DrawingDirection);
 		WriteSatLine(mtext.Text);
 		global::QUAVIRA.Cad.Model.Tables.DxfTextStyle dxfTextStyle = mtext.GetEffectiveTextStyle(model);
 
@@ -517,23 +517,23 @@ public partial class DxfWriter {
 		}
 
 		if ((short)version > 14 && (short)mtext.LineSpacingStyle != 0) {
-			WriteValue(73, (object)(short)mtext.LineSpacingStyle);
+			WriteValue(73, (short)mtext.LineSpacingStyle);
 		}
 
 		if (mtext.LineSpacingFactor != 1.0) {
-			WriteValue(44, (object)mtext.LineSpacingFactor);
+			WriteValue(44, mtext.LineSpacingFactor);
 		}
 
 		// Background fill data is written only from version 18 on. Color, offset and transparency
 		// follow only when fill or frame is set and fill info exists.
 		if ((short)version >= 18) {
-			WriteValue(90, (object)(int)(byte)mtext.BackgroundFillFlags);
+			WriteValue(90, (int)(byte)mtext.BackgroundFillFlags);
 
 			if ((mtext.BackgroundFillFlags & (QUAVIRA.Cad.Model.Entities.BackgroundFillFlags.UseBackgroundFillColor | QUAVIRA.Cad.Model.Entities.BackgroundFillFlags.TextFrame)) != 0
 				&& mtext.BackgroundFillInfo != null) {
 				WriteColor(63, mtext.BackgroundFillInfo.Color);
-				WriteValue(45, (object)mtext.BackgroundFillInfo.BorderOffsetFactor);
-				WriteValue(441, (object)(int)mtext.BackgroundFillInfo.Transparency.Data);
+				WriteValue(45, mtext.BackgroundFillInfo.BorderOffsetFactor);
+				WriteValue(441, (int)mtext.BackgroundFillInfo.Transparency.Data);
 			}
 		}
 
@@ -544,22 +544,22 @@ public partial class DxfWriter {
 		// each column.
 		if ((short)version > 27 && mtext.ColumnsData != null && (short)mtext.ColumnsData.ColumnType != 0) {
 			WriteEmbeddedObjectMarker();
-			WriteValue(70, (object)(short)1);
+			WriteValue(70, (short)1);
 			WriteVector3D(10, mtext.XAxis);
 			WritePoint3D(11, mtext.InsertionPoint);
-			WriteValue(40, (object)mtext.ReferenceRectangleWidth);
-			WriteValue(41, (object)mtext.ReferenceRectangleHeight);
-			WriteValue(42, (object)mtext.BoxWidth);
-			WriteValue(43, (object)mtext.BoxHeight);
-			WriteValue(71, (object)(short)mtext.ColumnsData.ColumnType);
-			WriteValue(72, (object)(short)mtext.ColumnsData.Columns.Count);
-			WriteValue(44, (object)mtext.ColumnsData.ColumnWidth);
-			WriteValue(45, (object)mtext.ColumnsData.Gutter);
-			WriteValue(73, (object)ToInt16(mtext.ColumnsData.AutoHeight));
-			WriteValue(74, (object)ToInt16(mtext.ColumnsData.FlowReversed));
+			WriteValue(40, mtext.ReferenceRectangleWidth);
+			WriteValue(41, mtext.ReferenceRectangleHeight);
+			WriteValue(42, mtext.BoxWidth);
+			WriteValue(43, mtext.BoxHeight);
+			WriteValue(71, (short)mtext.ColumnsData.ColumnType);
+			WriteValue(72, (short)mtext.ColumnsData.Columns.Count);
+			WriteValue(44, mtext.ColumnsData.ColumnWidth);
+			WriteValue(45, mtext.ColumnsData.Gutter);
+			WriteValue(73, ToInt16(mtext.ColumnsData.AutoHeight));
+			WriteValue(74, ToInt16(mtext.ColumnsData.FlowReversed));
 
 			foreach (QUAVIRA.Cad.Model.Entities.ColumnData column in mtext.ColumnsData.Columns) {
-				WriteValue(46, (object)column.Height);
+				WriteValue(46, column.Height);
 			}
 		}
 	}
@@ -586,11 +586,11 @@ public partial class DxfWriter {
 	/// </summary>
 	private void WriteAttributeBase(QUAVIRA.Cad.Model.Entities.DxfAttributeBase attribute) {
 		WriteValue(2, attribute.TagString);
-		WriteValue(70, (object)(short)attribute.AttributeFlags);
-		WriteValue(73, (object)(short)0);
+		WriteValue(70, (short)attribute.AttributeFlags);
+		WriteValue(73, (short)0);
 
 		if ((short)attribute.VerticalAlignment != 0) {
-			WriteValue(74, (object)(short)attribute.VerticalAlignment);
+			WriteValue(74, (short)attribute.VerticalAlignment);
 		}
 
 		// The lock position flag is written only for versions that support it.
@@ -601,8 +601,8 @@ public partial class DxfWriter {
 		// Multiline attributes above version 27 embed their MText content after the marker.
 		// Single-line attributes write none of it.
 		if ((short)version > 27 && attribute.MultilineMode != QUAVIRA.Cad.Model.Entities.AttributeMode.SingleLine) {
-			WriteValue(71, (object)(short)(byte)attribute.MultilineMode);
-			WriteValue(72, (object)(short)0);
+			WriteValue(71, (short)(byte)attribute.MultilineMode);
+			WriteValue(72, (short)0);
 			WritePoint3D(11, attribute.AlignmentPoint1);
 
 			if (attribute.Mtext != null) {
@@ -624,16 +624,16 @@ public partial class DxfWriter {
 		WriteEntityCommon(hatch);
 		WriteSubclassMarker(global::StringLookup.GetString(104098));
 		// Only the elevation is meaningful in the point, so X and Y are always zero.
-		WriteValue(10, (object)0.0);
-		WriteValue(20, (object)0.0);
-		WriteValue(30, (object)hatch.ElevationPoint.Z);
+		WriteValue(10, 0.0);
+		WriteValue(20, 0.0);
+		WriteValue(30, hatch.ElevationPoint.Z);
 		WriteExtrusion(hatch.ZAxis);
 		WriteValue(2, hatch.Name);
 		bool hasPatternLines = hatch.Pattern != null && hatch.Pattern.Lines.Count > 0;
 		// Group 70 is 1 (solid fill) exactly when no pattern lines exist.
-		WriteValue(70, (object)(short)(!hasPatternLines ? 1 : 0));
-		WriteValue(71, (object)(short)(hatch.Associative ? 1 : 0));
-		WriteValue(91, (object)hatch.BoundaryPaths.Count);
+		WriteValue(70, (short)(!hasPatternLines ? 1 : 0));
+		WriteValue(71, (short)(hatch.Associative ? 1 : 0));
+		WriteValue(91, hatch.BoundaryPaths.Count);
 		bool hasDerivedPath = false;
 
 		foreach (QUAVIRA.Cad.Model.Entities.DxfHatch.BoundaryPath boundaryPath in hatch.BoundaryPaths) {
@@ -643,7 +643,7 @@ public partial class DxfWriter {
 				hasDerivedPath = true;
 			}
 
-			WriteValue(92, (object)(int)boundaryPath.Type);
+			WriteValue(92, (int)boundaryPath.Type);
 
 			// Polyline paths write their polyline data, and all other paths write their edges. A
 			// polyline path with no data writes nothing between groups 92 and 97.
@@ -655,20 +655,20 @@ public partial class DxfWriter {
 				boundaryPath.WriteEdges(this);
 			}
 
-			WriteValue(97, (object)boundaryPath.BoundaryObjects.Count);
+			WriteValue(97, boundaryPath.BoundaryObjects.Count);
 
 			foreach (QUAVIRA.Cad.Model.Entities.DxfEntity boundaryObject in boundaryPath.BoundaryObjects) {
 				WriteObjectReference(330, boundaryObject);
 			}
 		}
 
-		WriteValue(75, (object)(short)hatch.HatchStyle);
-		WriteValue(76, (object)(short)(ushort)hatch.HatchPatternType);
+		WriteValue(75, (short)hatch.HatchStyle);
+		WriteValue(76, (short)(ushort)hatch.HatchPatternType);
 
 		if (hatch.Pattern != null) {
-			WriteValue(52, (object)(hatch.HatchPatternAngle * 57.29577951308232));
-			WriteValue(41, (object)hatch.Scale);
-			WriteValue(77, (object)(short)(hatch.IsDouble ? 1 : 0));
+			WriteValue(52, hatch.HatchPatternAngle * 57.29577951308232);
+			WriteValue(41, hatch.Scale);
+			WriteValue(77, (short)(hatch.IsDouble ? 1 : 0));
 		}
 
 		if (hasPatternLines) {
@@ -676,10 +676,10 @@ public partial class DxfWriter {
 		}
 
 		if (hasDerivedPath || hatch.PixelSize != 0.0) {
-			WriteValue(47, (object)hatch.PixelSize);
+			WriteValue(47, hatch.PixelSize);
 		}
 
-		WriteValue(98, (object)hatch.SeedPoints.Count);
+		WriteValue(98, hatch.SeedPoints.Count);
 
 		foreach (QUAVIRA.Math.Point2D seedPoint in hatch.SeedPoints) {
 			QUAVIRA.Math.Vector2D p = (QUAVIRA.Math.Vector2D)seedPoint;
@@ -690,16 +690,16 @@ public partial class DxfWriter {
 		// gradient falls back to the default gradient, so the group set is always complete.
 		if ((short)version > 15 && !hasPatternLines) {
 			QUAVIRA.Cad.Model.Entities.DxfColorGradient dxfColorGradient = hatch.ColorGradient ?? QUAVIRA.Cad.Model.Entities.DxfColorGradient.Default;
-			WriteValue(450, (object)(dxfColorGradient.Enabled ? 1 : 0));
-			WriteValue(451, (object)dxfColorGradient.Reserved1);
-			WriteValue(460, (object)dxfColorGradient.Angle);
-			WriteValue(461, (object)dxfColorGradient.Shift);
-			WriteValue(452, (object)(dxfColorGradient.IsSingleColorGradient ? 1 : 0));
-			WriteValue(462, (object)dxfColorGradient.ColorTint);
-			WriteValue(453, (object)dxfColorGradient.GradientColors.Count);
+			WriteValue(450, dxfColorGradient.Enabled ? 1 : 0);
+			WriteValue(451, dxfColorGradient.Reserved1);
+			WriteValue(460, dxfColorGradient.Angle);
+			WriteValue(461, dxfColorGradient.Shift);
+			WriteValue(452, dxfColorGradient.IsSingleColorGradient ? 1 : 0);
+			WriteValue(462, dxfColorGradient.ColorTint);
+			WriteValue(453, dxfColorGradient.GradientColors.Count);
 
 			foreach (QUAVIRA.Cad.Model.Entities.DxfGradientColor gradientColor in dxfColorGradient.GradientColors) {
-				WriteValue(463, (object)gradientColor.Value);
+				WriteValue(463, gradientColor.Value);
 				WriteColor(63, gradientColor.Color);
 			}
 
@@ -714,33 +714,33 @@ public partial class DxfWriter {
 		WriteEntityCommon(viewport);
 		WriteSubclassMarker(global::StringLookup.GetString(104104));
 		WritePoint3D(10, viewport.Center);
-		WriteValue(40, (object)viewport.Size.X);
-		WriteValue(41, (object)viewport.Size.Y);
+		WriteValue(40, viewport.Size.X);
+		WriteValue(41, viewport.Size.Y);
 		WriteInt16(68, viewport.Status);
-		WriteValue(69, (object)viewport.Id);
+		WriteValue(69, viewport.Id);
 	}
 
 	private void WriteViewport(QUAVIRA.Cad.Model.Entities.DxfViewport viewport) {
 		WriteEntityCommon(viewport);
 		WriteSubclassMarker(global::StringLookup.GetString(104091));
 		WritePoint3D(10, viewport.Center);
-		WriteValue(40, (object)viewport.Size.X);
-		WriteValue(41, (object)viewport.Size.Y);
+		WriteValue(40, viewport.Size.X);
+		WriteValue(41, viewport.Size.Y);
 		WriteInt16(68, viewport.Status);
-		WriteValue(69, (object)viewport.Id);
+		WriteValue(69, viewport.Id);
 		WritePoint2D(12, viewport.ViewCenter);
 		WritePoint2D(13, viewport.SnapBasePoint);
 		WriteVector2D(14, viewport.SnapSpacing);
 		WriteVector2D(15, viewport.GridSpacing);
 		WriteVector3D(16, viewport.Direction);
 		WritePoint3D(17, viewport.Target);
-		WriteValue(42, (object)viewport.LensLength);
-		WriteValue(43, (object)viewport.FrontClipPlaneZValue);
-		WriteValue(44, (object)viewport.BackClipPlaneZValue);
-		WriteValue(45, (object)viewport.ViewHeight);
-		WriteValue(50, (object)(viewport.SnapAngle * 57.29577951308232));
-		WriteValue(51, (object)(viewport.TwistAngle * 57.29577951308232));
-		WriteValue(72, (object)(short)viewport.CircleZoomPercentage);
+		WriteValue(42, viewport.LensLength);
+		WriteValue(43, viewport.FrontClipPlaneZValue);
+		WriteValue(44, viewport.BackClipPlaneZValue);
+		WriteValue(45, viewport.ViewHeight);
+		WriteValue(50, viewport.SnapAngle * 57.29577951308232);
+		WriteValue(51, viewport.TwistAngle * 57.29577951308232);
+		WriteValue(72, viewport.CircleZoomPercentage);
 		int frozenLayerCode;
 
 		// The frozen layer reference code depends on the version string: 341 for the two matching
@@ -759,16 +759,16 @@ public partial class DxfWriter {
 		}
 
 		// Bit 32768 is always added to the stored status flags.
-		WriteValue(90, (object)((int)viewport.StatusFlags | 32768));
+		WriteValue(90, (int)viewport.StatusFlags | 32768);
 
 		if (viewport.ClippingBoundaryEntity != null) {
 			WriteObjectReference(340, viewport.ClippingBoundaryEntity);
 		}
 
 		WriteValue(1, viewport.PlotStyleSheetName);
-		WriteValue(281, (object)(byte)viewport.RenderMode);
-		WriteValue(71, (object)(short)(viewport.UcsPerViewport ? 1 : 0));
-		WriteValue(74, (object)(short)(viewport.DisplayUcsIcon ? 1 : 0));
+		WriteValue(281, (byte)viewport.RenderMode);
+		WriteValue(71, (short)(viewport.UcsPerViewport ? 1 : 0));
+		WriteValue(74, (short)(viewport.DisplayUcsIcon ? 1 : 0));
 		WritePoint3D(110, viewport.Ucs.Origin);
 		WriteVector3D(111, viewport.Ucs.XAxis);
 		WriteVector3D(112, viewport.Ucs.YAxis);
@@ -783,11 +783,11 @@ public partial class DxfWriter {
 			}
 		}
 
-		WriteValue(79, (object)(short)(ushort)viewport.UcsOrthographicType);
-		WriteValue(146, (object)viewport.Ucs.Elevation);
+		WriteValue(79, (short)(ushort)viewport.UcsOrthographicType);
+		WriteValue(146, viewport.Ucs.Elevation);
 
 		if ((short)version >= 18) {
-			WriteValue(170, (object)(short)viewport.ShadePlotMode);
+			WriteValue(170, (short)viewport.ShadePlotMode);
 		}
 
 		// Visual style, grid and lighting data are written only from version 21 on.
@@ -797,10 +797,10 @@ public partial class DxfWriter {
 			}
 
 			WriteInt16Variant(61, viewport.MajorGridLineFrequency);
-			WriteValue(292, (object)viewport.UseDefaultLighting);
-			WriteValue(282, (object)(byte)viewport.DefaultLightingType);
-			WriteValue(141, (object)viewport.Brightness);
-			WriteValue(142, (object)viewport.Constrast);
+			WriteValue(292, viewport.UseDefaultLighting);
+			WriteValue(282, (byte)viewport.DefaultLightingType);
+			WriteValue(141, viewport.Brightness);
+			WriteValue(142, viewport.Constrast);
 			WriteColor(63, viewport.AmbientLightColor);
 
 			if (viewport.Sun != null) {
@@ -869,7 +869,7 @@ public partial class DxfWriter {
 				WriteBoolAsByte(280, dictionary.HardOwner);
 			}
 
-			WriteValue(281, (object)(byte)dictionary.DuplicateRecordCloning);
+			WriteValue(281, (byte)dictionary.DuplicateRecordCloning);
 		}
 
 		foreach (QUAVIRA.Cad.Model.Objects.IDictionaryEntry entry in dictionary.Entries) {

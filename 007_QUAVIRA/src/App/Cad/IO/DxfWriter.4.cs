@@ -455,7 +455,7 @@ namespace QUAVIRA.Cad.IO
             WriteValue( 1070, (short) groupCode );
             // A null object is written as an empty string rather than being skipped, so the
             // code/value pairing is kept.
-            WriteValue( 1005, dxfHandledObject == null ? (object) string.Empty : dxfHandledObject.Handle );
+            WriteValue( 1005, dxfHandledObject == null ? string.Empty : dxfHandledObject.Handle );
         }
 
         void WriteXDataString( int groupCode, string val )
@@ -844,7 +844,7 @@ namespace QUAVIRA.Cad.IO
             WriteValue( 305, dxfBlockRotationParameter.LabelText );
             WriteValue( 306, dxfBlockRotationParameter.Description );
             WritePoint3D( 1011, dxfBlockRotationParameter.StartPoint );
-            WriteValue( 140, (double) dxfBlockRotationParameter.LabelOffset );
+            WriteValue( 140, dxfBlockRotationParameter.LabelOffset);
             WriteValueSet( dxfBlockRotationParameter.Angle, 96, 141, 175, 307 );
         }
 
@@ -895,8 +895,8 @@ namespace QUAVIRA.Cad.IO
 
             // For polar stretch, the distance coefficient is at 141 and the angle offset at 140.
             // This is the reverse of WriteAngleOffsetAction.
-            WriteValue( 141, (double) action.DistanceCoefficient );
-            WriteValue( 140, (double) action.AngleOffset );
+            WriteValue( 141, action.DistanceCoefficient);
+            WriteValue( 140, action.AngleOffset);
 
             // A null second selection is written as count 0, so the count tag is always present.
             if ( action.SelectionSet2 != null )
@@ -917,7 +917,7 @@ namespace QUAVIRA.Cad.IO
             WriteValue( 306, dxfBlockPolarPar.Description );
             WriteValue( 307, dxfBlockPolarPar.AngleLabelText );
             WriteValue( 308, dxfBlockPolarPar.AngleDescription );
-            WriteValue( 140, (double) dxfBlockPolarPar.LabelOffset );
+            WriteValue( 140, dxfBlockPolarPar.LabelOffset);
             WriteValueSet( dxfBlockPolarPar.Distance, 96, 141, 175, 309 );
             // The distance and angle value sets use separate base codes, 141 and 145, so their
             // +0..+3 ranges do not overlap.
@@ -983,7 +983,7 @@ namespace QUAVIRA.Cad.IO
             WriteValue( 100, StringLookup.GetString( 101756 ) );
             WriteValue( 305, dxfBlockLinearPar.LabelText );
             WriteValue( 306, dxfBlockLinearPar.Description );
-            WriteValue( 140, (double) dxfBlockLinearPar.LabelOffset );
+            WriteValue( 140, dxfBlockLinearPar.LabelOffset);
             WriteValueSet( dxfBlockLinearPar.Distance, 96, 141, 175, 307 );
         }
 

@@ -139,7 +139,7 @@ namespace QUAVIRA.Cad.IO
 		{
 			get
 			{
-				return (System.ValueType)DxfGroupCodeTable.GetValueType(code);
+				return DxfGroupCodeTable.GetValueType(code);
 			}
 		}
 

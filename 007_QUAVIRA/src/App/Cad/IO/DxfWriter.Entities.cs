@@ -395,7 +395,7 @@ namespace QUAVIRA.Cad.IO
          }
          else
          {
-            WriteValue(70, (short)model.AcisFormatIntegrationVersion);
+            WriteValue(70, model.AcisFormatIntegrationVersion);
             if (model.IsSab)
             {
                foreach (string line in model.EncryptedSatStreamFromSabTextLines)
@@ -428,7 +428,7 @@ namespace QUAVIRA.Cad.IO
          {
             WriteEntityCommon(body);
             WriteSubclassMarker("AcDbBody");
-            WriteValue(70, (short)body.AcisFormatIntegrationVersion);
+            WriteValue(70, body.AcisFormatIntegrationVersion);
             if (body.IsSab)
             {
                foreach (string line in body.EncryptedSatStreamFromSabTextLines)
@@ -561,7 +561,7 @@ namespace QUAVIRA.Cad.IO
          {
             WriteEntityCommon(ole);
             WriteSubclassMarker("AcDbOle2Frame");
-            WriteValue(70, (short)ole.OleDataVersion);
+            WriteValue(70, ole.OleDataVersion);
             WriteValue(3, ole.UserType);
             WritePoint3D(10, ole.UpperLeft);
             WritePoint3D(11, ole.LowerRight);

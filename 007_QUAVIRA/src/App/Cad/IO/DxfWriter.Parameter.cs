@@ -57,8 +57,8 @@ namespace QUAVIRA.Cad.IO
 			// Connections use 92 for the count and 301 for the strings. The row and column offsets
 			// follow as doubles 140 and 141.
 			WriteConnectionPoints(action.ActionConnections, 92, 301);
-			WriteValue(140, (double)action.RowOffset);
-			WriteValue(141, (double)action.ColumnOffset);
+			WriteValue(140, action.RowOffset);
+			WriteValue(141, action.ColumnOffset);
 		}
 
 		private void WriteAlignmentParameter2(DxfBlockAlignmentParameter parameter)

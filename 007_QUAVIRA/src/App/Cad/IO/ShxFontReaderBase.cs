@@ -111,7 +111,7 @@ namespace QUAVIRA.Cad.IO
             ushort num1 = reader.ReadUInt16();
             // The index table must be read in full before any shape data, since the data follows
             // it in the same order.
-            ShxRecord[] array = new ShxRecord[(int)num1];
+            ShxRecord[] array = new ShxRecord[num1];
             for (var index = 0; index < num1; index++)
             {
                 ushort num2 = reader.ReadUInt16();

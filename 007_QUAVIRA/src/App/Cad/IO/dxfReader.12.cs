@@ -694,7 +694,7 @@ namespace QUAVIRA.Cad.IO
       /// </summary>
       private void ReadXYParameterBody(EvalGraphExpressionBinder builder)
       {
-         DxfBlockXYParameter parameter = (DxfBlockXYParameter)((ObjectBuilder)builder).AsObject;
+         DxfBlockXYParameter parameter = (DxfBlockXYParameter)builder.AsObject;
 
          ReadPointParameter(builder);
 
@@ -739,7 +739,7 @@ namespace QUAVIRA.Cad.IO
       /// </summary>
       private void ReadVisibilityParameterBody(VisibilityParameterBuilder builder)
       {
-         DxfBlockVisibilityParameter parameter = (DxfBlockVisibilityParameter)((ObjectBuilder)builder).AsObject;
+         DxfBlockVisibilityParameter parameter = (DxfBlockVisibilityParameter)builder.AsObject;
 
          ReadSinglePointParameter(builder);
 
@@ -921,7 +921,7 @@ namespace QUAVIRA.Cad.IO
       private void ReadPropertiesTableBody(ObjectBuilder objectBuilder)
       {
          PropertiesTableBuilder builder = objectBuilder as PropertiesTableBuilder;
-         DxfBlockPropertiesTable parameter = ((ObjectBuilder)builder).AsObject as DxfBlockPropertiesTable;
+         DxfBlockPropertiesTable parameter = builder.AsObject as DxfBlockPropertiesTable;
 
          ReadSinglePointParameter(builder);
 
@@ -1128,7 +1128,7 @@ namespace QUAVIRA.Cad.IO
 
       private void ReadStretchActionBody(StretchActionBuilder builder)
       {
-         DxfBlockStretchAction stretchAction = (DxfBlockStretchAction)((ObjectBuilder)builder).AsObject;
+         DxfBlockStretchAction stretchAction = (DxfBlockStretchAction)builder.AsObject;
 
          ReadAction(builder);
          ExpectString(StringLookup.GetString(95621));

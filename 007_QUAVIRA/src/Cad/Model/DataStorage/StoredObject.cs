@@ -68,7 +68,7 @@ namespace QUAVIRA.Cad.Model.DataStorage
 
 		public virtual void Dump(DumpWriter dumper)
 		{
-			dumper.WriteField("SectionHeader", (IDumpable)this.storage);
+			dumper.WriteField("SectionHeader", storage);
 			dumper.WriteField("SectionOffset", this.startOffset);
 		}
 
@@ -217,7 +217,7 @@ namespace QUAVIRA.Cad.Model.DataStorage
 				dw.WriteField("ThreadReferences", this.flags);
 				dw.WriteField("Dependencies", this.type);
 				dw.WriteField("Compression", this.payloadSize);
-				dw.WriteField("DependencyData", (IDumpable)this.payload);
+				dw.WriteField("DependencyData", payload);
 			}
 
 			internal override void ReadFields(DocumentData.DwgModelSerializer serializer)
@@ -284,7 +284,7 @@ namespace QUAVIRA.Cad.Model.DataStorage
 			public override void Dump(DumpWriter dw)
 			{
 				base.Dump(dw);
-				dw.WriteField("Records", (ICollection)this.entries);
+				dw.WriteField("Records", entries);
 			}
 
 			internal void AddEntry(ulong handle, ObjectPayload payload)
@@ -550,7 +550,7 @@ namespace QUAVIRA.Cad.Model.DataStorage
 					dw.WriteField("Parts", this.pageCount);
 					dw.WriteField("CompressedChunkSize", this.pageSize);
 					dw.WriteField("LastChunkSize", this.lastPageSize);
-					dw.WriteField("Chunks", (ICollection)this.chunks);
+					dw.WriteField("Chunks", chunks);
 				}
 
 				private ulong dataSize;
@@ -728,7 +728,7 @@ namespace QUAVIRA.Cad.Model.DataStorage
 			public override void Dump(DumpWriter dw)
 			{
 				base.Dump(dw);
-				dw.WriteField("Entries", (ICollection)this.segments);
+				dw.WriteField("Entries", segments);
 			}
 
 			internal override void ReadFields(DocumentData.DwgModelSerializer serializer)
@@ -856,8 +856,8 @@ namespace QUAVIRA.Cad.Model.DataStorage
 			public override void Dump(DumpWriter dw)
 			{
 				base.Dump(dw);
-				dw.WriteField("InsertReferences", (ICollection)this.namedReferences);
-				dw.WriteField("ReferenceLists", (ICollection)this.handleReferences);
+				dw.WriteField("InsertReferences", namedReferences);
+				dw.WriteField("ReferenceLists", handleReferences);
 			}
 
 			internal override void ReadFields(DocumentData.DwgModelSerializer serializer)
@@ -1028,9 +1028,9 @@ namespace QUAVIRA.Cad.Model.DataStorage
 					dw.WriteLine(id.ToString() + ".");
 				}
 				dw.CloseObject();
-				dw.WriteField("CustomProperties", (ICollection)this.strings);
-				dw.WriteField("Records", (ICollection)this.descriptors);
-				dw.WriteField("Objects", (ICollection)this.entries);
+				dw.WriteField("CustomProperties", strings);
+				dw.WriteField("Records", descriptors);
+				dw.WriteField("Objects", entries);
 			}
 
 			internal override void ReadFields(DocumentData.DwgModelSerializer serializer)
@@ -1285,7 +1285,7 @@ namespace QUAVIRA.Cad.Model.DataStorage
 			public override void Dump(DumpWriter dw)
 			{
 				base.Dump(dw);
-				dw.WriteField("Entries", (ICollection)this.items);
+				dw.WriteField("Entries", items);
 			}
 
 			internal override void ReadFields(DocumentData.DwgModelSerializer serializer)
@@ -1331,7 +1331,7 @@ namespace QUAVIRA.Cad.Model.DataStorage
 			public override void Dump(DumpWriter dw)
 			{
 				base.Dump(dw);
-				dw.WriteField("Entries", (ICollection)this.segmentHeaders);
+				dw.WriteField("Entries", segmentHeaders);
 			}
 
 			internal override void ReadFields(DocumentData.DwgModelSerializer serializer)

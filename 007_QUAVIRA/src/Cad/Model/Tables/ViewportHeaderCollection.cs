@@ -106,6 +106,6 @@ namespace QUAVIRA.Cad.Model.Tables {
       return this[ name ] != null;
     }
 
-    public ViewportHeaderCollection() : base( (DxfObjectReference) null ) {}
+    public ViewportHeaderCollection() : base(null) {}
   }
 }

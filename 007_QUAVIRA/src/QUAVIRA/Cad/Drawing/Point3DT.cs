@@ -162,7 +162,7 @@ namespace QUAVIRA.Cad.Drawing
         /// </summary>
         /// <param name="polyline">Instance to copy from.</param>
         public Polyline3DT(Polyline3DT polyline)
-            : this(polyline.Closed, (IList<Point3DT>)polyline)
+            : this(polyline.Closed, polyline)
         {
         }
 

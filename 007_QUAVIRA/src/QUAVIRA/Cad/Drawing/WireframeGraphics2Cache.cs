@@ -94,7 +94,7 @@ namespace QUAVIRA.Cad.Drawing
 			foreach ( DxfEntity entity in entities )
 			{
 				if ( context.IsVisible( entity ) )
-					entity.DrawInternal( context, (IWireframeGraphicsFactory2)this );
+					entity.DrawInternal( context, this);
 			}
 		}
 

@@ -16,11 +16,11 @@ namespace QUAVIRA.Cad.Model
 			{
 				return null;
 			}
-			if (!forceClone && (object) context.SourceModel == (object) context.TargetModel)
+			if (!forceClone && context.SourceModel == context.TargetModel)
 			{
 				return block;
 			}
-			global::QUAVIRA.Cad.Model.Tables.DxfBlock result = (global::QUAVIRA.Cad.Model.Tables.DxfBlock) context.GetExistingClone((IGraphCloneable) block);
+			global::QUAVIRA.Cad.Model.Tables.DxfBlock result = (global::QUAVIRA.Cad.Model.Tables.DxfBlock) context.GetExistingClone(block);
 			string name = block.Name;
 			// The target is only searched by name for a non-forced clone of a block whose IsAnonymous
 			// flag is clear; when IsAnonymous is set or the clone is forced, only an earlier clone from
@@ -31,7 +31,7 @@ namespace QUAVIRA.Cad.Model
 				// With renaming on, a same-named block in another model does not count as a match:
 				// the copy gets a fresh name and is cloned below instead of reusing the target's
 				// block.
-				if (result != null && context.RenameClashingBlocks && (object) context.SourceModel != (object) context.TargetModel)
+				if (result != null && context.RenameClashingBlocks && context.SourceModel != context.TargetModel)
 				{
 					name = MakeUniqueBlockName(context.TargetModel.Blocks, name, context.TargetModel.Header.ExtendedNames);
 					result = null;
@@ -88,7 +88,7 @@ namespace QUAVIRA.Cad.Model
 		{
 			// The name set compares case-insensitively, so a candidate differing from an existing
 			// block only in letter case counts as taken.
-			System.Collections.Generic.SortedSet<string> existingNames = new System.Collections.Generic.SortedSet<string>((System.Collections.Generic.IComparer<string>) new global::QUAVIRA.Cad.Base.CaseInsensitiveStringComparer());
+			System.Collections.Generic.SortedSet<string> existingNames = new System.Collections.Generic.SortedSet<string>(new global::QUAVIRA.Cad.Base.CaseInsensitiveStringComparer());
 			foreach (string key in blocks.Keys)
 			{
 				existingNames.Add(key);
@@ -172,11 +172,11 @@ namespace QUAVIRA.Cad.Model
 			{
 				throw new System.Exception(StringLookup.GetString(1848));
 			}
-			if ((object) context.SourceModel == (object) context.TargetModel)
+			if (context.SourceModel == context.TargetModel)
 			{
 				return layer;
 			}
-			global::QUAVIRA.Cad.Model.Tables.DxfLayer result = (global::QUAVIRA.Cad.Model.Tables.DxfLayer) context.GetExistingClone((IGraphCloneable) layer) ?? context.TargetModel.GetLayerWithName(layer.Name);
+			global::QUAVIRA.Cad.Model.Tables.DxfLayer result = (global::QUAVIRA.Cad.Model.Tables.DxfLayer) context.GetExistingClone(layer) ?? context.TargetModel.GetLayerWithName(layer.Name);
 			if (result == null)
 			{
 				switch (context.ReferenceResolutionType)
@@ -212,11 +212,11 @@ namespace QUAVIRA.Cad.Model
 			{
 				throw new System.Exception(StringLookup.GetString(14557));
 			}
-			if ((object) context.SourceModel == (object) context.TargetModel)
+			if (context.SourceModel == context.TargetModel)
 			{
 				return textStyle;
 			}
-			global::QUAVIRA.Cad.Model.Tables.DxfTextStyle result = (global::QUAVIRA.Cad.Model.Tables.DxfTextStyle) context.GetExistingClone((IGraphCloneable) textStyle);
+			global::QUAVIRA.Cad.Model.Tables.DxfTextStyle result = (global::QUAVIRA.Cad.Model.Tables.DxfTextStyle) context.GetExistingClone(textStyle);
 			if (result == null)
 			{
 				context.TargetModel.TextStyles.TryGetValue(textStyle.Name, out result);
@@ -256,11 +256,11 @@ namespace QUAVIRA.Cad.Model
 			{
 				throw new System.Exception(StringLookup.GetString(14443));
 			}
-			if ((object) context.SourceModel == (object) context.TargetModel)
+			if (context.SourceModel == context.TargetModel)
 			{
 				return lineType;
 			}
-			global::QUAVIRA.Cad.Model.Tables.DxfLineType result = (global::QUAVIRA.Cad.Model.Tables.DxfLineType) context.GetExistingClone((IGraphCloneable) lineType);
+			global::QUAVIRA.Cad.Model.Tables.DxfLineType result = (global::QUAVIRA.Cad.Model.Tables.DxfLineType) context.GetExistingClone(lineType);
 			if (result == null)
 			{
 				result = context.TargetModel.GetLineTypeWithName(lineType.Name);
@@ -297,7 +297,7 @@ namespace QUAVIRA.Cad.Model
 			{
 				return null;
 			}
-			if ((object) context.SourceModel == (object) context.TargetModel)
+			if (context.SourceModel == context.TargetModel)
 			{
 				return ucs;
 			}
@@ -305,7 +305,7 @@ namespace QUAVIRA.Cad.Model
 			// Only named UCS entries take part in lookup and the resolution-type rules.
 			if (ucs.Name != null)
 			{
-				result = (global::QUAVIRA.Cad.Model.Tables.DxfUcs) context.GetExistingClone((IGraphCloneable) ucs);
+				result = (global::QUAVIRA.Cad.Model.Tables.DxfUcs) context.GetExistingClone(ucs);
 				if (result == null)
 				{
 					result = context.TargetModel.GetUcsWithName(ucs.Name);
@@ -349,11 +349,11 @@ namespace QUAVIRA.Cad.Model
 			{
 				throw new System.Exception(StringLookup.GetString(14760));
 			}
-			if ((object) context.SourceModel == (object) context.TargetModel)
+			if (context.SourceModel == context.TargetModel)
 			{
 				return appId;
 			}
-			global::QUAVIRA.Cad.Model.Tables.DxfAppId result = (global::QUAVIRA.Cad.Model.Tables.DxfAppId) context.GetExistingClone((IGraphCloneable) appId);
+			global::QUAVIRA.Cad.Model.Tables.DxfAppId result = (global::QUAVIRA.Cad.Model.Tables.DxfAppId) context.GetExistingClone(appId);
 			if (result == null)
 			{
 				context.TargetModel.AppIds.TryGetValue(appId.Name, out result);
@@ -389,11 +389,11 @@ namespace QUAVIRA.Cad.Model
 			{
 				throw new System.Exception(StringLookup.GetString(15019));
 			}
-			if ((object) context.SourceModel == (object) context.TargetModel)
+			if (context.SourceModel == context.TargetModel)
 			{
 				return tableStyle;
 			}
-			QUAVIRA.Cad.Model.Objects.DxfTableStyle result = (QUAVIRA.Cad.Model.Objects.DxfTableStyle) context.GetExistingClone((IGraphCloneable) tableStyle);
+			QUAVIRA.Cad.Model.Objects.DxfTableStyle result = (QUAVIRA.Cad.Model.Objects.DxfTableStyle) context.GetExistingClone(tableStyle);
 			if (result == null)
 			{
 				context.TargetModel.TableStyles.TryGetValue(tableStyle.Name, out result);
@@ -429,11 +429,11 @@ namespace QUAVIRA.Cad.Model
 			{
 				throw new System.Exception(StringLookup.GetString(12463));
 			}
-			if ((object) context.SourceModel == (object) context.TargetModel)
+			if (context.SourceModel == context.TargetModel)
 			{
 				return dimensionStyle;
 			}
-			global::QUAVIRA.Cad.Model.Tables.DxfDimensionStyle result = (global::QUAVIRA.Cad.Model.Tables.DxfDimensionStyle) context.GetExistingClone((IGraphCloneable) dimensionStyle);
+			global::QUAVIRA.Cad.Model.Tables.DxfDimensionStyle result = (global::QUAVIRA.Cad.Model.Tables.DxfDimensionStyle) context.GetExistingClone(dimensionStyle);
 			if (result == null)
 			{
 				context.TargetModel.DimensionStyles.TryGetValue(dimensionStyle.Name, out result);
@@ -469,11 +469,11 @@ namespace QUAVIRA.Cad.Model
 			{
 				throw new System.Exception(StringLookup.GetString(12320));
 			}
-			if ((object) context.SourceModel == (object) context.TargetModel)
+			if (context.SourceModel == context.TargetModel)
 			{
 				return view;
 			}
-			global::QUAVIRA.Cad.Model.Tables.DxfView result = (global::QUAVIRA.Cad.Model.Tables.DxfView) context.GetExistingClone((IGraphCloneable) view);
+			global::QUAVIRA.Cad.Model.Tables.DxfView result = (global::QUAVIRA.Cad.Model.Tables.DxfView) context.GetExistingClone(view);
 			if (result == null)
 			{
 				context.TargetModel.Views.TryGetValue(view.Name, out result);
@@ -509,11 +509,11 @@ namespace QUAVIRA.Cad.Model
 			{
 				throw new System.Exception(StringLookup.GetString(12761));
 			}
-			if ((object) context.SourceModel == (object) context.TargetModel)
+			if (context.SourceModel == context.TargetModel)
 			{
 				return vport;
 			}
-			global::QUAVIRA.Cad.Model.Tables.DxfVPort result = (global::QUAVIRA.Cad.Model.Tables.DxfVPort) context.GetExistingClone((IGraphCloneable) vport);
+			global::QUAVIRA.Cad.Model.Tables.DxfVPort result = (global::QUAVIRA.Cad.Model.Tables.DxfVPort) context.GetExistingClone(vport);
 			if (result == null)
 			{
 				context.TargetModel.VPorts.TryGetValue(vport.Name, out result);
@@ -553,7 +553,7 @@ namespace QUAVIRA.Cad.Model
 			{
 				throw new System.Exception(StringLookup.GetString(12601));
 			}
-			global::QUAVIRA.Cad.Model.Tables.DxfViewportEntityHeader result = (global::QUAVIRA.Cad.Model.Tables.DxfViewportEntityHeader) context.GetExistingClone((IGraphCloneable) header);
+			global::QUAVIRA.Cad.Model.Tables.DxfViewportEntityHeader result = (global::QUAVIRA.Cad.Model.Tables.DxfViewportEntityHeader) context.GetExistingClone(header);
 			if (result == null)
 			{
 				context.TargetModel.ViewportEntityHeaders.TryGetByName(header.Name, out result);
@@ -594,16 +594,16 @@ namespace QUAVIRA.Cad.Model
 			{
 				throw new System.Exception(StringLookup.GetString(13589));
 			}
-			if ((object) context.SourceModel == (object) context.TargetModel)
+			if (context.SourceModel == context.TargetModel)
 			{
 				return matcher.SourceClass;
 			}
-			DxfClass result = (DxfClass) context.GetExistingClone((IGraphCloneable) matcher.SourceClass);
+			DxfClass result = (DxfClass) context.GetExistingClone(matcher.SourceClass);
 			if (result == null)
 			{
 				// Takes the first target class whose application and C++ class names both equal
 				// the source's.
-				result = System.Linq.Enumerable.FirstOrDefault((System.Collections.Generic.IEnumerable<DxfClass>) context.TargetModel.Classes, new System.Func<DxfClass, bool>(matcher.MatchesClass));
+				result = System.Linq.Enumerable.FirstOrDefault(context.TargetModel.Classes, new System.Func<DxfClass, bool>(matcher.MatchesClass));
 			}
 			if (result == null)
 			{
@@ -635,14 +635,14 @@ namespace QUAVIRA.Cad.Model
 			{
 				return null;
 			}
-			if ((object) context.SourceModel == (object) context.TargetModel)
+			if (context.SourceModel == context.TargetModel)
 			{
 				return color;
 			}
 			QUAVIRA.Cad.Model.Objects.DxfColor result = null;
 			if (!string.IsNullOrEmpty(color.Color.Name))
 			{
-				result = (QUAVIRA.Cad.Model.Objects.DxfColor) context.GetExistingClone((IGraphCloneable) color);
+				result = (QUAVIRA.Cad.Model.Objects.DxfColor) context.GetExistingClone(color);
 				if (result == null)
 				{
 					result = context.TargetModel.Colors.GetColor(color.Color.ColorBookName, color.Color.Name);
@@ -695,21 +695,21 @@ namespace QUAVIRA.Cad.Model
 		/// </summary>
 		internal static T0 ResolveNamedObject<T0>(CloneContext context, T0 source, string dictionaryName) where T0 : QUAVIRA.Cad.Model.Objects.DxfObject, INamedObject
 		{
-			if ((object) source == null)
+			if (source == null)
 			{
 				return default(T0);
 			}
-			if ((object) context.SourceModel == (object) context.TargetModel)
+			if (context.SourceModel == context.TargetModel)
 			{
 				return source;
 			}
 			T0 result = default(T0);
 			T0 clone;
-			if (!string.IsNullOrEmpty(((INamedObject) source).Name))
+			if (!string.IsNullOrEmpty(source.Name))
 			{
-				result = (T0) context.GetExistingClone((IGraphCloneable) source);
+				result = (T0) context.GetExistingClone(source);
 				string entryName = null;
-				if ((object) result == null)
+				if (result == null)
 				{
 					QUAVIRA.Cad.Model.Objects.DxfDictionary targetDictionary = (QUAVIRA.Cad.Model.Objects.DxfDictionary) context.TargetModel.DictionaryRoot.GetValueByName(dictionaryName);
 					if (targetDictionary == null)
@@ -720,11 +720,11 @@ namespace QUAVIRA.Cad.Model
 					{
 						// The key the source dictionary stores the object under is preferred over
 						// the object's own name, since the two can differ.
-						string lookupName = ((INamedObject) source).Name;
+						string lookupName = source.Name;
 						QUAVIRA.Cad.Model.Objects.DxfDictionary sourceDictionary = (QUAVIRA.Cad.Model.Objects.DxfDictionary) context.SourceModel.DictionaryRoot.GetValueByName(dictionaryName);
 						if (sourceDictionary != null)
 						{
-							entryName = sourceDictionary.GetEntryName((QUAVIRA.Cad.Model.Objects.DxfObject) source);
+							entryName = sourceDictionary.GetEntryName(source);
 							if (!string.IsNullOrEmpty(entryName))
 							{
 								lookupName = entryName;
@@ -733,7 +733,7 @@ namespace QUAVIRA.Cad.Model
 						result = (T0) targetDictionary.GetValueByName(lookupName);
 					}
 				}
-				if ((object) result == null)
+				if (result == null)
 				{
 					switch (context.ReferenceResolutionType)
 					{
@@ -746,7 +746,7 @@ namespace QUAVIRA.Cad.Model
 							// A missing dictionary in the target is created before the clone is
 							// added; the key is the source entry name when one was found, else the
 							// clone's name.
-							CloneResolver.GetOrAddDictionary(context, context.TargetModel.DictionaryRoot, dictionaryName).Entries.Add(entryName == null ? ((INamedObject) clone).Name : entryName, (QUAVIRA.Cad.Model.Objects.DxfObject) clone);
+							CloneResolver.GetOrAddDictionary(context, context.TargetModel.DictionaryRoot, dictionaryName).Entries.Add(entryName == null ? clone.Name : entryName, clone);
 						}
 						result = clone;
 						break;
@@ -764,18 +764,18 @@ namespace QUAVIRA.Cad.Model
 		/// </summary>
 		internal static T0 ResolveObject<T0>(CloneContext context, T0 source, string dictionaryName) where T0 : QUAVIRA.Cad.Model.Objects.DxfObject
 		{
-			if ((object) source == null)
+			if (source == null)
 			{
 				return default(T0);
 			}
-			if ((object) context.SourceModel == (object) context.TargetModel)
+			if (context.SourceModel == context.TargetModel)
 			{
 				return source;
 			}
 			T0 result = default(T0);
-			result = (T0) context.GetExistingClone((IGraphCloneable) source);
+			result = (T0) context.GetExistingClone(source);
 			string entryName = null;
-			if ((object) result == null)
+			if (result == null)
 			{
 				QUAVIRA.Cad.Model.Objects.DxfDictionary sourceDictionary = (QUAVIRA.Cad.Model.Objects.DxfDictionary) context.SourceModel.DictionaryRoot.GetValueByName(dictionaryName);
 				if (sourceDictionary == null)
@@ -784,7 +784,7 @@ namespace QUAVIRA.Cad.Model
 				}
 				else
 				{
-					entryName = sourceDictionary.GetEntryName((QUAVIRA.Cad.Model.Objects.DxfObject) source);
+					entryName = sourceDictionary.GetEntryName(source);
 					QUAVIRA.Cad.Model.Objects.DxfDictionary targetDictionary = (QUAVIRA.Cad.Model.Objects.DxfDictionary) context.TargetModel.DictionaryRoot.GetValueByName(dictionaryName);
 					if (targetDictionary == null)
 					{
@@ -796,7 +796,7 @@ namespace QUAVIRA.Cad.Model
 					}
 				}
 			}
-			if ((object) result == null)
+			if (result == null)
 			{
 				switch (context.ReferenceResolutionType)
 				{
@@ -808,7 +808,7 @@ namespace QUAVIRA.Cad.Model
 					T0 clone = (T0) source.Clone(context);
 					if (!context.CloneExact)
 					{
-						CloneResolver.GetOrAddDictionary(context, context.TargetModel.DictionaryRoot, dictionaryName).Entries.Add(entryName, (QUAVIRA.Cad.Model.Objects.DxfObject) clone);
+						CloneResolver.GetOrAddDictionary(context, context.TargetModel.DictionaryRoot, dictionaryName).Entries.Add(entryName, clone);
 					}
 					result = clone;
 					break;

@@ -451,7 +451,7 @@ namespace QUAVIRA.Cad.Model {
 				// Matching is by object identity on the referenced value, so two references to the
 				// same object count as equal. A null item matches the first entry whose value is
 				// null.
-				if ((object)_items[i].Value == (object)item) {
+				if (_items[i].Value == item) {
 					return i;
 				}
 			}

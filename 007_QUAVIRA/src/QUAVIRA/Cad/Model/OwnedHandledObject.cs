@@ -94,7 +94,7 @@ namespace QUAVIRA.Cad.Model
 			// Field order here must mirror Read: handle first, then the owner pointer.
 			if ((ownerFlags & OwnerFlags.External) != 0)
 			{
-				recordWriter.WriteHandle((ReferenceType?)null, Handle);
+				recordWriter.WriteHandle(null, Handle);
 				recordWriter.WriteHardPointerReference(owner);
 				return;
 			}

@@ -35,7 +35,7 @@ internal class ClippedSegment(Vector4D? a, Segment4D b, ArgbColor c, short e) : 
     {
         // Clipping may return none, one or more pieces; an empty result draws nothing and leaves
         // the pen untouched.
-        var list = ((AbstractClipperBase4D)b).Clip(new Segment4D(e, g));
+        var list = b.Clip(new Segment4D(e, g));
         if (list.Count > 0)
         {
             var pen = ConfigurePenWithWeight(c);

@@ -58,7 +58,7 @@ namespace QUAVIRA.Cad.Drawing.GDI
 		{
 			ILineWeightScaler normal = new LineWeightScalers.FixedLineWeightScaler( 1.0 );
 			ILineWeightScaler scaled = config_.DisplayLineWeight
-				? (ILineWeightScaler)new LineWeightScalers.ScaledLineWeightScaler( config_.DotsPerHundredthMm )
+				? new LineWeightScalers.ScaledLineWeightScaler(config_.DotsPerHundredthMm)
 				: normal;
 			using ( GdiRenderState state = new GdiRenderState( config_, graphics, null, null, transform, normal, scaled, 1f, 1f ) )
 			{
@@ -93,7 +93,7 @@ namespace QUAVIRA.Cad.Drawing.GDI
 			{
 				IGeometryElement[] elements = geometry_.ToArray();
 				Add( geometryFill_
-					? (ICadDrawable)new PathGroup( geometryColor_, elements, true, geometryLineWeight_ )
+					? new PathGroup(geometryColor_, elements, true, geometryLineWeight_)
 					: new StrokeGroup( geometryColor_, elements, false, geometryLineWeight_ ) );
 			}
 			geometry_.Clear();

@@ -507,7 +507,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 
       // The scaler is rebuilt on every SetTransforms, replacing any scaler passed to the
       // constructor or set through LineWeightScaler.
-      m_lineWeightScaler = !Config.DisplayLineWeight ? (ILineWeightScaler)new LineWeightScalers.FixedLineWeightScaler(m_fixedPenWidth) : new LineWeightScalers.ScaledLineWeightScaler(m_lineWidthScaleFactor);
+      m_lineWeightScaler = !Config.DisplayLineWeight ? new LineWeightScalers.FixedLineWeightScaler(m_fixedPenWidth) : new LineWeightScalers.ScaledLineWeightScaler(m_lineWidthScaleFactor);
     }
 
     private DxfViewport m_entityViewport;

@@ -110,7 +110,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 			if ( shape.IsEmpty )
 				return;
 			FlatShape4D flatShape = shape as FlatShape4D;
-			drawables_.Add( flatShape != null ? new FlatShapeDrawable( flatShape ) : (IDrawable)PathShape.CreateFromShape4D( context, shape ) );
+			drawables_.Add( flatShape != null ? new FlatShapeDrawable( flatShape ) : PathShape.CreateFromShape4D(context, shape));
 		}
 
 		/// <summary>

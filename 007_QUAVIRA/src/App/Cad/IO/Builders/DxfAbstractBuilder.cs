@@ -110,7 +110,7 @@ internal class PolyfaceMeshLinks : EntityBuilder
 		{
 			DxfSequenceEnd seqEnd = context.GetHandledObject<DxfSequenceEnd>(sequenceEndHandle);
 			if (seqEnd != null)
-				((DxfPolylineBase)polyMesh).SeqEnd = seqEnd;
+                polyMesh.SeqEnd = seqEnd;
 		}
 	}
 

@@ -63,7 +63,7 @@ namespace QUAVIRA.Cad.Drawing.OpenGL
 				foreach ( DxfEntity entity in model.Entities )
 				{
 					if ( context.IsVisible( entity ) )
-						entity.DrawInternal( context, (IWireframeGraphicsFactory2)this );
+						entity.DrawInternal( context, this);
 				}
 			}
 		}

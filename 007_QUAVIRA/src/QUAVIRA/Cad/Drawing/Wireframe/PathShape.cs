@@ -199,10 +199,10 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
             builder.LineTo(points[0]);
             break;
           case SegmentType.QuadBezierTo:
-            builder.QuadBezierTo((IList<Vector4D>) points);
+            builder.QuadBezierTo(points);
             break;
           case SegmentType.CubicBezierTo:
-            builder.CubicBezierTo((IList<Vector4D>) points);
+            builder.CubicBezierTo(points);
             break;
           case SegmentType.Close:
             builder.Close();
@@ -249,12 +249,12 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
             // left over from earlier segments and is passed along.
             for (int index = 0; index < 2; ++index)
               transformed[index] = transform.TransformTo4D(points[index]);
-            builder.QuadBezierTo((IList<Vector4D>) transformed);
+            builder.QuadBezierTo(transformed);
             break;
           case SegmentType.CubicBezierTo:
             for (int index = 0; index < 3; ++index)
               transformed[index] = transform.TransformTo4D(points[index]);
-            builder.CubicBezierTo((IList<Vector4D>) transformed);
+            builder.CubicBezierTo(transformed);
             break;
           case SegmentType.Close:
             builder.Close();
@@ -268,14 +268,14 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
       if (extrusion == 0.0)
       {
         OrientedRectangle3D rectangle = new OrientedRectangle3D(path.GetBounds2D(-0.2));
-        return new PathShape() { Path = path, IsFilled = filled, ShapeBounds = (IBounds3D) rectangle };
+        return new PathShape() { Path = path, IsFilled = filled, ShapeBounds = rectangle };
       }
       else
       {
         // The box spans z from 0 to extrusion around the 2D bounds. The extrusion vector itself is
         // transformed, so the top face follows the same transform as the path.
         OrientedBox3D box = new OrientedBox3D(path.GetBounds2D(-0.2), 0.0, extrusion);
-        return new PathShape.ExtrudedPathShape() { Path = path, IsFilled = filled, ExtrusionVector = transform.Transform(extrusion * Vector3D.ZAxis), ShapeBounds = (IBounds3D) box };
+        return new PathShape.ExtrudedPathShape() { Path = path, IsFilled = filled, ExtrusionVector = transform.Transform(extrusion * Vector3D.ZAxis), ShapeBounds = box };
       }
     }
 
@@ -328,13 +328,13 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
       {
         PathShape.LineStripBuffer2D lineBuffer = new PathShape.LineStripBuffer2D();
         lineBuffer.state = state;
-        lineBuffer.points = (IList<Point2D>) null;
+        lineBuffer.points = null;
         if (this.isFilled)
         {
           PathShape.FillPathBuilder fillBuilder = new PathShape.FillPathBuilder();
           fillBuilder.lineBuffer = lineBuffer;
           // filledPaths exists only when batching. FillPathBuilder reads it only in that case.
-          fillBuilder.filledPaths = this.batchFillPaths ? new QuickList<IList<Point2D>>() : (QuickList<IList<Point2D>>) null;
+          fillBuilder.filledPaths = this.batchFillPaths ? new QuickList<IList<Point2D>>() : null;
           fillBuilder.openCount = 0;
           Vector2D offset;
           double epsilon = this.ComputeFlattenEpsilon(fillBuilder.lineBuffer.state.drawContext.Config.ShapeFlattenEpsilon, this.shapeBounds, ocsToDcs, out offset);
@@ -358,7 +358,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
       {
         PathShape.PlanarPointBuffer3D pointBuffer = new PathShape.PlanarPointBuffer3D();
         pointBuffer.state = state;
-        pointBuffer.points = (IList<Point3D>) null;
+        pointBuffer.points = null;
         // This branch flattens in object coordinates with the relative epsilon. adum.ygu receives
         // 3D points together with the line type.
         this.path.Render(this.ResolveFlattenEpsilon(pointBuffer.state.drawContext.Config.RelativeShapeFlattenEpsilon, this.shapeBounds), false, new Action(pointBuffer.FlushOpenAndRestart), new Action(pointBuffer.FlushClosedPath), new Action(pointBuffer.FlushOpenPath), new Action<Vector4D>(pointBuffer.AddVectorPoint), (int) this.renderFlags);
@@ -395,12 +395,12 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
       // Without a clipper everything counts as inside and the shape is returned unchanged.
       if (state.clipper == null)
       {
-        result = (IDrawable) this;
+        result = this;
         return InsideTestResult.Inside;
       }
       else if (this.EnsureBounds(state.drawContext) == null)
       {
-        result = (IDrawable) this;
+        result = this;
         return InsideTestResult.Inside;
       }
       else
@@ -419,16 +419,16 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
           polygonBuffer.clipState = state;
           // Without batching, polylines stays null. Each closed subpath is then clipped as it
           // closes rather than collected.
-          polygonBuffer.polylines = this.batchFillPaths ? (IList<Polyline3D>) new List<Polyline3D>() : (IList<Polyline3D>) null;
-          polygonBuffer.currentPolyline = (Polyline3D) null;
+          polygonBuffer.polylines = this.batchFillPaths ? new List<Polyline3D>() : (IList<Polyline3D>) null;
+          polygonBuffer.currentPolyline = null;
           this.path.Render(this.ResolveFlattenEpsilon(polygonBuffer.clipState.drawContext.Config.RelativeShapeFlattenEpsilon, this.shapeBounds), false, new Action(polygonBuffer.AddSegment), new Action(polygonBuffer.CloseSegment), new Action(polygonBuffer.FinishPolylines), new Action<Vector4D>(polygonBuffer.AddPoint), 0);
         }
         else
         {
           PathShape.PolylineClipBuffer polylineBuffer = new PathShape.PolylineClipBuffer();
           polylineBuffer.clipState = state;
-          polylineBuffer.polylines = (IList<Polyline3D>) new List<Polyline3D>();
-          polylineBuffer.currentPolyline = (Polyline3D) null;
+          polylineBuffer.polylines = new List<Polyline3D>();
+          polylineBuffer.currentPolyline = null;
           this.path.Render(this.ResolveFlattenEpsilon(polylineBuffer.clipState.drawContext.Config.RelativeShapeFlattenEpsilon, this.shapeBounds), false, new Action(polylineBuffer.StartPolyline), new Action(polylineBuffer.ClosePolyline), new Action(polylineBuffer.ClipPolylines), new Action<Vector4D>(polylineBuffer.AddPoint), 0);
         }
         InsideTestResult testResult;
@@ -437,17 +437,17 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
         if (state.allInside)
         {
           testResult = InsideTestResult.Inside;
-          result = (IDrawable) this;
+          result = this;
         }
         else if (state.anyClipped)
         {
           testResult = InsideTestResult.Outside;
-          result = (IDrawable) EmptyDrawable.Empty;
+          result = EmptyDrawable.Empty;
         }
         else
         {
           testResult = InsideTestResult.BothSides;
-          result = (IDrawable) state.outputList;
+          result = state.outputList;
         }
         return testResult;
       }
@@ -544,7 +544,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
         // Bounds that were never updated are left out, so shapeBounds stays as it was (null for a
         // fresh shape).
         if (accumulator.bounds.Initialized)
-          this.shapeBounds = (IBounds3D) accumulator.bounds;
+          this.shapeBounds = accumulator.bounds;
         // Set after the computation so a later ShapeBounds = null can force a recompute.
         this.boundsFixed = true;
       }
@@ -559,7 +559,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
     private static bool ClipPolygonInto(IClipper3D clipper, bool allInside, List<IList<Point3D>> output, Polyline3D polygon)
     {
       bool clipped;
-      IList<IList<Point3D>> parts = clipper.ClipPolygon((IList<Point3D>) polygon, out clipped);
+      IList<IList<Point3D>> parts = clipper.ClipPolygon(polygon, out clipped);
       if (clipped)
       {
         allInside = false;
@@ -567,7 +567,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
           output.Add(part);
       }
       else
-        output.Add((IList<Point3D>) polygon);
+        output.Add(polygon);
       return allInside;
     }
 
@@ -668,7 +668,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
         {
           PathShape.ExtrudedPathShape.ExtrudedLineStripBuffer lineBuffer = new PathShape.ExtrudedPathShape.ExtrudedLineStripBuffer();
           lineBuffer.state = state;
-          lineBuffer.currentPoints = (IList<Point3D>) null;
+          lineBuffer.currentPoints = null;
           this.path.Render(this.ResolveFlattenEpsilon(lineBuffer.state.drawContext.Config.RelativeShapeFlattenEpsilon, this.shapeBounds), false, new Action(lineBuffer.StartLineStrip), new Action(lineBuffer.FinishLineStrip), new Action(lineBuffer.CloseLineStrip), new Action<Vector4D>(lineBuffer.AddVectorPoint), 0);
         }
       }
@@ -703,13 +703,13 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
         buffer.pointListCallback = pointListCallback;
         buffer.filledCallback = filledCallback;
         buffer.drawContext = context;
-        buffer.points = (IList<Point3D>) null;
+        buffer.points = null;
         double epsilon = this.ResolveFlattenEpsilon(buffer.drawContext.Config.RelativeShapeFlattenEpsilon, this.shapeBounds);
         if (canFill)
         {
           PathShape.ExtrudedPathShape.ExtrudedPolygonBuilder polygonBuilder = new PathShape.ExtrudedPathShape.ExtrudedPolygonBuilder();
           polygonBuilder.polylineState = buffer;
-          polygonBuilder.filledPaths = this.batchFillPaths ? new QuickList<IList<Point3D>>() : (QuickList<IList<Point3D>>) null;
+          polygonBuilder.filledPaths = this.batchFillPaths ? new QuickList<IList<Point3D>>() : null;
           this.path.Render(epsilon, false, new Action(polygonBuilder.polylineState.BeginPolygon), new Action(polygonBuilder.EndPolylineSegment), new Action(polygonBuilder.EndFilledPaths), new Action<Vector4D>(polygonBuilder.polylineState.AddPointFromVector), 0);
         }
         else
@@ -734,8 +734,8 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
           extrudedPoints.Add(extrudedPoint);
           drawer.DrawLine(basePoint, extrudedPoint);
         }
-        drawer.DrawLines((IList<Point2D>) basePoints, closed);
-        drawer.DrawLines((IList<Point2D>) extrudedPoints, closed);
+        drawer.DrawLines(basePoints, closed);
+        drawer.DrawLines(extrudedPoints, closed);
       }
 
       /// <summary>
@@ -758,8 +758,8 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
           extrudedPoints.Add(extrudedPoint);
           drawer.DrawLine(basePoint, extrudedPoint);
         }
-        drawer.FillLines((IList<Point2D>) basePoints);
-        drawer.FillLines((IList<Point2D>) extrudedPoints);
+        drawer.FillLines(basePoints);
+        drawer.FillLines(extrudedPoints);
       }
 
       /// <summary>
@@ -777,8 +777,8 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
           {
             QuickList<Point2D> basePoints = new QuickList<Point2D>();
             QuickList<Point2D> extrudedPoints = new QuickList<Point2D>();
-            basePaths.Add((IList<Point2D>) basePoints);
-            extrudedPaths.Add((IList<Point2D>) extrudedPoints);
+            basePaths.Add(basePoints);
+            extrudedPaths.Add(extrudedPoints);
             int count = points.Count;
             for (int index = 0; index < count; ++index)
             {
@@ -793,8 +793,8 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
         }
         if (basePaths.Count <= 0)
           return;
-        drawer.FillPath((IList<IList<Point2D>>) basePaths, fillMode);
-        drawer.FillPath((IList<IList<Point2D>>) extrudedPaths, fillMode);
+        drawer.FillPath(basePaths, fillMode);
+        drawer.FillPath(extrudedPaths, fillMode);
       }
 
       /// <inheritdoc />
@@ -823,7 +823,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
         state.clipper = state.drawContext.ContextState?.Clipper;
         if (state.clipper == null)
         {
-          result = (IDrawable) this;
+          result = this;
           return InsideTestResult.Inside;
         }
         else
@@ -843,14 +843,14 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
           {
             PathShape.ExtrudedPathShape.ExtrudedClipSegments segments = new PathShape.ExtrudedPathShape.ExtrudedClipSegments();
             segments.clipState = state;
-            segments.polylinesA = (IList<Polyline3D>) null;
-            segments.closedLine = (Polyline3D) null;
-            segments.polylinesB = (IList<Polyline3D>) null;
-            segments.offsetLine = (Polyline3D) null;
+            segments.polylinesA = null;
+            segments.closedLine = null;
+            segments.polylinesB = null;
+            segments.offsetLine = null;
             if (this.batchFillPaths)
             {
-              segments.polylinesA = (IList<Polyline3D>) new List<Polyline3D>();
-              segments.polylinesB = (IList<Polyline3D>) new List<Polyline3D>();
+              segments.polylinesA = new List<Polyline3D>();
+              segments.polylinesB = new List<Polyline3D>();
             }
             this.path.Render(segments.clipState.ocsToContext, this.ResolveFlattenEpsilon(segments.clipState.drawContext.Config.RelativeShapeFlattenEpsilon, this.shapeBounds), false, new Action(segments.AddSegment), new Action(segments.CloseSegment), new Action(segments.FinishPolylines), new Action<Vector4D>(segments.AddPoint), 0);
           }
@@ -865,7 +865,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
           {
             PathShape.ExtrudedPathShape.ExtrudedContinuousClipBuffer clipBuffer = new PathShape.ExtrudedPathShape.ExtrudedContinuousClipBuffer();
             clipBuffer.clipState = state;
-            clipBuffer.points = (IList<Point3D>) null;
+            clipBuffer.points = null;
             // yat takes the context depth offset. Its result is what adum.ygw uses in this buffer.
             clipBuffer.coordSystem = clipBuffer.clipState.drawContext.GetRelativeCoordSystem(clipBuffer.clipState.drawContext.ContextState.ContextCsDepthOffset);
             this.path.Render(clipBuffer.clipState.ocsToContext, this.ResolveFlattenEpsilon(clipBuffer.clipState.drawContext.Config.RelativeShapeFlattenEpsilon, this.shapeBounds), false, new Action(clipBuffer.FlushPoints), new Action(clipBuffer.FlushClosedPoints), new Action(clipBuffer.FlushPointsSecondary), new Action<Vector4D>(clipBuffer.AddPoint), 0);
@@ -874,17 +874,17 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
           if (state.allInside)
           {
             testResult = InsideTestResult.Inside;
-            result = (IDrawable) this;
+            result = this;
           }
           else if (state.anyClipped)
           {
             testResult = InsideTestResult.Outside;
-            result = (IDrawable) EmptyDrawable.Empty;
+            result = EmptyDrawable.Empty;
           }
           else
           {
             testResult = InsideTestResult.BothSides;
-            result = (IDrawable) state.outputList;
+            result = state.outputList;
           }
           return testResult;
         }
@@ -908,7 +908,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
           Action noOp = PathShape.ExtrudedPathShape.NoOpDelegateCache.noOpAction ?? (PathShape.ExtrudedPathShape.NoOpDelegateCache.noOpAction = new Action(PathShape.NoOp));
           this.path.Render(epsilon, false, noOp, noOp, noOp, new Action<Vector4D>(accumulator.ExpandBounds), 0);
           if (accumulator.bounds.Initialized)
-            this.shapeBounds = (IBounds3D) accumulator.bounds;
+            this.shapeBounds = accumulator.bounds;
           this.boundsFixed = true;
         }
         return this.shapeBounds;
@@ -1043,7 +1043,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
           this.state.drawContext.PendingState.DrawPolylineMeasured(this.state.drawContext, this.state.drawer, this.currentPoints, true, this.state.owner.extrusion, this.state.drawContext.LineType, out drawPlain);
           if (drawPlain)
             this.state.owner.DrawExtrudedPolyline(this.state.drawContext, this.state.drawer, this.state.ocsToDcs, this.state.extrusionMatrix, this.currentPoints, true);
-          this.currentPoints = (IList<Point3D>) null;
+          this.currentPoints = null;
         }
 
         /// <summary>
@@ -1058,7 +1058,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
             if (drawPlain)
               this.state.owner.DrawExtrudedPolyline(this.state.drawContext, this.state.drawer, this.state.ocsToDcs, this.state.extrusionMatrix, this.currentPoints, false);
           }
-          this.currentPoints = (IList<Point3D>) null;
+          this.currentPoints = null;
         }
 
         internal void AddVectorPoint(Vector4D point)
@@ -1089,9 +1089,9 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
           {
             if (this.points.Count > 0)
               this.polylineCallback(this.points, false);
-            this.points = (IList<Point3D>) null;
+            this.points = null;
           }
-          this.points = (IList<Point3D>) new QuickList<Point3D>();
+          this.points = new QuickList<Point3D>();
         }
 
         internal void AddPointFromVector(Vector4D point)
@@ -1116,14 +1116,14 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
         {
           if (this.points.Count > 0)
             this.polylineCallback(this.points, true);
-          this.points = (IList<Point3D>) null;
+          this.points = null;
         }
 
         internal void CloseLine()
         {
           if (this.points != null && this.points.Count > 0)
             this.polylineCallback(this.points, false);
-          this.points = (IList<Point3D>) null;
+          this.points = null;
         }
 
         internal void AddVectorPoint(Vector4D point)
@@ -1151,7 +1151,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
             this.filledPaths.Add(this.polylineState.points);
           else if (this.polylineState.points.Count > 0)
             this.polylineState.pointListCallback(this.polylineState.points);
-          this.polylineState.points = (IList<Point3D>) null;
+          this.polylineState.points = null;
         }
 
         /// <summary>
@@ -1164,7 +1164,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
           {
             if (this.polylineState.points.Count > 0)
               this.polylineState.polylineCallback(this.polylineState.points, false);
-            this.polylineState.points = (IList<Point3D>) null;
+            this.polylineState.points = null;
           }
           if (!this.polylineState.shape.batchFillPaths || this.filledPaths.Count <= 0)
             return;
@@ -1286,8 +1286,8 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
         /// </summary>
         internal void CloseSegment()
         {
-          ((Polyline<Point3D>) this.closedLine).Closed = true;
-          ((Polyline<Point3D>) this.offsetLine).Closed = true;
+                    closedLine.Closed = true;
+                    offsetLine.Closed = true;
           if (this.clipState.shape.batchFillPaths)
           {
             this.polylinesA.Add(this.closedLine);
@@ -1303,16 +1303,16 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
             if (basePolygons.Count > 0)
             {
               this.clipState.anyClipped = false;
-              this.clipState.outputList.Add((IDrawable) new PolygonSetDrawable((IList<IList<Point3D>>) basePolygons, this.clipState.drawContext.ContextState.ContextCsDepthOffset, this.clipState.shape.isFilled, this.clipState.shape.fillMode));
+              this.clipState.outputList.Add(new PolygonSetDrawable(basePolygons, this.clipState.drawContext.ContextState.ContextCsDepthOffset, this.clipState.shape.isFilled, this.clipState.shape.fillMode));
             }
             if (offsetPolygons.Count > 0)
             {
               this.clipState.anyClipped = false;
-              this.clipState.outputList.Add((IDrawable) new PolygonSetDrawable((IList<IList<Point3D>>) offsetPolygons, this.clipState.drawContext.ContextState.ContextCsDepthOffset, this.clipState.shape.isFilled, this.clipState.shape.fillMode));
+              this.clipState.outputList.Add(new PolygonSetDrawable(offsetPolygons, this.clipState.drawContext.ContextState.ContextCsDepthOffset, this.clipState.shape.isFilled, this.clipState.shape.fillMode));
             }
           }
-          this.closedLine = (Polyline3D) null;
-          this.offsetLine = (Polyline3D) null;
+          this.closedLine = null;
+          this.offsetLine = null;
         }
 
         /// <summary>
@@ -1334,12 +1334,12 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
             if (basePolygons.Count > 0)
             {
               this.clipState.anyClipped = false;
-              this.clipState.outputList.Add((IDrawable) new PolygonSetDrawable((IList<IList<Point3D>>) basePolygons, this.clipState.drawContext.ContextState.ContextCsDepthOffset, this.clipState.shape.isFilled, this.clipState.shape.fillMode));
+              this.clipState.outputList.Add(new PolygonSetDrawable(basePolygons, this.clipState.drawContext.ContextState.ContextCsDepthOffset, this.clipState.shape.isFilled, this.clipState.shape.fillMode));
             }
             if (offsetPolygons.Count > 0)
             {
               this.clipState.anyClipped = false;
-              this.clipState.outputList.Add((IDrawable) new PolygonSetDrawable((IList<IList<Point3D>>) offsetPolygons, this.clipState.drawContext.ContextState.ContextCsDepthOffset, this.clipState.shape.isFilled, this.clipState.shape.fillMode));
+              this.clipState.outputList.Add(new PolygonSetDrawable(offsetPolygons, this.clipState.drawContext.ContextState.ContextCsDepthOffset, this.clipState.shape.isFilled, this.clipState.shape.fillMode));
             }
             this.polylinesA.Clear();
             this.polylinesB.Clear();
@@ -1352,8 +1352,8 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
         internal void AddPoint(Vector4D vector)
         {
           Point3D point3D = (Point3D) vector;
-          ((List<Point3D>) this.closedLine).Add(point3D);
-          ((List<Point3D>) this.offsetLine).Add(point3D + this.clipState.extrusionOffset);
+                    closedLine.Add(point3D);
+                    offsetLine.Add(point3D + this.clipState.extrusionOffset);
         }
       }
 
@@ -1392,7 +1392,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
           this.clipState.drawContext.PendingState.DrawPolylineToShapes(this.clipState.drawContext, this.clipState.filledPathCallback ?? (this.clipState.filledPathCallback = new Action<PolylineSet>(this.clipState.ClipFilledPathSecondary)), this.clipState.drawContext.ContextState, this.coordSystem, this.points, true, this.clipState.extrusionOffset, this.clipState.drawContext.LineType, out addPlain);
           if (addPlain)
             PathShape.ExtrudedPathShape.ClipPolylineInto(new Polyline3D(true, this.points), this.clipState.clipper, this.clipState.depthOffset, this.clipState.outputList, ref this.clipState.allInside, ref this.clipState.anyClipped);
-          this.points = (IList<Point3D>) null;
+          this.points = null;
         }
 
         /// <summary>
@@ -1407,7 +1407,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
             if (addPlain)
               PathShape.ExtrudedPathShape.ClipPolylineInto(new Polyline3D(false, this.points), this.clipState.clipper, this.clipState.depthOffset, this.clipState.outputList, ref this.clipState.allInside, ref this.clipState.anyClipped);
           }
-          this.points = (IList<Point3D>) null;
+          this.points = null;
         }
 
         internal void AddPoint(Vector4D point)
@@ -1491,14 +1491,14 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
       {
         if (this.points.Count > 0)
           this.state.drawer.DrawLines(this.points, true);
-        this.points = (IList<Point2D>) null;
+        this.points = null;
       }
 
       internal void FlushOpenPath()
       {
         if (this.points != null && this.points.Count > 0)
           this.state.drawer.DrawLines(this.points, false);
-        this.points = (IList<Point2D>) null;
+        this.points = null;
       }
 
       internal void AddPointSecondary(Point2D point)
@@ -1517,14 +1517,14 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
       {
         if (this.points.Count > 0)
           this.state.drawer.DrawLines(this.points, true);
-        this.points = (IList<Point2D>) null;
+        this.points = null;
       }
 
       internal void FlushOpenPathSecondary()
       {
         if (this.points != null && this.points.Count > 0)
           this.state.drawer.DrawLines(this.points, false);
-        this.points = (IList<Point2D>) null;
+        this.points = null;
       }
 
       internal void AddVectorPointSecondary(Vector4D point)
@@ -1558,9 +1558,9 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
             this.lineBuffer.state.drawer.DrawLines(this.lineBuffer.points, false);
           int num = this.openCount - 1;
           this.openCount = num;
-          this.lineBuffer.points = (IList<Point2D>) null;
+          this.lineBuffer.points = null;
         }
-        this.lineBuffer.points = (IList<Point2D>) new QuickList<Point2D>();
+        this.lineBuffer.points = new QuickList<Point2D>();
         int num1 = this.openCount + 1;
         this.openCount = num1;
       }
@@ -1593,7 +1593,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
           num = this.openCount - 1;
           this.openCount = num;
         }
-        this.lineBuffer.points = (IList<Point2D>) null;
+        this.lineBuffer.points = null;
       }
 
       /// <summary>
@@ -1608,11 +1608,11 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
             this.lineBuffer.state.drawer.DrawLines(this.lineBuffer.points, false);
           int num = this.openCount - 1;
           this.openCount = num;
-          this.lineBuffer.points = (IList<Point2D>) null;
+          this.lineBuffer.points = null;
         }
         if (!this.lineBuffer.state.shape.batchFillPaths || this.filledPaths.Count <= 0)
           return;
-        this.lineBuffer.state.drawer.FillPath((IList<IList<Point2D>>) this.filledPaths, this.lineBuffer.state.shape.fillMode);
+        this.lineBuffer.state.drawer.FillPath(filledPaths, this.lineBuffer.state.shape.fillMode);
         this.openCount = 0;
         this.filledPaths.Clear();
       }
@@ -1636,9 +1636,9 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
             this.lineBuffer.state.drawer.DrawLines(this.lineBuffer.points, false);
           int num = this.openCount - 1;
           this.openCount = num;
-          this.lineBuffer.points = (IList<Point2D>) null;
+          this.lineBuffer.points = null;
         }
-        this.lineBuffer.points = (IList<Point2D>) new QuickList<Point2D>();
+        this.lineBuffer.points = new QuickList<Point2D>();
         int num1 = this.openCount + 1;
         this.openCount = num1;
       }
@@ -1668,7 +1668,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
           num = this.openCount - 1;
           this.openCount = num;
         }
-        this.lineBuffer.points = (IList<Point2D>) null;
+        this.lineBuffer.points = null;
       }
 
       internal void FlushFilledPathsAlt()
@@ -1679,11 +1679,11 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
             this.lineBuffer.state.drawer.DrawLines(this.lineBuffer.points, false);
           int num = this.openCount - 1;
           this.openCount = num;
-          this.lineBuffer.points = (IList<Point2D>) null;
+          this.lineBuffer.points = null;
         }
         if (!this.lineBuffer.state.shape.batchFillPaths || this.filledPaths.Count <= 0)
           return;
-        this.lineBuffer.state.drawer.FillPath((IList<IList<Point2D>>) this.filledPaths, this.lineBuffer.state.shape.fillMode);
+        this.lineBuffer.state.drawer.FillPath(filledPaths, this.lineBuffer.state.shape.fillMode);
         this.openCount = 0;
         this.filledPaths.Clear();
       }
@@ -1713,14 +1713,14 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
       {
         if (this.points != null && this.points.Count > 0)
           this.state.drawContext.PendingState.DrawPolyline(this.state.drawContext, this.state.drawer, this.points, true, this.state.drawContext.LineType);
-        this.points = (IList<Point3D>) null;
+        this.points = null;
       }
 
       internal void FlushOpenPath()
       {
         if (this.points != null && this.points.Count > 0)
           this.state.drawContext.PendingState.DrawPolyline(this.state.drawContext, this.state.drawer, this.points, false, this.state.drawContext.LineType);
-        this.points = (IList<Point3D>) null;
+        this.points = null;
       }
 
       internal void AddVectorPoint(Vector4D point)
@@ -1789,7 +1789,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
       /// </summary>
       internal void CloseSegment()
       {
-        ((Polyline<Point3D>) this.currentPolyline).Closed = true;
+                currentPolyline.Closed = true;
         if (this.clipState.shape.batchFillPaths)
         {
           this.polylines.Add(this.currentPolyline);
@@ -1801,10 +1801,10 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
           if (polygons.Count > 0)
           {
             this.clipState.anyClipped = false;
-            this.clipState.outputList.Add((IDrawable) new PolygonSetDrawable((IList<IList<Point3D>>) polygons, this.clipState.drawContext.ContextState.ContextCsDepthOffset, this.clipState.shape.isFilled, this.clipState.shape.fillMode));
+            this.clipState.outputList.Add(new PolygonSetDrawable(polygons, this.clipState.drawContext.ContextState.ContextCsDepthOffset, this.clipState.shape.isFilled, this.clipState.shape.fillMode));
           }
         }
-        this.currentPolyline = (Polyline3D) null;
+        this.currentPolyline = null;
       }
 
       /// <summary>
@@ -1821,7 +1821,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
           if (polygons.Count > 0)
           {
             this.clipState.anyClipped = false;
-            this.clipState.outputList.Add((IDrawable) new PolygonSetDrawable((IList<IList<Point3D>>) polygons, this.clipState.drawContext.ContextState.ContextCsDepthOffset, this.clipState.shape.isFilled, this.clipState.shape.fillMode));
+            this.clipState.outputList.Add(new PolygonSetDrawable(polygons, this.clipState.drawContext.ContextState.ContextCsDepthOffset, this.clipState.shape.isFilled, this.clipState.shape.fillMode));
           }
           this.polylines.Clear();
         }
@@ -1829,7 +1829,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
         {
           PathShape.ClipAndAddPolyline(this.clipState.clipper, this.currentPolyline, this.clipState.depthOffset, this.clipState.outputList, ref this.clipState.allInside, ref this.clipState.anyClipped);
         }
-        this.currentPolyline = (Polyline3D) null;
+        this.currentPolyline = null;
       }
 
       /// <summary>
@@ -1837,7 +1837,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
       /// </summary>
       internal void AddPoint(Vector4D point)
       {
-        ((List<Point3D>) this.currentPolyline).Add(this.clipState.ocsToContext.TransformTo3D(point));
+                currentPolyline.Add(this.clipState.ocsToContext.TransformTo3D(point));
       }
     }
 
@@ -1863,7 +1863,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 
       internal void ClosePolyline()
       {
-        ((Polyline<Point3D>) this.currentPolyline).Closed = true;
+                currentPolyline.Closed = true;
       }
 
       /// <summary>
@@ -1876,12 +1876,12 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
         {
           if (polyline.Count > 0)
           {
-            ClippedPolylineDrawable drawable = new ClippedPolylineDrawable(new ClippedPolyline3D(polyline), this.clipState.shape.CsDepthOffset, (IList<int>) new int[1] { int.MaxValue });
+            ClippedPolylineDrawable drawable = new ClippedPolylineDrawable(new ClippedPolyline3D(polyline), this.clipState.shape.CsDepthOffset, new int[1] { int.MaxValue });
             IDrawable clipped;
             switch (drawable.Clip(this.clipState.drawContext, out clipped))
             {
               case InsideTestResult.Inside:
-                this.clipState.outputList.Add((IDrawable) drawable);
+                this.clipState.outputList.Add(drawable);
                 this.clipState.anyClipped = false;
                 continue;
               case InsideTestResult.BothSides:
@@ -1905,7 +1905,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
       /// </summary>
       internal void AddPoint(Vector4D point)
       {
-        ((List<Point3D>) this.currentPolyline).Add((Point3D) point);
+                currentPolyline.Add((Point3D) point);
       }
     }
 

@@ -519,7 +519,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 					// The constructor builds the drawables again from the chunk, and they are then
 					// replaced by the clipped ones. Geometry drawing is forced so the cut shape is
 					// drawn, not the whole text.
-					TextChunkDrawable clippedText = new TextChunkDrawable((DrawContext)context, textChunk, transform, offset)
+					TextChunkDrawable clippedText = new TextChunkDrawable(context, textChunk, transform, offset)
 					{DrawAsGeometry = true};
 					result = clippedText;
 					DrawableList clippedList = clippedDrawable as DrawableList;

@@ -39,7 +39,7 @@ namespace QUAVIRA.Cad.IO.Dwg
     private void ReadLookupAction(AttachedEntitiesBuilder actionBuilder)
     {
       ReadBlockAction(actionBuilder);
-      DxfBlockLookupAction action = (DxfBlockLookupAction)((ObjectBuilder)actionBuilder).AsObject;
+      DxfBlockLookupAction action = (DxfBlockLookupAction)actionBuilder.AsObject;
       action.NumberOfRows = GeometryReader.ReadBitLong();
       action.NumberOfColumns = GeometryReader.ReadBitLong();
       string[] text = new string[action.NumberOfRows * action.NumberOfColumns];
@@ -70,7 +70,7 @@ namespace QUAVIRA.Cad.IO.Dwg
     private void ReadFlipAction(AttachedEntitiesBuilder actionBuilder)
     {
       ReadBlockAction(actionBuilder);
-      DxfBlockFlipAction action = (DxfBlockFlipAction)((ObjectBuilder)actionBuilder).AsObject;
+      DxfBlockFlipAction action = (DxfBlockFlipAction)actionBuilder.AsObject;
       DxfConnectionPoint[] actionConnections = new DxfConnectionPoint[4];
       actionConnections[0] = ReadConnectionPoint();
       actionConnections[1] = ReadConnectionPoint();
@@ -82,7 +82,7 @@ namespace QUAVIRA.Cad.IO.Dwg
     private void ReadRotateAction(AttachedEntitiesBuilder actionBuilder)
     {
       ReadBlockBasePointAction(actionBuilder);
-      ((DxfBlockRotateAction)((ObjectBuilder)actionBuilder).AsObject).ActionConnection = ReadConnectionPoint();
+      ((DxfBlockRotateAction)actionBuilder.AsObject).ActionConnection = ReadConnectionPoint();
     }
 
     #endregion
@@ -264,7 +264,7 @@ namespace QUAVIRA.Cad.IO.Dwg
     private void ReadVisibilityParameter(VisibilityParameterBuilder builder)
     {
       ReadSinglePointParameter(builder);
-      DxfBlockVisibilityParameter visibilityParameterCore = (DxfBlockVisibilityParameter)((ObjectBuilder)builder).AsObject;
+      DxfBlockVisibilityParameter visibilityParameterCore = (DxfBlockVisibilityParameter)builder.AsObject;
 
       visibilityParameterCore.UnknownFlag = GeometryReader.ReadBit();
       visibilityParameterCore.LabelText = GeometryReader.ReadString();

@@ -313,7 +313,7 @@ namespace QUAVIRA.Cad.IO.Dwg
 				extendedDataBuilder.Handle = bitReader.ReadHandle();
 				objectBuilder.Children.Add(extendedDataBuilder);
 				long end = bitReader.Position + size;
-				extendedDataBuilder.ExtendedData = new DxfExtendedData((DxfAppId)null, ReadExtendedDataValues(objectBuilder, extendedDataBuilder, end));
+				extendedDataBuilder.ExtendedData = new DxfExtendedData(null, ReadExtendedDataValues(objectBuilder, extendedDataBuilder, end));
 			}
 		}
 

@@ -88,7 +88,7 @@ internal partial class DwgEntityReader
 	/// </summary>
 	private void ReadInsertCommon(InsertBuilder builder, out bool hasAttributes, out int attributeCount)
 	{
-		DxfInsertBase dxfInsertBase = (DxfInsertBase)(((EntityBuilder)builder).Entity);
+		DxfInsertBase dxfInsertBase = (DxfInsertBase)(builder.Entity);
 		ReadEntity(builder);
 		dxfInsertBase.InsertionPoint = bitReader.ReadPoint3D();
 		if (context.IsVersion12To14)
@@ -423,7 +423,7 @@ internal partial class DwgEntityReader
 	{
 		// Reads the fields shared by all dimension kinds and must run before any kind-specific
 		// points.
-		DxfDimension dxfDimension = (DxfDimension)(((HandledObjectBuilder)builder).HandledObject);
+		DxfDimension dxfDimension = (DxfDimension)(builder.HandledObject);
 		ReadEntity(builder);
 		if ((short)context.Version > 21)
 		{
@@ -472,7 +472,7 @@ internal partial class DwgEntityReader
 	{
 		if (context.IsVersion21OrLater)
 		{
-			((DxfDimension)(((HandledObjectBuilder)builder).HandledObject)).Text = stringReader.ReadString();
+			((DxfDimension)(builder.HandledObject)).Text = stringReader.ReadString();
 		}
 	}
 
@@ -508,7 +508,7 @@ internal partial class DwgEntityReader
 
 	private void ReadAlignedDimensionPoints(DimensionBuilder builder)
 	{
-		DxfDimension.Aligned aligned = (DxfDimension.Aligned)(((HandledObjectBuilder)builder).HandledObject);
+		DxfDimension.Aligned aligned = (DxfDimension.Aligned)(builder.HandledObject);
 		ReadDimensionCommon(builder);
 		aligned.ExtensionLine1StartPoint = bitReader.ReadPoint3D();
 		aligned.ExtensionLine2StartPoint = bitReader.ReadPoint3D();

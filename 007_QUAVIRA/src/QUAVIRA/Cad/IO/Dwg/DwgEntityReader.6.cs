@@ -392,7 +392,7 @@ namespace QUAVIRA.Cad.IO.Dwg
 			if (this.context.IsVersion18OrLater)
 			{
 				mtextBinder.MText.BackgroundFillFlags = (BackgroundFillFlags)this.bitReader.ReadBitLong();
-				if ((mtextBinder.MText.BackgroundFillFlags & BackgroundFillFlags.UseBackgroundFillColor) != (BackgroundFillFlags)0 || (this.model.Header.AcadVersion > DxfVersion.Dxf27 && (mtextBinder.MText.BackgroundFillFlags & BackgroundFillFlags.TextFrame) != (BackgroundFillFlags)0))
+				if ((mtextBinder.MText.BackgroundFillFlags & BackgroundFillFlags.UseBackgroundFillColor) != 0 || (this.model.Header.AcadVersion > DxfVersion.Dxf27 && (mtextBinder.MText.BackgroundFillFlags & BackgroundFillFlags.TextFrame) != 0))
 				{
 					BackgroundFillInfo backgroundFillInfo = new BackgroundFillInfo();
 					backgroundFillInfo.BorderOffsetFactor = this.bitReader.ReadBitDouble();

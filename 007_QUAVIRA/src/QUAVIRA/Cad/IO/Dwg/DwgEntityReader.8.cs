@@ -561,7 +561,7 @@ internal partial class DwgEntityReader
 			ReadCellStyle(columnStyleBuilder, column.CellStyleOverrides);
 			// Column, row and cell style overrides go into ChildResolvers, so their references
 			// resolve together with the table builder.
-			builder.ChildResolvers.Add((BuilderBase)columnStyleBuilder);
+			builder.ChildResolvers.Add(columnStyleBuilder);
 			columnBuilder.StyleId = GeometryReader.ReadBitLong();
 			column.Width = GeometryReader.ReadBitDouble();
 		}
@@ -591,7 +591,7 @@ internal partial class DwgEntityReader
 			}
 			CellStyleBuilder rowStyleBuilder = new CellStyleBuilder(row.CellStyleOverrides);
 			ReadCellStyle(rowStyleBuilder, row.CellStyleOverrides);
-			builder.ChildResolvers.Add((BuilderBase)rowStyleBuilder);
+			builder.ChildResolvers.Add(rowStyleBuilder);
 			rowBuilder.StyleId = GeometryReader.ReadBitLong();
 			row.Height = GeometryReader.ReadBitDouble();
 		}
@@ -617,7 +617,7 @@ internal partial class DwgEntityReader
 		ReadLinkedTableBody(builder, tableData);
 		CellStyleBuilder styleBuilder = new CellStyleBuilder(tableData.CellStyleOverrides);
 		ReadCellStyle(styleBuilder, tableData.CellStyleOverrides);
-		builder.ChildResolvers.Add((BuilderBase)styleBuilder);
+		builder.ChildResolvers.Add(styleBuilder);
 		int rangeCount = GeometryReader.ReadBitLong();
 		for (int i = 0; i < rangeCount; i++)
 		{
@@ -680,7 +680,7 @@ internal partial class DwgEntityReader
 		}
 		CellStyleBuilder styleBuilder = new CellStyleBuilder(cell.CellStyleOverrides);
 		ReadCellStyle(styleBuilder, cell.CellStyleOverrides);
-		tableBuilder.ChildResolvers.Add((BuilderBase)styleBuilder);
+		tableBuilder.ChildResolvers.Add(styleBuilder);
 		cellBuilder.StyleId = GeometryReader.ReadBitLong();
 		cell.HasGeometry = GeometryReader.ReadBitLong();
 		// Geometry fields follow only when HasGeometry is non-zero; extension data also needs a
@@ -708,20 +708,20 @@ internal partial class DwgEntityReader
     private void ReadTableCustomData(LinkedTableDataBuilder builder, DxfTableCustomData customData)
 	{
 		customData.Name = GeometryReader.ReadString();
-		builder.Children.Add((BuilderBase)ReadDxfValue(customData.Value));
+		builder.Children.Add(ReadDxfValue(customData.Value));
 	}
 
     private void ReadCellContent(TableCellBuilder cellBuilder, DxfTableCellContent content)
 	{
 		CellContentBuilder contentBuilder = new CellContentBuilder(content);
-		cellBuilder.Children.Add((BuilderBase)contentBuilder);
+		cellBuilder.Children.Add(contentBuilder);
 		content.ContentType = (TableCellContentType)GeometryReader.ReadBitLong();
 		// Each content type has its own payload. Field handles are read and dropped, and other
 		// types read nothing before the attribute list.
 		switch (content.ContentType)
 		{
 		case TableCellContentType.Value:
-			cellBuilder.Children.Add((BuilderBase)ReadDxfValue(content.Value));
+			cellBuilder.Children.Add(ReadDxfValue(content.Value));
 			break;
 		case TableCellContentType.Field:
 			ReadHandleReference();
@@ -746,7 +746,7 @@ internal partial class DwgEntityReader
 		if (content.Format.HasData)
 		{
 			ValueFormatBuilder formatBuilder = new ValueFormatBuilder(content.Format);
-			cellBuilder.Children.Add((BuilderBase)formatBuilder);
+			cellBuilder.Children.Add(formatBuilder);
 			ReadCellContentFormat(formatBuilder, content.Format);
 		}
 	}

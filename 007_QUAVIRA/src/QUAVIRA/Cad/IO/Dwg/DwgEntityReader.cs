@@ -328,7 +328,7 @@ namespace QUAVIRA.Cad.IO.Dwg
                 uint bitCount = objectSize * 8U;
                 if ((short)context.Version > 21)
                 {
-                    ulong rawHandleAreaSize = (ulong)DwgPrimitiveCodec.ReadUnsignedLongVarint(memoryStreamReader);
+                    ulong rawHandleAreaSize = DwgPrimitiveCodec.ReadUnsignedLongVarint(memoryStreamReader);
                     // The handle area has to leave at least one bit of data, so a handle area that
                     // fills or exceeds the whole record is rejected.
                     if (rawHandleAreaSize >= bitCount)

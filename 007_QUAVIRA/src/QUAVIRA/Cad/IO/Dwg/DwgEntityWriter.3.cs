@@ -62,8 +62,8 @@ internal partial class DwgEntityWriter :
          // the set of excluded linetypes must match the flags written elsewhere for this entity.
          if (
             !HasByLayerLineType( entity ) &&
-            (object)entity.LineType != model.ByBlockLineType &&
-            (object)entity.LineType != model.ContinuousLineType
+            entity.LineType != model.ByBlockLineType &&
+            entity.LineType != model.ContinuousLineType
          )
          {
             writer.WriteHardPointerReference( entity.LineType );
@@ -376,7 +376,7 @@ internal partial class DwgEntityWriter :
             }
             writer.WriteString( attribute.TagString );
             writer.WriteBitShort( 0 );
-            writer.WriteByte( (byte)attribute.FlagsValue );
+            writer.WriteByte(attribute.FlagsValue);
             writer.WriteBit( attribute.LockPosition );
          }
       }
@@ -387,7 +387,7 @@ internal partial class DwgEntityWriter :
             writer.WriteString( attribute.TagString );
          }
          writer.WriteBitShort( 0 );
-         writer.WriteByte( (byte)attribute.FlagsValue );
+         writer.WriteByte(attribute.FlagsValue);
          if ( version >= DxfVersion.Dxf21 )
          {
             writer.WriteBit( attribute.LockPosition );

@@ -343,7 +343,7 @@ namespace QUAVIRA.Cad.IO.Dwg
         }
       }
       // SeqEnd is declared on DxfPolylineBase, and the cast selects that member.
-      writer.WriteHardOwnershipReference(((DxfPolylineBase)entity).SeqEnd);
+      writer.WriteHardOwnershipReference(entity.SeqEnd);
       WriteObjectRecord(entity);
       // Sub-entities are written after the mesh's own record, because the owner record must come
       // first in the stream.
@@ -397,7 +397,7 @@ namespace QUAVIRA.Cad.IO.Dwg
         nextEntity = null;
         WritePolyfaceFace(entity, previousFace);
       }
-      WriteSequenceEnd(((DxfPolylineBase)entity).SeqEnd);
+      WriteSequenceEnd(entity.SeqEnd);
 
       previousEntity = oldPE;
       nextEntity = oldNE;

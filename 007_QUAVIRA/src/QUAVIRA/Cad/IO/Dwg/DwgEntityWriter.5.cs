@@ -383,7 +383,7 @@ namespace QUAVIRA.Cad.IO.Dwg {
 				else
 					writer.WriteBit(entity.IsTitleSuppressed);
 				WriteTableContent(entity.TableContent);
-				writer.WriteBitShort((short)entity.BorderCellColorMethod);
+				writer.WriteBitShort(entity.BorderCellColorMethod);
 				writer.WriteBitVector3D(entity.HorizontalDirection);
 				writer.WriteBitLong(entity.BreakData.Flags);
 				// Definition (= set of parameters) of auto-break.

@@ -436,7 +436,7 @@ namespace QUAVIRA.Cad.IO.Dwg
                             Byte shift = 56;
                             for (Int32 i = 0; i < 8; i++)
                             {
-                                writer.WriteByte((Byte)((seconds >> shift) & (Int64)0xFF));
+                                writer.WriteByte((Byte)((seconds >> shift) & 0xFF));
                                 shift -= 8;
                             }
                         }
@@ -668,7 +668,7 @@ namespace QUAVIRA.Cad.IO.Dwg
                 writer.WriteRawPoint2D(viewport.SnapBasePoint);
                 writer.WriteRawVector2D(viewport.SnapSpacing);
                 writer.WriteRawVector2D(viewport.GridSpacing);
-                writer.WriteBitShort((Int16)(viewport.CircleZoomPercentage));
+                writer.WriteBitShort(viewport.CircleZoomPercentage);
             }
             if (version >= DxfVersion.Dxf21)
                 writer.WriteBitShort(viewport.MajorGridLineFrequency);
@@ -734,7 +734,7 @@ namespace QUAVIRA.Cad.IO.Dwg
             {
                 // The UCS handle goes in the first slot when the orthographic type is 0 and in the
                 // second slot otherwise, with a null in the other slot.
-                if ((UInt16)(viewport.UcsOrthographicType) == 0)
+                if (viewport.UcsOrthographicType == 0)
                 {
                     writer.WriteHardPointerReference(viewport.Ucs);
                     writer.WriteHardPointerReference(null);

@@ -588,7 +588,7 @@ namespace QUAVIRA.Cad.IO.Dwg
 			int count = DynamicBlockHelpers.CountHandledObjectList(a_action.AttachedEntities);
 			writer.WriteBitLong(count);
 			for (int i = 0; i < count; i++)
-				writer.WriteHandleReference(ReferenceType.None, (IDxfHandledObject) a_action.AttachedEntities[i]);
+				writer.WriteHandleReference(ReferenceType.None, a_action.AttachedEntities[i]);
 
 			count = DynamicBlockHelpers.CountGraphNodeIds(a_action.AttachedElements);
 			writer.WriteBitLong(count);
@@ -741,7 +741,7 @@ namespace QUAVIRA.Cad.IO.Dwg
 			size = DynamicBlockHelpers.CountHandledObjectList(a_action.RotateSelection);
 			writer.WriteBitLong(size);
 			for (int i = 0; i < size; ++i)
-				writer.WriteHandleReference(ReferenceType.None, (IDxfHandledObject) a_action.RotateSelection[i]);
+				writer.WriteHandleReference(ReferenceType.None, a_action.RotateSelection[i]);
 			size = DynamicBlockHelpers.CountStretchEntities(a_action.StretchEntities);
 			writer.WriteBitLong(size);
 			for (int i = 0; i < size; ++i)

@@ -33,7 +33,7 @@ namespace QUAVIRA.Cad.IO.Dwg
       for (int i = 0; i < entityCount; ++i)
       {
         // Stretch entities are soft pointers, so writing the action does not make it their owner.
-        writer.WriteHandleReference(ReferenceType.SoftPointer, (IDxfHandledObject) action.StretchEntities[i].Entity);
+        writer.WriteHandleReference(ReferenceType.SoftPointer, action.StretchEntities[i].Entity);
         int indexCount = DynamicBlockHelpers.CountInts(action.StretchEntities[i].PointIndexes);
         writer.WriteBitLong(indexCount);
         for (int j = 0; j < indexCount; ++j)
@@ -172,7 +172,7 @@ namespace QUAVIRA.Cad.IO.Dwg
       writer.WriteBitShort(data.Version);
       // The owning dynamic block is a hard pointer, so the block must exist and be written with
       // the drawing.
-      writer.WriteHandleReference(ReferenceType.HardPointer, (IDxfHandledObject) data.DynamicBlock);
+      writer.WriteHandleReference(ReferenceType.HardPointer, data.DynamicBlock);
     }
 
     /// <summary>
@@ -208,7 +208,7 @@ namespace QUAVIRA.Cad.IO.Dwg
       int handleCount = DynamicBlockHelpers.CountHandledObjectList(parameter.HandleSet);
       writer.WriteBitLong(handleCount);
       for (int i = 0; i < handleCount; ++i)
-        writer.WriteHandleReference(ReferenceType.SoftPointer, (IDxfHandledObject) parameter.HandleSet[i]);
+        writer.WriteHandleReference(ReferenceType.SoftPointer, parameter.HandleSet[i]);
       int stateCount = DynamicBlockHelpers.CountVisibilityStates(parameter.VisibilityStates);
       writer.WriteBitLong(stateCount);
       for (int i = 0; i < stateCount; ++i)
@@ -218,7 +218,7 @@ namespace QUAVIRA.Cad.IO.Dwg
     private void WriteColumnDefinition(DxfBlockPropertiesTableColumnDefinition column)
     {
       // The column's parameter is a hard pointer, while UnknownObject1 at the end is a hard owner.
-      writer.WriteHandleReference(ReferenceType.HardPointer, (IDxfHandledObject) column.Parameter);
+      writer.WriteHandleReference(ReferenceType.HardPointer, column.Parameter);
       writer.WriteBitShort(column.UnknownInt1);
       writer.WriteBitShort(column.UnknownInt2);
       writer.WriteString(column.UnknownString1);
@@ -234,7 +234,7 @@ namespace QUAVIRA.Cad.IO.Dwg
       writer.WriteBit(column.UnknownFlag5);
       writer.WriteString(column.UnknownString2);
       // A hard owner reference here makes the column the owner of that object.
-      writer.WriteHandleReference(ReferenceType.HardOwner, (IDxfHandledObject) column.UnknownObject1);
+      writer.WriteHandleReference(ReferenceType.HardOwner, column.UnknownObject1);
     }
 
     private void WriteXRecordValue(DxfXRecordValue value, bool allowNull)
@@ -391,11 +391,11 @@ namespace QUAVIRA.Cad.IO.Dwg
       int count1 = DynamicBlockHelpers.CountHandledObjectList(state.SelectionSet1);
       writer.WriteBitLong(count1);
       for (int i = 0; i < count1; ++i)
-        writer.WriteHandleReference(ReferenceType.SoftPointer, (IDxfHandledObject) state.SelectionSet1[i]);
+        writer.WriteHandleReference(ReferenceType.SoftPointer, state.SelectionSet1[i]);
       int count2 = DynamicBlockHelpers.CountHandledObjectList(state.SelectionSet2);
       writer.WriteBitLong(count2);
       for (int i = 0; i < count2; ++i)
-        writer.WriteHandleReference(ReferenceType.SoftPointer, (IDxfHandledObject) state.SelectionSet2[i]);
+        writer.WriteHandleReference(ReferenceType.SoftPointer, state.SelectionSet2[i]);
     }
 
     private void WritePointParameter(DxfBlockPointParameter parameter)

@@ -201,14 +201,14 @@ namespace QUAVIRA.Cad.IO.Dwg
             if (c != null) {
                 c.WriteEntry(DwgTraceKind.Record, a);
                 c.EndEntry();
-                if (this.writer.DataWriter != null && (object)this.writer.DataWriter != b) {
+                if (this.writer.DataWriter != null && writer.DataWriter != b) {
                     DwgTracer fixupAuditWriter = ((DwgWriterBase)this.writer.DataWriter).Tracer;
                     if (fixupAuditWriter != null) {
                         fixupAuditWriter.WriteEntry(DwgTraceKind.Record, a);
                         fixupAuditWriter.EndEntry();
                     }
                 }
-                if (this.writer.HandleWriter != null && (object)this.writer.HandleWriter != b) {
+                if (this.writer.HandleWriter != null && writer.HandleWriter != b) {
                     DwgTracer virtualFixupAuditWriter = ((DwgWriterBase)this.writer.HandleWriter).Tracer;
                     if (virtualFixupAuditWriter != null) {
                         virtualFixupAuditWriter.WriteEntry(DwgTraceKind.Record, a);

@@ -48,7 +48,7 @@ namespace QUAVIRA.Cad.IO.Dwg
 			if ((short)dwgVersion > 31)
 				dwgWriter.WriteRawInt32(model.Header.AcadMaintenanceVersion);
 			else
-				dwgWriter.WriteRawShort((short)model.Header.AcadMaintenanceVersion);
+				dwgWriter.WriteRawShort(model.Header.AcadMaintenanceVersion);
 
 			dwgWriter.WriteRawInt32(model.NumberOfSaves);
 
@@ -69,13 +69,13 @@ namespace QUAVIRA.Cad.IO.Dwg
 			if ((short)dwgVersion > 31)
 				dwgWriter.WriteRawInt32(model.Header.AcadMaintenanceVersion);
 			else
-				dwgWriter.WriteRawShort((short)model.Header.AcadMaintenanceVersion);
+				dwgWriter.WriteRawShort(model.Header.AcadMaintenanceVersion);
 
 			dwgWriter.WriteRawShort((short)dwgVersion);
 			if ((short)dwgVersion > 31)
 				dwgWriter.WriteRawInt32(model.Header.AcadMaintenanceVersion);
 			else
-				dwgWriter.WriteRawShort((short)model.Header.AcadMaintenanceVersion);
+				dwgWriter.WriteRawShort(model.Header.AcadMaintenanceVersion);
 
 			dwgWriter.WriteRawShort((short)5);
 			dwgWriter.WriteRawShort((short)2195);

@@ -482,7 +482,7 @@ internal class DwgWriter2
       // Size then covers the header, data and padding.
       int length = Dwg2004Utilities.GetPaddingBits((int) (this.stream.Position - pageHeader.Offset));
       this.stream.Write(Dwg2004Utilities.randomTable, 0, length);
-      ((Dwg2004RecordBase) pageHeader).Size = this.stream.Position - pageHeader.Offset;
+        pageHeader.Size = this.stream.Position - pageHeader.Offset;
       this.AddPageRecord(pageHeader);
     }
 

@@ -740,8 +740,8 @@ namespace QUAVIRA.Cad.IO.Dwg
          layout.StreamLength = section2.DataSize;
          layout.PageSize = section2.Capacity;
          layout.CompressedLength = section2.Sequence;
-         layout.StreamOffset = (ulong) ((Dwg2007.ObjectRecord) section2).Offset;
-         layout.TrailerOffset = (ulong) ((Dwg2007.ObjectRecord) copy).Offset;
+         layout.StreamOffset = (ulong)section2.Offset;
+         layout.TrailerOffset = (ulong)copy.Offset;
       }
 
       /// <summary>
@@ -794,7 +794,7 @@ namespace QUAVIRA.Cad.IO.Dwg
       /// </summary>
       private void WritePageMap()
       {
-         ((Dwg2007.ObjectRecord) pageMap).Size = 0u;
+            pageMap.Size = 0u;
          ulong num = GetPageMapSize(pages.Count);
          long num2 = pages.Count + 1 + 2;
          // A map that fits in 1024 bytes reuses the two reserved pages. Otherwise the reserved
@@ -814,18 +814,18 @@ namespace QUAVIRA.Cad.IO.Dwg
             pages[1].Offset = -(num2++);
             uint num3 = (uint) (stream.Position - HeaderLength);
             Dwg2007Header item = new Dwg2007Header();
-            ((Dwg2007.ObjectRecord) item).Offset = num2++;
-            ((Dwg2007.ObjectRecord) item).Size = num3 - HeaderLength;
+                item.Offset = num2++;
+                item.Size = num3 - HeaderLength;
             pages.Add(item);
             Dwg2007Header item2 = new Dwg2007Header();
-            ((Dwg2007.ObjectRecord) item2).Offset = num2;
-            ((Dwg2007.ObjectRecord) item2).Size = num3 + num - HeaderLength;
+                item2.Offset = num2;
+                item2.Size = num3 + num - HeaderLength;
             pages.Add(item2);
          }
 
          layout.ObjectOffset = 0u;
          layout.ClassLength = (uint) pages.Count;
-         layout.MaxRecordSize = ((Dwg2007.ObjectRecord) pageMap).Size;
+         layout.MaxRecordSize = pageMap.Size;
          MemoryStream memoryStream = new MemoryStream();
          DwgBinaryStream writer = DwgBinaryStream.Create(memoryStream, version, encoding);
          // Each entry is two Int64 values (16 bytes), the size GetPageMapSize allows per page.
@@ -846,10 +846,10 @@ namespace QUAVIRA.Cad.IO.Dwg
          EncodeSystemSection(pageMap, memoryStream, layout.SectionAlignment, num, out var encoded);
          pageMap.Position = encoded.Length;
          // The copy takes the map's values but keeps its own page number and a fixed size of 1024.
-         long offset = ((Dwg2007.ObjectRecord) pageMapCopy).Offset;
+         long offset = pageMapCopy.Offset;
          pageMapCopy.CopyFrom(pageMap);
-         ((Dwg2007.ObjectRecord) pageMapCopy).Offset = offset;
-         ((Dwg2007.ObjectRecord) pageMapCopy).Size = 1024;
+            pageMapCopy.Offset = offset;
+            pageMapCopy.Size = 1024;
          stream.Position = (long) layout.MaxRecordSize + HeaderLength;
          stream.Write(encoded, 0, encoded.Length);
          stream.Position = (long) layout.DataOffset + HeaderLength;

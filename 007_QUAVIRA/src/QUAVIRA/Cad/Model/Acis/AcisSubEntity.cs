@@ -119,8 +119,8 @@ public class AcisSubEntity
 
 	internal void ReadFromDwg(DwgBitReader reader)
 	{
-		dwgObjectType = (int)reader.ReadBitLong();
-		dataSizeInBits = (int)reader.ReadBitLong();
+		dwgObjectType = reader.ReadBitLong();
+		dataSizeInBits = reader.ReadBitLong();
 		if (dataSizeInBits > 0)
 		{
 			binaryData = new List<byte>(reader.ReadBytes((dataSizeInBits + 7) / 8));

@@ -85,7 +85,7 @@ namespace QUAVIRA.Cad.Model.Entities
 		}
 
 		DxfBlock block_;
-		readonly DxfHandledObjectCollection<DxfAttribute> attributes_ = new DxfHandledObjectCollection<DxfAttribute>( (DxfObjectReference)null );
+		readonly DxfHandledObjectCollection<DxfAttribute> attributes_ = new DxfHandledObjectCollection<DxfAttribute>(null);
 		Point3D insertionPoint_;
 		double rotation_;
 		Vector3D scaleFactor_ = new Vector3D( 1, 1, 1 );

@@ -165,7 +165,7 @@ namespace QUAVIRA.Cad.Model.Entities
 				weights = null;
 			}
 			if ( degree < 1 || controlPoints.Count <= degree || knots.Count != controlPoints.Count + degree + 1 )
-				return new Polyline3D[] { new Polyline3D( closed_, controlPoints.Count > 0 ? controlPoints : (IList<Point3D>)fitPoints_ ) };
+				return new Polyline3D[] { new Polyline3D( closed_, controlPoints.Count > 0 ? controlPoints : fitPoints_) };
 			int perSpan = System.Math.Max( 4, EntityDrawingUtil.GetArcSegmentCount( context?.Config, 2 * System.Math.PI ) / 4 );
 			double[] basis = new double[degree + 1];
 			for ( int span = degree; span < controlPoints.Count; ++span )

@@ -132,7 +132,7 @@ namespace QUAVIRA.Cad.Model.Entities
 			Vector3D z = Vector3D.CrossProduct( x, y );
 			Vector3D thicknessAxis = matrix.Transform( zAxis_ );
 			Point3D wcs1 = oldToOcs.Transform( alignmentPoint1_ );
-			Point3D? wcs2 = alignmentPoint2_.HasValue ? oldToOcs.Transform( alignmentPoint2_.Value ) : (Point3D?)null;
+			Point3D? wcs2 = alignmentPoint2_.HasValue ? oldToOcs.Transform( alignmentPoint2_.Value ) : null;
 			bool mirrored = Vector3D.DotProduct( z, thicknessAxis ) < 0;
 			if ( mirrored )
 			{

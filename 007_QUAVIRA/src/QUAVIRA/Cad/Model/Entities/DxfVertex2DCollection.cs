@@ -11,7 +11,7 @@ namespace QUAVIRA.Cad.Model.Entities
 		/// Constructor.
 		/// </summary>
 		public DxfVertex2DCollection()
-			: base( (DxfObjectReference)null )
+			: base(null)
 		{
 		}
 
@@ -19,7 +19,7 @@ namespace QUAVIRA.Cad.Model.Entities
 		/// Constructor taking the vertices.
 		/// </summary>
 		public DxfVertex2DCollection( IEnumerable<DxfVertex2D> vertices )
-			: base( vertices, (DxfObjectReference)null )
+			: base( vertices, null)
 		{
 		}
 

@@ -12,17 +12,17 @@ namespace QUAVIRA.Cad.Model.Entities
         /// added here start out with no owning object.
         /// </summary>
         public DxfVertex3DCollection() :
-            base((DxfObjectReference)null)
+            base(null)
         {
         }
 
         public DxfVertex3DCollection(IEnumerable<DxfVertex3D> vertices) :
-            base(vertices, (DxfObjectReference)null)
+            base(vertices, null)
         {
         }
 
         public DxfVertex3DCollection(int capacity) :
-            base(capacity, (DxfObjectReference)null)
+            base(capacity, null)
         {
         }
 
@@ -31,7 +31,7 @@ namespace QUAVIRA.Cad.Model.Entities
         /// Point3D instances.
         /// </summary>
         public DxfVertex3DCollection(IEnumerable<QUAVIRA.Math.Point3D> vertices) :
-            base((DxfObjectReference)null)
+            base(null)
         {
             foreach (var vertex in vertices)
             {
@@ -44,7 +44,7 @@ namespace QUAVIRA.Cad.Model.Entities
         /// IEnumerable overload grows as it goes.
         /// </summary>
         public DxfVertex3DCollection(IList<QUAVIRA.Math.Point3D> vertices) :
-            base(vertices.Count, (DxfObjectReference)null)
+            base(vertices.Count, null)
         {
             foreach (var vertex in vertices)
             {
@@ -53,7 +53,7 @@ namespace QUAVIRA.Cad.Model.Entities
         }
 
         public DxfVertex3DCollection(params QUAVIRA.Math.Point3D[] vertices) :
-            base(vertices.Length, (DxfObjectReference)null)
+            base(vertices.Length, null)
         {
             foreach (var vertex in vertices)
             {

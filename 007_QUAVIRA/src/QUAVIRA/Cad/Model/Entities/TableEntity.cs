@@ -435,7 +435,7 @@ namespace QUAVIRA.Cad.Model.Entities
 					}
 					tableDataCell.Alignment = table.GetAlignment(i, j, -1, cellStyle);
 					Color? textColor = table.GetContentColor(i, j, -1, cellStyle);
-					tableDataCell.ContentColor = textColor.HasValue ? textColor.Value : (Color?) null;
+					tableDataCell.ContentColor = textColor.HasValue ? textColor.Value : null;
 					Color? backColor = table.GetBackColor(i, j);
 					if (backColor.HasValue)
 					{

@@ -569,7 +569,7 @@ namespace QUAVIRA.Cad.Model.Objects {
 
 		SectionTypeFlags sectionTypeFlags;
 		SectionGenerationFlags sectionGenerationFlags;
-		DxfHandledObjectCollection<DxfHandledObject> sourceObjects = new DxfHandledObjectCollection<DxfHandledObject>((DxfObjectReference)null);
+		DxfHandledObjectCollection<DxfHandledObject> sourceObjects = new DxfHandledObjectCollection<DxfHandledObject>(null);
 		DxfObjectReference destinationBlock = DxfObjectReference.Null;
 		string destinationFileName = string.Empty;
 		List<SectionGeometrySettings> sectionGeometrySettingsList = new List<SectionGeometrySettings>();

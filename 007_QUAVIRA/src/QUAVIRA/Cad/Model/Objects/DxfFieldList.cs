@@ -120,7 +120,7 @@ namespace QUAVIRA.Cad.Model.Objects {
         }
 
         private DxfHandledObjectCollection<DxfField> fields =
-            new DxfHandledObjectCollection<DxfField>((DxfObjectReference)null);
+            new DxfHandledObjectCollection<DxfField>(null);
         private bool isEmbedded;
         private bool isCacheable;
     }

@@ -393,7 +393,7 @@ namespace QUAVIRA.Cad.Model.Objects
                 ulong readHandle = sectionStream.Tertiary.ReadHandleReference(0, true, out referenceType);
                 DxfObjectTypedReference reference = new DxfObjectTypedReference(referenceType);
                 objectReferences.Add(reference);
-                builder.Children.Add((BuilderBase)reference.CreateResolver(readHandle));
+                builder.Children.Add(reference.CreateResolver(readHandle));
             }
         }
 
@@ -907,7 +907,7 @@ namespace QUAVIRA.Cad.Model.Objects
                         ulong handle = (ulong)dxfReader.CurrentToken.Value;
                         DxfHandledObject referencedObject = new DxfHandledObject();
                         referencedObject.SetHandle(handle);
-                        DxfObjectReference reference = new DxfObjectReference((IDxfHandledObject)referencedObject);
+                        DxfObjectReference reference = new DxfObjectReference(referencedObject);
                         GroupValue gvpReference = new GroupValue(dxfReader.CurrentToken.GroupCode, reference);
                         proxyWriter.Write(gvpReference);
                         dxfReader.AdvanceToken();
@@ -940,7 +940,7 @@ namespace QUAVIRA.Cad.Model.Objects
         {
             DxfObjectTypedReference reference = new DxfObjectTypedReference(referenceType);
             objectReferences.Add(reference);
-            builder.Children.Add((BuilderBase)reference.CreateResolver((ulong)dxfReader.CurrentToken.Value));
+            builder.Children.Add(reference.CreateResolver((ulong)dxfReader.CurrentToken.Value));
         }
 
         internal override void WriteDxfFields(DxfWriter fileWriter)

@@ -14,7 +14,7 @@ namespace QUAVIRA.Cad.Model.Objects {
 		/// target.
 		/// </summary>
 		private bool isFullUpdateRequired_;
-		private DxfHandledObjectCollection<Entities.DxfEntity> sectionGeometry_ = new DxfHandledObjectCollection<Entities.DxfEntity>( (DxfObjectReference)null );
+		private DxfHandledObjectCollection<Entities.DxfEntity> sectionGeometry_ = new DxfHandledObjectCollection<Entities.DxfEntity>(null);
 
 		/// <summary>
 		/// Data flag indicating that the display representations for sections need updating.

@@ -52,7 +52,7 @@ namespace QUAVIRA.Cad.Model.Objects
 				return new[] { new GroupValue( code_, point.X ), new GroupValue( code_ + 10, point.Y ), new GroupValue( code_ + 20, point.Z ) };
 			}
 			DxfHandledObject handledObject = value_ as DxfHandledObject;
-			return new[] { new GroupValue( code_, handledObject != null ? (object)handledObject.Handle : value_ ) };
+			return new[] { new GroupValue( code_, handledObject != null ? handledObject.Handle : value_ ) };
 		}
 
 		/// <summary>

@@ -20,7 +20,7 @@ namespace QUAVIRA.Cad.Model.Text {
                 = first.ReadOpenTag(text, ref position);
             // The cast to object forces a reference null test, bypassing any overloaded equality
             // on Pair.
-            if ((object)result == null) {
+            if (result == null) {
                 // The position is reset because a failed first parser may have advanced it.
                 position = oldPosition;
                 result = second.ReadOpenTag(text, ref position);
@@ -34,7 +34,7 @@ namespace QUAVIRA.Cad.Model.Text {
             int oldPosition = position;
             Pair<string, string> result
                 = first.ReadCloseTag(text, ref position);
-            if ((object)result == null) {
+            if (result == null) {
                 position = oldPosition;
                 result = second.ReadCloseTag(text, ref position);
             }

@@ -75,7 +75,7 @@ namespace QUAVIRA.Cad.Model.Text
 			genericShape.FillMode = QUAVIRA.Math.Geometry.FillMode.Winding;
 
 			// Ensure fast bounds calculation.
-			IShape2D slowBoundsShape = genericShape.HasSegments ? (IShape2D)new CachedBoundsShape2D(genericShape) : NullShape2D.Instance;
+			IShape2D slowBoundsShape = genericShape.HasSegments ? new CachedBoundsShape2D(genericShape) : NullShape2D.Instance;
 
 			// An outline with no segments is passed on as the shared null shape, not a
 			// cached-bounds wrapper.

@@ -21,7 +21,7 @@ namespace QUAVIRA.Cad.Model.Text
 		{
 			_advance = advance ;
 			_letter = letter ;
-			_path = path != null ? (IShape2D)path : ShapeTool.NullShape ;
+			_path = path != null ? path : ShapeTool.NullShape ;
 			_filled = filled ;
 		}
 

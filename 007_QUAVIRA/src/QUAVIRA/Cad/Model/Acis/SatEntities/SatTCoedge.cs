@@ -85,7 +85,7 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities
             if (w.Version >= AcisFormat.PcurveVersion)
             {
                 // A null pcurve is passed through to WritePointer.
-                w.WritePointer((SatEntity) m_Pcurve);
+                w.WritePointer(m_Pcurve);
             }
             if (w.Version >= AcisFormat.AcisVersion218_0_Gate74)
             {

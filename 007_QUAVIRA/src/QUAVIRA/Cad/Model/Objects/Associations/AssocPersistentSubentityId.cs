@@ -268,8 +268,8 @@ public abstract partial class AssocPersistentSubentityId {
             // All three values read with group 90 in turn, so their order in the text output
             // decides which field gets which value.
             _unknown_90 = (short)reader.ReadInt( 90 );
-            _unknown_90_2 = (int)reader.ReadInt( 90 );
-            _unknown_90_3 = (int)reader.ReadInt( 90 );
+            _unknown_90_2 = reader.ReadInt(90);
+            _unknown_90_3 = reader.ReadInt(90);
             _unknown_290 = reader.ReadBool( 290 );
         }
 

@@ -41,7 +41,7 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 		/// </summary>
 		internal virtual void Write(QUAVIRA.Cad.IO.DxfWriter writer)
 		{
-			writer.WriteValue(90, (object)baseValue);
+			writer.WriteValue(90, baseValue);
 		}
 		
 		public class Edge : QUAVIRA.Cad.Model.Objects.Associations.AssocPersistentSubentyId
@@ -66,9 +66,9 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 			internal override void Write(QUAVIRA.Cad.IO.DxfWriter writer)
 			{
 				base.Write(writer);
-				writer.WriteValue(90, (object)firstValue);
-				writer.WriteValue(90, (object)secondValue);
-				writer.WriteValue(290, (object)flag);
+				writer.WriteValue(90, firstValue);
+				writer.WriteValue(90, secondValue);
+				writer.WriteValue(290, flag);
 			}
 		}
 		

@@ -233,7 +233,7 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 			internal override void __ncf35563bb82f59cca8962952(QUAVIRA.Cad.IO.DxfWriter writer)
 			{
 				base.__ncf35563bb82f59cca8962952(writer);
-				writer.WriteValue(290, (object)isRay);
+				writer.WriteValue(290, isRay);
 				writer.WritePoint3D(10, startPoint);
 				writer.WritePoint3D(10, endPoint);
 			}
@@ -280,10 +280,10 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 				writer.WritePoint3D(10, center);
 				writer.WriteVector3D(10, firstVector);
 				writer.WriteVector3D(10, secondVector);
-				writer.WriteValue(40, (object)firstValue);
-				writer.WriteValue(40, (object)secondValue);
-				writer.WriteValue(40, (object)thirdValue);
-				writer.WriteValue(40, (object)fourthValue);
+				writer.WriteValue(40, firstValue);
+				writer.WriteValue(40, secondValue);
+				writer.WriteValue(40, thirdValue);
+				writer.WriteValue(40, fourthValue);
 			}
 		}
 		
@@ -367,7 +367,7 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 				base.__ncf35563bb82f59cca8962952(writer);
 				writer.WritePoint3D(10, center);
 				writer.WriteVector3D(11, axis);
-				writer.WriteValue(40, (object)value);
+				writer.WriteValue(40, value);
 				writer.WritePoint3D(10, firstPoint);
 				writer.WritePoint3D(11, secondPoint);
 			}
@@ -446,8 +446,8 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 			internal override void __ncf35563bb82f59cca8962952(QUAVIRA.Cad.IO.DxfWriter writer)
 			{
 				base.__ncf35563bb82f59cca8962952(writer);
-				writer.WriteValue(280, (object)(byte)pointType);
-				writer.WriteValue(90, (object)pointIndex);
+				writer.WriteValue(280, (byte)pointType);
+				writer.WriteValue(90, pointIndex);
 				writer.WriteValue(90, unchecked((int)(constrainedCurve == null ? 0u : constrainedCurve.Id)));
 			}
 		}
@@ -591,9 +591,9 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 			internal override void __ncf35563bb82f59cca8962952(QUAVIRA.Cad.IO.DxfWriter writer)
 			{
 				base.__ncf35563bb82f59cca8962952(writer);
-				writer.WriteValue(290, (object)scaleable);
-				transform.ForEachElement(element => writer.WriteValue(40, (object)element));
-				writer.WriteValue(90, (object)constrainedGeometries.Count);
+				writer.WriteValue(290, scaleable);
+				transform.ForEachElement(element => writer.WriteValue(40, element));
+				writer.WriteValue(90, constrainedGeometries.Count);
 				foreach (QUAVIRA.Cad.Model.Objects.Associations.ConstrainedGeometry geometry in constrainedGeometries)
 				{
 					// Writes each member's id with the same unchecked int cast used for single
@@ -683,30 +683,30 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 			internal override void __ncf35563bb82f59cca8962952(QUAVIRA.Cad.IO.DxfWriter writer)
 			{
 				base.__ncf35563bb82f59cca8962952(writer);
-				writer.WriteValue(70, (object)firstFlag);
-				writer.WriteValue(70, (object)secondFlag);
-				writer.WriteValue(90, (object)nurbsCurve.Degree);
-				writer.WriteValue(40, (object)value);
+				writer.WriteValue(70, firstFlag);
+				writer.WriteValue(70, secondFlag);
+				writer.WriteValue(90, nurbsCurve.Degree);
+				writer.WriteValue(40, value);
 				// Counts come from the live lists rather than stored fields, so editing Knots or
 				// ControlPoints stays consistent with the written count.
-				writer.WriteValue(90, (object)nurbsCurve.Knots.Count);
-				writer.WriteValue(90, (object)firstKnotValue);
-				writer.WriteValue(90, (object)secondKnotValue);
+				writer.WriteValue(90, nurbsCurve.Knots.Count);
+				writer.WriteValue(90, firstKnotValue);
+				writer.WriteValue(90, secondKnotValue);
 				for (int i = 0; i < nurbsCurve.Knots.Count; i++)
 				{
-					writer.WriteValue(40, (object)nurbsCurve.Knots[i]);
+					writer.WriteValue(40, nurbsCurve.Knots[i]);
 				}
-				writer.WriteValue(90, (object)firstValue);
-				writer.WriteValue(90, (object)secondValue);
-				writer.WriteValue(90, (object)(int)(ushort)splineFlags);
-				writer.WriteValue(90, (object)nurbsCurve.ControlPoints.Count);
-				writer.WriteValue(90, (object)firstControlPointValue);
-				writer.WriteValue(90, (object)secondControlPointValue);
+				writer.WriteValue(90, firstValue);
+				writer.WriteValue(90, secondValue);
+				writer.WriteValue(90, (int)(ushort)splineFlags);
+				writer.WriteValue(90, nurbsCurve.ControlPoints.Count);
+				writer.WriteValue(90, firstControlPointValue);
+				writer.WriteValue(90, secondControlPointValue);
 				for (int i = 0; i < nurbsCurve.ControlPoints.Count; i++)
 				{
 					writer.WritePoint3D(10, (QUAVIRA.Math.Point3D)System.Linq.Enumerable.ElementAt(nurbsCurve.ControlPoints, i));
 				}
-				writer.WriteValue(90, (object)lastValue);
+				writer.WriteValue(90, lastValue);
 			}
 		}
 	}

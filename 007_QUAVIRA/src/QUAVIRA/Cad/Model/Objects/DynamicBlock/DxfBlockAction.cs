@@ -59,7 +59,7 @@ namespace QUAVIRA.Cad.Model.Objects.DynamicBlock
 		}
 
 		DxfEvalGraph.GraphNodeId[] attachedElements_;
-		DxfHandledObjectCollection<DxfHandledObject> attachedEntities_ = new DxfHandledObjectCollection<DxfHandledObject>( (DxfObjectReference)null );
+		DxfHandledObjectCollection<DxfHandledObject> attachedEntities_ = new DxfHandledObjectCollection<DxfHandledObject>(null);
 		Point3D position_;
 	}
 }

@@ -154,7 +154,7 @@ namespace QUAVIRA.Cad.Model.Objects.DynamicBlock
 
 		DxfConnectionPoint[] actionConnections_;
 		Point2D[] frame_;
-		DxfHandledObjectCollection<DxfHandledObject> rotateSelection_ = new DxfHandledObjectCollection<DxfHandledObject>( (DxfObjectReference)null );
+		DxfHandledObjectCollection<DxfHandledObject> rotateSelection_ = new DxfHandledObjectCollection<DxfHandledObject>(null);
 		DxfEvalGraph.GraphNodeId[] selectionSet2_;
 		DxfBlockPolarStretchAction.StretchEntity[] stretchEntities_;
 		DxfBlockPolarStretchAction.StretchNode[] stretchNodes_;

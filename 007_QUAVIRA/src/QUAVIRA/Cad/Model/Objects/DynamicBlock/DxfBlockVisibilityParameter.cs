@@ -97,7 +97,7 @@ namespace QUAVIRA.Cad.Model.Objects.DynamicBlock
 		}
 
 		string description_;
-		DxfHandledObjectCollection<DxfHandledObject> handleSet_ = new DxfHandledObjectCollection<DxfHandledObject>( (DxfObjectReference)null );
+		DxfHandledObjectCollection<DxfHandledObject> handleSet_ = new DxfHandledObjectCollection<DxfHandledObject>(null);
 		string labelText_;
 		bool unknownFlag_;
 		bool unknownFlag2_;

@@ -47,7 +47,7 @@ namespace QUAVIRA.Cad.Model.Objects.DynamicBlock.Builders
 				}
 				else
 				{
-					val.AttachedEntities = new DxfHandledObjectCollection<DxfHandledObject>(attachedHandles.Length, (DxfObjectReference)null);
+					val.AttachedEntities = new DxfHandledObjectCollection<DxfHandledObject>(attachedHandles.Length, null);
 					for (int i = 0; i < attachedHandles.Length; i++)
 					{
 						// Unresolved handles are added as null entries, so positions still match
@@ -157,7 +157,7 @@ namespace QUAVIRA.Cad.Model.Objects.DynamicBlock.Builders
 			}
 			else
 			{
-				val.RotateSelection = new DxfHandledObjectCollection<DxfHandledObject>(rotateSelectionHandles.Length, (DxfObjectReference)null);
+				val.RotateSelection = new DxfHandledObjectCollection<DxfHandledObject>(rotateSelectionHandles.Length, null);
 				for (int i = 0; i < rotateSelectionHandles.Length; i++)
 				{
 					val.RotateSelection.Add(documentBuilder.FindObjectByHandle(rotateSelectionHandles[i]));
@@ -516,7 +516,7 @@ namespace QUAVIRA.Cad.Model.Objects.DynamicBlock.Builders
 			}
 			else
 			{
-				val.HandleSet = new DxfHandledObjectCollection<DxfHandledObject>(handleSetHandles.Length, (DxfObjectReference)null);
+				val.HandleSet = new DxfHandledObjectCollection<DxfHandledObject>(handleSetHandles.Length, null);
 				for (int i = 0; i < handleSetHandles.Length; i++)
 				{
 					if (handleSetHandles[i] != 0)
@@ -545,7 +545,7 @@ namespace QUAVIRA.Cad.Model.Objects.DynamicBlock.Builders
 					continue;
 				}
 				int num2 = visibilitySet1Handles[j].Length;
-				val.VisibilityStates[j].SelectionSet1 = new DxfHandledObjectCollection<DxfHandledObject>(num2, (DxfObjectReference)null);
+				val.VisibilityStates[j].SelectionSet1 = new DxfHandledObjectCollection<DxfHandledObject>(num2, null);
 				for (int k = 0; k < num2; k++)
 				{
 					if (visibilitySet1Handles[j][k] != 0)
@@ -571,7 +571,7 @@ namespace QUAVIRA.Cad.Model.Objects.DynamicBlock.Builders
 					continue;
 				}
 				int num4 = visibilitySet2Handles[l].Length;
-				val.VisibilityStates[l].SelectionSet2 = new DxfHandledObjectCollection<DxfHandledObject>(num4, (DxfObjectReference)null);
+				val.VisibilityStates[l].SelectionSet2 = new DxfHandledObjectCollection<DxfHandledObject>(num4, null);
 				for (int m = 0; m < num4; m++)
 				{
 					if (visibilitySet2Handles[l][m] != 0)

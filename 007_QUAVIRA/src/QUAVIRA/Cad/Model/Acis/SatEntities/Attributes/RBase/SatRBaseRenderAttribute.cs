@@ -38,7 +38,7 @@ public class SatRBaseRenderAttribute : SatRBaseAttribute
   internal override void WriteFields(SatWriterBase a)
   {
     base.WriteFields(a);
-    a.WritePointer((SatEntity) this.material);
+    a.WritePointer(material);
     a.WritePointer(this.entity);
     a.WriteInt(this.renderValue);
     a.WriteInt(this.transformCount);

@@ -50,7 +50,7 @@ public class SatSysVertexEdgeAttribute : SatSysAttribute
     a.WriteInt(this.records.Length);
     for (int index = 0; index < this.records.Length; ++index)
     {
-      a.WritePointer((SatEntity) this.records[index].Edge);
+      a.WritePointer(records[index].Edge);
       // Types are dropped when writing older versions, matching the read gate.
       if (a.Version >= AcisFormat.AcisVersion212_0_Gate67)
         a.WriteInt((int) this.records[index].VertexType);
