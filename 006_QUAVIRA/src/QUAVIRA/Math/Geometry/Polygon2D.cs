@@ -381,7 +381,6 @@ public partial class Polygon2D : List<Point2D>, IShape2D
                 {
                     if (s1.State == SegmentState.Removed)
                         continue;
-                    bool removed = false;
                     foreach (var v in s1.Start.Vertices)
                         if (v.InSegment != s1 &&
                             v.InSegment.State != SegmentState.Removed &&
@@ -389,11 +388,8 @@ public partial class Polygon2D : List<Point2D>, IShape2D
                         {
                             s1.State = SegmentState.Removed;
                             v.InSegment.State = SegmentState.Removed;
-                            removed = true;
                             break;
                         }
-                    if (removed)
-                        continue;
                 }
             // Marked segments are removed in a second pass so that the collections are not changed
             // while they are being enumerated above.

@@ -37,10 +37,6 @@ internal class ForegroundColorSetter : IDrawable, IDrawableWithOptionalBounds
 			drawer2D.SetColor(context.GetPlotColor(context.CurrentEntity, color, true));
 	}
 
-	/// <summary>
-	/// Created once and shared by all instances.
-	/// </summary>
-	private static readonly ArgbColor zeroArgbColor = ArgbColor.FromArgb(0, true);
 	public void GetWorldBounds(DrawableDrawContext context, Bounds3D bounds, bool bConsiderHidden) { }
 
 	/// <summary>
