@@ -1102,8 +1102,7 @@ namespace QUAVIRA.Math.Geometry {
 			}
 
 			public bool IsSameRegion( MonotoneEdge edge1, MonotoneEdge edge2 ) {
-				bool result = edge1.IsClipRegion == edge2.IsClipRegion;
-				return result;
+				return edge1.IsClipRegion == edge2.IsClipRegion;
 			}
 
 			internal PartialPolygon NewPolygon() {

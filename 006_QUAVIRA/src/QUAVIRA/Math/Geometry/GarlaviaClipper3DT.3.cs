@@ -77,8 +77,7 @@ namespace QUAVIRA.Math.Geometry {
 
 			public bool IsInsideOther {
 				get {
-					bool result = OtherWinding != 0;
-					return result;
+					return OtherWinding != 0;
 				}
 			}
 
@@ -182,8 +181,7 @@ namespace QUAVIRA.Math.Geometry {
 			}
 
 			public bool IsCounterClockwiseFrom( MonotoneEdge other ) {
-				bool result = Vector2D.CrossProduct( Direction, other.Direction ) > 0d;
-				return result;
+				return Vector2D.CrossProduct( Direction, other.Direction ) > 0d;
 			}
 
 			public Segment2D GetSegment2D() {

@@ -227,8 +227,7 @@ public partial class DxfReader : IDisposable
                 break;
             case 7:
             {
-                string name2 = (string)tagReader.Value;
-                text.Style = GetOrAddTextStyle(name2);
+                text.Style = GetOrAddTextStyle((string)tagReader.Value);
                 break;
             }
             case 10:

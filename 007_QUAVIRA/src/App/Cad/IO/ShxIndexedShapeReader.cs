@@ -118,8 +118,7 @@ internal class ShxIndexedShapeReader : ShxFontReaderBase
                     shxFile.FontAbove = fontAbove;
                     byte fontBelow = reader.ReadByte();
                     shxFile.FontBelow = fontBelow;
-                    byte modes2 = reader.ReadByte();
-                    shxFile.Modes = (ShapeMode)modes2;
+                    shxFile.Modes = (ShapeMode)reader.ReadByte();
                     // When fewer than 3 bytes remained, this goes negative and the skip loop does
                     // not run.
                     num6 -= 3;

@@ -337,8 +337,7 @@ namespace QUAVIRA.Cad.Model
 				}
 				else
 				{
-					string text = reader.ReadString(1);
-					reference = CreateReference(text);
+					reference = CreateReference(reader.ReadString(1));
 				}
 				reference.ReadFrom(reader, version);
 			}

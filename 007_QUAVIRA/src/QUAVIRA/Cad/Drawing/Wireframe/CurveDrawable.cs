@@ -35,8 +35,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
     {
       CurveDrawable curveDrawable = new CurveDrawable();
       // The curve is cloned before transforming so this drawable's curve is left unchanged.
-      Curve4D curve4D = curve.Clone();
-      curveDrawable.curve = curve4D;
+      curveDrawable.curve = curve.Clone();
       curveDrawable.curve.Transform(transform);
       curveDrawable.fill = fill;
       return curveDrawable;

@@ -1556,18 +1556,15 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
         {
           if (this.lineBuffer.points.Count > 0)
             this.lineBuffer.state.drawer.DrawLines(this.lineBuffer.points, false);
-          int num = this.openCount - 1;
-          this.openCount = num;
+          --this.openCount;
           this.lineBuffer.points = null;
         }
         this.lineBuffer.points = new QuickList<Point2D>();
-        int num1 = this.openCount + 1;
-        this.openCount = num1;
+        ++this.openCount;
       }
 
       internal void EndSubpath()
       {
-        int num;
         // At least three points are needed to enclose an area. Shorter closed subpaths are drawn
         // as lines rather than filled.
         if (this.lineBuffer.points.Count > 2)
@@ -1582,16 +1579,14 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
           else
           {
             this.lineBuffer.state.drawer.FillLines(this.lineBuffer.points);
-            num = this.openCount - 1;
-            this.openCount = num;
+            --this.openCount;
           }
         }
         else
         {
           if (this.lineBuffer.points.Count > 0)
             this.lineBuffer.state.drawer.DrawLines(this.lineBuffer.points, false);
-          num = this.openCount - 1;
-          this.openCount = num;
+          --this.openCount;
         }
         this.lineBuffer.points = null;
       }
@@ -1606,8 +1601,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
         {
           if (this.lineBuffer.points.Count > 0)
             this.lineBuffer.state.drawer.DrawLines(this.lineBuffer.points, false);
-          int num = this.openCount - 1;
-          this.openCount = num;
+          --this.openCount;
           this.lineBuffer.points = null;
         }
         if (!this.lineBuffer.state.shape.batchFillPaths || this.filledPaths.Count <= 0)
@@ -1634,18 +1628,15 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
         {
           if (this.lineBuffer.points.Count > 0)
             this.lineBuffer.state.drawer.DrawLines(this.lineBuffer.points, false);
-          int num = this.openCount - 1;
-          this.openCount = num;
+          --this.openCount;
           this.lineBuffer.points = null;
         }
         this.lineBuffer.points = new QuickList<Point2D>();
-        int num1 = this.openCount + 1;
-        this.openCount = num1;
+        ++this.openCount;
       }
 
       internal void EndSubpathAlt()
       {
-        int num;
         if (this.lineBuffer.points.Count > 2)
         {
           if (this.lineBuffer.state.shape.drawOutline)
@@ -1657,16 +1648,14 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
           else
           {
             this.lineBuffer.state.drawer.FillLines(this.lineBuffer.points);
-            num = this.openCount - 1;
-            this.openCount = num;
+            --this.openCount;
           }
         }
         else
         {
           if (this.lineBuffer.points.Count > 0)
             this.lineBuffer.state.drawer.DrawLines(this.lineBuffer.points, false);
-          num = this.openCount - 1;
-          this.openCount = num;
+          --this.openCount;
         }
         this.lineBuffer.points = null;
       }
@@ -1677,8 +1666,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
         {
           if (this.lineBuffer.points.Count > 0)
             this.lineBuffer.state.drawer.DrawLines(this.lineBuffer.points, false);
-          int num = this.openCount - 1;
-          this.openCount = num;
+          --this.openCount;
           this.lineBuffer.points = null;
         }
         if (!this.lineBuffer.state.shape.batchFillPaths || this.filledPaths.Count <= 0)

@@ -372,18 +372,15 @@ namespace QUAVIRA.Cad.IO.Builders {
 					overrides.SuppressOutsideExtensions = ((DxfExtendedData.Int16)extendedDataValue).Value == 1;
 					break;
 				case 176: {
-						short num7 = ((DxfExtendedData.Int16)extendedDataValue).Value;
-						overrides.DimensionLineColor = Color.CreateFromColorIndex(num7);
+						overrides.DimensionLineColor = Color.CreateFromColorIndex(((DxfExtendedData.Int16)extendedDataValue).Value);
 						break;
 					}
 				case 177: {
-						short num6 = ((DxfExtendedData.Int16)extendedDataValue).Value;
-						overrides.ExtensionLineColor = Color.CreateFromColorIndex(num6);
+						overrides.ExtensionLineColor = Color.CreateFromColorIndex(((DxfExtendedData.Int16)extendedDataValue).Value);
 						break;
 					}
 				case 178: {
-						short num5 = ((DxfExtendedData.Int16)extendedDataValue).Value;
-						overrides.TextColor = Color.CreateFromColorIndex(num5);
+						overrides.TextColor = Color.CreateFromColorIndex(((DxfExtendedData.Int16)extendedDataValue).Value);
 						break;
 					}
 				case 179:
@@ -570,29 +567,22 @@ namespace QUAVIRA.Cad.IO.Builders {
 				// old value.
 				dxfDimensionStyle.LeaderArrowBlock = dxfBlock;
 			} else if (!string.IsNullOrEmpty(LeaderArrowBlockName)) {
-				DxfBlock blockWithName = reader.Model.GetBlockWithName(LeaderArrowBlockName);
-				dxfDimensionStyle.LeaderArrowBlock = blockWithName;
+				dxfDimensionStyle.LeaderArrowBlock = reader.Model.GetBlockWithName(LeaderArrowBlockName);
 			}
 			if (ArrowBlockHandle != 0) {
-				DxfBlock dxfBlock2 = reader.GetHandledObject<DxfBlock>(ArrowBlockHandle);
-				dxfDimensionStyle.ArrowBlock = dxfBlock2;
+				dxfDimensionStyle.ArrowBlock = reader.GetHandledObject<DxfBlock>(ArrowBlockHandle);
 			} else if (!string.IsNullOrEmpty(ArrowBlockName)) {
-				DxfBlock blockWithName2 = reader.Model.GetBlockWithName(ArrowBlockName);
-				dxfDimensionStyle.ArrowBlock = blockWithName2;
+				dxfDimensionStyle.ArrowBlock = reader.Model.GetBlockWithName(ArrowBlockName);
 			}
 			if (FirstArrowBlockHandle != 0) {
-				DxfBlock dxfBlock3 = reader.GetHandledObject<DxfBlock>(FirstArrowBlockHandle);
-				dxfDimensionStyle.FirstArrowBlock = dxfBlock3;
+				dxfDimensionStyle.FirstArrowBlock = reader.GetHandledObject<DxfBlock>(FirstArrowBlockHandle);
 			} else if (!string.IsNullOrEmpty(FirstArrowBlockName)) {
-				DxfBlock blockWithName3 = reader.Model.GetBlockWithName(FirstArrowBlockName);
-				dxfDimensionStyle.FirstArrowBlock = blockWithName3;
+				dxfDimensionStyle.FirstArrowBlock = reader.Model.GetBlockWithName(FirstArrowBlockName);
 			}
 			if (SecondArrowBlockHandle != 0) {
-				DxfBlock dxfBlock4 = reader.GetHandledObject<DxfBlock>(SecondArrowBlockHandle);
-				dxfDimensionStyle.SecondArrowBlock = dxfBlock4;
+				dxfDimensionStyle.SecondArrowBlock = reader.GetHandledObject<DxfBlock>(SecondArrowBlockHandle);
 			} else if (!string.IsNullOrEmpty(SecondArrowBlockName)) {
-				DxfBlock blockWithName4 = reader.Model.GetBlockWithName(SecondArrowBlockName);
-				dxfDimensionStyle.SecondArrowBlock = blockWithName4;
+				dxfDimensionStyle.SecondArrowBlock = reader.Model.GetBlockWithName(SecondArrowBlockName);
 			}
 			if (DimensionLineLineTypeHandle != 0) {
 				dxfDimensionStyle.DimensionLineLineType = reader.GetHandledObject<DxfLineType>(DimensionLineLineTypeHandle);

@@ -707,8 +707,7 @@ namespace QUAVIRA.Cad.IO.Dwg
 					{
 						if (unicodeTextAreaData[i] == 0 && unicodeTextAreaData[i + 1] == 0)
 						{
-							string text = Encoding.Unicode.GetString(unicodeTextAreaData, start, i - start);
-							element.Text = text;
+							element.Text = Encoding.Unicode.GetString(unicodeTextAreaData, start, i - start);
 							break;
 						}
 					}

@@ -380,8 +380,7 @@ namespace QUAVIRA.Cad.IO.Dwg
 			mtextBinder.MText.DrawingDirection = (DrawingDirection)this.bitReader.ReadBitShort();
 			this.bitReader.ReadBitDouble();
 			this.bitReader.ReadBitDouble();
-			string text = this.stringReader.ReadString();
-			mtextBinder.MText.Text = text;
+			mtextBinder.MText.Text = this.stringReader.ReadString();
 			mtextBuilder.StyleHandle = this.ReadHandleReference();
 			if (this.context.IsVersion15OrLater)
 			{
@@ -552,16 +551,14 @@ namespace QUAVIRA.Cad.IO.Dwg
 					int num5 = 0;
 					while (num5 < num4)
 					{
-						double num6 = this.bitReader.ReadBitDouble();
-						element.Parameters.Add(num6);
+						element.Parameters.Add(this.bitReader.ReadBitDouble());
 						num5++;
 					}
 					int num7 = this.bitReader.ReadBitShort();
 					int k = 0;
 					while (k < num7)
 					{
-						double num8 = this.bitReader.ReadBitDouble();
-						element.AreaFillParameters.Add(num8);
+						element.AreaFillParameters.Add(this.bitReader.ReadBitDouble());
 						k++;
 					}
 					segment.Elements.Add(element);

@@ -438,8 +438,7 @@ namespace QUAVIRA.Cad.IO.Dwg
             int num5 = bitReader.ReadBitLong();
             for (int j = 0; j < num5; j++)
             {
-                Point2D item2 = bitReader.ReadRawPoint2D();
-                entity.SeedPoints.Add(item2);
+                entity.SeedPoints.Add(bitReader.ReadRawPoint2D());
             }
             BoundaryPathBuilder hatchBoundaryPathBuilder2 = null;
             int num7 = 0;

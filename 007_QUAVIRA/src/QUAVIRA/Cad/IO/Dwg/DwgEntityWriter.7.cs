@@ -238,8 +238,7 @@ internal partial class DwgEntityWriter : IEntityVisitor, IObjectVisitor, DxfHatc
 		case GroupValueType.HardOwner:
 		case GroupValueType.SoftOwner:
 		{
-			ulong value2 = ((value.Value == null) ? 0 : ((DxfHandledObject)value.Value).Handle);
-			WriteUInt64(stream, value2);
+			WriteUInt64(stream, (value.Value == null) ? 0 : ((DxfHandledObject)value.Value).Handle);
 			// Owned objects are queued so they get their own record in the output.
 			if (value.Value is DxfObject obj)
 			{

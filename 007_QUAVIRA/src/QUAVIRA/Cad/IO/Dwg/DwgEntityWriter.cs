@@ -393,10 +393,8 @@ namespace QUAVIRA.Cad.IO.Dwg
             }
             // Both space blocks are looked up by name in AnonymousBlocks and written last, paper
             // space before model space.
-            DxfBlock dxfBlock3 = this.model.AnonymousBlocks["*Paper_Space"];
-            this.writer.WriteHardOwnershipReference(dxfBlock3);
-            DxfBlock dxfBlock4 = this.model.AnonymousBlocks["*Model_Space"];
-            this.writer.WriteHardOwnershipReference(dxfBlock4);
+            this.writer.WriteHardOwnershipReference(this.model.AnonymousBlocks["*Paper_Space"]);
+            this.writer.WriteHardOwnershipReference(this.model.AnonymousBlocks["*Model_Space"]);
             this.WriteObjectRecord(this.model.BlockRecordTable);
         }
         void WriteBlock(DxfBlock a)

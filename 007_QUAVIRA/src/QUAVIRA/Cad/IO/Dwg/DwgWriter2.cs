@@ -168,8 +168,7 @@ internal class DwgWriter2
       binaryStream.WriteUInt32((uint) this.previewSection.Pages[0].Offset + 32U /*0x20*/);
       this.stream.WriteByte((byte) (short) DwgUtilities.ToDwgVersion(DxfVersion.Dxf32));
       this.stream.WriteByte((byte) 0);
-      ushort num = CodePageTable.GetCodePageIndex(this.model.Header.DrawingCodePage);
-      binaryStream.WriteUInt16(num);
+      binaryStream.WriteUInt16(CodePageTable.GetCodePageIndex(this.model.Header.DrawingCodePage));
       this.stream.Write(new byte[3], 0, 3);
       binaryStream.WriteInt32((int) this.model.SecurityFlags);
       binaryStream.WriteInt32(0);

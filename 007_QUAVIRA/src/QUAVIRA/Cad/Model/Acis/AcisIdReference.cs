@@ -25,8 +25,7 @@ internal class AcisIdReference : PointerSatReader
 			{
 				text = text.Substring(1);
 			}
-			int num = Convert.ToInt32(text);
-			return ReadChars(num);
+			return ReadChars(Convert.ToInt32(text));
 		}
 		catch (FormatException ex)
 		{

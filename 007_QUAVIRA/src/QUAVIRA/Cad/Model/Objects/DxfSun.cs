@@ -264,8 +264,7 @@ public class DxfSun : DxfObject
 			break;
 		case 421:
 		{
-			int num = (int)reader.CurrentToken.Value;
-			color = Color.CreateFromRgb(num);
+			color = Color.CreateFromRgb((int)reader.CurrentToken.Value);
 			break;
 		}
 		case 40:

@@ -68,8 +68,7 @@ namespace QUAVIRA.Cad.IO.Dwg.Dwg2004
 
       public static int GetPaddingBits(int rvac)
       {
-         int valueInt17 = 31 - ((rvac + 32 - 1) % 32);
-         return valueInt17;
+         return 31 - ((rvac + 32 - 1) % 32);
       }
 
       /// <summary>
