@@ -476,7 +476,7 @@ namespace QUAVIRA.Cad.IO
 						// 1 and 2. The first piece sets the format to a plain string with no unit,
 						// and later pieces are appended. For example, "AB" followed by "CD" gives
 						// "ABCD".
-						if ((short)model.Header.AcadVersion <= 18)
+						if (model.Header.AcadVersion <= DxfVersion.Dxf18)
 						{
 							string textValue = (string)builder.CurrentCell.Value.Value;
 							if (textValue == null)
@@ -726,7 +726,7 @@ namespace QUAVIRA.Cad.IO
 				// For files with a version number of 18 or lower, the value ends at its first
 				// value or handle, without waiting for the end marker. The reader is left on that
 				// tag for the caller to advance.
-				if ((short)model.Header.AcadVersion <= 18 &&
+				if (model.Header.AcadVersion <= DxfVersion.Dxf18 &&
 					(value.Value != null || builder.ValueHandle != 0))
 					break;
 

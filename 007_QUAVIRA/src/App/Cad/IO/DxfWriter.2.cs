@@ -503,7 +503,7 @@ public partial class DxfWriter {
 		WriteValue(41, mtext.ReferenceRectangleWidth);
 
 		// The reference rectangle height exists only from version 21 on.
-		if ((short)version >= 21) {
+		if (version >= QUAVIRA.Cad.Model.DxfVersion.Dxf21) {
 			WriteValue(46, mtext.ReferenceRectangleHeight);
 		}
 
@@ -516,7 +516,7 @@ public partial class DxfWriter {
 			WriteValue(7, dxfTextStyle.Name);
 		}
 
-		if ((short)version > 14 && (short)mtext.LineSpacingStyle != 0) {
+		if (version > QUAVIRA.Cad.Model.DxfVersion.Dxf14 && (short)mtext.LineSpacingStyle != 0) {
 			WriteValue(73, (short)mtext.LineSpacingStyle);
 		}
 
@@ -526,7 +526,7 @@ public partial class DxfWriter {
 
 		// Background fill data is written only from version 18 on. Color, offset and transparency
 		// follow only when fill or frame is set and fill info exists.
-		if ((short)version >= 18) {
+		if (version >= QUAVIRA.Cad.Model.DxfVersion.Dxf18) {
 			WriteValue(90, (int)(byte)mtext.BackgroundFillFlags);
 
 			if ((mtext.BackgroundFillFlags & (QUAVIRA.Cad.Model.Entities.BackgroundFillFlags.UseBackgroundFillColor | QUAVIRA.Cad.Model.Entities.BackgroundFillFlags.TextFrame)) != 0
@@ -542,7 +542,7 @@ public partial class DxfWriter {
 		// Column data is written as an embedded object only for versions above 27, and only when a
 		// column type is set. Group 72 is the column count, and one group 46 height follows for
 		// each column.
-		if ((short)version > 27 && mtext.ColumnsData != null && (short)mtext.ColumnsData.ColumnType != 0) {
+		if (version > QUAVIRA.Cad.Model.DxfVersion.Dxf27 && mtext.ColumnsData != null && (short)mtext.ColumnsData.ColumnType != 0) {
 			WriteEmbeddedObjectMarker();
 			WriteValue(70, (short)1);
 			WriteVector3D(10, mtext.XAxis);
@@ -600,7 +600,7 @@ public partial class DxfWriter {
 
 		// Multiline attributes above version 27 embed their MText content after the marker.
 		// Single-line attributes write none of it.
-		if ((short)version > 27 && attribute.MultilineMode != QUAVIRA.Cad.Model.Entities.AttributeMode.SingleLine) {
+		if (version > QUAVIRA.Cad.Model.DxfVersion.Dxf27 && attribute.MultilineMode != QUAVIRA.Cad.Model.Entities.AttributeMode.SingleLine) {
 			WriteValue(71, (short)(byte)attribute.MultilineMode);
 			WriteValue(72, (short)0);
 			WritePoint3D(11, attribute.AlignmentPoint1);
@@ -688,7 +688,7 @@ public partial class DxfWriter {
 
 		// Gradient data is written only above version 15 and only for solid fills. A missing
 		// gradient falls back to the default gradient, so the group set is always complete.
-		if ((short)version > 15 && !hasPatternLines) {
+		if (version > QUAVIRA.Cad.Model.DxfVersion.Dxf15 && !hasPatternLines) {
 			QUAVIRA.Cad.Model.Entities.DxfColorGradient dxfColorGradient = hatch.ColorGradient ?? QUAVIRA.Cad.Model.Entities.DxfColorGradient.Default;
 			WriteValue(450, dxfColorGradient.Enabled ? 1 : 0);
 			WriteValue(451, dxfColorGradient.Reserved1);
@@ -786,12 +786,12 @@ public partial class DxfWriter {
 		WriteValue(79, (short)(ushort)viewport.UcsOrthographicType);
 		WriteValue(146, viewport.Ucs.Elevation);
 
-		if ((short)version >= 18) {
+		if (version >= QUAVIRA.Cad.Model.DxfVersion.Dxf18) {
 			WriteValue(170, (short)viewport.ShadePlotMode);
 		}
 
 		// Visual style, grid and lighting data are written only from version 21 on.
-		if ((short)version >= 21) {
+		if (version >= QUAVIRA.Cad.Model.DxfVersion.Dxf21) {
 			if (viewport.VisualStyle != null) {
 				WriteObjectReference(348, viewport.VisualStyle);
 			}

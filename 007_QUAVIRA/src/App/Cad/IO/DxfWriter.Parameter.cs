@@ -26,7 +26,7 @@ namespace QUAVIRA.Cad.IO
 			WriteValue(300, element.Name);
 			// The version is compared through its short value. Versions up to 18 get the pair 25
 			// and 104, and all later versions get 27 and 1.
-			if ((short)version <= 18)
+			if (version <= DxfVersion.Dxf18)
 			{
 				WriteValue(98, 25);
 				WriteValue(99, 104);

@@ -99,7 +99,7 @@ namespace QUAVIRA.Cad.IO.Dwg
 			plotStyleBinder.Entity = entityBuilder.Entity;
 			if (!skipHeader)
 			{
-				if (context.IsVersion15OrLater && (short)context.Version < 24)
+				if (context.IsVersion15OrLater && context.Version < DxfVersion.Dxf24)
 					SetupSectionReaders();
 				ulong handle = bitReader.ReadHandle();
 				entityBuilder.HandledObject.SetHandle(handle);
@@ -108,7 +108,7 @@ namespace QUAVIRA.Cad.IO.Dwg
 				if (bitReader.ReadBit())
 				{
 					long graphicsSize;
-					if ((short)context.Version < 24)
+					if (context.Version < DxfVersion.Dxf24)
 						graphicsSize = bitReader.ReadRawInt32();
 					else
 						graphicsSize = bitReader.ReadInt64();
@@ -190,7 +190,7 @@ namespace QUAVIRA.Cad.IO.Dwg
 			if (bitReader.ReadBitPair() == 3)
 				ReadObjectReference(plotStyleBinder.SetPlotStyle);
 
-			if ((short)context.Version > 21)
+			if (context.Version > DxfVersion.Dxf21)
 			{
 				if (bitReader.ReadBit())
 					ReadHandleReference();
@@ -228,7 +228,7 @@ namespace QUAVIRA.Cad.IO.Dwg
 
 		internal void ReadObjectHeader(HandledObjectBuilder objectBuilder)
 		{
-			if (context.IsVersion15OrLater && (short)context.Version < 24)
+			if (context.IsVersion15OrLater && context.Version < DxfVersion.Dxf24)
 				SetupSectionReaders();
 			ulong handle = bitReader.ReadHandle();
 			objectBuilder.HandledObject.SetHandle(handle);
@@ -274,7 +274,7 @@ namespace QUAVIRA.Cad.IO.Dwg
 				noExtensionDictionary = bitReader.ReadBit();
 			if (!noExtensionDictionary)
 				objectBuilder.ExtensionDictionaryHandle = ReadHandleReference();
-			if ((short)context.Version > 24)
+			if (context.Version > DxfVersion.Dxf24)
 				bitReader.ReadBit();
 		}
 
@@ -498,7 +498,7 @@ namespace QUAVIRA.Cad.IO.Dwg
 			}
 			ReadHandleReference();
 			blockBuilder.BlockBeginHandle = ReadHandleReference();
-			if ((short)context.Version >= 12 && (short)context.Version <= 15 && !dxfBlock.IsExternalReference && !dxfBlock.IsXRefOverlay)
+			if (context.Version >= DxfVersion.Dxf12 && context.Version <= DxfVersion.Dxf15 && !dxfBlock.IsExternalReference && !dxfBlock.IsXRefOverlay)
 			{
 				blockBuilder.FirstEntityHandle = ReadHandleReference();
 				blockBuilder.LastEntityHandle = ReadHandleReference();
@@ -651,7 +651,7 @@ namespace QUAVIRA.Cad.IO.Dwg
 					element.ShapeNumber = shapeOrTextIndex;
 				}
 			}
-			if ((short)context.Version <= 18)
+			if (context.Version <= DxfVersion.Dxf18)
 			{
 				byte[] textAreaData = bitReader.ReadBytes(256);
 				AssignShapeTexts(dxfLineType, textAreaData, textIndices);

@@ -324,7 +324,7 @@ namespace QUAVIRA.Cad.IO.Dwg
 			}
 			// Comparing against 21 numerically requires the version enum values to be ordered by
 			// file version.
-			if ((short)context.Version > 21)
+			if (context.Version > DxfVersion.Dxf21)
 			{
 				dxfDimensionStyle.TextDirection = (bitReader.ReadBit() ? TextDirection.RightToLeft : TextDirection.LeftToRight);
 				dxfDimensionStyle.AltMzf = bitReader.ReadBitDouble();
@@ -534,12 +534,12 @@ namespace QUAVIRA.Cad.IO.Dwg
 			ReadTextFields(builder);
 			ReadTextValue(builder);
 			ReadEntityLinks(builder);
-			if ((short)context.Version > 21)
+			if (context.Version > DxfVersion.Dxf21)
 			{
 				binder.TargetAttribute.FormatVersion = GeometryReader.ReadRawByte();
 			}
 			AttributeMode mode = AttributeMode.Single;
-			if ((short)context.Version > 27)
+			if (context.Version > DxfVersion.Dxf27)
 			{
 				mode = (AttributeMode)GeometryReader.ReadRawByte();
 				if (mode != AttributeMode.Single)
@@ -598,7 +598,7 @@ namespace QUAVIRA.Cad.IO.Dwg
 			TextEntityBuilder builder = new TextEntityBuilder(dxfAttributeDefinition);
 			context.EntityBuilders.Add(builder);
 			ReadAttributeFields(builder, dxfAttributeDefinition);
-			if ((short)context.Version > 21)
+			if (context.Version > DxfVersion.Dxf21)
 			{
 				dxfAttributeDefinition.DefinitionVersion = bitReader.ReadRawByte();
 			}

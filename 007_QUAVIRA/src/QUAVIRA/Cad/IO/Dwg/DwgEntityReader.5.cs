@@ -19,7 +19,7 @@ internal partial class DwgEntityReader
 			dxfOle.OleDataVersion = (short)bitReader.ReadBitLong();
 			// Files newer than version 14 carry an extra long here; skipping it would misalign
 			// every later field.
-			if ((short)context.Version > 14)
+			if (context.Version > DxfVersion.Dxf14)
 			{
 				dxfOle.UnknownLong = bitReader.ReadBitLong();
 			}
@@ -31,7 +31,7 @@ internal partial class DwgEntityReader
 			{
 				// The model's OLE item counter is updated from each frame's ItemId.
 				model.UpdateOleItemCounter((uint)dxfOle.ItemId);
-				if ((short)context.Version > 14)
+				if (context.Version > DxfVersion.Dxf14)
 				{
 					// Quality is stored as a raw byte after the OLE data and exists only after
 					// version 14.
@@ -153,7 +153,7 @@ internal partial class DwgEntityReader
 		}
 		// Versions 12 to 15 link attributes as a first and last handle pair. Version 18 and later
 		// list one handle per attribute, using the count read earlier.
-		if ((short)context.Version >= 12 && (short)context.Version <= 15)
+		if (context.Version >= DxfVersion.Dxf12 && context.Version <= DxfVersion.Dxf15)
 		{
 			builder.FirstAttributeHandle = ReadHandleReference();
 			builder.LastAttributeHandle = ReadHandleReference();
@@ -206,7 +206,7 @@ internal partial class DwgEntityReader
 			dxfVertex2D.EndWidth = bitReader.ReadBitDouble();
 		}
 		dxfVertex2D.Bulge = bitReader.ReadBitDouble();
-		if ((short)context.Version > 21)
+		if (context.Version > DxfVersion.Dxf21)
 		{
 			// The vertex id exists only after version 21 and comes before the tangent direction.
 			dxfVertex2D.VertexId = bitReader.ReadBitLong();
@@ -278,7 +278,7 @@ internal partial class DwgEntityReader
 		}
 		// Versions 12 to 15 give first and last vertex handles. Version 18 and later give one
 		// handle per vertex, using num.
-		if ((short)context.Version >= 12 && (short)context.Version <= 15)
+		if (context.Version >= DxfVersion.Dxf12 && context.Version <= DxfVersion.Dxf15)
 		{
 			links.FirstVertexHandle = ReadHandleReference();
 			links.LastVertexHandle = ReadHandleReference();
@@ -339,7 +339,7 @@ internal partial class DwgEntityReader
 		{
 			num = bitReader.ReadBitLong();
 		}
-		if ((short)context.Version >= 12 && (short)context.Version <= 15)
+		if (context.Version >= DxfVersion.Dxf12 && context.Version <= DxfVersion.Dxf15)
 		{
 			links.FirstVertexHandle = ReadHandleReference();
 			links.LastVertexHandle = ReadHandleReference();
@@ -425,7 +425,7 @@ internal partial class DwgEntityReader
 		// points.
 		DxfDimension dxfDimension = (DxfDimension)(builder.HandledObject);
 		ReadEntity(builder);
-		if ((short)context.Version > 21)
+		if (context.Version > DxfVersion.Dxf21)
 		{
 			dxfDimension.DimensionVersion = bitReader.ReadRawByte();
 		}
@@ -668,7 +668,7 @@ internal partial class DwgEntityReader
 		{
 			num = bitReader.ReadBitLong();
 		}
-		if ((short)context.Version >= 12 && (short)context.Version <= 15)
+		if (context.Version >= DxfVersion.Dxf12 && context.Version <= DxfVersion.Dxf15)
 		{
 			links.FirstVertexHandle = ReadHandleReference();
 			links.LastVertexHandle = ReadHandleReference();
@@ -719,7 +719,7 @@ internal partial class DwgEntityReader
 		{
 			num = bitReader.ReadBitLong();
 		}
-		if ((short)context.Version >= 12 && (short)context.Version <= 15)
+		if (context.Version >= DxfVersion.Dxf12 && context.Version <= DxfVersion.Dxf15)
 		{
 			links.FirstVertexHandle = ReadHandleReference();
 			links.LastVertexHandle = ReadHandleReference();

@@ -90,7 +90,7 @@ namespace QUAVIRA.Cad.IO.Dwg {
 			string value;
 			int length = GeometryReader.ReadBitLong();
 			byte[] bytes = GeometryReader.ReadBytes(length);
-			if ((short)context.Version > 18) {
+			if (context.Version > DxfVersion.Dxf18) {
 				if (length / 2 > 1)
 					value = UnicodeEncoding.Unicode.GetString(bytes, 0, length - 2);
 				else
@@ -113,7 +113,7 @@ namespace QUAVIRA.Cad.IO.Dwg {
 			int length = GeometryReader.ReadBitLong();
 			if (length > 0) {
 				byte[] bytes = GeometryReader.ReadBytes(length);
-				if ((short)context.Version > 18) {
+				if (context.Version > DxfVersion.Dxf18) {
 					if (length == 16) {
 						try {
 							value = new DateTime(

@@ -326,7 +326,7 @@ namespace QUAVIRA.Cad.IO.Dwg
                 // The object size is given in bytes, while the sub-streams are sized in bits; for
                 // example 40 bytes gives 320 bits.
                 uint bitCount = objectSize * 8U;
-                if ((short)context.Version > 21)
+                if (context.Version > DxfVersion.Dxf21)
                 {
                     ulong rawHandleAreaSize = DwgPrimitiveCodec.ReadUnsignedLongVarint(memoryStreamReader);
                     // The handle area has to leave at least one bit of data, so a handle area that

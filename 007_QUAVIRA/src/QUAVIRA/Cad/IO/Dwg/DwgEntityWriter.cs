@@ -113,13 +113,13 @@ namespace QUAVIRA.Cad.IO.Dwg
         {
             // The leading Int32 is written only for versions above 15; older targets start
             // directly with the control objects.
-            if ((int)this.version > 15) {
+            if (this.version > DxfVersion.Dxf15) {
                 DwgBinaryStream.Create(this.stream, this.version, this.encoding).WriteInt32(3530);
             }
             // The insert index is built only for version 15 and later, because WriteBlock reads
             // insertsByBlock only under the same condition. For older versions the field stays
             // null.
-            if ((int)this.version >= 15) {
+            if (this.version >= DxfVersion.Dxf15) {
                 this.insertsByBlock = new Dictionary<DxfBlock, List<DxfInsert>>();
                 foreach (DxfBlock block in this.model.Blocks) {
                     this.IndexInsertsByBlock(block);
@@ -349,7 +349,7 @@ namespace QUAVIRA.Cad.IO.Dwg
             // Viewport entity headers are written only for versions 12 to 15. Each header is
             // written one step late so that it can point at its successor. It gets the next header
             // only when it has a viewport, and the last header is written with no successor.
-            if ((int)this.version >= 12 && (int)this.version <= 15) {
+            if (this.version >= DxfVersion.Dxf12 && this.version <= DxfVersion.Dxf15) {
                 this.WriteViewportTable();
                 DxfViewportEntityHeader previous = null;
                 DxfViewportEntityHeader current = null;
@@ -419,7 +419,7 @@ namespace QUAVIRA.Cad.IO.Dwg
             // Before version 21 the name is written here. From version 21 it is written after the
             // flags together with the reference path and description, so the same string appears
             // in exactly one place per version.
-            if ((int)this.version < 21) {
+            if (this.version < DxfVersion.Dxf21) {
                 this.writer.WriteString(value);
             }
             this.WriteTableRecordHeader(a);
@@ -427,7 +427,7 @@ namespace QUAVIRA.Cad.IO.Dwg
             this.writer.WriteBit(a.HasAttributeDefinitions());
             this.writer.WriteBit(a.IsExternalReference);
             this.writer.WriteBit(a.IsXRefOverlay);
-            if ((int)this.version >= 15) {
+            if (this.version >= DxfVersion.Dxf15) {
                 this.writer.WriteBit(a.IsExternalReferenceUnloaded);
             }
             // The entity list is fetched unconditionally because the count, the first/last
@@ -436,15 +436,15 @@ namespace QUAVIRA.Cad.IO.Dwg
             // The owned-entity count and the owned handles at the end are written only for version
             // 18 and later, and only for blocks that are not external references or overlays. The
             // two conditions must stay identical.
-            if ((int)this.version >= 18 && !a.IsExternalReference && !a.IsXRefOverlay) {
+            if (this.version >= DxfVersion.Dxf18 && !a.IsExternalReference && !a.IsXRefOverlay) {
                 this.writer.WriteBitLong(listexternalEntities.Count);
             }
             this.writer.WriteBitPoint3D(a.BasePoint);
-            if ((int)this.version < 21) {
+            if (this.version < DxfVersion.Dxf21) {
                 this.writer.WriteString(a.ExternalReference);
             }
             List<DxfInsert> list = null;
-            if ((int)this.version >= 15) {
+            if (this.version >= DxfVersion.Dxf15) {
                 // Writes one byte of 1 per insert, then a 0 terminator. The same list is reused
                 // below to write the insert handles, so the number of handles matches the number
                 // of flag bytes.
@@ -454,18 +454,18 @@ namespace QUAVIRA.Cad.IO.Dwg
                     }
                 }
                 this.writer.WriteByte(0);
-                if ((int)this.version < 21) {
+                if (this.version < DxfVersion.Dxf21) {
                     this.writer.WriteString(a.Description);
                 }
                 // A fixed zero is written after the description for version 15 and later.
                 this.writer.WriteBitLong(0);
             }
-            if ((int)this.version >= 21) {
+            if (this.version >= DxfVersion.Dxf21) {
                 this.writer.WriteBitShort((short)a.BlockUnits);
                 this.writer.WriteBit(a.Explodable);
                 this.writer.WriteByte((byte)(a.ScaleUniformly ? 1 : 0));
             }
-            if ((int)this.version >= 21) {
+            if (this.version >= DxfVersion.Dxf21) {
                 this.writer.WriteString(value);
                 this.writer.WriteString(a.ExternalReference);
                 this.writer.WriteString(a.Description);
@@ -477,7 +477,7 @@ namespace QUAVIRA.Cad.IO.Dwg
             this.writer.WriteHardOwnershipReference(a.BlockBegin);
             // Versions 12 to 15 store only the first and last owned entity instead of the full
             // handle list, or two nulls when the block is empty.
-            if ((int)this.version >= 12 && (int)this.version <= 15 && !a.IsExternalReference && !a.IsXRefOverlay) {
+            if (this.version >= DxfVersion.Dxf12 && this.version <= DxfVersion.Dxf15 && !a.IsExternalReference && !a.IsXRefOverlay) {
                 if (listexternalEntities.Count > 0) {
                     this.writer.WriteHardPointerReference(listexternalEntities[0]);
                     this.writer.WriteHardPointerReference(listexternalEntities[listexternalEntities.Count - 1]);
@@ -486,13 +486,13 @@ namespace QUAVIRA.Cad.IO.Dwg
                     this.writer.WriteHardPointerReference(null);
                 }
             }
-            if ((int)this.version >= 18 && !a.IsExternalReference && !a.IsXRefOverlay) {
+            if (this.version >= DxfVersion.Dxf18 && !a.IsExternalReference && !a.IsXRefOverlay) {
                 foreach (DxfEntity entity in listexternalEntities) {
                     this.writer.WriteHardOwnershipReference(entity);
                 }
             }
             this.writer.WriteHardOwnershipReference(a.BlockEnd);
-            if ((int)this.version >= 15) {
+            if (this.version >= DxfVersion.Dxf15) {
                 if (list != null) {
                     foreach (DxfInsert insert in list) {
                         this.writer.WriteHardPointerReference(insert);
@@ -529,7 +529,7 @@ namespace QUAVIRA.Cad.IO.Dwg
         void WriteTextStyle(DxfTextStyle a)
         {
             this.WriteObject(53, a, false);
-            if ((int)this.version < 21) {
+            if (this.version < DxfVersion.Dxf21) {
                 this.writer.WriteString(this.EncodeString(a.Name));
             }
             this.WriteTableRecordHeader(a);
@@ -540,7 +540,7 @@ namespace QUAVIRA.Cad.IO.Dwg
             this.writer.WriteBitDouble(a.ObliqueAngle);
             this.writer.WriteByte((byte)(short)a.TextGenerationFlags);
             this.writer.WriteBitDouble(a.LastHeightUsed);
-            if ((int)this.version >= 21) {
+            if (this.version >= DxfVersion.Dxf21) {
                 this.writer.WriteString(a.Name);
             }
             this.writer.WriteString(a.FontFilename);
@@ -572,11 +572,11 @@ namespace QUAVIRA.Cad.IO.Dwg
         void WriteLineType(DxfLineType a)
         {
             this.WriteObject(57, a, false);
-            if ((int)this.version < 21) {
+            if (this.version < DxfVersion.Dxf21) {
                 this.writer.WriteString(this.EncodeString(a.Name));
             }
             this.WriteTableRecordHeader(a);
-            if ((int)this.version < 21) {
+            if (this.version < DxfVersion.Dxf21) {
                 this.writer.WriteString(a.Description);
             }
             this.writer.WriteBitDouble(a.TotalLength);
@@ -617,7 +617,7 @@ namespace QUAVIRA.Cad.IO.Dwg
             // Up to version 18 the text area is padded with zeros to 256 bytes, including the
             // Dxf13 leading byte. From version 21 it is padded to 512 bytes, and only when at
             // least one element is text.
-            if ((int)this.version <= 18) {
+            if (this.version <= DxfVersion.Dxf18) {
                 int num2 = 0;
                 if (this.version == DxfVersion.Dxf13) {
                     this.writer.WriteByte(0);
@@ -637,7 +637,7 @@ namespace QUAVIRA.Cad.IO.Dwg
                     num2++;
                 }
             }
-            if ((int)this.version >= 21 && flag) {
+            if (this.version >= DxfVersion.Dxf21 && flag) {
                 int num3 = 0;
                 foreach (DxfLineType.Element element3 in a.Elements) {
                     if (element3.IsText && !string.IsNullOrEmpty(element3.Text)) {
@@ -653,7 +653,7 @@ namespace QUAVIRA.Cad.IO.Dwg
                     num3++;
                 }
             }
-            if ((int)this.version >= 21) {
+            if (this.version >= DxfVersion.Dxf21) {
                 this.writer.WriteString(a.Name);
                 this.writer.WriteString(a.Description);
             }
@@ -682,7 +682,7 @@ namespace QUAVIRA.Cad.IO.Dwg
         void WriteView(DxfView a)
         {
             this.WriteObject(61, a, false);
-            if ((int)this.version < 21) {
+            if (this.version < DxfVersion.Dxf21) {
                 this.writer.WriteString(this.EncodeString(a.Name));
             }
             this.WriteTableRecordHeader(a);
@@ -704,10 +704,10 @@ namespace QUAVIRA.Cad.IO.Dwg
             this.writer.WriteBit(a.FrontClippingActive);
             this.writer.WriteBit(a.BackClippingActive);
             this.writer.WriteBit(a.ClipFrontNotAtEye);
-            if ((int)this.version >= 15) {
+            if (this.version >= DxfVersion.Dxf15) {
                 this.writer.WriteByte((byte)a.RenderMode);
             }
-            if ((int)this.version >= 21) {
+            if (this.version >= DxfVersion.Dxf21) {
                 this.writer.WriteHardPointerReference(null);
                 this.writer.WriteSoftPointerReference(a.VisualStyle);
                 this.writer.WriteBit(a.UseDefaultLighting);
@@ -719,7 +719,7 @@ namespace QUAVIRA.Cad.IO.Dwg
             }
             // The paperspace bit is written for every version.
             this.writer.WriteBit(a.Paperspace);
-            if ((int)this.version >= 15) {
+            if (this.version >= DxfVersion.Dxf15) {
                 // The UCS fields follow only when a UCS is attached, and the same condition
                 // controls the UCS pointers written below.
                 this.writer.WriteBit(a.Ucs != null);
@@ -731,15 +731,15 @@ namespace QUAVIRA.Cad.IO.Dwg
                     this.writer.WriteBitShort((short)(ushort)a.UcsOrthographicType);
                 }
             }
-            if ((int)this.version >= 21) {
+            if (this.version >= DxfVersion.Dxf21) {
                 this.writer.WriteBit(false);
             }
-            if ((int)this.version >= 21) {
+            if (this.version >= DxfVersion.Dxf21) {
                 this.writer.WriteString(a.Name);
             }
             // The UCS pointer goes in the second slot when the orthographic type is None and in
             // the first slot otherwise. The other slot is null.
-            if ((int)this.version >= 15 && a.Ucs != null) {
+            if (this.version >= DxfVersion.Dxf15 && a.Ucs != null) {
                 if (a.UcsOrthographicType == OrthographicType.None) {
                     this.writer.WriteSoftPointerReference(null);
                     this.writer.WriteSoftPointerReference(a.Ucs);
@@ -748,7 +748,7 @@ namespace QUAVIRA.Cad.IO.Dwg
                     this.writer.WriteSoftPointerReference(null);
                 }
             }
-            if ((int)this.version >= 21) {
+            if (this.version >= DxfVersion.Dxf21) {
                 this.writer.WriteHardPointerReference(null);
             }
             this.WriteObjectRecord(a);

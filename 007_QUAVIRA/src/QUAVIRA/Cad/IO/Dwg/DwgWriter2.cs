@@ -105,7 +105,7 @@ internal class DwgWriter2
       this.sections.Add(this.emptySection);
       // The file dependency section is registered and written only for versions below 32. These
       // two checks must stay in step.
-      if ((short) this.version < 32 /*0x20*/)
+      if (this.version < DxfVersion.Dxf32)
         this.sections.Add(this.fileDependencySection);
       this.sections.Add(this.appInfoSection);
       this.sections.Add(this.previewSection);
@@ -125,7 +125,7 @@ internal class DwgWriter2
       this.WriteSummaryInfo();
       this.WritePreview();
       this.WriteAppInfo();
-      if ((short) this.version < 32 /*0x20*/)
+      if (this.version < DxfVersion.Dxf32)
         this.WriteFileDependencies();
       this.WriteRevisionHistory();
       this.WriteObjects();
@@ -179,7 +179,7 @@ internal class DwgWriter2
       byte[] systemBuf = new byte[80 /*0x50*/];
       // The bytes of this 80-byte block are non-zero only for versions above 27. Otherwise it is
       // written as all zeros.
-      if ((short) this.version > 27)
+      if (this.version > DxfVersion.Dxf27)
       {
         systemBuf[1] = (byte) 13;
         systemBuf[4] = (byte) 2;

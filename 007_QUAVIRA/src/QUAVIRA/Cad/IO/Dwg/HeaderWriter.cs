@@ -25,7 +25,7 @@ namespace QUAVIRA.Cad.IO.Dwg
       dos.WriteUInt32(preview_id); // the database object ID of the preview image
       // Version 15 and later store the update time in UTC, while older versions store local time;
       // both use the same date writer.
-      if ((short)dxfModel.Header.AcadVersion >= 15)
+      if (dxfModel.Header.AcadVersion >= DxfVersion.Dxf15)
       {
         dos.WriteDateTime(dxfModel.Header.UpdateUtcDateTime); // date stamp (julian date using standard utc)
       }

@@ -22,7 +22,7 @@ namespace QUAVIRA.Cad.IO.Dwg
       dos.ReadUInt32(); // number of images present
       // Both branches read a date in the same way, so the version test has no effect on how many
       // bytes are consumed.
-      if ((short)dxfModel.Header.AcadVersion >= 15)
+      if (dxfModel.Header.AcadVersion >= DxfVersion.Dxf15)
       {
         dos.ReadDateTime();
       }

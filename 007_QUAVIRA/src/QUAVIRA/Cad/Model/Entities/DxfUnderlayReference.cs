@@ -277,7 +277,7 @@ public abstract class DxfUnderlayReference : DxfEntity
 
     internal override bool SupportsModelVersion(DxfModel model)
     {
-        return (int)model.Header.AcadVersion >= 21;
+        return model.Header.AcadVersion >= DxfVersion.Dxf21;
     }
 
     internal override void ReadDxfData(DxfReader reader, HandledObjectBuilder builder)

@@ -64,7 +64,7 @@ namespace QUAVIRA.Cad.Model.Objects {
 
 		internal override bool IsEnabledInHeader( DxfModel model ) {
 			// Only written for header versions 21 and above; older drawings leave this object out.
-			return (short)model.Header.AcadVersion >= 21;
+			return model.Header.AcadVersion >= DxfVersion.Dxf21;
 		}
 
 		internal override DxfClass GetOrCreateSectionClass( DxfModel model ) {

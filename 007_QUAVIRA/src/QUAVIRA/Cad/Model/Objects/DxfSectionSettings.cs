@@ -56,7 +56,7 @@ namespace QUAVIRA.Cad.Model.Objects {
 
 		internal override bool IsEnabledInHeader( DxfModel model ) {
 			// Only present for header versions 21 and above.
-			return (short)model.Header.AcadVersion >= 21;
+			return model.Header.AcadVersion >= DxfVersion.Dxf21;
 		}
 
 		internal override DxfClass GetOrCreateSettingsClass( DxfModel model ) {

@@ -202,7 +202,7 @@ public class DxfSun : DxfObject
 	internal override bool IsEnabledInHeader(DxfModel model)
 	{
 		// Sun objects are only written for drawing versions whose numeric code is 21 or higher.
-		return (short)model.Header.AcadVersion >= 21;
+		return model.Header.AcadVersion >= DxfVersion.Dxf21;
 	}
 
 	internal override DxfClass EnsureDxfClass(DxfModel model)
