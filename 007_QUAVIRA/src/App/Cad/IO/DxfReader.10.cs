@@ -441,10 +441,10 @@ namespace QUAVIRA.Cad.IO
                 case 51:
                     // The file stores degrees and the model uses radians. The factor is pi/180, so
                     // 90 becomes about 1.5708.
-                    mlineStyle.StartAngle = (double)tagReader.Value * 0.017453292519943295;
+                    mlineStyle.StartAngle = (double)tagReader.Value * DegreesToRadians;
                     break;
                 case 52:
-                    mlineStyle.EndAngle = (double)tagReader.Value * 0.017453292519943295;
+                    mlineStyle.EndAngle = (double)tagReader.Value * DegreesToRadians;
                     break;
                 case 49:
                     // Each 49 tag starts a new element, and the tags that follow (62 and 6) apply

@@ -897,7 +897,7 @@ namespace QUAVIRA.Cad.IO
          internal void SetAngleBase(DxfHeader header, DxfReaderBase reader, object value)
          {
             // Converts degrees to radians with π/180. For example, 90 gives about 1.5708.
-            header.AngleBase = (double)value * 0.017453292519943295;
+            header.AngleBase = (double)value * DegreesToRadians;
          }
 
          internal void SetAngularDirection(DxfHeader header, DxfReaderBase reader, object value)
@@ -989,7 +989,7 @@ namespace QUAVIRA.Cad.IO
          {
             // Same conversion as the angle base: a chamfer angle of 45 degrees is stored as about
             // 0.7854.
-            header.ChamferAngle = (double)value * 0.017453292519943295;
+            header.ChamferAngle = (double)value * DegreesToRadians;
          }
 
          internal void SetTextStyleName(DxfHeader header, DxfReaderBase reader, object value)

@@ -632,7 +632,7 @@ namespace QUAVIRA.Cad.IO {
 					break;
 				case 50:
 					// Convert to radians.
-					style.ObliqueAngle = (double)CurrentToken.Value * 0.017453292519943295;
+					style.ObliqueAngle = (double)CurrentToken.Value * DegreesToRadians;
 					break;
 				case 71:
 					style.TextGenerationFlags = (TextGenerationFlags)CurrentToken.Value;
@@ -733,7 +733,7 @@ namespace QUAVIRA.Cad.IO {
 						break;
 					}
 					// Convert angle to radians.
-					currentElement.Rotation = (double)CurrentToken.Value * 0.017453292519943295;
+					currentElement.Rotation = (double)CurrentToken.Value * DegreesToRadians;
 					break;
 				case 44:
 					if (currentElement == null) {
@@ -1013,7 +1013,7 @@ namespace QUAVIRA.Cad.IO {
 					break;
 				case 50:
 					// Convert to radians.
-					readViewState.View.TwistAngle = (double)CurrentToken.Value * 0.017453292519943295;
+					readViewState.View.TwistAngle = (double)CurrentToken.Value * DegreesToRadians;
 					break;
 				case 71:
 					readViewState.View.ViewMode = (ViewMode)(short)CurrentToken.Value;

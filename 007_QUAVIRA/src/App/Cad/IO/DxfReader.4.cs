@@ -194,10 +194,10 @@ namespace QUAVIRA.Cad.IO
 					case 50:
 						// Angles are stored in degrees and kept in radians. The factor is pi/180,
 						// so 90 becomes about 1.5708.
-						vport.SnapRotationAngle = (double) tagReader.Value*0.017453292519943295;
+						vport.SnapRotationAngle = (double) tagReader.Value*DegreesToRadians;
 						break;
 					case 51:
-						vport.TwistAngle = (double) tagReader.Value*0.017453292519943295;
+						vport.TwistAngle = (double) tagReader.Value*DegreesToRadians;
 						break;
 					case 70:
 						vport.StandardFlags = (StandardFlags) (short) tagReader.Value;
