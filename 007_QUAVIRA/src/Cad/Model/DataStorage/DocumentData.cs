@@ -299,12 +299,12 @@ namespace QUAVIRA.Cad.Model.DataStorage
 
          /// <summary>
          /// The type comes from the first object table whose Flags equals the reference's Length.
-         /// If none matches, -1 is returned cast to DataStorageKey, and the stream is stored under
+         /// If none matches, Undefined (-1) is returned, and the stream is stored under
          /// that key.
          /// </summary>
          public DataStorageKey ResolveObjectType( StoredObject.SegmentIndex.SegmentRef fix )
          {
-            DataStorageKey handleRef = (DataStorageKey) ( -1 );
+            DataStorageKey handleRef = DataStorageKey.Undefined;
             DxfTable2 klas = _output.Objects.Find( klasse => klasse.Flags == fix.Length );
             if ( klas != null )
             {

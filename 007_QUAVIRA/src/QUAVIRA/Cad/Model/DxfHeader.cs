@@ -209,7 +209,7 @@ namespace QUAVIRA.Cad.Model
 		/// <summary>
 		/// $DWGCODEPAGE.
 		/// </summary>
-		public DrawingCodePage DrawingCodePage { get; set; } = (DrawingCodePage)1252;
+		public DrawingCodePage DrawingCodePage { get; set; } = DrawingCodePage.Ansi1252;
 
 		/// <summary>
 		/// $ELEVATION.
@@ -599,7 +599,7 @@ namespace QUAVIRA.Cad.Model
 		/// <summary>
 		/// $SPLINETYPE, cubic.
 		/// </summary>
-		public SplineType SplineType { get; set; } = (SplineType)6;
+		public SplineType SplineType { get; set; } = SplineType.CubicBSpline;
 
 		/// <summary>
 		/// $TSTACKALIGN.
