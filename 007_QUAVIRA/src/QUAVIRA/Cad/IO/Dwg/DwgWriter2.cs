@@ -105,7 +105,7 @@ internal class DwgWriter2
       this.sections.Add(this.emptySection);
       // The file dependency section is registered and written only for versions below 32. These
       // two checks must stay in step.
-      if ((short) this.version < 32 /*0x20*/)
+      if (this.version < DxfVersion.Dxf32)
         this.sections.Add(this.fileDependencySection);
       this.sections.Add(this.appInfoSection);
       this.sections.Add(this.previewSection);
@@ -125,7 +125,7 @@ internal class DwgWriter2
       this.WriteSummaryInfo();
       this.WritePreview();
       this.WriteAppInfo();
-      if ((short) this.version < 32 /*0x20*/)
+      if (this.version < DxfVersion.Dxf32)
         this.WriteFileDependencies();
       this.WriteRevisionHistory();
       this.WriteObjects();
@@ -168,8 +168,7 @@ internal class DwgWriter2
       binaryStream.WriteUInt32((uint) this.previewSection.Pages[0].Offset + 32U /*0x20*/);
       this.stream.WriteByte((byte) (short) DwgUtilities.ToDwgVersion(DxfVersion.Dxf32));
       this.stream.WriteByte((byte) 0);
-      ushort num = CodePageTable.GetCodePageIndex(this.model.Header.DrawingCodePage);
-      binaryStream.WriteUInt16(num);
+      binaryStream.WriteUInt16(CodePageTable.GetCodePageIndex(this.model.Header.DrawingCodePage));
       this.stream.Write(new byte[3], 0, 3);
       binaryStream.WriteInt32((int) this.model.SecurityFlags);
       binaryStream.WriteInt32(0);
@@ -180,7 +179,7 @@ internal class DwgWriter2
       byte[] systemBuf = new byte[80 /*0x50*/];
       // The bytes of this 80-byte block are non-zero only for versions above 27. Otherwise it is
       // written as all zeros.
-      if ((short) this.version > 27)
+      if (this.version > DxfVersion.Dxf27)
       {
         systemBuf[1] = (byte) 13;
         systemBuf[4] = (byte) 2;
@@ -482,7 +481,7 @@ internal class DwgWriter2
       // Size then covers the header, data and padding.
       int length = Dwg2004Utilities.GetPaddingBits((int) (this.stream.Position - pageHeader.Offset));
       this.stream.Write(Dwg2004Utilities.randomTable, 0, length);
-      ((Dwg2004RecordBase) pageHeader).Size = this.stream.Position - pageHeader.Offset;
+        pageHeader.Size = this.stream.Position - pageHeader.Offset;
       this.AddPageRecord(pageHeader);
     }
 

@@ -14,7 +14,7 @@ namespace QUAVIRA.Cad.Model.Objects {
 		/// target.
 		/// </summary>
 		private bool isFullUpdateRequired_;
-		private DxfHandledObjectCollection<Entities.DxfEntity> sectionGeometry_ = new DxfHandledObjectCollection<Entities.DxfEntity>( (DxfObjectReference)null );
+		private DxfHandledObjectCollection<Entities.DxfEntity> sectionGeometry_ = new DxfHandledObjectCollection<Entities.DxfEntity>(null);
 
 		/// <summary>
 		/// Data flag indicating that the display representations for sections need updating.
@@ -64,7 +64,7 @@ namespace QUAVIRA.Cad.Model.Objects {
 
 		internal override bool IsEnabledInHeader( DxfModel model ) {
 			// Only written for header versions 21 and above; older drawings leave this object out.
-			return (short)model.Header.AcadVersion >= 21;
+			return model.Header.AcadVersion >= DxfVersion.Dxf21;
 		}
 
 		internal override DxfClass GetOrCreateSectionClass( DxfModel model ) {

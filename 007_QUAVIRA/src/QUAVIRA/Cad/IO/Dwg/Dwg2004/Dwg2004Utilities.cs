@@ -68,8 +68,7 @@ namespace QUAVIRA.Cad.IO.Dwg.Dwg2004
 
       public static int GetPaddingBits(int length)
       {
-         int valueInt17 = 31 - ((length + 32 - 1) % 32);
-         return valueInt17;
+         return 31 - ((length + 32 - 1) % 32);
       }
 
       /// <summary>
