@@ -8,7 +8,8 @@ namespace QUAVIRA.Math.Geometry;
 /// A closed 2D polygon: its points in order, the last joined to the first.
 /// </summary>
 /// <remarks>
-/// The nested boolean operation helpers stand in Polygon2D.cs, Polygon2D.2.cs and Polygon2D.3.cs.
+/// The nested boolean operation helpers stand in Polygon2D.BooleanOperations.cs,
+/// Polygon2D.BooleanOperationsObsolete.cs and Polygon2D.SweepHelpers.cs.
 /// </remarks>
 [Serializable]
 public partial class Polygon2D : List<Point2D>, IShape2D
