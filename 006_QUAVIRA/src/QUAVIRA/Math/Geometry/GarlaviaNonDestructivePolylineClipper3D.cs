@@ -327,12 +327,8 @@ namespace QUAVIRA.Math.Geometry {
 				else {
 					newAdded = new ClipEdge(source, false, lastPoint, firstPoint, false, visible);
 				}
-				// On the first pass of a closed line, lastAdded is still the first edge. Its link
-				// is left for the ring-closing block below.
-				if (lastAdded != firstAdded) {
-					newAdded.Previous = lastAdded;
-					lastAdded.Next = newAdded;
-				}
+				newAdded.Previous = lastAdded;
+				lastAdded.Next = newAdded;
 				direction = lastDirection;
 				firstPoint = lastPoint;
 				lastAdded = newAdded;
