@@ -1,5 +1,6 @@
 using System;
 using QUAVIRA.Cad.Model;
+using QUAVIRA.Cad.Model.Acis;
 using QUAVIRA.Cad.Model.Entities;
 using QUAVIRA.Cad.Model.Objects;
 using QUAVIRA.Cad.Model.Tables;
@@ -131,6 +132,17 @@ namespace QUAVIRA.Tests.Model
             DxfXRecord record = new DxfXRecord();
             value.WriteXRecord(record);
             Assert.Equal(new Point3D(3, 4, 0), record.Values.Find(v => v.Code == 11).Value);
+        }
+
+        [Fact]
+        public void APeriodicIntervalWithOneUnboundSideSpansOnePeriodFromItsBoundSide()
+        {
+            BasicExtendedInterval interval = new BasicExtendedInterval(double.NegativeInfinity, 5, 2);
+            Assert.Equal(3.0, interval.Start);
+            Assert.Equal(5.0, interval.End);
+            interval = new BasicExtendedInterval(1, double.PositiveInfinity, 2);
+            Assert.Equal(1.0, interval.Start);
+            Assert.Equal(3.0, interval.End);
         }
     }
 }

@@ -39,10 +39,10 @@ namespace QUAVIRA.Cad.Model.Acis {
             end = periodicy;
           }
           else
-            end = start + periodicy;
+            start = end - periodicy;
         }
         else if (double.IsInfinity(end))
-          start = end - periodicy;
+          end = start + periodicy;
         else if (start > end) {
           // Shifts end forward by whole periods until it is not below start, e.g. start 5, end 1,
           // period 3: cycles = ceil(4/3) = 2, end becomes 7.
