@@ -1,6 +1,10 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
 using QUAVIRA.Cad.Model;
 using QUAVIRA.Cad.Model.Acis;
+using QUAVIRA.Cad.Model.Acis.SatEntities;
+using QUAVIRA.Cad.Model.Acis.SatEntities.Attributes.Adesk;
 using QUAVIRA.Cad.Model.Entities;
 using QUAVIRA.Cad.Model.Objects;
 using QUAVIRA.Cad.Model.Tables;
@@ -143,6 +147,48 @@ namespace QUAVIRA.Tests.Model
             interval = new BasicExtendedInterval(1, double.PositiveInfinity, 2);
             Assert.Equal(1.0, interval.Start);
             Assert.Equal(3.0, interval.End);
+        }
+
+        // Hands out the given values for every pointer and integer read, in turn.
+        private class ValueReader : BinarySatReader
+        {
+            private readonly Queue<int> values;
+
+            public ValueReader(params int[] values) : base(new SatFile(), new SatFile(), 0, new MemoryStream())
+            {
+                this.values = new Queue<int>(values);
+            }
+
+            public override int ReadInt() => values.Dequeue();
+
+            public override int ReadPointer() => values.Dequeue();
+        }
+
+        // Keeps the integers written and drops the pointers.
+        private class IntWriter : BinarySatWriter
+        {
+            public readonly List<int> Ints = new List<int>();
+
+            public IntWriter() : base(new SatFile(), new SatFile(), 0, new MemoryStream())
+            {
+            }
+
+            public override void WriteInt(int i) => Ints.Add(i);
+
+            public override void WritePointer(SatEntity e)
+            {
+            }
+        }
+
+        [Fact]
+        public void AMaterialAttributeWithANegativeLowWordIsWrittenBackAsRead()
+        {
+            // Four null pointers (attribute, next, previous, owner), then the low and high words.
+            SatAdeskMaterialAttribute attribute = new SatAdeskMaterialAttribute();
+            attribute.ReadFields(new ValueReader(-1, -1, -1, -1, -1, 5));
+            IntWriter writer = new IntWriter();
+            attribute.WriteFields(writer);
+            Assert.Equal(new[] { -1, 5 }, writer.Ints);
         }
     }
 }

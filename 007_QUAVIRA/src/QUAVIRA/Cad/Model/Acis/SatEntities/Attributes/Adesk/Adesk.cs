@@ -36,10 +36,10 @@ public class SatAdeskMaterialAttribute : SatAdeskAttribute {
 	private UInt64 materialEntity;
 	internal override void ReadFields( SatReaderBase sat ) {
 		base.ReadFields( sat );
-		// Casting a negative Int32 to UInt64 sign-extends, so for example a low word of -1 becomes
-		// all ones and spills into the high half when added; the high half is shifted by 32 and
-		// only its low 32 bits survive the shift's overflow.
-		UInt64 low = ( UInt64 )sat.ReadInt();
+		// The low word goes through UInt32 so that a negative Int32 does not sign-extend into the
+		// high half; the high half is shifted by 32 and only its low 32 bits survive the shift's
+		// overflow.
+		UInt64 low = ( UInt32 )sat.ReadInt();
 		UInt64 high = ( UInt64 )sat.ReadInt();
 		materialEntity =
 			( high << 32 ) + low;
