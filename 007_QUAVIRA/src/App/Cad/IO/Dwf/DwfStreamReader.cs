@@ -1173,17 +1173,17 @@ internal class DwfPageDescriptor
                   ReadSectionFiles( archive, manifestNavigator );
                }
             } while ( manifestNavigator.MoveToNext() );
+            // Each move back up mirrors a MoveToChild that succeeded, so the caller's navigator
+            // ends where it began.
+            if ( !manifestNavigator.MoveToParent() )
+            {
+               throw new Exception( StringLookup.GetString( 75536 ) );
+            }
          }
-         // Two moves back up mirror the two MoveToChild calls, so the caller's navigator ends
-         // where it began.
          if ( !manifestNavigator.MoveToParent() )
          {
             throw new Exception( StringLookup.GetString( 75536 ) );
          }
-      }
-      if ( !manifestNavigator.MoveToParent() )
-      {
-         throw new Exception( StringLookup.GetString( 75536 ) );
       }
    }
 
