@@ -1,8 +1,10 @@
 using System;
 using System.IO;
+using System.Reflection;
 using QUAVIRA.Cad.IO;
 using QUAVIRA.Cad.Model;
 using QUAVIRA.Cad.Model.Entities;
+using QUAVIRA.Cad.Model.Objects;
 using QUAVIRA.Math;
 using Xunit;
 
@@ -84,6 +86,32 @@ namespace QUAVIRA.Tests.IO
 			{
 				File.Delete( path );
 			}
+		}
+
+		/// <summary>
+		/// A DICTIONARY object laid out as in any drawing (its entries under the "AcDbDictionary"
+		/// subclass marker), read by the reader's own object reader past the licence check. The
+		/// groups come from a list, as the text tokenizer stops at a hidden string here.
+		/// </summary>
+		[Fact]
+		public void ReadDictionary_PlainDictionary_KeepsItsEntries()
+		{
+			DxfXRecordValue[] groups = {
+				new DxfXRecordValue( 0, "DICTIONARY" ), new DxfXRecordValue( 5, 0xCUL ), new DxfXRecordValue( 100, "AcDbDictionary" ),
+				new DxfXRecordValue( 281, (byte)1 ), new DxfXRecordValue( 3, "ACAD_GROUP" ), new DxfXRecordValue( 350, 0xDUL ),
+				new DxfXRecordValue( 3, "ACAD_LAYOUT" ), new DxfXRecordValue( 350, 0x1AUL ), new DxfXRecordValue( 0, "ENDSEC" ) };
+			DxfReader reader = new DxfReader( new MemoryStream() );
+			DxfModel model = new DxfModel();
+			BindingFlags inside = BindingFlags.NonPublic | BindingFlags.Instance;
+			typeof( DxfReader ).GetField( "model", inside ).SetValue( reader, model );
+			typeof( DxfReader ).GetField( "documentBuilder", inside ).SetValue( reader, new DxfFileReader( model, reader.Messages, new ReadConfig() ) );
+			typeof( DxfReader ).GetField( "context", inside ).SetValue( reader, new XRecordHandleReader( new GroupValue( 0, "EOF" ), groups ) );
+			reader.AdvanceToken();
+			DxfDictionary dictionary = new DxfDictionary();
+			typeof( DxfReader ).GetMethod( "ReadDictionary", inside ).Invoke( reader, new object[] { dictionary } );
+			Assert.Equal( 2, dictionary.Entries.Count );
+			Assert.Equal( "ACAD_GROUP", dictionary.Entries[0].Name );
+			Assert.Equal( "ACAD_LAYOUT", dictionary.Entries[1].Name );
 		}
 	}
 }

@@ -24,9 +24,9 @@ namespace QUAVIRA.Cad.IO
             {
                 if (tagReader.GroupCode == 100)
                 {
-                    // "ACDBDICTIONARYWDFLT" is accepted here as the subclass marker of a plain
+                    // "AcDbDictionary" is accepted here as the subclass marker of a plain
                     // dictionary. Every other 100 marker is stepped over.
-                    if ((string)tagReader.Value == "ACDBDICTIONARYWDFLT")
+                    if ((string)tagReader.Value == "AcDbDictionary")
                         ReadDictionaryEntries(dictionaryBuilder, dictionary);
                     else
                         // Not part of dictionary
@@ -39,10 +39,10 @@ namespace QUAVIRA.Cad.IO
 
         private void ReadDictionaryEntries(DictionaryBuilder dictionaryBuilder, DxfDictionary dictionary)
         {
-            ExpectString("ACDBDICTIONARYWDFLT");
+            ExpectString("AcDbDictionary");
             AdvanceToken();
             DxfDictionaryEntry entry = null;
-            while (!TryMatchString("ACDBDICTIONARYWDFLT"))
+            while (!TryMatchString("AcDbDictionary"))
             {
                 if (!ReadDictionaryEntry(dictionaryBuilder, dictionary, ref entry))
                 {
@@ -105,7 +105,7 @@ namespace QUAVIRA.Cad.IO
                 if (tagReader.GroupCode == 100)
                 {
                     string classType = (string)tagReader.Value;
-                    if (classType == "ACDBDICTIONARYWDFLT")
+                    if (classType == "AcDbDictionary")
                     {
                         ReadDictionaryEntries(dictionaryBuilder, dictionary);
                     } else if (classType == "ACDBPLACEHOLDER")
