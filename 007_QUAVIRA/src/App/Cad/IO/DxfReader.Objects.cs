@@ -108,7 +108,7 @@ namespace QUAVIRA.Cad.IO
                     if (classType == "AcDbDictionary")
                     {
                         ReadDictionaryEntries(dictionaryBuilder, dictionary);
-                    } else if (classType == "ACDBPLACEHOLDER")
+                    } else if (classType == "AcDbDictionaryWithDefault")
                     {
                         ReadDefaultEntries(dictionaryBuilder, dictionary);
                     } else // Not dictionary or dictionary with default data
@@ -124,11 +124,9 @@ namespace QUAVIRA.Cad.IO
 
         private void ReadDefaultEntries(DefaultDictionaryBuilder dictionaryBuilder, DxfDictionaryWithDefault dictionary)
         {
-            // This checks for "ACDBDICTIONARYWDFLT" even though the caller dispatches on
-            // "ACDBPLACEHOLDER".
-            ExpectString("ACDBDICTIONARYWDFLT");
+            ExpectString("AcDbDictionaryWithDefault");
             AdvanceToken();
-            while (!TryMatchString("ACDBDICTIONARYWDFLT"))
+            while (!TryMatchString("AcDbDictionaryWithDefault"))
             {
                 if (!ReadDefaultEntry(dictionaryBuilder, dictionary))
                 {
