@@ -121,6 +121,18 @@ namespace QUAVIRA.Tests.IO
 		}
 
 		/// <summary>
+		/// A DICTIONARYVAR object laid out as DxfWriter writes it, under "DictionaryVariables".
+		/// </summary>
+		[Fact]
+		public void ReadDictionaryVariable_KeepsItsValue()
+		{
+			DxfDictionaryVariable variable = new DxfDictionaryVariable();
+			ReadObject( "ReadDictionaryVariable", variable, new DxfXRecordValue( 0, "DICTIONARYVAR" ), new DxfXRecordValue( 5, 0x10UL ),
+				new DxfXRecordValue( 100, "DictionaryVariables" ), new DxfXRecordValue( 280, (byte)0 ), new DxfXRecordValue( 1, "2" ) );
+			Assert.Equal( "2", variable.Value );
+		}
+
+		/// <summary>
 		/// Runs one of the reader's own object readers on the given groups (the text tokenizer
 		/// stops at a hidden string here), which end with the end of the section.
 		/// </summary>

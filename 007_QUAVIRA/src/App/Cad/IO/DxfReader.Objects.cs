@@ -161,7 +161,7 @@ namespace QUAVIRA.Cad.IO
             {
                 if (tagReader.GroupCode == 100)
                 {
-                    if ((string)tagReader.Value == "DXFDICTIONARYVAR")
+                    if ((string)tagReader.Value == "DictionaryVariables")
                         ReadVariableEntries(dictionaryBuilder, dictionary);
                     else
                         // Not part of dictionary
@@ -174,9 +174,9 @@ namespace QUAVIRA.Cad.IO
 
         private void ReadVariableEntries(ObjectBuilder dictionaryBuilder, DxfDictionaryVariable dictionary)
         {
-            ExpectString("DXFDICTIONARYVAR");
+            ExpectString("DictionaryVariables");
             AdvanceToken();
-            while (!TryMatchString("DXFDICTIONARYVAR"))
+            while (!TryMatchString("DictionaryVariables"))
             {
                 if (!ReadVariableEntry(dictionaryBuilder, dictionary))
                 {
