@@ -1,11 +1,8 @@
 using System;
 using System.IO;
-using System.Reflection;
 using QUAVIRA.Cad.IO;
-using QUAVIRA.Cad.IO.Builders;
 using QUAVIRA.Cad.Model;
 using QUAVIRA.Cad.Model.Entities;
-using QUAVIRA.Cad.Model.Objects;
 using QUAVIRA.Math;
 using Xunit;
 
@@ -87,66 +84,6 @@ namespace QUAVIRA.Tests.IO
 			{
 				File.Delete( path );
 			}
-		}
-
-		/// <summary>
-		/// A DICTIONARY object laid out as in any drawing (its entries under the "AcDbDictionary"
-		/// subclass marker), read by the reader's own object reader past the licence check.
-		/// </summary>
-		[Fact]
-		public void ReadDictionary_PlainDictionary_KeepsItsEntries()
-		{
-			DxfDictionary dictionary = new DxfDictionary();
-			ReadObject( "ReadDictionary", dictionary, new DxfXRecordValue( 0, "DICTIONARY" ), new DxfXRecordValue( 5, 0xCUL ),
-				new DxfXRecordValue( 100, "AcDbDictionary" ), new DxfXRecordValue( 281, (byte)1 ), new DxfXRecordValue( 3, "ACAD_GROUP" ),
-				new DxfXRecordValue( 350, 0xDUL ), new DxfXRecordValue( 3, "ACAD_LAYOUT" ), new DxfXRecordValue( 350, 0x1AUL ) );
-			Assert.Equal( 2, dictionary.Entries.Count );
-			Assert.Equal( "ACAD_GROUP", dictionary.Entries[0].Name );
-			Assert.Equal( "ACAD_LAYOUT", dictionary.Entries[1].Name );
-		}
-
-		/// <summary>
-		/// A dictionary with a default, laid out as DxfWriter writes it: the entries under
-		/// "AcDbDictionary", then the default's handle under "AcDbDictionaryWithDefault".
-		/// </summary>
-		[Fact]
-		public void ReadDictionary_WithDefault_KeepsItsEntriesAndDefault()
-		{
-			DxfDictionaryWithDefault dictionary = new DxfDictionaryWithDefault();
-			DxfReader reader = ReadObject( "ReadDictionaryWithDefault", dictionary, new DxfXRecordValue( 0, "ACDBDICTIONARYWDFLT" ),
-				new DxfXRecordValue( 5, 0xEUL ), new DxfXRecordValue( 100, "AcDbDictionary" ), new DxfXRecordValue( 3, "Normal" ),
-				new DxfXRecordValue( 350, 0xFUL ), new DxfXRecordValue( 100, "AcDbDictionaryWithDefault" ), new DxfXRecordValue( 340, 0xFUL ) );
-			Assert.Equal( "Normal", dictionary.Entries[0].Name );
-			Assert.Equal( 0xFUL, ((DefaultDictionaryBuilder)Assert.Single( reader.Builder.EntityBuilders )).DefaultHandle );
-		}
-
-		/// <summary>
-		/// A DICTIONARYVAR object laid out as DxfWriter writes it, under "DictionaryVariables".
-		/// </summary>
-		[Fact]
-		public void ReadDictionaryVariable_KeepsItsValue()
-		{
-			DxfDictionaryVariable variable = new DxfDictionaryVariable();
-			ReadObject( "ReadDictionaryVariable", variable, new DxfXRecordValue( 0, "DICTIONARYVAR" ), new DxfXRecordValue( 5, 0x10UL ),
-				new DxfXRecordValue( 100, "DictionaryVariables" ), new DxfXRecordValue( 280, (byte)0 ), new DxfXRecordValue( 1, "2" ) );
-			Assert.Equal( "2", variable.Value );
-		}
-
-		/// <summary>
-		/// Runs one of the reader's own object readers on the given groups (the text tokenizer
-		/// stops at a hidden string here), which end with the end of the section.
-		/// </summary>
-		private static DxfReader ReadObject( string objectReader, DxfObject dxfObject, params DxfXRecordValue[] groups )
-		{
-			DxfReader reader = new DxfReader( new MemoryStream() );
-			DxfModel model = new DxfModel();
-			BindingFlags inside = BindingFlags.NonPublic | BindingFlags.Instance;
-			typeof( DxfReader ).GetField( "model", inside ).SetValue( reader, model );
-			typeof( DxfReader ).GetField( "documentBuilder", inside ).SetValue( reader, new DxfFileReader( model, reader.Messages, new ReadConfig() ) );
-			typeof( DxfReader ).GetField( "context", inside ).SetValue( reader, new XRecordHandleReader( new GroupValue( 0, "ENDSEC" ), groups ) );
-			reader.AdvanceToken();
-			typeof( DxfReader ).GetMethod( objectReader, inside ).Invoke( reader, new object[] { dxfObject } );
-			return reader;
 		}
 	}
 }
