@@ -24,9 +24,9 @@ namespace QUAVIRA.Cad.IO
             {
                 if (tagReader.GroupCode == 100)
                 {
-                    // "ACDBDICTIONARYWDFLT" is accepted here as the subclass marker of a plain
+                    // "AcDbDictionary" is accepted here as the subclass marker of a plain
                     // dictionary. Every other 100 marker is stepped over.
-                    if ((string)tagReader.Value == "ACDBDICTIONARYWDFLT")
+                    if ((string)tagReader.Value == "AcDbDictionary")
                         ReadDictionaryEntries(dictionaryBuilder, dictionary);
                     else
                         // Not part of dictionary
@@ -39,10 +39,10 @@ namespace QUAVIRA.Cad.IO
 
         private void ReadDictionaryEntries(DictionaryBuilder dictionaryBuilder, DxfDictionary dictionary)
         {
-            ExpectString("ACDBDICTIONARYWDFLT");
+            ExpectString("AcDbDictionary");
             AdvanceToken();
             DxfDictionaryEntry entry = null;
-            while (!TryMatchString("ACDBDICTIONARYWDFLT"))
+            while (!TryMatchString("AcDbDictionary"))
             {
                 if (!ReadDictionaryEntry(dictionaryBuilder, dictionary, ref entry))
                 {
@@ -105,10 +105,10 @@ namespace QUAVIRA.Cad.IO
                 if (tagReader.GroupCode == 100)
                 {
                     string classType = (string)tagReader.Value;
-                    if (classType == "ACDBDICTIONARYWDFLT")
+                    if (classType == "AcDbDictionary")
                     {
                         ReadDictionaryEntries(dictionaryBuilder, dictionary);
-                    } else if (classType == "ACDBPLACEHOLDER")
+                    } else if (classType == "AcDbDictionaryWithDefault")
                     {
                         ReadDefaultEntries(dictionaryBuilder, dictionary);
                     } else // Not dictionary or dictionary with default data
@@ -124,11 +124,9 @@ namespace QUAVIRA.Cad.IO
 
         private void ReadDefaultEntries(DefaultDictionaryBuilder dictionaryBuilder, DxfDictionaryWithDefault dictionary)
         {
-            // This checks for "ACDBDICTIONARYWDFLT" even though the caller dispatches on
-            // "ACDBPLACEHOLDER".
-            ExpectString("ACDBDICTIONARYWDFLT");
+            ExpectString("AcDbDictionaryWithDefault");
             AdvanceToken();
-            while (!TryMatchString("ACDBDICTIONARYWDFLT"))
+            while (!TryMatchString("AcDbDictionaryWithDefault"))
             {
                 if (!ReadDefaultEntry(dictionaryBuilder, dictionary))
                 {
@@ -163,7 +161,7 @@ namespace QUAVIRA.Cad.IO
             {
                 if (tagReader.GroupCode == 100)
                 {
-                    if ((string)tagReader.Value == "DXFDICTIONARYVAR")
+                    if ((string)tagReader.Value == "DictionaryVariables")
                         ReadVariableEntries(dictionaryBuilder, dictionary);
                     else
                         // Not part of dictionary
@@ -176,9 +174,9 @@ namespace QUAVIRA.Cad.IO
 
         private void ReadVariableEntries(ObjectBuilder dictionaryBuilder, DxfDictionaryVariable dictionary)
         {
-            ExpectString("DXFDICTIONARYVAR");
+            ExpectString("DictionaryVariables");
             AdvanceToken();
-            while (!TryMatchString("DXFDICTIONARYVAR"))
+            while (!TryMatchString("DictionaryVariables"))
             {
                 if (!ReadVariableEntry(dictionaryBuilder, dictionary))
                 {
