@@ -64,8 +64,8 @@ namespace QUAVIRA.Cad.Drawing
 			invert = inside;
 			// Create a collection with a single shape, then reuse it for all clip operations, for performance reasons.
 			shapes[0] = polygon;
-			clipper2D = new GarlaviaClipper2D(shapes, FillMode);
-			clipper3D = new GarlaviaClipper3D(shapes, FillMode);
+			clipper2D = new GarlaviaClipper2D(shapes, invert, FillMode);
+			clipper3D = new GarlaviaClipper3D(shapes, invert, FillMode);
 			bounds = polygon.GetBounds();
 			transform = transformation;
 			boundsCenter = bounds.Center;
@@ -85,8 +85,8 @@ namespace QUAVIRA.Cad.Drawing
 		{
 			shapes[0] = x.shapes[0];
 			shape = x.shape;
-			clipper2D = new GarlaviaClipper2D(shapes, FillMode);
-			clipper3D = new GarlaviaClipper3D(shapes, FillMode);
+			clipper2D = new GarlaviaClipper2D(shapes, x.invert, FillMode);
+			clipper3D = new GarlaviaClipper3D(shapes, x.invert, FillMode);
 			invert = x.invert;
 			bounds = new Bounds2D(x.bounds);
 			boundsCenter = x.boundsCenter;
