@@ -373,7 +373,7 @@ namespace QUAVIRA.Cad.IO
             // than Dxf18.
             if (version > DxfVersion.Dxf18)
             {
-               WriteSubclassMarker("AcDbModelerGeometry");
+               WriteSubclassMarker("AcDb3dSolid");
                WriteValue(350, solid.HistoryId);
             }
          }
