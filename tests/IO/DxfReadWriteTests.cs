@@ -57,6 +57,22 @@ namespace QUAVIRA.Tests.IO
 		}
 
 		/// <summary>
+		/// A pattern line of angle, base point and offset only (a solid line) is written as those
+		/// five fields, as PatternReader parses it: dash lengths, if any, follow from the sixth.
+		/// </summary>
+		[Fact]
+		public void WritePatterns_LineWithoutDashes_WritesFiveFields()
+		{
+			DxfPattern pattern = new DxfPattern( "SOLIDLINES" );
+			DxfPattern.Line line = new DxfPattern.Line();
+			line.Offset = new Vector2D( 0, 0.125 );
+			pattern.Lines.Add( line );
+			StringWriter writer = new StringWriter();
+			PatternWriter.WritePatterns( writer, new DxfPattern[] { pattern } );
+			Assert.Equal( new[] { "*SOLIDLINES,", "0,0,0,0,0.125", "" }, writer.ToString().Split( new[] { writer.NewLine }, StringSplitOptions.None ) );
+		}
+
+		/// <summary>
 		/// The web handler's drawing (a closed rectangle and two aligned dimensions): the writer
 		/// sets itself up and gets to the header, where it stops at the first hidden section name.
 		/// </summary>

@@ -50,9 +50,9 @@ namespace QUAVIRA.Cad.IO
                     buf.Append(normalizedOffset.X.ToString(System.Globalization.CultureInfo.InvariantCulture));
                     buf.Append(",");
                     buf.Append(normalizedOffset.Y.ToString(System.Globalization.CultureInfo.InvariantCulture));
-                    buf.Append(",");
                     if (line.DashLengths.Count > 0)
                     {
+                        buf.Append(",");
                         buf.Append(line.DashLengths[0].ToString(System.Globalization.CultureInfo.InvariantCulture));
                         for (int i = 1; i < line.DashLengths.Count; i++)
                         {
