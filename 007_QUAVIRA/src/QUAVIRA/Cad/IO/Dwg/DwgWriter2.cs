@@ -77,7 +77,6 @@ internal class DwgWriter2
       // overwrites them once every page offset is known.
       for (int index = 0; index < 256; ++index)
         this.stream.WriteByte((byte) 0);
-      this.AssignSectionNumbers();
       this.RegisterSections();
       // This null entry takes up a page number slot. It is counted in CrcValue and in the page map
       // size, but WritePageMap skips it when writing records.
@@ -118,6 +117,8 @@ internal class DwgWriter2
       this.sections.Add(this.classesSection);
       this.sections.Add(this.auxHeaderSection);
       this.sections.Add(this.headerSection);
+      // The page headers written below carry the section numbers, so they are assigned first.
+      this.AssignSectionNumbers();
       // Pages are written in this order, so this order sets their file offsets. WriteFileHeader
       // reads Pages[0] of the preview, summary and app info sections, so each of those needs at
       // least one page.
