@@ -113,7 +113,7 @@ internal class DxfTable2 : IDumpable
 			throw new Exception(StringLookup.GetString(41369));
 		}
 		reader.AdvanceToken();
-		while (reader.CurrentToken.GroupCode != 0 && reader.CurrentToken.GroupCode != 2 && reader.CurrentToken != GroupValue.Sentinel)
+		while (reader.CurrentToken.GroupCode != 0 && reader.CurrentToken != GroupValue.Sentinel)
 		{
 			switch (reader.CurrentToken.GroupCode)
 			{
