@@ -241,6 +241,7 @@ namespace QUAVIRA.Cad.IO
 			chunkSize = -1;
             this.model = model;
 			this.context = context;
+            config = new ReadConfig();
             // messages is already set by its field initializer at this point. The parser and this
             // reader therefore share one message collection.
             documentBuilder = new DxfFileReader(model, messages, config);
