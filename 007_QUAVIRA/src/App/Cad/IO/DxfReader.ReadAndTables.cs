@@ -91,18 +91,19 @@ namespace QUAVIRA.Cad.IO {
 			model.Header.Clear();
 			OnBeforeRead(new ReadEventArgs(model));
 			documentBuilder = new DxfFileReader(dxfModel, messages, config);
-			// Override the current culture for the duration of the read, to use US/English. The
-			// DXF format assumes English characters and punctuation in general.
-			CultureInfo currentCulture = Thread.CurrentThread.CurrentCulture;
-			// Number parsing must not follow the caller's locale; one using a decimal comma would
-			// misread "1.5".
-			Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
 			Encoding encoding = DetectEncoding();
 			CreateTokenReader(encoding);
 			bool foundHeader = false;
 			// Primes the current token; every section reader expects CurrentToken to hold the tag
 			// it works on.
 			AdvanceToken();
+			// Override the current culture for the duration of the read, to use US/English. The
+			// DXF format assumes English characters and punctuation in general. It is set right
+			// before the try, so the finally restores it whatever fails.
+			CultureInfo currentCulture = Thread.CurrentThread.CurrentCulture;
+			// Number parsing must not follow the caller's locale; one using a decimal comma would
+			// misread "1.5".
+			Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
 			try {
 				dxfModel.BeginResolve();
 				// Each section starts with a 0 tag, and the tag after it names the section.
