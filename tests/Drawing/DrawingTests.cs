@@ -6,11 +6,13 @@ using System.Reflection;
 using System.Web;
 using System.Web.Hosting;
 using QUAVIRA.Cad.Drawing;
+using QUAVIRA.Cad.Drawing.Wireframe;
 using QUAVIRA.Cad.IO;
 using QUAVIRA.Cad.Model;
 using QUAVIRA.Cad.Model.Entities;
 using QUAVIRA.Cad.Model.Tables;
 using QUAVIRA.Math;
+using QUAVIRA.Math.Geometry;
 using WebApplication;
 using Xunit;
 
@@ -196,6 +198,42 @@ namespace QUAVIRA.Tests.Drawing
 				Assert.True( bluePixels > 100, "blue " + bluePixels );
 				Assert.True( redBottom - redTop <= 3, "red rows " + redTop + ".." + redBottom );
 				Assert.True( redTop > blueBottom, "red from row " + redTop + ", blue down to row " + blueBottom );
+			}
+		}
+
+		/// <summary>
+		/// A polyline drawn with a line type whose shapes stand off the line, clipped where the
+		/// clip cuts the shapes but not the line: the line lies wholly inside, then wholly outside.
+		/// </summary>
+		[Fact]
+		public void PolylineWhollyInsideOrOutsideWithCutLineTypeShapesClipsToLineAndShapePieces()
+		{
+			DxfModel model = new DxfModel();
+			DxfTextStyle style = new DxfTextStyle( "DIGITS", Path.Combine( AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", "008_WebApplication", "txt.shx" ) );
+			model.TextStyles.Add( style );
+			// A dash of 2, then a gap of 2 holding the digit 1 (8 high in the font) at a tenth of
+			// its size, 0.5 above the line: the digits span y = 0.5 to 1.3.
+			DxfLineType lineType = new DxfLineType( "DIGITS", 2, -2 );
+			lineType.Elements[1].ElementType = DxfLineType.ElementType.IsShape;
+			lineType.Elements[1].ShapeNumber = (short)'1';
+			lineType.Elements[1].TextStyle = style;
+			lineType.Elements[1].Scale = 0.1;
+			lineType.Elements[1].Offset = new Vector2D( 0, 0.5 );
+			model.LineTypes.Add( lineType );
+			// The clip box cuts the digits at y = 0.9, with the line (y = 0) inside, then at y = 0.6,
+			// with the line outside.
+			foreach ( double[] yRange in new[] { new[] { -1, 0.9 }, new[] { 0.6, 2 } } )
+			{
+				DrawableDrawContext context = new DrawableDrawContext( model, model.ModelLayout, GraphicsConfig.WhiteBackground );
+				context.SetTransforms( Matrix4D.Identity, Matrix4D.Identity, false );
+				context.SetCurrentEntity( new DxfLine( new Point3D( 0, 0, 0 ), new Point3D( 20, 0, 0 ) ) { LineType = lineType } );
+				context.LineType = lineType;
+				BlinnClipper3D clipper = new BlinnClipper3D( -1, 21, yRange[0], yRange[1], -1, 1, true, true );
+				context.ContextState = new ClipScope( new ClippedDrawable( clipper, null ), Matrix4D.Identity, context.CurrentCsDepth );
+				IDrawable polyline = PolylineDrawable2.CreateDrawable( new Polyline3D( false, new Point3D( 0, 0, 0 ), new Point3D( 10, 0, 0 ), new Point3D( 20, 0, 0 ) ) );
+				IDrawable clipped;
+				Assert.Equal( InsideTestResult.BothSides, polyline.Clip( context, out clipped ) );
+				Assert.IsType<DrawableList>( clipped );
 			}
 		}
 

@@ -194,14 +194,19 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 				{
 					// Mixed pattern parts: the result is always BothSides. The run lengths
 					// steer which pattern parts the clipped polyline draws, and the clipped
-					// pattern parts are drawn alongside it in the context CS depth.
+					// pattern parts are drawn alongside it in the context CS depth. A polyline
+					// wholly outside or inside gets a clipped polyline drawable to carry them.
 					if (clippedPolyline == InsideTestResult.Outside)
 					{
 						clippedPolyline = InsideTestResult.BothSides;
+						clippedDrawable = new ClippedPolylineDrawable(
+							new ClippedPolyline3D(polyline, true), CsDepthOffset, null);
 					}
 					if (clippedPolyline == InsideTestResult.Inside)
 					{
 						clippedPolyline = InsideTestResult.BothSides;
+						clippedDrawable = new ClippedPolylineDrawable(
+							new ClippedPolyline3D(polyline), CsDepthOffset, null);
 					}
 					((ClippedPolylineDrawable)clippedDrawable).PatternIndices = clipState.clipIndices;
 					int csDepthOffset = info.ContextState.ContextCsDepthOffset;
