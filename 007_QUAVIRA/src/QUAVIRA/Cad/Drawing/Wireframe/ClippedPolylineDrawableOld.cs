@@ -184,13 +184,13 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
                   }
                   break;
               }
-              if (points.Count > 0)
-              {
-                // Draw points layer. Close the polyline only when complete.
-                drawer.DrawLines(points, m_polyline.InsideTestResult == InsideTestResult.Inside &&
-                  m_polyline.Polyline.Closed);
-                points.Clear();
-              }
+            }
+            if (points.Count > 0)
+            {
+              // Draw points layer. Close the polyline only when complete.
+              drawer.DrawLines(points, m_polyline.InsideTestResult == InsideTestResult.Inside &&
+                m_polyline.Polyline.Closed);
+              points.Clear();
             }
             // Cleared before the buffer is stored back, so the next user of the context buffer
             // starts empty.
