@@ -237,6 +237,29 @@ namespace QUAVIRA.Tests.Drawing
 			}
 		}
 
+		/// <summary>
+		/// A line type shape is clipped by the clipper that its caller hands it.
+		/// </summary>
+		[Fact]
+		public void LineTypeShapeIsClippedByTheClipperItIsGiven()
+		{
+			DxfModel model = new DxfModel();
+			DrawableDrawContext context = new DrawableDrawContext( model, model.ModelLayout, GraphicsConfig.WhiteBackground );
+			context.SetTransforms( Matrix4D.Identity, Matrix4D.Identity, false );
+			// The clip scope in force keeps x up to 2, the clipper handed over keeps the whole line.
+			context.ContextState = new ClipScope( new ClippedDrawable( new BlinnClipper3D( -1, 2, -1, 1, -1, 1, true, true ), null ), Matrix4D.Identity, context.CurrentCsDepth );
+			GeneralShape2D line = new GeneralShape2D();
+			line.MoveTo( 0, 0 );
+			line.LineTo( 4, 0 );
+			ShapeDrawable shape = new ShapeDrawable( new FillableShape2D( line, false ), Matrix2D.Identity, Point2D.Zero );
+			bool allInside = true, allOutside = true;
+			System.Collections.Generic.List<PolylineSet> pieces = new System.Collections.Generic.List<PolylineSet>();
+			shape.RenderClipped( context, Matrix4D.Identity, new BlinnClipper3D( -10, 10, -10, 10, -10, 10, true, true ), pieces.Add, ref allInside, ref allOutside );
+			Assert.True( allInside );
+			Assert.False( allOutside );
+			Assert.Equal( 4, Assert.Single( Assert.Single( pieces ).Polylines )[1].X, 9 );
+		}
+
 		[Fact]
 		public void LineTypeScaleOfASkewedUniformTransformIsItsScaleAndKeepsItsZAxis()
 		{

@@ -58,7 +58,7 @@ internal class ShapeDrawable
 		var shapeTransform = transform * Transform;
 		var jacket = PolylineSet.CreateFromShape(context, shape, shapeTransform);
 		// Send lines individually to output.
-		jacket.ClipPolylines(context.ContextState.Clipper, polylineAction, ref bPolylineStarted, ref bAnyVisible);
+		jacket.ClipPolylines(clipper, polylineAction, ref bPolylineStarted, ref bAnyVisible);
 	}
 
 	public void RenderClippedOffset(DrawableDrawContext context, Matrix4D transform, Vector3D offsetVector, IClipper3D clipper, Action<PolylineSet> lineAction, ref bool bPolylineStarted, ref bool bAnyVisible)
@@ -66,7 +66,7 @@ internal class ShapeDrawable
 		var shapeTransform = transform * Transform;
 		var jacket = PolylineSet.CreateFromShape(context, shape, shapeTransform);
 		// Send lines individually to output.
-		jacket.ClipOffsetPolylines(context.ContextState.Clipper, offsetVector, lineAction, ref bPolylineStarted, ref bAnyVisible);
+		jacket.ClipOffsetPolylines(clipper, offsetVector, lineAction, ref bPolylineStarted, ref bAnyVisible);
 	}
 
 	/// <summary>
