@@ -93,12 +93,10 @@ public class PointDrawable : IDrawable
             return InsideTestResult.Inside;
         }
 
-        // The clipper sees the point in the same coordinates that GetWorldBounds uses. The result
-        // is only Inside or Outside, never SomethingOutside.
-        Point3D transformed = context.Transform.Transform(position);
-
+        // The clipper sees the point in object coordinates, as the polygons and polylines are
+        // clipped. The result is only Inside or Outside, never SomethingOutside.
         InsideTestResult result;
-        if (clipper.IsInside(transformed))
+        if (clipper.IsInside(position))
         {
             clippedDrawable = this;
             result = InsideTestResult.Inside;
