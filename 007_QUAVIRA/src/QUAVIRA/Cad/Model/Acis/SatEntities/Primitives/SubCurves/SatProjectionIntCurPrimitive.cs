@@ -28,7 +28,7 @@ public class SatProjectionIntCurPrimitive : SatSubCurvePrimitive
         SatCurvePrimitive.WriteCurve(writer, projectedCurve);
         if (AcisFormat.AcisVersion214_0_Gate70 > writer.Version)
         {
-            // Null here if the object was read at nop or later and is written below nop.
+            // Unbounded if the object was read at a version that stores no interval.
             interval.WriteInterval(writer);
         }
 
@@ -42,7 +42,7 @@ public class SatProjectionIntCurPrimitive : SatSubCurvePrimitive
         return StringLookup.GetString(64112);
     }
 
-    private BasicSatInterval interval;
+    private BasicSatInterval interval = new BasicSatInterval(double.NegativeInfinity, double.PositiveInfinity);
     private SatCurvePrimitive projectedCurve;
     private ToggleOptions.ToggleOption10 projectionOption;
     public const string TagName = "proj_int_cur";
