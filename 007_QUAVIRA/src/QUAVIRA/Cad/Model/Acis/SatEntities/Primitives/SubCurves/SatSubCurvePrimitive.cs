@@ -169,11 +169,15 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubCurves
         internal virtual void WriteTo(SatWriterBase writer)
         {
             WriteDataStreamVersion(writer);
-            // Older targets get no level written; the block that follows still uses the level held
-            // by this object.
+            // Older targets get no level written and read the block that follows as Full, so any
+            // other level can't be written to them.
             if (writer.Version >= AcisFormat.AcisVersion5_0_Gate48)
             {
                 writer.WriteIdentifier(ApproximationLevelEnumValues, (int)approximationLevel);
+            }
+            else if (approximationLevel != ApproximationLevel.Full)
+            {
+                throw new SatFormatException($"Approximation level {approximationLevel} can't be written at version {writer.Version}");
             }
             if (approximationLevel == ApproximationLevel.Full)
             {
