@@ -5,6 +5,7 @@ using QUAVIRA.Cad.Model;
 using QUAVIRA.Cad.Model.Acis;
 using QUAVIRA.Cad.Model.Acis.SatEntities;
 using QUAVIRA.Cad.Model.Acis.SatEntities.Attributes.Adesk;
+using QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.Surfaces;
 using QUAVIRA.Cad.Model.Entities;
 using QUAVIRA.Cad.Model.Objects;
 using QUAVIRA.Cad.Model.Tables;
@@ -189,6 +190,56 @@ namespace QUAVIRA.Tests.Model
             IntWriter writer = new IntWriter();
             attribute.WriteFields(writer);
             Assert.Equal(new[] { -1, 5 }, writer.Ints);
+        }
+
+        // Hands out the given points, vectors, doubles and flags, in turn.
+        private class ObjectReader : BinarySatReader
+        {
+            private readonly Queue<object> values;
+
+            public ObjectReader(int version, params object[] values) : base(new SatFile(), new SatFile(), version, new MemoryStream())
+            {
+                this.values = new Queue<object>(values);
+            }
+
+            public override Point3D ReadPoint() => (Point3D)values.Dequeue();
+
+            public override Vector3D ReadVector() => (Vector3D)values.Dequeue();
+
+            public override double ReadDouble() => (double)values.Dequeue();
+
+            public override void ReadFlag(IFlagHolder flag) => flag.IsEnabled = (bool)values.Dequeue();
+        }
+
+        // Keeps the points, vectors, doubles and flags written.
+        private class ObjectWriter : BinarySatWriter
+        {
+            public readonly List<object> Values = new List<object>();
+
+            public ObjectWriter(int version) : base(new SatFile(), new SatFile(), version, new MemoryStream())
+            {
+            }
+
+            public override void WritePosition(Point3D point) => Values.Add(point);
+
+            public override void WriteVector(Vector3D vector) => Values.Add(vector);
+
+            public override void WriteDouble(double d) => Values.Add(d);
+
+            public override void WriteSymbol(IFlagHolder flag) => Values.Add(flag.IsEnabled);
+        }
+
+        [Fact]
+        public void ASphereSavedAtAVersionWithoutPolesKeepsItsPolesForALaterSave()
+        {
+            // Centre, radius, east and north pole, and sense: the version stores no u and v ranges.
+            object[] values = { new Point3D(1, 2, 3), 4.0, new Vector3D(0, 1, 0), new Vector3D(1, 0, 0), true };
+            SatSpherePrimitive sphere = new SatSpherePrimitive();
+            sphere.ReadParameters(new ObjectReader(AcisFormat.AcisVersion1_3_Gate04, values));
+            sphere.WriteParameters(new ObjectWriter(AcisFormat.AcisVersion1_1_Gate01));
+            ObjectWriter writer = new ObjectWriter(AcisFormat.AcisVersion1_3_Gate04);
+            sphere.WriteParameters(writer);
+            Assert.Equal(values, writer.Values);
         }
     }
 }

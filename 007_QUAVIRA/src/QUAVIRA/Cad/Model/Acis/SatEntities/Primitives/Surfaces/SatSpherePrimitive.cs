@@ -77,11 +77,6 @@ public class SatSpherePrimitive : SatSurfacePrimitive
 			output.WriteVector(northPoleDirection);
 			output.WriteSymbol(toggleOptions);
 		}
-		else
-		{
-			eastPoleDirection = QUAVIRA.Math.Vector3D.XAxis;
-			northPoleDirection = QUAVIRA.Math.Vector3D.ZAxis;
-		}
 
 		// Written last, matching the read order.
 		base.WriteParameters(output);
