@@ -5,6 +5,7 @@ using QUAVIRA.Cad.Model;
 using QUAVIRA.Cad.Model.Acis;
 using QUAVIRA.Cad.Model.Acis.SatEntities;
 using QUAVIRA.Cad.Model.Acis.SatEntities.Attributes.Adesk;
+using QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.Support;
 using QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.Surfaces;
 using QUAVIRA.Cad.Model.Entities;
 using QUAVIRA.Cad.Model.Objects;
@@ -190,6 +191,19 @@ namespace QUAVIRA.Tests.Model
             IntWriter writer = new IntWriter();
             attribute.WriteFields(writer);
             Assert.Equal(new[] { -1, 5 }, writer.Ints);
+        }
+
+        [Fact]
+        public void ASplineSurfaceRationalInBothDirectionsIsReadAndWrittenAsBoth()
+        {
+            MemoryStream data = new MemoryStream();
+            new BinarySatWriter(new SatFile(), new SatFile(), AcisFormat.AcisVersion7_0, data).WriteString("both");
+            data.Position = 0;
+            BinarySatReader reader = new BinarySatReader(new SatFile(), new SatFile(), AcisFormat.AcisVersion7_0, data);
+            Assert.Equal(BSplineRationalityType.BSplineRationalityTypeEnum.RationalInUV, BSplineRationalityType.ReadRationalityType(reader));
+            MemoryStream written = new MemoryStream();
+            BSplineRationalityType.WriteRationalityType(new BinarySatWriter(new SatFile(), new SatFile(), AcisFormat.AcisVersion7_0, written), BSplineRationalityType.BSplineRationalityTypeEnum.RationalInUV);
+            Assert.Equal(data.ToArray(), written.ToArray());
         }
 
         // Hands out the given points, vectors, doubles and flags, in turn.

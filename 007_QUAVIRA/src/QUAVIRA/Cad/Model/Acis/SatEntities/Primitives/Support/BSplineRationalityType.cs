@@ -28,7 +28,7 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.Support
 		/// Rationality type values as written to a .sat file.
 		/// </summary>
 		public static readonly string[] BSplineRationalityTypeEnumValues = new string[]
-			{"nonrational", "rational_u", "rational_v"};
+			{"both", "rational_u", "rational_v"};
 
 
 		/// <summary>
