@@ -918,6 +918,14 @@ namespace QUAVIRA.Cad.Model.Objects
                         break;
                 }
             }
+            // The sizes count the bits written, taken before the last partial byte is flushed.
+            binaryDataSizeInBits = binaryWriter.GetPositionInBits();
+            binaryWriter.Flush();
+            if (stringWriter != binaryWriter)
+            {
+                stringDataSizeInBits = (uint)stringWriter.GetPositionInBits();
+                stringWriter.Flush();
+            }
         }
 
         private static int ToStreamSize(long size)
