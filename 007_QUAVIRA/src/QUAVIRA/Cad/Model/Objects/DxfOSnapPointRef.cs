@@ -251,6 +251,8 @@ namespace QUAVIRA.Cad.Model.Objects
 		{
 			// Resets the reader's bit-shift state so this block starts from a fresh alignment.
 			reader.CurrentStream.ResetShift();
+			// The type name that WriteDwg puts before each record, the nested ones included.
+			reader.CurrentStream.ReadTextString();
 			this.osnapType = (OsnapType)reader.CurrentStream.ReadByte();
 			mainEntityPath.ReadPath( reader, builder );
 			this.nearOsnapGeometryParameter = reader.CurrentStream.ReadBitDouble();
@@ -272,8 +274,7 @@ namespace QUAVIRA.Cad.Model.Objects
 
 		internal void WriteDwg( DwgEntityWriter writer )
 		{
-			// The reader starts at the type byte, so this name is expected to be consumed before
-			// ReadDwg is called.
+			// ReadDwg reads this name back before the type byte.
 			writer.RecordWriter.WriteString( "OSNAPPOINTREF" );
 			writer.RecordWriter.WriteByte( (byte)osnapType );
 			mainEntityPath.WritePath( writer );
