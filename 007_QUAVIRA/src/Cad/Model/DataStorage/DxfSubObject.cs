@@ -88,6 +88,11 @@ internal class DxfSubObject : IDumpable
 			reader.AdvanceToken();
 			group = reader.CurrentToken;
 		}
+		if (group.GroupCode == 2)
+		{
+			extraData = new DxfPayloadStorage();
+			extraData.ReadRecords(reader);
+		}
 	}
 
 	public void WriteToDxf(DxfWriter writer)
