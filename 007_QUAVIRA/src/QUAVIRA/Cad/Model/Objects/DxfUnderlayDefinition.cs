@@ -135,7 +135,7 @@ namespace QUAVIRA.Cad.Model.Objects {
 		/// </summary>
 		public class Dgn : DxfUnderlayDefinition {
 			/// <inheritdoc/>
-			public override string ObjectType { get { return "UNDERLAYDEFINITION"; } }
+			public override string ObjectType { get { return "DGNDEFINITION"; } }
 			/// <inheritdoc/>
 			public override string AcClass { get { return "AcDbPDfDefinition"; } }
 
