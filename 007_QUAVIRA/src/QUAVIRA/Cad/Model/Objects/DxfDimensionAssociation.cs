@@ -229,20 +229,20 @@ namespace QUAVIRA.Cad.Model.Objects {
 					this.rotatedDimensionType = (RotatedDimensionType) (short) reader.CurrentToken.Value;
 					break;
 				case 1:
-					bool isDimOsnap = string.Equals( (string) reader.CurrentToken.Value, "DIMOSNAP", StringComparison.InvariantCultureIgnoreCase );
+					bool isDimOsnap = string.Equals( (string) reader.CurrentToken.Value, "OSNAPPOINTREF", StringComparison.InvariantCultureIgnoreCase );
 					if ( isDimOsnap ) {
 						// Search through the flags bit vector for the subject of the coming 4 value pairs until
 						// we reach the end of the flags vector.
 						while ( curOsnapSubentQt < 4 && ( ( (int) this.associativityFlags & ( 1 << curOsnapSubentQt ) ) == 0 ) ) {
 							++curOsnapSubentQt;
 						}
-						// A DIMOSNAP group after every flagged slot has been filled has no slot
+						// An OSNAPPOINTREF group after every flagged slot has been filled has no slot
 						// left, so reading stops instead of overwriting one.
 						if ( curOsnapSubentQt > 3 ) {
 							throw new Exception( "Wrongly flagged DIMOSNAP subentity. Don't know what to make of it." );
 						}
 						DxfOSnapPointRef osnapPointRef = new DxfOSnapPointRef();
-						// The index moves past the filled slot here, so the next DIMOSNAP searches
+						// The index moves past the filled slot here, so the next OSNAPPOINTREF searches
 						// from the slot after it.
 						this.osnapPointRefs[ curOsnapSubentQt++ ] = osnapPointRef;
 						reader.AdvanceToken();
