@@ -50,5 +50,29 @@ namespace QUAVIRA.Tests.Math
             Assert.Equal(kept, reader.GetStreamBytes("Kept"));
             Assert.Null(reader.GetStreamBytes("Gone"));
         }
+
+        [Fact]
+        public void RootLevelPresentationStreamReadsBack()
+        {
+            // An OlePres stream: standard clipboard format 3, a bare target device, aspect, advf,
+            // lindex, a reserved word, height, width and four data bytes.
+            MemoryStream data = new MemoryStream();
+            BinaryWriter writer = new BinaryWriter(data);
+            foreach (int value in new[] { -1, 3, 4, 1, 0, -1, 0, 100, 200, 4, 0x04030201 })
+                writer.Write(value);
+            MemoryStream file = new MemoryStream();
+            using (RootStorage root = RootStorage.Create(file, Version.V3, StorageModeFlags.LeaveOpen))
+            {
+                using (CfbStream stream = root.CreateStream("\u0002OlePres000"))
+                    stream.Write(data.ToArray(), 0, (int)data.Length);
+            }
+
+            OleObjectReader reader = new OleObjectReader(file.ToArray(), 0);
+            PresentationStream presentation = reader.GetPresentation(0);
+            Assert.Equal(200, presentation.Width);
+            Assert.Equal(100, presentation.Height);
+            Assert.Equal(new byte[] { 1, 2, 3, 4 }, presentation.Data);
+            Assert.Null(reader.GetPresentation(1));
+        }
     }
 }

@@ -472,7 +472,7 @@ namespace Storage.Windows.Ole
         internal PresentationStream(OleObjectReader oleReader, string path)
         {
             StreamName = path;
-            byte[] array = oleReader.GetStreamBytes(OleObjectReader.ContentsStreamPath + path);
+            byte[] array = oleReader.GetStreamBytes(path);
             if( array == null )
             {
                 throw new IOException("OleStream " + path + " doesn't exist.");
