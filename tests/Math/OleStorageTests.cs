@@ -74,5 +74,13 @@ namespace QUAVIRA.Tests.Math
             Assert.Equal(new byte[] { 1, 2, 3, 4 }, presentation.Data);
             Assert.Null(reader.GetPresentation(1));
         }
+
+        [Fact]
+        public void NumberedPresentationStreamNamesMatch()
+        {
+            // GetPresentations keeps the root-level paths that this expression matches.
+            Assert.Matches(PresentationStream.StreamNameRegex, "\\\u0002OlePres000");
+            Assert.DoesNotMatch(PresentationStream.StreamNameRegex, "\\\u0002OlePres");
+        }
     }
 }

@@ -448,7 +448,7 @@ namespace Storage.Windows.Ole
         /// <summary>
         /// Matches strictly numbered OlePres stream names at the root level (but not the unindexed one).
         /// </summary>
-        public static readonly Regex StreamNameRegex = new Regex("^" + Regex.Escape(PresentationStreamPathFormat) + "\\d{3}$");
+        public static readonly Regex StreamNameRegex = new Regex("^" + Regex.Escape(PresentationStreamPath) + "\\d{3}$");
 
         public readonly string StreamName;
         public readonly ClipboardFormatName PresentationHeader;
