@@ -1668,11 +1668,11 @@ namespace QUAVIRA.Math.Geometry {
 			private void MarkPolylineCrossing(ClipEdge polylineEdge, ClipEdge polygonEdge, byte enteringSide) {
 				if (polygonEdge.Side != 0) {
 					if (polygonEdge.Side == enteringSide) {
-						polylineEdge.AddPoint(polylineEdge.GetPointAt(sweepX, sweepY), false, true);
+						polylineEdge.AddPoint(polylineEdge.GetPointAt(sweepX, sweepY), true, true);
 						polylineEdge.Inside = true;
 					}
 					else {
-						polylineEdge.AddPoint(polylineEdge.GetPointAt(sweepX, sweepY), true, true);
+						polylineEdge.AddPoint(polylineEdge.GetPointAt(sweepX, sweepY), false, true);
 						polylineEdge.Inside = false;
 					}
 					clipped = true;
