@@ -36,8 +36,8 @@ namespace QUAVIRA.Math.Exact.Geometry
 			#region // Link the vertices together
 
 			SweepVertex headVertex = null;
-			// A single vertex is not linked or queued, so only two or more minima produce events.
-			if (vertices.Count > 1)
+			// A single vertex is the head by itself, so every minimum is queued.
+			if (vertices.Count > 0)
 			{
 				int i = vertices.Count - 2;
 				SweepVertex nextVertex = vertices[vertices.Count - 1];
