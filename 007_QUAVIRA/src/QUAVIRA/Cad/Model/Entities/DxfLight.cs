@@ -537,6 +537,7 @@ namespace QUAVIRA.Cad.Model.Entities
             base.ReadDwgData(reader, context);
             DwgBitReader stream = reader.CurrentStream;
             version = stream.ReadBitLong();
+            name = stream.ReadString();
             lightType = (LightType)stream.ReadBitShort();
             isOn = stream.ReadBit();
             lightColor = stream.ReadColor();
