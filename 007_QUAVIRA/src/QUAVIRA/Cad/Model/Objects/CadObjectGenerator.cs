@@ -325,7 +325,7 @@ namespace QUAVIRA.Cad.Model.Objects {
 			// The first group is the block marker, written with group code 1. Skipping it keeps
 			// case 1 in ReadGroup from storing the marker text as the plot style name.
 			reader.AdvanceToken();
-			while (!reader.AtValueOrEnd()) {
+			while (!IsEndOfSection(reader)) {
 				// ReadGroup always consumes the current group and returns true, so this fallback
 				// skip is not reached.
 				if (!ReadGroup(reader)) {
