@@ -322,8 +322,9 @@ namespace QUAVIRA.Cad.Model.Objects {
 		internal void ReadFrom(
 			DxfReader reader	// The DXF reader.
 		) {
-			// The first group is the block marker, written with group code 1. Skipping it keeps
-			// case 1 in ReadGroup from storing the marker text as the plot style name.
+			// The first group is the block marker, written with group code 2, on which the enclosing
+			// block hands over. Skipping it keeps case 2 in ReadGroup from storing the marker text
+			// as the hatch pattern name.
 			reader.AdvanceToken();
 			while (!IsEndOfSection(reader)) {
 				// ReadGroup always consumes the current group and returns true, so this fallback
@@ -448,9 +449,10 @@ namespace QUAVIRA.Cad.Model.Objects {
 		internal void WriteDxf(
 			DxfWriter writer	// The DXF writer.
 		) {
-			// The marker uses group code 1, the same code as the plot style name below. ReadFrom
-			// relies on the marker coming first so it can skip it.
-			writer.WriteValue(1, StringLookup.GetString(23811));
+			// The marker uses group code 2, the code on which the enclosing block's ReadGroup hands
+			// over, and the same code as the hatch pattern name below. ReadFrom relies on the
+			// marker coming first so it can skip it.
+			writer.WriteValue(2, StringLookup.GetString(23811));
 			writer.WriteValue(90, (int)sectionTypeFlags);
 			writer.WriteValue(91, (int)sectionGeometryFlags);
 			writer.WriteValue(92, GetDisplayFlags());
