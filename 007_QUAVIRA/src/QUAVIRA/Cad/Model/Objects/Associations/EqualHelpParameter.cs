@@ -14,6 +14,9 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 		{
 			internal new const string AcClassName = "AcEqualHelpParameterConstraint";
 
+			///<inheritdoc/>
+			public override string AcClass => EqualHelpParameter.AcClassName;
+
 			/// <summary>
 			/// Neither field is read or written here, so neither survives a round trip.
 			/// </summary>
