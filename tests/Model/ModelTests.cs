@@ -7,6 +7,7 @@ using QUAVIRA.Cad.Model.Acis.SatEntities;
 using QUAVIRA.Cad.Model.Acis.SatEntities.Attributes.Adesk;
 using QUAVIRA.Cad.Model.Entities;
 using QUAVIRA.Cad.Model.Objects;
+using QUAVIRA.Cad.Model.Objects.Associations;
 using QUAVIRA.Cad.Model.Tables;
 using QUAVIRA.Math;
 using Xunit;
@@ -189,6 +190,19 @@ namespace QUAVIRA.Tests.Model
             IntWriter writer = new IntWriter();
             attribute.WriteFields(writer);
             Assert.Equal(new[] { -1, 5 }, writer.Ints);
+        }
+
+        [Fact]
+        public void EachConstraintGraphNodeIsCreatedBackFromTheClassNameItReports()
+        {
+            // A constraint group node is written under its AcClass and read back through Create.
+            ConstraintGroupNode[] nodes =
+            {
+                new GeomConstraint.Distance(), new GeomConstraint.Horizontal(), new GeomConstraint.ThreePointAngle(),
+                new GeomConstraint.EqualHelpParameter(), new HelpParameter(), new ConstrainedGeometry.Line(),
+            };
+            foreach (ConstraintGroupNode node in nodes)
+                Assert.IsType(node.GetType(), ConstraintGroupNode.Create(node.AcClass));
         }
     }
 }

@@ -17,8 +17,7 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 		
 		/// <summary>
 		/// Matching is by exact, case-sensitive string. Geometry names come from each subclass's
-		/// ClassName constant, while constraint names are written out here and must match the file
-		/// exactly.
+		/// ClassName constant, constraint names from each constraint class's AcClassName constant.
 		/// </summary>
 		internal static QUAVIRA.Cad.Model.Objects.Associations.ConstraintGroupNode Create(string className)
 		{
@@ -67,85 +66,87 @@ namespace QUAVIRA.Cad.Model.Objects.Associations
 				case QUAVIRA.Cad.Model.Objects.Associations.ConstrainedGeometry.TwoPointsConstructionLine.ClassName:
 					node = new QUAVIRA.Cad.Model.Objects.Associations.ConstrainedGeometry.TwoPointsConstructionLine();
 					break;
-				// Several constraint classes differ from their stored name, for example
-				// "AcGeomHorizontalPointConstraint" creates Horizontal, so a name cannot be
-				// derived from the class.
-				case "AcGeomAngularConstraint":
+				case QUAVIRA.Cad.Model.Objects.Associations.HelpParameter.AcClassName:
+					node = new QUAVIRA.Cad.Model.Objects.Associations.HelpParameter();
+					break;
+				// Each constraint name is its class's AcClassName constant, the name its AcClass
+				// reports when the node is written.
+				case GeomConstraint.Angle.AcClassName:
 					node = new GeomConstraint.Angle();
 					break;
-				case "AcGeomCenterPointConstraint":
+				case GeomConstraint.CenterPoint.AcClassName:
 					node = new GeomConstraint.CenterPoint();
 					break;
-				case "AcGeomColinearConstraint":
+				case GeomConstraint.Colinear.AcClassName:
 					node = new GeomConstraint.Colinear();
 					break;
-				case "AcGeomCompositeConstraint":
+				case GeomConstraint.Composite.AcClassName:
 					node = new GeomConstraint.Composite();
 					break;
-				case "AcGeomConcentricConstraint":
+				case GeomConstraint.Concentric.AcClassName:
 					node = new GeomConstraint.Concentric();
 					break;
-				case "AcGeomDistanceConstraint":
+				case GeomConstraint.Distance.AcClassName:
 					node = new GeomConstraint.Distance();
 					break;
-				case "AcGeomEqualCurvatureConstraint":
+				case GeomConstraint.EqualCurvature.AcClassName:
 					node = new GeomConstraint.EqualCurvature();
 					break;
-				case "AcGeomEqualDistanceConstraint":
+				case GeomConstraint.EqualDistance.AcClassName:
 					node = new GeomConstraint.EqualDistance();
 					break;
-				case "AcGeomEqualHelpParameterConstraint":
+				case GeomConstraint.EqualHelpParameter.AcClassName:
 					node = new GeomConstraint.EqualHelpParameter();
 					break;
-				case "AcGeomEqualLengthConstraint":
+				case GeomConstraint.EqualLength.AcClassName:
 					node = new GeomConstraint.EqualLength();
 					break;
-				case "AcGeomEqualRadiusConstraint":
+				case GeomConstraint.EqualRadius.AcClassName:
 					node = new GeomConstraint.EqualRadius();
 					break;
-				case "AcGeomExplicitConstraint":
+				case GeomConstraint.Explicit.AcClassName:
 					node = new GeomConstraint.Explicit();
 					break;
-				case "AcGeomFixedConstraint":
+				case GeomConstraint.Fixed.AcClassName:
 					node = new GeomConstraint.Fixed();
 					break;
-				case "AcGeomG2SmoothConstraint":
+				case GeomConstraint.G2Smooth.AcClassName:
 					node = new GeomConstraint.G2Smooth();
 					break;
-				case "AcGeomHorizontalPointConstraint":
+				case GeomConstraint.Horizontal.AcClassName:
 					node = new GeomConstraint.Horizontal();
 					break;
-				case "AcGeomMidPointConstraint":
+				case GeomConstraint.MidPoint.AcClassName:
 					node = new GeomConstraint.MidPoint();
 					break;
-				case "AcGeomNormalPointConstraint":
+				case GeomConstraint.Normal.AcClassName:
 					node = new GeomConstraint.Normal();
 					break;
-				case "AcGeomParallelPointConstraint":
+				case GeomConstraint.Parallel.AcClassName:
 					node = new GeomConstraint.Parallel();
 					break;
-				case "AcGeomPerpendicularConstraint":
+				case GeomConstraint.Perpendicular.AcClassName:
 					node = new GeomConstraint.Perpendicular();
 					break;
-				case "AcGeomPointCoincidenceConstraint":
+				case GeomConstraint.PointCoincidence.AcClassName:
 					node = new GeomConstraint.PointCoincidence();
 					break;
-				case "AcGeomPointCurveConstraint":
+				case GeomConstraint.PointCurve.AcClassName:
 					node = new GeomConstraint.PointCurve();
 					break;
-				case "AcGeomRadiusDiameterConstraint":
+				case GeomConstraint.RadiusDiameter.AcClassName:
 					node = new GeomConstraint.RadiusDiameter();
 					break;
-				case "AcGeomSymmetricConstraint":
+				case GeomConstraint.Symmetric.AcClassName:
 					node = new GeomConstraint.Symmetric();
 					break;
-				case "AcGeomTangentConstraint":
+				case GeomConstraint.Tangent.AcClassName:
 					node = new GeomConstraint.Tangent();
 					break;
-				case "AcGeomThreePointAngleConstraint":
+				case GeomConstraint.ThreePointAngle.AcClassName:
 					node = new GeomConstraint.ThreePointAngle();
 					break;
-				case "AcGeomVerticalPointConstraint":
+				case GeomConstraint.Vertical.AcClassName:
 					node = new GeomConstraint.Vertical();
 					break;
 				// An unknown name throws instead of returning null, so callers never receive a
