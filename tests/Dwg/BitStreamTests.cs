@@ -1,6 +1,8 @@
 using System;
 using System.IO;
+using System.Reflection;
 using System.Text;
+using QUAVIRA.Cad.IO;
 using QUAVIRA.Cad.IO.Dwg;
 using QUAVIRA.Cad.Model;
 using QUAVIRA.Cad.Model.Entities;
@@ -96,6 +98,26 @@ namespace QUAVIRA.Tests.Dwg
 		{
 			DwgBinaryStream stream = DwgBinaryStream.Create( new MemoryStream( Encoding.ASCII.GetBytes( "abc" ) ), DxfVersion.Dxf18, Encoding.GetEncoding( 1252 ) );
 			Assert.Throws<EndOfStreamException>( () => stream.ReadNullTerminatedString() );
+		}
+
+		[Fact]
+		public void ALightWrittenToARecordIsReadBackWithItsNameAndTheFieldsAfterIt()
+		{
+			DxfModel model = new DxfModel();
+			model.Header.AcadVersion = DxfVersion.Dxf15;
+			DxfLight light = new DxfLight( "Spot" ) { Intensity = 3.5 };
+			DwgEntityWriter writer = new DwgEntityWriter( new DxfWriter2( model, FileFormat.Dwg ), new MemoryStream() );
+			light.WriteDwgData( writer, false );
+			writer.RecordWriter.Flush();
+
+			// The entity reader reads a record through the stream it sets for that record.
+			DwgBitReader bits = DwgPrimitiveReader.CreateReader( DxfVersion.Dxf15, new MemoryStream( ( (MemoryStream)writer.RecordWriter.BaseStream ).ToArray() ) );
+			DwgEntityReader reader = new DwgEntityReader( new DwgReader( new MemoryStream(), null ), new DwgDocumentBuilder( new DxfModel(), new DxfMessageCollection(), null ), bits, null );
+			typeof( DwgEntityReader ).GetField( "GeometryReader", BindingFlags.NonPublic | BindingFlags.Instance ).SetValue( reader, bits );
+			DxfLight read = new DxfLight();
+			read.ReadDwgData( reader, null );
+			Assert.Equal( "Spot", read.Name );
+			Assert.Equal( 3.5, read.Intensity );
 		}
 
 		private static byte[] Take( byte[] buffer, int count )
