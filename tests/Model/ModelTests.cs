@@ -9,6 +9,7 @@ using QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.Support;
 using QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.Surfaces;
 using QUAVIRA.Cad.Model.Entities;
 using QUAVIRA.Cad.Model.Objects;
+using QUAVIRA.Cad.Model.Objects.Associations;
 using QUAVIRA.Cad.Model.Tables;
 using QUAVIRA.Math;
 using Xunit;
@@ -254,6 +255,19 @@ namespace QUAVIRA.Tests.Model
             ObjectWriter writer = new ObjectWriter(AcisFormat.AcisVersion1_3_Gate04);
             sphere.WriteParameters(writer);
             Assert.Equal(values, writer.Values);
+        }
+
+        [Fact]
+        public void EachConstraintGraphNodeIsCreatedBackFromTheClassNameItReports()
+        {
+            // A constraint group node is written under its AcClass and read back through Create.
+            ConstraintGroupNode[] nodes =
+            {
+                new GeomConstraint.Distance(), new GeomConstraint.Horizontal(), new GeomConstraint.ThreePointAngle(),
+                new GeomConstraint.EqualHelpParameter(), new HelpParameter(), new ConstrainedGeometry.Line(),
+            };
+            foreach (ConstraintGroupNode node in nodes)
+                Assert.IsType(node.GetType(), ConstraintGroupNode.Create(node.AcClass));
         }
     }
 }
