@@ -1,8 +1,10 @@
 using System;
 using System.IO;
 using QUAVIRA.Cad.IO;
+using QUAVIRA.Cad.IO.Builders;
 using QUAVIRA.Cad.Model;
 using QUAVIRA.Cad.Model.Entities;
+using QUAVIRA.Cad.Model.Objects;
 using QUAVIRA.Math;
 using Xunit;
 
@@ -100,6 +102,26 @@ namespace QUAVIRA.Tests.IO
 			{
 				File.Delete( path );
 			}
+		}
+
+		/// <summary>
+		/// Table content read without a table style handle: its cells still get their content
+		/// object once references are resolved.
+		/// </summary>
+		[Fact]
+		public void TableContentWithoutStyleHandle_ResolvesCellContent()
+		{
+			DxfModel model = new DxfModel();
+			DxfFileReader reader = new DxfFileReader( model, new DxfMessageCollection(), new ReadConfig() );
+			DxfLine line = new DxfLine( new Point3D( 0, 0, 0 ), new Point3D( 1, 0, 0 ) );
+			line.SetHandle( 0x40 );
+			reader.RegisterObject( new ObjectBuilder2( line, new HandledObjectBuilder( line ) ) );
+			DxfTableContent content = new DxfTableContent();
+			TableContentBuilder builder = new TableContentBuilder( content );
+			DxfTableCell cell = new DxfTableCell();
+			builder.References.Add( new TableCellBuilder( cell ) { ContentHandle = 0x40 } );
+			builder.ResolveReferences( reader );
+			Assert.Same( line, cell.GeometryObject );
 		}
 	}
 }

@@ -37,8 +37,8 @@ namespace QUAVIRA.Cad.IO.Builders
       }
 
       /// <summary>
-      /// Called only once the content's table style has been resolved, because the style id is
-      /// looked up in that style's cell styles.
+      /// Called after the content's table style, if any, has been resolved, because the style id
+      /// is looked up in that style's cell styles.
       /// </summary>
       public void Build(DxfReaderBase context, DxfTableContent table)
       {

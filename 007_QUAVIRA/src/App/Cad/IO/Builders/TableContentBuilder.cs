@@ -25,23 +25,23 @@ namespace QUAVIRA.Cad.IO.Builders
       {
          base.ResolveReferences(context);
          DxfTableContent content = (DxfTableContent)this.HandledObject;
-         // Rows, columns and cells are resolved only when a style handle was read; otherwise their
-         // style ids and content handles stay unresolved.
+         // Without a style handle no table style is set, and rows, columns and cells keep no
+         // style; their content handles and child items are resolved either way.
          if (this.tableStyleHandle != 0UL)
          {
             content.TableStyle = context.GetHandledObject<DxfTableStyle>(this.tableStyleHandle);
-            foreach (RowBuilder row in this.Records)
-            {
-               row.ApplyStyle(content);
-            }
-            foreach (ColumnBuilder column in this.Entries)
-            {
-               column.ApplyStyle(content);
-            }
-            foreach (TableCellBuilder cell in this.References)
-            {
-               cell.Build(context, content);
-            }
+         }
+         foreach (RowBuilder row in this.Records)
+         {
+            row.ApplyStyle(content);
+         }
+         foreach (ColumnBuilder column in this.Entries)
+         {
+            column.ApplyStyle(content);
+         }
+         foreach (TableCellBuilder cell in this.References)
+         {
+            cell.Build(context, content);
          }
       }
    }
