@@ -123,5 +123,20 @@ namespace QUAVIRA.Tests.IO
 			builder.ResolveReferences( reader );
 			Assert.Same( line, cell.GeometryObject );
 		}
+
+		/// <summary>
+		/// A date value stored in an XRecord is 8 bytes of seconds, and its size group says so.
+		/// </summary>
+		[Fact]
+		public void DateValueInXRecord_AnnouncesTheSizeItWrites()
+		{
+			DxfValue value = new DxfValue();
+			value.Format = DxfValueFormat.Create( ValueDataType.Date, ValueUnitType.None );
+			value.SetValue( new DateTime( 1970, 1, 2, 0, 0, 0, DateTimeKind.Utc ) );
+			DxfXRecord record = new DxfXRecord();
+			value.WriteXRecord( record );
+			byte[] bytes = (byte[])record.Values.Find( v => v.Code == 310 ).Value;
+			Assert.Equal( bytes.Length, (int)record.Values.Find( v => v.Code == 92 ).Value );
+		}
 	}
 }

@@ -819,9 +819,9 @@ namespace QUAVIRA.Cad.IO
                      break;
                   case ValueDataType.Date:
                      {
-                        // Code 92 announces a 16-byte payload, but the non-system-time branch
-                        // writes 8 bytes.
-                        WriteValue(92, 16);
+                        // Code 92 announces the payload size: 16 bytes of system time, else 8
+                        // bytes of seconds.
+                        WriteValue(92, model.Header.UsesSystemTimeDates ? 16 : 8);
                         DateTime date = (DateTime)value.Value;
                         if (model.Header.UsesSystemTimeDates)
                         {

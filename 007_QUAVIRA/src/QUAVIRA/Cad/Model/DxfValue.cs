@@ -258,7 +258,7 @@ namespace QUAVIRA.Cad.Model {
 					break;
 				}
 				case ValueDataType.Date: {
-					dxfWriter.WriteValue(92, 16);
+					dxfWriter.WriteValue(92, model.Header.UsesSystemTimeDates ? 16 : 8);
 					DateTime dateTime = (DateTime)_value;
 					byte[] bytes = EncodeDate(dxfWriter.Model.Header.AcadVersion, dateTime);
 					dxfWriter.WriteValue(310, bytes);
@@ -372,7 +372,7 @@ namespace QUAVIRA.Cad.Model {
 					break;
 				}
 				case ValueDataType.Date: {
-					xrecord.Values.Add(92, 16);
+					xrecord.Values.Add(92, 8);
 					byte[] bytes = EncodeUnixTime((DateTime)Value);
 					xrecord.Values.Add(310, bytes);
 					break;
