@@ -238,6 +238,37 @@ namespace QUAVIRA.Tests.Drawing
 		}
 
 		/// <summary>
+		/// A polyline with pattern indices, wholly inside the clip while its line type shapes are
+		/// cut: clipping it keeps its own pattern indices for the next draw and clip.
+		/// </summary>
+		[Fact]
+		public void ClippedPolylineWhollyInsideWithCutLineTypeShapesKeepsItsPatternIndices()
+		{
+			DxfModel model = new DxfModel();
+			DxfTextStyle style = new DxfTextStyle( "DIGITS", Path.Combine( AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", "008_WebApplication", "txt.shx" ) );
+			model.TextStyles.Add( style );
+			// Two dashes of 2 with no gap, the second holding the digit 1 as above: a line type
+			// drawn as a continuous line with shapes.
+			DxfLineType lineType = new DxfLineType( "DIGITS", 2, 2 );
+			lineType.Elements[1].ElementType = DxfLineType.ElementType.IsShape;
+			lineType.Elements[1].ShapeNumber = (short)'1';
+			lineType.Elements[1].TextStyle = style;
+			lineType.Elements[1].Scale = 0.1;
+			lineType.Elements[1].Offset = new Vector2D( 0, 0.5 );
+			model.LineTypes.Add( lineType );
+			DrawableDrawContext context = new DrawableDrawContext( model, model.ModelLayout, GraphicsConfig.WhiteBackground );
+			context.SetTransforms( Matrix4D.Identity, Matrix4D.Identity, false );
+			context.SetCurrentEntity( new DxfLine( new Point3D( 0, 0, 0 ), new Point3D( 20, 0, 0 ) ) { LineType = lineType } );
+			context.LineType = lineType;
+			// The line (y = 0) lies inside, the digits (y = 0.5 to 1.3) are cut at y = 0.9.
+			context.ContextState = new ClipScope( new ClippedDrawable( new BlinnClipper3D( -1, 21, -1, 0.9, -1, 1, true, true ), null ), Matrix4D.Identity, context.CurrentCsDepth );
+			ClippedPolylineDrawable polyline = new ClippedPolylineDrawable( new ClippedPolyline3D( new Polyline3D( false, new Point3D( 0, 0, 0 ), new Point3D( 10, 0, 0 ), new Point3D( 20, 0, 0 ) ) ), 0, ClippedPolylineDrawable.DefaultIndices );
+			IDrawable clipped;
+			Assert.Equal( InsideTestResult.BothSides, polyline.Clip( context, out clipped ) );
+			Assert.Same( ClippedPolylineDrawable.DefaultIndices, polyline.PatternIndices );
+		}
+
+		/// <summary>
 		/// A line type shape is clipped by the clipper that its caller hands it.
 		/// </summary>
 		[Fact]

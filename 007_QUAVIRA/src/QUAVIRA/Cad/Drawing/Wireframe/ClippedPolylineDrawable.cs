@@ -265,8 +265,9 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 					// The original polyline does not have to be drawn in whole.
 					if (clipResult == InsideTestResult.Inside)
 					{
-						// When the clip was Inside, drawable is this instance, so the cast below
-						// replaces this instance's own pattern indices.
+						// When the clip was Inside, drawable is this instance: a copy takes the
+						// new pattern indices, so this instance keeps its own.
+						drawable = new ClippedPolylineDrawable(m_polyline, m_csDepthOffset, null);
 						clipResult = InsideTestResult.BothSides;
 					}
 					if (clipResult == InsideTestResult.BothSides)
@@ -285,6 +286,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 					}
 					if (clipResult == InsideTestResult.Inside)
 					{
+						drawable = new ClippedPolylineDrawable(m_polyline, m_csDepthOffset, null);
 						clipResult = InsideTestResult.BothSides;
 					}
 					((ClippedPolylineDrawable)drawable).m_polylineColors = clipPolylineContext.runIndices;
