@@ -291,6 +291,25 @@ namespace QUAVIRA.Tests.Drawing
 			Assert.Equal( 4, Assert.Single( Assert.Single( pieces ).Polylines )[1].X, 9 );
 		}
 
+		/// <summary>
+		/// A drawable store shared by two draws of the model space with different model transforms:
+		/// the second draw is not the first one's.
+		/// </summary>
+		[Fact]
+		public void SharedDrawableStoreDrawsTheModelSpaceWithTheTransformAskedFor()
+		{
+			DxfModel model = new DxfModel();
+			model.Entities.Add( new DxfLine( new Point3D( 0, 0, 0 ), new Point3D( 10, 0, 0 ) ) );
+			DrawableStore store = new DrawableStore();
+			DrawableUtil.CreateDrawables( store, GraphicsConfig.WhiteBackground, model, Transformation4D.Translation( 100, 0, 0 ) );
+			IDrawable drawable = DrawableUtil.CreateDrawables( store, GraphicsConfig.WhiteBackground, model, Matrix4D.Identity );
+			DrawableDrawContext context = new DrawableDrawContext( model, model.ModelLayout, GraphicsConfig.WhiteBackground );
+			context.SetTransforms( Matrix4D.Identity, Matrix4D.Identity, false );
+			Bounds3D bounds = new Bounds3D();
+			drawable.GetWorldBounds( context, bounds, false );
+			Assert.Equal( 10, bounds.Max.X, 9 );
+		}
+
 		[Fact]
 		public void LineTypeScaleOfASkewedUniformTransformIsItsScaleAndKeepsItsZAxis()
 		{

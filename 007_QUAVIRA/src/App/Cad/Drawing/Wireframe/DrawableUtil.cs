@@ -39,14 +39,15 @@ namespace QUAVIRA.Cad.Drawing.Wireframe {
             if (graphicsConfig == null) {
                 throw new ArgumentNullException("graphicsConfig");
             }
-            // A null store means nothing is cached. On a cache hit no draw context is created and
-            // nothing is redrawn.
-            if (drawableStore != null && drawableStore.BlockToDrawable.TryGetValue(model.ModelSpaceBlock, out IDrawable result)) {
-                // The cache stores whatever was built, clipped or not, for the model space block.
+            // A null store means nothing is cached. The store keeps the model space drawn unclipped
+            // with an identity transform; a hit is not redrawn, only clipped when asked.
+            bool useStore = drawableStore != null && modelTransform == Matrix4D.Identity;
+            IDrawable result = null;
+            if (useStore && drawableStore.BlockToDrawable.TryGetValue(model.ModelSpaceBlock, out result) && !clip) {
                 return (DrawableList)result;
             }
             using (var drawContext = new DrawContext.Wireframe.ModelSpace(model, graphicsConfig, modelTransform)) {
-                IDrawable drawable = model.Draw(drawContext, drawableStore);
+                IDrawable drawable = result ?? model.Draw(drawContext, drawableStore);
                 var drawableDrawContext = new DrawableDrawContext(model, model.ModelLayout, graphicsConfig);
                 // Clipping runs with identity transforms, so it adds no transform on top of what
                 // the draw context produced.
@@ -57,8 +58,8 @@ namespace QUAVIRA.Cad.Drawing.Wireframe {
                 } else {
                     result = drawable;
                 }
-                if (drawableStore != null) {
-                    drawableStore.BlockToDrawable[model.ModelSpaceBlock] = result;
+                if (useStore) {
+                    drawableStore.BlockToDrawable[model.ModelSpaceBlock] = drawable;
                 }
                 return result;
             }
