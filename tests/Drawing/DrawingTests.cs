@@ -292,6 +292,44 @@ namespace QUAVIRA.Tests.Drawing
 		}
 
 		/// <summary>
+		/// A hatch whose pattern is too dense, partly clipped, then drawn with too-dense patterns
+		/// discarded: the clipped part draws nothing.
+		/// </summary>
+		[Fact]
+		public void PartlyClippedTooDenseHatchIsHandledAsOverflow()
+		{
+			DxfModel model = new DxfModel();
+			GraphicsConfig config = (GraphicsConfig)GraphicsConfig.WhiteBackground.Clone();
+			config.HatchOverflowHandling = HatchOverflowHandling.Discard;
+			config.MaxHatchPatternLineRepeatCount = 10;
+			config.MaxHatchPatternDashPatternRepeatCount = 10;
+			DxfPattern pattern = new DxfPattern( "LINES" );
+			pattern.Lines.Add( new DxfPattern.Line { Offset = new Vector2D( 0, 4 ) } );
+			DxfHatch hatch = new DxfHatch { Pattern = pattern };
+			HatchDrawable drawable = new HatchDrawable { Transform = Matrix4D.Identity };
+			Polyline2D square = new Polyline2D( true, new[] { new Point2D( 2, 2 ), new Point2D( 60, 2 ), new Point2D( 60, 60 ), new Point2D( 2, 60 ) } );
+			drawable.Boundaries.Add( new HatchDrawable.HatchBoundary( Point2D.Zero, new System.Collections.Generic.List<Polyline2D> { square }, 1000, 1000 ) );
+			drawable.ComputeRepeatCounts();
+			DrawableDrawContext context = new DrawableDrawContext( model, model.ModelLayout, config );
+			context.SetTransforms( Matrix4D.Identity, Matrix4D.Identity, false );
+			context.ContextState = new ClipScope( new ClippedDrawable( new BlinnClipper3D( 0, 30, 0, 64, -1, 1, true, true ), null ), Matrix4D.Identity, context.CurrentCsDepth );
+			IDrawable clipped;
+			Assert.Equal( InsideTestResult.BothSides, drawable.Clip( context, out clipped ) );
+			context.SetCurrentEntity( hatch );
+			using ( Bitmap bitmap = new Bitmap( 64, 64 ) )
+			{
+				using ( Graphics graphics = Graphics.FromImage( bitmap ) )
+				{
+					graphics.Clear( Color.White );
+					clipped.Draw( context, new QUAVIRA.Cad.Drawing.Wireframe.Gdi.GdiDrawer( context, graphics ) );
+				}
+				for ( int y = 0; y < 64; y++ )
+					for ( int x = 0; x < 64; x++ )
+						Assert.Equal( Color.White.ToArgb(), bitmap.GetPixel( x, y ).ToArgb() );
+			}
+		}
+
+		/// <summary>
 		/// A drawable store shared by two draws of the model space with different model transforms:
 		/// the second draw is not the first one's.
 		/// </summary>

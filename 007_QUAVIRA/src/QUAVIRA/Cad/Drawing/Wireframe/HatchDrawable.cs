@@ -129,6 +129,7 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
 			}
 			else
 			{
+				exposedHatcPath.ComputeRepeatCounts();
 				clippedDrawable = exposedHatcPath;
 				result = InsideTestResult.BothSides;
 			}
