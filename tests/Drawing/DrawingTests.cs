@@ -238,6 +238,37 @@ namespace QUAVIRA.Tests.Drawing
 		}
 
 		/// <summary>
+		/// A polyline with pattern indices, wholly inside the clip while its line type shapes are
+		/// cut: clipping it keeps its own pattern indices for the next draw and clip.
+		/// </summary>
+		[Fact]
+		public void ClippedPolylineWhollyInsideWithCutLineTypeShapesKeepsItsPatternIndices()
+		{
+			DxfModel model = new DxfModel();
+			DxfTextStyle style = new DxfTextStyle( "DIGITS", Path.Combine( AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", "008_WebApplication", "txt.shx" ) );
+			model.TextStyles.Add( style );
+			// Two dashes of 2 with no gap, the second holding the digit 1 as above: a line type
+			// drawn as a continuous line with shapes.
+			DxfLineType lineType = new DxfLineType( "DIGITS", 2, 2 );
+			lineType.Elements[1].ElementType = DxfLineType.ElementType.IsShape;
+			lineType.Elements[1].ShapeNumber = (short)'1';
+			lineType.Elements[1].TextStyle = style;
+			lineType.Elements[1].Scale = 0.1;
+			lineType.Elements[1].Offset = new Vector2D( 0, 0.5 );
+			model.LineTypes.Add( lineType );
+			DrawableDrawContext context = new DrawableDrawContext( model, model.ModelLayout, GraphicsConfig.WhiteBackground );
+			context.SetTransforms( Matrix4D.Identity, Matrix4D.Identity, false );
+			context.SetCurrentEntity( new DxfLine( new Point3D( 0, 0, 0 ), new Point3D( 20, 0, 0 ) ) { LineType = lineType } );
+			context.LineType = lineType;
+			// The line (y = 0) lies inside, the digits (y = 0.5 to 1.3) are cut at y = 0.9.
+			context.ContextState = new ClipScope( new ClippedDrawable( new BlinnClipper3D( -1, 21, -1, 0.9, -1, 1, true, true ), null ), Matrix4D.Identity, context.CurrentCsDepth );
+			ClippedPolylineDrawable polyline = new ClippedPolylineDrawable( new ClippedPolyline3D( new Polyline3D( false, new Point3D( 0, 0, 0 ), new Point3D( 10, 0, 0 ), new Point3D( 20, 0, 0 ) ) ), 0, ClippedPolylineDrawable.DefaultIndices );
+			IDrawable clipped;
+			Assert.Equal( InsideTestResult.BothSides, polyline.Clip( context, out clipped ) );
+			Assert.Same( ClippedPolylineDrawable.DefaultIndices, polyline.PatternIndices );
+		}
+
+		/// <summary>
 		/// A line type shape is clipped by the clipper that its caller hands it.
 		/// </summary>
 		[Fact]
@@ -258,6 +289,63 @@ namespace QUAVIRA.Tests.Drawing
 			Assert.True( allInside );
 			Assert.False( allOutside );
 			Assert.Equal( 4, Assert.Single( Assert.Single( pieces ).Polylines )[1].X, 9 );
+		}
+
+		/// <summary>
+		/// A hatch whose pattern is too dense, partly clipped, then drawn with too-dense patterns
+		/// discarded: the clipped part draws nothing.
+		/// </summary>
+		[Fact]
+		public void PartlyClippedTooDenseHatchIsHandledAsOverflow()
+		{
+			DxfModel model = new DxfModel();
+			GraphicsConfig config = (GraphicsConfig)GraphicsConfig.WhiteBackground.Clone();
+			config.HatchOverflowHandling = HatchOverflowHandling.Discard;
+			config.MaxHatchPatternLineRepeatCount = 10;
+			config.MaxHatchPatternDashPatternRepeatCount = 10;
+			DxfPattern pattern = new DxfPattern( "LINES" );
+			pattern.Lines.Add( new DxfPattern.Line { Offset = new Vector2D( 0, 4 ) } );
+			DxfHatch hatch = new DxfHatch { Pattern = pattern };
+			HatchDrawable drawable = new HatchDrawable { Transform = Matrix4D.Identity };
+			Polyline2D square = new Polyline2D( true, new[] { new Point2D( 2, 2 ), new Point2D( 60, 2 ), new Point2D( 60, 60 ), new Point2D( 2, 60 ) } );
+			drawable.Boundaries.Add( new HatchDrawable.HatchBoundary( Point2D.Zero, new System.Collections.Generic.List<Polyline2D> { square }, 1000, 1000 ) );
+			drawable.ComputeRepeatCounts();
+			DrawableDrawContext context = new DrawableDrawContext( model, model.ModelLayout, config );
+			context.SetTransforms( Matrix4D.Identity, Matrix4D.Identity, false );
+			context.ContextState = new ClipScope( new ClippedDrawable( new BlinnClipper3D( 0, 30, 0, 64, -1, 1, true, true ), null ), Matrix4D.Identity, context.CurrentCsDepth );
+			IDrawable clipped;
+			Assert.Equal( InsideTestResult.BothSides, drawable.Clip( context, out clipped ) );
+			context.SetCurrentEntity( hatch );
+			using ( Bitmap bitmap = new Bitmap( 64, 64 ) )
+			{
+				using ( Graphics graphics = Graphics.FromImage( bitmap ) )
+				{
+					graphics.Clear( Color.White );
+					clipped.Draw( context, new QUAVIRA.Cad.Drawing.Wireframe.Gdi.GdiDrawer( context, graphics ) );
+				}
+				for ( int y = 0; y < 64; y++ )
+					for ( int x = 0; x < 64; x++ )
+						Assert.Equal( Color.White.ToArgb(), bitmap.GetPixel( x, y ).ToArgb() );
+			}
+		}
+
+		/// <summary>
+		/// A drawable store shared by two draws of the model space with different model transforms:
+		/// the second draw is not the first one's.
+		/// </summary>
+		[Fact]
+		public void SharedDrawableStoreDrawsTheModelSpaceWithTheTransformAskedFor()
+		{
+			DxfModel model = new DxfModel();
+			model.Entities.Add( new DxfLine( new Point3D( 0, 0, 0 ), new Point3D( 10, 0, 0 ) ) );
+			DrawableStore store = new DrawableStore();
+			DrawableUtil.CreateDrawables( store, GraphicsConfig.WhiteBackground, model, Transformation4D.Translation( 100, 0, 0 ) );
+			IDrawable drawable = DrawableUtil.CreateDrawables( store, GraphicsConfig.WhiteBackground, model, Matrix4D.Identity );
+			DrawableDrawContext context = new DrawableDrawContext( model, model.ModelLayout, GraphicsConfig.WhiteBackground );
+			context.SetTransforms( Matrix4D.Identity, Matrix4D.Identity, false );
+			Bounds3D bounds = new Bounds3D();
+			drawable.GetWorldBounds( context, bounds, false );
+			Assert.Equal( 10, bounds.Max.X, 9 );
 		}
 
 		[Fact]

@@ -1,8 +1,10 @@
 using System;
 using System.IO;
 using QUAVIRA.Cad.IO;
+using QUAVIRA.Cad.IO.Builders;
 using QUAVIRA.Cad.Model;
 using QUAVIRA.Cad.Model.Entities;
+using QUAVIRA.Cad.Model.Objects;
 using QUAVIRA.Math;
 using Xunit;
 
@@ -100,6 +102,41 @@ namespace QUAVIRA.Tests.IO
 			{
 				File.Delete( path );
 			}
+		}
+
+		/// <summary>
+		/// Table content read without a table style handle: its cells still get their content
+		/// object once references are resolved.
+		/// </summary>
+		[Fact]
+		public void TableContentWithoutStyleHandle_ResolvesCellContent()
+		{
+			DxfModel model = new DxfModel();
+			DxfFileReader reader = new DxfFileReader( model, new DxfMessageCollection(), new ReadConfig() );
+			DxfLine line = new DxfLine( new Point3D( 0, 0, 0 ), new Point3D( 1, 0, 0 ) );
+			line.SetHandle( 0x40 );
+			reader.RegisterObject( new ObjectBuilder2( line, new HandledObjectBuilder( line ) ) );
+			DxfTableContent content = new DxfTableContent();
+			TableContentBuilder builder = new TableContentBuilder( content );
+			DxfTableCell cell = new DxfTableCell();
+			builder.References.Add( new TableCellBuilder( cell ) { ContentHandle = 0x40 } );
+			builder.ResolveReferences( reader );
+			Assert.Same( line, cell.GeometryObject );
+		}
+
+		/// <summary>
+		/// A date value stored in an XRecord is 8 bytes of seconds, and its size group says so.
+		/// </summary>
+		[Fact]
+		public void DateValueInXRecord_AnnouncesTheSizeItWrites()
+		{
+			DxfValue value = new DxfValue();
+			value.Format = DxfValueFormat.Create( ValueDataType.Date, ValueUnitType.None );
+			value.SetValue( new DateTime( 1970, 1, 2, 0, 0, 0, DateTimeKind.Utc ) );
+			DxfXRecord record = new DxfXRecord();
+			value.WriteXRecord( record );
+			byte[] bytes = (byte[])record.Values.Find( v => v.Code == 310 ).Value;
+			Assert.Equal( bytes.Length, (int)record.Values.Find( v => v.Code == 92 ).Value );
 		}
 	}
 }
