@@ -292,6 +292,43 @@ namespace QUAVIRA.Tests.Drawing
 		}
 
 		/// <summary>
+		/// Draws a filled shape of a closed square and then an open line at y = 40 from x = 30 to
+		/// 60, the line's subpath never closed, and counts the red pixels of the line's row.
+		/// </summary>
+		private static int RedPixelsOfUnclosedLastSubpath( Action<ShapeDrawable, DrawableDrawContext, IDrawer2D> draw )
+		{
+			DxfModel model = new DxfModel();
+			DrawableDrawContext context = new DrawableDrawContext( model, model.ModelLayout, GraphicsConfig.WhiteBackground );
+			context.SetTransforms( Matrix4D.Identity, Matrix4D.Identity, false );
+			GeneralShape2D shape = new GeneralShape2D();
+			shape.AddSquare( new Point2D( 10, 10 ), 5 );
+			shape.MoveTo( 30, 40 );
+			shape.LineTo( 60, 40 );
+			using ( Bitmap bitmap = new Bitmap( 64, 64 ) )
+			{
+				using ( Graphics graphics = Graphics.FromImage( bitmap ) )
+				{
+					graphics.Clear( Color.White );
+					draw( new ShapeDrawable( new FillableShape2D( shape, true ), Matrix2D.Identity, Point2D.Zero ), context, new QUAVIRA.Cad.Drawing.Wireframe.Gdi.GdiDrawer( context, graphics ) );
+				}
+				int red = 0;
+				for ( int x = 32; x <= 58; x++ )
+				{
+					Color c = bitmap.GetPixel( x, 40 );
+					if ( c.R > c.G + 60 && c.R > c.B + 60 )
+						red++;
+				}
+				return red;
+			}
+		}
+
+		[Fact]
+		public void FilledShapeDrawsItsLastSubpathThatIsNeverClosedAsALine()
+		{
+			Assert.Equal( 27, RedPixelsOfUnclosedLastSubpath( ( shape, context, drawer ) => shape.Draw( context, drawer ) ) );
+		}
+
+		/// <summary>
 		/// A hatch whose pattern is too dense, partly clipped, then drawn with too-dense patterns
 		/// discarded: the clipped part draws nothing.
 		/// </summary>

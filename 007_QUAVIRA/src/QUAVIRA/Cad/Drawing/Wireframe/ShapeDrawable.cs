@@ -97,6 +97,8 @@ internal class ShapeDrawable
 			{
 				polyline.Add(position.ToPoint2D());
 			}, context.pointBuffer2D);
+			if (polyline != null)
+				drawer.DrawLines(polyline, false);
 			FillMode fillMode = default;
 			if (shape.Shape is GeneralShape2D generalShape)
 				fillMode = generalShape.FillMode;
