@@ -328,6 +328,12 @@ namespace QUAVIRA.Tests.Drawing
 			Assert.Equal( 27, RedPixelsOfUnclosedLastSubpath( ( shape, context, drawer ) => shape.Draw( context, drawer ) ) );
 		}
 
+		[Fact]
+		public void FilledExtrudedShapeDrawsItsLastSubpathThatIsNeverClosedAsALine()
+		{
+			Assert.Equal( 27, RedPixelsOfUnclosedLastSubpath( ( shape, context, drawer ) => shape.DrawWithOffset( context, 5, drawer ) ) );
+		}
+
 		/// <summary>
 		/// A hatch whose pattern is too dense, partly clipped, then drawn with too-dense patterns
 		/// discarded: the clipped part draws nothing.

@@ -174,6 +174,8 @@ internal class ShapeDrawable
 				// depths.
 				polylineZ.Add((position + zVector).ToPoint2D());
 			}, context.pointBuffer2D);
+			if (polyline != null)
+				DrawExtrudedLines(drawer, polyline, polylineZ, false);
 			FillMode fillMode = default;
 			if (shape.Shape is GeneralShape2D generalShape)
 				fillMode = generalShape.FillMode;
