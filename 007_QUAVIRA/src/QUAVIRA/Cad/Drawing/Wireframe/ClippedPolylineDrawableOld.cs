@@ -348,7 +348,9 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
           // rendered.
           if (result == InsideTestResult.Inside)
           {
-            // Reported as intersecting so the caller does not treat the drawable as unchanged.
+            // Reported as intersecting so the caller does not treat the drawable as unchanged. A
+            // copy of this instance takes the new dividers, so this instance keeps its own.
+            clippedDrawable = new ClippedPolylineDrawable(m_polyline, null, Bounds);
             result = InsideTestResult.BothSides;
           }
           // Existing core lines were partially visible so created clipped line
@@ -374,7 +376,8 @@ namespace QUAVIRA.Cad.Drawing.Wireframe
           if (result == InsideTestResult.Inside)
           {
             // Any shape cut by the clipper makes the result partial even if the core line was
-            // inside.
+            // inside. A copy of this instance takes the new dividers, so this instance keeps its own.
+            clippedDrawable = new ClippedPolylineDrawable(m_polyline, null, Bounds);
             result = InsideTestResult.BothSides;
           }
           // At this point clippedDrawable is a clipped line drawable, but
