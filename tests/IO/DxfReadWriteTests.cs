@@ -125,6 +125,27 @@ namespace QUAVIRA.Tests.IO
 		}
 
 		/// <summary>
+		/// A table style with a cell style map, synced with the cell styles read for that map: the
+		/// map holds the style's cell styles after the read ones replaced or joined them.
+		/// </summary>
+		[Fact]
+		public void TableStyleWithCellStyleMap_MapHoldsTheSyncedCellStyles()
+		{
+			DxfFileReader reader = new DxfFileReader( new DxfModel(), new DxfMessageCollection(), new ReadConfig() );
+			DxfTableStyle style = new DxfTableStyle( "Standard", false );
+			style.CellStyles.Add( new DxfTableCellStyle() { Name = "Data" } );
+			DxfCellStyleMap map = new DxfCellStyleMap();
+			style.ExtensionDictionary = new DxfDictionary();
+			style.ExtensionDictionary.Entries.Add( "CELLSTYLEMAP", map );
+			CellStyleMapBuilder builder = new CellStyleMapBuilder( map );
+			builder.AddCellStyle().Style.Name = "DATA";
+			builder.AddCellStyle().Style.Name = "Title";
+			builder.SyncCellStyles( reader, style );
+			Assert.Equal( new[] { "DATA", "Title" }, style.CellStyles.ConvertAll( s => s.Name ) );
+			Assert.Equal( style.CellStyles, map.CellStyles );
+		}
+
+		/// <summary>
 		/// A date value stored in an XRecord is 8 bytes of seconds, and its size group says so.
 		/// </summary>
 		[Fact]

@@ -60,14 +60,6 @@ namespace QUAVIRA.Cad.IO.Builders
       /// <param name="style">Table style.</param>
       public void SyncCellStyles( DxfReaderBase reader, DxfTableStyle style )
       {
-         // The map is refilled from the style's cell styles before the builders are merged in.
-         DxfCellStyleMap styleMap = style.GetCellStyleMap();
-         if (styleMap != null)
-         {
-            styleMap.CellStyles.Clear();
-            foreach (DxfTableCellStyle oldStyle in style.CellStyles)
-               styleMap.CellStyles.Add(oldStyle);
-         }
          foreach (CellStyleBuilder cellStyleBuilder in cellStyleBuilders_)
          {
             int index = -1;
@@ -88,6 +80,14 @@ namespace QUAVIRA.Cad.IO.Builders
                style.CellStyles[index] = cellStyleBuilder.Style;
             else
                style.CellStyles.Add(cellStyleBuilder.Style);
+         }
+         // The map is refilled from the style's cell styles after the builders are merged in.
+         DxfCellStyleMap styleMap = style.GetCellStyleMap();
+         if (styleMap != null)
+         {
+            styleMap.CellStyles.Clear();
+            foreach (DxfTableCellStyle oldStyle in style.CellStyles)
+               styleMap.CellStyles.Add(oldStyle);
          }
       }
    }
