@@ -229,10 +229,9 @@ namespace QUAVIRA.Cad.IO
             WriteValue(71, (short)(wipeout.BoundaryVertices.Count > 2 ? 2 : 1));
             int count = wipeout.BoundaryVertices.Count;
             bool closed = false;
-            // Unlike the image boundary above, a two-vertex wipeout boundary with distinct ends
-            // also gets its first vertex appended. The count and the boundary type written above
-            // are then derived from different rules.
-            if (count > 1 && wipeout.BoundaryVertices[0] != wipeout.BoundaryVertices[wipeout.BoundaryVertices.Count - 1])
+            // As for the image boundary above, only a polygon (type 2) gets its first vertex
+            // appended; the two corners of a rectangle (type 1) are written as they are.
+            if (count > 2 && wipeout.BoundaryVertices[0] != wipeout.BoundaryVertices[wipeout.BoundaryVertices.Count - 1])
             {
                closed = true;
                count++;
