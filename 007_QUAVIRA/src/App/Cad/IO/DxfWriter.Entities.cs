@@ -317,11 +317,9 @@ namespace QUAVIRA.Cad.IO
             WriteValue(75, (short)(leader.HasHookLine ? 1 : 0));
             WriteValue(40, leader.TextAnnotationHeight);
             WriteValue(41, leader.TextAnnotationWidth);
-            // The announced count includes one extra vertex when there is a hook line. Only the
-            // stored vertices are written below.
+            // The hook line is the last segment of the stored vertices, so the announced count
+            // is the number of vertices written below.
             int numVertices = leader.Vertices.Count;
-            if (leader.HasHookLine)
-               ++numVertices;
             WriteValue(76, (short)numVertices);
             foreach (Point3D vertex in leader.Vertices)
                WriteVector3D(10, (Vector3D)vertex);
