@@ -212,12 +212,12 @@ public abstract class DxfPolyline2DBase : DxfPolylineBase, IClipBoundaryProvider
     }
 
     /// <summary>
-    /// The current vertex moves at once when a length is typed, keeping its direction from the
-    /// previous vertex. Coincident vertices are left alone.
+    /// The current vertex moves at once when a positive length is typed, keeping its direction
+    /// from the previous vertex. Coincident vertices are left alone.
     /// </summary>
     private void ApplyLength()
     {
-      if (!_length.HasValue)
+      if (!_length.HasValue || _length.Value <= 0)
         return;
       DxfPolyline2D polyline = (DxfPolyline2D)Entity;
       if (ControlPointIndex > 0)
