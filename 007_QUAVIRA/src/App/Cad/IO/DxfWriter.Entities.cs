@@ -229,10 +229,9 @@ namespace QUAVIRA.Cad.IO
             WriteValue(71, (short)(wipeout.BoundaryVertices.Count > 2 ? 2 : 1));
             int count = wipeout.BoundaryVertices.Count;
             bool closed = false;
-            // Unlike the image boundary above, a two-vertex wipeout boundary with distinct ends
-            // also gets its first vertex appended. The count and the boundary type written above
-            // are then derived from different rules.
-            if (count > 1 && wipeout.BoundaryVertices[0] != wipeout.BoundaryVertices[wipeout.BoundaryVertices.Count - 1])
+            // As for the image boundary above, only a polygon (type 2) gets its first vertex
+            // appended; the two corners of a rectangle (type 1) are written as they are.
+            if (count > 2 && wipeout.BoundaryVertices[0] != wipeout.BoundaryVertices[wipeout.BoundaryVertices.Count - 1])
             {
                closed = true;
                count++;
@@ -318,11 +317,9 @@ namespace QUAVIRA.Cad.IO
             WriteValue(75, (short)(leader.HasHookLine ? 1 : 0));
             WriteValue(40, leader.TextAnnotationHeight);
             WriteValue(41, leader.TextAnnotationWidth);
-            // The announced count includes one extra vertex when there is a hook line. Only the
-            // stored vertices are written below.
+            // The hook line is the last segment of the stored vertices, so the announced count
+            // is the number of vertices written below.
             int numVertices = leader.Vertices.Count;
-            if (leader.HasHookLine)
-               ++numVertices;
             WriteValue(76, (short)numVertices);
             foreach (Point3D vertex in leader.Vertices)
                WriteVector3D(10, (Vector3D)vertex);
