@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
 using QUAVIRA.Math;
+using QUAVIRA.Math.Exact;
+using QUAVIRA.Math.Exact.Geometry;
 using QUAVIRA.Math.Geometry;
 using Xunit;
 
@@ -31,6 +33,22 @@ namespace QUAVIRA.Tests.Math
         {
             return GarlaviaClipper2DT<DoubleValue>.Clip(LShape, new[] { line }, PolygonFillMode.NonZero)
                 .Select(piece => string.Join(" ", piece.Select(p => p.X + "," + p.Y + "/" + p.Tag))).ToArray();
+        }
+
+        // The sweep VattiClipper2I.Clip sets up for these subject polygons (x, y pairs), its first
+        // scan line queued.
+        private static VattiClipper2I.Sweep Sweep(params int[][] polygons)
+        {
+            List<VattiClipper2I.SweepVertex> vertices = new List<VattiClipper2I.SweepVertex>();
+            foreach (int[] xy in polygons)
+                VattiClipper2I.AddPolygonEdges(new Polygon2I(Enumerable.Range(0, xy.Length / 2)
+                    .Select(i => new Point2I(xy[2 * i], xy[2 * i + 1]))), 2, vertices);
+            vertices.Sort();
+            for (int i = 0; i + 1 < vertices.Count; i++)
+                vertices[i].Next = vertices[i + 1];
+            VattiClipper2I.Sweep sweep = new VattiClipper2I.Sweep();
+            sweep.EventQueue.EnqueueLocalMinima(vertices[0]);
+            return sweep;
         }
 
         [Fact]
@@ -104,6 +122,15 @@ namespace QUAVIRA.Tests.Math
             bounds.Update(Assert.Single(result));
             Assert.True(Point2D.AreApproxEqual(new Point2D(1, 1), bounds.Min, 1e-12));
             Assert.True(Point2D.AreApproxEqual(new Point2D(3, 3), bounds.Max, 1e-12));
+        }
+
+        [Fact]
+        public void SweepRunsEveryScanLineOfTwoStackedTrianglesAndEndsWithNoActiveEdges()
+        {
+            VattiClipper2I.Sweep sweep = Sweep(new[] { 0, 0, 10, 10, -10, 10 }, new[] { 30, 20, 40, 30, 20, 30 });
+            sweep.Run();
+            Assert.Empty(sweep.ActiveEdges);
+            Assert.Equal(0, sweep.EventQueue.Count);
         }
     }
 }

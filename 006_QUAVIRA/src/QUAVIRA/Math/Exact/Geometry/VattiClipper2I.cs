@@ -526,16 +526,16 @@ namespace QUAVIRA.Math.Exact.Geometry
 				SweepEvent current = eventQueue.PopNext();
 				while (current != null)
 				{
-					// The next event is popped before this one runs, so events this one adds on
-					// the same Y stay in the queue. The NextY lookahead is left unchanged when the
+					// The next event is popped after this one runs, so events this one adds below
+					// those already queued run first. The NextY lookahead is left unchanged when the
 					// queue is empty.
 					currentY = current.Order;
+
+					current.Execute(eventQueue, this);
 
 					SweepEvent next = eventQueue.PopNext();
 					if (next != null)
 						nextY = next.Order;
-
-					current.Execute(eventQueue, this);
 
 					// Prepare for next event.
 					current = next;
