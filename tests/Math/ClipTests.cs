@@ -51,6 +51,11 @@ namespace QUAVIRA.Tests.Math
             return sweep;
         }
 
+        private static void RunNextEvent(VattiClipper2I.Sweep sweep)
+        {
+            sweep.EventQueue.PopNext().Execute(sweep.EventQueue, sweep);
+        }
+
         [Fact]
         public void PolylinesKeepThePartsInsideThePolygon()
         {
@@ -131,6 +136,16 @@ namespace QUAVIRA.Tests.Math
             sweep.Run();
             Assert.Empty(sweep.ActiveEdges);
             Assert.Equal(0, sweep.EventQueue.Count);
+        }
+
+        [Fact]
+        public void TwoMinimaOnOneScanLineAddTheirFourBoundsOnce()
+        {
+            VattiClipper2I.Sweep sweep = Sweep(new[] { 0, 0, 10, 10, -10, 10 }, new[] { 30, 0, 40, 10, 20, 10 });
+            while (sweep.EventQueue.First().Order == 0)
+                RunNextEvent(sweep);
+            Assert.Equal(4, sweep.ActiveEdges.Count);
+            Assert.Equal(4, sweep.ActiveEdges.Select(active => active.Edge).Distinct().Count());
         }
     }
 }

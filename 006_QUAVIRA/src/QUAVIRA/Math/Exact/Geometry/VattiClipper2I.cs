@@ -30,7 +30,7 @@ namespace QUAVIRA.Math.Exact.Geometry
 			#endregion
 
 			// Sorting by Y puts minima that share a scan line next to each other.
-			// EnqueueLocalMinima and LocalMinimaEvent rely on this.
+			// LocalMinimaEvent relies on this.
 			vertices.Sort();
 
 			#region // Link the vertices together
@@ -287,14 +287,8 @@ namespace QUAVIRA.Math.Exact.Geometry
 		{
 			public void EnqueueLocalMinima(SweepVertex vertex)
 			{
+				// One event stands for all vertices that share this vertex's Key; it adds them.
 				Add(new LocalMinimaEvent(vertex));
-				// All vertices that share the first vertex's Key are queued together, in list
-				// order.
-				while (vertex.Next != null && vertex.Key == vertex.Next.Key)
-				{
-					vertex = vertex.Next;
-					Add(new LocalMinimaEvent(vertex));
-				}
 			}
 
 			public SweepEvent PopNext()
@@ -381,8 +375,8 @@ namespace QUAVIRA.Math.Exact.Geometry
 				{
 					if (current.Key == current.Next.Key)
 					{
-						sweep.AddEdgePair(current);
 						current = current.Next;
+						sweep.AddEdgePair(current);
 					}
 					else
 					{
