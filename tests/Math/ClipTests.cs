@@ -147,5 +147,17 @@ namespace QUAVIRA.Tests.Math
             Assert.Equal(4, sweep.ActiveEdges.Count);
             Assert.Equal(4, sweep.ActiveEdges.Select(active => active.Edge).Distinct().Count());
         }
+
+        [Fact]
+        public void BoundGoesOnPastAHorizontalStepWithTheSlopedEdgeAboveIt()
+        {
+            // The right bound rises from (0,0) to (5,5), steps right to (8,5) and rises to (10,10).
+            VattiClipper2I.Sweep sweep = Sweep(new[] { 0, 0, 5, 5, 8, 5, 10, 10, -10, 10 });
+            RunNextEvent(sweep);
+            RunNextEvent(sweep);
+            Assert.Contains(sweep.ActiveEdges, active => active.Edge.BottomX == 8 && active.Edge.DeltaY == 5);
+            Assert.DoesNotContain(sweep.ActiveEdges, active => active.Edge.DeltaY == 0);
+            Assert.Equal(10, sweep.EventQueue.First().Order);
+        }
     }
 }

@@ -577,7 +577,7 @@ namespace QUAVIRA.Math.Exact.Geometry
 			public void RemoveEdge(ActiveEdge active)
 			{
 				// When a chain ends, its active edge is dropped. Otherwise the edge moves on to
-				// its successor and is queued again at the successor's top.
+				// its first sloped successor and is queued again at that successor's top.
 				if (active.Edge.NextEdge == null)
 				{
 					activeEdges.Remove(active);
@@ -594,7 +594,7 @@ namespace QUAVIRA.Math.Exact.Geometry
 					return;
 				}
 
-				active.Edge = active.Edge.NextEdge;
+				active.Edge = next;
 				eventQueue.Add(new EdgeUpdateEvent(active));
 			}
 
