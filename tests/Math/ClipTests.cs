@@ -159,5 +159,24 @@ namespace QUAVIRA.Tests.Math
             Assert.DoesNotContain(sweep.ActiveEdges, active => active.Edge.DeltaY == 0);
             Assert.Equal(10, sweep.EventQueue.First().Order);
         }
+
+        [Fact]
+        public void JoiningTwoOutputPathsHandsTheJoinedPathToTheOtherEndOfTheFirst()
+        {
+            VattiClipper2I.Sweep sweep = new VattiClipper2I.Sweep();
+            VattiClipper2I.ActiveEdge[] edges = new[]
+            {
+                new VattiClipper2I.ActiveEdge { Edge = new VattiClipper2I.Edge(0, 0, -5, 10) },
+                new VattiClipper2I.ActiveEdge { Edge = new VattiClipper2I.Edge(0, 0, 5, 10) },
+                new VattiClipper2I.ActiveEdge { Edge = new VattiClipper2I.Edge(20, 0, 15, 10) },
+                new VattiClipper2I.ActiveEdge { Edge = new VattiClipper2I.Edge(20, 0, 25, 10) }
+            };
+            sweep.ActiveEdges.AddRange(edges);
+            sweep.CreateOutPath(edges[0], edges[1], new Point2I(0, 0));
+            sweep.CreateOutPath(edges[2], edges[3], new Point2I(20, 0));
+            sweep.JoinOutPaths(edges[1], edges[2]);
+            Assert.Same(edges[3].Output, edges[0].Output);
+            Assert.Equal(new[] { new Point2I(0, 0), new Point2I(20, 0) }, edges[0].Output);
+        }
     }
 }

@@ -685,7 +685,11 @@ namespace QUAVIRA.Math.Exact.Geometry
 						secondPath.AddLast(point);
 				}
 
-				first.PrevActive.Output = secondPath;
+				// The active edges that held the first path, its other end among them, go on with
+				// the joined one.
+				foreach (ActiveEdge active in activeEdges)
+					if (active.Output == firstPath)
+						active.Output = secondPath;
 			}
 
 			private static void RemoveEndPoint(OutPath path, Point2I bottom, Point2I top)
