@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
 using QUAVIRA.Math;
+using QUAVIRA.Math.Exact;
+using QUAVIRA.Math.Exact.Geometry;
 using QUAVIRA.Math.Geometry;
 using Xunit;
 
@@ -31,6 +33,27 @@ namespace QUAVIRA.Tests.Math
         {
             return GarlaviaClipper2DT<DoubleValue>.Clip(LShape, new[] { line }, PolygonFillMode.NonZero)
                 .Select(piece => string.Join(" ", piece.Select(p => p.X + "," + p.Y + "/" + p.Tag))).ToArray();
+        }
+
+        // The sweep VattiClipper2I.Clip sets up for these subject polygons (x, y pairs), its first
+        // scan line queued.
+        private static VattiClipper2I.Sweep Sweep(params int[][] polygons)
+        {
+            List<VattiClipper2I.SweepVertex> vertices = new List<VattiClipper2I.SweepVertex>();
+            foreach (int[] xy in polygons)
+                VattiClipper2I.AddPolygonEdges(new Polygon2I(Enumerable.Range(0, xy.Length / 2)
+                    .Select(i => new Point2I(xy[2 * i], xy[2 * i + 1]))), 2, vertices);
+            vertices.Sort();
+            for (int i = 0; i + 1 < vertices.Count; i++)
+                vertices[i].Next = vertices[i + 1];
+            VattiClipper2I.Sweep sweep = new VattiClipper2I.Sweep();
+            sweep.EventQueue.EnqueueLocalMinima(vertices[0]);
+            return sweep;
+        }
+
+        private static void RunNextEvent(VattiClipper2I.Sweep sweep)
+        {
+            sweep.EventQueue.PopNext().Execute(sweep.EventQueue, sweep);
         }
 
         [Fact]
@@ -104,6 +127,56 @@ namespace QUAVIRA.Tests.Math
             bounds.Update(Assert.Single(result));
             Assert.True(Point2D.AreApproxEqual(new Point2D(1, 1), bounds.Min, 1e-12));
             Assert.True(Point2D.AreApproxEqual(new Point2D(3, 3), bounds.Max, 1e-12));
+        }
+
+        [Fact]
+        public void SweepRunsEveryScanLineOfTwoStackedTrianglesAndEndsWithNoActiveEdges()
+        {
+            VattiClipper2I.Sweep sweep = Sweep(new[] { 0, 0, 10, 10, -10, 10 }, new[] { 30, 20, 40, 30, 20, 30 });
+            sweep.Run();
+            Assert.Empty(sweep.ActiveEdges);
+            Assert.Equal(0, sweep.EventQueue.Count);
+        }
+
+        [Fact]
+        public void TwoMinimaOnOneScanLineAddTheirFourBoundsOnce()
+        {
+            VattiClipper2I.Sweep sweep = Sweep(new[] { 0, 0, 10, 10, -10, 10 }, new[] { 30, 0, 40, 10, 20, 10 });
+            while (sweep.EventQueue.First().Order == 0)
+                RunNextEvent(sweep);
+            Assert.Equal(4, sweep.ActiveEdges.Count);
+            Assert.Equal(4, sweep.ActiveEdges.Select(active => active.Edge).Distinct().Count());
+        }
+
+        [Fact]
+        public void BoundGoesOnPastAHorizontalStepWithTheSlopedEdgeAboveIt()
+        {
+            // The right bound rises from (0,0) to (5,5), steps right to (8,5) and rises to (10,10).
+            VattiClipper2I.Sweep sweep = Sweep(new[] { 0, 0, 5, 5, 8, 5, 10, 10, -10, 10 });
+            RunNextEvent(sweep);
+            RunNextEvent(sweep);
+            Assert.Contains(sweep.ActiveEdges, active => active.Edge.BottomX == 8 && active.Edge.DeltaY == 5);
+            Assert.DoesNotContain(sweep.ActiveEdges, active => active.Edge.DeltaY == 0);
+            Assert.Equal(10, sweep.EventQueue.First().Order);
+        }
+
+        [Fact]
+        public void JoiningTwoOutputPathsHandsTheJoinedPathToTheOtherEndOfTheFirst()
+        {
+            VattiClipper2I.Sweep sweep = new VattiClipper2I.Sweep();
+            VattiClipper2I.ActiveEdge[] edges = new[]
+            {
+                new VattiClipper2I.ActiveEdge { Edge = new VattiClipper2I.Edge(0, 0, -5, 10) },
+                new VattiClipper2I.ActiveEdge { Edge = new VattiClipper2I.Edge(0, 0, 5, 10) },
+                new VattiClipper2I.ActiveEdge { Edge = new VattiClipper2I.Edge(20, 0, 15, 10) },
+                new VattiClipper2I.ActiveEdge { Edge = new VattiClipper2I.Edge(20, 0, 25, 10) }
+            };
+            sweep.ActiveEdges.AddRange(edges);
+            sweep.CreateOutPath(edges[0], edges[1], new Point2I(0, 0));
+            sweep.CreateOutPath(edges[2], edges[3], new Point2I(20, 0));
+            sweep.JoinOutPaths(edges[1], edges[2]);
+            Assert.Same(edges[3].Output, edges[0].Output);
+            Assert.Equal(new[] { new Point2I(0, 0), new Point2I(20, 0) }, edges[0].Output);
         }
     }
 }

@@ -30,7 +30,7 @@ namespace QUAVIRA.Math.Exact.Geometry
 			#endregion
 
 			// Sorting by Y puts minima that share a scan line next to each other.
-			// EnqueueLocalMinima and LocalMinimaEvent rely on this.
+			// LocalMinimaEvent relies on this.
 			vertices.Sort();
 
 			#region // Link the vertices together
@@ -287,14 +287,8 @@ namespace QUAVIRA.Math.Exact.Geometry
 		{
 			public void EnqueueLocalMinima(SweepVertex vertex)
 			{
+				// One event stands for all vertices that share this vertex's Key; it adds them.
 				Add(new LocalMinimaEvent(vertex));
-				// All vertices that share the first vertex's Key are queued together, in list
-				// order.
-				while (vertex.Next != null && vertex.Key == vertex.Next.Key)
-				{
-					vertex = vertex.Next;
-					Add(new LocalMinimaEvent(vertex));
-				}
 			}
 
 			public SweepEvent PopNext()
@@ -381,8 +375,8 @@ namespace QUAVIRA.Math.Exact.Geometry
 				{
 					if (current.Key == current.Next.Key)
 					{
-						sweep.AddEdgePair(current);
 						current = current.Next;
+						sweep.AddEdgePair(current);
 					}
 					else
 					{
@@ -526,16 +520,16 @@ namespace QUAVIRA.Math.Exact.Geometry
 				SweepEvent current = eventQueue.PopNext();
 				while (current != null)
 				{
-					// The next event is popped before this one runs, so events this one adds on
-					// the same Y stay in the queue. The NextY lookahead is left unchanged when the
+					// The next event is popped after this one runs, so events this one adds below
+					// those already queued run first. The NextY lookahead is left unchanged when the
 					// queue is empty.
 					currentY = current.Order;
+
+					current.Execute(eventQueue, this);
 
 					SweepEvent next = eventQueue.PopNext();
 					if (next != null)
 						nextY = next.Order;
-
-					current.Execute(eventQueue, this);
 
 					// Prepare for next event.
 					current = next;
@@ -583,7 +577,7 @@ namespace QUAVIRA.Math.Exact.Geometry
 			public void RemoveEdge(ActiveEdge active)
 			{
 				// When a chain ends, its active edge is dropped. Otherwise the edge moves on to
-				// its successor and is queued again at the successor's top.
+				// its first sloped successor and is queued again at that successor's top.
 				if (active.Edge.NextEdge == null)
 				{
 					activeEdges.Remove(active);
@@ -600,7 +594,7 @@ namespace QUAVIRA.Math.Exact.Geometry
 					return;
 				}
 
-				active.Edge = active.Edge.NextEdge;
+				active.Edge = next;
 				eventQueue.Add(new EdgeUpdateEvent(active));
 			}
 
@@ -691,7 +685,11 @@ namespace QUAVIRA.Math.Exact.Geometry
 						secondPath.AddLast(point);
 				}
 
-				first.PrevActive.Output = secondPath;
+				// The active edges that held the first path, its other end among them, go on with
+				// the joined one.
+				foreach (ActiveEdge active in activeEdges)
+					if (active.Output == firstPath)
+						active.Output = secondPath;
 			}
 
 			private static void RemoveEndPoint(OutPath path, Point2I bottom, Point2I top)
