@@ -2553,10 +2553,14 @@ namespace QUAVIRA.Math.Geometry {
 				result.Polyline = new Polyline3D(Count, Closed);
 				CopyTo(result.Polyline, result.PointTypes, Closed, out visibleCount);
 				int count = result.Polyline.Count;
-				// An open line has one segment fewer than its points. Example: 3 points with 2
+				// An open line has one segment fewer than its points, and its last point starts none,
+				// so that point's visibility is not counted. Example: 3 points whose first 2 are
 				// visible gives Inside.
 				if (!Closed) {
 					count--;
+					if (Tail.Visible) {
+						visibleCount--;
+					}
 				}
 				if (visibleCount >= count) {
 					result.InsideTestResult = InsideTestResult.Inside;
