@@ -5,6 +5,7 @@ using QUAVIRA.Cad.Model;
 using QUAVIRA.Cad.Model.Acis;
 using QUAVIRA.Cad.Model.Acis.SatEntities;
 using QUAVIRA.Cad.Model.Acis.SatEntities.Attributes.Adesk;
+using QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces;
 using QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.Support;
 using QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.Surfaces;
 using QUAVIRA.Cad.Model.Entities;
@@ -207,7 +208,7 @@ namespace QUAVIRA.Tests.Model
             Assert.Equal(data.ToArray(), written.ToArray());
         }
 
-        // Hands out the given points, vectors, doubles and flags, in turn.
+        // Hands out the given points, vectors, doubles, flags, strings and integers, in turn.
         private class ObjectReader : BinarySatReader
         {
             private readonly Queue<object> values;
@@ -224,9 +225,13 @@ namespace QUAVIRA.Tests.Model
             public override double ReadDouble() => (double)values.Dequeue();
 
             public override void ReadFlag(IFlagHolder flag) => flag.IsEnabled = (bool)values.Dequeue();
+
+            public override string ReadString() => (string)values.Dequeue();
+
+            public override int ReadInt() => (int)values.Dequeue();
         }
 
-        // Keeps the points, vectors, doubles and flags written.
+        // Keeps the points, vectors, doubles, flags, strings and integers written.
         private class ObjectWriter : BinarySatWriter
         {
             public readonly List<object> Values = new List<object>();
@@ -242,6 +247,10 @@ namespace QUAVIRA.Tests.Model
             public override void WriteDouble(double d) => Values.Add(d);
 
             public override void WriteSymbol(IFlagHolder flag) => Values.Add(flag.IsEnabled);
+
+            public override void WriteString(string s) => Values.Add(s);
+
+            public override void WriteInt(int i) => Values.Add(i);
         }
 
         [Fact]
@@ -255,6 +264,20 @@ namespace QUAVIRA.Tests.Model
             ObjectWriter writer = new ObjectWriter(AcisFormat.AcisVersion1_3_Gate04);
             sphere.WriteParameters(writer);
             Assert.Equal(values, writer.Values);
+        }
+
+        [Fact]
+        public void ASplineSurfaceReadFromAFileWithoutItsIntervalsOrDiscontinuitiesIsSavedToALaterVersion()
+        {
+            // A 2.0 exact spline surface holds only its nested spline (a null one) and its fit
+            // tolerance.
+            SatExactSplineSurfacePrimitive surface = new SatExactSplineSurfacePrimitive();
+            surface.ReadContent(new ObjectReader(AcisFormat.AcisVersion2_0_Gate29, "?", 0.5));
+            ObjectWriter writer = new ObjectWriter(AcisFormat.AcisVersion3_0_Gate36);
+            surface.WriteContent(writer);
+            // 3.0 adds three empty discontinuity lists for u and three for v, then the u and v
+            // intervals, unbounded on both sides.
+            Assert.Equal(new object[] { "?", 0.5, 0, 0, 0, 0, 0, 0, false, false, false, false }, writer.Values);
         }
 
         [Fact]

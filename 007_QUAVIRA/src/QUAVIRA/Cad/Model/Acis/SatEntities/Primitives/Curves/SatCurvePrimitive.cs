@@ -11,7 +11,7 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.Curves
 	/// </summary>
     public abstract class SatCurvePrimitive : IApproximatableCurve, ISatEntity, ITagged
 	{
-        private BasicSatInterval interval;
+        private BasicSatInterval interval = new BasicSatInterval(double.NegativeInfinity, double.PositiveInfinity);
 
 		/// <summary>
 		/// Gets the curve's tag.

@@ -20,7 +20,7 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.Curves
         }
 
         /// <summary>
-        /// A null curve has no data at all, not even the interval, so Interval stays null.
+        /// A null curve has no data at all, not even the interval, so Interval stays unbounded.
         /// </summary>
         internal override void ReadData(SatReaderBase reader)
         {

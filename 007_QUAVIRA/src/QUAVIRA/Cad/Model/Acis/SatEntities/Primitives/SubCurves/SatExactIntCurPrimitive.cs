@@ -38,7 +38,7 @@ public class SatExactIntCurPrimitive : SatSubCurvePrimitive
         if (writer.Version >= AcisFormat.AcisVersion2_1_Gate30)
         {
             // If the object was read from a file older than the 2.1 gate and is written at 2.1 or
-            // later, the interval is null here.
+            // later, the interval is unbounded here.
             interval.WriteInterval(writer);
         }
 
@@ -74,7 +74,7 @@ public class SatExactIntCurPrimitive : SatSubCurvePrimitive
         StringLookup.GetString(63834), StringLookup.GetString(63823), StringLookup.GetString(63793), StringLookup.GetString(63779), StringLookup.GetString(63785)
     };
 
-    private BasicSatInterval interval;
+    private BasicSatInterval interval = new BasicSatInterval(double.NegativeInfinity, double.PositiveInfinity);
     private int startExtendType;
     private int endExtendType;
     public const string TagName = "exact_int_cur";

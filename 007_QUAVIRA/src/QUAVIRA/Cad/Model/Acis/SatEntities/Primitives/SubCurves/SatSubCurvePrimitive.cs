@@ -25,8 +25,12 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubCurves
         private SatCurvePrimitive approximation;
         protected SatSurfacePrimitive firstSurface;
         protected SatSurfacePrimitive secondSurface;
-        private BasicSatInterval interval;
-        private SatDiscontinuity discontinuity;
+        /// <summary>
+        /// Unbounded and without discontinuities until read, so a sub curve read from a file older
+        /// than either field can be written to a newer one.
+        /// </summary>
+        private BasicSatInterval interval = new BasicSatInterval(double.NegativeInfinity, double.PositiveInfinity);
+        private SatDiscontinuity discontinuity = new SatDiscontinuity();
         private double[] knots;
         private double tolerance;
         private BasicSatInterval approximationInterval;

@@ -51,7 +51,7 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces
 		private SatVarCrossSection varCrossSection;
 		private BasicSatInterval urange;
 		private int unatural_a, unatural_b;
-		private BasicSatInterval vrange;
+		private BasicSatInterval vrange = new BasicSatInterval( double.NegativeInfinity, double.PositiveInfinity );
 		private int vnatural_a;
 		private double ufrac, vfrac;
 		private int uoff_type, voff_type;

@@ -33,8 +33,8 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces
 			Version_212_g2 = 2
 		}
 
-		private BasicSatInterval intervalInUDirection;
-		private BasicSatInterval intervalInVDirection;
+		private BasicSatInterval intervalInUDirection = new BasicSatInterval( double.NegativeInfinity, double.PositiveInfinity );
+		private BasicSatInterval intervalInVDirection = new BasicSatInterval( double.NegativeInfinity, double.PositiveInfinity );
 		private ExtendedFlag extendedFlag;
 
 		/// <summary>

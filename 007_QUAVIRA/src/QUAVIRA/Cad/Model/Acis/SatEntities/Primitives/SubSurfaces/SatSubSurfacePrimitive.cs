@@ -358,12 +358,12 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.SubSurfaces
 		/// <summary>
 		/// Cusp information in the U direction.
 		/// </summary>
-		protected SatDiscontinuity discontinuityInfoU;
+		protected SatDiscontinuity discontinuityInfoU = new SatDiscontinuity();
 		private double fitTolerance;
 		/// <summary>
 		/// Cusp information in the V direction.
 		/// </summary>
-		protected SatDiscontinuity discontinuityInfoV;
+		protected SatDiscontinuity discontinuityInfoV = new SatDiscontinuity();
 		/// <summary>
 		/// Surface bounds in the U direction.
 		/// </summary>

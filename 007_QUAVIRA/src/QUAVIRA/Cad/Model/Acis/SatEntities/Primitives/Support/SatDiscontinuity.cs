@@ -40,12 +40,12 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.Support
 	public class SatDiscontinuity
 	{
 		/// <summary>
-		/// Always three lists. Read fills each entry, and WriteValues writes them back in the same
-		/// order.
+		/// Always three lists, empty until Read fills each entry, and WriteValues writes them back in
+		/// the same order.
 		/// </summary>
-		private double[][] discontinuities = new double[3][];
+		private double[][] discontinuities = { new double[0], new double[0], new double[0] };
 
-		private SatDiscontinuity()
+		internal SatDiscontinuity()
 		{ }
 
 		internal SatDiscontinuity(SatReaderBase reader)

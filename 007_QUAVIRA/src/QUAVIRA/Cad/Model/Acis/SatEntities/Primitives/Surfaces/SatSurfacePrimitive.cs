@@ -17,8 +17,8 @@ namespace QUAVIRA.Cad.Model.Acis.SatEntities.Primitives.Surfaces {
 				{ SatNullSurfacePrimitive.TagName, () => new SatNullSurfacePrimitive() },
 			};
 
-		private BasicSatInterval uRange_;
-		private BasicSatInterval vRange_;
+		private BasicSatInterval uRange_ = new BasicSatInterval( double.NegativeInfinity, double.PositiveInfinity );
+		private BasicSatInterval vRange_ = new BasicSatInterval( double.NegativeInfinity, double.PositiveInfinity );
 
 		public virtual string GetTag( int version ) {
 			return string.Empty;
