@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using QUAVIRA.Cad.IO;
 using QUAVIRA.Cad.IO.Builders;
 using QUAVIRA.Cad.Model;
@@ -137,6 +139,38 @@ namespace QUAVIRA.Tests.IO
 			value.WriteXRecord( record );
 			byte[] bytes = (byte[])record.Values.Find( v => v.Code == 310 ).Value;
 			Assert.Equal( bytes.Length, (int)record.Values.Find( v => v.Code == 92 ).Value );
+		}
+
+		/// <summary>
+		/// A dimension association as a file holds it: the handle, the reactors and the owner come
+		/// before the subclass marker, and are read as the object's own.
+		/// </summary>
+		[Fact]
+		public void DimensionAssociationWithHandleReactorsAndOwnerBeforeItsMarker_IsRead()
+		{
+			DxfReader reader = ReaderOn(
+				5, "1A", 102, "{ACAD_REACTORS", 330, 0x1BUL, 102, "}", 330, 0x1CUL,
+				100, "AcDbDimAssoc", 330, 0x1BUL, 90, 0, 70, (short)1, 71, (short)0 );
+			DxfDimensionAssociation association = new DxfDimensionAssociation();
+			association.ReadDxf( reader, association.CreateBuilder( FileFormat.Dxf ) );
+			Assert.Equal( 0x1AUL, association.Handle );
+			Assert.True( association.IsTransSpace );
+			Assert.Equal( "EOF", reader.CurrentToken.Value );
+		}
+
+		/// <summary>
+		/// A reader standing on the first of the given groups (code, value, code, value, ...),
+		/// followed by the group 0 of the next object.
+		/// </summary>
+		private static DxfReader ReaderOn( params object[] groups )
+		{
+			List<DxfXRecordValue> values = new List<DxfXRecordValue>();
+			for ( int i = 0; i < groups.Length; i += 2 )
+				values.Add( new DxfXRecordValue( (short)(int)groups[i], groups[i + 1] ) );
+			DxfReader reader = (DxfReader)Activator.CreateInstance( typeof( DxfReader ), BindingFlags.NonPublic | BindingFlags.Instance, null,
+				new object[] { new DxfModel(), new XRecordHandleReader( new GroupValue( 0, "EOF" ), values ) }, null );
+			reader.AdvanceToken();
+			return reader;
 		}
 	}
 }

@@ -177,7 +177,8 @@ namespace QUAVIRA.Cad.Model.Objects {
 		/// <inheritdoc />
 		internal override void ReadDxfData( DxfReader reader, HandledObjectBuilder builder ) {
 			// A group code 0 starts the next object, which ends this object's data. Any pair
-			// before it that is not a subclass marker is rejected.
+			// before it that is neither a subclass marker nor a group every object has (handle,
+			// reactors, owner) is rejected.
 			while ( reader.CurrentToken.GroupCode != 0 ) {
 				if ( reader.CurrentToken.GroupCode == 100 ) {
 					var subclassMarker = (string) reader.CurrentToken.Value;
@@ -186,7 +187,7 @@ namespace QUAVIRA.Cad.Model.Objects {
 					} else {
 						reader.AdvanceToken();
 					}
-				} else {
+				} else if ( !TryReadCommonGroup( reader, builder ) ) {
 					throw new DxfException( "Missing AcDbDimAssoc subclass marker." );
 				}
 			}
