@@ -159,6 +159,20 @@ namespace QUAVIRA.Tests.IO
 		}
 
 		/// <summary>
+		/// A model whose class list, as read from a file, holds the class of the DIMASSOC objects:
+		/// a dimension association is written under that class, and no second one is added.
+		/// </summary>
+		[Fact]
+		public void DimensionAssociationInAModelWithTheDimAssocClass_IsWrittenUnderThatClass()
+		{
+			DxfModel model = new DxfModel();
+			DxfClass dimAssocClass = model.Classes.AddClass( "AcDbDimAssoc", "DIMASSOC", DwgVersion.Dwg1015, 0, ProxyFlags.None );
+			int count = model.Classes.Count;
+			Assert.Same( dimAssocClass, new DxfDimensionAssociation().GetDxfClass( model ) );
+			Assert.Equal( count, model.Classes.Count );
+		}
+
+		/// <summary>
 		/// A reader standing on the first of the given groups (code, value, code, value, ...),
 		/// followed by the group 0 of the next object.
 		/// </summary>

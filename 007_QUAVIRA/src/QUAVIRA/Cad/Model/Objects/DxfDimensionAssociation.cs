@@ -166,8 +166,8 @@ namespace QUAVIRA.Cad.Model.Objects {
 		/// <inheritdoc />
 		internal override DxfClass GetOrCreateDxfClass( DxfModel model ) {
 			return
-				model.Classes.GetClassWithDxfName( "ACDBDIMASSOC" ) ??
-				model.Classes.AddClass( "ASSOCDIMDEPENDENCYBODY", "ACDBDIMASSOC", "DATABASE", DwgVersion.Dwg1015, 12, ProxyFlags.None );
+				model.Classes.GetClassWithDxfName( "DIMASSOC" ) ??
+				model.Classes.AddClass( "AcDbDimAssoc", "DIMASSOC", "DATABASE", DwgVersion.Dwg1015, 12, ProxyFlags.None );
 		}
 
 		#endregion
