@@ -6,6 +6,7 @@ using QUAVIRA.Cad.IO;
 using QUAVIRA.Cad.IO.Dwg;
 using QUAVIRA.Cad.Model;
 using QUAVIRA.Cad.Model.Entities;
+using QUAVIRA.Cad.Model.Objects;
 using QUAVIRA.Math;
 using Xunit;
 
@@ -118,6 +119,28 @@ namespace QUAVIRA.Tests.Dwg
 			read.ReadDwgData( reader, null );
 			Assert.Equal( "Spot", read.Name );
 			Assert.Equal( 3.5, read.Intensity );
+		}
+
+		[Fact]
+		public void AnEndPointSnapWithAnIntersectionPathSetIsReadBackWithoutASnapAfterIt()
+		{
+			// A snap on no entity, so that the record holds no handles.
+			DxfOSnapPointRef snap = new DxfOSnapPointRef( OsnapType.EndPoint, null, 0.5 );
+			snap.MainEntityPath.Subentities.Clear();
+			snap.IntersectionObjectPath = new DxfFullSubentityPath();
+			DxfModel model = new DxfModel();
+			model.Header.AcadVersion = DxfVersion.Dxf15;
+			DwgEntityWriter writer = new DwgEntityWriter( new DxfWriter2( model, FileFormat.Dwg ), new MemoryStream() );
+			snap.WriteDwg( writer );
+			writer.RecordWriter.Flush();
+
+			DwgBitReader bits = DwgPrimitiveReader.CreateReader( DxfVersion.Dxf15, new MemoryStream( ( (MemoryStream)writer.RecordWriter.BaseStream ).ToArray() ) );
+			DwgEntityReader reader = new DwgEntityReader( new DwgReader( new MemoryStream(), null ), new DwgDocumentBuilder( new DxfModel(), new DxfMessageCollection(), null ), bits, null );
+			typeof( DwgEntityReader ).GetField( "GeometryReader", BindingFlags.NonPublic | BindingFlags.Instance ).SetValue( reader, bits );
+			DxfOSnapPointRef read = new DxfOSnapPointRef();
+			read.ReadDwg( reader, null );
+			Assert.Equal( 0.5, read.NearOsnapGeometryParameter );
+			Assert.Null( read.LastPointRef );
 		}
 
 		private static byte[] Take( byte[] buffer, int count )

@@ -280,11 +280,11 @@ namespace QUAVIRA.Cad.Model.Objects
 			mainEntityPath.WritePath( writer );
 			writer.RecordWriter.WriteBitDouble( nearOsnapGeometryParameter );
 			writer.RecordWriter.WriteBitPoint3D( osnapPoint );
-			// The reader decides by snap type and not by null, so an intersection path on any
-			// other type would throw the binary stream out of step.
-			if ( intersectionObjectPath != null )
+			// Decided by snap type, as ReadDwg does, so the binary stream stays in step: an
+			// intersection type without a path writes an empty one, another type writes none.
+			if ( osnapType == OsnapType.Intersection || osnapType == OsnapType.ApparentIntersection )
 			{
-				intersectionObjectPath.WritePath( writer );
+				( intersectionObjectPath ?? new DxfFullSubentityPath() ).WritePath( writer );
 			}
 			writer.RecordWriter.WriteBit( lastPointRef != null );
 			if ( lastPointRef != null )
