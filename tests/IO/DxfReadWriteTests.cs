@@ -173,6 +173,21 @@ namespace QUAVIRA.Tests.IO
 		}
 
 		/// <summary>
+		/// An underlay definition as WriteDxfData writes it: the file name and the name right after
+		/// the subclass marker.
+		/// </summary>
+		[Fact]
+		public void UnderlayDefinitionAsItIsWritten_IsReadWithItsFileNameAndName()
+		{
+			DxfReader reader = ReaderOn( 100, "AcDbUnderlayDefinition", 1, "plan.pdf", 2, "Plan" );
+			DxfUnderlayDefinition.Pdf definition = new DxfUnderlayDefinition.Pdf();
+			definition.ReadDxf( reader, definition.CreateBuilder( FileFormat.Dxf ) );
+			Assert.Equal( "plan.pdf", definition.Filename );
+			Assert.Equal( "Plan", definition.Name );
+			Assert.Equal( "EOF", reader.CurrentToken.Value );
+		}
+
+		/// <summary>
 		/// A reader standing on the first of the given groups (code, value, code, value, ...),
 		/// followed by the group 0 of the next object.
 		/// </summary>

@@ -65,12 +65,12 @@ namespace QUAVIRA.Cad.Model.Objects {
 		}
 
 		private void ReadObjectData( DxfReader reader, HandledObjectBuilder builder ) {
-			// The data has to open with the "Embedded Object" marker, and reading goes on until
-			// that marker turns up again.
-			reader.ExpectString( "Embedded Object" );
+			// The data opens with the AcDbUnderlayDefinition marker, and reading goes on up to the
+			// next object or another subclass marker.
+			reader.ExpectString( "AcDbUnderlayDefinition" );
 			reader.AdvanceToken();
 
-			while ( !reader.TryMatchString( "Embedded Object" ) ) {
+			while ( !reader.TryMatchString( "AcDbUnderlayDefinition" ) ) {
 				if ( !ReadLocalizedData( reader, builder ) ) {
 					// Codes that neither this class nor the common object data read are skipped
 					// one group at a time, so the loop always moves forward.
