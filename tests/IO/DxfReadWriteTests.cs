@@ -188,6 +188,20 @@ namespace QUAVIRA.Tests.IO
 		}
 
 		/// <summary>
+		/// An underlay definition as a file holds it: the handle and the owner come before the
+		/// subclass marker, and are read as the object's own.
+		/// </summary>
+		[Fact]
+		public void UnderlayDefinitionWithHandleAndOwnerBeforeItsMarker_IsRead()
+		{
+			DxfReader reader = ReaderOn( 5, "2A", 330, 0x2BUL, 100, "AcDbUnderlayDefinition", 1, "plan.pdf", 2, "Plan" );
+			DxfUnderlayDefinition.Pdf definition = new DxfUnderlayDefinition.Pdf();
+			definition.ReadDxf( reader, definition.CreateBuilder( FileFormat.Dxf ) );
+			Assert.Equal( 0x2AUL, definition.Handle );
+			Assert.Equal( "Plan", definition.Name );
+		}
+
+		/// <summary>
 		/// A reader standing on the first of the given groups (code, value, code, value, ...),
 		/// followed by the group 0 of the next object.
 		/// </summary>

@@ -49,8 +49,9 @@ namespace QUAVIRA.Cad.Model.Objects {
 		}
 
 		internal override void ReadDxfData( DxfReader reader, HandledObjectBuilder builder ) {
-			// Every group before the next code 0 must be a subclass marker (code 100); any other
-			// code throws. Markers other than AcDbUnderlayDefinition are skipped.
+			// Every group before the next code 0 must be a subclass marker (code 100) or a group
+			// every object has (handle, reactors, owner); any other code throws. Markers other
+			// than AcDbUnderlayDefinition are skipped.
 			while ( reader.CurrentToken.GroupCode != 0 ) {
 				if ( reader.CurrentToken.GroupCode == 100 ) {
 					if ( (string) reader.CurrentToken.Value == "AcDbUnderlayDefinition" ) {
@@ -58,7 +59,7 @@ namespace QUAVIRA.Cad.Model.Objects {
 					} else {
 						reader.AdvanceToken();
 					}
-				} else {
+				} else if ( !TryReadCommonGroup( reader, builder ) ) {
 					throw new DxfException( "Expected code 100 but found: " );
 				}
 			}
