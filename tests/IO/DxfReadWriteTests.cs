@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using QUAVIRA.Cad.IO;
 using QUAVIRA.Cad.IO.Builders;
 using QUAVIRA.Cad.Model;
@@ -158,6 +160,81 @@ namespace QUAVIRA.Tests.IO
 			value.WriteXRecord( record );
 			byte[] bytes = (byte[])record.Values.Find( v => v.Code == 310 ).Value;
 			Assert.Equal( bytes.Length, (int)record.Values.Find( v => v.Code == 92 ).Value );
+		}
+
+		/// <summary>
+		/// A dimension association as a file holds it: the handle, the reactors and the owner come
+		/// before the subclass marker, and are read as the object's own.
+		/// </summary>
+		[Fact]
+		public void DimensionAssociationWithHandleReactorsAndOwnerBeforeItsMarker_IsRead()
+		{
+			DxfReader reader = ReaderOn(
+				5, "1A", 102, "{ACAD_REACTORS", 330, 0x1BUL, 102, "}", 330, 0x1CUL,
+				100, "AcDbDimAssoc", 330, 0x1BUL, 90, 0, 70, (short)1, 71, (short)0 );
+			DxfDimensionAssociation association = new DxfDimensionAssociation();
+			association.ReadDxf( reader, association.CreateBuilder( FileFormat.Dxf ) );
+			Assert.Equal( 0x1AUL, association.Handle );
+			Assert.True( association.IsTransSpace );
+			Assert.Equal( "EOF", reader.CurrentToken.Value );
+		}
+
+		/// <summary>
+		/// A model whose class list, as read from a file, holds the class of the DIMASSOC objects:
+		/// a dimension association is written under that class, and no second one is added.
+		/// </summary>
+		[Fact]
+		public void DimensionAssociationInAModelWithTheDimAssocClass_IsWrittenUnderThatClass()
+		{
+			DxfModel model = new DxfModel();
+			DxfClass dimAssocClass = model.Classes.AddClass( "AcDbDimAssoc", "DIMASSOC", DwgVersion.Dwg1015, 0, ProxyFlags.None );
+			int count = model.Classes.Count;
+			Assert.Same( dimAssocClass, new DxfDimensionAssociation().GetDxfClass( model ) );
+			Assert.Equal( count, model.Classes.Count );
+		}
+
+		/// <summary>
+		/// An underlay definition as WriteDxfData writes it: the file name and the name right after
+		/// the subclass marker.
+		/// </summary>
+		[Fact]
+		public void UnderlayDefinitionAsItIsWritten_IsReadWithItsFileNameAndName()
+		{
+			DxfReader reader = ReaderOn( 100, "AcDbUnderlayDefinition", 1, "plan.pdf", 2, "Plan" );
+			DxfUnderlayDefinition.Pdf definition = new DxfUnderlayDefinition.Pdf();
+			definition.ReadDxf( reader, definition.CreateBuilder( FileFormat.Dxf ) );
+			Assert.Equal( "plan.pdf", definition.Filename );
+			Assert.Equal( "Plan", definition.Name );
+			Assert.Equal( "EOF", reader.CurrentToken.Value );
+		}
+
+		/// <summary>
+		/// An underlay definition as a file holds it: the handle and the owner come before the
+		/// subclass marker, and are read as the object's own.
+		/// </summary>
+		[Fact]
+		public void UnderlayDefinitionWithHandleAndOwnerBeforeItsMarker_IsRead()
+		{
+			DxfReader reader = ReaderOn( 5, "2A", 330, 0x2BUL, 100, "AcDbUnderlayDefinition", 1, "plan.pdf", 2, "Plan" );
+			DxfUnderlayDefinition.Pdf definition = new DxfUnderlayDefinition.Pdf();
+			definition.ReadDxf( reader, definition.CreateBuilder( FileFormat.Dxf ) );
+			Assert.Equal( 0x2AUL, definition.Handle );
+			Assert.Equal( "Plan", definition.Name );
+		}
+
+		/// <summary>
+		/// A reader standing on the first of the given groups (code, value, code, value, ...),
+		/// followed by the group 0 of the next object.
+		/// </summary>
+		private static DxfReader ReaderOn( params object[] groups )
+		{
+			List<DxfXRecordValue> values = new List<DxfXRecordValue>();
+			for ( int i = 0; i < groups.Length; i += 2 )
+				values.Add( new DxfXRecordValue( (short)(int)groups[i], groups[i + 1] ) );
+			DxfReader reader = (DxfReader)Activator.CreateInstance( typeof( DxfReader ), BindingFlags.NonPublic | BindingFlags.Instance, null,
+				new object[] { new DxfModel(), new XRecordHandleReader( new GroupValue( 0, "EOF" ), values ) }, null );
+			reader.AdvanceToken();
+			return reader;
 		}
 	}
 }

@@ -49,8 +49,9 @@ namespace QUAVIRA.Cad.Model.Objects {
 		}
 
 		internal override void ReadDxfData( DxfReader reader, HandledObjectBuilder builder ) {
-			// Every group before the next code 0 must be a subclass marker (code 100); any other
-			// code throws. Markers other than AcDbUnderlayDefinition are skipped.
+			// Every group before the next code 0 must be a subclass marker (code 100) or a group
+			// every object has (handle, reactors, owner); any other code throws. Markers other
+			// than AcDbUnderlayDefinition are skipped.
 			while ( reader.CurrentToken.GroupCode != 0 ) {
 				if ( reader.CurrentToken.GroupCode == 100 ) {
 					if ( (string) reader.CurrentToken.Value == "AcDbUnderlayDefinition" ) {
@@ -58,19 +59,19 @@ namespace QUAVIRA.Cad.Model.Objects {
 					} else {
 						reader.AdvanceToken();
 					}
-				} else {
+				} else if ( !TryReadCommonGroup( reader, builder ) ) {
 					throw new DxfException( "Expected code 100 but found: " );
 				}
 			}
 		}
 
 		private void ReadObjectData( DxfReader reader, HandledObjectBuilder builder ) {
-			// The data has to open with the "Embedded Object" marker, and reading goes on until
-			// that marker turns up again.
-			reader.ExpectString( "Embedded Object" );
+			// The data opens with the AcDbUnderlayDefinition marker, and reading goes on up to the
+			// next object or another subclass marker.
+			reader.ExpectString( "AcDbUnderlayDefinition" );
 			reader.AdvanceToken();
 
-			while ( !reader.TryMatchString( "Embedded Object" ) ) {
+			while ( !reader.TryMatchString( "AcDbUnderlayDefinition" ) ) {
 				if ( !ReadLocalizedData( reader, builder ) ) {
 					// Codes that neither this class nor the common object data read are skipped
 					// one group at a time, so the loop always moves forward.
