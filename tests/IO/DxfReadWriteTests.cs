@@ -7,6 +7,7 @@ using QUAVIRA.Cad.IO.Builders;
 using QUAVIRA.Cad.Model;
 using QUAVIRA.Cad.Model.Entities;
 using QUAVIRA.Cad.Model.Objects;
+using QUAVIRA.Cad.Model.Tables;
 using QUAVIRA.Math;
 using Xunit;
 
@@ -220,6 +221,19 @@ namespace QUAVIRA.Tests.IO
 			definition.ReadDxf( reader, definition.CreateBuilder( FileFormat.Dxf ) );
 			Assert.Equal( 0x2AUL, definition.Handle );
 			Assert.Equal( "Plan", definition.Name );
+		}
+
+		/// <summary>
+		/// A table cell with its own text style: its override flags carry the text style bit, as
+		/// the style is written after them.
+		/// </summary>
+		[Fact]
+		public void TableCellWithItsOwnTextStyle_FlagsTheTextStyleOverride()
+		{
+			TableCellProperties cell = new TableCellProperties();
+			cell.TextStyle = new DxfTextStyle( "Notes", "arial.ttf" );
+			MethodInfo computeCellFlags = typeof( DxfWriter ).GetMethod( "ComputeCellFlags", BindingFlags.NonPublic | BindingFlags.Static );
+			Assert.Equal( 0x10u, (uint)computeCellFlags.Invoke( null, new object[] { cell } ) );
 		}
 
 		/// <summary>

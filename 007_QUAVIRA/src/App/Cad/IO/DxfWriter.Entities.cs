@@ -889,6 +889,7 @@ namespace QUAVIRA.Cad.IO
          if (cellStyleData.HasBackgroundFill.HasValue) flags |= 0x00000002;
          if (cellStyleData.BackgroundColor.HasValue) flags |= 0x00000004;
          if (cellStyleData.ContentColor.HasValue) flags |= 0x00000008;
+         if (cellStyleData.TextStyle != null) flags |= 0x00000010;
          if (cellStyleData.TextHeight.HasValue) flags |= 0x00000020;
          if (cellStyleData.TopBorder.Color.HasValue) flags |= 0x00000040;
          if (cellStyleData.TopBorder.LineWeight.HasValue) flags |= 0x00000400;
