@@ -967,7 +967,7 @@ namespace QUAVIRA.Cad.IO
       private void WritePolyline3D(DxfPolyline3D polyline3D)
       {
          WriteEntityCommon(polyline3D);
-         WriteSubclassMarker("AcDbPolyline");
+         WriteSubclassMarker("AcDb3dPolyline");
          WriteValue(66, (short)1);
          // Bit 8 marks the polyline as 3D. It is OR-ed in regardless of the stored flags.
          WriteValue(70, (short)(8 | (short)polyline3D.Flags));
