@@ -889,6 +889,7 @@ namespace QUAVIRA.Cad.IO
          if (cellStyleData.HasBackgroundFill.HasValue) flags |= 0x00000002;
          if (cellStyleData.BackgroundColor.HasValue) flags |= 0x00000004;
          if (cellStyleData.ContentColor.HasValue) flags |= 0x00000008;
+         if (cellStyleData.TextStyle != null) flags |= 0x00000010;
          if (cellStyleData.TextHeight.HasValue) flags |= 0x00000020;
          if (cellStyleData.TopBorder.Color.HasValue) flags |= 0x00000040;
          if (cellStyleData.TopBorder.LineWeight.HasValue) flags |= 0x00000400;
@@ -966,7 +967,7 @@ namespace QUAVIRA.Cad.IO
       private void WritePolyline3D(DxfPolyline3D polyline3D)
       {
          WriteEntityCommon(polyline3D);
-         WriteSubclassMarker("AcDbPolyline");
+         WriteSubclassMarker("AcDb3dPolyline");
          WriteValue(66, (short)1);
          // Bit 8 marks the polyline as 3D. It is OR-ed in regardless of the stored flags.
          WriteValue(70, (short)(8 | (short)polyline3D.Flags));
