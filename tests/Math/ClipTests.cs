@@ -178,5 +178,11 @@ namespace QUAVIRA.Tests.Math
             Assert.Same(edges[3].Output, edges[0].Output);
             Assert.Equal(new[] { new Point2I(0, 0), new Point2I(20, 0) }, edges[0].Output);
         }
+
+        [Fact]
+        public void EdgeXOnAScanLineHoldsForCoordinatesInTheTensOfThousands()
+        {
+            Assert.Equal(50000, new VattiClipper2I.Edge(0, 0, 60000, 60000).GetXAt(50000));
+        }
     }
 }

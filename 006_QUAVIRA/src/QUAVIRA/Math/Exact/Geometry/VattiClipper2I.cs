@@ -892,8 +892,8 @@ namespace QUAVIRA.Math.Exact.Geometry
 
 				// Y is interpolated from the edge's bottom row (TopY - DeltaY). Example: bottom
 				// (2,0), DeltaX 6, DeltaY 3, scan line 2 gives 2 + 2*6/3 = 6. The product is
-				// formed in int before the cast, so large spans can overflow.
-				x += (double)((scanLine - (topY - deltaY)) * deltaX) / (double)deltaY;
+				// formed in double, so large spans do not overflow.
+				x += (double)(scanLine - (topY - deltaY)) * deltaX / (double)deltaY;
 
 				return x;
 			}
