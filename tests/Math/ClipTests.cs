@@ -149,6 +149,17 @@ namespace QUAVIRA.Tests.Math
         }
 
         [Fact]
+        public void BoundsLeavingOnePointKeepTheActiveEdgesInXOrderOnLaterScanLines()
+        {
+            // The second triangle's minimum, (0,5), lies inside the first one.
+            VattiClipper2I.Sweep sweep = Sweep(new[] { 0, 0, 20, 20, -20, 20 }, new[] { 0, 5, 10, 15, -10, 15 });
+            RunNextEvent(sweep);
+            sweep.CurrentY = 5;
+            RunNextEvent(sweep);
+            Assert.Equal(new[] { -5.0, 0, 0, 5 }, sweep.ActiveEdges.Select(active => active.Edge.GetXAt(5)));
+        }
+
+        [Fact]
         public void BoundGoesOnPastAHorizontalStepWithTheSlopedEdgeAboveIt()
         {
             // The right bound rises from (0,0) to (5,5), steps right to (8,5) and rises to (10,10).

@@ -736,7 +736,7 @@ namespace QUAVIRA.Math.Exact.Geometry
 
 				/// <summary>
 				/// Ties on X are broken by direction angle, so two edges leaving the same point are
-				/// ordered consistently.
+				/// ordered as they lie above it: the one with the greater angle, further left, first.
 				/// </summary>
 				public int Compare(ActiveEdge first, ActiveEdge second)
 				{
@@ -749,8 +749,8 @@ namespace QUAVIRA.Math.Exact.Geometry
 
 					return Vector2I.CompareAngles
 					(
-						new Vector2I(first.Edge.DeltaX, first.Edge.DeltaY),
-						new Vector2I(second.Edge.DeltaX, second.Edge.DeltaY)
+						new Vector2I(second.Edge.DeltaX, second.Edge.DeltaY),
+						new Vector2I(first.Edge.DeltaX, first.Edge.DeltaY)
 					);
 				}
 			}
