@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using QUAVIRA.Math;
 using QUAVIRA.Math.Exact;
 using QUAVIRA.Math.Exact.Geometry;
@@ -157,6 +158,16 @@ namespace QUAVIRA.Tests.Math
             sweep.CurrentY = 5;
             RunNextEvent(sweep);
             Assert.Equal(new[] { -5.0, 0, 0, 5 }, sweep.ActiveEdges.Select(active => active.Edge.GetXAt(5)));
+        }
+
+        [Fact]
+        public void LocalMinimumStartsOneOutputPathHeldByBothItsBounds()
+        {
+            VattiClipper2I.Sweep sweep = Sweep(new[] { 5, 0, 15, 10, -5, 10 });
+            RunNextEvent(sweep);
+            typeof(VattiClipper2I.Sweep).GetMethod("Evaluate", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(sweep, null);
+            Assert.NotNull(sweep.ActiveEdges[0].Output);
+            Assert.Same(sweep.ActiveEdges[0].Output, sweep.ActiveEdges[1].Output);
         }
 
         [Fact]

@@ -415,7 +415,7 @@ namespace QUAVIRA.Math.Exact.Geometry
 				if (node.Edge.FillState == 0)
 				{
 					// Start it.
-					node.Edge.FillState = (fillLeft ? (byte)1 : (byte)2);
+					node.Edge.FillState = (fillLeft ? (byte)2 : (byte)1);
 					if (otherInside)
 					{
 						// Open polygon
