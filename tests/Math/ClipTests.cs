@@ -161,13 +161,14 @@ namespace QUAVIRA.Tests.Math
         }
 
         [Fact]
-        public void LocalMinimumStartsOneOutputPathHeldByBothItsBounds()
+        public void LocalMinimumStartsOneOutputPathAtItsPointHeldByBothItsBounds()
         {
             VattiClipper2I.Sweep sweep = Sweep(new[] { 5, 0, 15, 10, -5, 10 });
             RunNextEvent(sweep);
             typeof(VattiClipper2I.Sweep).GetMethod("Evaluate", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(sweep, null);
             Assert.NotNull(sweep.ActiveEdges[0].Output);
             Assert.Same(sweep.ActiveEdges[0].Output, sweep.ActiveEdges[1].Output);
+            Assert.Equal(new[] { new Point2I(5, 0) }, sweep.ActiveEdges[0].Output);
         }
 
         [Fact]

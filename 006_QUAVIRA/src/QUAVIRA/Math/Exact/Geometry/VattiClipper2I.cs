@@ -546,7 +546,7 @@ namespace QUAVIRA.Math.Exact.Geometry
 				// updated before each binary search.
 				comparer.SweepY = currentY;
 
-				ActiveEdge leftActive = new ActiveEdge() { Edge = vertex.LeftEdge };
+				ActiveEdge leftActive = new ActiveEdge() { Edge = vertex.LeftEdge, CurrentX = vertex.LeftEdge.BottomX };
 				int index = activeEdges.BinarySearch(leftActive, comparer);
 				if (index < 0)
 					index = ~index;
@@ -561,7 +561,7 @@ namespace QUAVIRA.Math.Exact.Geometry
 				ActiveEdge rightActive = null;
 				if (rightEdge != null)
 				{
-					rightActive = new ActiveEdge() { Edge = rightEdge };
+					rightActive = new ActiveEdge() { Edge = rightEdge, CurrentX = rightEdge.BottomX };
 					index = activeEdges.BinarySearch(rightActive, comparer);
 					if (index < 0)
 						index = ~index;
@@ -595,6 +595,7 @@ namespace QUAVIRA.Math.Exact.Geometry
 				}
 
 				active.Edge = next;
+				active.CurrentX = next.BottomX;
 				eventQueue.Add(new EdgeUpdateEvent(active));
 			}
 
