@@ -40,10 +40,16 @@ namespace QUAVIRA.Tests.Math
         // scan line queued.
         private static VattiClipper2I.Sweep Sweep(params int[][] polygons)
         {
+            return Sweep(new int[0][], polygons);
+        }
+
+        // The same with clip polygons too.
+        private static VattiClipper2I.Sweep Sweep(int[][] clip, params int[][] subject)
+        {
             List<VattiClipper2I.SweepVertex> vertices = new List<VattiClipper2I.SweepVertex>();
-            foreach (int[] xy in polygons)
+            foreach (int[] xy in clip.Concat(subject))
                 VattiClipper2I.AddPolygonEdges(new Polygon2I(Enumerable.Range(0, xy.Length / 2)
-                    .Select(i => new Point2I(xy[2 * i], xy[2 * i + 1]))), 2, vertices);
+                    .Select(i => new Point2I(xy[2 * i], xy[2 * i + 1]))), clip.Contains(xy) ? (byte)1 : (byte)2, vertices);
             vertices.Sort();
             for (int i = 0; i + 1 < vertices.Count; i++)
                 vertices[i].Next = vertices[i + 1];
@@ -169,6 +175,18 @@ namespace QUAVIRA.Tests.Math
             Assert.NotNull(sweep.ActiveEdges[0].Output);
             Assert.Same(sweep.ActiveEdges[0].Output, sweep.ActiveEdges[1].Output);
             Assert.Equal(new[] { new Point2I(5, 0) }, sweep.ActiveEdges[0].Output);
+        }
+
+        [Fact]
+        public void RunningEdgesCrossedInsideTheOtherSetHoldThePathTheyStart()
+        {
+            // The subject rectangle's bottom, y = 5, crosses the clip triangle's bounds at x = -5 and 5.
+            VattiClipper2I.Sweep sweep = Sweep(new[] { new[] { 0, 0, 20, 20, -20, 20 } }, new[] { -20, 5, 20, 5, 20, 30, -20, 30 });
+            RunNextEvent(sweep);
+            sweep.CurrentY = 5;
+            RunNextEvent(sweep);
+            Assert.Equal(new[] { new Point2I(-5, 5), new Point2I(5, 5) }, sweep.ActiveEdges[1].Output);
+            Assert.Same(sweep.ActiveEdges[1].Output, sweep.ActiveEdges[2].Output);
         }
 
         [Fact]

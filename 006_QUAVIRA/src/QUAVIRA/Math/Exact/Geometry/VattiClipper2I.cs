@@ -449,11 +449,13 @@ namespace QUAVIRA.Math.Exact.Geometry
 						{
 							builder = new OutPath();
 							builder.AddFirst(new Point2I(x, bound.Key));
+							node.Output = builder;
 						}
 						else
 						{
 							if (x != builder.First.Value.X)
 								builder.AddLast(new Point2I(x, bound.Key));
+							node.Output = builder;
 							builder = null;
 						}
 					}
