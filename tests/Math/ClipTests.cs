@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using QUAVIRA.Math;
 using QUAVIRA.Math.Exact;
 using QUAVIRA.Math.Exact.Geometry;
@@ -39,10 +40,16 @@ namespace QUAVIRA.Tests.Math
         // scan line queued.
         private static VattiClipper2I.Sweep Sweep(params int[][] polygons)
         {
+            return Sweep(new int[0][], polygons);
+        }
+
+        // The same with clip polygons too.
+        private static VattiClipper2I.Sweep Sweep(int[][] clip, params int[][] subject)
+        {
             List<VattiClipper2I.SweepVertex> vertices = new List<VattiClipper2I.SweepVertex>();
-            foreach (int[] xy in polygons)
+            foreach (int[] xy in clip.Concat(subject))
                 VattiClipper2I.AddPolygonEdges(new Polygon2I(Enumerable.Range(0, xy.Length / 2)
-                    .Select(i => new Point2I(xy[2 * i], xy[2 * i + 1]))), 2, vertices);
+                    .Select(i => new Point2I(xy[2 * i], xy[2 * i + 1]))), clip.Contains(xy) ? (byte)1 : (byte)2, vertices);
             vertices.Sort();
             for (int i = 0; i + 1 < vertices.Count; i++)
                 vertices[i].Next = vertices[i + 1];
@@ -149,6 +156,40 @@ namespace QUAVIRA.Tests.Math
         }
 
         [Fact]
+        public void BoundsLeavingOnePointKeepTheActiveEdgesInXOrderOnLaterScanLines()
+        {
+            // The second triangle's minimum, (0,5), lies inside the first one.
+            VattiClipper2I.Sweep sweep = Sweep(new[] { 0, 0, 20, 20, -20, 20 }, new[] { 0, 5, 10, 15, -10, 15 });
+            RunNextEvent(sweep);
+            sweep.CurrentY = 5;
+            RunNextEvent(sweep);
+            Assert.Equal(new[] { -5.0, 0, 0, 5 }, sweep.ActiveEdges.Select(active => active.Edge.GetXAt(5)));
+        }
+
+        [Fact]
+        public void LocalMinimumStartsOneOutputPathAtItsPointHeldByBothItsBounds()
+        {
+            VattiClipper2I.Sweep sweep = Sweep(new[] { 5, 0, 15, 10, -5, 10 });
+            RunNextEvent(sweep);
+            typeof(VattiClipper2I.Sweep).GetMethod("Evaluate", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(sweep, null);
+            Assert.NotNull(sweep.ActiveEdges[0].Output);
+            Assert.Same(sweep.ActiveEdges[0].Output, sweep.ActiveEdges[1].Output);
+            Assert.Equal(new[] { new Point2I(5, 0) }, sweep.ActiveEdges[0].Output);
+        }
+
+        [Fact]
+        public void RunningEdgesCrossedInsideTheOtherSetHoldThePathTheyStart()
+        {
+            // The subject rectangle's bottom, y = 5, crosses the clip triangle's bounds at x = -5 and 5.
+            VattiClipper2I.Sweep sweep = Sweep(new[] { new[] { 0, 0, 20, 20, -20, 20 } }, new[] { -20, 5, 20, 5, 20, 30, -20, 30 });
+            RunNextEvent(sweep);
+            sweep.CurrentY = 5;
+            RunNextEvent(sweep);
+            Assert.Equal(new[] { new Point2I(-5, 5), new Point2I(5, 5) }, sweep.ActiveEdges[1].Output);
+            Assert.Same(sweep.ActiveEdges[1].Output, sweep.ActiveEdges[2].Output);
+        }
+
+        [Fact]
         public void BoundGoesOnPastAHorizontalStepWithTheSlopedEdgeAboveIt()
         {
             // The right bound rises from (0,0) to (5,5), steps right to (8,5) and rises to (10,10).
@@ -177,6 +218,12 @@ namespace QUAVIRA.Tests.Math
             sweep.JoinOutPaths(edges[1], edges[2]);
             Assert.Same(edges[3].Output, edges[0].Output);
             Assert.Equal(new[] { new Point2I(0, 0), new Point2I(20, 0) }, edges[0].Output);
+        }
+
+        [Fact]
+        public void EdgeXOnAScanLineHoldsForCoordinatesInTheTensOfThousands()
+        {
+            Assert.Equal(50000, new VattiClipper2I.Edge(0, 0, 60000, 60000).GetXAt(50000));
         }
     }
 }

@@ -415,7 +415,7 @@ namespace QUAVIRA.Math.Exact.Geometry
 				if (node.Edge.FillState == 0)
 				{
 					// Start it.
-					node.Edge.FillState = (fillLeft ? (byte)1 : (byte)2);
+					node.Edge.FillState = (fillLeft ? (byte)2 : (byte)1);
 					if (otherInside)
 					{
 						// Open polygon
@@ -449,11 +449,13 @@ namespace QUAVIRA.Math.Exact.Geometry
 						{
 							builder = new OutPath();
 							builder.AddFirst(new Point2I(x, bound.Key));
+							node.Output = builder;
 						}
 						else
 						{
 							if (x != builder.First.Value.X)
 								builder.AddLast(new Point2I(x, bound.Key));
+							node.Output = builder;
 							builder = null;
 						}
 					}
@@ -546,7 +548,7 @@ namespace QUAVIRA.Math.Exact.Geometry
 				// updated before each binary search.
 				comparer.SweepY = currentY;
 
-				ActiveEdge leftActive = new ActiveEdge() { Edge = vertex.LeftEdge };
+				ActiveEdge leftActive = new ActiveEdge() { Edge = vertex.LeftEdge, CurrentX = vertex.LeftEdge.BottomX };
 				int index = activeEdges.BinarySearch(leftActive, comparer);
 				if (index < 0)
 					index = ~index;
@@ -561,7 +563,7 @@ namespace QUAVIRA.Math.Exact.Geometry
 				ActiveEdge rightActive = null;
 				if (rightEdge != null)
 				{
-					rightActive = new ActiveEdge() { Edge = rightEdge };
+					rightActive = new ActiveEdge() { Edge = rightEdge, CurrentX = rightEdge.BottomX };
 					index = activeEdges.BinarySearch(rightActive, comparer);
 					if (index < 0)
 						index = ~index;
@@ -595,6 +597,7 @@ namespace QUAVIRA.Math.Exact.Geometry
 				}
 
 				active.Edge = next;
+				active.CurrentX = next.BottomX;
 				eventQueue.Add(new EdgeUpdateEvent(active));
 			}
 
@@ -736,7 +739,7 @@ namespace QUAVIRA.Math.Exact.Geometry
 
 				/// <summary>
 				/// Ties on X are broken by direction angle, so two edges leaving the same point are
-				/// ordered consistently.
+				/// ordered as they lie above it: the one with the greater angle, further left, first.
 				/// </summary>
 				public int Compare(ActiveEdge first, ActiveEdge second)
 				{
@@ -749,8 +752,8 @@ namespace QUAVIRA.Math.Exact.Geometry
 
 					return Vector2I.CompareAngles
 					(
-						new Vector2I(first.Edge.DeltaX, first.Edge.DeltaY),
-						new Vector2I(second.Edge.DeltaX, second.Edge.DeltaY)
+						new Vector2I(second.Edge.DeltaX, second.Edge.DeltaY),
+						new Vector2I(first.Edge.DeltaX, first.Edge.DeltaY)
 					);
 				}
 			}
@@ -892,8 +895,8 @@ namespace QUAVIRA.Math.Exact.Geometry
 
 				// Y is interpolated from the edge's bottom row (TopY - DeltaY). Example: bottom
 				// (2,0), DeltaX 6, DeltaY 3, scan line 2 gives 2 + 2*6/3 = 6. The product is
-				// formed in int before the cast, so large spans can overflow.
-				x += (double)((scanLine - (topY - deltaY)) * deltaX) / (double)deltaY;
+				// formed in double, so large spans do not overflow.
+				x += (double)(scanLine - (topY - deltaY)) * deltaX / (double)deltaY;
 
 				return x;
 			}
